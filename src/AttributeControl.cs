@@ -1,0 +1,51 @@
+using System.Collections.Generic;
+
+using Brimeto.Notelib;
+
+using Brimeto.SCS900.UI;
+using Brimeto.SCS900.Framework.Data;
+
+/// <summary>
+/// Base for one settings-panel control bound to a single attribute; subclasses supply the UI
+/// controls and validation.
+/// </summary>
+internal class AttributeControl
+{
+// inherited member variables
+    protected FXLAttribute                          DataAttribute;
+    protected IGCUIFactory                          UIFactory;
+
+// base member function
+    public AttributeControl(
+        IGCUIFactory _ufUIFactory,
+        FXLAttribute _foAttribute
+        )
+    {
+        DataAttribute               = _foAttribute;
+        UIFactory                   = _ufUIFactory;
+    }
+
+    public FXLAttribute GetDataAttribute()
+    {
+        return DataAttribute;
+    }
+
+//virtual member functions
+    public virtual IEnumerable<IGCUIControl>  GetUIControls()
+    {
+        yield break;
+    }
+
+    /// <summary>
+    /// Returns false with an error message to reject the entry; the base accepts everything.
+    /// </summary>
+    public virtual bool ApplyValue(out NLSmartString _nlsError)
+    {
+        _nlsError = NLSmartString.Empty;
+        return true;
+    }
+
+    public virtual void Refresh()
+    {
+    }
+}

@@ -1,0 +1,153 @@
+using System;
+using Brimeto.Notelib;
+using Brimeto.SCS900.Framework;
+using Brimeto.SCS900.Framework.Converter;
+using Brimeto.SCS900.Framework.Data;
+using Brimeto.SCS900.Framework.Workflow;
+using Brimeto.SCS900.Resources;
+using Brimeto.SCS900.UI;
+
+namespace Brimeto.SCS900.FeatureSet
+{
+
+    public class CheckControlResultTask : WorkflowPanelTask
+    {
+        private IGCCompoundControl mt;
+        private IGCBitmapControl mu;
+        private IGCStaticTextControl mv;
+        private IGCReportControl mw;
+        private IGCCheckBoxGroupControl mx;
+        private NLLocation my = new NLLocation();
+        private NLLocation mz = new NLLocation();
+        private bool na;
+
+        public CheckControlResultTask(IWorkflowArgs args) : base(args)
+        {
+            ShowCancelButton(false);
+        }
+
+        public override NLSmartString TaskName
+        {
+            get { return SCS900Strings.Task_CheckControlPtResults; }
+        }
+
+        protected override bool OnCreatePanel(IGCExpandablePanel panel, IGCUIFactory UIFactory)
+        {
+            NLLocation nlLocation = (NLLocation)Args.GetData("CalcPos");
+            NLLocation nlLocation2 = (NLLocation)Args.GetData("MeasPos");
+            my = nlLocation2;
+            mz = nlLocation;
+            double num;
+            double num2;
+            double num3;
+            if (!mz.Is1d())
+            {
+                if (mz.Is3d())
+                {
+                    num = Math.Abs(my.x - mz.x);
+                    num2 = Math.Abs(my.y - mz.y);
+                    num3 = Math.Abs(my.z - mz.z);
+                }
+                else
+                {
+                    num = Math.Abs(my.x - mz.x);
+                    num2 = Math.Abs(my.y - mz.y);
+                    num3 = -9.99E+27;
+                }
+            }
+            else
+            {
+                num3 = Math.Abs(my.z - mz.z);
+                num2 = (num = -9.99E+27);
+            }
+            double num4 = -9.99E+27;
+            double num5;
+            if (!mz.Is1d())
+            {
+                if (mz.Is3d())
+                {
+                    num5 = my.Inverse(mz);
+                    my.VerticalDistance(mz, out num4);
+                    num4 = NLMath.Abs(num4);
+                }
+                else
+                {
+                    num5 = my.Inverse(mz);
+                    num4 = -9.99E+27;
+                }
+            }
+            else
+            {
+                my.VerticalDistance(mz, out num4);
+                num4 = NLMath.Abs(num4);
+                num5 = -9.99E+27;
+            }
+            if (num5 != -9.99E+27)
+            {
+                na = (num5 > WorkflowArgs.GPSSettingsArgs.CalibrationToleranceH.DoubleValue);
+            }
+            if (num4 != -9.99E+27 && WorkflowArgs.GPSSettingsArgs.CalibrationToleranceV.DoubleValue != -9.99E+27)
+            {
+                na |= (num4 > WorkflowArgs.GPSSettingsArgs.CalibrationToleranceV.DoubleValue);
+            }
+            NLSmartString nlsmartString = na ? SCS900Strings.Info_PosPrecIsOutOfTol : SCS900Strings.Info_PosPrecIsInTol;
+            ReportGroupItem reportGroupItem = new ReportGroupItem(0U, null, null);
+            if (WorkflowArgs.OpenWOWorkflowArgs.CoordinateOrder.IntValue == 1)
+            {
+                reportGroupItem.AddItem(SCS900Strings.Lbl_DeltaNorthing, Formatters.Instance.GetDoubleFormatter(DoubleFormatTypes.DeltaNorthing).ToString(num2, false, true));
+                reportGroupItem.AddItem(SCS900Strings.Lbl_DeltaEasting, Formatters.Instance.GetDoubleFormatter(DoubleFormatTypes.DeltaEasting).ToString(num, false, true));
+            }
+            else
+            {
+                reportGroupItem.AddItem(SCS900Strings.Lbl_DeltaEasting, Formatters.Instance.GetDoubleFormatter(DoubleFormatTypes.DeltaEasting).ToString(num, false, true));
+                reportGroupItem.AddItem(SCS900Strings.Lbl_DeltaNorthing, Formatters.Instance.GetDoubleFormatter(DoubleFormatTypes.DeltaNorthing).ToString(num2, false, true));
+            }
+            reportGroupItem.AddItem(SCS900Strings.Lbl_DeltaElev, Formatters.Instance.GetDoubleFormatter(DoubleFormatTypes.DeltaElevation).ToString(num3, false, true));
+            Args.SetData("DispResult", reportGroupItem);
+            mt = UIFactory.CreateCompoundControl();
+            mu = UIFactory.CreateBitmapControl();
+            mu.SetBitmap(na ? SCS900Bitmaps.Out_Of_Tolerance : SCS900Bitmaps.In_Tolerance, true, "resize");
+            mv = UIFactory.CreateStaticTextControl();
+            mv.IsMultiLine = true;
+            mv.HasBorder = false;
+            mv.AutoWidth = 85;
+            mv.StaticText = nlsmartString;
+            mt.AddLeftControl(mu);
+            mt.AddLeftControl(mv);
+            panel.AddControl(mt);
+            ReportGroupItem reportGroupItem2 = new ReportGroupItem(0U, SCS900Strings.Lbl_DeviationFromControl, null);
+            if (WorkflowArgs.OpenWOWorkflowArgs.CoordinateOrder.IntValue == 1)
+            {
+                reportGroupItem2.AddItem(SCS900Strings.Lbl_DeltaNorthing, Formatters.Instance.GetDoubleFormatter(DoubleFormatTypes.DeltaNorthing).ToString(num2, false, true));
+                reportGroupItem2.AddItem(SCS900Strings.Lbl_DeltaEasting, Formatters.Instance.GetDoubleFormatter(DoubleFormatTypes.DeltaEasting).ToString(num, false, true));
+            }
+            else
+            {
+                reportGroupItem2.AddItem(SCS900Strings.Lbl_DeltaEasting, Formatters.Instance.GetDoubleFormatter(DoubleFormatTypes.DeltaEasting).ToString(num, false, true));
+                reportGroupItem2.AddItem(SCS900Strings.Lbl_DeltaNorthing, Formatters.Instance.GetDoubleFormatter(DoubleFormatTypes.DeltaNorthing).ToString(num2, false, true));
+            }
+            reportGroupItem2.AddItem(SCS900Strings.Lbl_DeltaElev, Formatters.Instance.GetDoubleFormatter(DoubleFormatTypes.DeltaElevation).ToString(num3, false, true));
+            mw = UIFactory.CreateReportControl();
+            mw.AddReportItem(reportGroupItem2);
+            panel.AddControl(mw);
+            panel.AddControl(UIFactory.CreateStaticNewLineControl());
+            mx = UIFactory.CreateCheckBoxGroupControl();
+            mx.AddCheckBox(SCS900Strings.Item_CheckAnotherPoint);
+            mx.SetChecked(0, WorkflowArgs.GPSSettingsArgs.UseFixedScale.BoolValue);
+            panel.AddControl(mx);
+            return true;
+        }
+
+        protected override bool OnValidateData(out NLSmartString errorMsg)
+        {
+            errorMsg = null;
+            SetBoolParamValue(WorkflowArgs.ControlPointArgs.CheckAnotherPt, mx.IsChecked(0));
+            return true;
+        }
+
+        protected override bool OnAction()
+        {
+            return true;
+        }
+    }
+}

@@ -1,0 +1,54 @@
+using Brimeto.Notelib;
+using Brimeto.SCS900.Data.ProData;
+using Brimeto.SCS900.Framework;
+using Brimeto.SCS900.Framework.Data;
+using Brimeto.SCS900.Framework.EventBrokers;
+using Brimeto.SCS900.Framework.Map;
+using Brimeto.SCS900.Framework.Workflow;
+using Brimeto.SCS900.Framework.WorkflowArgs;
+using Brimeto.SCS900.Resources;
+
+namespace Brimeto.SCS900.FeatureSet
+{
+    public class StakeoutRoadFeatureSettingWorkflow : FeaturePanelBasedWorkflow
+    {
+        public override NLSmartString WorkflowName
+        {
+            get { return SCS900Strings.Workflow_StakeoutRoadSetting; }
+        }
+
+        protected override bool OnWorkflowAccept()
+        {
+            IFeature selectedFeature = (IFeature)Args.GetData(BaseWorkflowArgs.Feature_Data);
+
+            IGCMapManager manager = selectedFeature.MapManager;
+            if (manager != null)
+            {
+                manager.UpdateDesignElevations();
+                manager.SetCoverageSize(MeasurementSettingBaseArgs.GridSize.DoubleValue);
+                manager.RedrawAll();
+            }
+            return base.OnWorkflowAccept();
+        }
+
+        public StakeoutRoadFeatureSettingWorkflow(IWorkflowArgs args)
+            : base(args)
+        {
+            StationIntervalPanel stationIntervalTask = new StationIntervalPanel(this.Args);
+            AutoAdvanceTask autoAdvanceTask = new AutoAdvanceTask(this.Args);
+            TangentPointsTask tangentPointsTask = new TangentPointsTask(this.Args);
+            SubgradeOffsetTask subgradeOffsetTask = new SubgradeOffsetTask(this.Args);
+            RoadViewTask roadViewTask = new RoadViewTask(this.Args);
+            GuideLineOffsetTask guideLineOffsetTask = new GuideLineOffsetTask(this.Args);
+
+            AddInitialTask(stationIntervalTask);
+            AddTaskLink(stationIntervalTask, autoAdvanceTask);
+            AddTaskLink(autoAdvanceTask, tangentPointsTask);
+            AddTaskLink(tangentPointsTask, subgradeOffsetTask);
+            AddTaskLink(subgradeOffsetTask, roadViewTask);
+            AddTaskLink(roadViewTask, guideLineOffsetTask);
+
+            SetFinalTask(guideLineOffsetTask);
+        }
+    }
+}

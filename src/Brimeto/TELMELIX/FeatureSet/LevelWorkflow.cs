@@ -1,0 +1,56 @@
+using System.Diagnostics.CodeAnalysis;
+using Brimeto.TELMELIX.Framework.Workflow;
+using Brimeto.TELMELIX.Framework.Math;
+using Brimeto.Notelib;
+using Brimeto.TELMELIX.Framework.Position;
+using Brimeto.TELMELIX.Resources;
+using Brimeto.TELMELIX.Driver.Instrument.InstrumentsInterface;
+using Brimeto.TELMELIX.Driver.Instrument.InstrumentConnection;
+using Brimeto.TELMELIX.Driver.Instrument;
+namespace Brimeto.TELMELIX.FeatureSet
+{
+    /// <summary>
+    /// The workflow of level task.
+    /// </summary>
+    public class LevelWorkflow : FeaturePanelBasedWorkflow
+    {
+        /// <summary>
+        /// The name of the workflow "Level".
+        /// </summary>
+        /// <value>The name of the workflow "Level".</value>
+        override public NLSmartString WorkflowName
+        {
+            // Name depends on the live compensator state, so it is read from the instrument each
+            // time it is asked for.
+            get 
+            { 
+                bool bCompensator;
+                TheInstruments.GetCompensatorState(out bCompensator);
+                return bCompensator ? SCS900Strings.Workflow_LevelCompInitialized : SCS900Strings.Workflow_LevelCompUninitialized; 
+            }
+        }
+
+        /// <summary>
+        /// Constructor.
+        /// </summary>
+        /// <param name="args">The given workflow args</param>
+        public LevelWorkflow(IWorkflowArgs args)
+            : base(args)
+        {
+            // A single task serves as both the first and the last step of this workflow.
+            LevelPanelTask loLevelTask = new LevelPanelTask(args);
+
+            //add tasks to the workflow
+            AddInitialTask(loLevelTask);
+            SetFinalTask(loLevelTask);
+        }
+
+        /// <summary>
+        /// After the final step, runs the command that applies the saved compensator choice.
+        /// </summary>
+        protected override WorkflowCommand OnCreateFinalCommand(WorkflowPanelTask task)
+        {
+            return new LevelCompensatorCommand(task);
+        }
+    }//end class
+}

@@ -1,0 +1,9 @@
+using System.Collections;
+
+class CaseInsensitiveStringComparer : IComparer
+{
+    int IComparer.Compare(object x, object y)
+    {
+        return new CaseInsensitiveComparer().Compare(x.ToString(), y.ToString());
+    }
+}

@@ -1,0 +1,25 @@
+using Brimeto.Notelib;
+using Brimeto.SCS900.Framework.Workflow;
+using Brimeto.SCS900.Framework.WorkflowArgs;
+
+internal class TopOfStakeMarkingTask : StakeMarkingBitmapTask
+{
+    public TopOfStakeMarkingTask(IWorkflowArgs inArgs)
+        : base(inArgs)
+    {
+
+    }
+
+    public override NLSmartString TaskName
+    {
+        get
+        {
+            return base.TaskName;
+        }
+    }
+
+    public override StakeoutSettingArgs.StakeMarkingTypes MarkingType
+    {
+        get { return StakeoutSettingArgs.StakeMarkingTypes.kMarkTopOfStake; }
+    }
+}

@@ -7,6 +7,7 @@ using Brimeto.SCS900.Framework;
 using Brimeto.SCS900.Framework.Converter;
 using Brimeto.SCS900.Framework.Position;
 using Brimeto.SCS900.Framework.Workflow;
+using WorkflowArgs = Brimeto.SCS900.Framework.WorkflowArgs;
 
 using Brimeto.SCS900.Resources;
 

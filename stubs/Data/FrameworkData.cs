@@ -1,0 +1,566 @@
+// Stand-in for the host application: types of Brimeto.SCS900.Framework.Data.
+namespace Brimeto.SCS900.Framework.Data
+{
+    public partial interface IGCPoint : IGCShapeObject, INLPointLocation
+    {
+        int LoadTimePoint { get; set; }
+
+        string Name { get; set; }
+
+        string Code { get; set; }
+
+        bool IsControlPoint();
+
+        bool IsStakeoutPoint();
+
+        bool IsVisible();
+    }
+
+    public partial interface IGCPolyline
+    {
+    }
+
+    public partial interface IGCAlignment
+    {
+    }
+
+    public partial interface IAlignmentFeature
+    {
+    }
+
+    public enum jobPointSubType
+    {
+        PointMeasurement,
+        StakeoutLine,
+        SUBTYPE_STAKEOUT_SURFACE_POINT,
+        Line,
+        Area,
+        BreakLine,
+        VolumeBoundary,
+        OuterBoundary,
+        Line_Survey,
+        Breakline,
+        sptSTAKEOUT,
+        SUB_POINT,
+        PC_PointControlRoving,
+        jptStakeFeature,
+        JOB_SUBTYPE_STAKE_SLOPE_OFFSET,
+        TotalStation_Brimeto,
+        SINGLE_POINT,
+        CONTROL_POINT,
+        PC,
+        POT,
+        CTL_PT,
+        POT_PT,
+        JOB_PT_SIDESLOPE,
+        PointSubTypeUnused,
+        PtSbfSS,
+        jobPointSubType_RoadStakeout,
+        jobPoint_Catch,
+        TOPO_NEW,
+        LinePointSubType,
+        RawPointSubType,
+        PointType_Road_CatchPoint,
+        STAKEOUT_CATCHPOINT,
+        LINE_TYPE_NEITHER,
+        LINE_TYPE_INNER_BOUNDARY,
+        LINE_TYPE_VOLUME_BOUNDARY,
+        LINE_TYPE_OUTER_BOUNDARY,
+        LINE_TYPE_BOTH,
+        SurfacePoint,
+        Boundary,
+        EndLineSurface,
+        EndLineDesign,
+        JobSubTypeStationProgrammatically,
+        jobPointSubTypeVertex,
+        POINT_TYPE_RESTRICTED,
+        POINT_TYPE_NORMAL,
+        PHOTO_OVERVIEW,
+        JobShotRover,
+        JobShot,
+        Control_Point,
+        jstRoadPivot,
+        JOB_PT_ROUTELINE,
+        JOB_PT_ROAD_EDGE,
+        JOB_PT_ROAD_ALG,
+        JOB_PT_ROAD_CL,
+        JOB_PT_ROAD_SHOULDER,
+        CalcedUserByPointCode,
+        jobPtSubType_LocationPoint,
+        jobPtSubType_BreakLine,
+        jobPtSubType_VolumeBoundary,
+        jobPtSubType_OuterBoundary,
+        jobPtSubType_ExtraLine,
+        jobPtSubType_ExtraArea,
+        jobPtSubType_CatchPoint,
+        jobPtSubType_ReferenceLine,
+        jobPtSubType_Slope,
+        jobPtSubType_Loc2DEntry,
+        jobPtSubType_Feature,
+        jobPtSubType_Surface,
+        jobPtSubType_LocateLine,
+        jobPtSubType_Offset,
+        jobPtSubType_Plane,
+        jobPtSubType_Stockpile,
+        jobPtSubType_Profile,
+        jobPtSubType_Point_Slope_Origin,
+        jobPtSubType_ControlPoint,
+        jobPtSubType_LocationReference,
+        jobPtSubType_ReferencePoint,
+        jobPtSubType_ForeSight,
+        jobPtSubType_TunnelScan,
+        jobPtSubType_TunnelProfile,
+        jobPtSubType_NTunnelFloor,
+        jobPtSubType_NTunnelProfile,
+        jobPtSubType_InspectedNode,
+        jobPtSubType_InspectedPipe,
+    }
+
+    public partial class StationPoint
+    {
+    }
+
+    public enum SlopeDirectionType
+    {
+        SlopeDirectionRight,
+        SlopeDirectionLeft,
+        SLOPE_DIRECTION_RIGHT,
+        SLOPE_DIRECTION_LEFT,
+        DOWNHILL,
+        UPHILL,
+        Left,
+        Right,
+        daACC_SLOPETYPE_LEFT,
+        daACC_SLOPETYPE_RIGHT,
+        SLOPE_ON_ONESIDE_DIRECTION,
+        SLOPE_ON_TWOSIDE_DIRECTION,
+        Up,
+        Down,
+    }
+
+    public partial interface ICheckFeature
+    {
+    }
+
+    public partial class Report
+    {
+    }
+
+    public partial interface ICheckLineFeature
+    {
+    }
+
+    public partial class FXLAttribute
+    {
+        public enum AttributeType
+        {
+            Date,
+            Double,
+            File,
+            Integer,
+            List,
+            Photo,
+            STRING,
+            String,
+            Time,
+        }
+        public enum KeyinProperties
+        {
+            INCREMENT,
+            Mandatory,
+            Required,
+        }
+    }
+
+    public partial interface IShapeAttributeMap
+    {
+    }
+
+    public partial class SingleNodeXSectionSlope
+    {
+    }
+
+    public partial class FxlCodeAttribute
+    {
+    }
+
+    public enum HalElementType
+    {
+        Unknown,
+        Line,
+        Arc,
+        Spiral,
+        POB,
+        Empty,
+        CombiningSpiral,
+        SpiralIn,
+        SpiralOut,
+        Undefined,
+    }
+
+    public partial class JOB_STATIONOFFSET
+    {
+    }
+
+    public partial interface IGCCheckPoint
+    {
+    }
+
+    public partial interface IGCDataGrid
+    {
+    }
+
+    public partial class DataGridDoubleTextBoxCell
+    {
+    }
+
+    public enum FileControlSelectType
+    {
+        NOTHING_VALID,
+        FOLDER_SELECTED,
+        FILE_SELECTED,
+        Folder,
+        File,
+        Exe,
+    }
+
+    public enum ValElementType
+    {
+        None,
+        Invalid,
+        GradeBreak,
+        Empty,
+        Arc,
+        GradeBreakPoint,
+        SymParabolaWithLength,
+        SymParabolaWithRadius,
+        AsymParabola,
+    }
+
+    public partial interface IGCInspectionDesignCriterion
+    {
+    }
+
+    public partial class JOB_UTILITY_LOCATOR_DATA
+    {
+    }
+
+    public partial interface IGCDataGridColumnDrawer
+    {
+    }
+
+    public partial class PointAttributes
+    {
+    }
+
+    public partial class GlobalData
+    {
+    }
+
+    public enum LoggerFlags
+    {
+        Normal,
+        PrintSection,
+        PrintTimeStamp,
+        HasSettings,
+        HasData,
+        LogToTaskFile,
+        DoAutoFile,
+        LF_STATISTICS,
+        LF_LOG,
+        InJobLogOnly,
+        LoggerFlagsLogWhenStarted,
+        Open,
+        Continue,
+        TaskReport,
+        SessionReport,
+        Verbose,
+        CreateSection,
+        ClearSection,
+        LogToSessionLogger,
+        None,
+        NEW_GROUP,
+        IncludeVisibleOnReports,
+        RequiresHiVisibility,
+        LogTimestamp,
+        LogOnStartSection,
+        WorkflowLog,
+        GreyOut,
+        TimeStamp,
+        Task,
+        LogTitle,
+        LogTime,
+        DetailGuidance,
+        IncludeEasting,
+        IncludeLocal,
+        LogAttributes,
+        ConfigReport,
+        Disp_performance_data,
+        FieldLog,
+        AppendTimeStamp,
+        DisplayTaskDetails,
+        Monitor,
+        Save,
+        Default,
+        Global,
+        Result,
+        SingleLine,
+    }
+
+    public partial interface IGCShapeObjectDocument
+    {
+    }
+
+    public partial interface IGCShapeObject
+    {
+        object this[global::Brimeto.SCS900.Framework.Data.SQLite.ShapeAttribute attribute] { get; }
+
+        IShapeAttributeMap this[params global::Brimeto.SCS900.Framework.Data.SQLite.ShapeAttribute[] attributes] { get; }
+
+        IGCShapeObjectDocument OwnerDocument { get; }
+
+        global::Brimeto.SCS900.Framework.Data.SQLite.IGCShapeLayer GetLayer();
+
+        System.Drawing.Color GetColor();
+    }
+
+    public enum ShapeOffsetType
+    {
+        Horizontal,
+        RoadSurface,
+        RoadSubgrade,
+        ShapeOffsetType_Vertical,
+        ShapeOffsetType_Plan,
+        HorizontalOffset,
+        SlopedOffset,
+        OFFSET_VERTICAL,
+        OFFSET_PERPENDICULAR,
+        EXTERNAL,
+        INTERNAL,
+        above,
+        below,
+        OFFSETS_BY_HORIZONTAL,
+        OFFSETS_BY_SLOPE,
+    }
+
+    public partial class SurfaceOffsetType
+    {
+    }
+
+    public enum SupportedUtilityNodeType
+    {
+        BendFitting,
+        Headwall,
+        JunctionBox,
+        ManHole,
+        CenteredManHole,
+        Generic,
+        Valve,
+    }
+
+    public enum jobInspectionMeasureType
+    {
+        BELL,
+        INVLOC,
+        PIPE,
+        jobInspectionMeasureTypeDisplacement,
+        jobInspectionMeasureTypeDeflectionAngle,
+        jobInspectionMeasureTypeDepth,
+        ofstm,
+        slope,
+    }
+
+    public partial class TdsProjectionError
+    {
+    }
+
+    public partial interface IGCUtilityNodePoint
+    {
+    }
+
+    public partial interface IGCTaskSection
+    {
+    }
+
+    public partial class FXLStringAttribute
+    {
+    }
+
+    public partial class OfficeTempControlPoint
+    {
+    }
+
+    public partial class FxlFile
+    {
+    }
+
+    public enum FXLFILE_FEATURE
+    {
+        BRIMETO_FEATURE,
+        FXLFT_POINT,
+        FXLFT_LINESTRING,
+    }
+
+    public partial interface IProjectionEngine
+    {
+    }
+
+    public partial interface IGCUtilityObject
+    {
+    }
+
+    public partial class ReportGroupItem
+    {
+    }
+
+    public partial class FxlCode
+    {
+    }
+
+    public partial interface INLPointLocation
+    {
+        global::Brimeto.Notelib.NLLocation Location { get; set; }
+
+        double DistanceFrom(global::Brimeto.Notelib.NLLocation loc);
+    }
+
+    public enum jobPointRecType
+    {
+        BsShot,
+        Point_Control,
+        Scanned,
+        Measured,
+        PointWithLLH,
+        CONTROL,
+        CTL_PT,
+        REGULAR_CONTROL_POINT,
+        PLAIN_CONTROL_POINT,
+        PointRecStakeout,
+        PointRecTag,
+        sbJSPointMeasuredManHole,
+        jobPointRecType_Stakeout,
+        jobPointRecType_CoordinateMeasurement,
+        TOPO_PT_INFO,
+        JobStationOcc,
+        Primary_Positional_Data,
+        PointLocation,
+        jobPointRec_GradeCheck,
+        jobPointRec_ThicknessCheck,
+        jobPointRec_Measure,
+        jobPointRec_Topo,
+        jobPointRec_Stakeout,
+        jobPointRec_Roadway,
+        jobPointRec_ControlPt,
+        jobPointRec_AutomatedMeasurements,
+        jobPointRec_StakeoutDesign,
+        jobPointRec_CustomCoordinates,
+        jobPointRec_CheckDistance,
+    }
+
+    public enum PointTypeFilter
+    {
+        CONTROL,
+        DESIGN,
+        MEASURED,
+        eControlPointType,
+        eDesignPointType,
+        eMeasuredPointType,
+        eParameterPointType,
+        ControlPoints,
+        DesignPoints,
+        MeasurePoints,
+        StakePoints,
+    }
+
+    public partial interface IGCSegment
+    {
+    }
+
+    public partial class SCS900Polyline
+    {
+    }
+
+    public partial interface IGCUtilityLinePolyline
+    {
+    }
+
+    public partial class SyncDataPoint
+    {
+    }
+
+    public partial interface IKeyInRoadTemplateEditor
+    {
+    }
+
+
+    public partial interface IStakeoutPointOrLineStartFeature
+    {
+        IGCShapeObject StakingObject { get; }
+
+        double StakePointElevation { get; }
+    }
+
+    public partial class JOB_POINT_RECORD_TYPE
+    {
+    }
+
+    public enum SlopeType
+    {
+        Cut,
+        Fill,
+    }
+
+    public enum jobDataGroup
+    {
+        OFFICE_TEMP_GROUP,
+        Static,
+        Pavement,
+        Scanned,
+        Attributed,
+        FeatureLine,
+        jobDataGroupStkPnt,
+        jobDataGroupNone,
+        jobDataGroupDesignPnt,
+        jobDataGroup_MeasuredPoint,
+        jobDataGroup_StakeoutPoint,
+        dtCatch,
+        CALCULATED,
+        DesignPointLineDG,
+        STAKEOUT_ROAD_CATCH,
+        SCS900_STAKEOUT_DATATAG,
+        LANDXML_FEATURELINE_NEITHER,
+        LANDXML_SURVEY,
+        LANDXML_BREAKLINE,
+        LANDXML_BOUNDARY,
+        design_subgroup,
+        catchpoint_subgroup,
+        Surveyed_Boundary_Control,
+        SurfaceArea,
+        SurfaceLine,
+        Line,
+        PIPE,
+        UTYLINE,
+        UTYPOINT,
+        CalculatedData,
+        SURPATH,
+        FXPAREC,
+        FXLREC,
+    }
+
+    public partial interface IGCUtilityRunPolyline
+    {
+    }
+
+    public partial interface IDesignSurface
+    {
+    }
+
+    public partial interface IPointItem
+    {
+    }
+
+    public partial interface IGCMainForm
+    {
+    }
+
+}

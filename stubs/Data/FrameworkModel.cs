@@ -1,0 +1,196 @@
+// Stand-in for the host application: types of Brimeto.SCS900.Framework.Model.
+namespace Brimeto.SCS900.Framework.Model
+{
+    public partial interface ICogoModel
+    {
+    }
+
+    public partial interface IStakeoutModel
+    {
+    }
+
+    public partial interface ICheckModel
+    {
+    }
+
+    public partial interface IStakeoutCatchPointModel
+    {
+    }
+
+    public partial interface IManholeInspectionModel
+    {
+    }
+
+    public partial class ManholeInspectionModel
+    {
+        public enum ManholeType
+        {
+            ConcentricCylinder,
+            ConcentricJunctionBox,
+            EccentricCylinder,
+            EccentricJunctionBox,
+            JunctionBoxConcentric,
+            JunctionBoxEccentric,
+            ManholeCylinderConcentric,
+            ManholeCylinderEccentric,
+        }
+        public enum MeasurementState
+        {
+            MOVEMENT,
+            Measured,
+        }
+        public enum MeasurementType
+        {
+            Build,
+            ManualPoint,
+            PointMeasurementAuto,
+        }
+    }
+
+    public partial class RoadStakeOffsetObject
+    {
+    }
+
+    public partial class SlopeBasedRoadStakeOffsetObject
+    {
+    }
+
+    public partial interface IStakeoutPointLine
+    {
+    }
+
+    public partial class RoadStakeCatchPointCustomTieObjModel
+    {
+    }
+
+    public partial class RoadStakeCatchPointObjModel
+    {
+    }
+
+    public partial class HorizontalOffset
+    {
+    }
+
+    public partial class BaseRoadStakeFeatureObjModel
+    {
+    }
+
+    public partial class ComputeTotalDistanceModel
+    {
+    }
+
+    public partial class GenerateContoursModel
+    {
+    }
+
+    public partial class IntersectionOfLinesModel
+    {
+        public enum Mode
+        {
+            LineLineMode,
+            PointPointMode,
+        }
+    }
+
+    public enum RoadStakeOffsetType
+    {
+        AdjacentSegment,
+        DualSeperatedSegments,
+        FeatureSlope,
+        Basic,
+        Slope,
+        VOffset,
+        HOR,
+        SLOPE,
+        OFFSETV,
+    }
+
+    public partial class AdjacentSegmentBasedRoadFeatureOffsetObject
+    {
+    }
+
+    public partial class DualSegmentsBasedRoadFeatureOffsetObject
+    {
+    }
+
+    public partial class RoadElevationObject
+    {
+    }
+
+    public partial class VOffsetBasedRoadStakeOffsetObject
+    {
+    }
+
+    public enum TopControlType
+    {
+        SplitGraphicList,
+        SecondTop,
+        BothTopControls,
+        SecondTopControl,
+        SecondControl,
+        FirstControl,
+        First,
+        Third,
+        Second,
+        TOP_CONTROL_LINE_MATCH,
+        SubMessageBar,
+        ThirdTopControl,
+        FirstTopControl,
+        SecondRow,
+        FirstRow,
+        THIRD_TOP_CONTROL,
+        FIRST_TOP_CONTROL,
+        SECOND_TOP_CONTROL,
+        TopRow,
+        Commit,
+        TOPCONTROL_TYPE_LEFT,
+        TOPCONTROL_TYPE_MIDDLE,
+        ThirdTopType,
+        SecondTopType,
+        Type2,
+        OneRoadInfoControlAndButtons,
+        ThirdRow,
+        CONTROL_SECOND,
+    }
+
+    public partial class OutcomeDefinitions
+    {
+        public enum Outcome
+        {
+            USE_CALCULATED_ELEVATION,
+            USE_CUSTOM_ELEVATION,
+        }
+    }
+
+    public partial class ModeDefinitions
+    {
+        public enum Mode2
+        {
+            ELEV,
+            Elevation,
+            IGNORE,
+            OFFSET_V,
+            SLOPE,
+            Slope,
+            VOffset,
+        }
+    }
+
+    public partial interface IStakeoutRoadFeatureModel
+    {
+    }
+
+    public partial interface IStakeoutRoadCatchPointModel
+    {
+    }
+
+    public partial interface IStakeoutRoadSurfaceModel
+    {
+    }
+
+    public partial interface IStakeoutCatchPointFeature
+    {
+        IStakeoutCatchPointModel CatchPointModel { get; }
+    }
+
+}

@@ -1,0 +1,147 @@
+// Stand-in for the host application: members of Brimeto.SCS900.DataModel that the feature set calls.
+namespace Brimeto.SCS900.DataModel
+{
+    public partial class AlignmentSelectionModel
+    {
+        public bool AddNewLine(global::Brimeto.SCS900.Framework.Data.SCS900Polyline arg0, out global::Brimeto.Notelib.NLSmartString arg1)
+        {
+            arg1 = default;
+            return default;
+        }
+        public bool AddNewLine(global::Brimeto.SCS900.Framework.Data.IGCPolyline arg0, out global::Brimeto.Notelib.NLSmartString arg1)
+        {
+            arg1 = default;
+            return default;
+        }
+        public void ReverseAlignment()
+        {
+        }
+        public global::Brimeto.SCS900.Framework.Data.IGCAlignment Alignment { get; set; }
+        public global::Brimeto.SCS900.Framework.Data.IGCPolyline Polyline { get; set; }
+        public bool ShouldShowStation { get; set; }
+        public global::Brimeto.SCS900.Framework.Data.StationPoint StationPoint { get; set; }
+        public object TangentPoints { get; set; }
+    }
+
+    public partial class BaseLineCogoModel
+    {
+        public void Reset()
+        {
+        }
+        public System.Collections.Generic.List<global::Brimeto.SCS900.Framework.Data.IGCPoint> Points { get; set; }
+    }
+
+    public partial class BaseStakeoutModel
+    {
+        public static object CreateStakedPointNameGroupItem(object arg0, object arg1)
+        {
+            return default;
+        }
+    }
+
+    public partial class CheckMeasurement
+    {
+        public CheckMeasurement(global::Brimeto.Notelib.NLLocation arg0, global::Brimeto.SCS900.DataModel.CheckMeasurementType arg1, double arg2, object arg3)
+        {
+        }
+        public global::Brimeto.Notelib.NLLocation Location { get; set; }
+        public object OriginalLocation { get; set; }
+    }
+
+    public partial class CheckReportDataModel
+    {
+        public CheckReportDataModel(string arg0, global::Brimeto.Notelib.NLLocation arg1, bool arg2)
+        {
+        }
+        public string BuildCriteriaText(global::Brimeto.SCS900.Framework.Data.IGCInspectionDesignCriterion arg0)
+        {
+            return default;
+        }
+        public void SetAllowUserToOffsetMeasurement(global::Brimeto.Notelib.NLSmartString arg0)
+        {
+        }
+        public object CreateCheckPointHandler { get; set; }
+        public object DesignPointName { get; set; }
+        public bool InspectionComplete { get; set; }
+        public double? MeasuredBearingToEntrance { get; set; }
+        public double? MeasuredDiameter { get; set; }
+        public double? MeasuredDistanceToEntrance { get; set; }
+        public double? MeasuredLength { get; set; }
+        public global::Brimeto.SCS900.DataModel.CheckMeasurement MeasuredLocation { get; set; }
+        public double? MeasuredOrientation { get; set; }
+        public double? MeasuredWidth { get; set; }
+        public global::Brimeto.SCS900.DataModel.CheckMeasurementType MeasurementType { get; set; }
+        public double PipeMeasuredSlope { get; set; }
+        public global::Brimeto.SCS900.Framework.Data.IGCPoint PreviousInspectionPoint { get; set; }
+        public object RimElevation { get; set; }
+        public bool TieMeasurementToLastReport { get; set; }
+    }
+
+    public partial interface IPlaneSurfaceGenerator
+    {
+        bool SaveSurfaceToTTM(string arg0, object arg1, out global::Brimeto.Notelib.NLSmartString arg2);
+        void SetCenterCoordinate(object arg0, object arg1);
+        bool IsCenterLocValid { get; }
+    }
+
+    public partial class OffsetPointsFromLineModel
+    {
+        public OffsetPointsFromLineModel(object arg0)
+        {
+        }
+        public void CreateOffsetPoints(object arg0, System.Action arg1, object arg2)
+        {
+        }
+        public int PointCreationMethod { get; set; }
+        public object PointInterval { get; set; }
+        public System.Collections.Generic.List<global::Brimeto.SCS900.Framework.Data.IGCPoint> Points { get; set; }
+    }
+
+    public partial class RoadSelectionModel
+    {
+        public bool AddNewLine(global::Brimeto.SCS900.Framework.Data.IGCPolyline arg0, out global::Brimeto.Notelib.NLSmartString arg1)
+        {
+            arg1 = default;
+            return default;
+        }
+        public void AddNewPoint(object arg0, out global::Brimeto.Notelib.NLSmartString arg1)
+        {
+            arg1 = default;
+        }
+        public object GetXSection()
+        {
+            return default;
+        }
+        public global::Brimeto.SCS900.Framework.Data.IGCAlignment Alignment { get; set; }
+        public bool IsReadyToSave { get; set; }
+        public object ShapeObjectDB { get; set; }
+        public bool ShouldShowStation { get; set; }
+        public global::Brimeto.SCS900.Framework.Data.StationPoint StationPoint { get; set; }
+    }
+
+    public partial class StakeoutCatchPointModel
+    {
+        public StakeoutCatchPointModel(object arg0, global::Brimeto.SCS900.Framework.Data.IGCPoint arg1, bool arg2)
+        {
+        }
+        public global::Brimeto.SCS900.Framework.Data.Report GenerateReport(global::Brimeto.SCS900.Framework.Data.IGCPoint arg0)
+        {
+            return default;
+        }
+        public bool IsPointStakeable(global::Brimeto.Notelib.NLLocation arg0)
+        {
+            return default;
+        }
+        public bool IsStakeoutPointInTolerance(global::Brimeto.Notelib.NLLocation arg0, global::Brimeto.Notelib.NLLocation arg1, out double arg2, out double arg3)
+        {
+            arg2 = default;
+            arg3 = default;
+            return default;
+        }
+        public object DesignOffset { get; set; }
+        public double DesignStation { get; set; }
+        public double MeasuredOffset { get; set; }
+        public double MeasuredStation { get; set; }
+        public double TopOfStake { get; set; }
+    }
+}

@@ -1,0 +1,680 @@
+// Stand-in for the host application: members of Brimeto.SCS900.Framework.Data that the feature set calls.
+namespace Brimeto.SCS900.Framework.Data
+{
+    public partial class DataGridDoubleTextBoxCell
+    {
+        public void AddStringMapping(string arg0, double arg1)
+        {
+        }
+        public bool ContainsStringMapping(string arg0)
+        {
+            return default;
+        }
+        public bool IsEmptyStringValueAllowed { get; set; }
+        public bool IsReadOnly { get; set; }
+    }
+
+    public partial class FXLAttribute
+    {
+        public void DeleteUserValue()
+        {
+        }
+        public bool IsUserValueAvailable()
+        {
+            return default;
+        }
+        public bool IsUserValueEmpty()
+        {
+            return default;
+        }
+        public object Type()
+        {
+            return default;
+        }
+        public object m_eKeyinProperties { get; set; }
+        public string m_sName { get; set; }
+    }
+
+    public partial class FXLStringAttribute
+    {
+        public string GetUserValue()
+        {
+            return default;
+        }
+        public bool IsUserValueAvailable()
+        {
+            return default;
+        }
+        public void SetUserValue(object arg0)
+        {
+        }
+        public int m_nMaxLength { get; set; }
+        public string m_sDefault { get; set; }
+        public string m_sName { get; set; }
+    }
+
+    public partial class FxlCodeAttribute
+    {
+        public FxlCodeAttribute(global::Brimeto.SCS900.Framework.Data.FxlCode arg0)
+        {
+        }
+        public bool GetAttribute(int arg0, out global::Brimeto.SCS900.Framework.Data.FXLAttribute arg1)
+        {
+            arg1 = default;
+            return default;
+        }
+        public int GetAttributeCount()
+        {
+            return default;
+        }
+        public object GetCodeName()
+        {
+            return default;
+        }
+        public object GetFxlCode()
+        {
+            return default;
+        }
+        public int GetSupportedAttributeCount()
+        {
+            return default;
+        }
+        public bool IsDataValid()
+        {
+            return default;
+        }
+    }
+
+    public partial class FxlCode
+    {
+        public FxlCode(object arg0, global::Brimeto.SCS900.Framework.Data.FXLFILE_FEATURE arg1)
+        {
+        }
+        public void AppendAttribute(global::Brimeto.SCS900.Framework.Data.FXLStringAttribute arg0)
+        {
+        }
+        public string GetCategory()
+        {
+            return default;
+        }
+        public string GetCodeName()
+        {
+            return default;
+        }
+        public string GetName()
+        {
+            return default;
+        }
+        public int GetSupportedAttributeCount()
+        {
+            return default;
+        }
+        public bool IsCodeInSurface()
+        {
+            return default;
+        }
+        public bool IsPointFeatureCode()
+        {
+            return default;
+        }
+        public void SetProperty(object arg0)
+        {
+        }
+    }
+
+    public partial class FxlFile
+    {
+        public static global::Brimeto.SCS900.Framework.Data.FxlCode IssueFXLCode { get; set; }
+        public static object IssueMarkupCodeName { get; set; }
+    }
+
+    public partial class GlobalData
+    {
+        public static void ClearReferenceLine(bool arg0)
+        {
+        }
+        public static object GetLastMap(object arg0)
+        {
+            return default;
+        }
+        public static void SetLastMap(object arg0, object arg1)
+        {
+        }
+        public static void SetReferenceLine(global::Brimeto.SCS900.Framework.Data.IGCUtilityRunPolyline arg0, global::Brimeto.SCS900.Framework.Data.IGCAlignment arg1)
+        {
+        }
+        public static void SetReferenceLine(global::Brimeto.SCS900.Framework.Data.IGCPolyline arg0, global::Brimeto.SCS900.Framework.Data.IGCAlignment arg1)
+        {
+        }
+        public static bool HasReferenceAlignment { get; set; }
+        public static bool HasReferenceRoad { get; set; }
+        public static bool IsInLevelWindow { get; set; }
+        public static global::Brimeto.SCS900.Framework.Data.IGCShapeObject LastCheckObject { get; set; }
+        public static global::Brimeto.SCS900.Framework.Data.IGCPolyline LastReferenceLine { get; set; }
+        public static global::Brimeto.SCS900.Framework.Data.IGCShapeObject LastStakeoutObject { get; set; }
+        public static global::Brimeto.SCS900.Framework.Data.IGCShapeObject NewCheckObject { get; set; }
+        public static global::Brimeto.SCS900.Framework.Data.IGCPolyline NewMeasureLine { get; set; }
+        public static global::Brimeto.SCS900.Framework.Data.IGCShapeObject NewStakeObject { get; set; }
+        public static global::Brimeto.SCS900.Framework.Data.IGCAlignment ReferenceAlignment { get; set; }
+        public static global::Brimeto.SCS900.Data.DataManagement.PolylineType ReferenceLineType { get; set; }
+        public static global::Brimeto.SCS900.Framework.Data.IGCPolyline ReferencePolyLine { get; set; }
+        public static object RoadContext { get; set; }
+        public static global::Brimeto.SCS900.Data.DataManagement.TapHoldHelper TapObject { get; set; }
+        public static bool bHideRefLineCrossSections { get; set; }
+        public static bool bIsReinspection { get; set; }
+        public static bool bMoveBackToLastMeasureFeature { get; set; }
+        public static bool bStakeReportDiagram { get; set; }
+        public static global::Brimeto.SCS900.Framework.Data.IGCPoint designPtNode { get; set; }
+        public static global::Brimeto.SCS900.Framework.Data.IGCPoint designPtOnLine { get; set; }
+        public static object lastMeasureFeatureType { get; set; }
+    }
+
+    public partial interface IDesignSurface
+    {
+        object GetDesignFilename();
+        string GetDesignName();
+        bool GetGradeFromSurface(global::Brimeto.Notelib.NLLocation arg0, ref double arg1);
+        bool GetGradeFromSurface(global::Brimeto.Notelib.NLLocation arg0, global::Brimeto.SCS900.Framework.Data.SurfaceOffsetType arg1, double arg2, ref double arg3);
+        bool GetGradeFromSurface(global::Brimeto.Notelib.NLLocation arg0, object arg1, int arg2, ref double arg3);
+        void GetThicknessToSurface(global::Brimeto.Notelib.NLLocation arg0, global::Brimeto.SCS900.Framework.Data.SurfaceOffsetType arg1, ref double arg2);
+        bool HasDesignSurface();
+        bool IsLoaded();
+        bool IsRoad();
+        bool IsTTM();
+    }
+
+    public partial interface IGCAlignment
+    {
+        global::Brimeto.Notelib.NLLocation ConvertPlanCoordsToXS(object arg0, global::Brimeto.Notelib.NLLocation arg1);
+        global::Brimeto.Notelib.NLLocation ConvertXSCoordsToPlan(object arg0, global::Brimeto.Notelib.NLLocation arg1);
+        global::Brimeto.SCS900.Framework.Data.StationPoint GetNextStation(global::Brimeto.SCS900.Framework.Data.StationPoint arg0, bool arg1);
+        bool GetOffsetLoc(global::Brimeto.SCS900.Framework.Data.StationPoint arg0, double arg1, out global::Brimeto.Notelib.NLLocation arg2, out double arg3);
+        object GetOffsetLocToOriginal(double arg0, double arg1);
+        global::Brimeto.SCS900.Framework.Data.StationPoint GetPreviousStation(global::Brimeto.SCS900.Framework.Data.StationPoint arg0, bool arg1);
+        void GetStationAzimuth(object arg0, out double arg1);
+        bool GetStationOffsetOfPoint(global::Brimeto.Notelib.NLLocation arg0, out global::Brimeto.SCS900.Framework.Data.StationPoint arg1, out double arg2, bool arg3);
+        object GetTangentStations();
+        object GetXSection(global::Brimeto.SCS900.Framework.Data.StationPoint arg0);
+        object GetXSection(global::Brimeto.SCS900.Framework.Data.StationPoint arg0, bool arg1);
+        System.Collections.Generic.List<global::Brimeto.SCS900.Framework.Data.SCS900Polyline> GetXSectionLines();
+        bool IsOpened();
+        bool IsTangentPointStation(global::Brimeto.SCS900.Framework.Data.StationPoint arg0);
+        object EndStationPoint { get; }
+        object HalEndStationPoint { get; }
+        object HalStartStationPoint { get; }
+        bool IsElevationDefined { get; }
+        bool IsXSectionDefined { get; }
+        object LoadTimePoint { get; }
+        string Name { get; }
+        global::Brimeto.SCS900.Framework.Data.IGCAlignment OffsetPolyline { get; }
+        global::Brimeto.SCS900.Framework.Data.IGCPolyline PolyLine { get; }
+        global::Brimeto.SCS900.Framework.Data.StationPoint StartStationPoint { get; }
+        double StationInterval { get; set; }
+    }
+
+    public partial interface IGCCheckPoint
+    {
+        void UpdateDesignPtLocation(global::Brimeto.Notelib.NLLocation arg0);
+        object AllInspectionCollections { get; }
+        global::Brimeto.SCS900.Framework.Data.IGCPoint DesignPoint { get; }
+        System.Collections.Generic.IEnumerable<global::Brimeto.SCS900.Framework.Data.IGCInspectionDesignCriterion> InspectionCollection { get; }
+        System.Guid InspectionCollectionGuid { get; }
+        object IssueId { get; }
+        global::Brimeto.Notelib.NLLocation Location { get; }
+        global::Brimeto.SCS900.Framework.Data.IGCShapeObject MeasuredPoint { get; }
+        global::Brimeto.SCS900.Framework.Data.IGCUtilityNodePoint OriginalObject { get; }
+        System.Guid SyncId { get; }
+    }
+
+    public partial interface IGCDataGrid
+    {
+        event System.EventHandler OnCheckBoxClicked;
+        void AddCheckBoxColumn(global::Brimeto.Notelib.NLSmartString arg0, string arg1, string arg2);
+        void AddCheckBoxColumn(global::Brimeto.Notelib.NLFixedTextSmartString arg0, object arg1, object arg2);
+        void AddTextColumn(global::Brimeto.Notelib.NLSmartString arg0, object arg1);
+        void AddTextColumn(global::Brimeto.Notelib.NLFixedTextSmartString arg0, object arg1);
+        void RedrawGrids();
+        void SetSelectedRowColor(int arg0, System.Drawing.Color arg1, System.Drawing.Color arg2, bool arg3);
+        int AutoWidth { get; set; }
+        int CurrentRow { get; }
+        System.Data.DataTable DataSource { get; set; }
+        object HeightType { get; set; }
+        bool HideColumnHeadings { get; set; }
+        bool SetSelectedRowOnGridMouseDown { get; set; }
+    }
+
+    public partial interface IGCInspectionDesignCriterion
+    {
+        bool PassedInspection { get; }
+    }
+
+    public partial interface IGCMainForm
+    {
+        event System.EventHandler KeyDownActions;
+        void AddDualRightButtons(object arg0, object arg1);
+        void AddEnterKey(object arg0);
+        void AddLeftbar(object arg0);
+        void AddLightbar(object arg0);
+        void AddMapCoverControl(object arg0);
+        void AddMapFrame(object arg0);
+        void AddMenuButtons(object arg0);
+        void AddMenuButtons(object arg0, object arg1);
+        void AddStatusBarItems(object arg0);
+        void AddTopbarControl(object arg0);
+        void BeginInvoke(System.Action arg0);
+        void BeginInvoke(System.EventHandler arg0);
+        void DisplayMenu(object arg0, global::Brimeto.Notelib.NLSmartString arg1);
+        void DisplayMenu(object arg0, global::Brimeto.Notelib.NLSmartString arg1, bool arg2);
+        void Focus();
+        void InitMapFrames();
+        void Invoke(System.Action arg0);
+        void Invoke(object arg0, object arg1);
+        void RefreshDisplay();
+        void RefreshTopBars(bool arg0);
+        void RemoveAllControls();
+        void RemoveAllLeftbars();
+        void RemoveAllTopControls();
+        void RemoveMenuButtons();
+        void RemoveStatusBars();
+        void RemoveTopbarControl(object arg0);
+        void ResumeLayout();
+        void SetCatchPointText(global::Brimeto.Notelib.NLSmartString arg0);
+        void SetSwitchViewButton(bool arg0);
+        void SetViewText(global::Brimeto.Notelib.NLSmartString arg0);
+        void ShowMapButtons();
+        bool ShowingMenus();
+        void SuspendLayout();
+        bool InvokeRequired { get; }
+        object MapFrames { get; }
+        bool ShowSwitchViewButton { get; set; }
+        object SwitchViewButtonHandler { get; set; }
+    }
+
+    public partial interface IGCPolyline
+    {
+        void AddSegment(global::Brimeto.SCS900.Framework.Data.IGCSegment arg0);
+        global::Brimeto.SCS900.Framework.Data.SCS900Polyline ConvertToPolySeg();
+        global::Brimeto.SCS900.Framework.Data.IGCPoint GetPoint(int arg0);
+        global::Brimeto.SCS900.Framework.Data.IGCSegment GetSegment(int arg0);
+        object ToSmartString();
+        void UpdateStationOrigin();
+        int PointCount { get; }
+        int SegmentCount { get; }
+        object StationOrigin { get; }
+        global::Brimeto.SCS900.Data.DataManagement.PolylineType Type { get; }
+    }
+
+    public partial interface IGCSegment
+    {
+        global::Brimeto.SCS900.Framework.Data.INLPointLocation Point1 { get; }
+        global::Brimeto.SCS900.Framework.Data.INLPointLocation Point2 { get; }
+        object StartStation { get; }
+        object Type { get; }
+    }
+
+    public partial interface IGCShapeObjectDocument
+    {
+        bool IsReadOnly();
+        global::Brimeto.SCS900.Data.DataManagement.GCDocumentType DocumentType { get; }
+    }
+
+    public partial interface IGCTaskSection
+    {
+        void AddLLH(global::Brimeto.Notelib.NLGeodeticLocation arg0);
+        void AddNEZ(global::Brimeto.Notelib.NLLocation arg0);
+        void AddNEZ(global::Brimeto.Notelib.NLSmartString arg0, global::Brimeto.Notelib.NLLocation arg1);
+        void AddReportGroupItem(global::Brimeto.SCS900.Framework.Data.ReportGroupItem arg0);
+        void AddSingleDistance(global::Brimeto.Notelib.NLSmartString arg0, double arg1, bool arg2);
+        void AddText(global::Brimeto.Notelib.NLSmartString arg0, global::Brimeto.Notelib.NLSmartString arg1);
+        void Save();
+        object CoordinateOrder { get; }
+    }
+
+    public partial interface IGCUtilityLinePolyline
+    {
+        global::Brimeto.SCS900.Framework.Data.SCS900Polyline ConvertToPolySeg();
+        double Elevation(global::Brimeto.Notelib.NLLocation arg0);
+        object GetPoint(int arg0);
+        void Reverse();
+        double Station(global::Brimeto.Notelib.NLLocation arg0);
+        System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<System.Guid, global::Brimeto.Notelib.NLSmartString>> AllInspectionCollections { get; }
+        object EndStation { get; }
+        bool HasBell { get; }
+        object InspectionCollectionGuid { get; }
+        object LineType { get; }
+        object POB { get; }
+        int PointCount { get; }
+        object StationOrigin { get; }
+        double UnitLength { get; }
+    }
+
+    public partial interface IGCUtilityNodePoint
+    {
+        object DisplayObjectTypeString { get; }
+        object Location { get; }
+        global::Brimeto.SCS900.Framework.Data.SupportedUtilityNodeType NodeType { get; }
+        object ObjectGuid { get; }
+        object XYTolerance { get; }
+    }
+
+    public partial interface IGCUtilityObject
+    {
+        System.Collections.Generic.IEnumerable<global::Brimeto.SCS900.Framework.Data.IGCInspectionDesignCriterion> InspectionCollection { get; }
+    }
+
+    public partial interface IGCUtilityRunPolyline
+    {
+        bool ContainsObject(global::Brimeto.SCS900.Framework.Data.IGCShapeObject arg0);
+        object ConvertToPolySeg();
+        global::Brimeto.SCS900.Framework.Data.IGCShapeObject GetFirstObject();
+        bool GetNextObject(global::Brimeto.SCS900.Framework.Data.IGCShapeObject arg0, out global::Brimeto.SCS900.Framework.Data.IGCShapeObject arg1);
+        void Reverse();
+        string Description { get; }
+    }
+
+    public partial interface IKeyInRoadTemplateEditor
+    {
+        void Activate(object arg0, object arg1, double arg2);
+        void Deactivate();
+        void DeleteTemplate();
+        void GetTemplateList(System.Collections.Generic.List<string> arg0);
+        void ImportTemplate(string arg0);
+    }
+
+    public partial interface IPointItem
+    {
+        double AntTargetHeight { get; }
+        object Easting { get; }
+        double Elevation { get; }
+        object Northing { get; }
+        string PointCode { get; }
+        string PointName { get; }
+        global::Brimeto.SCS900.Framework.Data.PointTypeFilter PointType { get; }
+        object pointRecord { get; }
+    }
+
+    public partial interface IProjectionEngine
+    {
+        bool GeodeticToPlaneCoordinate(double arg0, double arg1, double arg2, out double arg3, out double arg4, out double arg5);
+        void GetAllGgfFiles(System.Collections.Generic.List<string> arg0, System.Collections.Generic.List<string> arg1);
+        void GetRtxDatumShift(out double arg0, out double arg1, out double arg2, out double arg3, out double arg4, out double arg5);
+        void Initialize();
+        bool IsCalibrated();
+        void LocalizationAddPointToControlPointList(string arg0, double arg1, double arg2, double arg3, double arg4, double arg5, double arg6, object arg7);
+        bool LocalizationAdjustHorizontalAndVertical(out global::Brimeto.SCS900.Framework.Data.TdsProjectionError arg0);
+        void LocalizationApplyAdjustmentToCoordinateSystem(string arg0, string arg1, int arg2);
+        void LocalizationApplyAdjustmentToCoordinateSystem(object arg0, string arg1, uint arg2);
+        void LocalizationClearControlPointList();
+        void LocalizationGetControlPoint(uint arg0, out double arg1, out double arg2, out double arg3, out double arg4, out double arg5, out double arg6, out object arg7);
+        void LocalizationGetControlPointName(uint arg0, System.Text.StringBuilder arg1);
+        void LocalizationGetControlPointResiduals(uint arg0, out double arg1, out double arg2, out double arg3, out object arg4);
+        bool LocalizationGetNumberOfControlPointsInList(out uint arg0);
+        void LocalizationGetResultsHorizontal(out double arg0, out double arg1, out double arg2, out double arg3, out double arg4, out double arg5, out double arg6, out double arg7);
+        void LocalizationGetResultsVertical(out double arg0, out double arg1, out double arg2, out double arg3, out double arg4, out double arg5);
+        bool LocalizationInitialization(double arg0, double arg1, double arg2, double arg3, double arg4, bool arg5, bool arg6, bool arg7, object arg8, int arg9, string arg10, string arg11);
+        bool LocalizationInitialization(double arg0, double arg1, double arg2, object arg3, object arg4, bool arg5, bool arg6, bool arg7, object arg8, uint arg9, string arg10, string arg11);
+        void LocalizationRemovePointFromControlPointList(string arg0);
+        void LocalizationSetControlPointDimension(uint arg0, object arg1);
+        void LogDcFileInfo();
+        bool PlaneToGeodeticCoordinate(double arg0, double arg1, double arg2, out double arg3, out double arg4, out double arg5);
+        bool ProjectionHasHVAdjustment();
+        bool ProjectionUsedGeoid(out string arg0);
+        void SetGeoDataDirectory();
+        void SetRtxDatumShift(double arg0, double arg1, double arg2, double arg3, double arg4, double arg5);
+        void WriteCalibrationPointsToDC(string arg0);
+        void WriteCalibrationToDC(string arg0);
+        void WriteRtxDatumShiftToDc();
+        bool RtxDatumShiftIsValid { get; }
+    }
+
+    public partial class JOB_POINT_RECORD_TYPE
+    {
+        public JOB_POINT_RECORD_TYPE(global::Brimeto.SCS900.Framework.Data.jobPointRecType arg0, global::Brimeto.SCS900.Framework.Data.jobPointSubType arg1, object arg2)
+        {
+        }
+        public object ePointPrecisionType { get; set; }
+        public global::Brimeto.SCS900.Framework.Data.jobPointSubType ePointRecSubType { get; set; }
+        public global::Brimeto.SCS900.Framework.Data.jobPointRecType ePointRecType { get; set; }
+    }
+
+    public partial class JOB_STATIONOFFSET
+    {
+        public int dOffset { get; set; }
+        public double dStation { get; set; }
+    }
+
+    public partial class JOB_UTILITY_LOCATOR_DATA
+    {
+        public bool bAdjustedElevation { get; set; }
+        public double dDepth { get; set; }
+        public double dFaultFindSignal { get; set; }
+        public double dFrequencyInHz { get; set; }
+        public double dGain { get; set; }
+        public double dLocateCurrent { get; set; }
+        public double dPhase { get; set; }
+        public double dSignalStrength { get; set; }
+        public int iCurrentDirection { get; set; }
+        public int iFileIndex { get; set; }
+        public int iMode { get; set; }
+        public object sRawRadioData { get; set; }
+    }
+
+    public partial class OfficeTempControlPoint
+    {
+        public static global::Brimeto.SCS900.Framework.Data.IGCPoint ConverterPointToOfficeTempPointIfNeeded(global::Brimeto.SCS900.Framework.Data.IGCPoint arg0)
+        {
+            return default;
+        }
+        public global::Brimeto.SCS900.Framework.Data.IGCPoint Point { get; set; }
+    }
+
+    public partial class PointAttributes
+    {
+        public static object BenchMyRoverOffset { get; set; }
+        public static object CreatedTime { get; set; }
+        public static object Curve { get; set; }
+        public static object CustomFields { get; set; }
+        public static object CutFill { get; set; }
+        public static object CutFillTolerances { get; set; }
+        public static object DataGroup { get; set; }
+        public static global::Brimeto.SCS900.Framework.Data.SQLite.ShapeAttribute Description { get; set; }
+        public static object DesignPoint { get; set; }
+        public static object DesignStationOffset { get; set; }
+        public static object DesignSurfaceInfo { get; set; }
+        public static object GpsRawData { get; set; }
+        public static object HingePoint { get; set; }
+        public static object InsData { get; set; }
+        public static object InspectionID { get; set; }
+        public static object InspectionInfo { get; set; }
+        public static object InspectionResultGroup { get; set; }
+        public static object InspectionResultIssue { get; set; }
+        public static object MeasuredStationOffset { get; set; }
+        public static global::Brimeto.SCS900.Framework.Data.SQLite.ShapeAttribute Name { get; set; }
+        public static object OffsetInfo { get; set; }
+        public static object OperatorInfo { get; set; }
+        public static object ReceiverInfo { get; set; }
+        public static object RecordType { get; set; }
+        public static object ReferenceLineInfo { get; set; }
+        public static object RoadFeature { get; set; }
+        public static object StakeRefPoint { get; set; }
+        public static object TSInfo { get; set; }
+        public static object TiltData { get; set; }
+        public static object TopOfStakeElv { get; set; }
+        public static object TsRawData { get; set; }
+        public static object UtilityLocatorData { get; set; }
+        public static object VclDesignRef { get; set; }
+    }
+
+    public partial class ReportGroupItem
+    {
+        public ReportGroupItem()
+        {
+        }
+        public ReportGroupItem(uint arg0, global::Brimeto.Notelib.NLSmartString arg1, global::Brimeto.Notelib.NLSmartString arg2)
+        {
+        }
+        public void AddItem(object arg0)
+        {
+        }
+        public void AddItem(global::Brimeto.Notelib.NLSmartString arg0, global::Brimeto.Notelib.NLSmartString arg1)
+        {
+        }
+        public void AddItem(string arg0, global::Brimeto.Notelib.NLSmartString arg1)
+        {
+        }
+        public void AddItem(string arg0, global::Brimeto.Notelib.NLFixedTextSmartString arg1)
+        {
+        }
+        public void AddItem(global::Brimeto.Notelib.NLSmartString arg0, global::Brimeto.Notelib.NLFixedTextSmartString arg1)
+        {
+        }
+        public bool IsEmpty()
+        {
+            return default;
+        }
+        public uint DisplaySetting { get; set; }
+        public global::Brimeto.Notelib.NLSmartString Name { get; set; }
+    }
+
+    public partial class Report
+    {
+        public Report(global::Brimeto.Notelib.NLSmartString arg0)
+        {
+        }
+        public void AddGroupItem(global::Brimeto.SCS900.Framework.Data.ReportGroupItem arg0)
+        {
+        }
+        public void Dispose()
+        {
+        }
+        public object GenerateDiagram(bool arg0)
+        {
+            return default;
+        }
+        public object GetReportGroupItem(uint arg0)
+        {
+            return default;
+        }
+        public System.Collections.Generic.List<global::Brimeto.SCS900.Framework.Data.ReportGroupItem> GetReportGroupItems()
+        {
+            return default;
+        }
+        public void Replace(object arg0)
+        {
+        }
+        public bool HasDiagram { get; set; }
+        public object ReportName { get; set; }
+    }
+
+    public partial class SCS900Polyline
+    {
+        public void AddSegment(global::Brimeto.SCS900.Framework.Data.IGCSegment arg0)
+        {
+        }
+        public void Copy(global::Brimeto.SCS900.Framework.Data.SCS900Polyline arg0)
+        {
+        }
+        public void ElevationAndGradeAtStation(double arg0, out double arg1, out double arg2)
+        {
+            arg1 = default;
+            arg2 = default;
+        }
+        public double GetArea()
+        {
+            return default;
+        }
+        public double GetHLength()
+        {
+            return default;
+        }
+        public object GetSegment(int arg0)
+        {
+            return default;
+        }
+        public double GetSlopeLength()
+        {
+            return default;
+        }
+        public double GetStationEnd()
+        {
+            return default;
+        }
+        public void ReStation()
+        {
+        }
+        public void RemoveSegmentAt(object arg0)
+        {
+        }
+        public void SetName(string arg0)
+        {
+        }
+        public void SetPOB(object arg0)
+        {
+        }
+        public bool StationOffsetOfPoint(global::Brimeto.Notelib.NLLocation arg0, out double arg1, out double arg2, out global::Brimeto.Notelib.NLLocation arg3, out object arg4)
+        {
+            arg1 = default;
+            arg2 = default;
+            arg3 = default;
+            arg4 = default;
+            return default;
+        }
+        public bool Closed { get; set; }
+        public int SegmentCount { get; set; }
+        public double StationOrigin { get; set; }
+    }
+
+    public partial class SingleNodeXSectionSlope
+    {
+        public SingleNodeXSectionSlope(global::Brimeto.Notelib.NLSmartString arg0, object arg1, double arg2, global::Brimeto.SCS900.Framework.Data.SlopeType arg3, global::Brimeto.SCS900.Framework.Data.SlopeDirectionType arg4)
+        {
+        }
+        public double GetSlopeAzimuth()
+        {
+            return default;
+        }
+        public bool IsLeftDirection()
+        {
+            return default;
+        }
+        public bool SlopeXOffset(double arg0, out global::Brimeto.Notelib.NLLocation arg1)
+        {
+            arg1 = default;
+            return default;
+        }
+        public object HingePoint { get; set; }
+        public double Slope { get; set; }
+        public object SlopeDirection { get; set; }
+    }
+
+    public partial class StationPoint
+    {
+        public StationPoint(global::Brimeto.Notelib.NLLocation arg0, double arg1)
+        {
+        }
+        public static double GetStationAsDouble(global::Brimeto.SCS900.Framework.Data.StationPoint arg0)
+        {
+            return default;
+        }
+        public bool IsAtApproximatelySameStation(global::Brimeto.SCS900.Framework.Data.StationPoint arg0)
+        {
+            return default;
+        }
+        public static global::Brimeto.SCS900.Framework.Data.StationPoint InvalidStationPoint { get; set; }
+        public global::Brimeto.Notelib.NLLocation Point { get; set; }
+        public double Station { get; set; }
+    }
+
+    public partial class SurfaceOffsetType
+    {
+        public static object horizontal { get; set; }
+    }
+
+    public partial class SyncDataPoint
+    {
+        public object DesignPoint { get; set; }
+        public object IssueId { get; set; }
+        public object Point { get; set; }
+        public object SyncId { get; set; }
+    }
+}

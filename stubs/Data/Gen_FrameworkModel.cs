@@ -1,0 +1,494 @@
+// Stand-in for the host application: members of Brimeto.SCS900.Framework.Model that the feature set calls.
+namespace Brimeto.SCS900.Framework.Model
+{
+    public partial class AdjacentSegmentBasedRoadFeatureOffsetObject
+    {
+        public AdjacentSegmentBasedRoadFeatureOffsetObject(global::Brimeto.SCS900.Framework.Model.HorizontalOffset arg0)
+        {
+        }
+        public void SetAdjacentSegment(global::Brimeto.SCS900.Framework.Data.IGCSegment arg0, bool arg1)
+        {
+        }
+        public void SetAdjacentSegment(object arg0, bool arg1)
+        {
+        }
+        public void SetStakeOffsetPoint(global::Brimeto.SCS900.Framework.Data.IGCPoint arg0)
+        {
+        }
+        public bool AdjPreviousSegment { get; set; }
+        public object AdjacentSegment { get; set; }
+    }
+
+    public partial class BaseRoadStakeFeatureObjModel
+    {
+        public void ApplyOffset(global::Brimeto.SCS900.Framework.Model.AdjacentSegmentBasedRoadFeatureOffsetObject arg0)
+        {
+        }
+        public void ApplyOffset(global::Brimeto.SCS900.Framework.Model.DualSegmentsBasedRoadFeatureOffsetObject arg0)
+        {
+        }
+        public void ApplyOffset(global::Brimeto.SCS900.Framework.Model.SlopeBasedRoadStakeOffsetObject arg0)
+        {
+        }
+        public void ApplyOffset(global::Brimeto.SCS900.Framework.Model.RoadStakeOffsetObject arg0)
+        {
+        }
+        public void ClearSelectedObj()
+        {
+        }
+        public object CreateNewStakeoutRoadModel(object arg0)
+        {
+            return default;
+        }
+        public global::Brimeto.SCS900.Framework.Data.IGCPoint GetClosestPoint(global::Brimeto.Notelib.NLLocation arg0, object arg1, bool arg2)
+        {
+            return default;
+        }
+        public global::Brimeto.SCS900.Framework.Data.IGCSegment GetClosestSegment(global::Brimeto.Notelib.NLLocation arg0, object arg1)
+        {
+            return default;
+        }
+        public global::Brimeto.SCS900.Framework.Data.IGCSegment GetNextSegment(object arg0)
+        {
+            return default;
+        }
+        public global::Brimeto.SCS900.Framework.Data.IGCSegment GetPreviousSegment(object arg0)
+        {
+            return default;
+        }
+        public System.Collections.Generic.List<global::Brimeto.SCS900.Framework.Data.IGCPoint> GetSelectablePointList(object arg0, ref global::Brimeto.SCS900.Framework.Data.IGCPoint arg1, bool arg2)
+        {
+            return default;
+        }
+        public object GetXSectionMapObjects(object arg0, object arg1, bool arg2)
+        {
+            return default;
+        }
+        public bool IsObjectValid()
+        {
+            return default;
+        }
+        public void SetSelectedPointFromList(global::Brimeto.SCS900.Framework.Data.IGCPoint arg0, object arg1)
+        {
+        }
+        public void SetSelectedSegmentOffset(double arg0)
+        {
+        }
+        public void SetSelectedSegmentOffsetType(global::Brimeto.SCS900.Framework.Data.ShapeOffsetType arg0)
+        {
+        }
+        public void UpdateCrossSection(object arg0)
+        {
+        }
+        public bool WasOffsetCreated(global::Brimeto.SCS900.Framework.Model.IStakeoutRoadFeatureModel arg0)
+        {
+            return default;
+        }
+        public object FeaturePoint { get; set; }
+        public global::Brimeto.SCS900.Framework.Model.RoadStakeOffsetObject OffsetObj { get; set; }
+        public object StakeRoadFeatureMethod { get; set; }
+        public object WorkingXSection { get; set; }
+    }
+
+    public partial class DualSegmentsBasedRoadFeatureOffsetObject
+    {
+        public DualSegmentsBasedRoadFeatureOffsetObject(global::Brimeto.SCS900.Framework.Model.HorizontalOffset arg0)
+        {
+        }
+        public void SetAdjacentSegment(global::Brimeto.SCS900.Framework.Data.IGCSegment arg0, bool arg1)
+        {
+        }
+        public void SetAdjacentSegment(object arg0, bool arg1)
+        {
+        }
+        public void SetStakeOffsetPoint(global::Brimeto.SCS900.Framework.Data.IGCPoint arg0)
+        {
+        }
+        public bool AdjPreviousSegment { get; set; }
+        public object AdjacentSegment { get; set; }
+        public global::Brimeto.SCS900.Framework.Data.IGCSegment ReferenceSegment { get; set; }
+        public object SegmentOffset { get; set; }
+        public global::Brimeto.SCS900.Framework.Data.ShapeOffsetType SegmentOffsetType { get; set; }
+    }
+
+    public partial class GenerateContoursModel
+    {
+        public void GenerateContours(out global::Brimeto.Notelib.NLSmartString arg0)
+        {
+            arg0 = default;
+        }
+        public double DistInterval { get; set; }
+        public double MinDistInterval { get; set; }
+    }
+
+    public partial class HorizontalOffset
+    {
+        public HorizontalOffset(int arg0, double arg1)
+        {
+        }
+        public object FixedHorizontalOffset { get; set; }
+        public object HorizontalOffsetType { get; set; }
+    }
+
+    public partial interface ICheckModel
+    {
+        global::Brimeto.SCS900.Framework.Data.Report GenerateReport(global::Brimeto.Notelib.NLLocation arg0, object arg1);
+        object GetRecType();
+        global::Brimeto.SCS900.Framework.Data.jobPointSubType GetSubType();
+        object IsInspectionComplete(object arg0);
+        bool IsPointCheckable(object arg0);
+        global::Brimeto.Notelib.NLSmartString CheckPtCode { get; set; }
+        global::Brimeto.Notelib.NLSmartString CheckPtName { get; set; }
+    }
+
+    public partial interface ICogoModel
+    {
+        bool AddNewLine(global::Brimeto.SCS900.Framework.Data.IGCPolyline arg0, out global::Brimeto.Notelib.NLSmartString arg1);
+        bool AddNewPoint(global::Brimeto.SCS900.Framework.Data.IGCPoint arg0, out global::Brimeto.Notelib.NLSmartString arg1);
+        bool AddNewSegment(global::Brimeto.SCS900.Framework.Data.IGCSegment arg0, out global::Brimeto.Notelib.NLSmartString arg1);
+        void CancelReportGeneration();
+        global::Brimeto.SCS900.Framework.Data.Report GenerateReport();
+        global::Brimeto.Notelib.NLSmartString GetLastReportErrorMsg();
+        void Reset();
+        void Undo();
+        bool VerifyReportData(out global::Brimeto.Notelib.NLSmartString arg0);
+        bool IsCancellableReportGeneration { get; }
+        bool IsIntialState { get; }
+        bool IsReadyToSave { get; }
+        object ProgressMsg { get; }
+        object ReportType { get; set; }
+    }
+
+    public partial interface IManholeInspectionModel
+    {
+        object GetPlanMapObjects(object arg0, global::Brimeto.SCS900.UI.IGCUIFactory arg1);
+    }
+
+    public partial interface IStakeoutCatchPointModel
+    {
+        global::Brimeto.SCS900.Framework.Data.Report GenerateReport(global::Brimeto.Notelib.NLLocation arg0);
+        object GetStakedPtAttribute(object arg0);
+        bool IsPointStakeable(global::Brimeto.Notelib.NLLocation arg0);
+        object SlopeUsed(global::Brimeto.Notelib.NLLocation arg0);
+        global::Brimeto.SCS900.Framework.Data.FxlCodeAttribute FxlAttribute { get; set; }
+        object HingeAzimuth { get; }
+        object HingeLocation { get; }
+        global::Brimeto.Notelib.NLSmartString StakePtCode { get; set; }
+        global::Brimeto.Notelib.NLSmartString StakePtName { get; set; }
+        double TopOfStake { get; set; }
+        object WorkingSlope { get; }
+    }
+
+    public partial interface IStakeoutModel
+    {
+        object GenerateReport(global::Brimeto.Notelib.NLLocation arg0);
+        object GetStakedPtAttribute(object arg0);
+        object GetStakeoutLoc(global::Brimeto.Notelib.NLLocation arg0);
+        bool IsPointStakeable(global::Brimeto.Notelib.NLLocation arg0);
+        global::Brimeto.Notelib.NLSmartString StakePtCode { get; set; }
+        global::Brimeto.Notelib.NLSmartString StakePtName { get; set; }
+        double TopOfStake { get; set; }
+    }
+
+    public partial interface IStakeoutRoadCatchPointModel
+    {
+        object CreateNewStakeoutRoadModel(object arg0);
+        object GetCutFillLoc(global::Brimeto.Notelib.NLLocation arg0);
+        System.Collections.Generic.List<global::Brimeto.SCS900.Framework.Map.IMapObject> GetPlanMapObjects(global::Brimeto.Notelib.NLLocation arg0, global::Brimeto.SCS900.UI.IGCUIFactory arg1, bool arg2, global::Brimeto.Notelib.NLLocation arg3);
+        System.Collections.Generic.List<global::Brimeto.SCS900.Framework.Map.IMapObject> GetPlanMapObjects(global::Brimeto.Notelib.NLLocation arg0, global::Brimeto.SCS900.UI.IGCUIFactory arg1, bool arg2, bool arg3);
+        bool IsSameSideAsHingePoint(global::Brimeto.Notelib.NLLocation arg0);
+        bool IsSingleTieSlope();
+        object HingeLocation { get; }
+        object WorkingSlope { get; }
+    }
+
+    public partial interface IStakeoutRoadFeatureModel
+    {
+        object CreateNewStakeoutRoadModel(object arg0);
+        object GetDualProjStakeoutLoc(global::Brimeto.Notelib.NLLocation arg0);
+        void GetHorzAndVertOffsets(global::Brimeto.Notelib.NLLocation arg0, out double arg1, out double arg2);
+        bool IsDualSegmentOffsetApplied();
+        bool IsGuideLineOffsetValid(global::Brimeto.Notelib.NLLocation arg0, out global::Brimeto.Notelib.NLSmartString arg1);
+        bool IsRandomOffsetApplied();
+    }
+
+    public partial interface IStakeoutRoadSurfaceModel
+    {
+        object CreateNewStakeoutSurfaceRoadModel(object arg0);
+        global::Brimeto.SCS900.Framework.Data.Report GenerateReport(global::Brimeto.Notelib.NLLocation arg0, object arg1);
+        object GetPlanMapObjects(global::Brimeto.Notelib.NLLocation arg0, global::Brimeto.SCS900.UI.IGCUIFactory arg1, object arg2);
+        global::Brimeto.Notelib.NLLocation GetStakeoutLoc(global::Brimeto.Notelib.NLLocation arg0, object arg1);
+        object GetXSectionMapObjects(global::Brimeto.Notelib.NLLocation arg0, global::Brimeto.SCS900.UI.IGCUIFactory arg1, object arg2);
+    }
+
+    public partial class IntersectionOfLinesModel
+    {
+        public bool AutoAdvanceToNextItem()
+        {
+            return default;
+        }
+        public void Reset()
+        {
+        }
+        public void SetCurrentPointIndex(int arg0)
+        {
+        }
+        public void SetCurrentSegmentIndex(int arg0)
+        {
+        }
+        public object CurrentMode { get; set; }
+        public object CurrentPointIndex { get; set; }
+        public object CurrentSegmentIndex { get; set; }
+        public System.Collections.Generic.List<global::Brimeto.SCS900.Framework.Data.IGCPoint> IntersectionPoints { get; set; }
+        public System.Collections.Generic.List<double> Line1Elevations { get; set; }
+        public System.Collections.Generic.List<double> Line2Elevations { get; set; }
+        public int PointCount { get; set; }
+        public int SegmentCount { get; set; }
+    }
+
+    public partial class ManholeInspectionModel
+    {
+        public ManholeInspectionModel(int arg0)
+        {
+        }
+        public void AddDisplayPoint(global::Brimeto.SCS900.Framework.Data.IGCPoint arg0)
+        {
+        }
+        public bool AutoAdvanceToNextItem()
+        {
+            return default;
+        }
+        public static object ComputeEccentricBoxedManholeCenter(object arg0, object arg1, object arg2)
+        {
+            return default;
+        }
+        public static global::Brimeto.Notelib.NLLocation ComputeEccentricCircularManholeCenter(global::Brimeto.Notelib.NLLocation arg0, object arg1, double arg2)
+        {
+            return default;
+        }
+        public object GetMeasuredPoint(int arg0)
+        {
+            return default;
+        }
+        public object GetMeasuredRawData(int arg0)
+        {
+            return default;
+        }
+        public bool IsMinimumAngle(global::Brimeto.Notelib.NLLocation arg0, global::Brimeto.SCS900.Framework.Data.IGCPoint arg1, int arg2, double arg3, out double arg4)
+        {
+            arg4 = default;
+            return default;
+        }
+        public void ReplaceCurrentIndexPoint(global::Brimeto.SCS900.Framework.Data.IGCPoint arg0, bool arg1)
+        {
+        }
+        public void ReplaceMeasuredCurrentIndexPoint(global::Brimeto.SCS900.Framework.Data.IGCPoint arg0, global::Brimeto.SCS900.Framework.Position.IDeviceData arg1, bool arg2)
+        {
+        }
+        public void Reset()
+        {
+        }
+        public void SetCurrentPointIndex(int arg0)
+        {
+        }
+        public void Undo()
+        {
+        }
+        public void UpdateOuterEdge(global::Brimeto.Notelib.NLLocation arg0)
+        {
+        }
+        public void UpdateRadius(global::Brimeto.Notelib.NLLocation arg0)
+        {
+        }
+        public double BoxMeasuredLength { get; set; }
+        public double BoxMeasuredWidth { get; set; }
+        public double BoxOrientation { get; set; }
+        public object CurrentManholeType { get; set; }
+        public object CurrentMeasurementType { get; set; }
+        public int CurrentPointIndex { get; set; }
+        public object FirstMeasuredPoint { get; set; }
+        public object FirstMeasuredPointRawData { get; set; }
+        public global::Brimeto.SCS900.Framework.Data.IGCPoint FirstPoint { get; set; }
+        public object FirstPointState { get; set; }
+        public double FloorTapeOffset { get; set; }
+        public bool IsEccentric { get; set; }
+        public bool IsIntialState { get; set; }
+        public bool IsReadyToSave { get; set; }
+        public object ManholeCenterMeasuredLoc { get; set; }
+        public double ManholeCoverBearingOrientation { get; set; }
+        public double ManholeCoverCenterDistance { get; set; }
+        public double ManholeCoverElevation { get; set; }
+        public object ManholeCoverMeasuredLoc { get; set; }
+        public double ManholeCoverMeasuredRadius { get; set; }
+        public double ManholeMeasuredRadius { get; set; }
+        public double? MeasuredBearingToEntrance { get; set; }
+        public double? MeasuredDistanceToEntrance { get; set; }
+        public double? MeasuredOrientation { get; set; }
+        public int MeasurementPointCount { get; set; }
+        public int PointCount { get; set; }
+        public global::Brimeto.SCS900.Framework.Data.IGCPoint SecondPoint { get; set; }
+        public object SecondPointState { get; set; }
+        public bool ShowPoint { get; set; }
+        public global::Brimeto.SCS900.Framework.Data.IGCPoint ThirdPoint { get; set; }
+        public object ThirdPointState { get; set; }
+    }
+
+    public partial class RoadElevationObject
+    {
+        public RoadElevationObject(double arg0, bool arg1)
+        {
+        }
+        public double Elevation { get; set; }
+        public bool Entered { get; set; }
+    }
+
+    public partial class RoadStakeCatchPointCustomTieObjModel
+    {
+        public RoadStakeCatchPointCustomTieObjModel(object arg0)
+        {
+        }
+        public RoadStakeCatchPointCustomTieObjModel(object arg0, object arg1)
+        {
+        }
+        public void ApplyOffset(global::Brimeto.SCS900.Framework.Model.RoadStakeOffsetObject arg0)
+        {
+        }
+        public void ApplyOffset(global::Brimeto.SCS900.Framework.Model.SlopeBasedRoadStakeOffsetObject arg0)
+        {
+        }
+        public object CreateNewStakeoutRoadModel(object arg0)
+        {
+            return default;
+        }
+        public void CreateUserDefinedTieSlopes(bool arg0)
+        {
+        }
+        public System.Collections.Generic.List<global::Brimeto.SCS900.Framework.Data.IGCPoint> GetSelectablePointList(object arg0, ref global::Brimeto.SCS900.Framework.Data.IGCPoint arg1, bool arg2)
+        {
+            return default;
+        }
+        public object GetSlopes()
+        {
+            return default;
+        }
+        public object GetXSectionMapObjects(object arg0, object arg1, bool arg2)
+        {
+            return default;
+        }
+        public void ModifySlope(object arg0, object arg1, object arg2)
+        {
+        }
+        public void SelectNextObject(object arg0)
+        {
+        }
+        public void SelectObjectOnNewMousePosition(global::Brimeto.Notelib.NLLocation arg0, global::Brimeto.SCS900.Framework.Map.SelectionRoadObjType arg1, object arg2)
+        {
+        }
+        public void SelectPreviousObject(object arg0)
+        {
+        }
+        public void SetCustomTieSlope(object arg0)
+        {
+        }
+        public void SetSelectedPointFromList(global::Brimeto.SCS900.Framework.Data.IGCPoint arg0, object arg1)
+        {
+        }
+        public bool WasOffsetCreated(global::Brimeto.SCS900.Framework.Model.IStakeoutRoadCatchPointModel arg0)
+        {
+            return default;
+        }
+        public int CutSlopeType { get; set; }
+        public global::Brimeto.SCS900.Framework.Model.RoadStakeOffsetObject DefinedOffset { get; set; }
+        public global::Brimeto.SCS900.Framework.Data.IGCPoint FeaturePoint { get; set; }
+        public int FillSlopeType { get; set; }
+        public object HingeLocation { get; set; }
+        public bool SelectNode { get; set; }
+        public object WorkingSlope { get; set; }
+        public object WorkingXSection { get; set; }
+    }
+
+    public partial class RoadStakeCatchPointObjModel
+    {
+        public RoadStakeCatchPointObjModel(object arg0)
+        {
+        }
+        public void ClearCustomTieSlope()
+        {
+        }
+        public void ClearWorkingSlope()
+        {
+        }
+        public object CreateNewStakeoutRoadModel(object arg0)
+        {
+            return default;
+        }
+        public void CreateUserDefinedTieSlopes(bool arg0)
+        {
+        }
+        public bool CustomTieIsWorkingSlope()
+        {
+            return default;
+        }
+        public void GetSlopeText(out global::Brimeto.Notelib.NLSmartString arg0, out global::Brimeto.Notelib.NLSmartString arg1)
+        {
+            arg0 = default;
+            arg1 = default;
+        }
+        public object GetSlopes()
+        {
+            return default;
+        }
+        public object GetXSectionMapObjects(object arg0, object arg1, bool arg2)
+        {
+            return default;
+        }
+        public bool IsObjectValid()
+        {
+            return default;
+        }
+        public void SelectNextObject(object arg0)
+        {
+        }
+        public void SelectObjectFromList(object arg0)
+        {
+        }
+        public void SelectObjectOnNewMousePosition(global::Brimeto.Notelib.NLLocation arg0, global::Brimeto.SCS900.Framework.Map.SelectionRoadObjType arg1, object arg2)
+        {
+        }
+        public void SelectPreviousObject(object arg0)
+        {
+        }
+        public object WorkingSlope { get; set; }
+        public object WorkingXSection { get; set; }
+    }
+
+    public partial class RoadStakeOffsetObject
+    {
+        public RoadStakeOffsetObject(global::Brimeto.SCS900.Framework.Model.HorizontalOffset arg0)
+        {
+        }
+        public object HorizontalOffset { get; set; }
+        public global::Brimeto.SCS900.Framework.Model.RoadStakeOffsetType OffsetType { get; set; }
+        public global::Brimeto.SCS900.Framework.Data.IGCPoint StakeOffsetPoint { get; set; }
+    }
+
+    public partial class SlopeBasedRoadStakeOffsetObject
+    {
+        public SlopeBasedRoadStakeOffsetObject(global::Brimeto.SCS900.Framework.Model.HorizontalOffset arg0)
+        {
+        }
+        public void SetStakeOffsetPoint(global::Brimeto.SCS900.Framework.Data.IGCPoint arg0)
+        {
+        }
+        public object HorizontalOffset { get; set; }
+        public object Slope { get; set; }
+    }
+
+    public partial class VOffsetBasedRoadStakeOffsetObject
+    {
+        public VOffsetBasedRoadStakeOffsetObject(global::Brimeto.SCS900.Framework.Model.HorizontalOffset arg0)
+        {
+        }
+        public object VOffset { get; set; }
+    }
+}

@@ -1,0 +1,447 @@
+// Stand-in for the host application: the GNSS receiver driver.
+using System;
+using System.Threading;
+using Brimeto.Notelib;
+using Brimeto.SCS900.Framework.Position;
+
+namespace Brimeto.SCS900.Driver.GPS
+{
+    /// <summary>Receiver status (precisions, solution, battery).</summary>
+    public class gpsRtkStatusData
+    {
+        public bool m_bValidData;
+        public double m_dHRms;
+        public double m_dVRms;
+        public double m_dPdop;
+        public double m_dHdop;
+        public double m_dVdop;
+        public int m_iBattery;
+        public rtkSolutionType SolutionType;
+    }
+
+    /// <summary>Satellites tracked by the receiver.</summary>
+    public class SatInfoData
+    {
+        public int m_iNumSatsUsedInPos;
+    }
+
+    /// <summary>Settings of a static (logged) measurement.</summary>
+    public struct RTK_STATICRECORDINFO
+    {
+        public int iRecordInterval;
+        public string sFileName;
+        public string sStationName;
+        public string sStationCode;
+    }
+
+    public class StatusUpdateEventArg : EventArgs
+    {
+        public StatusUpdateEventArg(gpsRtkStatusData data)
+        {
+            Data = data;
+        }
+
+        public gpsRtkStatusData Data { get; }
+    }
+
+    public class SatInfoUpdateEventArg : EventArgs
+    {
+        public SatInfoUpdateEventArg(SatInfoData data)
+        {
+            Data = data;
+        }
+
+        public SatInfoData Data { get; }
+    }
+
+    /// <summary>Tilt state of a GNSS receiver with a tilt sensor.</summary>
+    public class GnssSensorTiltState
+    {
+        /// <summary>Radians to decimal degrees.</summary>
+        public static double RadToDecimalAngle(double radians)
+        {
+            return radians * 180.0 / Math.PI;
+        }
+    }
+
+    /// <summary>
+    /// The GNSS receiver. Not connected until <see cref="Connect"/> is called; raises its position
+    /// and status events when handed a solution with <see cref="HandPosition"/>. Readings answer
+    /// from the last solution handed in, else nothing.
+    /// </summary>
+    public class GPSInterface
+    {
+        private static GPSInterface s_theReceivers;
+
+        private GpsDeviceData m_lastData;
+        private NLLocation m_lastMapLocation;
+        private GpsDeviceData m_lastStaticData;
+        private NLLocation m_lastStaticMapLocation;
+        private MEASUREMODE m_measureMode = MEASUREMODE.NONE;
+        private double m_antennaHeight;
+        private double m_elevationMask;
+        private bool m_connected;
+
+        public enum INSstate
+        {
+            INS_UNKNOWN,
+            InsNotPresentOrNotEnabled,
+        }
+
+        public delegate void NewPositionDataDelegate(object sender, PositionUpdateEventArg e);
+        public delegate void NewStatusDataDelegate(object sender, StatusUpdateEventArg e);
+        public delegate void NewSatInfoDelegate(object sender, SatInfoUpdateEventArg e);
+        public delegate void NewRadioDetectionDataDelegate(object sender, RadioDetectionEventArg e);
+        public delegate void PowerLowWarningAction(ref bool bMsgShown);
+
+        public event NewPositionDataDelegate NewPositionData;
+        public event NewStatusDataDelegate NewStatusData;
+        public event NewSatInfoDelegate NewSatInfo;
+        public event NewRadioDetectionDataDelegate NewRadioDetectionData;
+
+        /// <summary>The one receiver driver of the application.</summary>
+        public static GPSInterface TheReceivers
+        {
+            get { return s_theReceivers ?? (s_theReceivers = new GPSInterface()); }
+        }
+
+        // ---- Stand-in controls: how a test or the start drives the receiver. ----
+
+        /// <summary>Connects the stand-in receiver.</summary>
+        public void Connect(GPSCorrectionTypes correctionType = GPSCorrectionTypes.CT_NONE)
+        {
+            m_connected = true;
+            CurrentCorrectionType = correctionType;
+        }
+
+        /// <summary>
+        /// Hands the receiver a solution and its grid location: it becomes the last position
+        /// (and the last static one when measuring static) and the status, satellite and position
+        /// events are raised.
+        /// </summary>
+        public void HandPosition(gpsRawData solution, NLLocation mapLocation)
+        {
+            if (solution == null)
+            {
+                return;
+            }
+            var data = new GpsDeviceData(solution);
+            m_lastData = data;
+            m_lastMapLocation = mapLocation;
+            if (m_measureMode == MEASUREMODE.MODE_STATIC || m_measureMode == MEASUREMODE.STATIC)
+            {
+                m_lastStaticData = data;
+                m_lastStaticMapLocation = mapLocation;
+            }
+            var status = new gpsRtkStatusData
+            {
+                m_bValidData = solution.m_bValidData,
+                m_dHRms = solution.m_dHRms,
+                m_dVRms = solution.m_dVRms,
+                SolutionType = solution.SolutionType,
+            };
+            NewStatusData?.Invoke(this, new StatusUpdateEventArg(status));
+            NewSatInfo?.Invoke(this, new SatInfoUpdateEventArg(new SatInfoData { m_iNumSatsUsedInPos = solution.m_iNumSatsUsedInPos }));
+            var position = new Position(mapLocation, data);
+            NewPositionData?.Invoke(this, new PositionUpdateEventArg(position, position, mapLocation));
+        }
+
+        /// <summary>Hands in a reading of a utility locator.</summary>
+        public void HandRadioDetection(RadioDetectionEventArg reading)
+        {
+            NewRadioDetectionData?.Invoke(this, reading);
+        }
+
+        // ---- State ----
+
+        public bool IsFakeGPS => false;
+
+        public bool UsingBaseAnywhere => false;
+
+        public GPSCorrectionTypes CurrentCorrectionType { get; private set; } = GPSCorrectionTypes.CT_NONE;
+
+        public GnssSensorTiltState TiltState { get; } = new GnssSensorTiltState();
+
+        public bool IsReceiverConnected()
+        {
+            return m_connected;
+        }
+
+        public bool IsConnectedToReceiver()
+        {
+            return m_connected;
+        }
+
+        public bool IsUsingNmea()
+        {
+            return false;
+        }
+
+        public bool IsCurrentReceiverRocky()
+        {
+            return false;
+        }
+
+        public bool IsCurrentReceiverTennisball()
+        {
+            return false;
+        }
+
+        public bool DoesReceiverSupportElectronicBubble()
+        {
+            return false;
+        }
+
+        public bool DoesReceiverSupportRTXAndxFill()
+        {
+            return false;
+        }
+
+        public bool HasDynamicTiltOption()
+        {
+            return false;
+        }
+
+        public bool IsTiltValueInTolerance()
+        {
+            return true;
+        }
+
+        public INSstate INSenabled()
+        {
+            return INSstate.InsNotPresentOrNotEnabled;
+        }
+
+        public MEASUREMODE currentMeasureMode()
+        {
+            return m_measureMode;
+        }
+
+        public bool IsRadioConnectionInError()
+        {
+            return false;
+        }
+
+        public bool IsVrsConnectionInError()
+        {
+            return false;
+        }
+
+        public bool IsWAASConnectionInError()
+        {
+            return false;
+        }
+
+        public bool IsOmnistarConnectionInError()
+        {
+            return false;
+        }
+
+        public bool IsWiFiConnectionInError()
+        {
+            return false;
+        }
+
+        public bool IsRtxInWetArea()
+        {
+            return false;
+        }
+
+        public bool NonGpsSVsEnabled()
+        {
+            return false;
+        }
+
+        public void EnableNonGpsSvs(bool enable)
+        {
+        }
+
+        // ---- Positions ----
+
+        /// <summary>The last grid location handed in (false when none).</summary>
+        public bool GetLastMapLocation(ref NLLocation location)
+        {
+            if (m_lastMapLocation == null)
+            {
+                return false;
+            }
+            location = m_lastMapLocation;
+            return true;
+        }
+
+        public bool GetLastRawPosition(out IDeviceData data)
+        {
+            data = m_lastData;
+            return data != null;
+        }
+
+        public bool GetLastStaticMapLocation(ref NLLocation location)
+        {
+            if (m_lastStaticMapLocation == null)
+            {
+                return false;
+            }
+            location = m_lastStaticMapLocation;
+            return true;
+        }
+
+        public bool GetLastStaticRawPosition(out IDeviceData data)
+        {
+            data = m_lastStaticData;
+            return data != null;
+        }
+
+        public bool GetBasePositionFromRover(out NLLocation location)
+        {
+            location = NLLocation.GetInvalidLoc();
+            return false;
+        }
+
+        public void UpdateMouseClickedPosition(NLLocation location)
+        {
+        }
+
+        public void SetRoverAntennaHeight(double height, MEASUREMODE mode)
+        {
+            m_antennaHeight = height;
+            m_measureMode = mode;
+        }
+
+        public NLSmartString GetMeasureMethodName(int method)
+        {
+            return NLSmartString.FromFixedText(method.ToString());
+        }
+
+        /// <summary>Direction from one location to another: azimuth (degrees) and distance.</summary>
+        public NLSmartString GetGpsDirectionText(NLLocation source, NLLocation target, bool northEast)
+        {
+            if (source == null || target == null)
+            {
+                return NLSmartString.FromFixedText(string.Empty);
+            }
+            double dx = target.x - source.x;
+            double dy = target.y - source.y;
+            if (northEast)
+            {
+                return NLSmartString.FromFixedText(string.Format("N {0:F3} E {1:F3}", dy, dx));
+            }
+            double azimuth = Math.Atan2(dx, dy) * 180.0 / Math.PI;
+            if (azimuth < 0.0)
+            {
+                azimuth += 360.0;
+            }
+            return NLSmartString.FromFixedText(string.Format("{0:F4}° {1:F3}", azimuth, Math.Sqrt(dx * dx + dy * dy)));
+        }
+
+        public double GetElevationMask()
+        {
+            return m_elevationMask;
+        }
+
+        public void ChangeReceiverElevationMask(double mask)
+        {
+            m_elevationMask = mask;
+        }
+
+        public void SetDitherForSPS985L(bool on)
+        {
+        }
+
+        // ---- Static measurement ----
+
+        public bool StartStaticMeasurement(bool logData, RTK_STATICRECORDINFO recordInfo)
+        {
+            return false;
+        }
+
+        public bool RecordStaticMeasurement()
+        {
+            return false;
+        }
+
+        public bool EndStaticMeasurement(bool logData)
+        {
+            return false;
+        }
+
+        // ---- Connection and warnings ----
+
+        public void DisconnectGps()
+        {
+            m_connected = false;
+        }
+
+        public void DisconnectGps(bool stoppedFeature)
+        {
+            m_connected = false;
+        }
+
+        public void PowerDownDevice()
+        {
+        }
+
+        public void SetGpsLogFile(string fileName)
+        {
+        }
+
+        public void EnablePowerLowWarningAction(bool enable)
+        {
+        }
+
+        public void EnableConnectionLostAction(bool enable)
+        {
+        }
+
+        public void SetPowerLowWarningAction(PowerLowWarningAction action)
+        {
+        }
+
+        public void SetConnectionLostAction(Action action)
+        {
+        }
+
+        public void SetConnectionRecoveredAction(Action action)
+        {
+        }
+
+        public void SetNewBaseAction(Action<string> action)
+        {
+        }
+
+        public void SetXFillActivatedAction(Action action)
+        {
+        }
+
+        public void SetXFillDeactivatedAction(Action action)
+        {
+        }
+
+        public void SetRtxDryAction(Action action)
+        {
+        }
+
+        public void SetRtxWetAction(Action action)
+        {
+        }
+
+        // ---- Utility locator ----
+
+        public bool IsConnectedToUtilityLocator()
+        {
+            return false;
+        }
+
+        public bool ConnectToUtilityLocator(string deviceAddress, EventWaitHandle resetEvent)
+        {
+            return false;
+        }
+
+        public void DisconnectUtilityLocator()
+        {
+        }
+
+        public void SaveUtilityLocatorToList(string name, string address)
+        {
+        }
+    }
+}

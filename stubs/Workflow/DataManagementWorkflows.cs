@@ -1,0 +1,15 @@
+// Stand-in for the host application: data management types of the host's workflows.
+namespace Brimeto.SCS900.Data.DataManagement.Workflows
+{
+    /// <summary>The kind of a point on an alignment.</summary>
+    public enum AlignmentPointType
+    {
+        None,
+        Tangent,
+    }
+
+    /// <summary>A toolbar of the map view.</summary>
+    public interface IGCToolbar
+    {
+    }
+}

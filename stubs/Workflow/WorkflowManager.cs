@@ -1,0 +1,304 @@
+// Stand-in for the host application: creates workflows and runs them headless, one user action at a time.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using Brimeto.SCS900.UI;
+
+namespace Brimeto.SCS900.Framework.Workflow
+{
+    /// <summary>
+    /// Creates workflows (by WORKFLOW_TYPE or class name) and runs them. Workflows run on one
+    /// workflow thread, as on the device's UI thread: Execute is modal there (a nested loop that
+    /// takes the user's actions), so a child workflow started from a task becomes the active one
+    /// until it ends. Start/Accept/Cancel called from another thread (a test, the start program)
+    /// are handed to that thread and return once it waits for the user again.
+    /// </summary>
+    public class WorkflowManager
+    {
+        public const string INHIBIT_REQUIRED_FIELD = "INHIBIT_REQUIRED_FIELD";
+        public const string HIDE_CONTROLLER = "HIDE_CONTROLLER";
+
+        /// <summary>Workflow kinds beyond WORKFLOW_TYPE; cast to WORKFLOW_TYPE to create them.</summary>
+        public enum WorkflowTypeEx
+        {
+            INSTRUMENT_CONTROL = 10000,
+        }
+
+        private static readonly WorkflowManager instance = new WorkflowManager();
+
+        private readonly object sync = new object();
+        private readonly Queue<System.Action> actions = new Queue<System.Action>();
+        private readonly List<WorkflowBase> running = new List<WorkflowBase>();
+        private Thread thread;
+        private bool waiting;
+        private long posted;
+        private long taken;
+        private Exception lastError;
+
+        protected WorkflowManager()
+        {
+            ActionTimeout = TimeSpan.FromSeconds(60);
+        }
+
+        public static WorkflowManager Instance
+        {
+            get { return instance; }
+        }
+
+        /// <summary>The UI factory workflows build their panels with (set by the start or a test).</summary>
+        public IGCUIFactory UIFactory { get; set; }
+
+        /// <summary>How long a user action may take before Invoke gives up.</summary>
+        public TimeSpan ActionTimeout { get; set; }
+
+        /// <summary>The workflow that shows its panel now (the innermost running one), or null.</summary>
+        public IWorkflow ActiveWorkflow
+        {
+            get
+            {
+                lock (sync)
+                {
+                    return running.Count == 0 ? null : running[running.Count - 1];
+                }
+            }
+        }
+
+        /// <summary>Creates the project's workflow class named like the member, else a stand-in that ends at once.</summary>
+        public IWorkflow CreateWorkflow(WORKFLOW_TYPE type)
+        {
+            string name = Enum.IsDefined(typeof(WORKFLOW_TYPE), type)
+                ? type.ToString()
+                : Enum.IsDefined(typeof(WorkflowTypeEx), (int)type) ? ((WorkflowTypeEx)(int)type).ToString() : type.ToString();
+            return CreateWorkflow(name);
+        }
+
+        /// <summary>Creates the workflow class with this name (simple or full), else a stand-in that ends at once.</summary>
+        public IWorkflow CreateWorkflow(string className)
+        {
+            Type type = FindWorkflowClass(className);
+            if (type == null)
+            {
+                return new StandInWorkflow(className, new BaseWorkflowArgs());
+            }
+
+            return (IWorkflow)CreateWithArgs(type);
+        }
+
+        public WorkflowArgsQuickModifier CreateWorkflowArgsQuickModifier(Type argsType)
+        {
+            return new WorkflowArgsQuickModifier(argsType);
+        }
+
+        /// <summary>Params keep their values in memory only: there is nothing stored to read back.</summary>
+        public void ReloadAllParams()
+        {
+        }
+
+        /// <summary>
+        /// Runs a user action (a button press, a value entered) on the workflow thread and waits until
+        /// the workflows wait for the user again. Exceptions of the action are thrown here.
+        /// </summary>
+        public void Invoke(System.Action action)
+        {
+            if (Thread.CurrentThread == thread)
+            {
+                action();
+                return;
+            }
+
+            long ticket;
+            lock (sync)
+            {
+                EnsureThread();
+                lastError = null;
+                actions.Enqueue(action);
+                ticket = ++posted;
+                Monitor.PulseAll(sync);
+                DateTime deadline = DateTime.UtcNow + ActionTimeout;
+                while (!(taken >= ticket && waiting && actions.Count == 0))
+                {
+                    TimeSpan left = deadline - DateTime.UtcNow;
+                    if (left <= TimeSpan.Zero)
+                    {
+                        throw new TimeoutException("The workflow did not come back to wait for the user.");
+                    }
+
+                    Monitor.Wait(sync, left);
+                }
+
+                if (lastError != null)
+                {
+                    Exception error = lastError;
+                    lastError = null;
+                    throw new InvalidOperationException("The workflow action failed: " + error.Message, error);
+                }
+            }
+        }
+
+        /// <summary>Queues an action for the workflow thread without waiting (a posted event).</summary>
+        internal void Post(System.Action action)
+        {
+            lock (sync)
+            {
+                EnsureThread();
+                actions.Enqueue(action);
+                posted++;
+                Monitor.PulseAll(sync);
+            }
+        }
+
+        internal void Begin(WorkflowBase workflow)
+        {
+            lock (sync)
+            {
+                running.Add(workflow);
+            }
+        }
+
+        internal void End(WorkflowBase workflow)
+        {
+            lock (sync)
+            {
+                running.Remove(workflow);
+                Monitor.PulseAll(sync);
+            }
+        }
+
+        /// <summary>Modal loop: runs the user's actions until the workflow ends.</summary>
+        internal void RunUntilFinished(WorkflowBase workflow)
+        {
+            if (Thread.CurrentThread != thread)
+            {
+                throw new InvalidOperationException(
+                    "A workflow waiting for the user can only run on the workflow thread: start it with Start() " +
+                    "or call the code that runs it through WorkflowManager.Instance.Invoke.");
+            }
+
+            while (!workflow.IsFinished)
+            {
+                RunNextAction();
+            }
+        }
+
+        private void EnsureThread()
+        {
+            if (thread != null)
+            {
+                return;
+            }
+
+            thread = new Thread(() =>
+            {
+                while (true)
+                {
+                    RunNextAction();
+                }
+            });
+            thread.IsBackground = true;
+            thread.Name = "Workflow";
+            thread.Start();
+        }
+
+        private void RunNextAction()
+        {
+            System.Action action;
+            lock (sync)
+            {
+                while (actions.Count == 0)
+                {
+                    waiting = true;
+                    Monitor.PulseAll(sync);
+                    Monitor.Wait(sync);
+                }
+
+                waiting = false;
+                action = actions.Dequeue();
+                taken++;
+            }
+
+            try
+            {
+                action();
+            }
+            catch (Exception e)
+            {
+                lock (sync)
+                {
+                    lastError = e;
+                }
+            }
+        }
+
+        private static Type FindWorkflowClass(string className)
+        {
+            if (string.IsNullOrEmpty(className))
+            {
+                return null;
+            }
+
+            foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
+            {
+                Type[] types;
+                try
+                {
+                    types = assembly.GetTypes();
+                }
+                catch (ReflectionTypeLoadException e)
+                {
+                    types = e.Types.Where(t => t != null).ToArray();
+                }
+
+                foreach (Type type in types)
+                {
+                    if ((type.Name == className || type.FullName == className) && !type.IsAbstract &&
+                        typeof(IWorkflow).IsAssignableFrom(type) && type != typeof(StandInWorkflow))
+                    {
+                        return type;
+                    }
+                }
+            }
+
+            return null;
+        }
+
+        /// <summary>Constructs the workflow with fresh args (the args class its constructor names, when it can be made).</summary>
+        private static object CreateWithArgs(Type type)
+        {
+            const BindingFlags flags = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance;
+            foreach (ConstructorInfo ctor in type.GetConstructors(flags))
+            {
+                ParameterInfo[] parameters = ctor.GetParameters();
+                if (parameters.Length == 1 && typeof(IWorkflowArgs).IsAssignableFrom(parameters[0].ParameterType))
+                {
+                    Type argsType = parameters[0].ParameterType;
+                    bool canCreate = !argsType.IsAbstract && !argsType.IsInterface &&
+                                     argsType.GetConstructor(flags, null, Type.EmptyTypes, null) != null;
+                    object args = canCreate ? Activator.CreateInstance(argsType, true) : new BaseWorkflowArgs();
+                    return Invoke(ctor, new[] { args });
+                }
+            }
+
+            ConstructorInfo plain = type.GetConstructor(flags, null, Type.EmptyTypes, null);
+            if (plain == null)
+            {
+                throw new MissingMethodException(type.FullName + " has no constructor taking IWorkflowArgs.");
+            }
+
+            return Invoke(plain, new object[0]);
+        }
+
+        private static object Invoke(ConstructorInfo ctor, object[] args)
+        {
+            try
+            {
+                return ctor.Invoke(args);
+            }
+            catch (TargetInvocationException e)
+            {
+                throw e.InnerException ?? e;
+            }
+        }
+    }
+}

@@ -1,0 +1,384 @@
+// Stand-in for the host application: one panel of a workflow (builds its controls, checks input, acts).
+using System;
+using System.Collections.Generic;
+using Brimeto.Notelib;
+using Brimeto.SCS900.UI;
+
+namespace Brimeto.SCS900.Framework.Workflow
+{
+    /// <summary>A step of a workflow that shows a panel.</summary>
+    public abstract class WorkflowPanelTask
+    {
+        /// <summary>When the workflow's status bar items show while this task is up.</summary>
+        public enum StatusItemVisible
+        {
+            None,
+            NONE,
+            sivNone,
+            Show,
+            Hide,
+            TS,
+            sivDataSourceStatus,
+            VisibleUntilMeasureButtonAppears,
+            InvisibleWhenMeasureButtonAppears,
+        }
+
+        private readonly List<WorkflowCommand> preCommands = new List<WorkflowCommand>();
+        private readonly List<WorkflowCommand> postCommands = new List<WorkflowCommand>();
+
+        protected WorkflowPanelTask(IWorkflowArgs args)
+        {
+            Args = args;
+            IsOkButtonVisible = true;
+            IsCancelButtonVisible = true;
+        }
+
+        public IWorkflowArgs Args { get; }
+
+        public abstract NLSmartString TaskName { get; }
+
+        /// <summary>The workflow the task belongs to (set when the workflow adds it).</summary>
+        public PanelBasedWorkflow Workflow { get; internal set; }
+
+        /// <summary>The panel the task built, while it shows.</summary>
+        public IGCExpandablePanel Panel { get; private set; }
+
+        public NLSmartString ActionButtonText { get; private set; }
+
+        public NLSmartString CancelButtonText { get; private set; }
+
+        public bool IsOkButtonVisible { get; private set; }
+
+        public bool IsCancelButtonVisible { get; private set; }
+
+        public bool IsBackButtonVisible { get; private set; }
+
+        public bool IsTaskNameOnly { get; private set; }
+
+        /// <summary>The last text of the wait message box.</summary>
+        public NLSmartString WaitMessage { get; private set; }
+
+        /// <summary>Run the post commands only, without the task's action.</summary>
+        protected bool PostCommandOnly { get; set; }
+
+        #region Overridables
+
+        protected abstract bool OnCreatePanel(IGCExpandablePanel panel, IGCUIFactory UIFactory);
+
+        protected virtual bool OnValidateData(out NLSmartString errorMsg)
+        {
+            errorMsg = null;
+            return true;
+        }
+
+        protected virtual bool OnAction()
+        {
+            return true;
+        }
+
+        protected virtual void OnDestroyPanel()
+        {
+        }
+
+        protected virtual void OnUpdateOpenedTaskPanel()
+        {
+        }
+
+        /// <summary>The back button; false stays on the task.</summary>
+        protected virtual bool OnBack()
+        {
+            return true;
+        }
+
+        /// <summary>The user cancels while this task shows.</summary>
+        protected virtual void OnCancel()
+        {
+        }
+
+        protected virtual bool ShouldShowKeyboard
+        {
+            get { return false; }
+        }
+
+        public virtual StatusItemVisible GetStatusItemVisibility()
+        {
+            return StatusItemVisible.None;
+        }
+
+        #endregion
+
+        #region Called by the workflow
+
+        internal bool CreatePanel(IGCExpandablePanel panel, IGCUIFactory factory)
+        {
+            Panel = panel;
+            return OnCreatePanel(panel, factory);
+        }
+
+        internal bool ValidateData(out NLSmartString errorMsg)
+        {
+            return OnValidateData(out errorMsg);
+        }
+
+        internal bool PerformAction()
+        {
+            return PostCommandOnly || OnAction();
+        }
+
+        internal bool RunPostCommands()
+        {
+            foreach (WorkflowCommand command in postCommands)
+            {
+                if (!command.Run())
+                {
+                    return false;
+                }
+            }
+
+            return true;
+        }
+
+        internal void DestroyPanel()
+        {
+            OnDestroyPanel();
+            Panel = null;
+        }
+
+        internal void CancelPressed()
+        {
+            OnCancel();
+        }
+
+        internal bool BackPressed()
+        {
+            return OnBack();
+        }
+
+        #endregion
+
+        #region Buttons and messages
+
+        public IGCUIFactory GetUIFactory()
+        {
+            return Workflow != null ? Workflow.GetUIFactory() : WorkflowManager.Instance.UIFactory;
+        }
+
+        public void SetActionButtonText(NLSmartString text)
+        {
+            ActionButtonText = text;
+        }
+
+        public void SetCancelButtonText(NLSmartString text)
+        {
+            CancelButtonText = text;
+        }
+
+        public void ShowOkButton(bool show = true)
+        {
+            IsOkButtonVisible = show;
+        }
+
+        public void ShowCancelButton(bool show)
+        {
+            IsCancelButtonVisible = show;
+        }
+
+        public void ShowBackButton(bool show)
+        {
+            IsBackButtonVisible = show;
+        }
+
+        protected void UseTaskNameOnly(bool taskNameOnly)
+        {
+            IsTaskNameOnly = taskNameOnly;
+        }
+
+        /// <summary>The panel shows its controls as they are now (headless: they are read directly).</summary>
+        public void RefreshPanelDisplay()
+        {
+        }
+
+        public void RefreshPanelDisplay(bool refreshAll)
+        {
+        }
+
+        public void RefreshPanelButtons()
+        {
+        }
+
+        public void ShowErrorMessage(NLSmartString message)
+        {
+            GetUIFactory().ShowMessageBox(message, MessageBoxType.Error);
+        }
+
+        public MessageBoxResultType ShowMessageBox(NLSmartString message, MessageBoxType type)
+        {
+            return GetUIFactory().ShowMessageBox(message, type);
+        }
+
+        public MessageBoxResultType ShowMessageBox(NLSmartString title, NLSmartString message, MessageBoxType type)
+        {
+            return GetUIFactory().ShowMessageBox(title, message, type);
+        }
+
+        public MessageBoxResultType ShowYesNoMessage(NLSmartString message)
+        {
+            return GetUIFactory().ShowMessageBox(message, MessageBoxType.YesNo);
+        }
+
+        public MessageBoxResultType ShowYesNoMessage(NLSmartString message, NLSmartString yesText, NLSmartString noText)
+        {
+            return GetUIFactory().ShowMessageBox(message, MessageBoxType.YesNo);
+        }
+
+        public void UpdateWaitMessageBox(NLSmartString message)
+        {
+            WaitMessage = message;
+        }
+
+        #endregion
+
+        #region Commands and events
+
+        protected void SetPreCommand(WorkflowCommand command)
+        {
+            preCommands.Clear();
+            preCommands.Add(command);
+        }
+
+        protected void SetPostCommand(WorkflowCommand command)
+        {
+            postCommands.Clear();
+            postCommands.Add(command);
+        }
+
+        protected void SetPostCommands(WorkflowCommand[] commands)
+        {
+            postCommands.Clear();
+            postCommands.AddRange(commands);
+        }
+
+        /// <summary>Runs a command to its end now; true when it succeeded.</summary>
+        protected bool RunCommandUntilFinish(WorkflowCommand command)
+        {
+            return command.Run();
+        }
+
+        /// <summary>Runs the panel's validation as accept would; shows the error when it refuses.</summary>
+        protected bool PerformDataValidation()
+        {
+            NLSmartString error;
+            if (OnValidateData(out error))
+            {
+                return true;
+            }
+
+            if (!string.IsNullOrEmpty(NLSmartString.SafeToString(error)))
+            {
+                ShowErrorMessage(error);
+            }
+
+            return false;
+        }
+
+        /// <summary>Accepts the task as if the user pressed OK, after the current action.</summary>
+        protected void PostOKEvent()
+        {
+            PanelBasedWorkflow workflow = Workflow;
+            WorkflowManager.Instance.Post(() =>
+            {
+                if (workflow != null && workflow.CurrentTask == this)
+                {
+                    workflow.OnUserAccept();
+                }
+            });
+        }
+
+        /// <summary>Accepts the task now, as if the user pressed OK.</summary>
+        protected void SendOKEvent()
+        {
+            if (Workflow != null && Workflow.CurrentTask == this)
+            {
+                Workflow.OnUserAccept();
+            }
+        }
+
+        /// <summary>Cancels now, as if the user pressed cancel.</summary>
+        protected void SendCancelEvent()
+        {
+            if (Workflow != null && Workflow.CurrentTask == this)
+            {
+                Workflow.OnUserCancel();
+            }
+        }
+
+        protected void PostBackEvent()
+        {
+            PanelBasedWorkflow workflow = Workflow;
+            WorkflowManager.Instance.Post(() =>
+            {
+                if (workflow != null && workflow.CurrentTask == this)
+                {
+                    workflow.GoBack();
+                }
+            });
+        }
+
+        /// <summary>Runs a child workflow modally (it becomes the active one until it ends).</summary>
+        public bool ExecuteWorkflow(IWorkflow workflow)
+        {
+            return workflow != null && workflow.Execute(GetUIFactory(), null);
+        }
+
+        #endregion
+
+        #region Data and params
+
+        public object GetData(string name)
+        {
+            return Args.GetData(name);
+        }
+
+        public void SetData(string name, object value)
+        {
+            Args.SetData(name, value);
+        }
+
+        protected void SetIntParamValue(IntParam param, int value)
+        {
+            param.IntValue = value;
+        }
+
+        protected void SetBoolParamValue(BoolParam param, bool value)
+        {
+            param.BoolValue = value;
+        }
+
+        protected void SetParamBoolValue(BoolParam param, bool value)
+        {
+            param.BoolValue = value;
+        }
+
+        protected void SetDoubleParamValue(DoubleParam param, double value)
+        {
+            param.DoubleValue = value;
+        }
+
+        protected void SetParamValue(Param param, NLSmartString value)
+        {
+            param.SetText(value);
+        }
+
+        protected void SetParamFixedTextValue(Param param, string value)
+        {
+            param.SetText(NLSmartString.FromFixedText(value));
+        }
+
+        protected void ResetParamValue(Param param)
+        {
+            param.Reset();
+        }
+
+        #endregion
+    }
+}

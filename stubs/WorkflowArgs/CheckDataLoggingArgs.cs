@@ -1,0 +1,14 @@
+// Stand-in for the host application: the CheckDataLoggingArgs workflow arguments (parameter keys and their types).
+using System;
+using System.Collections.Generic;
+using Brimeto.Notelib;
+using Brimeto.SCS900.Framework.Workflow;
+
+namespace Brimeto.SCS900.Framework.WorkflowArgs
+{
+    public static class CheckDataLoggingArgs
+    {
+        public const string InitialPointName = "CheckDataLoggingArgs.InitialPointName";
+        public const string IsToCreateNewPoint = "CheckDataLoggingArgs.IsToCreateNewPoint";
+    }
+}

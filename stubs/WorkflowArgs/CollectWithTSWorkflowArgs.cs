@@ -1,0 +1,14 @@
+// Stand-in for the host application: the CollectWithTSWorkflowArgs workflow arguments (parameter keys and their types).
+using System;
+using System.Collections.Generic;
+using Brimeto.Notelib;
+using Brimeto.SCS900.Framework.Workflow;
+
+namespace Brimeto.SCS900.Framework.WorkflowArgs
+{
+    public static class CollectWithTSWorkflowArgs
+    {
+        public const string NewShotDataHandle = "CollectWithTSWorkflowArgs.NewShotDataHandle";
+        public const string RepShotsHandle = "CollectWithTSWorkflowArgs.RepShotsHandle";
+    }
+}

@@ -1,0 +1,13 @@
+// Stand-in for the host application: the GPSBaseRoverArgs workflow arguments (parameter keys and their types).
+using System;
+using System.Collections.Generic;
+using Brimeto.Notelib;
+using Brimeto.SCS900.Framework.Workflow;
+
+namespace Brimeto.SCS900.Framework.WorkflowArgs
+{
+    public static class GPSBaseRoverArgs
+    {
+        public const string SelectedAntennaTypeTag = "GPSBaseRoverArgs.SelectedAntennaTypeTag";
+    }
+}

@@ -1,0 +1,13 @@
+// Stand-in for the host application: the PropertiesInstrumentWorkflowArgs workflow arguments (parameter keys and their types).
+using System;
+using System.Collections.Generic;
+using Brimeto.Notelib;
+using Brimeto.SCS900.Framework.Workflow;
+
+namespace Brimeto.SCS900.Framework.WorkflowArgs
+{
+    public static class PropertiesInstrumentWorkflowArgs
+    {
+        public const string MeasureModeParam = "PropertiesInstrumentWorkflowArgs.MeasureModeParam";
+    }
+}

@@ -1,0 +1,22 @@
+// Stand-in for the host application: the TapHoldStakeMarkingWorkflowArgs workflow arguments (parameter keys and their types).
+using System;
+using System.Collections.Generic;
+using Brimeto.Notelib;
+using Brimeto.SCS900.Framework.Workflow;
+
+namespace Brimeto.SCS900.Framework.WorkflowArgs
+{
+    public static class TapHoldStakeMarkingWorkflowArgs
+    {
+        public enum eTapHoldStakeReportType
+        {
+            TapHoldStakeReportToDesignRoad,
+            TapHoldStakeReportToPlane,
+            TapHoldStakeReportToPoint,
+            TapHoldStakeReportToRoad,
+            TapHoldStakeReportToRoadHorizontalCatchPoint,
+            TapHoldStakeReportToRoadSurface,
+            TapHoldStakeReportToSurface
+        }
+    }
+}

@@ -9,6 +9,7 @@ using Brimeto.SCS900.Framework.Application;
 using Brimeto.SCS900.Framework.WorkflowArgs;
 using Brimeto.SCS900.Framework.Position;
 using Brimeto.SCS900.Framework.Data;
+using WorkflowArgs = Brimeto.SCS900.Framework.WorkflowArgs;
 
 
 

@@ -9,8 +9,8 @@ using Brimeto.SCS900.Resources;
 using Brimeto.SCS900.Resources.Common;
 using Brimeto.Notelib;
 using Brimeto.SCS900.Data.DataManagement;
-using Brimeto.SCS900.FeatureSet.BaseFeature;
-using Brimeto.SCS900.FeatureSet.FeatureController;
+using static Brimeto.SCS900.FeatureSet.BaseFeature;
+using static Brimeto.SCS900.FeatureSet.FeatureController;
 
 
 /// <summary>

@@ -4,6 +4,7 @@ using Brimeto.SCS900.Framework.Workflow;
 using Brimeto.SCS900.Resources;
 using Brimeto.SCS900.Framework.Converter;
 using Brimeto.SCS900.Framework;
+using WorkflowArgs = Brimeto.SCS900.Framework.WorkflowArgs;
 
 /// <summary>
 /// Single panel step that collects the plane centre point's northing and easting and writes them

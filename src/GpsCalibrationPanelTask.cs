@@ -7,6 +7,7 @@ using Brimeto.SCS900.Framework.Data;
 using Brimeto.SCS900.Framework.Workflow;
 using Brimeto.SCS900.Resources;
 using Brimeto.SCS900.UI;
+using WorkflowArgs = Brimeto.SCS900.Framework.WorkflowArgs;
 
 internal class GpsCalibrationPanelTask : WorkflowPanelTask
 {

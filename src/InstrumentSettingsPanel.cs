@@ -1,16 +1,16 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Brimeto.TELMELIX.Framework;
-using Brimeto.TELMELIX.Framework.Workflow;
-using Brimeto.TELMELIX.Framework.WorkflowArgs;
-using Brimeto.TELMELIX.UI;
-using Brimeto.TELMELIX.Framework.Data;
-using Brimeto.TELMELIX.Framework.Converter;
-using Brimeto.TELMELIX.Driver.Instrument;
-using BaseResources = Brimeto.TELMELIX.Resources.SCS900Strings;
+using Brimeto.SCS900.Framework;
+using Brimeto.SCS900.Framework.Workflow;
+using Brimeto.SCS900.Framework.WorkflowArgs;
+using Brimeto.SCS900.UI;
+using Brimeto.SCS900.Framework.Data;
+using Brimeto.SCS900.Framework.Converter;
+using Brimeto.SCS900.Driver.Instrument;
+using BaseResources = Brimeto.SCS900.Resources.SCS900Strings;
 using Brimeto.Notelib;
-using Brimeto.TELMELIX.Driver.Instrument.Interface;
+using Brimeto.SCS900.Driver.Instrument.Interface;
 
 class InstrumentSettingsPanel : WorkflowPanelTask
 {

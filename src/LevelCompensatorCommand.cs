@@ -8,6 +8,7 @@ using Brimeto.TELMELIX.Framework.Position;
 using Brimeto.TELMELIX.Framework.Data;
 using Brimeto.TELMELIX.Driver.Instrument.InstrumentsInterface;
 using Brimeto.TELMELIX.Driver.Instrument;
+using WorkflowArgs = Brimeto.SCS900.Framework.WorkflowArgs;
 
 /// <summary>
 /// Sets the instrument compensator to the value saved in LastLevelCompensatorEnabled; it cannot be

@@ -2,17 +2,18 @@ using System;
 using System.Diagnostics.CodeAnalysis;
 using Brimeto.Notelib;
 
-using Brimeto.TELMELIX.Framework;
-using Brimeto.TELMELIX.Framework.Position;
-using Brimeto.TELMELIX.Framework.Data;
-using Brimeto.TELMELIX.Framework.Converter;
-using Brimeto.TELMELIX.Framework.Workflow;
+using Brimeto.SCS900.Framework;
+using Brimeto.SCS900.Framework.Position;
+using Brimeto.SCS900.Framework.Data;
+using Brimeto.SCS900.Framework.Converter;
+using Brimeto.SCS900.Framework.Workflow;
 
-using Brimeto.TELMELIX.UI;
+using Brimeto.SCS900.UI;
 
-using Brimeto.TELMELIX.Resources;
-using Brimeto.TELMELIX.Driver.Instrument.InstrumentConnection;
-using Brimeto.TELMELIX.Driver.Instrument.InstrumentsInterface;
+using Brimeto.SCS900.Resources;
+using static Brimeto.SCS900.Driver.Instrument.InstrumentConnection;
+using static Brimeto.SCS900.Driver.Instrument.InstrumentsInterface;
+using WorkflowArgs = Brimeto.SCS900.Framework.WorkflowArgs;
 
 /// <summary>
 /// Workflow step that shows live trunnion and sighting tilt, lets the user pick the compensator

@@ -1,16 +1,16 @@
 using global::Brimeto.Notelib;
-using global::Brimeto.TELMELIX.Framework.Data;
-using global::Brimeto.TELMELIX.Framework.Map;
-using global::Brimeto.TELMELIX.Framework.Projects;
-using global::Brimeto.TELMELIX.Framework.Workflow;
+using global::Brimeto.SCS900.Framework.Data;
+using global::Brimeto.SCS900.Framework.Map;
+using global::Brimeto.SCS900.Framework.Projects;
+using global::Brimeto.SCS900.Framework.Workflow;
 using global::Brimeto.TELMELIX.FeatureSet;
 using global::Brimeto.TELMELIX.FeatureSet.CoordinateDefinition;
 using global::Brimeto.TELMELIX.FeatureSet.DynamicCoordinateDefinition;
 using global::Brimeto.TELMELIX.FeatureSet.Generic;
-using global::Brimeto.TELMELIX.Framework.Settings;
-using global::Brimeto.TELMELIX.Framework.WorkflowArgs;
-using global::Brimeto.TELMELIX.Resources;
-using global::Brimeto.TELMELIX.UI;
+using global::Brimeto.SCS900.Framework.Settings;
+using global::Brimeto.SCS900.Framework.WorkflowArgs;
+using global::Brimeto.SCS900.Resources;
+using global::Brimeto.SCS900.UI;
 using System;
 using System.Data;
 using System.Drawing;
@@ -18,7 +18,7 @@ using System.Windows.Forms;
 
 internal class PointSelectionFeature : StakeoutFeatureBase
 {
-    public override global::Brimeto.TELMELIX.FeatureSet.FEATURE_TYPE FeatureID => FEATURE_TYPE.RoadSurface;
+    public override global::Brimeto.SCS900.FeatureSet.FEATURE_TYPE FeatureID => FEATURE_TYPE.RoadSurface;
 
     public PointSelectionFeature()
     {

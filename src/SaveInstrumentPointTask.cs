@@ -19,6 +19,7 @@ using Brimeto.SCS900.ScsLibrary;
 using Brimeto.SCS900.UI;
 using Brimeto.SCS900.Data.DataManagement;
 using Brimeto.SCS900.Driver.Instrument;
+using WorkflowArgs = Brimeto.SCS900.Framework.WorkflowArgs;
 
 
 internal class SaveInstrumentPointTask : WorkflowPanelTask

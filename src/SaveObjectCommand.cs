@@ -1,5 +1,6 @@
 using Brimeto.SCS900.Framework;
 using Brimeto.SCS900.Framework.Workflow;
+using WorkflowArgs = Brimeto.SCS900.Framework.WorkflowArgs;
 
 internal class SaveObjectCommand : SynchronousCommand
 {

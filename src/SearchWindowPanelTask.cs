@@ -6,6 +6,7 @@ using Brimeto.SCS900.Framework;
 using Brimeto.SCS900.Framework.Position;
 using Brimeto.Notelib;
 using System;
+using WorkflowArgs = Brimeto.SCS900.Framework.WorkflowArgs;
 
 internal class SearchWindowPanelTask : WorkflowPanelTask
 {

@@ -3,8 +3,8 @@ using System.Windows.Forms;
 using System.Xml.Serialization;
 
 using Brimeto.Notelib;
-using Brimeto.SCS900.FeatureSet.BaseFeature;
-using Brimeto.SCS900.FeatureSet.FeatureController;
+using static Brimeto.SCS900.FeatureSet.BaseFeature;
+using static Brimeto.SCS900.FeatureSet.FeatureController;
 using Brimeto.SCS900.Framework.Data;
 using Brimeto.SCS900.Framework.ServiceLibrary;
 using Brimeto.SCS900.Framework.Traverse;

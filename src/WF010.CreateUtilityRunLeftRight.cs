@@ -15,6 +15,7 @@ using Brimeto.SCS900.UI;
 using Brimeto.SCS900.Data.DataManagement;
 using Brimeto.SCS900.Resources;
 using Brimeto.SCS900.Data.ProData;
+using WorkflowArgs = Brimeto.SCS900.Framework.WorkflowArgs;
 
 /// <summary>
 /// This workflow task prompts user to select corresponding utility node/utility linestring 

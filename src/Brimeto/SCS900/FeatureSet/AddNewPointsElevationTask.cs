@@ -16,6 +16,7 @@ using Brimeto.SCS900.Resources;
 using Brimeto.SCS900.UI;
 using Brimeto.SCS900.Map;
 using Brimeto.Notelib;
+using WorkflowArgs = Brimeto.SCS900.Framework.WorkflowArgs;
 
 namespace Brimeto.SCS900.FeatureSet
 {

@@ -6,7 +6,7 @@ using Brimeto.Notelib;
 using Brimeto.SCS900.Data.DataManagement;
 using Brimeto.SCS900.Data.ProData;
 using Brimeto.SCS900.DataModel;
-using Brimeto.SCS900.FeatureSet.BaseFeature;
+using static Brimeto.SCS900.FeatureSet.BaseFeature;
 using Brimeto.SCS900.Framework.Data;
 using Brimeto.SCS900.Framework.Map;
 using Brimeto.SCS900.Framework.Model;

@@ -15,6 +15,7 @@ using Brimeto.SCS900.Framework.Utilities;
 using Brimeto.SCS900.Framework.Workflow;
 using Brimeto.SCS900.Resources;
 using Brimeto.SCS900.UI;
+using WorkflowArgs = Brimeto.SCS900.Framework.WorkflowArgs;
 
 namespace Brimeto.SCS900.FeatureSet {
     // Base class for cogo tasks that pick points, lines and segments on the map

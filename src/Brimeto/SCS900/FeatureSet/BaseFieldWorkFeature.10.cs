@@ -26,7 +26,7 @@ using Brimeto.SCS900.UI;
 using Brimeto.SCS900.UI.ToolStrips;
 using Brimeto.Notelib;
 using Brimeto.SCS900.Framework.WorkflowArgs.StakeNonRoadwaySurfacesWorkflowArgs;
-using Brimeto.SCS900.Framework.WorkflowArgs.GeneralReportArgs;
+using static Brimeto.SCS900.Framework.WorkflowArgs.GeneralReportArgs;
 using Brimeto.SCS900.Resources;
 
 namespace Brimeto.SCS900.FeatureSet

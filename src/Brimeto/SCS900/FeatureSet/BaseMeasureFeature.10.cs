@@ -17,6 +17,7 @@ using Brimeto.SCS900.ViewModels;
 using Settings = Brimeto.SCS900.Data.Settings;
 
 using System.Windows.Forms;
+using WorkflowArgs = Brimeto.SCS900.Framework.WorkflowArgs;
 
 
 

@@ -27,6 +27,7 @@ using Brimeto.SCS900.UI.Controls;
 using Brimeto.SCS900.Framework.UI;
 using Brimeto.SCS900.Framework.Utils;
 using Brimeto.SCS900.Data.ProData;
+using WorkflowArgs = Brimeto.SCS900.Framework.WorkflowArgs;
 
 // ReSharper disable once CheckNamespace
 namespace Brimeto.SCS900.FeatureSet

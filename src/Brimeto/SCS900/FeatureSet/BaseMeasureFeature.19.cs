@@ -14,6 +14,7 @@ using Brimeto.SCS900.Map;
 using Brimeto.SCS900.Resources;
 using Brimeto.SCS900.Resources.Strings;
 using Brimeto.SCS900.UI;
+using WorkflowArgs = Brimeto.SCS900.Framework.WorkflowArgs;
 
 namespace Brimeto.SCS900.FeatureSet
 {

@@ -29,6 +29,7 @@ using Brimeto.SCS900.Utilities;
 using Brimeto.SCS900.WinFormControl.Common.CustomToolStripWindow.Toolbar;
 using ForeEffect = Brimeto.SCS900.Utilities.ForegroundFormEffects;
 using Brimeto.SCS900.Data.DataManagement.GeodeticCalculations;
+using WorkflowArgs = Brimeto.SCS900.Framework.WorkflowArgs;
 
 namespace Brimeto.SCS900.FeatureSet
 {

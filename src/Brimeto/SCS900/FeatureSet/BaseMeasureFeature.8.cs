@@ -17,6 +17,7 @@ namespace Brimeto.SCS900.FeatureSet
     using Brimeto.SCS900.Resources;
     using Brimeto.SCS900.Resources.Strings;
     using Brimeto.SCS900.UI;
+    using WorkflowArgs = Brimeto.SCS900.Framework.WorkflowArgs;
 
     public abstract partial class BaseMeasureFeature : BaseFieldWorkFeature, IMeasureFeature
     {

@@ -4,7 +4,7 @@ using Brimeto.Notelib;
 using Brimeto.SCS900;
 using Brimeto.SCS900.Resources;
 using Brimeto.SCS900.Framework.Data;
-using Brimeto.SCS900.Driver.Instrument.InstrumentsInterface;
+using static Brimeto.SCS900.Driver.Instrument.InstrumentsInterface;
 using Brimeto.SCS900.Framework.Position;
 using Brimeto.SCS900.Framework.WorkflowArgs;
 using Brimeto.SCS900.Data.DataManagement;

@@ -18,6 +18,7 @@ using Brimeto.SCS900.Map.Primitives;
 using Brimeto.SCS900.Resources.Strings;
 using Brimeto.SCS900.Framework.Api;
 using System.Linq;
+using WorkflowArgs = Brimeto.SCS900.Framework.WorkflowArgs;
 
 namespace Brimeto.SCS900.FeatureSet
 {

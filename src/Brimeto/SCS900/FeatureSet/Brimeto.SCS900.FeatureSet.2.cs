@@ -12,6 +12,7 @@ using Brimeto.SCS900.Framework.WorkflowArgs;
 using Brimeto.SCS900.Driver.Instrument;
 using Brimeto.SCS900.Data.DataManagement;
 using Brimeto.Notelib;
+using WorkflowArgs = Brimeto.SCS900.Framework.WorkflowArgs;
 
 namespace Brimeto.SCS900.FeatureSet
 {

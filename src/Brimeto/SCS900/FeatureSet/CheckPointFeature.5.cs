@@ -13,6 +13,7 @@ using Brimeto.SCS900.Data.DataManagement.Procedures;
 
 using Brimeto.SCS900.Data.DataManagement.Measurement.Accuracy;
 using Brimeto.SCS900.Data.DataManagement.Measurement;
+using WorkflowArgs = Brimeto.SCS900.Framework.WorkflowArgs;
 
 namespace Brimeto.SCS900.FeatureSet
 {

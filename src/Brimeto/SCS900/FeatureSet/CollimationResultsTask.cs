@@ -7,6 +7,7 @@ using Brimeto.SCS900.Driver.Instrument;
 using Brimeto.SCS900.Framework.Data;
 using Brimeto.SCS900.Framework.Converter;
 using Brimeto.SCS900.Data.DataManagement;
+using WorkflowArgs = Brimeto.SCS900.Framework.WorkflowArgs;
 namespace Brimeto.SCS900.FeatureSet {
     public class CollimationResultsTask : WorkflowPanelTask {
         public override NLSmartString TaskName { get { return SCS900Strings.Menu_TsCalibration; } }

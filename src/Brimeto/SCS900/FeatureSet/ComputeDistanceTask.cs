@@ -15,6 +15,7 @@ using Brimeto.SCS900.Framework.UI;
 using Brimeto.SCS900.Framework.Task;
 using Brimeto.SCS900.Framework.Workflow;
 using Brimeto.SCS900.Driver.GPS;
+using WorkflowArgs = Brimeto.SCS900.Framework.WorkflowArgs;
 
 namespace Brimeto.SCS900.FeatureSet {
 	/// <summary>

@@ -14,6 +14,7 @@ namespace Brimeto.SCS900.FeatureSet
     using Brimeto.SCS900.Framework.SystemConstants;
     using Brimeto.SCS900.DataModel;
     using Brimeto.SCS900.Data.DataManagement;
+    using WorkflowArgs = Brimeto.SCS900.Framework.WorkflowArgs;
 
     public class DefineCustomTieTask : BasicSelectRoadTask
     {

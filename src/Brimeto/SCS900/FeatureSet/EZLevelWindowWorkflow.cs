@@ -1,6 +1,6 @@
 using Brimeto.Notelib;
-using Brimeto.SCS900.FeatureSet.BaseFeature;
-using Brimeto.SCS900.FeatureSet.FeatureController;
+using static Brimeto.SCS900.FeatureSet.BaseFeature;
+using static Brimeto.SCS900.FeatureSet.FeatureController;
 using Brimeto.SCS900.Framework.Workflow;
 using Brimeto.SCS900.Framework.Data;
 using Brimeto.SCS900.Resources;

@@ -6,6 +6,7 @@ using Brimeto.SCS900.UI;
 using Brimeto.SCS900.Resources;
 using Brimeto.SCS900.Framework;
 using Brimeto.SCS900.Framework.Position;
+using WorkflowArgs = Brimeto.SCS900.Framework.WorkflowArgs;
 
 namespace Brimeto.SCS900.FeatureSet {
     /// <summary>

@@ -5,6 +5,7 @@ namespace Brimeto.SCS900.FeatureSet
     using Brimeto.SCS900.Resources;
     using Brimeto.Notelib;
     using Brimeto.SCS900.UI;
+    using WorkflowArgs = Brimeto.SCS900.Framework.WorkflowArgs;
 
     /// <summary>
     /// Edits the machine list, looping through the channel editor on add or edit until the list

@@ -8,6 +8,7 @@ using Brimeto.SCS900.Testing.API;
 using Brimeto.SCS900.Resources;
 using Brimeto.Notelib;
 using Brimeto.SCS900.UI;
+using WorkflowArgs = Brimeto.SCS900.Framework.WorkflowArgs;
 
 namespace Brimeto.SCS900.FeatureSet
 {

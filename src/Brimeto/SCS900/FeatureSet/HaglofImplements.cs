@@ -18,6 +18,7 @@ using Brimeto.SCS900.Data.DataModel;
 using Brimeto.SCS900.Data.ProData;
 using Brimeto.SCS900.Driver.Instrument;
 using Brimeto.SCS900.Data.JobData;
+using WorkflowArgs = Brimeto.SCS900.Framework.WorkflowArgs;
 
 namespace Brimeto.SCS900.FeatureSet
 {

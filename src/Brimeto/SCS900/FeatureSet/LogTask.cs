@@ -10,6 +10,7 @@ using Brimeto.SCS900.Framework.Settings;
 using Brimeto.SCS900.Framework.Workflow;
 using Brimeto.SCS900.Resources;
 using Brimeto.SCS900.UI;
+using WorkflowArgs = Brimeto.SCS900.Framework.WorkflowArgs;
 
 namespace Brimeto.SCS900.FeatureSet
 {

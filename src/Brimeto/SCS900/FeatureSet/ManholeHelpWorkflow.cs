@@ -1,5 +1,5 @@
 using Brimeto.Notelib;
-using Brimeto.Notelib.NLMath;
+using static Brimeto.Notelib.NLMath;
 using Brimeto.SCS900.DataModel;
 using Brimeto.SCS900.Framework.Data;
 using Brimeto.SCS900.Framework.ProcedureCache;

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Brimeto.Notelib;
-using Brimeto.Notelib.NLMath;
+using static Brimeto.Notelib.NLMath;
 using Brimeto.SCS900.DataModel;
 using Brimeto.SCS900.Framework.Data;
 using Brimeto.SCS900.Framework.ProcedureCache;

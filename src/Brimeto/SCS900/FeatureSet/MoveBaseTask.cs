@@ -7,6 +7,7 @@ using Brimeto.SCS900.Framework.Workflow;
 using Brimeto.SCS900.Resources;
 using Brimeto.SCS900.UI;
 using Brimeto.SCS900.Driver.GPS;
+using WorkflowArgs = Brimeto.SCS900.Framework.WorkflowArgs;
 namespace Brimeto.SCS900.FeatureSet
 {
     class MoveBaseTask : WorkflowPanelTask

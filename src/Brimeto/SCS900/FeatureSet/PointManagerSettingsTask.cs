@@ -4,9 +4,10 @@ using Brimeto.SCS900.UI;
 using Brimeto.SCS900.Framework.Workflow;
 using Brimeto.SCS900.Framework;
 using Brimeto.SCS900.Driver.Instrument.Modules;
-using Brimeto.SCS900.Driver.Instrument.InstrumentsInterface;
+using static Brimeto.SCS900.Driver.Instrument.InstrumentsInterface;
 using Brimeto.SCS900.Framework.WorkflowArgs;
 using Brimeto.SCS900.DataModel.ObjectDomain;
+using WorkflowArgs = Brimeto.SCS900.Framework.WorkflowArgs;
 
 namespace Brimeto.SCS900.FeatureSet
 {

@@ -8,6 +8,7 @@ namespace Brimeto.SCS900.FeatureSet
     using Brimeto.SCS900.Driver.Instrument;
     using Brimeto.SCS900.UI;
     using Brimeto.SCS900.Driver.GPS;
+    using WorkflowArgs = Brimeto.SCS900.Framework.WorkflowArgs;
 
     /// <summary>
     /// Setup step that picks the radio channel and network address used with the instrument; the

@@ -14,6 +14,7 @@ using Brimeto.SCS900.DataModel.Survey;
 using System.Linq.Expressions;
 using Brimeto.SCS900.Framework.Position;
 using Brimeto.SCS900.Resources.Strings;
+using WorkflowArgs = Brimeto.SCS900.Framework.WorkflowArgs;
 
 namespace Brimeto.SCS900.FeatureSet
 {

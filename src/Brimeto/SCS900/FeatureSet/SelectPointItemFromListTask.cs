@@ -11,6 +11,7 @@ using Brimeto.SCS900.Framework.Converter;
 using Brimeto.SCS900.Data.DataManagement;
 using System.Windows.Forms;
 using Brimeto.SCS900.Tools;
+using WorkflowArgs = Brimeto.SCS900.Framework.WorkflowArgs;
 
 namespace Brimeto.SCS900.FeatureSet
 {

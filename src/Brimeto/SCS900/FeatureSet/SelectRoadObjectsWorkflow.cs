@@ -5,6 +5,7 @@ using Brimeto.SCS900.Framework.Data;
 using Brimeto.SCS900.Framework.Model;
 using Brimeto.SCS900.Framework.Workflow;
 using Brimeto.SCS900.Resources;
+using WorkflowArgs = Brimeto.SCS900.Framework.WorkflowArgs;
 
 namespace Brimeto.SCS900.FeatureSet
 {

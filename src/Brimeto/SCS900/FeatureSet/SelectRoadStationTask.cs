@@ -9,6 +9,7 @@ using Brimeto.SCS900.Framework.Workflow;
 using Brimeto.SCS900.Framework.WorkflowArgs;
 using Brimeto.SCS900.UI;
 using Brimeto.SCS900.Resources;
+using WorkflowArgs = Brimeto.SCS900.Framework.WorkflowArgs;
 
 
 namespace Brimeto.SCS900.FeatureSet

@@ -1,6 +1,6 @@
 using Brimeto.SCS900.Framework.Workflow;
 using Brimeto.SCS900.Framework.WorkflowArgs;
-using Brimeto.SCS900.Framework.WorkflowArgs.StakeoutRoadSettingWorkflowArgs;
+using static Brimeto.SCS900.Framework.WorkflowArgs.StakeoutRoadSettingWorkflowArgs;
 using Brimeto.SCS900.Framework.ExtensionMethods;
 using Brimeto.SCS900.Framework.Data;
 

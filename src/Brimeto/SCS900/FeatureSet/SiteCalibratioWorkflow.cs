@@ -3,6 +3,7 @@ using Brimeto.SCS900.UI;
 using Brimeto.SCS900.Resources;
 using Brimeto.Notelib;
 using Brimeto.SCS900.Framework;
+using WorkflowArgs = Brimeto.SCS900.Framework.WorkflowArgs;
 
 namespace Brimeto.SCS900.FeatureSet
 {

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using Brimeto.Notelib;
 using Brimeto.SCS900.DataModel;
 using Brimeto.SCS900.Data.DataManagement;
-using Brimeto.SCS900.FeatureSet.BaseFeature;
+using static Brimeto.SCS900.FeatureSet.BaseFeature;
 using Brimeto.SCS900.Framework.Data;
 using Brimeto.SCS900.Framework.WorkflowArgs;
 using Brimeto.SCS900.Framework.Workflow;

@@ -22,6 +22,7 @@ using Brimeto.SCS900.Framework.Converter;
 using Brimeto.SCS900.Resources;
 using Brimeto.SCS900.UI;
 using Brimeto.Notelib;
+using WorkflowArgs = Brimeto.SCS900.Framework.WorkflowArgs;
 
 
 

@@ -16,6 +16,7 @@ using Brimeto.Notelib;
 using PointAtttributes = Brimeto.SCS900.Framework.Data.PointAttributes;
 using GCPoint = Brimeto.SCS900.Framework.Data.IGCPoint;
 using Feature = Brimeto.SCS900.FeatureSet.IFeature;
+using WorkflowArgs = Brimeto.SCS900.Framework.WorkflowArgs;
 
 namespace Brimeto.SCS900.FeatureSet
 {

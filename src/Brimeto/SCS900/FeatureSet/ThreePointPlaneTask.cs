@@ -25,6 +25,7 @@ using Brimeto.SCS900.Framework.Instrument.DrawOperation;
 using Brimeto.SCS900.FeatureSet.MultiRTKReceiverGPS;
 using Brimeto.SCS900.Data.ProData;
 using System.Windows.Forms;
+using WorkflowArgs = Brimeto.SCS900.Framework.WorkflowArgs;
 
 namespace Brimeto.SCS900.FeatureSet
 {

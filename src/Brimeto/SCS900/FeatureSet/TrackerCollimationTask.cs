@@ -7,6 +7,7 @@ using Brimeto.SCS900.UI;
 using Brimeto.Notelib;
 using Brimeto.SCS900.Resources;
 using System.Threading;
+using WorkflowArgs = Brimeto.SCS900.Framework.WorkflowArgs;
 
 namespace Brimeto.SCS900.FeatureSet
 {

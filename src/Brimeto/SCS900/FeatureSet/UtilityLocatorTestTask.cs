@@ -5,7 +5,7 @@ using Brimeto.SCS900.Framework.Position;
 using Brimeto.SCS900.Resources;
 using Brimeto.SCS900.UI;
 using Brimeto.Notelib;
-using Brimeto.SCS900.Framework.Converter.Formatters;
+using static Brimeto.SCS900.Framework.Converter.Formatters;
 using Brimeto.SCS900.Framework;
 using Brimeto.SCS900.Framework.WorkflowArgs;
 using Brimeto.SCS900.Driver.GPS;

@@ -3,6 +3,7 @@ using Brimeto.SCS900.Framework;
 using Brimeto.SCS900.Framework.Utilities;
 using Brimeto.SCS900.Framework.Workflow;
 using Brimeto.SCS900.UI;
+using WorkflowArgs = Brimeto.SCS900.Framework.WorkflowArgs;
 
 namespace Brimeto.SCS900.FeatureSet
 {

@@ -9,7 +9,7 @@ using Brimeto.SCS900.DataModel.Measurements;
 using Brimeto.SCS900.DataModel.ObjectComm;
 using Brimeto.SCS900.DataModel.ObjectDomain;
 using Brimeto.SCS900.DataModel.Objects.Points;
-using Brimeto.SCS900.Driver.Instrument.InstrumentsInterface;
+using static Brimeto.SCS900.Driver.Instrument.InstrumentsInterface;
 using Brimeto.SCS900.FeatureSet;
 using Brimeto.SCS900.Framework;
 using Brimeto.SCS900.Framework.Position;

@@ -2,8 +2,8 @@ using global::System;
 using global::System.Collections.Generic;
 using global::System.Text;
 using global::Brimeto.Notelib;
-using global::Brimeto.TELMELIX.Framework.Workflow;
-using global::Brimeto.TELMELIX.Resources;
+using global::Brimeto.SCS900.Framework.Workflow;
+using global::Brimeto.SCS900.Resources;
 
 namespace Brimeto.TELMELIX.FeatureSet
 {

@@ -1,12 +1,12 @@
 using System.Diagnostics.CodeAnalysis;
-using Brimeto.TELMELIX.Framework.Workflow;
-using Brimeto.TELMELIX.Framework.Math;
+using Brimeto.SCS900.Framework.Workflow;
+using Brimeto.SCS900.Framework.Math;
 using Brimeto.Notelib;
-using Brimeto.TELMELIX.Framework.Position;
-using Brimeto.TELMELIX.Resources;
-using Brimeto.TELMELIX.Driver.Instrument.InstrumentsInterface;
-using Brimeto.TELMELIX.Driver.Instrument.InstrumentConnection;
-using Brimeto.TELMELIX.Driver.Instrument;
+using Brimeto.SCS900.Framework.Position;
+using Brimeto.SCS900.Resources;
+using static Brimeto.SCS900.Driver.Instrument.InstrumentsInterface;
+using static Brimeto.SCS900.Driver.Instrument.InstrumentConnection;
+using Brimeto.SCS900.Driver.Instrument;
 namespace Brimeto.TELMELIX.FeatureSet
 {
     /// <summary>

@@ -1,8 +1,8 @@
 using global::System;
 using global::System.Collections.Generic;
 using global::System.Text;
-using global::Brimeto.TELMELIX.Framework.Data;
-using global::Brimeto.TELMELIX.Framework.Workflow;
+using global::Brimeto.SCS900.Framework.Data;
+using global::Brimeto.SCS900.Framework.Workflow;
 
 namespace Brimeto.TELMELIX.FeatureSet
 {

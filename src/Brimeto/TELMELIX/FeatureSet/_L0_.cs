@@ -2,10 +2,10 @@ using global::System;
 using global::System.Collections.Generic;
 using global::System.Text;
 using global::Brimeto.Notelib;
-using global::Brimeto.TELMELIX.Framework.Workflow;
-using global::Brimeto.TELMELIX.Framework.WorkflowArgs;
-using global::Brimeto.TELMELIX.Resources;
-using global::Brimeto.TELMELIX.UI;
+using global::Brimeto.SCS900.Framework.Workflow;
+using global::Brimeto.SCS900.Framework.WorkflowArgs;
+using global::Brimeto.SCS900.Resources;
+using global::Brimeto.SCS900.UI;
 
 namespace Brimeto.TELMELIX.FeatureSet
 {

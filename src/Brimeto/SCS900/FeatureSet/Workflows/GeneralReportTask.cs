@@ -13,6 +13,7 @@ using Brimeto.SCS900.Driver.GPS.Workflows.Tilt;
 using Brimeto.SCS900.Data.DataManagement;
 using Brimeto.SCS900.Data.JobData;
 using Brimeto.SCS900.Resources;
+using WorkflowArgs = Brimeto.SCS900.Framework.WorkflowArgs;
 
 namespace Brimeto.SCS900.FeatureSet.Workflows
 {

@@ -5,6 +5,7 @@ using Brimeto.SCS900.Resources;
 using Brimeto.SCS900.UI;
 using Brimeto.SCS900.Testing.API;
 using System;
+using WorkflowArgs = Brimeto.SCS900.Framework.WorkflowArgs;
 
 
 #region SCS900 FeatureSet

@@ -1,0 +1,6 @@
+namespace Brimeto.SCS900.FeatureSet
+{
+    public interface IMeasureFeature
+    {
+    }
+}

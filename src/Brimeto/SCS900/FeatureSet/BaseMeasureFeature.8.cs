@@ -13,7 +13,7 @@ namespace Brimeto.SCS900.FeatureSet
     using Brimeto.SCS900.Framework.FeatureSet;
     using Brimeto.SCS900.Framework.Position;
     using Brimeto.SCS900.Framework.Workflow;
-    using Brimeto.SCS900.Notelib;
+    using Brimeto.Notelib;
     using Brimeto.SCS900.Resources;
     using Brimeto.SCS900.Resources.Strings;
     using Brimeto.SCS900.UI;

@@ -9,7 +9,7 @@ using Brimeto.SCS900.Framework.Graphics;
 using Brimeto.SCS900.Framework;
 using Brimeto.SCS900.FeatureSet.Operation;
 using Brimeto.SCS900.Resources;
-using Brimeto.SCS900.Notelib;
+using Brimeto.Notelib;
 
 #endregion
 

@@ -17,21 +17,7 @@ namespace Brimeto.SCS900.DataModel
     {
     }
 
-    public enum CheckMeasurementType
-    {
-        BasedOnBell,
-        InvertLocation,
-        BasedOnPipe,
-        Displacement,
-        DeflectionAngle,
-        Depth,
-        Floor,
-        OffsetStationMeasurement,
-        VerticalSlopeMeasurement,
-        ElevationMeasurement,
-    }
-
-    public partial class RoadSelectionModel
+    public partial class RoadSelectionModel : AlignmentSelectionModel
     {
     }
 

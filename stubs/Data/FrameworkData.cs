@@ -1,7 +1,7 @@
 // Stand-in for the host application: types of Brimeto.SCS900.Framework.Data.
 namespace Brimeto.SCS900.Framework.Data
 {
-    public partial interface IGCPoint : IGCShapeObject, INLPointLocation
+    public partial interface IGCPoint : IGCShapeObject, INLPointLocation, global::Brimeto.Notelib.INLFormattableSmartString
     {
         int LoadTimePoint { get; set; }
 
@@ -16,11 +16,11 @@ namespace Brimeto.SCS900.Framework.Data
         bool IsVisible();
     }
 
-    public partial interface IGCPolyline
+    public partial interface IGCPolyline : IGCShapeObject, global::Brimeto.Notelib.INLFormattableSmartString
     {
     }
 
-    public partial interface IGCAlignment
+    public partial interface IGCAlignment : global::Brimeto.Notelib.ICustomDoubleFormatter
     {
     }
 
@@ -116,9 +116,6 @@ namespace Brimeto.SCS900.Framework.Data
         jobPtSubType_InspectedPipe,
     }
 
-    public partial class StationPoint
-    {
-    }
 
     public enum SlopeDirectionType
     {
@@ -142,7 +139,7 @@ namespace Brimeto.SCS900.Framework.Data
     {
     }
 
-    public partial class Report
+    public partial class Report : System.IDisposable
     {
     }
 
@@ -174,6 +171,37 @@ namespace Brimeto.SCS900.Framework.Data
 
     public partial interface IShapeAttributeMap
     {
+        object this[global::Brimeto.SCS900.Framework.Data.SQLite.ShapeAttribute attribute] { get; set; }
+    }
+
+    /// <summary>
+    /// Attribute values of one job record, by attribute.
+    /// </summary>
+    public class ShapeAttributeMap : IShapeAttributeMap
+    {
+        private readonly System.Collections.Generic.Dictionary<global::Brimeto.SCS900.Framework.Data.SQLite.ShapeAttribute, object> values =
+            new System.Collections.Generic.Dictionary<global::Brimeto.SCS900.Framework.Data.SQLite.ShapeAttribute, object>();
+
+        public object this[global::Brimeto.SCS900.Framework.Data.SQLite.ShapeAttribute attribute]
+        {
+            get
+            {
+                object value;
+                return values.TryGetValue(attribute, out value) ? value : null;
+            }
+            set
+            {
+                values[attribute] = value;
+            }
+        }
+
+        public void CopyTo(ShapeAttributeMap other)
+        {
+            foreach (var pair in values)
+            {
+                other.values[pair.Key] = pair.Value;
+            }
+        }
     }
 
     public partial class SingleNodeXSectionSlope
@@ -257,54 +285,55 @@ namespace Brimeto.SCS900.Framework.Data
     {
     }
 
-    public enum LoggerFlags
+    [System.Flags]
+    public enum LoggerFlags : long
     {
-        Normal,
-        PrintSection,
-        PrintTimeStamp,
-        HasSettings,
-        HasData,
-        LogToTaskFile,
-        DoAutoFile,
-        LF_STATISTICS,
-        LF_LOG,
-        InJobLogOnly,
-        LoggerFlagsLogWhenStarted,
-        Open,
-        Continue,
-        TaskReport,
-        SessionReport,
-        Verbose,
-        CreateSection,
-        ClearSection,
-        LogToSessionLogger,
-        None,
-        NEW_GROUP,
-        IncludeVisibleOnReports,
-        RequiresHiVisibility,
-        LogTimestamp,
-        LogOnStartSection,
-        WorkflowLog,
-        GreyOut,
-        TimeStamp,
-        Task,
-        LogTitle,
-        LogTime,
-        DetailGuidance,
-        IncludeEasting,
-        IncludeLocal,
-        LogAttributes,
-        ConfigReport,
-        Disp_performance_data,
-        FieldLog,
-        AppendTimeStamp,
-        DisplayTaskDetails,
-        Monitor,
-        Save,
-        Default,
-        Global,
-        Result,
-        SingleLine,
+        Normal = 0,
+        PrintSection = 1L << 0,
+        PrintTimeStamp = 1L << 1,
+        HasSettings = 1L << 2,
+        HasData = 1L << 3,
+        LogToTaskFile = 1L << 4,
+        DoAutoFile = 1L << 5,
+        LF_STATISTICS = 1L << 6,
+        LF_LOG = 1L << 7,
+        InJobLogOnly = 1L << 8,
+        LoggerFlagsLogWhenStarted = 1L << 9,
+        Open = 1L << 10,
+        Continue = 1L << 11,
+        TaskReport = 1L << 12,
+        SessionReport = 1L << 13,
+        Verbose = 1L << 14,
+        CreateSection = 1L << 15,
+        ClearSection = 1L << 16,
+        LogToSessionLogger = 1L << 17,
+        None = 1L << 18,
+        NEW_GROUP = 1L << 19,
+        IncludeVisibleOnReports = 1L << 20,
+        RequiresHiVisibility = 1L << 21,
+        LogTimestamp = 1L << 22,
+        LogOnStartSection = 1L << 23,
+        WorkflowLog = 1L << 24,
+        GreyOut = 1L << 25,
+        TimeStamp = 1L << 26,
+        Task = 1L << 27,
+        LogTitle = 1L << 28,
+        LogTime = 1L << 29,
+        DetailGuidance = 1L << 30,
+        IncludeEasting = 1L << 31,
+        IncludeLocal = 1L << 32,
+        LogAttributes = 1L << 33,
+        ConfigReport = 1L << 34,
+        Disp_performance_data = 1L << 35,
+        FieldLog = 1L << 36,
+        AppendTimeStamp = 1L << 37,
+        DisplayTaskDetails = 1L << 38,
+        Monitor = 1L << 39,
+        Save = 1L << 40,
+        Default = 1L << 41,
+        Global = 1L << 42,
+        Result = 1L << 43,
+        SingleLine = 1L << 44,
     }
 
     public partial interface IGCShapeObjectDocument
@@ -313,6 +342,7 @@ namespace Brimeto.SCS900.Framework.Data
 
     public partial interface IGCShapeObject
     {
+
         object this[global::Brimeto.SCS900.Framework.Data.SQLite.ShapeAttribute attribute] { get; }
 
         IShapeAttributeMap this[params global::Brimeto.SCS900.Framework.Data.SQLite.ShapeAttribute[] attributes] { get; }
@@ -343,8 +373,11 @@ namespace Brimeto.SCS900.Framework.Data
         OFFSETS_BY_SLOPE,
     }
 
-    public partial class SurfaceOffsetType
+    public enum SurfaceOffsetType
     {
+        Vertical,
+        Perpendicular,
+        horizontal,
     }
 
     public enum SupportedUtilityNodeType
@@ -382,7 +415,7 @@ namespace Brimeto.SCS900.Framework.Data
     {
     }
 
-    public partial class FXLStringAttribute
+    public partial class FXLStringAttribute : FXLAttribute
     {
     }
 
@@ -563,4 +596,39 @@ namespace Brimeto.SCS900.Framework.Data
     {
     }
 
+
+    public enum jobPrecisionType
+    {
+        Unknown,
+        jobPrecisionType_RTKFixed,
+        jobPrecisionType_RTKFloat,
+        PrecisionBasic,
+        RawPrecisionInterim,
+        jobPrecisionType_BestFit,
+        jobPrecisionType_ControlHorzPrecision,
+        jobPrecisionType_ControlPrecision,
+        jobPrecisionType_Default,
+        jobPrecisionType_ExactSEM,
+        jobPrecisionType_ExactSlope,
+        jobPrecisionType_FineSlant,
+        jobPrecisionType_FineVertical,
+        jobPrecisionType_HAngle,
+        jobPrecisionType_HVLean,
+        jobPrecisionType_HVLeanAngle,
+        jobPrecisionType_High,
+        jobPrecisionType_HorzPrecision,
+        jobPrecisionType_MaxRange,
+        jobPrecisionType_Normal,
+        jobPrecisionType_RTCM_V,
+        jobPrecisionType_RTKSingle,
+        jobPrecisionType_RTKSuggestion,
+        jobPrecisionType_Radial,
+        jobPrecisionType_Reflectorless,
+        jobPrecisionType_Reflectorless100m,
+        jobPrecisionType_Rough,
+        jobPrecisionType_Sector,
+        jobPrecisionType_SlantPrecision,
+        jobPrecisionType_Vaihinger,
+        jobPrecisionType_VertPrecision,
+    }
 }

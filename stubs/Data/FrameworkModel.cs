@@ -51,7 +51,7 @@ namespace Brimeto.SCS900.Framework.Model
     {
     }
 
-    public partial class SlopeBasedRoadStakeOffsetObject
+    public partial class SlopeBasedRoadStakeOffsetObject : RoadStakeOffsetObject
     {
     }
 
@@ -117,40 +117,8 @@ namespace Brimeto.SCS900.Framework.Model
     {
     }
 
-    public partial class VOffsetBasedRoadStakeOffsetObject
+    public partial class VOffsetBasedRoadStakeOffsetObject : RoadStakeOffsetObject
     {
-    }
-
-    public enum TopControlType
-    {
-        SplitGraphicList,
-        SecondTop,
-        BothTopControls,
-        SecondTopControl,
-        SecondControl,
-        FirstControl,
-        First,
-        Third,
-        Second,
-        TOP_CONTROL_LINE_MATCH,
-        SubMessageBar,
-        ThirdTopControl,
-        FirstTopControl,
-        SecondRow,
-        FirstRow,
-        THIRD_TOP_CONTROL,
-        FIRST_TOP_CONTROL,
-        SECOND_TOP_CONTROL,
-        TopRow,
-        Commit,
-        TOPCONTROL_TYPE_LEFT,
-        TOPCONTROL_TYPE_MIDDLE,
-        ThirdTopType,
-        SecondTopType,
-        Type2,
-        OneRoadInfoControlAndButtons,
-        ThirdRow,
-        CONTROL_SECOND,
     }
 
     public partial class OutcomeDefinitions

@@ -20,17 +20,17 @@ namespace Brimeto.SCS900.Data.DataManagement
             return default;
         }
         public bool IsBNABuild { get; set; }
-        public object TaskLogger { get; set; }
+        public GCTaskLogger TaskLogger { get; } = new GCTaskLogger();
         public object WorkOrderOutputPath { get; set; }
     }
 
     public partial class PolylineAttributes
     {
-        public static object CreatedTime { get; set; }
-        public static object DataGroup { get; set; }
-        public static object Description { get; set; }
-        public static object FirstPointName { get; set; }
-        public static object StartStation { get; set; }
+        public static readonly global::Brimeto.SCS900.Framework.Data.SQLite.ShapeAttribute CreatedTime = new global::Brimeto.SCS900.Framework.Data.SQLite.ShapeAttribute("CreatedTime");
+        public static readonly global::Brimeto.SCS900.Framework.Data.SQLite.ShapeAttribute DataGroup = new global::Brimeto.SCS900.Framework.Data.SQLite.ShapeAttribute("DataGroup");
+        public static readonly global::Brimeto.SCS900.Framework.Data.SQLite.ShapeAttribute Description = new global::Brimeto.SCS900.Framework.Data.SQLite.ShapeAttribute("Description");
+        public static readonly global::Brimeto.SCS900.Framework.Data.SQLite.ShapeAttribute FirstPointName = new global::Brimeto.SCS900.Framework.Data.SQLite.ShapeAttribute("FirstPointName");
+        public static readonly global::Brimeto.SCS900.Framework.Data.SQLite.ShapeAttribute StartStation = new global::Brimeto.SCS900.Framework.Data.SQLite.ShapeAttribute("StartStation");
     }
 
     public partial class SCS900ShapeObjectDB
@@ -41,50 +41,11 @@ namespace Brimeto.SCS900.Data.DataManagement
         public void AddDocument(global::Brimeto.SCS900.Framework.Data.IGCShapeObjectDocument arg0, global::Brimeto.SCS900.UI.IGCUIFactory arg1)
         {
         }
-        public void AddStakeoutPoint(global::Brimeto.SCS900.Framework.Data.IGCPoint arg0)
-        {
-        }
-        public global::Brimeto.SCS900.Framework.Data.IGCPoint AppendControlPoint(global::Brimeto.Notelib.NLLocation arg0, string arg1, string arg2)
-        {
-            return default;
-        }
         public int CountOfDocuments()
         {
             return default;
         }
-        public global::Brimeto.SCS900.Framework.Data.IShapeAttributeMap CreateAttributeMap(global::Brimeto.SCS900.Framework.Data.IGCPoint arg0)
-        {
-            return default;
-        }
-        public global::Brimeto.SCS900.Framework.Data.IShapeAttributeMap CreateAttributeMap(global::Brimeto.SCS900.Framework.Data.IGCShapeObject arg0)
-        {
-            return default;
-        }
-        public global::Brimeto.SCS900.Framework.Data.IShapeAttributeMap CreateAttributeMap(global::Brimeto.SCS900.Framework.Data.IGCPolyline arg0)
-        {
-            return default;
-        }
-        public global::Brimeto.SCS900.Framework.Data.IGCPolyline CreateJobPolyline()
-        {
-            return default;
-        }
-        public global::Brimeto.SCS900.Framework.Data.IGCSegment CreateLineSegment(global::Brimeto.SCS900.Framework.Data.IGCPolyline arg0, global::Brimeto.SCS900.Framework.Data.IGCPoint arg1, global::Brimeto.SCS900.Framework.Data.IGCPoint arg2, bool arg3)
-        {
-            return default;
-        }
         public bool DoesDxfArcNameExist(string arg0)
-        {
-            return default;
-        }
-        public global::Brimeto.SCS900.Framework.Data.IGCAlignment GetAlignment(global::Brimeto.SCS900.Framework.Data.IGCPolyline arg0)
-        {
-            return default;
-        }
-        public System.Collections.Generic.List<global::Brimeto.SCS900.Framework.Data.IGCPoint> GetAllPoints(global::Brimeto.Notelib.NLExtents arg0)
-        {
-            return default;
-        }
-        public System.Collections.Generic.List<global::Brimeto.SCS900.Framework.Data.IGCPoint> GetAllPoints(global::Brimeto.Notelib.NLExtents arg0, uint arg1)
         {
             return default;
         }
@@ -112,7 +73,7 @@ namespace Brimeto.SCS900.Data.DataManagement
         {
             return default;
         }
-        public object GetFxlFile()
+        public global::Brimeto.SCS900.Framework.Data.FxlFile GetFxlFile()
         {
             return default;
         }
@@ -125,10 +86,6 @@ namespace Brimeto.SCS900.Data.DataManagement
             return default;
         }
         public object GetJobPointsLayer()
-        {
-            return default;
-        }
-        public global::Brimeto.SCS900.Framework.Data.IGCPoint GetLastStoredJobPoint()
         {
             return default;
         }
@@ -160,27 +117,7 @@ namespace Brimeto.SCS900.Data.DataManagement
         {
             return default;
         }
-        public string GetNextAvailablePointName(string arg0)
-        {
-            return default;
-        }
-        public string GetNextAvailablePointName(global::Brimeto.Notelib.NLSmartString arg0)
-        {
-            return default;
-        }
-        public string GetNextAvailablePointName(object arg0)
-        {
-            return default;
-        }
         public object GetPoints(global::Brimeto.Notelib.NLExtents arg0)
-        {
-            return default;
-        }
-        public System.Collections.Generic.List<global::Brimeto.SCS900.Framework.Data.IGCPolyline> GetPolylines(global::Brimeto.Notelib.NLExtents arg0, uint arg1)
-        {
-            return default;
-        }
-        public System.Collections.Generic.List<global::Brimeto.SCS900.Framework.Data.IGCPolyline> GetPolylines(global::Brimeto.Notelib.NLExtents arg0, int arg1)
         {
             return default;
         }
@@ -212,14 +149,6 @@ namespace Brimeto.SCS900.Data.DataManagement
         {
             return default;
         }
-        public global::Brimeto.SCS900.Framework.Data.IGCAlignment GetWorkingAlignment()
-        {
-            return default;
-        }
-        public string IncrementPointName(string arg0)
-        {
-            return default;
-        }
         public global::Brimeto.Notelib.NLSmartString InvalidNameMsg(global::Brimeto.Notelib.NLSmartString arg0)
         {
             return default;
@@ -228,15 +157,7 @@ namespace Brimeto.SCS900.Data.DataManagement
         {
             return default;
         }
-        public bool IsPointOnLine(global::Brimeto.SCS900.Framework.Data.IGCPoint arg0, global::Brimeto.SCS900.Framework.Data.IGCPolyline arg1)
-        {
-            return default;
-        }
         public bool IsRoadDesign()
-        {
-            return default;
-        }
-        public bool IsValidPointName(string arg0, bool arg1)
         {
             return default;
         }
@@ -248,9 +169,6 @@ namespace Brimeto.SCS900.Data.DataManagement
         {
         }
         public void RemoveChangingPoint(global::Brimeto.SCS900.Framework.Data.IGCPoint arg0)
-        {
-        }
-        public void SaveJobPolyline(global::Brimeto.SCS900.Framework.Data.IGCPolyline arg0, bool arg1)
         {
         }
         public bool SegmentLinesCrossed(global::Brimeto.Notelib.NLLocation arg0, global::Brimeto.Notelib.NLLocation arg1)
@@ -273,10 +191,6 @@ namespace Brimeto.SCS900.Data.DataManagement
         {
             return default;
         }
-        public global::Brimeto.SCS900.Framework.Data.IGCAlignment SelectWorkingAlignment(global::Brimeto.SCS900.Framework.Data.IGCPolyline arg0)
-        {
-            return default;
-        }
         public void SetAttributeValue(global::Brimeto.SCS900.Framework.Data.IGCPoint arg0, object arg1, bool arg2)
         {
         }
@@ -284,15 +198,6 @@ namespace Brimeto.SCS900.Data.DataManagement
         {
         }
         public void SetAttributeValue(object arg0, object arg1, global::Brimeto.SCS900.Framework.Data.jobDataGroup arg2)
-        {
-        }
-        public void SetAttributeValues(global::Brimeto.SCS900.Framework.Data.IGCPoint arg0, global::Brimeto.SCS900.Framework.Data.IShapeAttributeMap arg1)
-        {
-        }
-        public void SetAttributeValues(global::Brimeto.SCS900.Framework.Data.IGCShapeObject arg0, global::Brimeto.SCS900.Framework.Data.IShapeAttributeMap arg1)
-        {
-        }
-        public void SetAttributeValues(global::Brimeto.SCS900.Framework.Data.IGCPolyline arg0, global::Brimeto.SCS900.Framework.Data.IShapeAttributeMap arg1)
         {
         }
         public void SetPolylineAttributeValue(global::Brimeto.SCS900.Framework.Data.IGCPolyline arg0, object arg1, global::Brimeto.SCS900.Framework.Data.jobDataGroup arg2)

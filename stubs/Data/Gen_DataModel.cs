@@ -41,7 +41,7 @@ namespace Brimeto.SCS900.DataModel
 
     public partial class CheckMeasurement
     {
-        public CheckMeasurement(global::Brimeto.Notelib.NLLocation arg0, global::Brimeto.SCS900.DataModel.CheckMeasurementType arg1, double arg2, object arg3)
+        public CheckMeasurement(global::Brimeto.Notelib.NLLocation arg0, global::Brimeto.SCS900.UI.CheckMeasurementType arg1, double arg2, object arg3)
         {
         }
         public global::Brimeto.Notelib.NLLocation Location { get; set; }
@@ -70,7 +70,7 @@ namespace Brimeto.SCS900.DataModel
         public global::Brimeto.SCS900.DataModel.CheckMeasurement MeasuredLocation { get; set; }
         public double? MeasuredOrientation { get; set; }
         public double? MeasuredWidth { get; set; }
-        public global::Brimeto.SCS900.DataModel.CheckMeasurementType MeasurementType { get; set; }
+        public global::Brimeto.SCS900.UI.CheckMeasurementType MeasurementType { get; set; }
         public double PipeMeasuredSlope { get; set; }
         public global::Brimeto.SCS900.Framework.Data.IGCPoint PreviousInspectionPoint { get; set; }
         public object RimElevation { get; set; }

@@ -27,21 +27,17 @@ namespace Brimeto.SCS900.Framework.Data
         {
             return default;
         }
-        public object Type()
+        public AttributeType Type()
         {
             return default;
         }
-        public object m_eKeyinProperties { get; set; }
+        public KeyinProperties m_eKeyinProperties { get; set; }
         public string m_sName { get; set; }
     }
 
     public partial class FXLStringAttribute
     {
         public string GetUserValue()
-        {
-            return default;
-        }
-        public bool IsUserValueAvailable()
         {
             return default;
         }
@@ -194,14 +190,14 @@ namespace Brimeto.SCS900.Framework.Data
         void GetStationAzimuth(object arg0, out double arg1);
         bool GetStationOffsetOfPoint(global::Brimeto.Notelib.NLLocation arg0, out global::Brimeto.SCS900.Framework.Data.StationPoint arg1, out double arg2, bool arg3);
         object GetTangentStations();
-        object GetXSection(global::Brimeto.SCS900.Framework.Data.StationPoint arg0);
-        object GetXSection(global::Brimeto.SCS900.Framework.Data.StationPoint arg0, bool arg1);
+        global::Brimeto.SCS900.Framework.Data.IGCXSection GetXSection(global::Brimeto.SCS900.Framework.Data.StationPoint arg0);
+        global::Brimeto.SCS900.Framework.Data.IGCXSection GetXSection(global::Brimeto.SCS900.Framework.Data.StationPoint arg0, bool arg1);
         System.Collections.Generic.List<global::Brimeto.SCS900.Framework.Data.SCS900Polyline> GetXSectionLines();
         bool IsOpened();
         bool IsTangentPointStation(global::Brimeto.SCS900.Framework.Data.StationPoint arg0);
-        object EndStationPoint { get; }
-        object HalEndStationPoint { get; }
-        object HalStartStationPoint { get; }
+        global::Brimeto.SCS900.Framework.Data.StationPoint EndStationPoint { get; }
+        global::Brimeto.SCS900.Framework.Data.StationPoint HalEndStationPoint { get; }
+        global::Brimeto.SCS900.Framework.Data.StationPoint HalStartStationPoint { get; }
         bool IsElevationDefined { get; }
         bool IsXSectionDefined { get; }
         object LoadTimePoint { get; }
@@ -296,7 +292,6 @@ namespace Brimeto.SCS900.Framework.Data
         global::Brimeto.SCS900.Framework.Data.SCS900Polyline ConvertToPolySeg();
         global::Brimeto.SCS900.Framework.Data.IGCPoint GetPoint(int arg0);
         global::Brimeto.SCS900.Framework.Data.IGCSegment GetSegment(int arg0);
-        object ToSmartString();
         void UpdateStationOrigin();
         int PointCount { get; }
         int SegmentCount { get; }
@@ -306,8 +301,8 @@ namespace Brimeto.SCS900.Framework.Data
 
     public partial interface IGCSegment
     {
-        global::Brimeto.SCS900.Framework.Data.INLPointLocation Point1 { get; }
-        global::Brimeto.SCS900.Framework.Data.INLPointLocation Point2 { get; }
+        global::Brimeto.SCS900.Framework.Data.IGCPoint Point1 { get; }
+        global::Brimeto.SCS900.Framework.Data.IGCPoint Point2 { get; }
         object StartStation { get; }
         object Type { get; }
     }
@@ -327,7 +322,7 @@ namespace Brimeto.SCS900.Framework.Data
         void AddSingleDistance(global::Brimeto.Notelib.NLSmartString arg0, double arg1, bool arg2);
         void AddText(global::Brimeto.Notelib.NLSmartString arg0, global::Brimeto.Notelib.NLSmartString arg1);
         void Save();
-        object CoordinateOrder { get; }
+        global::Brimeto.Notelib.Units.CoordinateOrders CoordinateOrder { get; }
     }
 
     public partial interface IGCUtilityLinePolyline
@@ -470,39 +465,39 @@ namespace Brimeto.SCS900.Framework.Data
 
     public partial class PointAttributes
     {
-        public static object BenchMyRoverOffset { get; set; }
-        public static object CreatedTime { get; set; }
-        public static object Curve { get; set; }
-        public static object CustomFields { get; set; }
-        public static object CutFill { get; set; }
-        public static object CutFillTolerances { get; set; }
-        public static object DataGroup { get; set; }
-        public static global::Brimeto.SCS900.Framework.Data.SQLite.ShapeAttribute Description { get; set; }
-        public static object DesignPoint { get; set; }
-        public static object DesignStationOffset { get; set; }
-        public static object DesignSurfaceInfo { get; set; }
-        public static object GpsRawData { get; set; }
-        public static object HingePoint { get; set; }
-        public static object InsData { get; set; }
-        public static object InspectionID { get; set; }
-        public static object InspectionInfo { get; set; }
-        public static object InspectionResultGroup { get; set; }
-        public static object InspectionResultIssue { get; set; }
-        public static object MeasuredStationOffset { get; set; }
-        public static global::Brimeto.SCS900.Framework.Data.SQLite.ShapeAttribute Name { get; set; }
-        public static object OffsetInfo { get; set; }
-        public static object OperatorInfo { get; set; }
-        public static object ReceiverInfo { get; set; }
-        public static object RecordType { get; set; }
-        public static object ReferenceLineInfo { get; set; }
-        public static object RoadFeature { get; set; }
-        public static object StakeRefPoint { get; set; }
-        public static object TSInfo { get; set; }
-        public static object TiltData { get; set; }
-        public static object TopOfStakeElv { get; set; }
-        public static object TsRawData { get; set; }
-        public static object UtilityLocatorData { get; set; }
-        public static object VclDesignRef { get; set; }
+        public static readonly global::Brimeto.SCS900.Framework.Data.SQLite.ShapeAttribute BenchMyRoverOffset = new global::Brimeto.SCS900.Framework.Data.SQLite.ShapeAttribute("BenchMyRoverOffset");
+        public static readonly global::Brimeto.SCS900.Framework.Data.SQLite.ShapeAttribute CreatedTime = new global::Brimeto.SCS900.Framework.Data.SQLite.ShapeAttribute("CreatedTime");
+        public static readonly global::Brimeto.SCS900.Framework.Data.SQLite.ShapeAttribute Curve = new global::Brimeto.SCS900.Framework.Data.SQLite.ShapeAttribute("Curve");
+        public static readonly global::Brimeto.SCS900.Framework.Data.SQLite.ShapeAttribute CustomFields = new global::Brimeto.SCS900.Framework.Data.SQLite.ShapeAttribute("CustomFields");
+        public static readonly global::Brimeto.SCS900.Framework.Data.SQLite.ShapeAttribute CutFill = new global::Brimeto.SCS900.Framework.Data.SQLite.ShapeAttribute("CutFill");
+        public static readonly global::Brimeto.SCS900.Framework.Data.SQLite.ShapeAttribute CutFillTolerances = new global::Brimeto.SCS900.Framework.Data.SQLite.ShapeAttribute("CutFillTolerances");
+        public static readonly global::Brimeto.SCS900.Framework.Data.SQLite.ShapeAttribute DataGroup = new global::Brimeto.SCS900.Framework.Data.SQLite.ShapeAttribute("DataGroup");
+        public static readonly global::Brimeto.SCS900.Framework.Data.SQLite.ShapeAttribute Description = new global::Brimeto.SCS900.Framework.Data.SQLite.ShapeAttribute("Description");
+        public static readonly global::Brimeto.SCS900.Framework.Data.SQLite.ShapeAttribute DesignPoint = new global::Brimeto.SCS900.Framework.Data.SQLite.ShapeAttribute("DesignPoint");
+        public static readonly global::Brimeto.SCS900.Framework.Data.SQLite.ShapeAttribute DesignStationOffset = new global::Brimeto.SCS900.Framework.Data.SQLite.ShapeAttribute("DesignStationOffset");
+        public static readonly global::Brimeto.SCS900.Framework.Data.SQLite.ShapeAttribute DesignSurfaceInfo = new global::Brimeto.SCS900.Framework.Data.SQLite.ShapeAttribute("DesignSurfaceInfo");
+        public static readonly global::Brimeto.SCS900.Framework.Data.SQLite.ShapeAttribute GpsRawData = new global::Brimeto.SCS900.Framework.Data.SQLite.ShapeAttribute("GpsRawData");
+        public static readonly global::Brimeto.SCS900.Framework.Data.SQLite.ShapeAttribute HingePoint = new global::Brimeto.SCS900.Framework.Data.SQLite.ShapeAttribute("HingePoint");
+        public static readonly global::Brimeto.SCS900.Framework.Data.SQLite.ShapeAttribute InsData = new global::Brimeto.SCS900.Framework.Data.SQLite.ShapeAttribute("InsData");
+        public static readonly global::Brimeto.SCS900.Framework.Data.SQLite.ShapeAttribute InspectionID = new global::Brimeto.SCS900.Framework.Data.SQLite.ShapeAttribute("InspectionID");
+        public static readonly global::Brimeto.SCS900.Framework.Data.SQLite.ShapeAttribute InspectionInfo = new global::Brimeto.SCS900.Framework.Data.SQLite.ShapeAttribute("InspectionInfo");
+        public static readonly global::Brimeto.SCS900.Framework.Data.SQLite.ShapeAttribute InspectionResultGroup = new global::Brimeto.SCS900.Framework.Data.SQLite.ShapeAttribute("InspectionResultGroup");
+        public static readonly global::Brimeto.SCS900.Framework.Data.SQLite.ShapeAttribute InspectionResultIssue = new global::Brimeto.SCS900.Framework.Data.SQLite.ShapeAttribute("InspectionResultIssue");
+        public static readonly global::Brimeto.SCS900.Framework.Data.SQLite.ShapeAttribute MeasuredStationOffset = new global::Brimeto.SCS900.Framework.Data.SQLite.ShapeAttribute("MeasuredStationOffset");
+        public static readonly global::Brimeto.SCS900.Framework.Data.SQLite.ShapeAttribute Name = new global::Brimeto.SCS900.Framework.Data.SQLite.ShapeAttribute("Name");
+        public static readonly global::Brimeto.SCS900.Framework.Data.SQLite.ShapeAttribute OffsetInfo = new global::Brimeto.SCS900.Framework.Data.SQLite.ShapeAttribute("OffsetInfo");
+        public static readonly global::Brimeto.SCS900.Framework.Data.SQLite.ShapeAttribute OperatorInfo = new global::Brimeto.SCS900.Framework.Data.SQLite.ShapeAttribute("OperatorInfo");
+        public static readonly global::Brimeto.SCS900.Framework.Data.SQLite.ShapeAttribute ReceiverInfo = new global::Brimeto.SCS900.Framework.Data.SQLite.ShapeAttribute("ReceiverInfo");
+        public static readonly global::Brimeto.SCS900.Framework.Data.SQLite.ShapeAttribute RecordType = new global::Brimeto.SCS900.Framework.Data.SQLite.ShapeAttribute("RecordType");
+        public static readonly global::Brimeto.SCS900.Framework.Data.SQLite.ShapeAttribute ReferenceLineInfo = new global::Brimeto.SCS900.Framework.Data.SQLite.ShapeAttribute("ReferenceLineInfo");
+        public static readonly global::Brimeto.SCS900.Framework.Data.SQLite.ShapeAttribute RoadFeature = new global::Brimeto.SCS900.Framework.Data.SQLite.ShapeAttribute("RoadFeature");
+        public static readonly global::Brimeto.SCS900.Framework.Data.SQLite.ShapeAttribute StakeRefPoint = new global::Brimeto.SCS900.Framework.Data.SQLite.ShapeAttribute("StakeRefPoint");
+        public static readonly global::Brimeto.SCS900.Framework.Data.SQLite.ShapeAttribute TSInfo = new global::Brimeto.SCS900.Framework.Data.SQLite.ShapeAttribute("TSInfo");
+        public static readonly global::Brimeto.SCS900.Framework.Data.SQLite.ShapeAttribute TiltData = new global::Brimeto.SCS900.Framework.Data.SQLite.ShapeAttribute("TiltData");
+        public static readonly global::Brimeto.SCS900.Framework.Data.SQLite.ShapeAttribute TopOfStakeElv = new global::Brimeto.SCS900.Framework.Data.SQLite.ShapeAttribute("TopOfStakeElv");
+        public static readonly global::Brimeto.SCS900.Framework.Data.SQLite.ShapeAttribute TsRawData = new global::Brimeto.SCS900.Framework.Data.SQLite.ShapeAttribute("TsRawData");
+        public static readonly global::Brimeto.SCS900.Framework.Data.SQLite.ShapeAttribute UtilityLocatorData = new global::Brimeto.SCS900.Framework.Data.SQLite.ShapeAttribute("UtilityLocatorData");
+        public static readonly global::Brimeto.SCS900.Framework.Data.SQLite.ShapeAttribute VclDesignRef = new global::Brimeto.SCS900.Framework.Data.SQLite.ShapeAttribute("VclDesignRef");
     }
 
     public partial class ReportGroupItem
@@ -647,29 +642,8 @@ namespace Brimeto.SCS900.Framework.Data
         public object SlopeDirection { get; set; }
     }
 
-    public partial class StationPoint
-    {
-        public StationPoint(global::Brimeto.Notelib.NLLocation arg0, double arg1)
-        {
-        }
-        public static double GetStationAsDouble(global::Brimeto.SCS900.Framework.Data.StationPoint arg0)
-        {
-            return default;
-        }
-        public bool IsAtApproximatelySameStation(global::Brimeto.SCS900.Framework.Data.StationPoint arg0)
-        {
-            return default;
-        }
-        public static global::Brimeto.SCS900.Framework.Data.StationPoint InvalidStationPoint { get; set; }
-        public global::Brimeto.Notelib.NLLocation Point { get; set; }
-        public double Station { get; set; }
-    }
 
-    public partial class SurfaceOffsetType
-    {
-        public static object horizontal { get; set; }
-    }
-
+    
     public partial class SyncDataPoint
     {
         public object DesignPoint { get; set; }

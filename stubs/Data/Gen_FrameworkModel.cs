@@ -303,22 +303,22 @@ namespace Brimeto.SCS900.Framework.Model
         public double BoxMeasuredLength { get; set; }
         public double BoxMeasuredWidth { get; set; }
         public double BoxOrientation { get; set; }
-        public object CurrentManholeType { get; set; }
-        public object CurrentMeasurementType { get; set; }
+        public ManholeType CurrentManholeType { get; set; }
+        public MeasurementType CurrentMeasurementType { get; set; }
         public int CurrentPointIndex { get; set; }
-        public object FirstMeasuredPoint { get; set; }
+        public global::Brimeto.SCS900.Framework.Data.IGCPoint FirstMeasuredPoint { get; set; }
         public object FirstMeasuredPointRawData { get; set; }
         public global::Brimeto.SCS900.Framework.Data.IGCPoint FirstPoint { get; set; }
-        public object FirstPointState { get; set; }
+        public MeasurementState FirstPointState { get; set; }
         public double FloorTapeOffset { get; set; }
         public bool IsEccentric { get; set; }
         public bool IsIntialState { get; set; }
         public bool IsReadyToSave { get; set; }
-        public object ManholeCenterMeasuredLoc { get; set; }
+        public global::Brimeto.Notelib.NLLocation ManholeCenterMeasuredLoc { get; set; }
         public double ManholeCoverBearingOrientation { get; set; }
         public double ManholeCoverCenterDistance { get; set; }
         public double ManholeCoverElevation { get; set; }
-        public object ManholeCoverMeasuredLoc { get; set; }
+        public global::Brimeto.Notelib.NLLocation ManholeCoverMeasuredLoc { get; set; }
         public double ManholeCoverMeasuredRadius { get; set; }
         public double ManholeMeasuredRadius { get; set; }
         public double? MeasuredBearingToEntrance { get; set; }
@@ -327,10 +327,10 @@ namespace Brimeto.SCS900.Framework.Model
         public int MeasurementPointCount { get; set; }
         public int PointCount { get; set; }
         public global::Brimeto.SCS900.Framework.Data.IGCPoint SecondPoint { get; set; }
-        public object SecondPointState { get; set; }
+        public MeasurementState SecondPointState { get; set; }
         public bool ShowPoint { get; set; }
         public global::Brimeto.SCS900.Framework.Data.IGCPoint ThirdPoint { get; set; }
-        public object ThirdPointState { get; set; }
+        public MeasurementState ThirdPointState { get; set; }
     }
 
     public partial class RoadElevationObject
@@ -475,6 +475,7 @@ namespace Brimeto.SCS900.Framework.Model
     public partial class SlopeBasedRoadStakeOffsetObject
     {
         public SlopeBasedRoadStakeOffsetObject(global::Brimeto.SCS900.Framework.Model.HorizontalOffset arg0)
+            : base(arg0)
         {
         }
         public void SetStakeOffsetPoint(global::Brimeto.SCS900.Framework.Data.IGCPoint arg0)
@@ -487,6 +488,7 @@ namespace Brimeto.SCS900.Framework.Model
     public partial class VOffsetBasedRoadStakeOffsetObject
     {
         public VOffsetBasedRoadStakeOffsetObject(global::Brimeto.SCS900.Framework.Model.HorizontalOffset arg0)
+            : base(arg0)
         {
         }
         public object VOffset { get; set; }

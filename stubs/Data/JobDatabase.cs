@@ -1,8 +1,9 @@
-// Stand-in for the host application: the job database (points and lines kept in memory).
+// Stand-in for the host application: the job database (points, lines and alignments kept in memory).
 namespace Brimeto.SCS900.Data.DataManagement
 {
     using System;
     using System.Collections.Generic;
+    using System.Globalization;
     using Brimeto.Notelib;
     using Brimeto.SCS900.Framework.Data;
 
@@ -15,6 +16,11 @@ namespace Brimeto.SCS900.Data.DataManagement
 
         private readonly List<IGCPoint> points = new List<IGCPoint>();
         private readonly List<IGCPolyline> polylines = new List<IGCPolyline>();
+        private readonly Dictionary<IGCShapeObject, ShapeAttributeMap> attributes =
+            new Dictionary<IGCShapeObject, ShapeAttributeMap>(ReferenceComparer.Instance);
+
+        private IGCAlignment workingAlignment;
+        private IGCPoint lastStoredPoint;
 
         public static SCS900ShapeObjectDB Instance
         {
@@ -28,29 +34,63 @@ namespace Brimeto.SCS900.Data.DataManagement
 
         public IGCPoint CreateJobPoint(NLLocation location, string name)
         {
-            var point = new JobPoint(name, location, false);
-            points.Add(point);
-            return point;
+            return Store(new JobPoint(name, location, false));
         }
 
         public IGCPoint CreateJobControlPoint(NLLocation location, string name)
         {
-            var point = new JobPoint(name, location, true);
-            points.Add(point);
-            return point;
+            return Store(new JobPoint(name, location, true));
+        }
+
+        public IGCPoint AppendControlPoint(NLLocation location, string name, string code)
+        {
+            var point = new JobPoint(name, location, true) { Code = code };
+            return Store(point);
+        }
+
+        public void AddStakeoutPoint(IGCPoint point)
+        {
+            SavePoint(point);
         }
 
         public void SavePoint(IGCPoint point)
         {
             if (point != null && !points.Contains(point))
             {
-                points.Add(point);
+                Store(point);
             }
         }
 
         public void DeletePoint(IGCPoint point)
         {
             points.Remove(point);
+            if (point != null)
+            {
+                attributes.Remove(point);
+            }
+        }
+
+        /// <summary>The last point stored in the job, or null.</summary>
+        public IGCPoint GetLastStoredJobPoint()
+        {
+            return lastStoredPoint != null && points.Contains(lastStoredPoint) ? lastStoredPoint : null;
+        }
+
+        /// <summary>Points inside the extents (all points when the extents are empty).</summary>
+        public List<IGCPoint> GetAllPoints(NLExtents extents)
+        {
+            return points.FindAll(p => Inside(extents, p.Location));
+        }
+
+        /// <summary>Points inside the extents; the object type mask is not told apart in the stand-in.</summary>
+        public List<IGCPoint> GetAllPoints(NLExtents extents, uint objectTypeMask)
+        {
+            return GetAllPoints(extents);
+        }
+
+        public IGCPolyline CreateJobPolyline()
+        {
+            return new JobPolyline();
         }
 
         public void AddJobPolyline(IGCPolyline line)
@@ -61,9 +101,18 @@ namespace Brimeto.SCS900.Data.DataManagement
             }
         }
 
+        public void SaveJobPolyline(IGCPolyline line, bool updateMap)
+        {
+            AddJobPolyline(line);
+        }
+
         public void DeleteJobPolyline(IGCPolyline line)
         {
             polylines.Remove(line);
+            if (line != null)
+            {
+                attributes.Remove(line);
+            }
         }
 
         public IGCPolyline GetLineByName(string name)
@@ -74,6 +123,190 @@ namespace Brimeto.SCS900.Data.DataManagement
         public List<IGCPolyline> GetAllRegularPolylines()
         {
             return new List<IGCPolyline>(polylines);
+        }
+
+        /// <summary>Lines with at least one vertex inside the extents (all lines when the extents are empty).</summary>
+        public List<IGCPolyline> GetPolylines(NLExtents extents, uint objectTypeMask)
+        {
+            return polylines.FindAll(l => LineInside(extents, l));
+        }
+
+        public List<IGCPolyline> GetPolylines(NLExtents extents, int objectTypeMask)
+        {
+            return GetPolylines(extents, unchecked((uint)objectTypeMask));
+        }
+
+        /// <summary>True when the point lies on the line (within a millimetre in plan).</summary>
+        public bool IsPointOnLine(IGCPoint point, IGCPolyline line)
+        {
+            if (point == null || line == null || point.Location == null)
+            {
+                return false;
+            }
+
+            StationPoint station;
+            double offset;
+            var alignment = new GCAlignment(line);
+            return alignment.GetStationOffsetOfPoint(point.Location, out station, out offset, true) && Math.Abs(offset) < 0.001;
+        }
+
+        public IGCAlignment GetAlignment(IGCPolyline line)
+        {
+            return line == null ? null : line as IGCAlignment ?? new GCAlignment(line);
+        }
+
+        public IGCAlignment GetWorkingAlignment()
+        {
+            return workingAlignment;
+        }
+
+        public IGCAlignment SelectWorkingAlignment(IGCPolyline line)
+        {
+            workingAlignment = GetAlignment(line);
+            return workingAlignment;
+        }
+
+        /// <summary>A copy of the attribute values kept for the object.</summary>
+        public IShapeAttributeMap CreateAttributeMap(IGCShapeObject shape)
+        {
+            var map = new ShapeAttributeMap();
+            ShapeAttributeMap kept;
+            if (shape != null && attributes.TryGetValue(shape, out kept))
+            {
+                kept.CopyTo(map);
+            }
+
+            return map;
+        }
+
+        /// <summary>Keeps the values of the map with the object.</summary>
+        public void SetAttributeValues(IGCShapeObject shape, IShapeAttributeMap map)
+        {
+            var values = map as ShapeAttributeMap;
+            if (shape == null || values == null)
+            {
+                return;
+            }
+
+            values.CopyTo(GetAttributes(shape));
+        }
+
+        internal ShapeAttributeMap GetAttributes(IGCShapeObject shape)
+        {
+            ShapeAttributeMap kept;
+            if (!attributes.TryGetValue(shape, out kept))
+            {
+                kept = new ShapeAttributeMap();
+                attributes[shape] = kept;
+            }
+
+            return kept;
+        }
+
+        /// <summary>A name is valid when it is not empty, has no leading/trailing blanks and is not in use.</summary>
+        public bool IsValidPointName(string name, bool allowExisting)
+        {
+            if (string.IsNullOrEmpty(name) || name.Trim() != name)
+            {
+                return false;
+            }
+
+            return allowExisting || GetPointByName(name) == null;
+        }
+
+        /// <summary>The name itself when free, else the next name by incrementing its trailing number.</summary>
+        public string GetNextAvailablePointName(string name)
+        {
+            string candidate = string.IsNullOrEmpty(name) ? "1" : name;
+            while (GetPointByName(candidate) != null)
+            {
+                candidate = IncrementPointName(candidate);
+            }
+
+            return candidate;
+        }
+
+        public string GetNextAvailablePointName(NLSmartString name)
+        {
+            return GetNextAvailablePointName(name == null ? null : name.ToString());
+        }
+
+        /// <summary>Adds one to the trailing number of the name (keeping its width), or appends "1".</summary>
+        public string IncrementPointName(string name)
+        {
+            if (string.IsNullOrEmpty(name))
+            {
+                return "1";
+            }
+
+            int end = name.Length;
+            int start = end;
+            while (start > 0 && char.IsDigit(name[start - 1]))
+            {
+                start--;
+            }
+
+            if (start == end)
+            {
+                return name + "1";
+            }
+
+            string digits = name.Substring(start);
+            System.Numerics.BigInteger number = System.Numerics.BigInteger.Parse(digits, CultureInfo.InvariantCulture) + 1;
+            return name.Substring(0, start) + number.ToString(CultureInfo.InvariantCulture).PadLeft(digits.Length, '0');
+        }
+
+        private IGCPoint Store(IGCPoint point)
+        {
+            points.Add(point);
+            lastStoredPoint = point;
+            return point;
+        }
+
+        private static bool Inside(NLExtents extents, NLLocation location)
+        {
+            if (extents == null || extents.IsEmpty())
+            {
+                return true;
+            }
+
+            return location != null && location.IsValid()
+                && location.x >= extents.West && location.x <= extents.East
+                && location.y >= extents.South && location.y <= extents.North;
+        }
+
+        private static bool LineInside(NLExtents extents, IGCPolyline line)
+        {
+            if (extents == null || extents.IsEmpty())
+            {
+                return true;
+            }
+
+            for (int i = 0; i < line.PointCount; i++)
+            {
+                var point = line.GetPoint(i);
+                if (point != null && Inside(extents, point.Location))
+                {
+                    return true;
+                }
+            }
+
+            return false;
+        }
+
+        private sealed class ReferenceComparer : IEqualityComparer<IGCShapeObject>
+        {
+            public static readonly ReferenceComparer Instance = new ReferenceComparer();
+
+            public bool Equals(IGCShapeObject a, IGCShapeObject b)
+            {
+                return ReferenceEquals(a, b);
+            }
+
+            public int GetHashCode(IGCShapeObject shape)
+            {
+                return System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(shape);
+            }
         }
     }
 
@@ -99,14 +332,37 @@ namespace Brimeto.SCS900.Data.DataManagement
 
         public NLLocation Location { get; set; }
 
+        /// <summary>Name and Description (the code) come from the point; other attributes from what was stored.</summary>
         public object this[Brimeto.SCS900.Framework.Data.SQLite.ShapeAttribute attribute]
         {
-            get { return null; }
+            get
+            {
+                if (attribute == PointAttributes.Name)
+                {
+                    return Name;
+                }
+
+                if (attribute == PointAttributes.Description)
+                {
+                    return Code;
+                }
+
+                return SCS900ShapeObjectDB.Instance.GetAttributes(this)[attribute];
+            }
         }
 
-        public IShapeAttributeMap this[params Brimeto.SCS900.Framework.Data.SQLite.ShapeAttribute[] attributes]
+        public IShapeAttributeMap this[params Brimeto.SCS900.Framework.Data.SQLite.ShapeAttribute[] attributeList]
         {
-            get { return null; }
+            get
+            {
+                var map = new ShapeAttributeMap();
+                foreach (var attribute in attributeList)
+                {
+                    map[attribute] = this[attribute];
+                }
+
+                return map;
+            }
         }
 
         public IGCShapeObjectDocument OwnerDocument
@@ -141,9 +397,12 @@ namespace Brimeto.SCS900.Data.DataManagement
 
         public double DistanceFrom(NLLocation loc)
         {
-            double dx = Location.x - loc.x;
-            double dy = Location.y - loc.y;
-            return Math.Sqrt(dx * dx + dy * dy);
+            return Location.Inverse(loc);
+        }
+
+        public NLSmartString ToSmartString()
+        {
+            return NLSmartString.FromFixedText(ToString());
         }
 
         public override string ToString()

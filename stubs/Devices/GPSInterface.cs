@@ -1,7 +1,11 @@
 // Stand-in for the host application: the GNSS receiver driver.
 using System;
+using System.Collections.Generic;
+using System.Globalization;
 using System.Threading;
 using Brimeto.Notelib;
+using Brimeto.SCS900.Driver.GPS.Workflows.Tilt;
+using Brimeto.SCS900.Framework.Data;
 using Brimeto.SCS900.Framework.Position;
 
 namespace Brimeto.SCS900.Driver.GPS
@@ -54,14 +58,31 @@ namespace Brimeto.SCS900.Driver.GPS
         public SatInfoData Data { get; }
     }
 
-    /// <summary>Tilt state of a GNSS receiver with a tilt sensor.</summary>
-    public class GnssSensorTiltState
+    /// <summary>How the receiver gets its corrections.</summary>
+    public enum CONNECTION_TYPE
     {
-        /// <summary>Radians to decimal degrees.</summary>
-        public static double RadToDecimalAngle(double radians)
+        CONNECTION_TYPE_RTK,
+    }
+
+    /// <summary>The antenna definitions of the receiver driver.</summary>
+    public static class Antenna
+    {
+        /// <summary>Version of the antenna definition file; the stand-in loads none.</summary>
+        public static string m_antennaFileVersion = string.Empty;
+    }
+
+    /// <summary>A paired Bluetooth device (a utility locator).</summary>
+    public class BtDevice
+    {
+        public BtDevice(string name, ulong address)
         {
-            return radians * 180.0 / Math.PI;
+            Name = name;
+            Address = address;
         }
+
+        public string Name { get; }
+
+        public ulong Address { get; }
     }
 
     /// <summary>
@@ -79,8 +100,9 @@ namespace Brimeto.SCS900.Driver.GPS
         private NLLocation m_lastStaticMapLocation;
         private MEASUREMODE m_measureMode = MEASUREMODE.NONE;
         private double m_antennaHeight;
-        private double m_elevationMask;
+        private int m_elevationMask;
         private bool m_connected;
+        private readonly List<BtDevice> m_utilityLocators = new List<BtDevice>();
 
         public enum INSstate
         {
@@ -291,9 +313,9 @@ namespace Brimeto.SCS900.Driver.GPS
             return data != null;
         }
 
-        public bool GetBasePositionFromRover(out NLLocation location)
+        public bool GetBasePositionFromRover(out NLGeodeticLocation location)
         {
-            location = NLLocation.GetInvalidLoc();
+            location = new NLGeodeticLocation();
             return false;
         }
 
@@ -305,6 +327,47 @@ namespace Brimeto.SCS900.Driver.GPS
         {
             m_antennaHeight = height;
             m_measureMode = mode;
+        }
+
+        /// <summary>The precision kind stored with a point measured with a solution type.</summary>
+        public jobPrecisionType GetPrecisionType(rtkSolutionType solutionType)
+        {
+            switch (solutionType)
+            {
+                case rtkSolutionType.rtkFixed:
+                case rtkSolutionType.RTK_SOLUTION_RTK:
+                case rtkSolutionType.RTK_SOLUTION_OMNISTAR_RTK:
+                    return jobPrecisionType.jobPrecisionType_RTKFixed;
+                case rtkSolutionType.RTK_SOLUTION_OMNISTAR_FLOAT:
+                case rtkSolutionType.RTK_SOLUTION_OMNISTAR_FLOAT_CONV:
+                    return jobPrecisionType.jobPrecisionType_RTKFloat;
+                default:
+                    return jobPrecisionType.Unknown;
+            }
+        }
+
+        public string GetPrecisionTypeName(jobPrecisionType precisionType)
+        {
+            return precisionType.ToString();
+        }
+
+        /// <summary>Latitude of the test position: that of the last solution handed in, else missing.</summary>
+        public static double TESTLAT()
+        {
+            gpsRawData data = TheReceivers.m_lastData?.GPSData;
+            return data != null ? data.m_dLat : -9.99e+27;
+        }
+
+        public static double TESTLNG()
+        {
+            gpsRawData data = TheReceivers.m_lastData?.GPSData;
+            return data != null ? data.m_dLng : -9.99e+27;
+        }
+
+        public static double TESTHT()
+        {
+            gpsRawData data = TheReceivers.m_lastData?.GPSData;
+            return data != null ? data.m_dHt : -9.99e+27;
         }
 
         public NLSmartString GetMeasureMethodName(int method)
@@ -333,12 +396,13 @@ namespace Brimeto.SCS900.Driver.GPS
             return NLSmartString.FromFixedText(string.Format("{0:F4}° {1:F3}", azimuth, Math.Sqrt(dx * dx + dy * dy)));
         }
 
-        public double GetElevationMask()
+        /// <summary>Elevation mask (whole degrees).</summary>
+        public int GetElevationMask()
         {
             return m_elevationMask;
         }
 
-        public void ChangeReceiverElevationMask(double mask)
+        public void ChangeReceiverElevationMask(int mask)
         {
             m_elevationMask = mask;
         }
@@ -431,7 +495,7 @@ namespace Brimeto.SCS900.Driver.GPS
             return false;
         }
 
-        public bool ConnectToUtilityLocator(string deviceAddress, EventWaitHandle resetEvent)
+        public bool ConnectToUtilityLocator(ulong deviceAddress, EventWaitHandle resetEvent)
         {
             return false;
         }
@@ -440,8 +504,30 @@ namespace Brimeto.SCS900.Driver.GPS
         {
         }
 
+        /// <summary>
+        /// Remembers a paired utility locator (address as hex digits, colons allowed); a name
+        /// already in the list gets the new address.
+        /// </summary>
         public void SaveUtilityLocatorToList(string name, string address)
         {
+            ulong value;
+            string digits = (address ?? string.Empty).Replace(":", string.Empty).Replace("-", string.Empty);
+            if (!ulong.TryParse(digits, NumberStyles.HexNumber, CultureInfo.InvariantCulture, out value))
+            {
+                value = 0;
+            }
+            m_utilityLocators.RemoveAll(device => device.Name == name);
+            m_utilityLocators.Add(new BtDevice(name, value));
+        }
+
+        /// <summary>Fills the list with the utility locators saved so far.</summary>
+        public void LoadBtUtilityLocatorList(ref List<BtDevice> devices)
+        {
+            if (devices == null)
+            {
+                devices = new List<BtDevice>();
+            }
+            devices.AddRange(m_utilityLocators);
         }
     }
 }

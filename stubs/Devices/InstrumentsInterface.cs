@@ -4,8 +4,11 @@ using System.Collections.Generic;
 using System.Threading;
 using Brimeto.Notelib;
 using Brimeto.Notelib.Units;
+using Brimeto.SCS900.Framework.Application;
 using Brimeto.SCS900.Framework.Converter;
+using Brimeto.SCS900.Framework.Data;
 using Brimeto.SCS900.Framework.Position;
+using Brimeto.SCS900.UI;
 
 namespace Brimeto.SCS900.Driver.Instrument
 {
@@ -37,6 +40,8 @@ namespace Brimeto.SCS900.Driver.Instrument
     public interface IInstruments
     {
         bool ConnectedToInstrument { get; }
+
+        bool MeasureAngles(out double horizontalAngle, out double verticalAngle, bool wait);
     }
 
     /// <summary>Native structures and calls of the instrument driver.</summary>
@@ -108,6 +113,7 @@ namespace Brimeto.SCS900.Driver.Instrument
             EDM_REFLECTORLESS = DR,
             EdmModeReflectorLess = DR,
             tmbEdmTracking,
+            Track = tmbEdmTracking,
             Eglt,
             ONE_SHOT,
             ShotNavigation,
@@ -187,10 +193,14 @@ namespace Brimeto.SCS900.Driver.Instrument
             get { return s_theInstruments ?? (s_theInstruments = new InstrumentsInterface()); }
         }
 
-        /// <summary>Keeps the device awake (no-op in the stand-in).</summary>
-        public static NativeExecutionState SetThreadExecutionState(NativeExecutionState state)
+        private static uint s_executionState;
+
+        /// <summary>Keeps the device awake: records the flags and answers the previous ones.</summary>
+        public static uint SetThreadExecutionState(uint esFlags)
         {
-            return state;
+            uint previous = s_executionState;
+            s_executionState = esFlags;
+            return previous;
         }
 
         // ---- Stand-in controls: how a test or the start drives the instrument. ----
@@ -332,8 +342,14 @@ namespace Brimeto.SCS900.Driver.Instrument
 
         public NLLocation LastShotLocation => m_lastShotLocation ?? NLLocation.GetInvalidLoc();
 
-        /// <summary>The host application the driver runs in; the stand-in runs in none.</summary>
-        public object Application => null;
+        /// <summary>The application the driver runs in (the start or a test gives it).</summary>
+        public IApplication Application { get; set; }
+
+        /// <summary>The connection state the status bar shows.</summary>
+        public TSStatusMode GetTsStatusMode()
+        {
+            return ConnectedToInstrument ? TSStatusMode.TSConnected : TSStatusMode.TSNotConnected;
+        }
 
         public bool IsInstrumentCapable(InstrumentCapabilities capability)
         {
@@ -544,7 +560,7 @@ namespace Brimeto.SCS900.Driver.Instrument
         }
 
         /// <summary>Angles of the last shot (radians), when connected.</summary>
-        public bool MeasureAngles(out double horizontalAngle, out double verticalAngle, bool wait)
+        public bool MeasureAngles(out double horizontalAngle, out double verticalAngle, bool wait = true)
         {
             if (!ConnectedToInstrument || m_lastShot == null)
             {
@@ -764,7 +780,7 @@ namespace Brimeto.SCS900.Driver.Instrument
             return ConnectedToInstrument;
         }
 
-        public bool SetLaserPlummetState(int state)
+        public bool SetLaserPlummetState(uint state)
         {
             return false;
         }
@@ -1058,13 +1074,13 @@ namespace Brimeto.SCS900.Driver.Instrument
             return ConnectedToInstrument;
         }
 
-        public void SetAtStationData(object recordType, object subType, string name, string code, NLLocation location, TsDeviceData data)
+        public void SetAtStationData(jobPointRecType recordType, jobPointSubType subType, string name, string code, NLLocation location, TsDeviceData data)
         {
             SetStation(location);
             m_stationName = name ?? string.Empty;
         }
 
-        public void AddBacksightStationData(object recordType, object subType, string name, string code, NLLocation station, NLLocation target, TsDeviceData data, double targetHeight, List<TsRepShotData> repeats, object prismInfo, double drOffset)
+        public void AddBacksightStationData(jobPointRecType recordType, jobPointSubType subType, string name, string code, NLLocation station, NLLocation target, TsDeviceData data, double targetHeight, List<TsRepShotData> repeats, ShotPrismInfo prismInfo, double drOffset)
         {
             m_backsight = target;
             m_backsightName = name ?? string.Empty;
@@ -1306,13 +1322,22 @@ namespace Brimeto.SCS900.Driver.Instrument
         /// <summary>A running instrument operation (search, joystick turn, levelling).</summary>
         public class InstrumentOperation : IDisposable
         {
-            public bool IsFinished { get; protected set; }
+            private bool m_finished;
 
-            public bool IsSearchTargetFound { get; protected set; }
+            public bool IsFinished()
+            {
+                return m_finished;
+            }
+
+            /// <summary>No search runs on the stand-in: no target is ever found.</summary>
+            public bool IsSearchTargetFound()
+            {
+                return false;
+            }
 
             public void Cancel()
             {
-                IsFinished = true;
+                m_finished = true;
             }
 
             public void Dispose()
@@ -1338,7 +1363,7 @@ namespace Brimeto.SCS900.Driver.Instrument
         /// <summary>The shots of a station setup (resection or known point).</summary>
         public class TsSetupHelper
         {
-            private readonly List<TSShotData> m_shots = new List<TSShotData>();
+            private readonly List<ResectionShot> m_shots = new List<ResectionShot>();
             private readonly List<string> m_names = new List<string>();
             private NLLocation m_instrumentLoc;
             private double m_instrumentHeight;
@@ -1374,10 +1399,10 @@ namespace Brimeto.SCS900.Driver.Instrument
 
             public int GetShotUsed()
             {
-                return m_shots.Count;
+                return m_shots.FindAll(shot => shot.UseInCalc).Count;
             }
 
-            public TSShotData GetShotAt(int index)
+            public ResectionShot GetShotAt(int index)
             {
                 return index >= 0 && index < m_shots.Count ? m_shots[index] : null;
             }

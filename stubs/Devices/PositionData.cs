@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using Brimeto.Notelib;
+using Brimeto.SCS900.Framework.Messaging;
 
 namespace Brimeto.SCS900.Framework.Position
 {
@@ -169,8 +170,18 @@ namespace Brimeto.SCS900.Framework.Position
         }
     }
 
+    /// <summary>A position update handed to a feature as a message.</summary>
+    public interface IPositionUpdateArgs : IGenericArgs
+    {
+        IPosition Data { get; }
+
+        IPosition LastData { get; }
+
+        NLLocation NewLoc { get; }
+    }
+
     /// <summary>Raised with each new position of a receiver or an instrument.</summary>
-    public class PositionUpdateEventArg : EventArgs
+    public class PositionUpdateEventArg : EventArgs, IPositionUpdateArgs
     {
         public PositionUpdateEventArg(IPosition data, IPosition lastData, NLLocation newLoc)
         {
@@ -184,6 +195,8 @@ namespace Brimeto.SCS900.Framework.Position
         public IPosition LastData { get; }
 
         public NLLocation NewLoc { get; }
+
+        public FEATURE_MSG_ID MsgID => FEATURE_MSG_ID.POSITION_UPDATE;
     }
 
     /// <summary>Raised when the mouse (the tap) moves over the map.</summary>
@@ -217,17 +230,20 @@ namespace Brimeto.SCS900.Framework.Position
         public string FrequencyInHz { get; set; }
 
         public string LocateCurrent { get; set; }
-    }
 
-    /// <summary>The temporary map point that shows the current position.</summary>
-    public class CurrentPositionTempPoint
-    {
-        public CurrentPositionTempPoint(NLLocation location)
-        {
-            Location = location;
-        }
+        public string FaultFindSignal { get; set; }
 
-        public NLLocation Location { get; set; }
+        public string Phase { get; set; }
+
+        public string SignalStrength { get; set; }
+
+        public string Gain { get; set; }
+
+        public string CurrentDirection { get; set; }
+
+        public string Mode { get; set; }
+
+        public string FileIndex { get; set; }
     }
 
     /// <summary>A machine in the instrument's radio network.</summary>

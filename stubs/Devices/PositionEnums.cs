@@ -266,6 +266,12 @@ namespace Brimeto.SCS900.Framework.Position
         RTX,
     }
 
+    /// <summary>How the receiver is connected (status bar).</summary>
+    public enum GPSConnectionTypes
+    {
+        CONNECTION_TYPE_UNKNOWN,
+    }
+
     /// <summary>GNSS solution types.</summary>
     public enum rtkSolutionType
     {

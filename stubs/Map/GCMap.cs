@@ -34,9 +34,9 @@ namespace Brimeto.SCS900.Framework.Map
         public IGCMapFrame MapFrame { get; private set; }
         public bool Updating { get; private set; }
 
-        public void StartUpdateDrawing(IGCMapFrame mapFrame)
+        public void StartUpdateDrawing(object mapFrame = null)
         {
-            MapFrame = mapFrame;
+            MapFrame = mapFrame as IGCMapFrame;
             Updating = true;
         }
 
@@ -475,7 +475,7 @@ namespace Brimeto.SCS900.Framework.Map
         public List<IGCMapGraphicDrawOperations> Operations { get; } = new List<IGCMapGraphicDrawOperations>();
 
         /// <summary>World distance covered by a number of pixels: one pixel is one world unit here.</summary>
-        public double DeviceDistanceToView(int pixels)
+        public double DeviceDistanceToView(double pixels)
         {
             return pixels;
         }
@@ -554,8 +554,9 @@ namespace Brimeto.SCS900.Framework.Map
         public IGCMap Map => m_frame.Map;
         public IGCMapDB MapDB => this;
         public bool SwitchViewButtonShown { get; private set; }
+        public Func<bool> SwitchViewButtonHandler { get; set; }
 
-        public double DeviceDistanceToView(int pixels)
+        public double DeviceDistanceToView(double pixels)
         {
             return m_frame.DeviceDistanceToView(pixels);
         }

@@ -59,6 +59,12 @@ namespace Brimeto.SCS900.Framework.Map
         bool HasOffset { get; }
     }
 
+    /// <summary>A point being staked out, by its location.</summary>
+    public interface IStakeoutPoint
+    {
+        NLLocation Location { get; }
+    }
+
     /// <summary>Marks a feature that stakes out a slope.</summary>
     public interface IStakeoutSlope
     {

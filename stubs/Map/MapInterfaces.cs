@@ -107,7 +107,7 @@ namespace Brimeto.SCS900.Framework.Map
     /// <summary>Batches updates of job objects on a map.</summary>
     public interface IGCMapBatchedUpdateDrawing : IDisposable
     {
-        void StartUpdateDrawing(IGCMapFrame mapFrame);
+        void StartUpdateDrawing(object mapFrame = null);
         void FinishUpdateDrawing();
     }
 
@@ -210,7 +210,7 @@ namespace Brimeto.SCS900.Framework.Map
         void ChangeToMap(IGCMap map);
         void SetConverter(Converters converter);
         void EnableBorderlessBackgroundBitmap(bool enable);
-        double DeviceDistanceToView(int pixels);
+        double DeviceDistanceToView(double pixels);
         int ViewToDeviceDistance(double distance);
         void AddDrawingOperations(IGCMapGraphicDrawOperations operations);
         void RemoveDrawingOperations(IGCMapGraphicDrawOperations operations);
@@ -230,11 +230,14 @@ namespace Brimeto.SCS900.Framework.Map
         IGCMapFrame MapFrame { get; }
         IGCMap Map { get; }
         IGCMapDB MapDB { get; }
-        double DeviceDistanceToView(int pixels);
+        double DeviceDistanceToView(double pixels);
         void AddDrawingOperations(IGCMapGraphicDrawOperations operations);
         void RemoveDrawingOperations(IGCMapGraphicDrawOperations operations);
         IAsyncResult BeginInvoke(Delegate method);
         bool Focus();
         void SetSwitchViewButton(bool show);
+
+        /// <summary>Called when the switch-view button is pressed.</summary>
+        Func<bool> SwitchViewButtonHandler { get; set; }
     }
 }

@@ -36,24 +36,6 @@ namespace Brimeto.SCS900.Framework.Map
         public int LineWidth { get; set; } = 1;
         public DashStyle DashStyle { get; set; } = DashStyle.Solid;
         public bool DrawArrowsFlag { get; set; }
-
-        /// <summary>Start of the line (same as Location1).</summary>
-        public NLLocation StartLocation
-        {
-            get { return Location1; }
-            set { Location1 = value; }
-        }
-
-        /// <summary>Direction from Location1 to Location2 (radians, from north, clockwise).</summary>
-        public double Azimuth
-        {
-            get { return MapGeometry.Azimuth(Location1, Location2); }
-            set
-            {
-                double length = MapGeometry.Distance(Location1, Location2);
-                Location2 = MapGeometry.Offset(Location1, value, length);
-            }
-        }
     }
 
     /// <summary>A line through a location in a direction, without ends.</summary>
@@ -62,21 +44,6 @@ namespace Brimeto.SCS900.Framework.Map
         public NLLocation StartLocation { get; set; }
         /// <summary>Direction of the line (radians, from north, clockwise).</summary>
         public double Azimuth { get; set; }
-        public DashStyle DashStyle { get; set; } = DashStyle.Solid;
-
-        /// <summary>First location defining the line (same as StartLocation).</summary>
-        public NLLocation Location1
-        {
-            get { return StartLocation; }
-            set { StartLocation = value; }
-        }
-
-        /// <summary>Second location defining the line; setting it sets the direction.</summary>
-        public NLLocation Location2
-        {
-            get { return MapGeometry.Offset(StartLocation, Azimuth, 1.0); }
-            set { Azimuth = MapGeometry.Azimuth(StartLocation, value); }
-        }
     }
 
     /// <summary>A polyline drawn on a map, made of the locations added to it.</summary>
@@ -110,27 +77,5 @@ namespace Brimeto.SCS900.Framework.Map
         /// <summary>True when the arc turns left (counter-clockwise).</summary>
         public bool Left { get; set; }
         public int LineWidth { get; set; } = 1;
-    }
-
-    /// <summary>Plane geometry on locations (x east, y north).</summary>
-    internal static class MapGeometry
-    {
-        public static double Distance(NLLocation a, NLLocation b)
-        {
-            double dx = b.x - a.x;
-            double dy = b.y - a.y;
-            return System.Math.Sqrt(dx * dx + dy * dy);
-        }
-
-        public static double Azimuth(NLLocation from, NLLocation to)
-        {
-            double az = System.Math.Atan2(to.x - from.x, to.y - from.y);
-            return az < 0 ? az + 2 * System.Math.PI : az;
-        }
-
-        public static NLLocation Offset(NLLocation from, double azimuth, double distance)
-        {
-            return new NLLocation(from.x + distance * System.Math.Sin(azimuth), from.y + distance * System.Math.Cos(azimuth), from.z);
-        }
     }
 }

@@ -4,16 +4,23 @@ using Brimeto.Notelib;
 
 namespace Brimeto.SCS900.Framework.Data
 {
-    /// <summary>Kind of cross-section segment.</summary>
-    public enum XSegmentType
+    /// <summary>Kinds of cross-section segment (bits of a mask).</summary>
+    public static class XSegmentType
     {
-        Sloe,
+        /// <summary>Side slope segments.</summary>
+        public const uint Sloe = 1u;
     }
 
-    /// <summary>Which polylines of a cross-section (bit mask).</summary>
-    public enum XSectionPolylineType : uint
+    /// <summary>Which polylines of a cross-section (bits of a mask).</summary>
+    public static class XSectionPolylineType
     {
-        RightTop = 2,
+        public const uint RightTop = 2u;
+    }
+
+    /// <summary>Which side slopes of a cross-section (bits of a mask).</summary>
+    public static class XSectionSlopeFormation
+    {
+        public const uint RightTop = 2u;
     }
 
     /// <summary>The point of a cross-section a side slope hinges on.</summary>
@@ -50,13 +57,13 @@ namespace Brimeto.SCS900.Framework.Data
         NLLocation StationLoc { get; }
         IXSectionPlane XSectionPlane { get; }
 
-        IEnumerable<IXSectionSlope> GetSlopes(XSegmentType type);
+        IEnumerable<IXSectionSlope> GetSlopes(uint typeMask);
         IEnumerable<IGCPolyline> GetPolylines(uint typeMask);
-        IEnumerable<IGCPolyline> GetPolylines(XSectionPolylineType type);
         IGCXSection CreateGradeOffsetXSection(double offset, ShapeOffsetType offsetType);
         NLExtents GetBaseXSectionExtent();
         NLExtents GetXSectionExtent();
         NLLocation GetOffsetLoc(double offset);
+        bool GetXSectionSegmentLoc(double offset, out NLLocation segmentStart, out NLLocation segmentEnd);
         double GetSegmentSlope(IGCSegment segment, double offset, out double location);
         IGCPoint GetSimilarPoint(IGCPoint point, IGCXSection otherXSection);
     }

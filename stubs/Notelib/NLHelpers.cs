@@ -95,6 +95,19 @@ namespace Brimeto.Notelib
 
         public string FilePath { get; set; } = string.Empty;
 
+        /// <summary>Gives the value stored under section and key; leaves <paramref name="value"/> alone and answers false when there is none.</summary>
+        public bool ReadSetting(string section, string key, ref string value)
+        {
+            string stored;
+            if (values.TryGetValue(section + "\n" + key, out stored))
+            {
+                value = stored;
+                return true;
+            }
+
+            return false;
+        }
+
         public void WriteSetting(string section, string key, string value)
         {
             values[section + "\n" + key] = value;

@@ -32,6 +32,17 @@ namespace Brimeto.Notelib
             get { return Bitmap.Height; }
         }
 
+        public Size Size
+        {
+            get { return Bitmap.Size; }
+        }
+
+        /// <summary>Adds the image to the list, with its transparent colour keyed out.</summary>
+        public void AddToImageList(System.Windows.Forms.ImageList imageList)
+        {
+            imageList.Images.Add(Bitmap, Color.Magenta);
+        }
+
         public void Dispose()
         {
             Bitmap.Dispose();

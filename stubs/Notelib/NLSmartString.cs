@@ -35,6 +35,12 @@ namespace Brimeto.Notelib
             get { return text; }
         }
 
+        /// <summary>The text as a plain string.</summary>
+        public string GetText()
+        {
+            return text;
+        }
+
         public bool IsEmpty()
         {
             return text.Length == 0;

@@ -14,7 +14,7 @@ namespace Brimeto.SCS900.Framework.Converter
         Distance, DISTANCE, DistanceFormat, DistanceWithClear, DistanceErrorCalc, Distance3D, FullPlanarDistance,
         HorizontalDistance, HorDist_Wide_Label, VerticalDistance, VerDist_longest, DeltaLinear, DeltaVertical,
         DeltaEasting, DeltaNorthing, DeltaElevation, DISTANCE_ELEVATION_DIFFERENCE_UNITS, DFT_DISTANCE, DFT_DISTANCE_Z,
-        Elevation, ELEVATION, ElevationWithClear, ElevationNoUnitStrippedAffix, ELEVATION_FORMAT_7digits, ELEVATION_UNITS,
+        Elevation, ELEVATION, Elevation2WithUnit, ElevationWithClear, ElevationNoUnitStrippedAffix, ELEVATION_FORMAT_7digits, ELEVATION_UNITS,
         FMT_ELEVATION, FORMATTER_TYPE_ELEVATION, Unit_Elevation, ADD_FEATURE_ELEVATION, LocationZ, ePointHeight,
         Height, HEIGHT, HEIGHT_UNITS, HeightOrElev, AntennaHeight, RelativeHeightRange3D,
         Easting, EASTING_UNITS, EastingFormat, Easting2WithUnit, EditableFormatEasting, AbbrevRectEasting, eEastRawCoordinate,
@@ -252,14 +252,14 @@ namespace Brimeto.SCS900.Framework.Converter
         {
             PressureUnit = unit;
         }
-    }
 
-    /// <summary>Formats vertical distances the way the rest of the host does.</summary>
-    public static class FormatX
-    {
-        public static NLSmartString FormatVerticalDistance(double value, bool forEdit, bool showUnits)
+        /// <summary>Formats vertical distances the way the rest of the host does.</summary>
+        public static class FormatX
         {
-            return Formatters.Instance.GetDoubleFormatter(DoubleFormatTypes.VerticalDistance).ToString(value, forEdit, showUnits);
+            public static NLSmartString FormatVerticalDistance(double value, bool forEdit, bool showUnits)
+            {
+                return Instance.GetDoubleFormatter(DoubleFormatTypes.VerticalDistance).ToString(value, forEdit, showUnits);
+            }
         }
     }
 

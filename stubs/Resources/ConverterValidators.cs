@@ -60,3 +60,11 @@ namespace Brimeto.SCS900.Framework.Converter
         }
     }
 }
+
+namespace Brimeto.SCS900.Framework.Converter
+{
+    /// <summary>Raised when a text typed by the user is not a valid value.</summary>
+    public class FormatInvalidValueException : System.FormatException
+    {
+    }
+}

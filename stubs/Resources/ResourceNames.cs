@@ -39,15 +39,15 @@ namespace Brimeto.SCS900.Resources.Strings
     /// <summary>The shared string table of the controls; each text is its own name.</summary>
     public static class SCSCommonStrings
     {
-        public static NLSmartString CSSpecificOffsetDownImageToolTip => new NLSmartString(nameof(CSSpecificOffsetDownImageToolTip));
-        public static NLSmartString CSSpecificOffsetUpImageToolTip => new NLSmartString(nameof(CSSpecificOffsetUpImageToolTip));
-        public static NLSmartString DownOffsetImageToolTip => new NLSmartString(nameof(DownOffsetImageToolTip));
-        public static NLSmartString LeftOffsetImageToolTip => new NLSmartString(nameof(LeftOffsetImageToolTip));
-        public static NLSmartString RightOffsetImageToolTip => new NLSmartString(nameof(RightOffsetImageToolTip));
-        public static NLSmartString SecondDesignElevationDiff => new NLSmartString(nameof(SecondDesignElevationDiff));
-        public static NLSmartString SecondDesignOffsetDownImageToolTip => new NLSmartString(nameof(SecondDesignOffsetDownImageToolTip));
-        public static NLSmartString SecondDesignOffsetUpImageToolTip => new NLSmartString(nameof(SecondDesignOffsetUpImageToolTip));
-        public static NLSmartString UpOffsetImageToolTip => new NLSmartString(nameof(UpOffsetImageToolTip));
+        public static NLSmartString CSSpecificOffsetDownImageToolTip { get; } = new NLSmartString(nameof(CSSpecificOffsetDownImageToolTip));
+        public static NLSmartString CSSpecificOffsetUpImageToolTip { get; } = new NLSmartString(nameof(CSSpecificOffsetUpImageToolTip));
+        public static NLSmartString DownOffsetImageToolTip { get; } = new NLSmartString(nameof(DownOffsetImageToolTip));
+        public static NLSmartString LeftOffsetImageToolTip { get; } = new NLSmartString(nameof(LeftOffsetImageToolTip));
+        public static NLSmartString RightOffsetImageToolTip { get; } = new NLSmartString(nameof(RightOffsetImageToolTip));
+        public static NLSmartString SecondDesignElevationDiff { get; } = new NLSmartString(nameof(SecondDesignElevationDiff));
+        public static NLSmartString SecondDesignOffsetDownImageToolTip { get; } = new NLSmartString(nameof(SecondDesignOffsetDownImageToolTip));
+        public static NLSmartString SecondDesignOffsetUpImageToolTip { get; } = new NLSmartString(nameof(SecondDesignOffsetUpImageToolTip));
+        public static NLSmartString UpOffsetImageToolTip { get; } = new NLSmartString(nameof(UpOffsetImageToolTip));
     }
 }
 

@@ -1,6 +1,7 @@
 // Stand-in for the host application: Brimeto.SCS900.Resources.SCS900Strings, the string table (texts made from their own names).
 namespace Brimeto.SCS900.Resources
 {
+    using System.Collections.Generic;
     using Brimeto.Notelib;
 
     /// <summary>
@@ -8,14 +9,37 @@ namespace Brimeto.SCS900.Resources
     /// </summary>
     public static class SCS900Strings
     {
+        private static readonly Dictionary<string, NLSmartString> Loaded = new Dictionary<string, NLSmartString>();
+
+        /// <summary>
+        /// The text of a name; like a resource manager, the table keeps one text per name, so that
+        /// a text handed out twice is the same object (combo boxes compare their items by reference).
+        /// </summary>
         private static NLSmartString Text(string name)
         {
-            return new NLSmartString(name);
+            lock (Loaded)
+            {
+                NLSmartString text;
+                if (!Loaded.TryGetValue(name, out text))
+                {
+                    text = new NLSmartString(name);
+                    Loaded.Add(name, text);
+                }
+
+                return text;
+            }
         }
 
-        private static NLSmartString Format(string name, params object[] args)
+        /// <summary>A message composed from the format's name and its arguments: "Name(arg0, arg1)".</summary>
+        private static NLCompoundSmartString Format(string name, params object[] args)
         {
-            return new NLSmartString(name + "(" + string.Join(", ", args) + ")");
+            string[] holes = new string[args.Length];
+            for (int i = 0; i < holes.Length; i++)
+            {
+                holes[i] = "{" + i + "}";
+            }
+
+            return new NLCompoundSmartString(name + "(" + string.Join(", ", holes) + ")", args);
         }
 
         public static NLSmartString Backward => Text(nameof(Backward));
@@ -294,6 +318,9 @@ namespace Brimeto.SCS900.Resources
         public static NLSmartString Info_LaserSettingEffectsRightNow => Text(nameof(Info_LaserSettingEffectsRightNow));
         public static NLSmartString Info_LaserWillBeOn => Text(nameof(Info_LaserWillBeOn));
         public static NLSmartString Info_LicenseInfoUpdated => Text(nameof(Info_LicenseInfoUpdated));
+        public static NLSmartString Info_MeasureAngleToPoint => Text(nameof(Info_MeasureAngleToPoint));
+        public static NLSmartString Info_MeasureDistanceAndElevation => Text(nameof(Info_MeasureDistanceAndElevation));
+        public static NLSmartString Info_MeasureDistanceToPoint => Text(nameof(Info_MeasureDistanceToPoint));
         public static NLSmartString Info_MeasuredOffsets => Text(nameof(Info_MeasuredOffsets));
         public static NLSmartString Info_NetworkList_TooLong => Text(nameof(Info_NetworkList_TooLong));
         public static NLSmartString Info_NewBaseUsedCheckName => Text(nameof(Info_NewBaseUsedCheckName));
@@ -1088,7 +1115,6 @@ namespace Brimeto.SCS900.Resources
         public static NLSmartString Msg_MoveBasePrompt4 => Text(nameof(Msg_MoveBasePrompt4));
         public static NLSmartString Msg_NeverComputeInclinedPlane => Text(nameof(Msg_NeverComputeInclinedPlane));
         public static NLSmartString Msg_NotEnoughSVs => Text(nameof(Msg_NotEnoughSVs));
-        public static NLSmartString Msg_NumOfPointsCalibratedFormat => Text(nameof(Msg_NumOfPointsCalibratedFormat));
         public static NLSmartString Msg_OpenSiteRequired => Text(nameof(Msg_OpenSiteRequired));
         public static NLSmartString Msg_OverwriteFilePrompt => Text(nameof(Msg_OverwriteFilePrompt));
         public static NLSmartString Msg_PointMustBe3D => Text(nameof(Msg_PointMustBe3D));
@@ -1398,6 +1424,7 @@ namespace Brimeto.SCS900.Resources
         public static NLSmartString Value_UnknownCheckType => Text(nameof(Value_UnknownCheckType));
         public static NLSmartString Value_Vertical => Text(nameof(Value_Vertical));
         public static NLSmartString Value_Yes => Text(nameof(Value_Yes));
+        public static NLSmartString Version => Text(nameof(Version));
         public static NLSmartString Wait_Cancelling => Text(nameof(Wait_Cancelling));
         public static NLSmartString Wait_CheckingTargetId => Text(nameof(Wait_CheckingTargetId));
         public static NLSmartString Wait_Connecting => Text(nameof(Wait_Connecting));
@@ -1480,113 +1507,114 @@ namespace Brimeto.SCS900.Resources
         public static NLSmartString Workflow_TsSettings => Text(nameof(Workflow_TsSettings));
         public static NLSmartString Workflow_UpdateBaseLocation => Text(nameof(Workflow_UpdateBaseLocation));
         public static NLSmartString Workflow_UtilityLocatorTest => Text(nameof(Workflow_UtilityLocatorTest));
-        public static NLSmartString Confirm_CreateXXPointsFormat(object arg0) => Format(nameof(Confirm_CreateXXPointsFormat), arg0);
-        public static NLSmartString Err_ArcNameExistNextNameFormat(object arg0) => Format(nameof(Err_ArcNameExistNextNameFormat), arg0);
-        public static NLSmartString Err_ChannelInUse_NextFormat(object arg0) => Format(nameof(Err_ChannelInUse_NextFormat), arg0);
-        public static NLSmartString Err_CircleNameExistNextNameFormat(object arg0) => Format(nameof(Err_CircleNameExistNextNameFormat), arg0);
-        public static NLSmartString Err_CouldNotFindTargetIdFormat(object arg0) => Format(nameof(Err_CouldNotFindTargetIdFormat), arg0);
-        public static NLSmartString Err_CoundNotFindCorrectTargetIdFormat(object arg0, object arg1) => Format(nameof(Err_CoundNotFindCorrectTargetIdFormat), arg0, arg1);
-        public static NLSmartString Err_DifferentOperatorDetectedFormat(object arg0, object arg1) => Format(nameof(Err_DifferentOperatorDetectedFormat), arg0, arg1);
-        public static NLSmartString Err_FailCreateDesignFormat(object arg0) => Format(nameof(Err_FailCreateDesignFormat), arg0);
-        public static NLSmartString Err_FailedOpeningCOMPortFormat(object arg0) => Format(nameof(Err_FailedOpeningCOMPortFormat), arg0);
-        public static NLSmartString Err_FailedToConnectToXFormat(object arg0) => Format(nameof(Err_FailedToConnectToXFormat), arg0);
-        public static NLSmartString Err_FailedToTakeSnapshotFormat(object arg0) => Format(nameof(Err_FailedToTakeSnapshotFormat), arg0);
-        public static NLSmartString Err_GpsPrecisionOutOfToleranceFormat(object arg0, object arg1) => Format(nameof(Err_GpsPrecisionOutOfToleranceFormat), arg0, arg1);
-        public static NLSmartString Err_InvalidCharInFileNameFormat(object arg0, object arg1) => Format(nameof(Err_InvalidCharInFileNameFormat), arg0, arg1);
-        public static NLSmartString Err_LineNameExistNextNameFormat(object arg0) => Format(nameof(Err_LineNameExistNextNameFormat), arg0);
-        public static NLSmartString Err_NeedToBenchMyRoverFormat(object arg0) => Format(nameof(Err_NeedToBenchMyRoverFormat), arg0);
-        public static NLSmartString Err_Next_PointFormat(object arg0, object arg1) => Format(nameof(Err_Next_PointFormat), arg0, arg1);
-        public static NLSmartString Err_NoAccessToPathFormat(object arg0) => Format(nameof(Err_NoAccessToPathFormat), arg0);
-        public static NLSmartString Err_ObjectNameDoesntExistFormat(object arg0) => Format(nameof(Err_ObjectNameDoesntExistFormat), arg0);
-        public static NLSmartString Err_ObjNotInRunFormat(object arg0) => Format(nameof(Err_ObjNotInRunFormat), arg0);
-        public static NLSmartString Err_PointNotSelectableFormat(object arg0) => Format(nameof(Err_PointNotSelectableFormat), arg0);
-        public static NLSmartString Err_PtNameExistsNextIsFormat(object arg0) => Format(nameof(Err_PtNameExistsNextIsFormat), arg0);
-        public static NLSmartString Err_TargetNotLockedFormat(object arg0) => Format(nameof(Err_TargetNotLockedFormat), arg0);
-        public static NLSmartString Err_TextLongerThanMaxFormat(object arg0) => Format(nameof(Err_TextLongerThanMaxFormat), arg0);
-        public static NLSmartString Err_UnableToCreateAlignmentFormat(object arg0) => Format(nameof(Err_UnableToCreateAlignmentFormat), arg0);
-        public static NLSmartString Err_UnsupportedCheckObjTypeFormat(object arg0) => Format(nameof(Err_UnsupportedCheckObjTypeFormat), arg0);
-        public static NLSmartString Err_ValueOutsideMinMaxRangeFormat(object arg0, object arg1) => Format(nameof(Err_ValueOutsideMinMaxRangeFormat), arg0, arg1);
-        public static NLSmartString Err_ValueOutsideMinRangeFormat(object arg0) => Format(nameof(Err_ValueOutsideMinRangeFormat), arg0);
-        public static NLSmartString Info_About_Edition_EmulatedFormat(object arg0) => Format(nameof(Info_About_Edition_EmulatedFormat), arg0);
-        public static NLSmartString Info_About_EditionFormat(object arg0) => Format(nameof(Info_About_EditionFormat), arg0);
-        public static NLSmartString Info_BenchMyRoverCompletedFormat(object arg0) => Format(nameof(Info_BenchMyRoverCompletedFormat), arg0);
-        public static NLSmartString Info_CancelBenchMyRoverConfirmationFormat(object arg0) => Format(nameof(Info_CancelBenchMyRoverConfirmationFormat), arg0);
-        public static NLSmartString Info_CompensatorCalibrationFormat(object arg0) => Format(nameof(Info_CompensatorCalibrationFormat), arg0);
-        public static NLSmartString Info_ConfiguredDeviceXFormat(object arg0) => Format(nameof(Info_ConfiguredDeviceXFormat), arg0);
-        public static NLSmartString Info_ConnectedToXDeviceFormat(object arg0) => Format(nameof(Info_ConnectedToXDeviceFormat), arg0);
-        public static NLSmartString Info_DoNotOperateWhileMovingFormat(object arg0) => Format(nameof(Info_DoNotOperateWhileMovingFormat), arg0);
-        public static NLSmartString Info_FxlCodeContainsNoAttributeFormat(object arg0) => Format(nameof(Info_FxlCodeContainsNoAttributeFormat), arg0);
-        public static NLSmartString Info_FxlContainsNoAttributeFormat(object arg0) => Format(nameof(Info_FxlContainsNoAttributeFormat), arg0);
-        public static NLSmartString Info_HAVAFormat(object arg0, object arg1) => Format(nameof(Info_HAVAFormat), arg0, arg1);
-        public static NLSmartString Info_MachineControlInstructionsFormat(object arg0) => Format(nameof(Info_MachineControlInstructionsFormat), arg0);
-        public static NLSmartString Info_NewBase_BenchMyRoverFormat(object arg0, object arg1) => Format(nameof(Info_NewBase_BenchMyRoverFormat), arg0, arg1);
-        public static NLSmartString Info_NewBaseDetectedFormat(object arg0) => Format(nameof(Info_NewBaseDetectedFormat), arg0);
-        public static NLSmartString Info_SuccessfullyConnectedToRoverFormat(object arg0) => Format(nameof(Info_SuccessfullyConnectedToRoverFormat), arg0);
-        public static NLSmartString Instructions_TakeStaticMeasurementsFormat(object arg0) => Format(nameof(Instructions_TakeStaticMeasurementsFormat), arg0);
-        public static NLSmartString Item_CompleteBenchMyRoverFormat(object arg0) => Format(nameof(Item_CompleteBenchMyRoverFormat), arg0);
-        public static NLSmartString Lbl_CableCurrentFormat(object arg0) => Format(nameof(Lbl_CableCurrentFormat), arg0);
-        public static NLSmartString Lbl_ContourElevIntervalFormat(object arg0) => Format(nameof(Lbl_ContourElevIntervalFormat), arg0);
-        public static NLSmartString Lbl_CustomDataNumberFormat(object arg0) => Format(nameof(Lbl_CustomDataNumberFormat), arg0);
-        public static NLSmartString Lbl_Cut_ParamFormat(object arg0) => Format(nameof(Lbl_Cut_ParamFormat), arg0);
-        public static NLSmartString Lbl_Depth_FeetFormat(object arg0, object arg1) => Format(nameof(Lbl_Depth_FeetFormat), arg0, arg1);
-        public static NLSmartString Lbl_DepthFormat(object arg0) => Format(nameof(Lbl_DepthFormat), arg0);
-        public static NLSmartString Lbl_DesignElevation_ParamFormat(object arg0) => Format(nameof(Lbl_DesignElevation_ParamFormat), arg0);
-        public static NLSmartString Lbl_Estimated_Remaining_TimeFormat(object arg0) => Format(nameof(Lbl_Estimated_Remaining_TimeFormat), arg0);
-        public static NLSmartString Lbl_EZ_Level_ElevationFormat(object arg0) => Format(nameof(Lbl_EZ_Level_ElevationFormat), arg0);
-        public static NLSmartString Lbl_Fill_ParamFormat(object arg0) => Format(nameof(Lbl_Fill_ParamFormat), arg0);
-        public static NLSmartString Lbl_FrequencyFormat(object arg0) => Format(nameof(Lbl_FrequencyFormat), arg0);
-        public static NLSmartString Lbl_FxlCodeTextFormat(object arg0) => Format(nameof(Lbl_FxlCodeTextFormat), arg0);
-        public static NLSmartString Lbl_GenerateContoursMsgFormat(object arg0) => Format(nameof(Lbl_GenerateContoursMsgFormat), arg0);
-        public static NLSmartString Lbl_OriginalPointPromptFormat(object arg0) => Format(nameof(Lbl_OriginalPointPromptFormat), arg0);
-        public static NLSmartString Lbl_Points_RecordedFormat(object arg0) => Format(nameof(Lbl_Points_RecordedFormat), arg0);
-        public static NLSmartString Lbl_PointWithElevationFormat(object arg0, object arg1) => Format(nameof(Lbl_PointWithElevationFormat), arg0, arg1);
-        public static NLSmartString Lbl_RoadwayTieFormat(object arg0, object arg1) => Format(nameof(Lbl_RoadwayTieFormat), arg0, arg1);
-        public static NLSmartString Lbl_RoadwayTiesFormat(object arg0, object arg1) => Format(nameof(Lbl_RoadwayTiesFormat), arg0, arg1);
-        public static NLSmartString Lbl_SlopeNorthEastInPPMFormat(object arg0, object arg1, object arg2, object arg3) => Format(nameof(Lbl_SlopeNorthEastInPPMFormat), arg0, arg1, arg2, arg3);
-        public static NLSmartString Lbl_Target_BenchmarkFormat(object arg0) => Format(nameof(Lbl_Target_BenchmarkFormat), arg0);
-        public static NLSmartString Lbl_TieSlopeValuesFormat(object arg0, object arg1) => Format(nameof(Lbl_TieSlopeValuesFormat), arg0, arg1);
-        public static NLSmartString Menu_ExitFormat(object arg0) => Format(nameof(Menu_ExitFormat), arg0);
-        public static NLSmartString MoreSuffixFormat(object arg0) => Format(nameof(MoreSuffixFormat), arg0);
-        public static NLSmartString Msg_BadCalibrationPtFormat(object arg0) => Format(nameof(Msg_BadCalibrationPtFormat), arg0);
-        public static NLSmartString Msg_BadVerticalPointFormat(object arg0) => Format(nameof(Msg_BadVerticalPointFormat), arg0);
-        public static NLSmartString Msg_CalibrationInstructionFormat(object arg0) => Format(nameof(Msg_CalibrationInstructionFormat), arg0);
-        public static NLSmartString Msg_ComputeInclinedPlaneFormat(object arg0) => Format(nameof(Msg_ComputeInclinedPlaneFormat), arg0);
-        public static NLSmartString Msg_HScaleFactorFormat(object arg0) => Format(nameof(Msg_HScaleFactorFormat), arg0);
-        public static NLSmartString Msg_LatestComponentVersionFormat(object arg0) => Format(nameof(Msg_LatestComponentVersionFormat), arg0);
-        public static NLSmartString Msg_PointCloseToOriginalPointFormat(object arg0, object arg1) => Format(nameof(Msg_PointCloseToOriginalPointFormat), arg0, arg1);
-        public static NLSmartString Msg_RenameCopiedFileFormat(object arg0, object arg1) => Format(nameof(Msg_RenameCopiedFileFormat), arg0, arg1);
-        public static NLSmartString Msg_RoadNameAlreadyExistsFormat(object arg0) => Format(nameof(Msg_RoadNameAlreadyExistsFormat), arg0);
-        public static NLSmartString Msg_Scanning_Complete_ResultFormat(object arg0) => Format(nameof(Msg_Scanning_Complete_ResultFormat), arg0);
-        public static NLSmartString Msg_StartTrackerCollimationFormat(object arg0) => Format(nameof(Msg_StartTrackerCollimationFormat), arg0);
-        public static NLSmartString Msg_SurfaceOffsetFormat(object arg0) => Format(nameof(Msg_SurfaceOffsetFormat), arg0);
-        public static NLSmartString Msg_TemplateExistsFormat(object arg0) => Format(nameof(Msg_TemplateExistsFormat), arg0);
-        public static NLSmartString Msg_UtilityLocatorPortFormat(object arg0) => Format(nameof(Msg_UtilityLocatorPortFormat), arg0);
-        public static NLSmartString Msg_VerExpired_UpgradeRecommendedFormat(object arg0, object arg1, object arg2, object arg3) => Format(nameof(Msg_VerExpired_UpgradeRecommendedFormat), arg0, arg1, arg2, arg3);
-        public static NLSmartString Msg_VerNotSupportTargetAT360Format(object arg0, object arg1) => Format(nameof(Msg_VerNotSupportTargetAT360Format), arg0, arg1);
-        public static NLSmartString Prompt_MeasureCoverPtFormat(object arg0) => Format(nameof(Prompt_MeasureCoverPtFormat), arg0);
-        public static NLSmartString Prompt_MeasureCovertPtAgainFormat(object arg0) => Format(nameof(Prompt_MeasureCovertPtAgainFormat), arg0);
-        public static NLSmartString Prompt_MeasureOuterPtAgainFormat(object arg0) => Format(nameof(Prompt_MeasureOuterPtAgainFormat), arg0);
-        public static NLSmartString Prompt_MeasureOuterPtFormat(object arg0) => Format(nameof(Prompt_MeasureOuterPtFormat), arg0);
-        public static NLSmartString Query_MessagePtTooCloseFormat(object arg0) => Format(nameof(Query_MessagePtTooCloseFormat), arg0);
-        public static NLSmartString Task_EZ_Level_SettingsFormat(object arg0) => Format(nameof(Task_EZ_Level_SettingsFormat), arg0);
-        public static NLSmartString Task_EZ_Level_WindowFormat(object arg0) => Format(nameof(Task_EZ_Level_WindowFormat), arg0);
-        public static NLSmartString Task_InformationBarFormat(object arg0) => Format(nameof(Task_InformationBarFormat), arg0);
-        public static NLSmartString Task_SelectXFormat(object arg0) => Format(nameof(Task_SelectXFormat), arg0);
-        public static NLSmartString Txt_HelpForUtilityLocatorFormat(object arg0) => Format(nameof(Txt_HelpForUtilityLocatorFormat), arg0);
-        public static NLSmartString Txt_PressMeasureFormat(object arg0) => Format(nameof(Txt_PressMeasureFormat), arg0);
-        public static NLSmartString Txt_SearchWindowFormat(object arg0) => Format(nameof(Txt_SearchWindowFormat), arg0);
-        public static NLSmartString Txt_UnnamedFormat(object arg0) => Format(nameof(Txt_UnnamedFormat), arg0);
-        public static NLSmartString Value_App_VersionFormat(object arg0, object arg1) => Format(nameof(Value_App_VersionFormat), arg0, arg1);
-        public static NLSmartString Value_CalibResResultsFormat(object arg0, object arg1) => Format(nameof(Value_CalibResResultsFormat), arg0, arg1);
-        public static NLSmartString Value_GpsPrecToleranceFormat(object arg0, object arg1) => Format(nameof(Value_GpsPrecToleranceFormat), arg0, arg1);
-        public static NLSmartString Value_StaticMeasurementTimeFormat(object arg0, object arg1, object arg2) => Format(nameof(Value_StaticMeasurementTimeFormat), arg0, arg1, arg2);
-        public static NLSmartString ValueLabelFormat(object arg0) => Format(nameof(ValueLabelFormat), arg0);
-        public static NLSmartString ValueLabelWithValueFormat(object arg0, object arg1) => Format(nameof(ValueLabelWithValueFormat), arg0, arg1);
-        public static NLSmartString Wait_ScanningForXFormat(object arg0) => Format(nameof(Wait_ScanningForXFormat), arg0);
-        public static NLSmartString Warning_ApplyCodeToAllPointsFormat(object arg0) => Format(nameof(Warning_ApplyCodeToAllPointsFormat), arg0);
-        public static NLSmartString Warning_DeleteLineFormat(object arg0) => Format(nameof(Warning_DeleteLineFormat), arg0);
-        public static NLSmartString Warning_DeletePointFormat(object arg0) => Format(nameof(Warning_DeletePointFormat), arg0);
-        public static NLSmartString Warning_DeletePointOnLineFormat(object arg0) => Format(nameof(Warning_DeletePointOnLineFormat), arg0);
-        public static NLSmartString Warning_FxlCodeForLineDoesNotExistFormat(object arg0) => Format(nameof(Warning_FxlCodeForLineDoesNotExistFormat), arg0);
+        public static NLCompoundSmartString Confirm_CreateXXPointsFormat(object arg0) => Format(nameof(Confirm_CreateXXPointsFormat), arg0);
+        public static NLCompoundSmartString Err_ArcNameExistNextNameFormat(object arg0) => Format(nameof(Err_ArcNameExistNextNameFormat), arg0);
+        public static NLCompoundSmartString Err_ChannelInUse_NextFormat(object arg0) => Format(nameof(Err_ChannelInUse_NextFormat), arg0);
+        public static NLCompoundSmartString Err_CircleNameExistNextNameFormat(object arg0) => Format(nameof(Err_CircleNameExistNextNameFormat), arg0);
+        public static NLCompoundSmartString Err_CouldNotFindTargetIdFormat(object arg0) => Format(nameof(Err_CouldNotFindTargetIdFormat), arg0);
+        public static NLCompoundSmartString Err_CoundNotFindCorrectTargetIdFormat(object arg0, object arg1) => Format(nameof(Err_CoundNotFindCorrectTargetIdFormat), arg0, arg1);
+        public static NLCompoundSmartString Err_DifferentOperatorDetectedFormat(object arg0, object arg1) => Format(nameof(Err_DifferentOperatorDetectedFormat), arg0, arg1);
+        public static NLCompoundSmartString Err_FailCreateDesignFormat(object arg0) => Format(nameof(Err_FailCreateDesignFormat), arg0);
+        public static NLCompoundSmartString Err_FailedOpeningCOMPortFormat(object arg0) => Format(nameof(Err_FailedOpeningCOMPortFormat), arg0);
+        public static NLCompoundSmartString Err_FailedToConnectToXFormat(object arg0) => Format(nameof(Err_FailedToConnectToXFormat), arg0);
+        public static NLCompoundSmartString Err_FailedToTakeSnapshotFormat(object arg0) => Format(nameof(Err_FailedToTakeSnapshotFormat), arg0);
+        public static NLCompoundSmartString Err_GpsPrecisionOutOfToleranceFormat(object arg0, object arg1) => Format(nameof(Err_GpsPrecisionOutOfToleranceFormat), arg0, arg1);
+        public static NLCompoundSmartString Err_InvalidCharInFileNameFormat(object arg0, object arg1) => Format(nameof(Err_InvalidCharInFileNameFormat), arg0, arg1);
+        public static NLCompoundSmartString Err_LineNameExistNextNameFormat(object arg0) => Format(nameof(Err_LineNameExistNextNameFormat), arg0);
+        public static NLCompoundSmartString Err_NeedToBenchMyRoverFormat(object arg0) => Format(nameof(Err_NeedToBenchMyRoverFormat), arg0);
+        public static NLCompoundSmartString Err_Next_PointFormat(object arg0, object arg1) => Format(nameof(Err_Next_PointFormat), arg0, arg1);
+        public static NLCompoundSmartString Err_NoAccessToPathFormat(object arg0) => Format(nameof(Err_NoAccessToPathFormat), arg0);
+        public static NLCompoundSmartString Err_ObjectNameDoesntExistFormat(object arg0) => Format(nameof(Err_ObjectNameDoesntExistFormat), arg0);
+        public static NLCompoundSmartString Err_ObjNotInRunFormat(object arg0) => Format(nameof(Err_ObjNotInRunFormat), arg0);
+        public static NLCompoundSmartString Err_PointNotSelectableFormat(object arg0) => Format(nameof(Err_PointNotSelectableFormat), arg0);
+        public static NLCompoundSmartString Err_PtNameExistsNextIsFormat(object arg0) => Format(nameof(Err_PtNameExistsNextIsFormat), arg0);
+        public static NLCompoundSmartString Err_TargetNotLockedFormat(object arg0) => Format(nameof(Err_TargetNotLockedFormat), arg0);
+        public static NLCompoundSmartString Err_TextLongerThanMaxFormat(object arg0) => Format(nameof(Err_TextLongerThanMaxFormat), arg0);
+        public static NLCompoundSmartString Err_UnableToCreateAlignmentFormat(object arg0) => Format(nameof(Err_UnableToCreateAlignmentFormat), arg0);
+        public static NLCompoundSmartString Err_UnsupportedCheckObjTypeFormat(object arg0) => Format(nameof(Err_UnsupportedCheckObjTypeFormat), arg0);
+        public static NLCompoundSmartString Err_ValueOutsideMinMaxRangeFormat(object arg0, object arg1) => Format(nameof(Err_ValueOutsideMinMaxRangeFormat), arg0, arg1);
+        public static NLCompoundSmartString Err_ValueOutsideMinRangeFormat(object arg0) => Format(nameof(Err_ValueOutsideMinRangeFormat), arg0);
+        public static NLCompoundSmartString Info_About_Edition_EmulatedFormat(object arg0) => Format(nameof(Info_About_Edition_EmulatedFormat), arg0);
+        public static NLCompoundSmartString Info_About_EditionFormat(object arg0) => Format(nameof(Info_About_EditionFormat), arg0);
+        public static NLCompoundSmartString Info_BenchMyRoverCompletedFormat(object arg0) => Format(nameof(Info_BenchMyRoverCompletedFormat), arg0);
+        public static NLCompoundSmartString Info_CancelBenchMyRoverConfirmationFormat(object arg0) => Format(nameof(Info_CancelBenchMyRoverConfirmationFormat), arg0);
+        public static NLCompoundSmartString Info_CompensatorCalibrationFormat(object arg0) => Format(nameof(Info_CompensatorCalibrationFormat), arg0);
+        public static NLCompoundSmartString Info_ConfiguredDeviceXFormat(object arg0) => Format(nameof(Info_ConfiguredDeviceXFormat), arg0);
+        public static NLCompoundSmartString Info_ConnectedToXDeviceFormat(object arg0) => Format(nameof(Info_ConnectedToXDeviceFormat), arg0);
+        public static NLCompoundSmartString Info_DoNotOperateWhileMovingFormat(object arg0) => Format(nameof(Info_DoNotOperateWhileMovingFormat), arg0);
+        public static NLCompoundSmartString Info_FxlCodeContainsNoAttributeFormat(object arg0) => Format(nameof(Info_FxlCodeContainsNoAttributeFormat), arg0);
+        public static NLCompoundSmartString Info_FxlContainsNoAttributeFormat(object arg0) => Format(nameof(Info_FxlContainsNoAttributeFormat), arg0);
+        public static NLCompoundSmartString Info_HAVAFormat(object arg0, object arg1) => Format(nameof(Info_HAVAFormat), arg0, arg1);
+        public static NLCompoundSmartString Info_MachineControlInstructionsFormat(object arg0) => Format(nameof(Info_MachineControlInstructionsFormat), arg0);
+        public static NLCompoundSmartString Info_NewBase_BenchMyRoverFormat(object arg0, object arg1) => Format(nameof(Info_NewBase_BenchMyRoverFormat), arg0, arg1);
+        public static NLCompoundSmartString Info_NewBaseDetectedFormat(object arg0) => Format(nameof(Info_NewBaseDetectedFormat), arg0);
+        public static NLCompoundSmartString Info_SuccessfullyConnectedToRoverFormat(object arg0) => Format(nameof(Info_SuccessfullyConnectedToRoverFormat), arg0);
+        public static NLCompoundSmartString Instructions_TakeStaticMeasurementsFormat(object arg0) => Format(nameof(Instructions_TakeStaticMeasurementsFormat), arg0);
+        public static NLCompoundSmartString Item_CompleteBenchMyRoverFormat(object arg0) => Format(nameof(Item_CompleteBenchMyRoverFormat), arg0);
+        public static NLCompoundSmartString Lbl_CableCurrentFormat(object arg0) => Format(nameof(Lbl_CableCurrentFormat), arg0);
+        public static NLCompoundSmartString Lbl_ContourElevIntervalFormat(object arg0) => Format(nameof(Lbl_ContourElevIntervalFormat), arg0);
+        public static NLCompoundSmartString Lbl_CustomDataNumberFormat(object arg0) => Format(nameof(Lbl_CustomDataNumberFormat), arg0);
+        public static NLCompoundSmartString Lbl_Cut_ParamFormat(object arg0) => Format(nameof(Lbl_Cut_ParamFormat), arg0);
+        public static NLCompoundSmartString Lbl_Depth_FeetFormat(object arg0, object arg1) => Format(nameof(Lbl_Depth_FeetFormat), arg0, arg1);
+        public static NLCompoundSmartString Lbl_DepthFormat(object arg0) => Format(nameof(Lbl_DepthFormat), arg0);
+        public static NLCompoundSmartString Lbl_DesignElevation_ParamFormat(object arg0) => Format(nameof(Lbl_DesignElevation_ParamFormat), arg0);
+        public static NLCompoundSmartString Lbl_Estimated_Remaining_TimeFormat(object arg0) => Format(nameof(Lbl_Estimated_Remaining_TimeFormat), arg0);
+        public static NLCompoundSmartString Lbl_EZ_Level_ElevationFormat(object arg0) => Format(nameof(Lbl_EZ_Level_ElevationFormat), arg0);
+        public static NLCompoundSmartString Lbl_Fill_ParamFormat(object arg0) => Format(nameof(Lbl_Fill_ParamFormat), arg0);
+        public static NLCompoundSmartString Lbl_FrequencyFormat(object arg0) => Format(nameof(Lbl_FrequencyFormat), arg0);
+        public static NLCompoundSmartString Lbl_FxlCodeTextFormat(object arg0) => Format(nameof(Lbl_FxlCodeTextFormat), arg0);
+        public static NLCompoundSmartString Lbl_GenerateContoursMsgFormat(object arg0) => Format(nameof(Lbl_GenerateContoursMsgFormat), arg0);
+        public static NLCompoundSmartString Lbl_OriginalPointPromptFormat(object arg0) => Format(nameof(Lbl_OriginalPointPromptFormat), arg0);
+        public static NLCompoundSmartString Lbl_Points_RecordedFormat(object arg0) => Format(nameof(Lbl_Points_RecordedFormat), arg0);
+        public static NLCompoundSmartString Lbl_PointWithElevationFormat(object arg0, object arg1) => Format(nameof(Lbl_PointWithElevationFormat), arg0, arg1);
+        public static NLCompoundSmartString Lbl_RoadwayTieFormat(object arg0, object arg1) => Format(nameof(Lbl_RoadwayTieFormat), arg0, arg1);
+        public static NLCompoundSmartString Lbl_RoadwayTiesFormat(object arg0, object arg1) => Format(nameof(Lbl_RoadwayTiesFormat), arg0, arg1);
+        public static NLCompoundSmartString Lbl_SlopeNorthEastInPPMFormat(object arg0, object arg1, object arg2, object arg3) => Format(nameof(Lbl_SlopeNorthEastInPPMFormat), arg0, arg1, arg2, arg3);
+        public static NLCompoundSmartString Lbl_Target_BenchmarkFormat(object arg0) => Format(nameof(Lbl_Target_BenchmarkFormat), arg0);
+        public static NLCompoundSmartString Lbl_TieSlopeValuesFormat(object arg0, object arg1) => Format(nameof(Lbl_TieSlopeValuesFormat), arg0, arg1);
+        public static NLCompoundSmartString Menu_ExitFormat(object arg0) => Format(nameof(Menu_ExitFormat), arg0);
+        public static NLCompoundSmartString MoreSuffixFormat(object arg0) => Format(nameof(MoreSuffixFormat), arg0);
+        public static NLCompoundSmartString Msg_BadCalibrationPtFormat(object arg0) => Format(nameof(Msg_BadCalibrationPtFormat), arg0);
+        public static NLCompoundSmartString Msg_BadVerticalPointFormat(object arg0) => Format(nameof(Msg_BadVerticalPointFormat), arg0);
+        public static NLCompoundSmartString Msg_CalibrationInstructionFormat(object arg0) => Format(nameof(Msg_CalibrationInstructionFormat), arg0);
+        public static NLCompoundSmartString Msg_ComputeInclinedPlaneFormat(object arg0) => Format(nameof(Msg_ComputeInclinedPlaneFormat), arg0);
+        public static NLCompoundSmartString Msg_HScaleFactorFormat(object arg0) => Format(nameof(Msg_HScaleFactorFormat), arg0);
+        public static NLCompoundSmartString Msg_LatestComponentVersionFormat(object arg0) => Format(nameof(Msg_LatestComponentVersionFormat), arg0);
+        public static NLCompoundSmartString Msg_NumOfPointsCalibratedFormat(object arg0, object arg1) => Format(nameof(Msg_NumOfPointsCalibratedFormat), arg0, arg1);
+        public static NLCompoundSmartString Msg_PointCloseToOriginalPointFormat(object arg0, object arg1) => Format(nameof(Msg_PointCloseToOriginalPointFormat), arg0, arg1);
+        public static NLCompoundSmartString Msg_RenameCopiedFileFormat(object arg0, object arg1) => Format(nameof(Msg_RenameCopiedFileFormat), arg0, arg1);
+        public static NLCompoundSmartString Msg_RoadNameAlreadyExistsFormat(object arg0) => Format(nameof(Msg_RoadNameAlreadyExistsFormat), arg0);
+        public static NLCompoundSmartString Msg_Scanning_Complete_ResultFormat(object arg0) => Format(nameof(Msg_Scanning_Complete_ResultFormat), arg0);
+        public static NLCompoundSmartString Msg_StartTrackerCollimationFormat(object arg0) => Format(nameof(Msg_StartTrackerCollimationFormat), arg0);
+        public static NLCompoundSmartString Msg_SurfaceOffsetFormat(object arg0) => Format(nameof(Msg_SurfaceOffsetFormat), arg0);
+        public static NLCompoundSmartString Msg_TemplateExistsFormat(object arg0) => Format(nameof(Msg_TemplateExistsFormat), arg0);
+        public static NLCompoundSmartString Msg_UtilityLocatorPortFormat(object arg0) => Format(nameof(Msg_UtilityLocatorPortFormat), arg0);
+        public static NLCompoundSmartString Msg_VerExpired_UpgradeRecommendedFormat(object arg0, object arg1, object arg2, object arg3) => Format(nameof(Msg_VerExpired_UpgradeRecommendedFormat), arg0, arg1, arg2, arg3);
+        public static NLCompoundSmartString Msg_VerNotSupportTargetAT360Format(object arg0, object arg1) => Format(nameof(Msg_VerNotSupportTargetAT360Format), arg0, arg1);
+        public static NLCompoundSmartString Prompt_MeasureCoverPtFormat(object arg0) => Format(nameof(Prompt_MeasureCoverPtFormat), arg0);
+        public static NLCompoundSmartString Prompt_MeasureCovertPtAgainFormat(object arg0) => Format(nameof(Prompt_MeasureCovertPtAgainFormat), arg0);
+        public static NLCompoundSmartString Prompt_MeasureOuterPtAgainFormat(object arg0) => Format(nameof(Prompt_MeasureOuterPtAgainFormat), arg0);
+        public static NLCompoundSmartString Prompt_MeasureOuterPtFormat(object arg0) => Format(nameof(Prompt_MeasureOuterPtFormat), arg0);
+        public static NLCompoundSmartString Query_MessagePtTooCloseFormat(object arg0) => Format(nameof(Query_MessagePtTooCloseFormat), arg0);
+        public static NLCompoundSmartString Task_EZ_Level_SettingsFormat(object arg0) => Format(nameof(Task_EZ_Level_SettingsFormat), arg0);
+        public static NLCompoundSmartString Task_EZ_Level_WindowFormat(object arg0) => Format(nameof(Task_EZ_Level_WindowFormat), arg0);
+        public static NLCompoundSmartString Task_InformationBarFormat(object arg0) => Format(nameof(Task_InformationBarFormat), arg0);
+        public static NLCompoundSmartString Task_SelectXFormat(object arg0) => Format(nameof(Task_SelectXFormat), arg0);
+        public static NLCompoundSmartString Txt_HelpForUtilityLocatorFormat(object arg0) => Format(nameof(Txt_HelpForUtilityLocatorFormat), arg0);
+        public static NLCompoundSmartString Txt_PressMeasureFormat(object arg0) => Format(nameof(Txt_PressMeasureFormat), arg0);
+        public static NLCompoundSmartString Txt_SearchWindowFormat(object arg0) => Format(nameof(Txt_SearchWindowFormat), arg0);
+        public static NLCompoundSmartString Txt_UnnamedFormat(object arg0) => Format(nameof(Txt_UnnamedFormat), arg0);
+        public static NLCompoundSmartString Value_App_VersionFormat(object arg0, object arg1) => Format(nameof(Value_App_VersionFormat), arg0, arg1);
+        public static NLCompoundSmartString Value_CalibResResultsFormat(object arg0, object arg1) => Format(nameof(Value_CalibResResultsFormat), arg0, arg1);
+        public static NLCompoundSmartString Value_GpsPrecToleranceFormat(object arg0, object arg1) => Format(nameof(Value_GpsPrecToleranceFormat), arg0, arg1);
+        public static NLCompoundSmartString Value_StaticMeasurementTimeFormat(object arg0, object arg1, object arg2) => Format(nameof(Value_StaticMeasurementTimeFormat), arg0, arg1, arg2);
+        public static NLCompoundSmartString ValueLabelFormat(object arg0) => Format(nameof(ValueLabelFormat), arg0);
+        public static NLCompoundSmartString ValueLabelWithValueFormat(object arg0, object arg1) => Format(nameof(ValueLabelWithValueFormat), arg0, arg1);
+        public static NLCompoundSmartString Wait_ScanningForXFormat(object arg0) => Format(nameof(Wait_ScanningForXFormat), arg0);
+        public static NLCompoundSmartString Warning_ApplyCodeToAllPointsFormat(object arg0) => Format(nameof(Warning_ApplyCodeToAllPointsFormat), arg0);
+        public static NLCompoundSmartString Warning_DeleteLineFormat(object arg0) => Format(nameof(Warning_DeleteLineFormat), arg0);
+        public static NLCompoundSmartString Warning_DeletePointFormat(object arg0) => Format(nameof(Warning_DeletePointFormat), arg0);
+        public static NLCompoundSmartString Warning_DeletePointOnLineFormat(object arg0) => Format(nameof(Warning_DeletePointOnLineFormat), arg0);
+        public static NLCompoundSmartString Warning_FxlCodeForLineDoesNotExistFormat(object arg0) => Format(nameof(Warning_FxlCodeForLineDoesNotExistFormat), arg0);
     }
 }

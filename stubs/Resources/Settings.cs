@@ -2,8 +2,8 @@
 namespace Brimeto.SCS900.Framework.Settings
 {
     using System;
-    using System.Collections.Generic;
     using System.IO;
+    using Brimeto.Notelib;
 
     /// <summary>A store of settings, by group and key.</summary>
     public interface ISettings
@@ -13,40 +13,14 @@ namespace Brimeto.SCS900.Framework.Settings
         void WriteSetting(string group, string key, string value);
     }
 
-    /// <summary>Settings kept in memory, by group and key.</summary>
-    public abstract class SettingsStore : ISettings
-    {
-        private readonly Dictionary<string, string> values = new Dictionary<string, string>();
-
-        /// <summary>Gives the value stored under group and key; leaves <paramref name="value"/> alone and answers false when there is none.</summary>
-        public bool ReadSetting(string group, string key, ref string value)
-        {
-            string stored;
-            if (values.TryGetValue(group + "\n" + key, out stored))
-            {
-                value = stored;
-                return true;
-            }
-
-            return false;
-        }
-
-        public void WriteSetting(string group, string key, string value)
-        {
-            values[group + "\n" + key] = value;
-        }
-    }
-
     /// <summary>The settings of the open site; its files live in <see cref="FilePath"/>.</summary>
-    public sealed class SiteSettings : SettingsStore
+    public sealed class SiteSettings : NLSettings, ISettings
     {
         public static SiteSettings Instance { get; } = new SiteSettings();
-
-        public string FilePath { get; set; } = string.Empty;
     }
 
     /// <summary>The settings shared by all sites of the project.</summary>
-    public sealed class AllSiteSettings : SettingsStore
+    public sealed class AllSiteSettings : NLSettings, ISettings
     {
         public static AllSiteSettings Instance { get; } = new AllSiteSettings();
 
@@ -55,7 +29,7 @@ namespace Brimeto.SCS900.Framework.Settings
     }
 
     /// <summary>The settings of the open work order; photos go to <see cref="MediaPath"/>.</summary>
-    public sealed class WOSettings : SettingsStore
+    public sealed class WOSettings : NLSettings, ISettings
     {
         public static WOSettings Instance { get; } = new WOSettings();
 
@@ -73,6 +47,12 @@ namespace Brimeto.SCS900.Framework.Settings
                 }
             }
         }
+    }
+
+    /// <summary>The properties of a camera besides its video properties.</summary>
+    public enum CameraPropertyId
+    {
+        Flash,
     }
 
     /// <summary>The video properties of a camera.</summary>

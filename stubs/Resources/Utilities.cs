@@ -5,7 +5,7 @@ namespace Brimeto.SCS900.Framework.Utilities
     using Brimeto.Notelib;
 
     /// <summary>An entry: a key, the text shown for it, and any further values.</summary>
-    public class EntryItem<T>
+    public class EntryItem<T> : INLFormattableSmartString
     {
         private readonly NLSmartString text;
 
@@ -59,7 +59,9 @@ namespace Brimeto.SCS900.Framework.Utilities
 
 namespace Brimeto.SCS900.Framework.Utilities
 {
+    using System;
     using System.Collections.Generic;
+    using System.Linq;
     using Brimeto.Notelib;
     using Brimeto.SCS900.Framework.Workflow;
 
@@ -68,6 +70,7 @@ namespace Brimeto.SCS900.Framework.Utilities
     {
         Same,
         VersionLessThan,
+        VersionGreaterThan,
         Unsupported,
     }
 
@@ -137,6 +140,33 @@ namespace Brimeto.SCS900.Framework.Utilities
         public string LatestSupportedVersion { get; }
 
         public VersionCompare VersionState { get; }
+
+        /// <summary>Reads "major.minor.build.revision" (up to four numbers; a part that is no number counts as 0).</summary>
+        public static Version VersionFromString(string text)
+        {
+            int[] parts = new int[4];
+            string[] fields = (text ?? string.Empty).Trim().Split('.');
+            for (int i = 0; i < fields.Length && i < parts.Length; i++)
+            {
+                string digits = new string(fields[i].Trim().TakeWhile(char.IsDigit).ToArray());
+                int number;
+                parts[i] = int.TryParse(digits, out number) ? number : 0;
+            }
+
+            return new Version(parts[0], parts[1], parts[2], parts[3]);
+        }
+
+        /// <summary>How <paramref name="version"/> stands against <paramref name="reference"/>.</summary>
+        public static VersionCompare CompareVersions(Version version, Version reference)
+        {
+            int c = version.CompareTo(reference);
+            if (c == 0)
+            {
+                return VersionCompare.Same;
+            }
+
+            return c < 0 ? VersionCompare.VersionLessThan : VersionCompare.VersionGreaterThan;
+        }
     }
 
     /// <summary>Something that lists its components for the version page.</summary>

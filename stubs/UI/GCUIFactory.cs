@@ -9,7 +9,7 @@ using Brimeto.SCS900.Framework.Data;
 namespace Brimeto.SCS900.UI
 {
     /// <summary>Makes the controls of panels and shows messages.</summary>
-    public interface IGCUIFactory
+    public partial interface IGCUIFactory
     {
         IApplication Application { get; }
 
@@ -201,7 +201,7 @@ namespace Brimeto.SCS900.UI
     /// The headless UI factory: makes plain controls, records every message shown in
     /// <see cref="Messages"/> and answers questions with <see cref="Answer"/>.
     /// </summary>
-    public class GCUIFactory : IGCUIFactory
+    public partial class GCUIFactory : IGCUIFactory
     {
         private readonly GCForm activeForm = new GCForm();
 

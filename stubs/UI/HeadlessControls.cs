@@ -7,6 +7,7 @@ using System.Linq;
 using System.Windows.Forms;
 using Brimeto.Notelib;
 using Brimeto.Notelib.Units;
+using Brimeto.SCS900.Framework.Position;
 
 namespace Brimeto.SCS900.UI
 {
@@ -1671,9 +1672,219 @@ namespace Brimeto.SCS900.UI
         }
     }
 
-    /// <summary>A status bar item that reports its clicks to the handler it was made with.</summary>
-    public class GCStatusBarItem : IGCStatusBarItem
+    /// <summary>A status bar item: reports a tap to its MouseUp listeners and to the handler it was made with.</summary>
+    public class GCStatusBarItem : IGCStatusBarModeItem, IGCStatusBarGPSItem, IGCStatusBarTSItem, IGCStatusBarBatteryItem,
+        IGCStatusBarRemoteAssistanceItem, IGCStatusBarHeartbeatStatusItem, IGCStatusBarWANItem, IGCStatusBarFxlItem,
+        IGCCheckMeasurementTypeItem, IGCRandomFixedStakeoutItem
     {
+        private readonly StatusItemEventHandler handler;
+
+        public GCStatusBarItem(string kind = "", StatusItemEventHandler handler = null)
+        {
+            Kind = kind;
+            this.handler = handler;
+        }
+
+        /// <summary>Which item of the status bar this is (GPS, TS, Mode, ...).</summary>
+        public string Kind { get; }
+
+        public bool Enabled { get; set; } = true;
+
+        public CheckMeasurementType MeasurementType { get; set; }
+
+        public bool IsRandom { get; set; }
+
+        public MEASUREMODE MeasureMode { get; private set; }
+
+        public bool MeasureModeEnabled { get; private set; }
+
+        public int GPSNumber { get; private set; }
+
+        public bool GPSConnectionLost { get; private set; }
+
+        /// <summary>How the receiver is connected; the stand-in is told nothing of it.</summary>
+        public GPSConnectionTypes GPSConnectionType { get; set; } = GPSConnectionTypes.CONNECTION_TYPE_UNKNOWN;
+
+        public GPSCorrectionTypes CorrectionMethod { get; private set; }
+
+        public bool CorrectionMethodStatus { get; private set; }
+
+        public string HorizontalPrecision { get; private set; } = string.Empty;
+
+        public string VerticalPrecision { get; private set; } = string.Empty;
+
+        public rtkSolutionType Solution { get; private set; } = rtkSolutionType.None;
+
+        public EDMMODE EDMMode { get; private set; }
+
+        public TSStatusMode StatusMode { get; private set; } = TSStatusMode.TSNotConnected;
+
+        public Action UpdateAction { get; private set; }
+
+        public int ControllerBattery1 { get; private set; } = -1;
+
+        public int ControllerBattery2 { get; private set; } = -1;
+
+        public int DeviceBattery { get; private set; } = -1;
+
+        public bool DeviceBatteryVisible { get; private set; }
+
+        public bool BrimetoAssistantRunning { get; private set; }
+
+        public HeartbeatUIStatuses HeartbeatStatus { get; private set; } = HeartbeatUIStatuses.Disconnected;
+
+        public int SignalStrength { get; private set; } = -1;
+
+        public NLSmartString FxlCode { get; private set; } = NLSmartString.Empty;
+
+        public event EventHandler Click;
+
+        public void SetMeasureMode(MEASUREMODE mode, bool enabled)
+        {
+            MeasureMode = mode;
+            MeasureModeEnabled = enabled;
+        }
+
+        public void SetGPSNumber(int number)
+        {
+            GPSNumber = number;
+        }
+
+        public uint GetGPSNumber()
+        {
+            return (uint)Math.Max(0, GPSNumber);
+        }
+
+        public void SetGPSConnection(bool connectionLost)
+        {
+            GPSConnectionLost = connectionLost;
+        }
+
+        public GPSConnectionTypes GetGPSConnection()
+        {
+            return GPSConnectionType;
+        }
+
+        public void SetGPSCorrectionMethod(GPSCorrectionTypes method)
+        {
+            CorrectionMethod = method;
+        }
+
+        public GPSCorrectionTypes GetGPSCorrectionMethod()
+        {
+            return CorrectionMethod;
+        }
+
+        public void SetCorrectionMethodStatus(bool ok)
+        {
+            CorrectionMethodStatus = ok;
+        }
+
+        public bool GetCorrectionMethodStatus()
+        {
+            return CorrectionMethodStatus;
+        }
+
+        public void SetCorrectionMethodOn(GPSCorrectionTypes method, bool ok)
+        {
+            CorrectionMethod = method;
+            CorrectionMethodStatus = ok;
+        }
+
+        public void SetPrecision(INLFormattableSmartString horizontal, INLFormattableSmartString vertical, rtkSolutionType solution)
+        {
+            HorizontalPrecision = HeadlessControl.Text(horizontal);
+            VerticalPrecision = HeadlessControl.Text(vertical);
+            Solution = solution;
+        }
+
+        public void GetPrecision(out NLFixedTextSmartString horizontal, out NLFixedTextSmartString vertical, out rtkSolutionType solution)
+        {
+            horizontal = new NLFixedTextSmartString(HorizontalPrecision);
+            vertical = new NLFixedTextSmartString(VerticalPrecision);
+            solution = Solution;
+        }
+
+        public void SetEDMMode(EDMMODE mode)
+        {
+            EDMMode = mode;
+        }
+
+        public EDMMODE GetEDMMode()
+        {
+            return EDMMode;
+        }
+
+        public void SetStatusMode(TSStatusMode mode)
+        {
+            StatusMode = mode;
+        }
+
+        public TSStatusMode GetStatusMode()
+        {
+            return StatusMode;
+        }
+
+        public void SetUpdateAction(Action update)
+        {
+            UpdateAction = update;
+        }
+
+        public void SetControllerBattery1Status(int percent)
+        {
+            ControllerBattery1 = percent;
+        }
+
+        public int GetControllerBattery1Status()
+        {
+            return ControllerBattery1;
+        }
+
+        public void SetControllerBattery2Status(int percent)
+        {
+            ControllerBattery2 = percent;
+        }
+
+        public int GetControllerBattery2Status()
+        {
+            return ControllerBattery2;
+        }
+
+        public void SetDeviceBatteryStatus(int percent)
+        {
+            DeviceBattery = percent;
+        }
+
+        public int GetDeviceBatteryStatus()
+        {
+            return DeviceBattery;
+        }
+
+        public void SetDeviceBatteryVisibility(bool visible)
+        {
+            DeviceBatteryVisible = visible;
+        }
+
+        public void SetIsBrimetoAssistantRunning(bool running)
+        {
+            BrimetoAssistantRunning = running;
+        }
+
+        public void SetStatus(HeartbeatUIStatuses status)
+        {
+            HeartbeatStatus = status;
+        }
+
+        public void SetSignalStrength(int strength)
+        {
+            SignalStrength = strength;
+        }
+
+        public void SetFxlCode(NLSmartString code)
+        {
+            FxlCode = code ?? NLSmartString.Empty;
+        }
+
         public bool IsDisposed { get; private set; }
 
         public event MouseEventHandler MouseUp;
@@ -1687,6 +1898,13 @@ namespace Brimeto.SCS900.UI
         public void UserClick()
         {
             MouseUp?.Invoke(this, new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0));
+            Click?.Invoke(this, EventArgs.Empty);
+            handler?.Invoke(0);
+        }
+
+        public override string ToString()
+        {
+            return Kind;
         }
     }
 

@@ -35,7 +35,47 @@ namespace Brimeto.SCS900.Framework.Workflow
         /// <summary>The last text of the wait message box.</summary>
         public NLSmartString WaitMessage { get; private set; }
 
+        /// <summary>True once the user cancelled the command.</summary>
+        public bool IsCancelled { get; private set; }
+
+        /// <summary>Whether the wait box shows a progress bar.</summary>
+        public bool IsProgressBarShown { get; private set; }
+
         internal abstract bool Run();
+
+        /// <summary>The user presses cancel on the wait box.</summary>
+        public void Cancel()
+        {
+            if (IsCancelEnabled)
+            {
+                IsCancelled = true;
+            }
+        }
+
+        protected void ShowProgressBar(bool show)
+        {
+            IsProgressBarShown = show;
+        }
+
+        protected void ShowInfoMessage(NLSmartString message)
+        {
+            GetUIFactory().ShowInfoMessage(message);
+        }
+
+        protected void SetIntParamValue(IntParam param, int value)
+        {
+            param.IntValue = value;
+        }
+
+        protected void SetBoolParamValue(BoolParam param, bool value)
+        {
+            param.BoolValue = value;
+        }
+
+        protected void SetDoubleParamValue(DoubleParam param, double value)
+        {
+            param.DoubleValue = value;
+        }
 
         public IGCUIFactory GetUIFactory()
         {
@@ -140,6 +180,35 @@ namespace Brimeto.SCS900.Framework.Workflow
 
             IsSuccess = OnExecute();
             return OnFinish() && IsSuccess;
+        }
+    }
+}
+
+namespace Brimeto.SCS900.Framework.Workflow
+{
+    /// <summary>Runs a task's action handler as a command.</summary>
+    internal sealed class ActionCommand : SynchronousCommand
+    {
+        private readonly CommandActionHandler action;
+
+        public ActionCommand(WorkflowPanelTask task, CommandActionHandler action, Brimeto.Notelib.NLSmartString waitMessage)
+            : base(task)
+        {
+            this.action = action;
+            if (waitMessage != null)
+            {
+                UpdateWaitMessageBox(waitMessage);
+            }
+        }
+
+        protected override bool OnExecute()
+        {
+            if (action != null)
+            {
+                action(this);
+            }
+
+            return !IsCancelled;
         }
     }
 }

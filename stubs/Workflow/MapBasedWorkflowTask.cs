@@ -1,6 +1,10 @@
 // Stand-in for the host application: panel tasks that work on the map (headless: the map is the host's map object).
+using System.Collections.Generic;
+using System.Linq;
 using System.Windows.Forms;
 using Brimeto.Notelib;
+using Brimeto.SCS900.Data.DataManagement.Workflows;
+using Brimeto.SCS900.Framework.Data;
 using Brimeto.SCS900.Framework.Map;
 using Brimeto.SCS900.Framework.Utilities;
 using Brimeto.SCS900.UI;
@@ -15,12 +19,84 @@ namespace Brimeto.SCS900.Framework.Workflow
         {
         }
 
-        /// <summary>The map the task works on (set by the start or a test).</summary>
+        /// <summary>The maps of the application (the workflow manager's when not set).</summary>
+        protected IGCMapManager m_mapManager;
+
+        /// <summary>The map control the task's panel shows (a headless one when not set).</summary>
+        protected IGCMapControl m_mapControl;
+
+        /// <summary>The map the task works on (set by the start or a test; else the plan map).</summary>
         public IGCMap CurrentMap { get; set; }
+
+        public IGCMapManager MapManager
+        {
+            get { return m_mapManager; }
+            set { m_mapManager = value; }
+        }
+
+        public IGCMapControl CurrentMapControl
+        {
+            get { return m_mapControl; }
+            set { m_mapControl = value; }
+        }
+
+        /// <summary>True once the map was set up for the panel.</summary>
+        protected bool IsMapInitialized { get; private set; }
 
         protected IGCUIFactory CurrentUIFactory
         {
             get { return GetUIFactory(); }
+        }
+
+        /// <summary>Rebuilds the plan map's temporary objects (OnUpdatePlanObjects) and redraws it.</summary>
+        protected void UpdatePlanObjects()
+        {
+            IGCMap map = m_mapManager != null ? m_mapManager.GetPlanMap() : CurrentMap;
+            if (map == null)
+            {
+                return;
+            }
+
+            IMapTemporaryDB tempDB = map.GetTemporaryDB();
+            tempDB.RemoveAllTempObjects();
+            OnUpdatePlanObjects(tempDB);
+            map.RedrawTemporaryObjects();
+        }
+
+        /// <summary>Shows an alignment (shape, tangent points, cross-section lines) on the plan map.</summary>
+        protected void SetMapAlignment(string id, SCS900Polyline shape, Dictionary<StationPoint, AlignmentPointType> tangentPoints, List<SCS900Polyline> crossSectionLines)
+        {
+            if (m_mapManager == null)
+            {
+                return;
+            }
+
+            IGCAlignmentBasedMap map = m_mapManager.GetPlanMap();
+            map.SetAlignmentShape(id, shape);
+            map.SetAlignmentTangentPoints(id, tangentPoints);
+            map.SetAlignmentCrossSectionLines(id, crossSectionLines);
+        }
+
+        /// <summary>Builds the map: the manager and control, then OnInitMap.</summary>
+        internal void InitializeMap()
+        {
+            if (m_mapManager == null)
+            {
+                m_mapManager = WorkflowManager.Instance.MapManager;
+            }
+
+            if (CurrentMap == null)
+            {
+                CurrentMap = m_mapManager.GetPlanMap();
+            }
+
+            if (m_mapControl == null)
+            {
+                m_mapControl = new GCMapControl(new GCMapFrame(CurrentMap));
+            }
+
+            OnInitMap(CurrentMap);
+            IsMapInitialized = true;
         }
 
         protected virtual eMapViewMode InitMapMode
@@ -30,7 +106,13 @@ namespace Brimeto.SCS900.Framework.Workflow
 
         protected override bool OnCreatePanel(IGCExpandablePanel panel, IGCUIFactory UIFactory)
         {
+            InitializeMap();
             return true;
+        }
+
+        protected override void OnDestroyPanel()
+        {
+            IsMapInitialized = false;
         }
 
         protected virtual void OnInitMap(IGCMap map)
@@ -59,9 +141,137 @@ namespace Brimeto.SCS900.Framework.Workflow
     /// <summary>A map task with rows of controls above the map.</summary>
     public abstract class MapBasedWorkflowTaskWithTopControls : MapBasedWorkflowTask
     {
+        /// <summary>The rows of controls above the map (several names stand for the same row).</summary>
+        public enum TopControlType
+        {
+            FirstTopControl = 0,
+            First = FirstTopControl,
+            FirstControl = FirstTopControl,
+            FirstRow = FirstTopControl,
+            FIRST_TOP_CONTROL = FirstTopControl,
+            TopRow = FirstTopControl,
+            SecondTopControl = 1,
+            Second = SecondTopControl,
+            SecondControl = SecondTopControl,
+            SecondRow = SecondTopControl,
+            SecondTop = SecondTopControl,
+            SecondTopType = SecondTopControl,
+            SECOND_TOP_CONTROL = SecondTopControl,
+            CONTROL_SECOND = SecondTopControl,
+            Type2 = SecondTopControl,
+            ThirdTopControl = 2,
+            Third = ThirdTopControl,
+            ThirdRow = ThirdTopControl,
+            ThirdTopType = ThirdTopControl,
+            THIRD_TOP_CONTROL = ThirdTopControl,
+            BothTopControls = 3,
+            Commit,
+            OneRoadInfoControlAndButtons,
+            SplitGraphicList,
+            SubMessageBar,
+            TOPCONTROL_TYPE_LEFT,
+            TOPCONTROL_TYPE_MIDDLE,
+            TOP_CONTROL_LINE_MATCH,
+        }
+
+        private readonly IGCCompoundControl[] topControls = new IGCCompoundControl[3];
+
         protected MapBasedWorkflowTaskWithTopControls(IWorkflowArgs args)
             : base(args)
         {
+        }
+
+        /// <summary>The map takes the focus first when the panel shows.</summary>
+        protected bool InitialFocusOnMap { get; set; }
+
+        /// <summary>The row of controls above the map (0, 1 or 2), or null while the panel is not built.</summary>
+        public IGCCompoundControl GetTopControl(int row)
+        {
+            return row >= 0 && row < topControls.Length ? topControls[row] : null;
+        }
+
+        /// <summary>Fills the given rows again from OnUpdate...TopControl.</summary>
+        protected void UpdateTopControls(params TopControlType[] types)
+        {
+            foreach (TopControlType type in types ?? new TopControlType[0])
+            {
+                switch (type)
+                {
+                    case TopControlType.FirstTopControl:
+                        UpdateRow(0);
+                        break;
+                    case TopControlType.SecondTopControl:
+                        UpdateRow(1);
+                        break;
+                    case TopControlType.ThirdTopControl:
+                        UpdateRow(2);
+                        break;
+                    case TopControlType.BothTopControls:
+                        UpdateRow(0);
+                        UpdateRow(1);
+                        break;
+                    default:
+                        for (int row = 0; row < NumberOfTopControls && row < topControls.Length; row++)
+                        {
+                            UpdateRow(row);
+                        }
+
+                        break;
+                }
+            }
+        }
+
+        /// <summary>Rebuilds the given rows and shows them again.</summary>
+        protected void RefreshTopControls(params TopControlType[] types)
+        {
+            UpdateTopControls(types);
+            RefreshPanelDisplay();
+        }
+
+        /// <summary>True when the control is in a shown row above the map and visible.</summary>
+        protected bool IsTopControlVisible(IGCUIControl control)
+        {
+            return control != null && control.Visible &&
+                   topControls.Any(row => row != null && row.Visible && row.ContainsControl(control));
+        }
+
+        /// <summary>Rebuilds the cross-section map's temporary objects (OnUpdateXSectionObjects) and redraws it.</summary>
+        protected void UpdateXSectionObjects()
+        {
+            if (MapManager == null)
+            {
+                return;
+            }
+
+            IGCMap map = MapManager.GetXSectionMap();
+            IMapTemporaryDB tempDB = map.GetTemporaryDB();
+            tempDB.RemoveAllTempObjects();
+            OnUpdateXSectionObjects(tempDB);
+            map.RedrawTemporaryObjects();
+        }
+
+        private void UpdateRow(int row)
+        {
+            IGCCompoundControl control = topControls[row];
+            if (control == null)
+            {
+                return;
+            }
+
+            control.RemoveAllControls();
+            IGCUIFactory factory = GetUIFactory();
+            if (row == 0)
+            {
+                OnUpdateFirstTopControl(control, factory);
+            }
+            else if (row == 1)
+            {
+                OnUpdateSecondTopControl(control, factory);
+            }
+            else
+            {
+                OnUpdateThirdTopControl(control, factory);
+            }
         }
 
         protected virtual int NumberOfTopControls
@@ -178,17 +388,30 @@ namespace Brimeto.SCS900.Framework.Workflow
         protected override bool OnCreatePanel(IGCExpandablePanel panel, IGCUIFactory UIFactory)
         {
             OnInit();
-            if (CurrentMap != null)
+            for (int row = 0; row < NumberOfTopControls && row < topControls.Length; row++)
             {
-                OnInitMap(CurrentMap);
+                topControls[row] = UIFactory.CreateCompoundControl();
+                if (panel != null)
+                {
+                    panel.AddControl(topControls[row]);
+                }
+
+                UpdateRow(row);
             }
 
+            InitializeMap();
             return true;
         }
 
         protected override void OnDestroyPanel()
         {
             OnDestroy();
+            for (int row = 0; row < topControls.Length; row++)
+            {
+                topControls[row] = null;
+            }
+
+            base.OnDestroyPanel();
         }
     }
 }

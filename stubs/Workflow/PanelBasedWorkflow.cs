@@ -15,6 +15,20 @@ namespace Brimeto.SCS900.Framework.Workflow
     {
         public delegate WorkflowPanelTask GetTabViewFirstTaskDelegate();
 
+        /// <summary>The args key of the name a workflow shows instead of its own.</summary>
+        public const string EXTRA_WORKFLOW_NAME = "EXTRA_WORKFLOW_NAME";
+
+        /// <summary>A button of the tool bar at the left of the map.</summary>
+        public sealed class LeftBarButton
+        {
+            public UIBitmapButton Button;
+            public IToolbar Toolbar;
+            public EventHandler Handler;
+            public Type TaskType;
+            public NLSmartString Label;
+            public bool ShowsHelp;
+        }
+
         private sealed class Link
         {
             public WorkflowPanelTask From;
@@ -30,6 +44,10 @@ namespace Brimeto.SCS900.Framework.Workflow
         private readonly Stack<WorkflowPanelTask> history = new Stack<WorkflowPanelTask>();
         private readonly List<IWorkflowStatusItem> statusItems = new List<IWorkflowStatusItem>();
         private readonly List<IGCStatusBarItem> statusBarItems = new List<IGCStatusBarItem>();
+        private readonly List<LeftBarButton> leftBarButtons = new List<LeftBarButton>();
+        private readonly List<IToolbar> leftBars = new List<IToolbar>();
+        private readonly List<IToolbar> switchBars = new List<IToolbar>();
+        private readonly Dictionary<UIBitmapButton, Type> buttonTasks = new Dictionary<UIBitmapButton, Type>();
         private WorkflowPanelTask currentTask;
         private IGCExpandablePanel currentPanel;
 
@@ -58,6 +76,34 @@ namespace Brimeto.SCS900.Framework.Workflow
         public IList<WorkflowPanelTask> TabTasks { get; private set; } = new WorkflowPanelTask[0];
 
         protected bool ShouldAllTasksOpenable { get; set; }
+
+        /// <summary>The workflow's own button texts and buttons (null: each task decides).</summary>
+        public NLSmartString ActionButtonText { get; private set; }
+
+        public NLSmartString CancelButtonText { get; private set; }
+
+        public NLSmartString BackButtonText { get; private set; }
+
+        public bool? IsOkButtonVisible { get; private set; }
+
+        public bool? IsCancelButtonVisible { get; private set; }
+
+        public bool? IsBackButtonVisible { get; private set; }
+
+        /// <summary>The buttons of the left tool bars, in the order added.</summary>
+        public IList<LeftBarButton> LeftBarButtons
+        {
+            get { return leftBarButtons.AsReadOnly(); }
+        }
+
+        /// <summary>The left tool bars shown (AddLeftBar), in order.</summary>
+        public IList<IToolbar> LeftBars
+        {
+            get { return leftBars.AsReadOnly(); }
+        }
+
+        /// <summary>The button of the left bar that is active now.</summary>
+        public UIBitmapButton ActiveLeftBarButton { get; private set; }
 
         #region Building the workflow
 
@@ -136,6 +182,158 @@ namespace Brimeto.SCS900.Framework.Workflow
             {
                 AddInitialTask(firstTask != null ? () => true : (ConditionChecker)null, tasks[0]);
             }
+        }
+
+        protected void AddLeftBarButton(UIBitmapButton button, IToolbar toolbar, Type taskType, NLSmartString label)
+        {
+            AddLeftBarButton(button, toolbar, null, taskType, label);
+        }
+
+        protected void AddLeftBarButton(UIBitmapButton button, IToolbar toolbar, EventHandler handler, Type taskType, NLSmartString label)
+        {
+            leftBarButtons.Add(new LeftBarButton { Button = button, Toolbar = toolbar, Handler = handler, TaskType = taskType, Label = label, ShowsHelp = true });
+        }
+
+        /// <summary>A left bar button whose tap runs the handler without showing the help first.</summary>
+        protected void AddLeftBarButtonNoHelpClick(UIBitmapButton button, IToolbar toolbar, EventHandler handler, Type taskType, NLSmartString label)
+        {
+            leftBarButtons.Add(new LeftBarButton { Button = button, Toolbar = toolbar, Handler = handler, TaskType = taskType, Label = label });
+        }
+
+        protected void AddLeftBar(IToolbar toolbar)
+        {
+            if (toolbar != null && !leftBars.Contains(toolbar))
+            {
+                leftBars.Add(toolbar);
+            }
+        }
+
+        /// <summary>The tool bar gets a button that switches to the next left bar.</summary>
+        protected void AddLeftBarSwitchButton(IToolbar toolbar)
+        {
+            if (toolbar != null)
+            {
+                switchBars.Add(toolbar);
+            }
+        }
+
+        /// <summary>The button shows as active while a task of this type shows.</summary>
+        protected void AssociateLeftBarButtonToTask(UIBitmapButton button, Type taskType)
+        {
+            buttonTasks[button] = taskType;
+        }
+
+        public void ActivateLeftBarButton(UIBitmapButton button)
+        {
+            ActiveLeftBarButton = button;
+        }
+
+        /// <summary>Headless: the user taps a button of the left bar; its handler runs.</summary>
+        public void PressLeftBarButton(UIBitmapButton button)
+        {
+            WorkflowManager.Instance.Invoke(() =>
+            {
+                LeftBarButton entry = leftBarButtons.FirstOrDefault(b => b.Button == button);
+                if (entry == null)
+                {
+                    throw new InvalidOperationException("The left bar has no button " + button + ".");
+                }
+
+                ActiveLeftBarButton = button;
+                if (entry.Handler != null)
+                {
+                    entry.Handler(this, EventArgs.Empty);
+                }
+            });
+        }
+
+        public void SetActionButtonText(NLSmartString text)
+        {
+            ActionButtonText = text;
+        }
+
+        public void SetCancelButtonText(NLSmartString text)
+        {
+            CancelButtonText = text;
+        }
+
+        public void SetBackButtonText(NLSmartString text)
+        {
+            BackButtonText = text;
+        }
+
+        public void ShowOkButton(bool show)
+        {
+            IsOkButtonVisible = show;
+        }
+
+        public void ShowCancelButton(bool show)
+        {
+            IsCancelButtonVisible = show;
+        }
+
+        public void ShowBackButton(bool show)
+        {
+            IsBackButtonVisible = show;
+        }
+
+        /// <summary>The task that shows now, or null.</summary>
+        public WorkflowPanelTask GetActiveTask()
+        {
+            return currentTask;
+        }
+
+        public object GetData(string name)
+        {
+            return Args.GetData(name);
+        }
+
+        public void SetData(string name, object value)
+        {
+            Args.SetData(name, value);
+        }
+
+        public object GetData(Param key)
+        {
+            return Args.GetData(key);
+        }
+
+        public void SetData(Param key, object value)
+        {
+            Args.SetData(key, value);
+        }
+
+        protected void SetBoolParamValue(BoolParam param, bool value)
+        {
+            param.BoolValue = value;
+        }
+
+        protected void SetIntParamValue(IntParam param, int value)
+        {
+            param.IntValue = value;
+        }
+
+        protected void ResetParamValue(Param param)
+        {
+            param.Reset();
+        }
+
+        /// <summary>Accepts the current task as if the user pressed OK, after the current action.</summary>
+        protected void PostOKEvent()
+        {
+            WorkflowManager.Instance.Post(() =>
+            {
+                if (!IsFinished && currentTask != null)
+                {
+                    OnUserAccept();
+                }
+            });
+        }
+
+        /// <summary>Cancels now, as if the user pressed cancel.</summary>
+        protected void SendCancelEvent()
+        {
+            OnUserCancel();
         }
 
         public void AddStatusItem(IGCStatusBarItem item)
@@ -342,6 +540,14 @@ namespace Brimeto.SCS900.Framework.Workflow
         private void ShowTask(WorkflowPanelTask task)
         {
             currentTask = task;
+            foreach (KeyValuePair<UIBitmapButton, Type> pair in buttonTasks)
+            {
+                if (pair.Value != null && pair.Value.IsInstanceOfType(task))
+                {
+                    ActiveLeftBarButton = pair.Key;
+                }
+            }
+
             IGCUIFactory factory = GetUIFactory();
             currentPanel = factory is GCUIFactory ? ((GCUIFactory)factory).CreateExpandablePanel() : null;
             if (!task.CreatePanel(currentPanel, factory))

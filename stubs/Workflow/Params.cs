@@ -30,9 +30,22 @@ namespace Brimeto.SCS900.Framework.Workflow
             ArgSettings = settings;
         }
 
+        /// <summary>Data keys a workflow hands back in its args.</summary>
+        public const string CheckPointName = "CheckPointName";
+        public const string CheckPointNamePart1 = "CheckPointNamePart1";
+        public const string Note = "Note";
+        public const string CheckResult = "CheckResult";
+        public const string PhotoFile = "PhotoFile";
+        public const string CheckCriteria = "CheckCriteria";
+        public const string ThePoint = "ThePoint";
+        public const string PositionSetToMapLocationArg = "PositionSetToMapLocationArg";
+
         public string Name { get; }
 
         public ArgSettings ArgSettings { get; }
+
+        /// <summary>True once a value was set (the default alone does not count).</summary>
+        public bool IsValid { get; internal set; }
 
         /// <summary>The value as text.</summary>
         public abstract NLSmartString Value { get; }
@@ -57,10 +70,16 @@ namespace Brimeto.SCS900.Framework.Workflow
             : base(name, settings)
         {
             this.defaultValue = defaultValue;
-            BoolValue = defaultValue;
+            boolValue = defaultValue;
         }
 
-        public bool BoolValue { get; internal set; }
+        private bool boolValue;
+
+        public bool BoolValue
+        {
+            get { return boolValue; }
+            internal set { boolValue = value; IsValid = true; }
+        }
 
         public override NLSmartString Value
         {
@@ -74,7 +93,8 @@ namespace Brimeto.SCS900.Framework.Workflow
 
         internal override void Reset()
         {
-            BoolValue = defaultValue;
+            boolValue = defaultValue;
+            IsValid = false;
         }
     }
 
@@ -86,10 +106,16 @@ namespace Brimeto.SCS900.Framework.Workflow
             : base(name, settings)
         {
             this.defaultValue = defaultValue;
-            IntValue = defaultValue;
+            intValue = defaultValue;
         }
 
-        public int IntValue { get; internal set; }
+        private int intValue;
+
+        public int IntValue
+        {
+            get { return intValue; }
+            internal set { intValue = value; IsValid = true; }
+        }
 
         public override NLSmartString Value
         {
@@ -103,7 +129,8 @@ namespace Brimeto.SCS900.Framework.Workflow
 
         internal override void Reset()
         {
-            IntValue = defaultValue;
+            intValue = defaultValue;
+            IsValid = false;
         }
     }
 
@@ -116,17 +143,51 @@ namespace Brimeto.SCS900.Framework.Workflow
         {
         }
 
+        public DoubleParam(string name, ArgSettings settings, double defaultValue, DoubleFormatTypes formatType)
+            : this(name, settings, defaultValue, Formatters.Instance.GetDoubleFormatter(formatType))
+        {
+        }
+
         public DoubleParam(string name, ArgSettings settings, double defaultValue, IDoubleFormatter formatter)
             : base(name, settings)
         {
             this.defaultValue = defaultValue;
-            Formatter = formatter;
-            DoubleValue = defaultValue;
+            this.formatter = formatter;
+            doubleValue = defaultValue;
         }
 
-        public IDoubleFormatter Formatter { get; }
+        private readonly IDoubleFormatter formatter;
+        private double doubleValue;
 
-        public double DoubleValue { get; internal set; }
+        /// <summary>The formatter the value shows with (the default formatter when none was given).</summary>
+        public IDoubleFormatter Formatter
+        {
+            get { return formatter ?? Formatters.Instance.GetDoubleFormatter(DoubleFormatTypes.Default); }
+        }
+
+        public double DoubleValue
+        {
+            get { return doubleValue; }
+            internal set { doubleValue = value; IsValid = true; }
+        }
+
+        /// <summary>The value shown with its unit.</summary>
+        public NLSmartString ValueWithUnit
+        {
+            get { return Formatter.ToString(DoubleValue, false, true); }
+        }
+
+        /// <summary>The absolute value shown with its unit.</summary>
+        public NLSmartString AbsoluteValueWithUnit
+        {
+            get { return Formatter.ToString(System.Math.Abs(DoubleValue), false, true); }
+        }
+
+        /// <summary>The absolute value shown for editing.</summary>
+        public NLSmartString AbsValue
+        {
+            get { return Formatter.ToString(System.Math.Abs(DoubleValue), true); }
+        }
 
         public override NLSmartString Value
         {
@@ -140,7 +201,8 @@ namespace Brimeto.SCS900.Framework.Workflow
 
         internal override void Reset()
         {
-            DoubleValue = defaultValue;
+            doubleValue = defaultValue;
+            IsValid = false;
         }
     }
 
@@ -161,14 +223,22 @@ namespace Brimeto.SCS900.Framework.Workflow
             get { return value; }
         }
 
+        /// <summary>The value as plain text.</summary>
+        public string StringValue
+        {
+            get { return NLSmartString.SafeToString(value); }
+        }
+
         internal override void SetText(NLSmartString text)
         {
             value = text ?? NLSmartString.Empty;
+            IsValid = true;
         }
 
         internal override void Reset()
         {
             value = defaultValue;
+            IsValid = false;
         }
     }
 }

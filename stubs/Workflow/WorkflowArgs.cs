@@ -29,6 +29,11 @@ namespace Brimeto.SCS900.Framework.Workflow
 
         void SetData(string name, object value);
 
+        /// <summary>The value stored under the param's name, or null.</summary>
+        object GetData(Param key);
+
+        void SetData(Param key, object value);
+
         /// <summary>Run the workflow without showing its panels.</summary>
         bool HideUI { get; set; }
 
@@ -93,6 +98,21 @@ namespace Brimeto.SCS900.Framework.Workflow
             data[name] = value;
         }
 
+        public object GetData(Param key)
+        {
+            return key == null ? null : GetData(key.Name);
+        }
+
+        public void SetData(Param key, object value)
+        {
+            if (key == null)
+            {
+                throw new ArgumentNullException(nameof(key));
+            }
+
+            SetData(key.Name, value);
+        }
+
         public Func<object, bool> GetExternalTask(WORKFLOW_EXTERNAL_TASK_TYPE type)
         {
             Func<object, bool> task;
@@ -153,6 +173,28 @@ namespace Brimeto.SCS900.Framework.Workflow
         public void SetValue(Param param, NLSmartString value)
         {
             param.SetText(value);
+        }
+
+        /// <summary>Sets a param from a value of its own kind (text, number or flag).</summary>
+        public void SetValue<T>(Param param, T value)
+        {
+            if (param is BoolParam && value is bool)
+            {
+                ((BoolParam)param).BoolValue = (bool)(object)value;
+            }
+            else if (param is IntParam && value is int)
+            {
+                ((IntParam)param).IntValue = (int)(object)value;
+            }
+            else if (param is DoubleParam && value is double)
+            {
+                ((DoubleParam)param).DoubleValue = (double)(object)value;
+            }
+            else
+            {
+                NLSmartString text = value as NLSmartString;
+                param.SetText(text ?? NLSmartString.FromFixedText(Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture)));
+            }
         }
 
         public void ResetParamValue(Param param)

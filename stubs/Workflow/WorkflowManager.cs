@@ -50,6 +50,28 @@ namespace Brimeto.SCS900.Framework.Workflow
         /// <summary>The UI factory workflows build their panels with (set by the start or a test).</summary>
         public IGCUIFactory UIFactory { get; set; }
 
+        /// <summary>The maps of the application that map-based tasks show.</summary>
+        public Brimeto.SCS900.Framework.Map.IGCMapManager MapManager
+        {
+            get
+            {
+                lock (sync)
+                {
+                    return mapManager ?? (mapManager = new Brimeto.SCS900.Framework.Map.GCMapManager());
+                }
+            }
+
+            set
+            {
+                lock (sync)
+                {
+                    mapManager = value;
+                }
+            }
+        }
+
+        private Brimeto.SCS900.Framework.Map.IGCMapManager mapManager;
+
         /// <summary>How long a user action may take before Invoke gives up.</summary>
         public TimeSpan ActionTimeout { get; set; }
 

@@ -6,6 +6,9 @@ using Brimeto.SCS900.UI;
 
 namespace Brimeto.SCS900.Framework.Workflow
 {
+    /// <summary>Work a task runs inside a command, with a wait message.</summary>
+    public delegate void CommandActionHandler(WorkflowCommand command);
+
     /// <summary>A step of a workflow that shows a panel.</summary>
     public abstract class WorkflowPanelTask
     {
@@ -57,6 +60,9 @@ namespace Brimeto.SCS900.Framework.Workflow
 
         /// <summary>The last text of the wait message box.</summary>
         public NLSmartString WaitMessage { get; private set; }
+
+        /// <summary>True while the user's accept is being checked and acted on.</summary>
+        protected bool IsAcceptingData { get; private set; }
 
         /// <summary>Run the post commands only, without the task's action.</summary>
         protected bool PostCommandOnly { get; set; }
@@ -117,12 +123,28 @@ namespace Brimeto.SCS900.Framework.Workflow
 
         internal bool ValidateData(out NLSmartString errorMsg)
         {
-            return OnValidateData(out errorMsg);
+            IsAcceptingData = true;
+            try
+            {
+                return OnValidateData(out errorMsg);
+            }
+            finally
+            {
+                IsAcceptingData = false;
+            }
         }
 
         internal bool PerformAction()
         {
-            return PostCommandOnly || OnAction();
+            IsAcceptingData = true;
+            try
+            {
+                return PostCommandOnly || OnAction();
+            }
+            finally
+            {
+                IsAcceptingData = false;
+            }
         }
 
         internal bool RunPostCommands()
@@ -211,6 +233,29 @@ namespace Brimeto.SCS900.Framework.Workflow
             GetUIFactory().ShowMessageBox(message, MessageBoxType.Error);
         }
 
+        /// <summary>Marks a button of the workflow's left bar as the active one.</summary>
+        protected void ActivateLeftBarButton(UIBitmapButton button)
+        {
+            if (Workflow != null)
+            {
+                Workflow.ActivateLeftBarButton(button);
+            }
+        }
+
+        public void ShowInfoMessage(NLSmartString message)
+        {
+            GetUIFactory().ShowInfoMessage(message);
+        }
+
+        /// <summary>A multi-line text for the panel.</summary>
+        protected IGCStaticTextControl CreateInfoTextControl(NLSmartString text)
+        {
+            IGCStaticTextControl control = GetUIFactory().CreateStaticTextControl();
+            control.IsMultiLine = true;
+            control.StaticText = text;
+            return control;
+        }
+
         public MessageBoxResultType ShowMessageBox(NLSmartString message, MessageBoxType type)
         {
             return GetUIFactory().ShowMessageBox(message, type);
@@ -262,6 +307,12 @@ namespace Brimeto.SCS900.Framework.Workflow
         protected bool RunCommandUntilFinish(WorkflowCommand command)
         {
             return command.Run();
+        }
+
+        /// <summary>Runs work inside a command to its end (headless: at once), showing the wait message.</summary>
+        protected bool PerformCommandAction(CommandActionHandler action, NLSmartString waitMessage, bool showWaitMessage)
+        {
+            return RunCommandUntilFinish(new ActionCommand(this, action, showWaitMessage ? waitMessage : null));
         }
 
         /// <summary>Runs the panel's validation as accept would; shows the error when it refuses.</summary>
@@ -342,6 +393,16 @@ namespace Brimeto.SCS900.Framework.Workflow
         public void SetData(string name, object value)
         {
             Args.SetData(name, value);
+        }
+
+        public object GetData(Param key)
+        {
+            return Args.GetData(key);
+        }
+
+        public void SetData(Param key, object value)
+        {
+            Args.SetData(key, value);
         }
 
         protected void SetIntParamValue(IntParam param, int value)

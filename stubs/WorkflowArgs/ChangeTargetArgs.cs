@@ -6,7 +6,7 @@ using Brimeto.SCS900.Framework.Workflow;
 using Brimeto.SCS900.Framework.Position;
 namespace Brimeto.SCS900.Framework.WorkflowArgs
 {
-    public static class ChangeTargetArgs
+    public class ChangeTargetArgs : BaseWorkflowArgs
     {
         public static readonly DoubleParam ChangeTargetConstant = new DoubleParam("ChangeTargetArgs.ChangeTargetConstant", null, 0.0);
         public static readonly IntParam ChangeTargetPrismID = new IntParam("ChangeTargetArgs.ChangeTargetPrismID", null, 0);
@@ -18,6 +18,9 @@ namespace Brimeto.SCS900.Framework.WorkflowArgs
         public static readonly DoubleParam Height_of_Target_Excavator = new DoubleParam("ChangeTargetArgs.Height_of_Target_Excavator", null, 0.0);
         public static readonly DoubleParam Height_of_Vertical_Offset_Excavator = new DoubleParam("ChangeTargetArgs.Height_of_Vertical_Offset_Excavator", null, 0.0);
         public static readonly IntParam TargetID = new IntParam("ChangeTargetArgs.TargetID", null, 0);
+
+        /// <summary>Whether the workflow offers Cancel.</summary>
+        public bool AllowCancel { get; set; } = true;
 
         /// <summary>The prism type kept in ChangeTargetType.</summary>
         public static PrismTypes GetChangeTargetType

@@ -8,9 +8,11 @@ namespace Brimeto.SCS900.Framework.WorkflowArgs
 {
     public static class ConnectToGPSArgs
     {
-        public enum IsRover
+        /// <summary>Whether the receiver is connected as a rover.</summary>
+        public static class IsRover
         {
-            Arg
+            /// <summary>Data key of the flag (bool).</summary>
+            public const string Arg = "ConnectToGPSArgs.IsRover";
         }
     }
 }

@@ -18,7 +18,7 @@ namespace Brimeto.SCS900.Framework.WorkflowArgs
         public static readonly StringParam ExtractFromPointName = new StringParam("Define2DObjectElevationArgs.ExtractFromPointName", null, NLSmartString.Empty);
 
         /// <summary>An elevation method as a list item: its value and display text.</summary>
-        public class Define2DObjectElevationMethod
+        public class Define2DObjectElevationMethod : INLFormattableSmartString
         {
             public Define2DObjectElevationMethod(Define2DObjectElevations value, string text)
             {
@@ -29,6 +29,11 @@ namespace Brimeto.SCS900.Framework.WorkflowArgs
             public Define2DObjectElevations Value { get; private set; }
 
             public string Text { get; private set; }
+
+            public NLSmartString ToSmartString()
+            {
+                return NLSmartString.FromFixedText(Text);
+            }
 
             public override string ToString()
             {

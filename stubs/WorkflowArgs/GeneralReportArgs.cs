@@ -15,6 +15,10 @@ namespace Brimeto.SCS900.Framework.WorkflowArgs
             public NLLocation m_locTap;
         }
 
+        /// <summary>Data key of the report type (an <see cref="eGeneralReportType"/>).</summary>
+        public const string kReportType = GeneralReportWorkflowArgs.ReportTypeString;
+
+        /// <summary>What a general report is about. The k... and short names are other names of the same kinds.</summary>
         public enum eGeneralReportType
         {
             MeasuredIssue,
@@ -23,7 +27,15 @@ namespace Brimeto.SCS900.Framework.WorkflowArgs
             ePoint,
             eReportLocations,
             eResultUploadDetail,
-            eSystemInfo
+            eSystemInfo,
+            kIntersections,
+
+            FreeTap = eFreePickPoint,
+            Line = eLineInfo,
+            kFreePickPoint = eFreePickPoint,
+            kLineInfo = eLineInfo,
+            kPointInfo = ePoint,
+            kIssueReport = MeasuredIssue
         }
     }
 }

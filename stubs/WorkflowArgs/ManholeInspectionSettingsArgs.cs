@@ -2,11 +2,12 @@
 using System;
 using System.Collections.Generic;
 using Brimeto.Notelib;
+using Brimeto.SCS900.Framework.Data;
 using Brimeto.SCS900.Framework.Workflow;
 
 namespace Brimeto.SCS900.Framework.WorkflowArgs
 {
-    public static class ManholeInspectionSettingsArgs
+    public class ManholeInspectionSettingsArgs : BaseWorkflowArgs
     {
         public const string AngleKey = "ManholeInspectionSettingsArgs.AngleKey";
         public const string BaseCenter = "ManholeInspectionSettingsArgs.BaseCenter";
@@ -47,6 +48,12 @@ namespace Brimeto.SCS900.Framework.WorkflowArgs
         public const string ThicknessKey = "ManholeInspectionSettingsArgs.ThicknessKey";
         public const string ToleranceKey = "ManholeInspectionSettingsArgs.ToleranceKey";
         public const string WidthKey = "ManholeInspectionSettingsArgs.WidthKey";
+
+        /// <summary>The check point the manhole is inspected against.</summary>
+        public IGCCheckPoint CheckPoint { get; set; }
+
+        /// <summary>Whether positions come from the controller's internal GPS.</summary>
+        public bool IsInternalGps { get; set; }
 
         public enum ManholeType
         {

@@ -2,11 +2,12 @@
 using System;
 using System.Collections.Generic;
 using Brimeto.Notelib;
+using Brimeto.SCS900.Framework.Data;
 using Brimeto.SCS900.Framework.Workflow;
 
 namespace Brimeto.SCS900.Framework.WorkflowArgs
 {
-    public static class SaveObjectWorkflowArgs
+    public class SaveObjectWorkflowArgs : BaseWorkflowArgs
     {
         public const string CheckMaskFlag = "SaveObjectWorkflowArgs.CheckMaskFlag";
         public const string DefaultNameToShow = "SaveObjectWorkflowArgs.DefaultNameToShow";
@@ -49,5 +50,18 @@ namespace Brimeto.SCS900.Framework.WorkflowArgs
         public static readonly BoolParam ShowUtilityData = new BoolParam("SaveObjectWorkflowArgs.ShowUtilityData", null, false);
 
         public const string ShotDataReplicates = "SaveObjectWorkflowArgs.ShotDataReplicates";
+
+        /// <summary>The point types a point saved without a code may take.</summary>
+        public static readonly PointType[] m_pointTypes =
+        {
+            new PointType(jobPointRecType.REGULAR_CONTROL_POINT),
+            new PointType(jobPointRecType.PLAIN_CONTROL_POINT),
+        };
+
+        /// <summary>Where the object to save was measured.</summary>
+        public NLGeodeticLocation GeoLocation { get; set; }
+
+        /// <summary>The code and attributes an issue point is saved with, or null.</summary>
+        public FxlCodeAttribute IssueFXL { get; set; }
     }
 }

@@ -6,7 +6,7 @@ using Brimeto.SCS900.Framework.Workflow;
 
 namespace Brimeto.SCS900.Framework.WorkflowArgs
 {
-    public static class SelectObjectsWorkflowArgs
+    public class SelectObjectsWorkflowArgs : BaseWorkflowArgs
     {
         public const string ArgNameItemSelected = "SelectObjectsWorkflowArgs.ArgNameItemSelected";
         public const string InitialObject = "SelectObjectsWorkflowArgs.InitialObject";
@@ -15,6 +15,15 @@ namespace Brimeto.SCS900.Framework.WorkflowArgs
 
         public static readonly BoolParam IncludeArcsCircles = new BoolParam("SelectObjectsWorkflowArgs.IncludeArcsCircles", null, false);
         public static readonly IntParam LastObjectMethod = new IntParam("SelectObjectsWorkflowArgs.LastObjectMethod", null, 0);
+
+        /// <summary>Whether the user may measure a new point instead of picking one.</summary>
+        public bool AllowPointMeasuring { get; set; } = true;
+
+        /// <summary>Whether the selection panel shows its New button.</summary>
+        public bool ShowNewButton { get; set; }
+
+        /// <summary>Whether only points with an elevation may be picked.</summary>
+        public bool NeedToCheckFor3DPoints { get; set; }
 
         public enum SelectionFilters
         {

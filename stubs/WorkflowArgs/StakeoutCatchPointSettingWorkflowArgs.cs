@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using Brimeto.Notelib;
+using Brimeto.SCS900.Framework.Converter;
 using Brimeto.SCS900.Framework.Workflow;
 
 namespace Brimeto.SCS900.Framework.WorkflowArgs
@@ -37,14 +38,15 @@ namespace Brimeto.SCS900.Framework.WorkflowArgs
         public static readonly DoubleParam StakeCPSingleVOffsetToNail = new DoubleParam("StakeoutCatchPointSettingWorkflowArgs.StakeCPSingleVOffsetToNail", null, 0.0);
 
         /// <summary>The selected catch point method as a stake type.</summary>
+        /// <summary>Reads horizontal distances typed in the job's units.</summary>
+        public static readonly IDoubleFormatter HFormatter = Formatters.Instance.GetDoubleFormatter(DoubleFormatTypes.HorizontalDistance);
+
+        /// <summary>Reads vertical distances typed in the job's units.</summary>
+        public static readonly IDoubleFormatter VFormatter = Formatters.Instance.GetDoubleFormatter(DoubleFormatTypes.VerticalDistance);
+
         public static StakeType StakeMethod
         {
             get { return (StakeType)SelectedCPMethod.IntValue; }
-        }
-
-        public enum HFormatter
-        {
-            FromString
         }
 
         public enum StakeType
@@ -68,11 +70,6 @@ namespace Brimeto.SCS900.Framework.WorkflowArgs
         public enum TravelType
         {
             TAPE
-        }
-
-        public enum VFormatter
-        {
-            FromString
         }
     }
 }

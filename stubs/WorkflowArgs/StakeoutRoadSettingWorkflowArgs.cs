@@ -2,11 +2,14 @@
 using System;
 using System.Collections.Generic;
 using Brimeto.Notelib;
+using Brimeto.Notelib.Units;
+using Brimeto.SCS900.Framework.Converter;
+using Brimeto.SCS900.Framework.Data;
 using Brimeto.SCS900.Framework.Workflow;
 
 namespace Brimeto.SCS900.Framework.WorkflowArgs
 {
-    public static class StakeoutRoadSettingWorkflowArgs
+    public class StakeoutRoadSettingWorkflowArgs : BaseWorkflowArgs
     {
         public const string CrossSection = "StakeoutRoadSettingWorkflowArgs.CrossSection";
         public const string CrossSectionTemplate = "StakeoutRoadSettingWorkflowArgs.CrossSectionTemplate";
@@ -50,13 +53,40 @@ namespace Brimeto.SCS900.Framework.WorkflowArgs
         public static readonly BoolParam RoadSelectedElevationEntered = new BoolParam("StakeoutRoadSettingWorkflowArgs.RoadSelectedElevationEntered", null, false);
         public static readonly DoubleParam RoadSelectedOffset = new DoubleParam("StakeoutRoadSettingWorkflowArgs.RoadSelectedOffset", null, 0.0);
         public static readonly DoubleParam RoadSelectedSlope = new DoubleParam("StakeoutRoadSettingWorkflowArgs.RoadSelectedSlope", null, 0.0);
-        public static readonly DoubleParam RoadSelectedStation = new DoubleParam("StakeoutRoadSettingWorkflowArgs.RoadSelectedStation", null, 0.0);
+        /// <summary>The selected station; CreateNewSelectedStationParam replaces it with one formatted along the selected road.</summary>
+        public static DoubleParam RoadSelectedStation { get; private set; } = new DoubleParam("StakeoutRoadSettingWorkflowArgs.RoadSelectedStation", null, 0.0);
         public static readonly DoubleParam RoadSelectedVOffset = new DoubleParam("StakeoutRoadSettingWorkflowArgs.RoadSelectedVOffset", null, 0.0);
         public static readonly BoolParam RoadSelectionFromHome = new BoolParam("StakeoutRoadSettingWorkflowArgs.RoadSelectionFromHome", null, false);
         public static readonly IntParam RoadStationOrientation = new IntParam("StakeoutRoadSettingWorkflowArgs.RoadStationOrientation", null, 0);
         public static readonly DoubleParam RoadSubgrade = new DoubleParam("StakeoutRoadSettingWorkflowArgs.RoadSubgrade", null, 0.0);
 
         public const string RoadIGCAlignment = "StakeoutRoadSettingWorkflowArgs.RoadIGCAlignment";
+
+        /// <summary>Reads distances (offsets, subgrade depths) typed in the job's units.</summary>
+        public static readonly IDoubleFormatter m_dFormatter = Formatters.Instance.GetDoubleFormatter(DoubleFormatTypes.Distance);
+
+        private IGCXSection currentXSection;
+
+        /// <summary>Replaces RoadSelectedStation (keeping its value) by one that formats stations along the road
+        /// whose station equations <paramref name="stationFormatter"/> knows.</summary>
+        public void CreateNewSelectedStationParam(ICustomDoubleFormatter stationFormatter)
+        {
+            IDoubleFormatter formatter = Formatters.Instance.GetDoubleFormatter(
+                DoubleFormatTypes.Station, stationFormatter, (StationFormats)OpenWOWorkflowArgs.StationFormat.IntValue);
+            RoadSelectedStation = new DoubleParam(
+                RoadSelectedStation.Name, RoadSelectedStation.ArgSettings, RoadSelectedStation.DoubleValue, formatter);
+        }
+
+        /// <summary>The cross section being worked on, or null.</summary>
+        public IGCXSection GetCurrentXSection()
+        {
+            return currentXSection;
+        }
+
+        public void SetCurrentXSection(IGCXSection xSection)
+        {
+            currentXSection = xSection;
+        }
         /// <summary>Data keys of the road selection settings.</summary>
         public static class StakeoutRoadSetting
         {
@@ -161,11 +191,6 @@ namespace Brimeto.SCS900.Framework.WorkflowArgs
             RoadFeature,
             TieSlope,
             ALIGN
-        }
-
-        public enum m_dFormatter
-        {
-            FromString
         }
     }
 }

@@ -17,6 +17,7 @@ namespace Brimeto.SCS900.Framework.WorkflowArgs
         public static readonly DoubleParam LineVOffset = new DoubleParam("StakeoutSettingArgs.LineVOffset", null, 0.0);
         public static readonly IntParam ShowStakeMarkingDiagramIndex = new IntParam("StakeoutSettingArgs.ShowStakeMarkingDiagramIndex", null, 0);
         public static readonly IntParam StakeLineElevation = new IntParam("StakeoutSettingArgs.StakeLineElevation", null, 0);
+        public static readonly IntParam TangentPointMethod = new IntParam("StakeoutSettingArgs.TangentPointMethod", null, 0);
         public static readonly IntParam StakePlacement = new IntParam("StakeoutSettingArgs.StakePlacement", null, 0);
         public static readonly IntParam StationAdvanceMethod = new IntParam("StakeoutSettingArgs.StationAdvanceMethod", null, 0);
         public static readonly DoubleParam StationInterval = new DoubleParam("StakeoutSettingArgs.StationInterval", null, 0.0);

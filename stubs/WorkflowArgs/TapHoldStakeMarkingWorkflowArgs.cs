@@ -6,8 +6,14 @@ using Brimeto.SCS900.Framework.Workflow;
 
 namespace Brimeto.SCS900.Framework.WorkflowArgs
 {
-    public static class TapHoldStakeMarkingWorkflowArgs
+    public class TapHoldStakeMarkingWorkflowArgs : BaseWorkflowArgs
     {
+        /// <summary>The report's title, or null for the default one.</summary>
+        public NLSmartString StakeReportTitle { get; set; }
+
+        /// <summary>The name of the staked point the report is about.</summary>
+        public NLSmartString StakedPointName { get; set; } = NLSmartString.Empty;
+
         public enum eTapHoldStakeReportType
         {
             TapHoldStakeReportToDesignRoad,

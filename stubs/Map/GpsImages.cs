@@ -1,4 +1,4 @@
-// Stand-in for the host application: Images, names of the host's measuring-mode images (borrowed: Brimeto.SCS900.GPS).
+// Stand-in for the host application: names of the host's measuring-mode images.
 namespace Brimeto.SCS900.GPS
 {
     /// <summary>Names of the measuring-mode images; each name is the image's own name.</summary>

@@ -1,0 +1,26 @@
+// Stand-in for the host application: Brimeto.SCS900.Resources data keys, the names under which tasks hand data to each other.
+namespace Brimeto.SCS900.Resources
+{
+    /// <summary>Keys of data kept in a workflow's arguments; each is its own name.</summary>
+    public static class DataKeys
+    {
+        public const string PointManager = "DataKeys.PointManager";
+        public const string SetTargetIdPort = "DataKeys.SetTargetIdPort";
+    }
+
+    /// <summary>Keys of the road data a road workflow keeps in its arguments; each is its own name.</summary>
+    public static class EnumData
+    {
+        public const string DT_ROADWAY_ALIGNMENT = "EnumData.DT_ROADWAY_ALIGNMENT";
+        public const string DT_ROADWAY_HAL_ELEMENT_TABLE = "EnumData.DT_ROADWAY_HAL_ELEMENT_TABLE";
+        public const string DT_ROADWAY_KEYIN_RECIPE = "EnumData.DT_ROADWAY_KEYIN_RECIPE";
+        public const string DT_ROADWAY_LOADED_FEATURE = "EnumData.DT_ROADWAY_LOADED_FEATURE";
+        public const string DT_ROADWAY_VAL_ELEMENT_TABLE = "EnumData.DT_ROADWAY_VAL_ELEMENT_TABLE";
+    }
+
+    /// <summary>Numbered keys of data handed to the COGO workflows.</summary>
+    public enum DataKeyType
+    {
+        DATA_KEY_COGO_POINT = 1,
+    }
+}

@@ -42,8 +42,15 @@ namespace Brimeto.SCS900.DataModel
         }
     }
 
+    /// <summary>Makes a plane surface over an area and saves it as a surface file.</summary>
     public partial interface IPlaneSurfaceGenerator
     {
+        /// <summary>True when the area has a centre (the map extents were not empty).</summary>
+        bool IsCenterLocValid { get; }
+
+        void SetCenterCoordinate(double northing, double easting);
+
+        bool SaveSurfaceToTTM(string filePath, IPlaneSurfaceGenerationCancelEvent cancelEvent, out global::Brimeto.Notelib.NLSmartString errorMessage);
     }
 
     public partial interface IPlaneSurfaceGenerationCancelEvent

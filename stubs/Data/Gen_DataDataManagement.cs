@@ -77,9 +77,9 @@ namespace Brimeto.SCS900.Data.DataManagement
         {
             return default;
         }
-        public object GetJobDoc()
+        public IGCJobDocument GetJobDoc()
         {
-            return default;
+            return JobDocument;
         }
         public object GetJobFxlHandler()
         {
@@ -133,9 +133,9 @@ namespace Brimeto.SCS900.Data.DataManagement
         {
             return default;
         }
-        public object GetRoadDoc()
+        public IGCShapeRoadDocument GetRoadDoc()
         {
-            return default;
+            return RoadDocument;
         }
         public global::Brimeto.SCS900.Framework.Data.IDesignSurface GetSecondDesignSurface()
         {
@@ -210,7 +210,7 @@ namespace Brimeto.SCS900.Data.DataManagement
         public object InspectionDataManager { get; set; }
         public object ObjectStore { get; set; }
         public object OuterBoundary { get; set; }
-        public static object SCS900ShapeObjectDBName { get; set; }
+        public const string SCS900ShapeObjectDBName = "SCS900ShapeObjectDB";
         public static object STRING_FORMAT_GENERAL { get; set; }
         public object ValidRoadChars { get; set; }
     }
@@ -266,7 +266,7 @@ namespace Brimeto.SCS900.Data.DataManagement
         {
             return default;
         }
-        public static bool WorkflowProcessTapAndHold(int arg0, object arg1, global::Brimeto.Notelib.NLLocation arg2, global::Brimeto.SCS900.UI.IGCUIFactory arg3, object arg4, System.Action arg5, System.Func<global::Brimeto.SCS900.Framework.Workflow.IWorkflow, bool> arg6, System.Action arg7)
+        public static bool WorkflowProcessTapAndHold(int arg0, object arg1, global::Brimeto.Notelib.NLLocation arg2, global::Brimeto.SCS900.UI.IGCUIFactory arg3, object arg4, System.Action arg5, System.Func<global::Brimeto.SCS900.Framework.Workflow.IWorkflow, bool> arg6, System.Action Enviroment)
         {
             return default;
         }

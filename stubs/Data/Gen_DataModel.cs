@@ -77,13 +77,6 @@ namespace Brimeto.SCS900.DataModel
         public bool TieMeasurementToLastReport { get; set; }
     }
 
-    public partial interface IPlaneSurfaceGenerator
-    {
-        bool SaveSurfaceToTTM(string arg0, object arg1, out global::Brimeto.Notelib.NLSmartString arg2);
-        void SetCenterCoordinate(object arg0, object arg1);
-        bool IsCenterLocValid { get; }
-    }
-
     public partial class OffsetPointsFromLineModel
     {
         public OffsetPointsFromLineModel(object arg0)

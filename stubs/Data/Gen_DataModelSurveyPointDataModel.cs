@@ -3,15 +3,5 @@ namespace Brimeto.SCS900.DataModel.SurveyPointDataModel
 {
     public partial class ComputeAreaModel
     {
-        public ComputeAreaModel(object arg0)
-        {
-        }
-        public bool CloseArea(out global::Brimeto.Notelib.NLSmartString arg0)
-        {
-            arg0 = default;
-            return default;
-        }
-        public bool IsReadyToCloseArea { get; set; }
-        public object Thickness { get; set; }
     }
 }

@@ -167,7 +167,7 @@ namespace Brimeto.SCS900.Framework.Data
 
     public partial interface IDesignSurface
     {
-        object GetDesignFilename();
+        string GetDesignFilename();
         string GetDesignName();
         bool GetGradeFromSurface(global::Brimeto.Notelib.NLLocation arg0, ref double arg1);
         bool GetGradeFromSurface(global::Brimeto.Notelib.NLLocation arg0, global::Brimeto.SCS900.Framework.Data.SurfaceOffsetType arg1, double arg2, ref double arg3);
@@ -189,7 +189,7 @@ namespace Brimeto.SCS900.Framework.Data
         global::Brimeto.SCS900.Framework.Data.StationPoint GetPreviousStation(global::Brimeto.SCS900.Framework.Data.StationPoint arg0, bool arg1);
         void GetStationAzimuth(object arg0, out double arg1);
         bool GetStationOffsetOfPoint(global::Brimeto.Notelib.NLLocation arg0, out global::Brimeto.SCS900.Framework.Data.StationPoint arg1, out double arg2, bool arg3);
-        object GetTangentStations();
+        System.Collections.Generic.Dictionary<global::Brimeto.SCS900.Framework.Data.StationPoint, global::Brimeto.SCS900.Framework.Data.AlignmentPointType> GetTangentStations();
         global::Brimeto.SCS900.Framework.Data.IGCXSection GetXSection(global::Brimeto.SCS900.Framework.Data.StationPoint arg0);
         global::Brimeto.SCS900.Framework.Data.IGCXSection GetXSection(global::Brimeto.SCS900.Framework.Data.StationPoint arg0, bool arg1);
         System.Collections.Generic.List<global::Brimeto.SCS900.Framework.Data.SCS900Polyline> GetXSectionLines();
@@ -507,12 +507,20 @@ namespace Brimeto.SCS900.Framework.Data
         }
         public ReportGroupItem(uint arg0, global::Brimeto.Notelib.NLSmartString arg1, global::Brimeto.Notelib.NLSmartString arg2)
         {
+            DisplaySetting = arg0;
+            Name = arg1;
         }
+
+        /// <summary>The label and value lines of the group, in order.</summary>
+        public System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<string, string>> Items { get; } =
+            new System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<string, string>>();
         public void AddItem(object arg0)
         {
         }
         public void AddItem(global::Brimeto.Notelib.NLSmartString arg0, global::Brimeto.Notelib.NLSmartString arg1)
         {
+            Items.Add(new System.Collections.Generic.KeyValuePair<string, string>(
+                global::Brimeto.Notelib.NLSmartString.SafeToString(arg0), global::Brimeto.Notelib.NLSmartString.SafeToString(arg1)));
         }
         public void AddItem(string arg0, global::Brimeto.Notelib.NLSmartString arg1)
         {
@@ -525,7 +533,7 @@ namespace Brimeto.SCS900.Framework.Data
         }
         public bool IsEmpty()
         {
-            return default;
+            return Items.Count == 0;
         }
         public uint DisplaySetting { get; set; }
         public global::Brimeto.Notelib.NLSmartString Name { get; set; }
@@ -533,11 +541,15 @@ namespace Brimeto.SCS900.Framework.Data
 
     public partial class Report
     {
+        private readonly System.Collections.Generic.List<global::Brimeto.SCS900.Framework.Data.ReportGroupItem> groupItems =
+            new System.Collections.Generic.List<global::Brimeto.SCS900.Framework.Data.ReportGroupItem>();
         public Report(global::Brimeto.Notelib.NLSmartString arg0)
         {
+            ReportName = arg0;
         }
         public void AddGroupItem(global::Brimeto.SCS900.Framework.Data.ReportGroupItem arg0)
         {
+            groupItems.Add(arg0);
         }
         public void Dispose()
         {
@@ -552,13 +564,13 @@ namespace Brimeto.SCS900.Framework.Data
         }
         public System.Collections.Generic.List<global::Brimeto.SCS900.Framework.Data.ReportGroupItem> GetReportGroupItems()
         {
-            return default;
+            return groupItems;
         }
         public void Replace(object arg0)
         {
         }
         public bool HasDiagram { get; set; }
-        public object ReportName { get; set; }
+        public global::Brimeto.Notelib.NLSmartString ReportName { get; set; }
     }
 
     public partial class SCS900Polyline

@@ -155,8 +155,8 @@ namespace Brimeto.SCS900.Framework.Model
         bool IsCancellableReportGeneration { get; }
         bool IsIntialState { get; }
         bool IsReadyToSave { get; }
-        object ProgressMsg { get; }
-        object ReportType { get; set; }
+        global::Brimeto.Notelib.NLSmartString ProgressMsg { get; }
+        global::Brimeto.SCS900.Framework.Data.ReportType ReportType { get; set; }
     }
 
     public partial interface IManholeInspectionModel

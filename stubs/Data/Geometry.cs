@@ -378,9 +378,15 @@ namespace Brimeto.SCS900.Data.DataManagement
             return stationPoint != null && TangentStations().Exists(s => Math.Abs(s - stationPoint.Station) < 0.0005);
         }
 
-        public object GetTangentStations()
+        public Dictionary<StationPoint, AlignmentPointType> GetTangentStations()
         {
-            return TangentStations().ConvertAll(AtStation);
+            var stations = new Dictionary<StationPoint, AlignmentPointType>();
+            foreach (double station in TangentStations())
+            {
+                stations[AtStation(station)] = AlignmentPointType.Tangent;
+            }
+
+            return stations;
         }
 
         public IGCXSection GetXSection(StationPoint stationPoint)

@@ -423,6 +423,6 @@ namespace Brimeto.SCS900.Data.DataManagement
             get { return instance; }
         }
 
-        public Brimeto.SCS900.Framework.Application.IApplication Application { get; set; }
+        public Brimeto.SCS900.Framework.Application.IApplication Application { get; set; } = new Brimeto.SCS900.Framework.Application.StandInApplication();
     }
 }

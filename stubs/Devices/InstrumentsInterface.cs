@@ -305,6 +305,14 @@ namespace Brimeto.SCS900.Driver.Instrument
 
         public bool ConnectedToInstrument { get; private set; }
 
+        /// <summary>The commands sent to the instrument (turns, searches, targets, shots), in order.</summary>
+        public List<string> SentCommands { get; } = new List<string>();
+
+        private void Sent(string format, params object[] args)
+        {
+            SentCommands.Add(string.Format(System.Globalization.CultureInfo.InvariantCulture, format, args));
+        }
+
         public bool ConnectedToEmulator { get; private set; }
 
         public bool StationSetupValid { get; private set; }
@@ -342,8 +350,14 @@ namespace Brimeto.SCS900.Driver.Instrument
 
         public NLLocation LastShotLocation => m_lastShotLocation ?? NLLocation.GetInvalidLoc();
 
-        /// <summary>The application the driver runs in (the start or a test gives it).</summary>
-        public IApplication Application { get; set; }
+        /// <summary>The application the driver runs in (the start or a test gives it; else the one the UI runs in).</summary>
+        public IApplication Application
+        {
+            get { return application ?? Brimeto.SCS900.Framework.Workflow.WorkflowManager.Instance.UIFactory?.Application; }
+            set { application = value; }
+        }
+
+        private IApplication application;
 
         /// <summary>The connection state the status bar shows.</summary>
         public TSStatusMode GetTsStatusMode()
@@ -519,6 +533,7 @@ namespace Brimeto.SCS900.Driver.Instrument
         /// <summary>The last shot handed in, when connected.</summary>
         public bool TakeShot(out TSShotData shot)
         {
+            Sent("TakeShot");
             shot = ConnectedToInstrument ? m_lastShot : null;
             return shot != null;
         }
@@ -677,12 +692,15 @@ namespace Brimeto.SCS900.Driver.Instrument
         /// <summary>No search can run on the stand-in: no operation starts.</summary>
         public InstrumentOperation SearchAsync(double horizontalRange, double verticalRange, bool lockOnFound, uint timeout)
         {
-            return null;
+            Sent("Search {0:F6} {1:F6} {2}", horizontalRange, verticalRange, timeout);
+            return ConnectedToInstrument && HasServo ? new InstrumentOperation(true, m_lockedOnTarget) : null;
         }
 
+        /// <summary>A joystick turn runs until it is cancelled.</summary>
         public InstrumentOperation JoystickTurnAsync(double x, double y, double z)
         {
-            return null;
+            Sent("JoystickTurn {0} {1} {2}", x, y, z);
+            return ConnectedToInstrument ? new InstrumentOperation(false, false) : null;
         }
 
         public InstrumentOperation StartLevellingData()
@@ -717,12 +735,13 @@ namespace Brimeto.SCS900.Driver.Instrument
 
         public bool TurnTo(double horizontalAngle, double verticalAngle, bool wait)
         {
-            return false;
+            Sent("TurnTo {0:F6} {1:F6}", horizontalAngle, verticalAngle);
+            return ConnectedToInstrument && HasServo;
         }
 
         public bool TurnToLocation(NLLocation location)
         {
-            return false;
+            return location != null && TurnTo(ComputeHAToDesign(location), ComputeVAToDesign(location), false);
         }
 
         public void Flip()
@@ -858,7 +877,8 @@ namespace Brimeto.SCS900.Driver.Instrument
 
         public bool SetTargetId(int id, PrismModes mode)
         {
-            return false;
+            Sent("SetTargetId {0} {1}", id, mode);
+            return ConnectedToInstrument;
         }
 
         public bool ScanTrackerChannel(ref int targetId)
@@ -1323,16 +1343,28 @@ namespace Brimeto.SCS900.Driver.Instrument
         public class InstrumentOperation : IDisposable
         {
             private bool m_finished;
+            private readonly bool m_found;
+
+            public InstrumentOperation()
+            {
+            }
+
+            /// <summary>An operation already finished (a search that found the target or not), or running.</summary>
+            public InstrumentOperation(bool finished, bool found)
+            {
+                m_finished = finished;
+                m_found = found;
+            }
 
             public bool IsFinished()
             {
                 return m_finished;
             }
 
-            /// <summary>No search runs on the stand-in: no target is ever found.</summary>
+            /// <summary>A search finds the target when the instrument was locked on one.</summary>
             public bool IsSearchTargetFound()
             {
-                return false;
+                return m_found;
             }
 
             public void Cancel()

@@ -126,6 +126,9 @@ namespace Brimeto.Notelib
 
         public string TextReport { get; }
 
+        /// <summary>The storage folders (the device's stores) whose use the report tells; none until set.</summary>
+        public static IList<string> StorageFolders { get; } = new List<string>();
+
         public static NLMemoryReport CreateReport()
         {
             StringBuilder text = new StringBuilder();
@@ -138,6 +141,25 @@ namespace Brimeto.Notelib
             }
 
             text.AppendLine(string.Format(CultureInfo.InvariantCulture, "Managed heap: {0} KB", GC.GetTotalMemory(false) / 1024));
+            foreach (string folder in StorageFolders)
+            {
+                if (!System.IO.Directory.Exists(folder))
+                {
+                    text.AppendLine(string.Format(CultureInfo.InvariantCulture, "Storage {0}: not found", folder));
+                    continue;
+                }
+
+                long bytes = 0;
+                int files = 0;
+                foreach (string file in System.IO.Directory.GetFiles(folder, "*", System.IO.SearchOption.AllDirectories))
+                {
+                    bytes += new System.IO.FileInfo(file).Length;
+                    files++;
+                }
+
+                text.AppendLine(string.Format(CultureInfo.InvariantCulture, "Storage {0}: {1} bytes in {2} files", folder, bytes, files));
+            }
+
             return new NLMemoryReport(text.ToString());
         }
     }

@@ -51,6 +51,12 @@ namespace Brimeto.Notelib
             return new NLFixedTextSmartString(text);
         }
 
+        /// <summary>A composed text: the format with its arguments put in.</summary>
+        public static NLFixedTextSmartString FromFixedText(string format, params object[] args)
+        {
+            return new NLFixedTextSmartString(string.Format(CultureInfo.CurrentCulture, format ?? string.Empty, args));
+        }
+
         public static NLIntSmartString From(int value)
         {
             return new NLIntSmartString(value);

@@ -135,7 +135,13 @@ namespace Brimeto.SCS900.Framework.Converter
     }
 
     /// <summary>Shows a real value as text in the current units and reads it back.</summary>
-    public interface IDoubleFormatter
+    /// <summary>A formatter that reads a number back from text.</summary>
+    public interface IFormatter
+    {
+        double FromString(string text);
+    }
+
+    public interface IDoubleFormatter : IFormatter
     {
         /// <summary>For station formatters, the station format (a <see cref="StationFormats"/> value).</summary>
         int FormatterUnits { get; set; }

@@ -10,6 +10,18 @@ namespace Brimeto.SCS900.Framework
         /// <summary>Prefix of manhole points.</summary>
         public const string kManPrefix = "Manhole";
     }
+
+    public static class BrimetoConstants
+    {
+        /// <summary>The value of a double that is not set (what a formatter reads from a blank text).</summary>
+        public const double NullDouble = Brimeto.Notelib.NLConstants.MissingValue;
+    }
+
+    /// <summary>The coordinate order setting (OpenWOWorkflowArgs.CoordinateOrder), as Units.CoordinateOrders.</summary>
+    public enum CoordinateOrderEnum
+    {
+        norherIsFirst = 1,
+    }
 }
 
 namespace Brimeto.SCS900.Resources

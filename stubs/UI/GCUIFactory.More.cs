@@ -85,7 +85,11 @@ namespace Brimeto.SCS900.UI
 
         IGCBitmapButtonControl CreateFxlSettingsBitmapControl(ref Action setPressed);
 
+        IGCBitmapButtonControl CreateFxlSettings1BitmapControl(ref Action setPressed);
+
         IGCStickyBitmapButtonControl CreateFxlStickyBitmapControl();
+
+        IGCLevelControl CreateLevelControl();
 
         IGCBitmapButtonControl CreateDRControlPanelButton();
 
@@ -373,6 +377,19 @@ namespace Brimeto.SCS900.UI
             return button;
         }
 
+        /// <summary>The second kind of feature code settings button; <paramref name="setPressed"/> presses it.</summary>
+        public IGCBitmapButtonControl CreateFxlSettings1BitmapControl(ref Action setPressed)
+        {
+            GCBitmapButtonControl button = Button(nameof(CreateFxlSettings1BitmapControl));
+            setPressed = button.PerformButtonClick;
+            return button;
+        }
+
+        public IGCLevelControl CreateLevelControl()
+        {
+            return new GCLevelControl();
+        }
+
         public IGCStickyBitmapButtonControl CreateFxlStickyBitmapControl()
         {
             return Sticky(nameof(CreateFxlStickyBitmapControl));
@@ -471,7 +488,8 @@ namespace Brimeto.SCS900.UI
 
         public IGCMapManager GetMapManager()
         {
-            return MapManager;
+            // The application's maps, unless the start handed this factory its own.
+            return MapManager ?? Brimeto.SCS900.Framework.Workflow.WorkflowManager.Instance.MapManager;
         }
 
         public IGCGUISettings GetGUISettings()

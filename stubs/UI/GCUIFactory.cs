@@ -43,7 +43,7 @@ namespace Brimeto.SCS900.UI
 
         IGCStaticSpacerControl CreateStaticSpacerControl();
 
-        IGCStaticSpacerControl CreateStaticVerticalSpacerControl(int height);
+        IGCStaticVerticalSpacerControl CreateStaticVerticalSpacerControl(int height);
 
         IGCStaticNewLineControl CreateStaticNewLineControl();
 
@@ -207,7 +207,7 @@ namespace Brimeto.SCS900.UI
 
         public GCUIFactory(IApplication application = null, IGCMainForm mainForm = null)
         {
-            Application = application;
+            Application = application ?? new Brimeto.SCS900.Framework.Application.StandInApplication();
             MainForm = mainForm;
         }
 
@@ -289,7 +289,7 @@ namespace Brimeto.SCS900.UI
             return new GCStaticSpacerControl();
         }
 
-        public IGCStaticSpacerControl CreateStaticVerticalSpacerControl(int height)
+        public IGCStaticVerticalSpacerControl CreateStaticVerticalSpacerControl(int height)
         {
             return new GCStaticSpacerControl { Height = height };
         }

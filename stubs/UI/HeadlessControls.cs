@@ -29,11 +29,22 @@ namespace Brimeto.SCS900.UI
     {
         public bool Enabled { get; set; } = true;
 
+        /// <summary>The panel that shows the control (set when it is added to one).</summary>
+        internal GCExpandablePanel Panel { get; set; }
+
+        /// <summary>The controls attached to the items selected or checked now (shown under the control).</summary>
+        internal virtual IEnumerable<IGCUIControl> AttachedShown()
+        {
+            return Enumerable.Empty<IGCUIControl>();
+        }
+
         public bool Visible { get; set; } = true;
 
         public bool VisibleInLayout { get; set; } = true;
 
         public int AutoWidth { get; set; }
+
+        public int Height { get; set; }
 
         public virtual string Label
         {
@@ -56,6 +67,25 @@ namespace Brimeto.SCS900.UI
 
         public void Focus()
         {
+        }
+
+        public void Update()
+        {
+        }
+
+        /// <summary>Runs the method at once: with no arguments, or as an event handler of this control.</summary>
+        public IAsyncResult BeginInvoke(Delegate method)
+        {
+            if (method.Method.GetParameters().Length == 0)
+            {
+                method.DynamicInvoke();
+            }
+            else
+            {
+                method.DynamicInvoke(this, EventArgs.Empty);
+            }
+
+            return null;
         }
 
         public override string ToString()
@@ -87,17 +117,17 @@ namespace Brimeto.SCS900.UI
     }
 
     /// <summary>A window that is never shown; work handed to it runs at once.</summary>
-    public class GCForm : IGCForm
+    public class GCForm : HeadlessControl, IGCForm
     {
         public Form WinForm
         {
             get { return null; }
         }
 
-        public IAsyncResult BeginInvoke(Delegate method)
+        /// <summary>A blank placeholder picture.</summary>
+        public NLSmartBitmap GetAsBackground()
         {
-            method.DynamicInvoke();
-            return null;
+            return new NLSmartBitmap(16, 16);
         }
     }
 
@@ -113,9 +143,51 @@ namespace Brimeto.SCS900.UI
 
         public event KeyEventHandler KeyUp;
 
+        private readonly Dictionary<IGCUIControl, List<IGCUIControl>> shownUnder = new Dictionary<IGCUIControl, List<IGCUIControl>>();
+
         public void AddControl(IGCUIControl control)
         {
             Controls.Add(control);
+            ShowAttached(control);
+        }
+
+        /// <summary>Lays out under a control the controls attached to its selected or checked items, as the panel shows them.</summary>
+        internal void ShowAttached(IGCUIControl owner)
+        {
+            HeadlessControl headless = owner as HeadlessControl;
+            if (headless == null)
+            {
+                return;
+            }
+
+            headless.Panel = this;
+            HideAttached(owner);
+            int at = Controls.IndexOf(owner);
+            if (at < 0)
+            {
+                return;
+            }
+
+            List<IGCUIControl> shown = headless.AttachedShown().Where(c => c != null && !Controls.Contains(c)).ToList();
+            shownUnder[owner] = shown;
+            Controls.InsertRange(at + 1, shown);
+            foreach (IGCUIControl control in shown)
+            {
+                ShowAttached(control);
+            }
+        }
+
+        private void HideAttached(IGCUIControl owner)
+        {
+            if (shownUnder.TryGetValue(owner, out List<IGCUIControl> shown))
+            {
+                shownUnder.Remove(owner);
+                foreach (IGCUIControl control in shown)
+                {
+                    HideAttached(control);
+                    Controls.Remove(control);
+                }
+            }
         }
 
         public void SetMainControl(IGCUIControl control, bool fill)
@@ -130,7 +202,23 @@ namespace Brimeto.SCS900.UI
         public void RemoveAllControls()
         {
             Controls.Clear();
+            shownUnder.Clear();
             MainControl = null;
+        }
+
+        /// <summary>Adds the table's controls, row by row.</summary>
+        public void AddTable(GCGUIControlTable table, IGCUIFactory factory)
+        {
+            foreach (List<IGCUIControl> row in table.Rows)
+            {
+                foreach (IGCUIControl control in row)
+                {
+                    if (control != null)
+                    {
+                        Controls.Add(control);
+                    }
+                }
+            }
         }
 
         public void RefreshDisplay()
@@ -321,9 +409,8 @@ namespace Brimeto.SCS900.UI
         }
     }
 
-    public class GCStaticSpacerControl : HeadlessControl, IGCStaticSpacerControl
+    public class GCStaticSpacerControl : HeadlessControl, IGCStaticVerticalSpacerControl
     {
-        public int Height { get; set; }
     }
 
     public class GCStaticNewLineControl : HeadlessControl, IGCStaticNewLineControl
@@ -415,14 +502,8 @@ namespace Brimeto.SCS900.UI
         {
         }
 
-        public void Update()
+        public void Invalidate(Rectangle rectangle)
         {
-        }
-
-        public IAsyncResult BeginInvoke(Delegate method)
-        {
-            method.DynamicInvoke(this, EventArgs.Empty);
-            return null;
         }
 
         public void Dispose()
@@ -453,6 +534,7 @@ namespace Brimeto.SCS900.UI
             set
             {
                 selectedIndex = value >= 0 && value < items.Count ? value : -1;
+                Panel?.ShowAttached(this);
             }
         }
 
@@ -538,6 +620,7 @@ namespace Brimeto.SCS900.UI
             int index = FindIndex(ItemTexts(), value);
             bool changed = index != selectedIndex;
             selectedIndex = index;
+            Panel?.ShowAttached(this);
             return changed;
         }
     }
@@ -580,14 +663,60 @@ namespace Brimeto.SCS900.UI
             }
         }
 
+        /// <summary>The favourite items and disabled items, by index.</summary>
+        public HashSet<int> Favorites { get; } = new HashSet<int>();
+
+        public HashSet<int> DisabledItems { get; } = new HashSet<int>();
+
+        public HashSet<int> SeparatorsAfter { get; } = new HashSet<int>();
+
+        public int AddItem(INLFormattableSmartString item, bool favorite, bool disabled, bool separator = false)
+        {
+            int index = AddItem(item);
+            if (favorite)
+            {
+                Favorites.Add(index);
+            }
+
+            if (disabled)
+            {
+                DisabledItems.Add(index);
+            }
+
+            if (separator)
+            {
+                SeparatorsAfter.Add(index);
+            }
+
+            return index;
+        }
+
         public void AttachControls(int index, params IGCUIControl[] controls)
         {
             attached[index] = controls;
+            Panel?.ShowAttached(this);
+        }
+
+        /// <summary>Attaches the controls that the factory makes (made at once).</summary>
+        public void AttachControls(int index, Func<IGCUIControl[]> createControls)
+        {
+            AttachControls(index, createControls());
+        }
+
+        internal override IEnumerable<IGCUIControl> AttachedShown()
+        {
+            return attached.TryGetValue(SelectedIndex, out IGCUIControl[] controls) ? controls : Enumerable.Empty<IGCUIControl>();
         }
 
         public void AddBitmapButton(IGCBitmapButtonControl button)
         {
             SideControls.Add(button);
+        }
+
+        /// <summary>Favourite marking and sorting are display matters: the item is added in order.</summary>
+        public int AddItem(INLFormattableSmartString item, bool isFavorite, bool isSorted)
+        {
+            return AddItem(item);
         }
     }
 
@@ -646,9 +775,9 @@ namespace Brimeto.SCS900.UI
             return AddItem(text);
         }
 
-        public void EnableRadioButton(int index, bool enabled)
+        public void EnableRadioButton(int index, bool enable)
         {
-            if (enabled)
+            if (enable)
             {
                 disabled.Remove(index);
             }
@@ -661,6 +790,12 @@ namespace Brimeto.SCS900.UI
         public void AttachControls(int index, params IGCUIControl[] controls)
         {
             attached[index] = controls;
+            Panel?.ShowAttached(this);
+        }
+
+        internal override IEnumerable<IGCUIControl> AttachedShown()
+        {
+            return attached.TryGetValue(SelectedIndex, out IGCUIControl[] controls) ? controls : Enumerable.Empty<IGCUIControl>();
         }
     }
 
@@ -704,6 +839,7 @@ namespace Brimeto.SCS900.UI
             }
 
             states[index] = !states[index];
+            Panel?.ShowAttached(this);
             ItemClick?.Invoke(index);
         }
 
@@ -714,9 +850,16 @@ namespace Brimeto.SCS900.UI
             return boxes.Count - 1;
         }
 
+        /// <summary>The width is a layout matter: headless, it changes nothing.</summary>
+        public int AddCheckBox(INLFormattableSmartString text, int widthPercent)
+        {
+            return AddCheckBox(text);
+        }
+
         public void SetChecked(int index, bool isChecked)
         {
             states[index] = isChecked;
+            Panel?.ShowAttached(this);
         }
 
         public bool IsChecked(int index)
@@ -727,6 +870,12 @@ namespace Brimeto.SCS900.UI
         public void AttachControls(int index, params IGCUIControl[] controls)
         {
             attached[index] = controls;
+            Panel?.ShowAttached(this);
+        }
+
+        internal override IEnumerable<IGCUIControl> AttachedShown()
+        {
+            return attached.Where(a => IsChecked(a.Key)).OrderBy(a => a.Key).SelectMany(a => a.Value);
         }
     }
 
@@ -857,7 +1006,7 @@ namespace Brimeto.SCS900.UI
             }
         }
 
-        public void SetBitmap(NLSmartBitmap bitmap, bool scaled, string name)
+        public void SetBitmap(NLSmartBitmap bitmap, bool scaled, string name = null)
         {
             SmartBitmap = bitmap;
             BitmapName = name;
@@ -1076,7 +1225,7 @@ namespace Brimeto.SCS900.UI
     /// <summary>Holds radians; shows and takes decimal degrees, or degrees, minutes and seconds (D°M'S").</summary>
     public class GCEnterBearingOrAzimuthControl : HeadlessNumberControl, IGCEnterBearingOrAzimuthControl
     {
-        public EventHandler PickOrMeasurePointHandler { get; private set; }
+        public Action PickOrMeasurePointHandler { get; private set; }
 
         protected override string UnitSymbol
         {
@@ -1088,7 +1237,7 @@ namespace Brimeto.SCS900.UI
             get { return 6; }
         }
 
-        public void EnablePickOrMeasurePointButton(EventHandler handler)
+        public void EnablePickOrMeasurePointButton(Action handler)
         {
             PickOrMeasurePointHandler = handler;
         }
@@ -1894,12 +2043,12 @@ namespace Brimeto.SCS900.UI
             IsDisposed = true;
         }
 
-        /// <summary>A user tap on the item.</summary>
-        public void UserClick()
+        /// <summary>A user tap on the item (on its part <paramref name="itemNo"/>).</summary>
+        public void UserClick(int itemNo = 0)
         {
             MouseUp?.Invoke(this, new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0));
             Click?.Invoke(this, EventArgs.Empty);
-            handler?.Invoke(0);
+            handler?.Invoke(itemNo);
         }
 
         public override string ToString()

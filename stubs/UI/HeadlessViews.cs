@@ -2,8 +2,12 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.IO;
 using System.Linq;
+using System.Windows.Forms;
 using Brimeto.Notelib;
+using Brimeto.SCS900.Driver.GPS;
+using Brimeto.SCS900.Framework.Data;
 using Brimeto.SCS900.Data.DataManagement.Workflows;
 using Brimeto.SCS900.Framework.Application;
 using Brimeto.SCS900.Framework.Map;
@@ -80,10 +84,43 @@ namespace Brimeto.SCS900.UI
         }
     }
 
-    /// <summary>A bar of scrolling top bar items.</summary>
+    /// <summary>A bar of scrolling top bar items; the first item shown is the beginning item.</summary>
     public class GCScrollingTopbarControl : IScrollingTopbarControl
     {
         public List<IScrollingTopbarItem> Items { get; } = new List<IScrollingTopbarItem>();
+
+        public List<IScrollingTopbarControl> TextChangeListeners { get; } = new List<IScrollingTopbarControl>();
+
+        public int BeginningItem { get; private set; }
+
+        public void AddDataItem(IScrollingTopbarItem item)
+        {
+            Items.Add(item);
+        }
+
+        public void AddDataItemTextChangeListener(IScrollingTopbarControl listener)
+        {
+            if (!TextChangeListeners.Contains(listener))
+            {
+                TextChangeListeners.Add(listener);
+            }
+        }
+
+        public int GetBeginningItem()
+        {
+            return BeginningItem;
+        }
+
+        public void SetBeginningItem(int index)
+        {
+            BeginningItem = index;
+        }
+
+        public void RemoveAllControls()
+        {
+            Items.Clear();
+            BeginningItem = 0;
+        }
     }
 
     /// <summary>A fixed bar of controls over the map; also serves as a tool bar.</summary>
@@ -141,9 +178,27 @@ namespace Brimeto.SCS900.UI
         }
     }
 
-    /// <summary>The left tool bar of the map.</summary>
+    /// <summary>The left tool bar of the map: the controls on it, in order.</summary>
     public class GCToolbar : IToolbar
     {
+        public List<IGCUIControl> Controls { get; } = new List<IGCUIControl>();
+
+        public void AddControl(IGCUIControl control)
+        {
+            if (!Controls.Contains(control))
+            {
+                Controls.Add(control);
+            }
+        }
+
+        public void RemoveControl(IGCUIControl control)
+        {
+            Controls.Remove(control);
+        }
+
+        public void RefreshDisplay()
+        {
+        }
     }
 
     /// <summary>The tool bar of favourite feature codes.</summary>
@@ -185,19 +240,173 @@ namespace Brimeto.SCS900.UI
         }
     }
 
-    /// <summary>A choice dialog that answers at once.</summary>
+    /// <summary>
+    /// A choice dialog that answers at once: it picks the entry <see cref="Answer"/> names (by index),
+    /// the first entry when that is null, and cancels when it is negative or there is no such entry.
+    /// Each dialog shown is recorded in GCUIFactory.Messages.
+    /// </summary>
     public class GCSimpleChoiceDialog : IGCSimpleChoiceDialog
     {
+        private sealed class Entry
+        {
+            public object Choice;
+            public int Id;
+            public int Image = -1;
+            public NLSmartString Label;
+        }
+
+        private readonly List<Entry> entries = new List<Entry>();
+
+        /// <summary>The index of the entry the next dialogs choose; null: the first; negative: cancel.</summary>
+        public static int? Answer { get; set; }
+
+        public NLSmartString Title { get; private set; } = NLSmartString.Empty;
+
+        public object Choice { get; private set; }
+
+        public int ChoiceID { get; private set; } = -1;
+
+        public ImageList ImageList { get; set; }
+
+        public bool ShowCloseButton { get; set; } = true;
+
+        /// <summary>The texts of the entries, in order.</summary>
+        public List<string> EntryTexts
+        {
+            get { return entries.Select(EntryText).ToList(); }
+        }
+
+        public void SetTitle(NLSmartString title)
+        {
+            Title = title ?? NLSmartString.Empty;
+        }
+
+        public void AddChoice(object choice)
+        {
+            entries.Add(new Entry { Choice = choice, Id = entries.Count });
+        }
+
+        public void AddChoice(NLSmartString text, int id)
+        {
+            entries.Add(new Entry { Choice = text, Id = id, Label = text });
+        }
+
+        public void AddChoiceWithLabel(object choice, NLSmartString label)
+        {
+            entries.Add(new Entry { Choice = choice, Id = entries.Count, Label = label });
+        }
+
+        public void AddChoiceWithImage(object choice, int imageIndex)
+        {
+            entries.Add(new Entry { Choice = choice, Id = entries.Count, Image = imageIndex });
+        }
+
+        public void AddChoiceWithImageAndLabel(object choice, int imageIndex, NLSmartString label)
+        {
+            entries.Add(new Entry { Choice = choice, Id = entries.Count, Image = imageIndex, Label = label });
+        }
+
+        public DialogResult ShowDialog(Form owner)
+        {
+            int index = Answer ?? 0;
+            bool chosen = index >= 0 && index < entries.Count;
+            Choice = chosen ? entries[index].Choice : null;
+            ChoiceID = chosen ? entries[index].Id : -1;
+            DialogResult result = chosen ? DialogResult.OK : DialogResult.Cancel;
+            GCUIFactory.Messages.Add(new ShownMessage
+            {
+                Kind = "Choice",
+                Title = Title,
+                Text = NLSmartString.FromFixedText(string.Join(" | ", EntryTexts) + " -> " + (chosen ? EntryText(entries[index]) : result.ToString())),
+                Type = MessageBoxType.OKCancel,
+                Answer = chosen ? MessageBoxResultType.OK : MessageBoxResultType.Cancel,
+            });
+            return result;
+        }
+
+        private static string EntryText(Entry entry)
+        {
+            if (entry.Label != null)
+            {
+                return NLSmartString.SafeToString(entry.Label);
+            }
+
+            return entry.Choice is INLFormattableSmartString text ? HeadlessControl.Text(text) : Convert.ToString(entry.Choice);
+        }
     }
 
-    /// <summary>A menu dialog that answers at once.</summary>
+    /// <summary>
+    /// A menu dialog that answers at once: it chooses the entry <see cref="Answer"/> names (null: the
+    /// first), runs its handler, and records the dialog in GCUIFactory.Messages.
+    /// </summary>
     public class GCSimpleMenuDialog : IGCSimpleMenuDialog
     {
+        /// <summary>The index of the entry the next dialogs choose; null: the first; negative: cancel.</summary>
+        public static int? Answer { get; set; }
+
+        public NLSmartString Title { get; private set; } = NLSmartString.Empty;
+
+        public List<IGCMenuItem> Items { get; } = new List<IGCMenuItem>();
+
+        public int ChoiceIndex { get; private set; } = -1;
+
+        public void SetTitle(NLSmartString title)
+        {
+            Title = title ?? NLSmartString.Empty;
+        }
+
+        public void AddChoice(IGCMenuItem item)
+        {
+            Items.Add(item);
+        }
+
+        public DialogResult ShowDialog(Form owner)
+        {
+            int index = Answer ?? 0;
+            bool chosen = index >= 0 && index < Items.Count;
+            ChoiceIndex = chosen ? index : -1;
+            GCUIFactory.Messages.Add(new ShownMessage
+            {
+                Kind = "Menu",
+                Title = Title,
+                Text = NLSmartString.FromFixedText(string.Join(" | ", Items.Select(ItemText)) + " -> " + (chosen ? ItemText(Items[index]) : "Cancel")),
+                Type = MessageBoxType.OKCancel,
+                Answer = chosen ? MessageBoxResultType.OK : MessageBoxResultType.Cancel,
+            });
+            if (!chosen)
+            {
+                return DialogResult.Cancel;
+            }
+
+            (Items[index] as GCMenuItem)?.UserChoose();
+            return DialogResult.OK;
+        }
+
+        private static string ItemText(IGCMenuItem item)
+        {
+            return item is GCMenuItem menuItem ? NLSmartString.SafeToString(menuItem.Text) : Convert.ToString(item);
+        }
     }
 
-    /// <summary>A report shown in a panel.</summary>
+    /// <summary>A report shown in a panel: the groups added, in order.</summary>
     public class GCReportControl : HeadlessControl, IGCReportControl
     {
+        public List<ReportGroupItem> Items { get; } = new List<ReportGroupItem>();
+
+        public override string Display
+        {
+            get { return string.Join("; ", Items.Select(i => NLSmartString.SafeToString(i.Name))); }
+        }
+
+        public void AddReportItem(ReportGroupItem item)
+        {
+            Items.Add(item);
+        }
+
+        public void RemoveAllItems()
+        {
+            Items.Clear();
+        }
     }
 
     /// <summary>The tilt bubble drawn on a map: nothing to draw headless.</summary>
@@ -277,11 +486,86 @@ namespace Brimeto.SCS900.UI
         }
     }
 
+    /// <summary>A photo viewer: shows the file when it exists.</summary>
     public class GCViewImageControl : HeadlessControl, IGCViewImageControl
     {
+        public string ImagePath { get; private set; }
+
+        public override string Display
+        {
+            get { return ImagePath ?? string.Empty; }
+        }
+
+        public bool SetImage(string path)
+        {
+            if (string.IsNullOrEmpty(path) || !File.Exists(path))
+            {
+                return false;
+            }
+
+            ImagePath = path;
+            return true;
+        }
     }
 
-    public class GCFileControl : HeadlessControl, IGCFileControl
+    /// <summary>The selection shared by the file and folder browsers; they browse the real file system.</summary>
+    public abstract class HeadlessBrowserControl : HeadlessControl
+    {
+        private string selectedFilePath = string.Empty;
+
+        public string InitialPath { get; set; } = string.Empty;
+
+        public string SelectedFilePath
+        {
+            get { return selectedFilePath; }
+            set { selectedFilePath = value ?? string.Empty; }
+        }
+
+        public override string Display
+        {
+            get { return SelectedFilePath; }
+        }
+
+        public event FileControlSelectItemEvent OnSelectedItemChange;
+
+        /// <summary>Selects the file or folder at this path as a user would.</summary>
+        public override void UserEnter(string value)
+        {
+            SelectedFilePath = value;
+            RaiseSelected();
+        }
+
+        public void ClearImageList()
+        {
+        }
+
+        public bool IsFolderSelected()
+        {
+            return SelectedFilePath.Length > 0 && Directory.Exists(SelectedFilePath);
+        }
+
+        /// <summary>With nothing selected, the folder shown (the initial path) becomes the selection.</summary>
+        public void SelectCurrentFolder()
+        {
+            if (SelectedFilePath.Length == 0)
+            {
+                SelectedFilePath = InitialPath;
+            }
+
+            RaiseSelected();
+        }
+
+        protected void RaiseSelected()
+        {
+            FileControlSelectType type = Directory.Exists(SelectedFilePath)
+                ? FileControlSelectType.FOLDER_SELECTED
+                : File.Exists(SelectedFilePath) ? FileControlSelectType.FILE_SELECTED : FileControlSelectType.NOTHING_VALID;
+            OnSelectedItemChange?.Invoke(type);
+        }
+    }
+
+    /// <summary>A browser of files, filtered by extension.</summary>
+    public class GCFileControl : HeadlessBrowserControl, IGCFileControl
     {
         public GCFileControl(Func<Exception, string, bool> exceptionHandler)
         {
@@ -289,25 +573,371 @@ namespace Brimeto.SCS900.UI
         }
 
         public Func<Exception, string, bool> ExceptionHandler { get; }
+
+        public List<KeyValuePair<NLSmartString, string>> Filters { get; } = new List<KeyValuePair<NLSmartString, string>>();
+
+        public string SelectedFileName
+        {
+            get { return File.Exists(SelectedFilePath) ? Path.GetFileName(SelectedFilePath) : string.Empty; }
+        }
+
+        public event Action OnFileNameChange;
+
+        public override void UserEnter(string value)
+        {
+            base.UserEnter(value);
+            OnFileNameChange?.Invoke();
+        }
+
+        public void AddFilter(NLSmartString name, string extension)
+        {
+            Filters.Add(new KeyValuePair<NLSmartString, string>(name, extension));
+        }
+
+        public void UpDirectory()
+        {
+            string current = Directory.Exists(SelectedFilePath) ? SelectedFilePath : Path.GetDirectoryName(SelectedFilePath);
+            string parent = string.IsNullOrEmpty(current) ? null : Path.GetDirectoryName(current.TrimEnd(Path.DirectorySeparatorChar));
+            if (!string.IsNullOrEmpty(parent))
+            {
+                SelectedFilePath = parent;
+                RaiseSelected();
+            }
+        }
+
+        public void ToRootDirectory()
+        {
+            string path = SelectedFilePath.Length > 0 ? SelectedFilePath : InitialPath;
+            string root = string.IsNullOrEmpty(path) ? null : Path.GetPathRoot(Path.GetFullPath(path));
+            if (!string.IsNullOrEmpty(root))
+            {
+                SelectedFilePath = root;
+                RaiseSelected();
+            }
+        }
     }
 
-    public class GCFolderControl : HeadlessControl, IGCFolderControl
+    /// <summary>A browser of folders.</summary>
+    public class GCFolderControl : HeadlessBrowserControl, IGCFolderControl
     {
     }
 
+    /// <summary>The editable list of feature codes: the codes as buttons and the selected code.</summary>
     public class GCFxlCodeListEditControl : HeadlessControl, IGCFxlCodeListEditControl
     {
+        private readonly GCComboBoxControl filterComboBox = new GCComboBoxControl();
+
+        private readonly GCBitmapButtonControl codeListButton = new GCBitmapButtonControl(UIBitmapButton.List_List);
+
+        private NLSmartString selectedCode = NLSmartString.Empty;
+
+        public List<GCBitmapButtonControl> CodeButtons { get; } = new List<GCBitmapButtonControl>();
+
+        public NLSmartString SelectedCode
+        {
+            get { return selectedCode; }
+            set { selectedCode = value ?? NLSmartString.Empty; }
+        }
+
+        public bool IsDisposed { get; private set; }
+
+        public event Action<IGCBitmapButtonControl> ClickFxlButton;
+
+        public event Action<IGCBitmapButtonControl, Point> DragFxlButton;
+
+        public event Action<IGCBitmapButtonControl, Point> DropFxlButton;
+
+        public override string Display
+        {
+            get { return string.Join(", ", CodeButtons.Select(b => b.Label)) + " [" + NLSmartString.SafeToString(selectedCode) + "]"; }
+        }
+
+        /// <summary>Clicks the code button with this text.</summary>
+        public override void UserEnter(string value)
+        {
+            int index = FindIndex(CodeButtons.Select(b => b.Label).ToList(), value);
+            ClickFxlButton?.Invoke(CodeButtons[index]);
+        }
+
+        public void AddFxlCode(string code)
+        {
+            CodeButtons.Add(new GCBitmapButtonControl(UIBitmapButton.Button_None) { Text = NLSmartString.FromFixedText(code) });
+        }
+
+        public void RemoveAllFxlCodes()
+        {
+            CodeButtons.Clear();
+        }
+
+        public void RefreshButtons()
+        {
+        }
+
+        public IGCComboBoxControl GetCodeFiltertComboBox()
+        {
+            return filterComboBox;
+        }
+
+        public IGCBitmapButtonControl GetCodeListButton()
+        {
+            return codeListButton;
+        }
+
+        public void Dispose()
+        {
+            IsDisposed = true;
+        }
+
+        /// <summary>A user drags a code button to a point, then drops it there.</summary>
+        public void UserDragAndDrop(IGCBitmapButtonControl button, Point point)
+        {
+            DragFxlButton?.Invoke(button, point);
+            DropFxlButton?.Invoke(button, point);
+        }
     }
 
+    /// <summary>The joystick: the speeds set and the arrow buttons pressed.</summary>
     public class GCJoystickControl : HeadlessControl, IGCJoystickControl
     {
+        private int horizontalValue;
+
+        private int verticalValue;
+
+        public int HorizontalValue
+        {
+            get
+            {
+                return horizontalValue;
+            }
+
+            set
+            {
+                horizontalValue = value;
+                HorizontalValueChanged?.Invoke();
+            }
+        }
+
+        public int VerticalValue
+        {
+            get
+            {
+                return verticalValue;
+            }
+
+            set
+            {
+                verticalValue = value;
+                VerticalValueChanged?.Invoke();
+            }
+        }
+
+        /// <summary>The arrow held down ("Up", "Down", "Left", "Right"), or null.</summary>
+        public string Pressed { get; private set; }
+
+        public EventHandler SearchHandler { get; private set; }
+
+        public event Action HorizontalValueChanged;
+
+        public event Action VerticalValueChanged;
+
+        public event Action UpMouseDown;
+
+        public event Action UpMouseUp;
+
+        public event Action DownMouseDown;
+
+        public event Action DownMouseUp;
+
+        public event Action LeftMouseDown;
+
+        public event Action LeftMouseUp;
+
+        public event Action RightMouseDown;
+
+        public event Action RightMouseUp;
+
+        public override string Display
+        {
+            get { return "H " + horizontalValue + ", V " + verticalValue + (Pressed == null ? string.Empty : " [" + Pressed + "]"); }
+        }
+
+        /// <summary>"Up", "Down", "Left", "Right" press that arrow, "Release" lets go, "Search" searches.</summary>
+        public override void UserEnter(string value)
+        {
+            switch (value)
+            {
+                case "Up":
+                    PressButtonUp();
+                    break;
+                case "Down":
+                    PressButtonDown();
+                    break;
+                case "Left":
+                    PressButtonLeft();
+                    break;
+                case "Right":
+                    PressButtonRight();
+                    break;
+                case "Release":
+                    UpButtons();
+                    break;
+                case "Search":
+                    SearchHandler?.Invoke(this, EventArgs.Empty);
+                    break;
+                default:
+                    throw new ArgumentException("No joystick button '" + value + "'.");
+            }
+        }
+
+        public void AddSearchButtonHandler(EventHandler handler)
+        {
+            SearchHandler += handler;
+        }
+
+        public void PressButtonUp()
+        {
+            Press("Up", UpMouseDown);
+        }
+
+        public void PressButtonDown()
+        {
+            Press("Down", DownMouseDown);
+        }
+
+        public void PressButtonLeft()
+        {
+            Press("Left", LeftMouseDown);
+        }
+
+        public void PressButtonRight()
+        {
+            Press("Right", RightMouseDown);
+        }
+
+        /// <summary>Lets go of the arrow held down.</summary>
+        public void UpButtons()
+        {
+            string pressed = Pressed;
+            Pressed = null;
+            switch (pressed)
+            {
+                case "Up":
+                    UpMouseUp?.Invoke();
+                    break;
+                case "Down":
+                    DownMouseUp?.Invoke();
+                    break;
+                case "Left":
+                    LeftMouseUp?.Invoke();
+                    break;
+                case "Right":
+                    RightMouseUp?.Invoke();
+                    break;
+            }
+        }
+
+        private void Press(string arrow, Action mouseDown)
+        {
+            UpButtons();
+            Pressed = arrow;
+            mouseDown?.Invoke();
+        }
     }
 
+    /// <summary>The sky plot: keeps the elevation mask and the satellite data it is given.</summary>
     public class GCSatelliteViewControl : HeadlessControl, IGCSatelliteViewControl
     {
+        public int ElevationMask { get; private set; }
+
+        public SatInfoData Data { get; private set; }
+
+        public override string Display
+        {
+            get { return "mask " + ElevationMask + (Data == null ? string.Empty : ", " + Data.m_iNumSatsUsedInPos + " used"); }
+        }
+
+        public void SetElevationMask(int degrees)
+        {
+            ElevationMask = degrees;
+        }
+
+        public void SetSvOutputData(SatInfoData data)
+        {
+            Data = data;
+        }
     }
 
+    /// <summary>The levelling control: the tilt it was given and its inner controls.</summary>
+    public class GCLevelControl : HeadlessControl, IGCLevelControl
+    {
+        private readonly GCStaticTextControl trunnion = new GCStaticTextControl();
+
+        private readonly GCStaticTextControl sighting = new GCStaticTextControl();
+
+        private readonly GCStaticTextControl trunnionLabel = new GCStaticTextControl();
+
+        private readonly GCStaticTextControl sightingLabel = new GCStaticTextControl();
+
+        private readonly GCStaticTextControl compensatorLabel = new GCStaticTextControl();
+
+        private readonly GCRadioButtonGroupControl compensator = new GCRadioButtonGroupControl();
+
+        private readonly GCComboBoxControl laserPlummet = new GCComboBoxControl();
+
+        public double Trunnion { get; private set; } = double.NaN;
+
+        public double Sighting { get; private set; } = double.NaN;
+
+        public override string Display
+        {
+            get { return string.Join(" | ", new HeadlessControl[] { trunnion, sighting, compensator, laserPlummet }.Where(c => c.Visible).Select(c => c.ToString())); }
+        }
+
+        public void SetTiltData(double trunnionValue, double sightingValue)
+        {
+            Trunnion = trunnionValue;
+            Sighting = sightingValue;
+        }
+
+        public IGCStaticTextControl GetTrunnionControl()
+        {
+            return trunnion;
+        }
+
+        public IGCStaticTextControl GetSightingControl()
+        {
+            return sighting;
+        }
+
+        public IGCStaticTextControl GetTrunnionLabelControl()
+        {
+            return trunnionLabel;
+        }
+
+        public IGCStaticTextControl GetSightingLabelControl()
+        {
+            return sightingLabel;
+        }
+
+        public IGCStaticTextControl GetCompensatorStatusLabelControl()
+        {
+            return compensatorLabel;
+        }
+
+        public IGCRadioButtonGroupControl GetCompensatorStatusControl()
+        {
+            return compensator;
+        }
+
+        public IGCComboBoxControl GetLaserPlummetControl()
+        {
+            return laserPlummet;
+        }
+    }
+
+    /// <summary>The electronic bubble: draws through its tilt bubble operation.</summary>
     public class GCTiltBubbleControl : HeadlessControl, IGCTiltBubbleControl
     {
+        public IGCTiltBubbleDrawOperation TiltBubbleDrawer { get; } = new GCTiltBubbleDrawOperation();
     }
 }

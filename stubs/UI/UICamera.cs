@@ -144,8 +144,6 @@ namespace Brimeto.SCS900.UI
 
         bool IsInSnapshotPreviewMode { get; }
 
-        int Height { get; set; }
-
         event EventHandler<CameraSnappedEventArgs> PictureTaken;
 
         event EventHandler<CameraSnapFailedEventArgs> TakingPictureFailed;
@@ -226,8 +224,6 @@ namespace Brimeto.SCS900.UI
         public bool IsInSnapshotPreviewMode { get; private set; }
 
         public string PreviewFile { get; private set; }
-
-        public int Height { get; set; }
 
         public event EventHandler<CameraSnappedEventArgs> PictureTaken;
 

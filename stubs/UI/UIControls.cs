@@ -31,6 +31,9 @@ namespace Brimeto.SCS900.UI
         Form WinForm { get; }
 
         IAsyncResult BeginInvoke(Delegate method);
+
+        /// <summary>A picture of the window, drawn behind a dialog.</summary>
+        NLSmartBitmap GetAsBackground();
     }
 
     /// <summary>Every control of a panel.</summary>
@@ -44,14 +47,23 @@ namespace Brimeto.SCS900.UI
 
         int AutoWidth { get; set; }
 
+        int Height { get; set; }
+
         void RefreshDisplay();
 
         void Focus();
+
+        void Update();
+
+        /// <summary>Runs the method on the control's thread (headless: at once).</summary>
+        IAsyncResult BeginInvoke(Delegate method);
     }
 
     /// <summary>The panel of a workflow task: the controls in the order added.</summary>
     public interface IGCExpandablePanel
     {
+        void AddTable(GCGUIControlTable table, IGCUIFactory factory);
+
         bool ShouldHideTitle { get; set; }
 
         event KeyEventHandler KeyDown;
@@ -82,17 +94,11 @@ namespace Brimeto.SCS900.UI
     }
 
     /// <summary>A label with a value the user types.</summary>
-    public interface IGCEditableTextControl : IGCUIControl
+    public interface IGCEditableTextControl : IGCLabeledControl, IGCEditableValueControl
     {
-        NLSmartString LabelText { get; set; }
-
         NLSmartString ValueText { get; set; }
 
-        UIControlWidthType ValueWidthType { get; set; }
-
         IGCUIControl LabeledBy { get; set; }
-
-        bool LeftAlignBox { get; set; }
 
         int MaxLength { get; set; }
 
@@ -136,6 +142,17 @@ namespace Brimeto.SCS900.UI
     {
     }
 
+    /// <summary>A blank space of a given height.</summary>
+    public interface IGCStaticVerticalSpacerControl : IGCStaticSpacerControl
+    {
+    }
+
+    /// <summary>A control whose value box can be aligned.</summary>
+    public interface IGCEditableValueControl : IGCUIControl
+    {
+        bool LeftAlignBox { get; set; }
+    }
+
     /// <summary>A line break in the layout.</summary>
     public interface IGCStaticNewLineControl : IGCUIControl
     {
@@ -174,9 +191,7 @@ namespace Brimeto.SCS900.UI
 
         void Invalidate();
 
-        void Update();
-
-        IAsyncResult BeginInvoke(Delegate method);
+        void Invalidate(Rectangle rectangle);
 
         void Dispose();
     }
@@ -209,9 +224,16 @@ namespace Brimeto.SCS900.UI
 
         int AddItem(INLFormattableSmartString item);
 
+        /// <summary>Adds an item marked as a favourite and/or disabled, optionally followed by a separator.</summary>
+        int AddItem(INLFormattableSmartString item, bool favorite, bool disabled, bool separator = false);
+
+        int AddItem(INLFormattableSmartString item, bool isFavorite, bool isSorted);
+
         void RemoveAll();
 
         void AttachControls(int index, params IGCUIControl[] controls);
+
+        void AttachControls(int index, Func<IGCUIControl[]> createControls);
 
         void AddBitmapButton(IGCBitmapButtonControl button);
     }
@@ -245,6 +267,8 @@ namespace Brimeto.SCS900.UI
 
         int AddCheckBox(INLFormattableSmartString text);
 
+        int AddCheckBox(INLFormattableSmartString text, int widthPercent);
+
         void SetChecked(int index, bool isChecked);
 
         bool IsChecked(int index);
@@ -263,7 +287,7 @@ namespace Brimeto.SCS900.UI
 
         int AddRadioButton(INLFormattableSmartString text);
 
-        void EnableRadioButton(int index, bool enabled);
+        void EnableRadioButton(int index, bool enable);
 
         void AttachControls(int index, params IGCUIControl[] controls);
     }
@@ -287,13 +311,9 @@ namespace Brimeto.SCS900.UI
     }
 
     /// <summary>A label whose value is a text the user can click.</summary>
-    public interface IGCClickableTextControl : IGCUIControl
+    public interface IGCClickableTextControl : IGCLabeledControl
     {
-        NLSmartString LabelText { get; set; }
-
         NLSmartString ValueText { get; set; }
-
-        UIControlWidthType ValueWidthType { get; set; }
 
         event EventHandler ButtonClicked;
     }
@@ -309,7 +329,7 @@ namespace Brimeto.SCS900.UI
 
         bool DisablePaintBackground { get; set; }
 
-        void SetBitmap(NLSmartBitmap bitmap, bool scaled, string name);
+        void SetBitmap(NLSmartBitmap bitmap, bool scaled, string name = null);
 
         void DestroyBitmap();
 
@@ -327,12 +347,8 @@ namespace Brimeto.SCS900.UI
     }
 
     /// <summary>A label in front of another control.</summary>
-    public interface IGCLabeledValueControl : IGCUIControl
+    public interface IGCLabeledValueControl : IGCLabeledControl
     {
-        NLSmartString LabelText { get; set; }
-
-        UIControlWidthType ValueWidthType { get; set; }
-
         bool DisplayCheckbox { get; set; }
 
         bool Checked { get; set; }
@@ -363,12 +379,8 @@ namespace Brimeto.SCS900.UI
     }
 
     /// <summary>Entry of a number in a unit.</summary>
-    public interface IGCEnterNumberControl : IGCUIControl
+    public interface IGCEnterNumberControl : IGCLabeledControl
     {
-        NLSmartString LabelText { get; set; }
-
-        UIControlWidthType ValueWidthType { get; set; }
-
         event EventHandler TextChanged;
 
         event EventHandler ValueEdited;
@@ -393,16 +405,12 @@ namespace Brimeto.SCS900.UI
     /// <summary>Entry of a bearing or azimuth (radians, shown in degrees).</summary>
     public interface IGCEnterBearingOrAzimuthControl : IGCEnterNumberControl
     {
-        void EnablePickOrMeasurePointButton(EventHandler handler);
+        void EnablePickOrMeasurePointButton(Action handler);
     }
 
     /// <summary>Entry of a height or an elevation, the user choosing which.</summary>
-    public interface IGCEnterHeightOrElevationControl : IGCUIControl
+    public interface IGCEnterHeightOrElevationControl : IGCLabeledControl
     {
-        NLSmartString LabelText { get; set; }
-
-        UIControlWidthType ValueWidthType { get; set; }
-
         event EventHandler ValueEditing;
 
         event EventHandler OnClickArrowButton;

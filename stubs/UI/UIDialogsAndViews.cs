@@ -63,8 +63,34 @@ namespace Brimeto.SCS900.UI
         }
     }
 
+    /// <summary>A dialog shown over a window until the user closes it.</summary>
+    public interface IGCDialog
+    {
+        DialogResult ShowDialog(Form owner);
+    }
+
+    /// <summary>A button whose text carries a value (a photo's file name, for instance).</summary>
+    public interface IGCSmartButton : IGCUIControl
+    {
+        NLSmartString SmartText { get; set; }
+    }
+
+    /// <summary>The main window when it shows maps: its view texts and map frames.</summary>
+    public interface IGCMapBaseForm
+    {
+        bool ShowSwitchViewButton { get; set; }
+
+        void SetViewText(NLSmartString text);
+
+        void SetCatchPointText(NLSmartString text);
+
+        void SetSwitchViewButton(bool bSwitch);
+
+        void AddMapFrame(IGCMapFrame frame);
+    }
+
     /// <summary>A small dialog offering a few choices.</summary>
-    public interface IGCSimpleChoiceDialog
+    public interface IGCSimpleChoiceDialog : IGCDialog
     {
         /// <summary>The object of the entry chosen (null when none).</summary>
         object Choice { get; }
@@ -87,12 +113,10 @@ namespace Brimeto.SCS900.UI
         void AddChoiceWithImage(object choice, int imageIndex);
 
         void AddChoiceWithImageAndLabel(object choice, int imageIndex, NLSmartString label);
-
-        DialogResult ShowDialog(Form owner);
     }
 
     /// <summary>A small dialog offering a menu of entries.</summary>
-    public interface IGCSimpleMenuDialog
+    public interface IGCSimpleMenuDialog : IGCDialog
     {
         /// <summary>The index of the entry chosen (-1 when none).</summary>
         int ChoiceIndex { get; }
@@ -100,8 +124,6 @@ namespace Brimeto.SCS900.UI
         void SetTitle(NLSmartString title);
 
         void AddChoice(IGCMenuItem item);
-
-        DialogResult ShowDialog(Form owner);
     }
 
     /// <summary>A report (rows of labels and values, grouped) shown in a panel.</summary>
@@ -255,6 +277,30 @@ namespace Brimeto.SCS900.UI
         void SetElevationMask(int degrees);
 
         void SetSvOutputData(SatInfoData data);
+    }
+
+    /// <summary>The instrument's levelling: its tilt and the controls showing it.</summary>
+    public interface IGCLevelControl : IGCUIControl
+    {
+        double Trunnion { get; }
+
+        double Sighting { get; }
+
+        void SetTiltData(double trunnion, double sighting);
+
+        IGCStaticTextControl GetTrunnionControl();
+
+        IGCStaticTextControl GetSightingControl();
+
+        IGCStaticTextControl GetTrunnionLabelControl();
+
+        IGCStaticTextControl GetSightingLabelControl();
+
+        IGCStaticTextControl GetCompensatorStatusLabelControl();
+
+        IGCRadioButtonGroupControl GetCompensatorStatusControl();
+
+        IGCComboBoxControl GetLaserPlummetControl();
     }
 
     /// <summary>The electronic bubble of a tilt sensor.</summary>

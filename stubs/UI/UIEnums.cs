@@ -80,6 +80,7 @@ namespace Brimeto.SCS900.UI
         kBtnNone,
         kMeasureData,
         kStationVMap,
+        LeftAlign,
         LeftArrow,
         LinkedOperation,
         List_List,

@@ -1,5 +1,5 @@
 // Stand-in for the host application: data management types of the host's workflows.
-namespace Brimeto.SCS900.Data.DataManagement.Workflows
+namespace Brimeto.SCS900.Framework.Data
 {
     /// <summary>The kind of a point on an alignment.</summary>
     public enum AlignmentPointType
@@ -7,7 +7,10 @@ namespace Brimeto.SCS900.Data.DataManagement.Workflows
         None,
         Tangent,
     }
+}
 
+namespace Brimeto.SCS900.Data.DataManagement.Workflows
+{
     /// <summary>A toolbar of the map view.</summary>
     public interface IGCToolbar
     {

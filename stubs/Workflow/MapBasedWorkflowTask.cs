@@ -279,6 +279,73 @@ namespace Brimeto.SCS900.Framework.Workflow
             get { return 0; }
         }
 
+        /// <summary>The job's points within the search radius of the location, nearest first.</summary>
+        protected IEnumerator<IGCPoint> GetPointEnumeratorFromLoc(NLLocation loc, uint pointTypes, Brimeto.SCS900.Framework.Application.IShapeObjectDB shapeObjectDB)
+        {
+            double radius = SearchRadius;
+            return Brimeto.SCS900.Data.DataManagement.SCS900ShapeObjectDB.Instance.GetAllPoints(null)
+                .Where(p => p.Location != null && p.Location.Inverse(loc) <= radius)
+                .OrderBy(p => p.Location.Inverse(loc))
+                .GetEnumerator();
+        }
+
+        /// <summary>The job's lines that pass within the search radius of the location.</summary>
+        protected IEnumerator<IGCPolyline> GetPolylineEnumeratorFromLoc(NLLocation loc, uint lineTypes, Brimeto.SCS900.Framework.Application.IShapeObjectDB shapeObjectDB)
+        {
+            double radius = SearchRadius;
+            return Brimeto.SCS900.Data.DataManagement.SCS900ShapeObjectDB.Instance.GetAllRegularPolylines()
+                .Where(l => GetClosestSegment(loc, l) != null && DistanceToSegment(loc, GetClosestSegment(loc, l)) <= radius)
+                .GetEnumerator();
+        }
+
+        /// <summary>The segment of the line nearest the location in plan, or null.</summary>
+        protected IGCSegment GetClosestSegment(NLLocation loc, IGCPolyline polyline)
+        {
+            IGCSegment closest = null;
+            double best = double.MaxValue;
+            for (int i = 0; polyline != null && i < polyline.SegmentCount; i++)
+            {
+                IGCSegment segment = polyline.GetSegment(i);
+                double distance = DistanceToSegment(loc, segment);
+                if (distance < best)
+                {
+                    best = distance;
+                    closest = segment;
+                }
+            }
+
+            return closest;
+        }
+
+        /// <summary>The list of the job's points; the user picks one (null when cancelled or none).</summary>
+        protected IGCPoint SelectPointFromList(uint pointTypes)
+        {
+            IWorkflow workflow = WorkflowManager.Instance.CreateWorkflow(WORKFLOW_TYPE.WF_SELECT_POINT);
+            workflow.Args.SetData(SelectedPointKey, null);
+            if (!ExecuteWorkflow(workflow))
+            {
+                return null;
+            }
+
+            return workflow.Args.GetData(SelectedPointKey) as IGCPoint;
+        }
+
+        /// <summary>The args key under which the point list workflow hands back the picked point.</summary>
+        public const string SelectedPointKey = "SelectedPoint";
+
+        private static double DistanceToSegment(NLLocation loc, IGCSegment segment)
+        {
+            NLLocation a = segment.Point1.Location;
+            NLLocation b = segment.Point2.Location;
+            double dx = b.x - a.x;
+            double dy = b.y - a.y;
+            double length2 = dx * dx + dy * dy;
+            double t = length2 <= 0 ? 0 : System.Math.Max(0, System.Math.Min(1, ((loc.x - a.x) * dx + (loc.y - a.y) * dy) / length2));
+            double px = a.x + t * dx - loc.x;
+            double py = a.y + t * dy - loc.y;
+            return System.Math.Sqrt(px * px + py * py);
+        }
+
         protected virtual bool DelayRefresh
         {
             get { return false; }

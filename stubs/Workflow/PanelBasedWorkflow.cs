@@ -41,6 +41,7 @@ namespace Brimeto.SCS900.Framework.Workflow
         private readonly List<KeyValuePair<ConditionChecker, WorkflowPanelTask>> finalTasks =
             new List<KeyValuePair<ConditionChecker, WorkflowPanelTask>>();
         private readonly List<Link> links = new List<Link>();
+        private readonly List<WorkflowPanelTask> attached = new List<WorkflowPanelTask>();
         private readonly Stack<WorkflowPanelTask> history = new Stack<WorkflowPanelTask>();
         private readonly List<IWorkflowStatusItem> statusItems = new List<IWorkflowStatusItem>();
         private readonly List<IGCStatusBarItem> statusBarItems = new List<IGCStatusBarItem>();
@@ -244,6 +245,16 @@ namespace Brimeto.SCS900.Framework.Workflow
                 {
                     entry.Handler(this, EventArgs.Empty);
                 }
+                else if (entry.TaskType != null)
+                {
+                    // A button without a handler opens the workflow's task of its type.
+                    WorkflowPanelTask task = attached.FirstOrDefault(t => entry.TaskType.IsInstanceOfType(t));
+                    if (task != null && task != currentTask)
+                    {
+                        HideTask();
+                        ShowTask(task);
+                    }
+                }
             });
         }
 
@@ -349,6 +360,10 @@ namespace Brimeto.SCS900.Framework.Workflow
             if (task != null)
             {
                 task.Workflow = this;
+                if (!attached.Contains(task))
+                {
+                    attached.Add(task);
+                }
             }
         }
 
@@ -456,6 +471,12 @@ namespace Brimeto.SCS900.Framework.Workflow
                 return;
             }
 
+            // A hidden OK button cannot be pressed.
+            if (!task.IsOkButtonVisible)
+            {
+                return;
+            }
+
             NLSmartString error;
             if (!task.ValidateData(out error))
             {
@@ -525,6 +546,35 @@ namespace Brimeto.SCS900.Framework.Workflow
             }
         }
 
+        /// <summary>The user picks another tab: the shown tab's entries are checked and kept, then the other tab shows.</summary>
+        internal void SwitchTab(WorkflowPanelTask tab)
+        {
+            WorkflowPanelTask task = currentTask;
+            if (task == null || tab == task || !TabTasks.Contains(tab))
+            {
+                return;
+            }
+
+            NLSmartString error;
+            if (!task.ValidateData(out error))
+            {
+                if (!string.IsNullOrEmpty(NLSmartString.SafeToString(error)))
+                {
+                    GetUIFactory().ShowMessageBox(error, MessageBoxType.Error);
+                }
+
+                return;
+            }
+
+            if (!task.PerformAction() || IsFinished || currentTask != task)
+            {
+                return;
+            }
+
+            HideTask();
+            ShowTask(tab);
+        }
+
         /// <summary>Goes back to the task shown before (the back button).</summary>
         internal void GoBack()
         {
@@ -554,6 +604,11 @@ namespace Brimeto.SCS900.Framework.Workflow
             {
                 End(WorkflowResult.Cancelled);
                 return;
+            }
+
+            if (TabTasks.Count > 1 && TabTasks.Contains(task) && currentPanel != null)
+            {
+                currentPanel.AddControl(new HeadlessTabStrip(this, task));
             }
 
             if (Args.AutoAccept || Args.HideUI)
@@ -611,6 +666,12 @@ namespace Brimeto.SCS900.Framework.Workflow
         }
 
         protected WorkflowPanelTask Task { get; }
+
+        /// <summary>The task's name, where the workflow does not name itself.</summary>
+        public override NLSmartString WorkflowName
+        {
+            get { return Task.TaskName; }
+        }
 
         protected virtual bool ShouldAlwaysCreateNewDialogForWorkflow
         {

@@ -27,12 +27,13 @@ namespace Brimeto.SCS900.Framework.Workflow
         /// <summary>The value stored under a name, or null.</summary>
         object GetData(string name);
 
-        void SetData(string name, object value);
+        /// <summary>Stores the value; true when it was stored.</summary>
+        bool SetData(string name, object value);
 
         /// <summary>The value stored under the param's name, or null.</summary>
         object GetData(Param key);
 
-        void SetData(Param key, object value);
+        bool SetData(Param key, object value);
 
         /// <summary>Run the workflow without showing its panels.</summary>
         bool HideUI { get; set; }
@@ -82,7 +83,7 @@ namespace Brimeto.SCS900.Framework.Workflow
             return name != null && data.TryGetValue(name, out value) ? value : null;
         }
 
-        public void SetData(string name, object value)
+        public bool SetData(string name, object value)
         {
             if (name == null)
             {
@@ -96,6 +97,7 @@ namespace Brimeto.SCS900.Framework.Workflow
             }
 
             data[name] = value;
+            return true;
         }
 
         public object GetData(Param key)
@@ -103,14 +105,14 @@ namespace Brimeto.SCS900.Framework.Workflow
             return key == null ? null : GetData(key.Name);
         }
 
-        public void SetData(Param key, object value)
+        public bool SetData(Param key, object value)
         {
             if (key == null)
             {
                 throw new ArgumentNullException(nameof(key));
             }
 
-            SetData(key.Name, value);
+            return SetData(key.Name, value);
         }
 
         public Func<object, bool> GetExternalTask(WORKFLOW_EXTERNAL_TASK_TYPE type)

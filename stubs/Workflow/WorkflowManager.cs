@@ -93,7 +93,49 @@ namespace Brimeto.SCS900.Framework.Workflow
             string name = Enum.IsDefined(typeof(WORKFLOW_TYPE), type)
                 ? type.ToString()
                 : Enum.IsDefined(typeof(WorkflowTypeEx), (int)type) ? ((WorkflowTypeEx)(int)type).ToString() : type.ToString();
-            return CreateWorkflow(name);
+            string className;
+            return CreateWorkflow(workflowClasses.TryGetValue(type, out className) ? className : name);
+        }
+
+        /// <summary>WORKFLOW_TYPE members whose workflow class the host names otherwise.</summary>
+        private static readonly Dictionary<WORKFLOW_TYPE, string> workflowClasses = new Dictionary<WORKFLOW_TYPE, string>
+        {
+            { WORKFLOW_TYPE.GENERALREPORT, "GeneralReportWorkflow" },
+        };
+
+        /// <summary>Args classes the host registers for workflow classes whose constructor names only IWorkflowArgs.</summary>
+        private static readonly Dictionary<string, string> registeredArgs = new Dictionary<string, string>
+        {
+            { "MemoryReportWorkflow", "Brimeto.SCS900.FeatureSet.Workflows.GenerateMemoryReportArgs" },
+            { "ReviewDesignFeaturesSaveComputationWorkflow", "Brimeto.TELMELIX.FeatureSet.ReviewDesignFeaturesSaveComputationWorkflowArgs" },
+            { "TapHoldStakeoutReport", "Brimeto.SCS900.Framework.WorkflowArgs.TapHoldStakeMarkingWorkflowArgs" },
+        };
+
+        private readonly Dictionary<Type, IWorkflowArgs> keptArgs = new Dictionary<Type, IWorkflowArgs>();
+
+        /// <summary>
+        /// The args the host keeps for a workflow class (made on the first ask), which a calling feature fills
+        /// before it runs the workflow: workflows of that class created afterwards run with this object.
+        /// </summary>
+        public IWorkflowArgs GetWorkflowArgs(string className)
+        {
+            Type type = FindWorkflowClass(className);
+            if (type == null)
+            {
+                throw new ArgumentException("No workflow class '" + className + "'.");
+            }
+
+            lock (sync)
+            {
+                IWorkflowArgs args;
+                if (!keptArgs.TryGetValue(type, out args))
+                {
+                    args = ((IWorkflow)CreateWithArgs(type, null)).Args;
+                    keptArgs[type] = args;
+                }
+
+                return args;
+            }
         }
 
         /// <summary>Creates the workflow class with this name (simple or full), else a stand-in that ends at once.</summary>
@@ -105,7 +147,13 @@ namespace Brimeto.SCS900.Framework.Workflow
                 return new StandInWorkflow(className, new BaseWorkflowArgs());
             }
 
-            return (IWorkflow)CreateWithArgs(type);
+            IWorkflowArgs kept;
+            lock (sync)
+            {
+                keptArgs.TryGetValue(type, out kept);
+            }
+
+            return (IWorkflow)CreateWithArgs(type, kept);
         }
 
         public WorkflowArgsQuickModifier CreateWorkflowArgsQuickModifier(Type argsType)
@@ -285,8 +333,8 @@ namespace Brimeto.SCS900.Framework.Workflow
             return null;
         }
 
-        /// <summary>Constructs the workflow with fresh args (the args class its constructor names, when it can be made).</summary>
-        private static object CreateWithArgs(Type type)
+        /// <summary>Constructs the workflow with the kept args, else fresh ones (the args class its constructor names, or the host registers, when it can be made).</summary>
+        private static object CreateWithArgs(Type type, IWorkflowArgs kept)
         {
             const BindingFlags flags = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance;
             foreach (ConstructorInfo ctor in type.GetConstructors(flags))
@@ -297,7 +345,22 @@ namespace Brimeto.SCS900.Framework.Workflow
                     Type argsType = parameters[0].ParameterType;
                     bool canCreate = !argsType.IsAbstract && !argsType.IsInterface &&
                                      argsType.GetConstructor(flags, null, Type.EmptyTypes, null) != null;
-                    object args = canCreate ? Activator.CreateInstance(argsType, true) : new BaseWorkflowArgs();
+                    if (!canCreate)
+                    {
+                        // The host hands a workflow named NameWorkflow the args class NameArgs beside it, where there is one.
+                        string argsName = type.Namespace + "." + (type.Name.EndsWith("Workflow") ? type.Name.Substring(0, type.Name.Length - 8) : type.Name) + "Args";
+                        string registered;
+                        Type named = registeredArgs.TryGetValue(type.Name, out registered)
+                            ? AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(registered)).FirstOrDefault(t => t != null)
+                            : type.Assembly.GetType(argsName);
+                        if (named != null && argsType.IsAssignableFrom(named) && !named.IsAbstract && named.GetConstructor(flags, null, Type.EmptyTypes, null) != null)
+                        {
+                            argsType = named;
+                            canCreate = true;
+                        }
+                    }
+
+                    object args = kept ?? (canCreate ? Activator.CreateInstance(argsType, true) : new BaseWorkflowArgs());
                     return Invoke(ctor, new[] { args });
                 }
             }

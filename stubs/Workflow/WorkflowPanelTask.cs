@@ -10,7 +10,7 @@ namespace Brimeto.SCS900.Framework.Workflow
     public delegate void CommandActionHandler(WorkflowCommand command);
 
     /// <summary>A step of a workflow that shows a panel.</summary>
-    public abstract class WorkflowPanelTask
+    public abstract class WorkflowPanelTask : Brimeto.SCS900.Framework.Application.IActionRunner
     {
         /// <summary>When the workflow's status bar items show while this task is up.</summary>
         public enum StatusItemVisible
@@ -37,6 +37,12 @@ namespace Brimeto.SCS900.Framework.Workflow
         }
 
         public IWorkflowArgs Args { get; }
+
+        /// <summary>Runs the action at once: headless, the workflow thread is the UI thread.</summary>
+        public void PerformAction(System.Action action, bool isLongAction)
+        {
+            action();
+        }
 
         public abstract NLSmartString TaskName { get; }
 
@@ -256,12 +262,24 @@ namespace Brimeto.SCS900.Framework.Workflow
             return control;
         }
 
+        /// <summary>A labelled combo box for the panel.</summary>
+        protected IGCComboBoxControl CreateComboBoxControl(NLSmartString label)
+        {
+            return GetUIFactory().CreateComboBoxControl(label);
+        }
+
         public MessageBoxResultType ShowMessageBox(NLSmartString message, MessageBoxType type)
         {
             return GetUIFactory().ShowMessageBox(message, type);
         }
 
         public MessageBoxResultType ShowMessageBox(NLSmartString title, NLSmartString message, MessageBoxType type)
+        {
+            return GetUIFactory().ShowMessageBox(title, message, type);
+        }
+
+        /// <summary>A box whose two buttons show their own texts (yes, no).</summary>
+        public MessageBoxResultType ShowMessageBox(NLSmartString message, MessageBoxType type, NLSmartString title, NLSmartString yesText, NLSmartString noText)
         {
             return GetUIFactory().ShowMessageBox(title, message, type);
         }

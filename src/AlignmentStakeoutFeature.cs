@@ -21,6 +21,8 @@ using Brimeto.SCS900.Resources;
 using Brimeto.SCS900.Map.IMap;
 using Brimeto.SCS900.FeatureSet;
 
+// A part of Brimeto.SCS900.FeatureSet.AlignmentStakeoutFeature (the other parts are in Brimeto/SCS900/FeatureSet/).
+namespace Brimeto.SCS900.FeatureSet {
 internal partial class AlignmentStakeoutFeature : StakeoutPointFeature, IStakeHelperFeatureClient, IFeature, IStakeoutFeature, IStakeoutLineFeature, IAlignmentFeature
 {
 	protected const double OffsetTolerance = 2d;
@@ -370,4 +372,5 @@ internal partial class AlignmentStakeoutFeature : StakeoutPointFeature, IStakeHe
 			this.UpdateCoverageMap();
 		}
 	}
+}
 }

@@ -48,4 +48,20 @@ internal class AttributeControl
     public virtual void Refresh()
     {
     }
+
+    /// <summary>
+    /// The UI controls of the entry: those of GetUIControls unless a subclass lists its own.
+    /// </summary>
+    public virtual IEnumerable<IGCUIControl>  GetControls()
+    {
+        return GetUIControls();
+    }
+
+    /// <summary>
+    /// Checks the entry and, when it is valid, keeps its value in the attribute (ApplyValue).
+    /// </summary>
+    public virtual bool IsValueValid(out NLSmartString _nlsError)
+    {
+        return ApplyValue(out _nlsError);
+    }
 }

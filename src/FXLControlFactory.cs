@@ -64,7 +64,7 @@ internal class ListAttributeControl : AttributeControl
     /// Stores the current value of the control in the attribute.
     /// </summary>
     /// <returns>true if the value is valid; otherwise false with ssErrMsg set.</returns>
-    public override bool GetValue(out NLSmartString ssErrMsg )
+    public override bool ApplyValue(out NLSmartString ssErrMsg )
     {
         // convenience; fetch the attribute as the expected type
         FXLListAttribute faListAttr = DataAttribute as FXLListAttribute;
@@ -73,7 +73,7 @@ internal class ListAttributeControl : AttributeControl
         faListAttr.SetUserValue( ComboBox.SelectedItem.ToSmartString().ToString() );
         ssErrMsg = NLSmartString.Empty;
         return( true );
-    }// GetValue
+    }// ApplyValue
     #endregion
 }// ListAttributeControl
 
@@ -138,7 +138,7 @@ internal class DateAttributeControl : AttributeControl
     /// Stores the current value of the control in the attribute.
     /// </summary>
     /// <returns>true if the date is valid; otherwise false with ssErrMsg set.</returns>
-    public override bool GetValue(out NLSmartString ssErrMsg)
+    public override bool ApplyValue(out NLSmartString ssErrMsg)
     {
         DateTime dtDate;
         FXLDateAttribute faDateAttr = null;
@@ -162,7 +162,7 @@ internal class DateAttributeControl : AttributeControl
 
         // if we reached here then the date was set
         return( true );
-    }// GetValue
+    }// ApplyValue
     #endregion
 }// DateAttributeControl
 
@@ -243,7 +243,7 @@ internal class TimeAttributeControl : AttributeControl
     /// Stores the current value of the controls in the attribute.
     /// </summary>
     /// <returns>true if the time is valid; otherwise false with ssErrMsg set.</returns>
-    public override bool GetValue(out NLSmartString ssErrMsg)
+    public override bool ApplyValue(out NLSmartString ssErrMsg)
     {
         DateTime dtTime;
         FXLTimeAttribute faTimeAttr = null;
@@ -279,6 +279,6 @@ internal class TimeAttributeControl : AttributeControl
         }
 
         return(true);
-    }// GetValue
+    }// ApplyValue
     #endregion
 }// TimeAttributeControl

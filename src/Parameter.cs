@@ -42,7 +42,7 @@ internal class IntegerAttributeControl : AttributeControl
         yield return ValueTextControl;
     }
 
-    public override bool UpdateData(out NLSmartString errorMessage)
+    public override bool ApplyValue(out NLSmartString errorMessage)
     {
         errorMessage = NLSmartString.Empty;
 
@@ -148,7 +148,7 @@ internal class FileAttributeControl : AttributeControl
         yield return newLineControl;
     }
 
-    public override bool UpdateData(out NLSmartString errorMessage)
+    public override bool ApplyValue(out NLSmartString errorMessage)
     {
         errorMessage = NLSmartString.Empty;
         return true;

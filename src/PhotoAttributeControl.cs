@@ -310,7 +310,7 @@ class PhotoAttributeControl : AttributeControl
 
     #region [IAttributeField Implementation]
 
-    public override bool SaveValue(out NLSmartString errorMessage)
+    public override bool ApplyValue(out NLSmartString errorMessage)
     {
         errorMessage = NLSmartString.Empty;
         string sPhotoRelativePath = "";

@@ -189,7 +189,7 @@ namespace Brimeto.SCS900.Data.DataManagement
     }
 
     /// <summary>The job's file as the start or a test names it.</summary>
-    public class GCJobDocument : IGCJobDocument
+    public partial class GCJobDocument : IGCJobDocument
     {
         public string FileName { get; set; } = string.Empty;
     }
@@ -209,14 +209,12 @@ namespace Brimeto.SCS900.Framework.Data
     using Brimeto.Notelib;
 
     /// <summary>A line of the job seen as an alignment, for the checks before its points get elevations.</summary>
-    public class SCS900PolyAlignment
+    public partial class SCS900PolyAlignment : Brimeto.SCS900.Data.DataManagement.GCAlignment, IGCAlignment
     {
         public SCS900PolyAlignment(IGCPolyline polyLine)
+            : base(polyLine)
         {
-            PolyLine = polyLine;
         }
-
-        public IGCPolyline PolyLine { get; }
 
         /// <summary>True when a point of the line has no elevation.</summary>
         public bool AlignmentHas2DPoint()

@@ -57,9 +57,10 @@ namespace Brimeto.SCS900.Data.DataManagement
         {
             return default;
         }
-        public object GetControlPoints(global::Brimeto.Notelib.NLExtents arg0)
+        /// <summary>The job's control points inside the extents (all when the extents are empty).</summary>
+        public System.Collections.Generic.List<global::Brimeto.SCS900.Framework.Data.IGCPoint> GetControlPoints(global::Brimeto.Notelib.NLExtents arg0)
         {
-            return default;
+            return GetAllPoints(arg0).FindAll(p => p.IsControlPoint());
         }
         public global::Brimeto.SCS900.Framework.Data.IDesignSurface GetDesignSurface()
         {
@@ -75,7 +76,7 @@ namespace Brimeto.SCS900.Data.DataManagement
         }
         public global::Brimeto.SCS900.Framework.Data.FxlFile GetFxlFile()
         {
-            return default;
+            return CodeFile;
         }
         public IGCJobDocument GetJobDoc()
         {
@@ -147,7 +148,22 @@ namespace Brimeto.SCS900.Data.DataManagement
         }
         public int GetStakeoutPointCountForDesignPoint(global::Brimeto.SCS900.Framework.Data.IGCPoint arg0)
         {
-            return default;
+            return GetStakeoutPointsForDesignPoint(arg0).Count;
+        }
+
+        /// <summary>The stored points staked to this design point (their DesignPoint record names it), oldest first.</summary>
+        public System.Collections.Generic.List<global::Brimeto.SCS900.Framework.Data.IGCPoint> GetStakeoutPointsForDesignPoint(global::Brimeto.SCS900.Framework.Data.IGCPoint designPoint)
+        {
+            return GetAllPoints(null).FindAll(p => designPoint != null && p != designPoint
+                && p[global::Brimeto.SCS900.Framework.Data.PointAttributes.DesignPoint] is global::Brimeto.SCS900.Framework.Data.JOB_DESIGN_POINT record
+                && string.Equals(record.wzDesignPointName, designPoint.Name, System.StringComparison.OrdinalIgnoreCase));
+        }
+
+        /// <summary>The last point staked to this design point, or null.</summary>
+        public global::Brimeto.SCS900.Framework.Data.IGCPoint GetLastStakeoutPointForDesignPoint(global::Brimeto.SCS900.Framework.Data.IGCPoint designPoint)
+        {
+            var staked = GetStakeoutPointsForDesignPoint(designPoint);
+            return staked.Count == 0 ? null : staked[staked.Count - 1];
         }
         public global::Brimeto.Notelib.NLSmartString InvalidNameMsg(global::Brimeto.Notelib.NLSmartString arg0)
         {
@@ -206,8 +222,8 @@ namespace Brimeto.SCS900.Data.DataManagement
         public void UpdateDesignElevations()
         {
         }
-        public object DefaultJobDocument { get; set; }
-        public object InspectionDataManager { get; set; }
+        public GCJobDocument DefaultJobDocument { get { return JobDocument; } }
+        public InspectionDataManager InspectionDataManager { get; } = new InspectionDataManager();
         public object ObjectStore { get; set; }
         public object OuterBoundary { get; set; }
         public const string SCS900ShapeObjectDBName = "SCS900ShapeObjectDB";

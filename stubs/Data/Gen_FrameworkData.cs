@@ -51,8 +51,11 @@ namespace Brimeto.SCS900.Framework.Data
 
     public partial class FxlCodeAttribute
     {
+        private readonly global::Brimeto.SCS900.Framework.Data.FxlCode code;
+
         public FxlCodeAttribute(global::Brimeto.SCS900.Framework.Data.FxlCode arg0)
         {
+            code = arg0;
         }
         public bool GetAttribute(int arg0, out global::Brimeto.SCS900.Framework.Data.FXLAttribute arg1)
         {
@@ -65,11 +68,11 @@ namespace Brimeto.SCS900.Framework.Data
         }
         public object GetCodeName()
         {
-            return default;
+            return code?.GetCodeName();
         }
         public object GetFxlCode()
         {
-            return default;
+            return code;
         }
         public int GetSupportedAttributeCount()
         {
@@ -185,7 +188,7 @@ namespace Brimeto.SCS900.Framework.Data
         global::Brimeto.Notelib.NLLocation ConvertXSCoordsToPlan(object arg0, global::Brimeto.Notelib.NLLocation arg1);
         global::Brimeto.SCS900.Framework.Data.StationPoint GetNextStation(global::Brimeto.SCS900.Framework.Data.StationPoint arg0, bool arg1);
         bool GetOffsetLoc(global::Brimeto.SCS900.Framework.Data.StationPoint arg0, double arg1, out global::Brimeto.Notelib.NLLocation arg2, out double arg3);
-        object GetOffsetLocToOriginal(double arg0, double arg1);
+        global::Brimeto.Notelib.NLLocation GetOffsetLocToOriginal(double arg0, double arg1);
         global::Brimeto.SCS900.Framework.Data.StationPoint GetPreviousStation(global::Brimeto.SCS900.Framework.Data.StationPoint arg0, bool arg1);
         void GetStationAzimuth(object arg0, out double arg1);
         bool GetStationOffsetOfPoint(global::Brimeto.Notelib.NLLocation arg0, out global::Brimeto.SCS900.Framework.Data.StationPoint arg1, out double arg2, bool arg3);
@@ -424,17 +427,20 @@ namespace Brimeto.SCS900.Framework.Data
 
     public partial class JOB_POINT_RECORD_TYPE
     {
-        public JOB_POINT_RECORD_TYPE(global::Brimeto.SCS900.Framework.Data.jobPointRecType arg0, global::Brimeto.SCS900.Framework.Data.jobPointSubType arg1, object arg2)
+        public JOB_POINT_RECORD_TYPE(global::Brimeto.SCS900.Framework.Data.jobPointRecType arg0, global::Brimeto.SCS900.Framework.Data.jobPointSubType arg1, global::Brimeto.SCS900.Framework.Data.jobPrecisionType arg2)
         {
+            ePointRecType = arg0;
+            ePointRecSubType = arg1;
+            ePointPrecisionType = arg2;
         }
-        public object ePointPrecisionType { get; set; }
+        public global::Brimeto.SCS900.Framework.Data.jobPrecisionType ePointPrecisionType { get; set; }
         public global::Brimeto.SCS900.Framework.Data.jobPointSubType ePointRecSubType { get; set; }
         public global::Brimeto.SCS900.Framework.Data.jobPointRecType ePointRecType { get; set; }
     }
 
     public partial class JOB_STATIONOFFSET
     {
-        public int dOffset { get; set; }
+        public double dOffset { get; set; }
         public double dStation { get; set; }
     }
 
@@ -456,9 +462,10 @@ namespace Brimeto.SCS900.Framework.Data
 
     public partial class OfficeTempControlPoint
     {
+        /// <summary>The stand-in job keeps no office control points: the point stays as it is.</summary>
         public static global::Brimeto.SCS900.Framework.Data.IGCPoint ConverterPointToOfficeTempPointIfNeeded(global::Brimeto.SCS900.Framework.Data.IGCPoint arg0)
         {
-            return default;
+            return arg0;
         }
         public global::Brimeto.SCS900.Framework.Data.IGCPoint Point { get; set; }
     }
@@ -514,8 +521,14 @@ namespace Brimeto.SCS900.Framework.Data
         /// <summary>The label and value lines of the group, in order.</summary>
         public System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<string, string>> Items { get; } =
             new System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<string, string>>();
+        /// <summary>Adds a report line (a ReportItem: its label and value).</summary>
         public void AddItem(object arg0)
         {
+            var item = arg0 as ReportItem;
+            if (item != null)
+            {
+                AddItem(item.Label, item.Value);
+            }
         }
         public void AddItem(global::Brimeto.Notelib.NLSmartString arg0, global::Brimeto.Notelib.NLSmartString arg1)
         {
@@ -524,12 +537,15 @@ namespace Brimeto.SCS900.Framework.Data
         }
         public void AddItem(string arg0, global::Brimeto.Notelib.NLSmartString arg1)
         {
+            AddItem(global::Brimeto.Notelib.NLSmartString.FromFixedText(arg0), arg1);
         }
         public void AddItem(string arg0, global::Brimeto.Notelib.NLFixedTextSmartString arg1)
         {
+            AddItem(global::Brimeto.Notelib.NLSmartString.FromFixedText(arg0), arg1);
         }
         public void AddItem(global::Brimeto.Notelib.NLSmartString arg0, global::Brimeto.Notelib.NLFixedTextSmartString arg1)
         {
+            AddItem(arg0, (global::Brimeto.Notelib.NLSmartString)arg1);
         }
         public bool IsEmpty()
         {
@@ -537,6 +553,18 @@ namespace Brimeto.SCS900.Framework.Data
         }
         public uint DisplaySetting { get; set; }
         public global::Brimeto.Notelib.NLSmartString Name { get; set; }
+
+        /// <summary>The group's name and its lines ("label: value", or the label alone when it has no value).</summary>
+        public override string ToString()
+        {
+            var text = new System.Text.StringBuilder(global::Brimeto.Notelib.NLSmartString.SafeToString(Name));
+            foreach (var item in Items)
+            {
+                text.Append(text.Length == 0 ? string.Empty : " | ").Append(item.Value.Length == 0 ? item.Key : item.Key + ": " + item.Value);
+            }
+
+            return text.ToString();
+        }
     }
 
     public partial class Report
@@ -558,9 +586,10 @@ namespace Brimeto.SCS900.Framework.Data
         {
             return default;
         }
-        public object GetReportGroupItem(uint arg0)
+        /// <summary>The first group with this display setting, or null.</summary>
+        public global::Brimeto.SCS900.Framework.Data.ReportGroupItem GetReportGroupItem(uint arg0)
         {
-            return default;
+            return groupItems.Find(g => g != null && g.DisplaySetting == arg0);
         }
         public System.Collections.Generic.List<global::Brimeto.SCS900.Framework.Data.ReportGroupItem> GetReportGroupItems()
         {
@@ -618,7 +647,7 @@ namespace Brimeto.SCS900.Framework.Data
         public void SetPOB(object arg0)
         {
         }
-        public bool StationOffsetOfPoint(global::Brimeto.Notelib.NLLocation arg0, out double arg1, out double arg2, out global::Brimeto.Notelib.NLLocation arg3, out object arg4)
+        public bool StationOffsetOfPoint(global::Brimeto.Notelib.NLLocation arg0, out double arg1, out double arg2, out global::Brimeto.Notelib.NLLocation arg3, out global::Brimeto.SCS900.Framework.Data.SCS900PLineSegment arg4)
         {
             arg1 = default;
             arg2 = default;

@@ -78,7 +78,7 @@ namespace Brimeto.SCS900.Data.DataManagement
     /// <summary>
     /// A line of the job: straight segments through its points.
     /// </summary>
-    public class JobPolyline : IGCPolyline
+    public class JobPolyline : Brimeto.SCS900.Data.JobData.GCJobPolyline, IGCPolyline
     {
         private readonly List<IGCSegment> segments = new List<IGCSegment>();
 
@@ -99,7 +99,7 @@ namespace Brimeto.SCS900.Data.DataManagement
             get { return segments.Count; }
         }
 
-        public int PointCount
+        public override int PointCount
         {
             get { return segments.Count == 0 ? 0 : segments.Count + 1; }
         }
@@ -151,7 +151,7 @@ namespace Brimeto.SCS900.Data.DataManagement
         }
 
         /// <summary>The index-th vertex: the start of each segment, then the end of the last.</summary>
-        public IGCPoint GetPoint(int index)
+        public override IGCPoint GetPoint(int index)
         {
             if (index < 0 || index >= PointCount)
             {
@@ -258,7 +258,7 @@ namespace Brimeto.SCS900.Data.DataManagement
             }
         }
 
-        private double StartStation
+        protected virtual double StartStation
         {
             get { return line.StationOrigin is double ? (double)line.StationOrigin : 0.0; }
         }
@@ -404,7 +404,7 @@ namespace Brimeto.SCS900.Data.DataManagement
             return new List<SCS900Polyline>();
         }
 
-        public object GetOffsetLocToOriginal(double station, double offset)
+        public NLLocation GetOffsetLocToOriginal(double station, double offset)
         {
             NLLocation location;
             double azimuth;
@@ -426,7 +426,7 @@ namespace Brimeto.SCS900.Data.DataManagement
             return Name;
         }
 
-        private List<NLLocation> Vertices()
+        protected virtual List<NLLocation> Vertices()
         {
             var polyline = line as JobPolyline;
             if (polyline != null)

@@ -313,7 +313,7 @@ namespace Brimeto.SCS900.Data.DataManagement
     /// <summary>
     /// A point kept in the job.
     /// </summary>
-    public class JobPoint : IGCPoint
+    public class JobPoint : Brimeto.SCS900.Data.JobData.GCJobPoint, IGCPoint
     {
         private readonly bool isControl;
 

@@ -129,6 +129,20 @@ namespace Brimeto.SCS900.Driver.GPS
 
         // ---- Stand-in controls: how a test or the start drives the receiver. ----
 
+        /// <summary>The antenna the receiver reports (a test sets it; empty until then).</summary>
+        public GpsAPIWrapper.RTK_ANTENNAINFO Antenna { get; set; }
+
+        public void GetAntenna(bool fromReceiver, out GpsAPIWrapper.RTK_ANTENNAINFO antenna)
+        {
+            antenna = Antenna;
+        }
+
+        /// <summary>Fills in the antenna's parameters (its radius) for the measure-to method asked.</summary>
+        public void GetAntennaParameters(ref GpsAPIWrapper.RTK_ANTENNAINFO antenna)
+        {
+            antenna.dRadius = Antenna.dRadius;
+        }
+
         /// <summary>Connects the stand-in receiver.</summary>
         public void Connect(GPSCorrectionTypes correctionType = GPSCorrectionTypes.CT_NONE)
         {

@@ -1719,6 +1719,8 @@ namespace Brimeto.SCS900.UI
     {
         private readonly List<INLFormattableSmartString[]> rows = new List<INLFormattableSmartString[]>();
 
+        private readonly List<object> tags = new List<object>();
+
         private int selectedIndex = -1;
 
         public List<INLFormattableSmartString> ColumnHeaders { get; set; } = new List<INLFormattableSmartString>();
@@ -1743,9 +1745,10 @@ namespace Brimeto.SCS900.UI
             get { return selectedIndex < 0 || rows[selectedIndex].Length == 0 ? null : rows[selectedIndex][0]; }
         }
 
+        /// <summary>The object the selected row carries (its first column when it was added without one).</summary>
         public object SelectedItemTag
         {
-            get { return SelectedItem; }
+            get { return selectedIndex < 0 ? null : tags[selectedIndex] ?? SelectedItem; }
         }
 
         public override string Display
@@ -1761,7 +1764,13 @@ namespace Brimeto.SCS900.UI
 
         public int AddRow(params INLFormattableSmartString[] columns)
         {
+            return AddRow(columns, null);
+        }
+
+        public int AddRow(INLFormattableSmartString[] columns, object tag)
+        {
             rows.Add(columns);
+            tags.Add(tag);
             return rows.Count - 1;
         }
 

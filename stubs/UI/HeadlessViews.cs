@@ -395,7 +395,7 @@ namespace Brimeto.SCS900.UI
 
         public override string Display
         {
-            get { return string.Join("; ", Items.Select(i => NLSmartString.SafeToString(i.Name))); }
+            get { return string.Join("; ", Items.Select(i => i.ToString())); }
         }
 
         public void AddReportItem(ReportGroupItem item)

@@ -509,6 +509,9 @@ namespace Brimeto.SCS900.UI
 
         int AddRow(params INLFormattableSmartString[] columns);
 
+        /// <summary>Adds a row that carries an object (SelectedItemTag gives it back).</summary>
+        int AddRow(INLFormattableSmartString[] columns, object tag);
+
         void BeginUpdate();
 
         void EndUpdate();

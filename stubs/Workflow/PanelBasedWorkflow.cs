@@ -143,7 +143,7 @@ namespace Brimeto.SCS900.Framework.Workflow
         }
 
         /// <summary>A run of tasks shown one after another.</summary>
-        protected void AddWizard(NLSmartString name, WorkflowPanelTask[] tasks)
+        protected void AddWizard(NLSmartString name, params WorkflowPanelTask[] tasks)
         {
             AddWizard(name, null, tasks);
         }
@@ -322,6 +322,11 @@ namespace Brimeto.SCS900.Framework.Workflow
         protected void SetIntParamValue(IntParam param, int value)
         {
             param.IntValue = value;
+        }
+
+        protected void SetParamValue(Param param, NLSmartString value)
+        {
+            param.SetText(value);
         }
 
         protected void ResetParamValue(Param param)

@@ -194,9 +194,26 @@ namespace Brimeto.SCS900.Framework.Workflow
             get { return NLSmartString.FromFixedText(DoubleValue.ToString("R", CultureInfo.InvariantCulture)); }
         }
 
+        /// <summary>Parses the text as the param's formatter shows it (its units); empty text leaves the param unset.</summary>
         internal override void SetText(NLSmartString text)
         {
-            DoubleValue = double.Parse(NLSmartString.SafeToString(text).Trim(), CultureInfo.InvariantCulture);
+            double value;
+            try
+            {
+                value = Formatter.FromString(NLSmartString.SafeToString(text));
+            }
+            catch (NLSmartStringException e)
+            {
+                throw new FormatException(NLSmartString.SafeToString(e.SmartMessage), e);
+            }
+
+            if (value == NLConstants.MissingValue)
+            {
+                Reset();
+                return;
+            }
+
+            DoubleValue = value;
         }
 
         internal override void Reset()
@@ -216,6 +233,11 @@ namespace Brimeto.SCS900.Framework.Workflow
         {
             this.defaultValue = defaultValue ?? NLSmartString.Empty;
             value = this.defaultValue;
+        }
+
+        public StringParam(string name, ArgSettings settings, string defaultValue)
+            : this(name, settings, NLSmartString.FromFixedText(defaultValue ?? string.Empty))
+        {
         }
 
         public override NLSmartString Value

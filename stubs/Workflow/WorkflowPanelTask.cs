@@ -1,6 +1,7 @@
 // Stand-in for the host application: one panel of a workflow (builds its controls, checks input, acts).
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Brimeto.Notelib;
 using Brimeto.SCS900.UI;
 
@@ -124,7 +125,13 @@ namespace Brimeto.SCS900.Framework.Workflow
         internal bool CreatePanel(IGCExpandablePanel panel, IGCUIFactory factory)
         {
             Panel = panel;
-            return OnCreatePanel(panel, factory);
+            if (!OnCreatePanel(panel, factory))
+            {
+                return false;
+            }
+
+            // The pre commands run once the panel stands (they fill it), before the user acts on it.
+            return preCommands.All(command => command.Run());
         }
 
         internal bool ValidateData(out NLSmartString errorMsg)
@@ -234,9 +241,9 @@ namespace Brimeto.SCS900.Framework.Workflow
         {
         }
 
-        public void ShowErrorMessage(NLSmartString message)
+        public MessageBoxResultType ShowErrorMessage(NLSmartString message)
         {
-            GetUIFactory().ShowMessageBox(message, MessageBoxType.Error);
+            return GetUIFactory().ShowMessageBox(message, MessageBoxType.Error);
         }
 
         /// <summary>Marks a button of the workflow's left bar as the active one.</summary>

@@ -3,7 +3,7 @@ using System.Drawing.Drawing2D;
 using System.Linq;
 using Brimeto.Notelib;
 using Brimeto.SCS900.Data.DataManagement;
-using Brimeto.SCS900.FeatureSet.Data;
+using Brimeto.SCS900.Data;
 using Brimeto.SCS900.FeatureSet.Workflows;
 using Brimeto.SCS900.Framework;
 using Brimeto.SCS900.Framework.Compass;

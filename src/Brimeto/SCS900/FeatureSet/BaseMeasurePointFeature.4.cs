@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using Brimeto.SCS900.Data.DataManagement;
 using Brimeto.SCS900.DataModel;
 using Brimeto.SCS900.Driver;
-using Brimeto.SCS900.FeatureSet.UI;
+using Brimeto.SCS900.UI;
 using Brimeto.SCS900.Framework;
 using Brimeto.SCS900.Framework.Workflow;
 using Brimeto.SCS900.Framework.WorkflowArgs;

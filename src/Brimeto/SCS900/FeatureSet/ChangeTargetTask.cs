@@ -406,10 +406,10 @@ namespace Brimeto.SCS900.FeatureSet
 					case InstrumentsInterface.InstrumentModelGroups.Ts60:
 					case InstrumentsInterface.InstrumentModelGroups.Ts50:
 					case InstrumentsInterface.InstrumentModelGroups.Ms60:
-						strMinVer = Resources.SCS900Strings.TS60MinVersionStr;
+						strMinVer = SCS900Strings.TS60MinVersionStr;
 						break;
 					default:
-						strMinVer = Resources.SCS900Strings.BourbonMinVersionStr;
+						strMinVer = SCS900Strings.BourbonMinVersionStr;
 						break;
 				}
 				if (strMinVer.Length > 0 && strVer.Length > 0)

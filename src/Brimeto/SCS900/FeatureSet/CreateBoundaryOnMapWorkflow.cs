@@ -9,7 +9,7 @@ namespace Brimeto.SCS900.FeatureSet
 {
     public class CreateBoundaryOnMapWorkflow : FeaturePanelBasedWorkflow
     {
-        public override NLSmartString WorkflowName => Resources.SCS900Strings.Workflow_DefineOuterBoundary;
+        public override NLSmartString WorkflowName => Brimeto.SCS900.Resources.SCS900Strings.Workflow_DefineOuterBoundary;
 
         protected override bool OnWorkflowAccept()
         {

@@ -13,6 +13,7 @@ using Brimeto.SCS900.Framework.Data;
 using System.Drawing;
 using Brimeto.SCS900.Framework;
 using Brimeto.SCS900.Framework.UI;
+using GpsAPIWrapper = Brimeto.SCS900.Driver.GPS.GpsAPIWrapper;
 namespace Brimeto.SCS900.FeatureSet
 {
     class EZLevelSettingsPanelTask : WorkflowPanelTask

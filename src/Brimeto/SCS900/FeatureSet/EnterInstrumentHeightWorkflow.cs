@@ -128,7 +128,7 @@ namespace Brimeto.SCS900.FeatureSet
         {
             get
             {
-                return Resources.SCS900Strings.Task_EnterInstrumentHeight;
+                return SCS900Strings.Task_EnterInstrumentHeight;
             }
         }
 

@@ -105,7 +105,7 @@ namespace Brimeto.SCS900.FeatureSet
 			{
 				if (control.GetDataAttribute().m_eKeyinProperties == FXLAttribute.KeyinProperties.Required)
 				{
-					if (!control.IsValueValid(out errorMessage))
+					if (control.IsValueValid(out errorMessage))
 					{
 						continue;
 					}

@@ -60,8 +60,8 @@ internal static class OffsetLineFieldNames
 
 internal enum LineOption
 {
-    FirstChoice,
-    SecondChoice,
+    Expand,
+    Shrink,
 }
 
 namespace Brimeto.SCS900.FeatureSet

@@ -27,6 +27,7 @@ using Brimeto.SCS900.Resources.Bitmaps.Enums;
 using Brimeto.SCS900.UI;
 using Brimeto.SCS900.Utility;
 using ImageType=Brimeto.Notelib.ImageType;
+using DataManagement = Brimeto.SCS900.Data.DataManagement;
 using Brimeto.SCS900.Framework.Workflow;
 
 namespace Brimeto.SCS900.FeatureSet

@@ -12,16 +12,9 @@ using Brimeto.SCS900.Data.DataManagement;
 
 namespace Brimeto.SCS900.FeatureSet
 {
-    public class MeasureFXLMapFeature : MeasurePointFeature
+    public partial class MeasureFXLMapFeature : MeasurePointFeature
 	{
-
-		public bool m_closeOnCompletion = false;
-
-        public bool m_bChooseExistingLine = false;
-
-        public bool m_bMeasurePoint = false;
-
-        public List<IGCPolyline> m_existingLines;
+        // m_closeOnCompletion, m_bChooseExistingLine, m_bMeasurePoint and m_existingLines: declared in MeasureFXLMapFeature.cs.
 
         protected override void HandleNewMousePosition(object send, MousePositionUpdateEventArgs e)
         {

@@ -6,6 +6,7 @@ using Brimeto.SCS900.UI;
 using Brimeto.SCS900.Resources;
 using System.Threading;
 using Brimeto.SCS900.Driver.Instrument;
+using static Brimeto.SCS900.Driver.Instrument.InstrumentsInterface;
 using Brimeto.Notelib;
 using Brimeto.SCS900.Map;
 using Brimeto.SCS900.Configuration;
@@ -78,6 +79,12 @@ namespace Brimeto.SCS900.FeatureSet
 		protected IGCClickableTextControl m_Target;
 
 		protected SearchWindowCommand m_command;
+
+        public SearchTargetTask(IWorkflowArgs args)
+            : base(args)
+        {
+            m_command = new SearchWindowCommand(this);
+        }
         #region retro compatability
 
         public override NLSmartString TaskName
@@ -234,6 +241,7 @@ namespace Brimeto.SCS900.FeatureSet
         /// </summary>
         protected override bool OnAction()
         {
+            RunCommandUntilFinish(m_command);
             if (m_command.IsCancelled)
             {
                 return false;

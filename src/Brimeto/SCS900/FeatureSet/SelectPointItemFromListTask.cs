@@ -110,7 +110,7 @@ namespace Brimeto.SCS900.FeatureSet
                 if (tIndex % 100 == 0 && command != null)
                 {
                     //allow progress bar to update.   
-                    Application.DoEvents();
+                    System.Windows.Forms.Application.DoEvents();
                 }
             }
 

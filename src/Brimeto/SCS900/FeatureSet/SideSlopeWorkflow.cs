@@ -33,7 +33,7 @@ namespace Brimeto.SCS900.FeatureSet
     {
         public int m_iRange;
         protected NLSmartString m_text;
-        public SearchWindowRangeNumber(int iRange, bool isVertical)
+        public SearchWindowRangeNumber(int iRange, bool isVertical = false)
         {
             m_iRange = iRange;
             if(isVertical)

@@ -12,7 +12,7 @@ using System.Threading;
 using System.Drawing;
 using Brimeto.SCS900.Framework.WorkflowArgs;
 using Brimeto.SCS900.Framework.Position;
-using WorkflowArgs = Brimeto.SCS900.Framework.WorkflowArgs;
+using WorkflowArgs = Brimeto.SCS900.Framework.WorkflowArgs.WorkflowArgs;
 
 namespace Brimeto.SCS900.FeatureSet
 {

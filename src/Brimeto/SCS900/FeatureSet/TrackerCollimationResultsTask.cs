@@ -8,6 +8,7 @@ using Brimeto.Notelib;
 using Brimeto.SCS900.Framework.WorkflowArgs;
 using Brimeto.SCS900.Framework.Converter;
 using Brimeto.SCS900.Data.DataManagement;
+using Converter = Brimeto.SCS900.Framework.Converter;
 
 namespace Brimeto.SCS900.FeatureSet
 {

@@ -1,6 +1,6 @@
 using System;
 using Brimeto.SCS900.Framework.Workflow;
-using RadioDetectionHelper;
+using static Brimeto.SCS900.FeatureSet.RadioDetectionHelper;
 using Brimeto.SCS900.Framework.Position;
 using Brimeto.SCS900.Resources;
 using Brimeto.SCS900.UI;

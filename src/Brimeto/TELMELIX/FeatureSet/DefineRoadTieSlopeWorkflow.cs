@@ -2,6 +2,7 @@ using global::System;
 using global::System.Collections.Generic;
 using global::System.Text;
 using global::Brimeto.Notelib;
+using global::Brimeto.SCS900.FeatureSet;
 using global::Brimeto.SCS900.Framework.Workflow;
 using global::Brimeto.SCS900.Resources;
 

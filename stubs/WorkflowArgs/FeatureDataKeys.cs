@@ -1,0 +1,26 @@
+// Stand-in for the host application: data keys that the road and station workflows share with the features that start them.
+namespace Brimeto.SCS900.Framework.WorkflowArgs
+{
+    public static class Property
+    {
+        public static class ArgsData
+        {
+            public const string RoadAlignment = "Property.ArgsData.RoadAlignment";
+            public const string RoadCatchPointStakeoutOption = "Property.ArgsData.RoadCatchPointStakeoutOption";
+            public const string RoadSelectFromBrowseOther = "Property.ArgsData.RoadSelectFromBrowseOther";
+            public const string RoadSelectedAlignment = "Property.ArgsData.RoadSelectedAlignment";
+            public const string RoadSelectionTaskPath = "Property.ArgsData.RoadSelectionTaskPath";
+            public const string RoadStakeoutObj = "Property.ArgsData.RoadStakeoutObj";
+            public const string RoadSurface = "Property.ArgsData.RoadSurface";
+        }
+    }
+
+    public static class WorkflowDataString
+    {
+        public const string kCrossSection = "WorkflowDataString.kCrossSection";
+        public const string kIs2D = "WorkflowDataString.kIs2D";
+        public const string kMeasureCenter = "WorkflowDataString.kMeasureCenter";
+        public const string kPolyAlignment = "WorkflowDataString.kPolyAlignment";
+        public const string kSelectedStationPoint = "WorkflowDataString.kSelectedStationPoint";
+    }
+}

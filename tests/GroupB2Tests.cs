@@ -1,0 +1,127 @@
+namespace Brimeto.SCS900.FeatureSet.Tests
+{
+    using System;
+    using System.Globalization;
+    using System.IO;
+    using System.Linq;
+
+    using Brimeto.Notelib;
+    using Brimeto.SCS900.Data.DataManagement;
+    using Brimeto.SCS900.Framework.Settings;
+    using Brimeto.SCS900.Framework.Workflow;
+    using Brimeto.SCS900.Framework.WorkflowArgs;
+
+    using Xunit;
+
+    /// <summary>What the group's tests share: points put into the stand-in job, params set before a run.</summary>
+    internal static class GroupB2
+    {
+        public static WorkflowArgsQuickModifier Params
+        {
+            get { return WorkflowManager.Instance.CreateWorkflowArgsQuickModifier(typeof(BaseWorkflowArgs)); }
+        }
+
+        /// <summary>Puts a point into the job (replacing one of the same name).</summary>
+        public static void PutPoint(string name, double easting, double northing, double elevation)
+        {
+            SCS900ShapeObjectDB.Instance.DeletePoint(SCS900ShapeObjectDB.Instance.GetPointByName(name));
+            SCS900ShapeObjectDB.Instance.CreateJobPoint(new NLLocation(easting, northing, elevation), name);
+        }
+    }
+
+    public class DefinePlaneTests
+    {
+        [Fact]
+        public void ThreePointPlaneIsSavedAsADesignThroughTheThreePoints()
+        {
+            string project = Path.Combine(Path.GetTempPath(), "gB2_project_" + Guid.NewGuid().ToString("N"));
+            AllSiteSettings.ProjectPath = project;
+            GroupB2.Params.SetValue(OpenWOWorkflowArgs.SelectedSite, "Site1");
+            GroupB2.Params.SetDoubleValue(StakeoutPlaneCenterLocationArgs.PtNorthing, 1000.0);
+            GroupB2.Params.SetDoubleValue(StakeoutPlaneCenterLocationArgs.PtEasting, 2000.0);
+            GroupB2.PutPoint("PL1", 2000.0, 1000.0, 50.0);
+            GroupB2.PutPoint("PL2", 2010.0, 1000.0, 51.0);
+            GroupB2.PutPoint("PL3", 2000.0, 1020.0, 46.0);
+
+            string output = HostRun.Run("DefinePlaneWorkflow", "Lbl_PlaneType=Txt_ThreePointPlane",
+                "Lbl_FirstPoint=PL1", "Lbl_SecondPoint=PL2", "Lbl_ThirdPoint=PL3",
+                "Lbl_SavePlaneAsDesign=true", "Lbl_NewDesignName1=Plane1");
+
+            Assert.Contains("Lbl_StakeoutPlaneSaved", output);
+            Assert.Contains("finished: Accepted", output);
+            Assert.Equal(2, StakeoutPlaneSettingsArgs.PlaneType.IntValue);
+            Assert.Equal("PL2", StakeoutPlaneSettingsArgs.PlaneSecondPoint.StringValue);
+
+            // The plane rises 1 m in 10 m east (0.1) and falls 4 m in 20 m north (-0.2): the corner
+            // 500 m east and 500 m north of the centre (PL1) lies at 50 + 50 - 100 = 0.
+            string[] corner = File.ReadAllLines(Path.Combine(project, "Site1", "Designs", "Plane1", "Plane1.tgc"))
+                .Where(l => l.StartsWith("v ")).Select(l => l.Split(' ')).Single(v => v[1] == "2500" && v[2] == "1500");
+            Assert.Equal(0.0, double.Parse(corner[3], CultureInfo.InvariantCulture), 9);
+        }
+
+        [Theory]
+        [InlineData("PR1", "PR1", "PR3", "Err_CantUseSamePoint")]
+        [InlineData("PR1", "PR2", "NOSUCH", "Msg_UnableFindPoint")]
+        [InlineData("PR1", "PR2", "PR2D", "Err_InvalidPointType")]
+        public void ThreePointPlaneRefusesPointsThatMakeNoPlane(string first, string second, string third, string message)
+        {
+            GroupB2.PutPoint("PR1", 0.0, 0.0, 10.0);
+            GroupB2.PutPoint("PR2", 10.0, 0.0, 10.0);
+            GroupB2.PutPoint("PR3", 0.0, 10.0, 10.0);
+            SCS900ShapeObjectDB.Instance.DeletePoint(SCS900ShapeObjectDB.Instance.GetPointByName("PR2D"));
+            SCS900ShapeObjectDB.Instance.CreateJobPoint(new NLLocation(5.0, 5.0), "PR2D");
+
+            string output = HostRun.Run("DefinePlaneWorkflow", "Lbl_PlaneType=Txt_ThreePointPlane",
+                "Lbl_FirstPoint=" + first, "Lbl_SecondPoint=" + second, "Lbl_ThirdPoint=" + third);
+
+            Assert.Contains(message, output);
+            Assert.Contains("still open", output);
+        }
+
+        [Fact]
+        public void SavingTheSlopingPlaneNeedsADesignName()
+        {
+            GroupB2.PutPoint("PO1", 0.0, 0.0, 10.0);
+
+            string output = HostRun.Run("DefinePlaneWorkflow", "Lbl_PlaneType=Txt_SlopingPlane", "Lbl_OriginPt=PO1",
+                "Lbl_SavePlaneAsDesign=true");
+
+            Assert.Contains("Err_ValueCannotBeEmpty", output);
+            Assert.Contains("still open", output);
+        }
+    }
+
+    public class EnterPlaneCenterPointTests
+    {
+        [Fact]
+        public void EnteredCentreIsStored()
+        {
+            string output = HostRun.Run("EnterPlaneCenterPointWorkflow", "Lbl_Northing=1000.5", "Lbl_Easting=2000");
+
+            Assert.Contains("finished: Accepted", output);
+            Assert.Equal(1000.5, StakeoutPlaneCenterLocationArgs.PtNorthing.DoubleValue, 9);
+            Assert.Equal(2000.0, StakeoutPlaneCenterLocationArgs.PtEasting.DoubleValue, 9);
+        }
+
+        [Fact]
+        public void BlankCoordinateIsRefused()
+        {
+            string output = HostRun.Run("EnterPlaneCenterPointWorkflow", "Lbl_Northing=");
+
+            Assert.Contains("Err_NotAValidValue", output);
+            Assert.Contains("still open", output);
+        }
+    }
+
+    public class Show3DViewTests
+    {
+        [Fact]
+        public void ThreeDViewerOpensAndStaysUntilClosed()
+        {
+            string output = HostRun.Run("Show3DViewWorkflow");
+
+            Assert.Contains("[Lbl_3DSurfaceViewer]", output);
+            Assert.Contains("still open", output);
+        }
+    }
+}

@@ -1,0 +1,88 @@
+namespace Brimeto.SCS900.FeatureSet.Tests
+{
+    using System.Collections.Generic;
+    using System.Linq;
+
+    using Brimeto.Notelib;
+    using Brimeto.SCS900.Data.DataManagement;
+    using Brimeto.SCS900.Framework.Data;
+    using Brimeto.SCS900.Framework.Workflow;
+    using Brimeto.SCS900.Framework.WorkflowArgs;
+    using Brimeto.SCS900.Map;
+
+    using Xunit;
+
+    /// <summary>What the group's tests share: points put into the stand-in job, params set before a run.</summary>
+    internal static class GroupB3
+    {
+        public static WorkflowArgsQuickModifier Params
+        {
+            get { return WorkflowManager.Instance.CreateWorkflowArgsQuickModifier(typeof(BaseWorkflowArgs)); }
+        }
+
+        /// <summary>The args the host keeps for a workflow class (the workflow runs with them).</summary>
+        public static IWorkflowArgs ArgsOf(string workflowClass)
+        {
+            System.Reflection.Assembly.Load("Brimeto.SCS900.FeatureSet");
+            return WorkflowManager.Instance.GetWorkflowArgs(workflowClass);
+        }
+
+        /// <summary>Puts a point into the job (replacing one of the same name).</summary>
+        public static IGCPoint PutPoint(string name, double easting, double northing, double elevation, bool control = false)
+        {
+            SCS900ShapeObjectDB.Instance.DeletePoint(SCS900ShapeObjectDB.Instance.GetPointByName(name));
+            var location = new NLLocation(easting, northing, elevation);
+            return control
+                ? SCS900ShapeObjectDB.Instance.CreateJobControlPoint(location, name)
+                : SCS900ShapeObjectDB.Instance.CreateJobPoint(location, name);
+        }
+    }
+
+    public class GenerateMeasuredSurfaceTests
+    {
+        [Fact]
+        public void SurfaceFailsWithoutTriangulationButThe3DObjectsAreHandedOn()
+        {
+            GroupB3.Params.SetDoubleValue(StakeoutSettingArgs.HorizontalTolerance, 0.05);
+            GroupB3.PutPoint("GMC1", 3001.0, 4001.0, 12.0, true);
+            IGCPoint design = GroupB3.PutPoint("GMD1", 3010.0, 4010.0, 20.0);
+            IGCPoint staked = GroupB3.PutPoint("GMS1", 3010.03, 4010.0, 20.25);
+            var record = new ShapeAttributeMap();
+            record[PointAttributes.DesignPoint] = new JOB_DESIGN_POINT { wzDesignPointName = "GMD1", dDesignE = 3010.0, dDesignN = 4010.0, dDesignElv = 20.0 };
+            SCS900ShapeObjectDB.Instance.SetAttributeValues(staked, record);
+            IWorkflowArgs args = GroupB3.ArgsOf("GenerateMeasuredSurfaceTTMWorkflow");
+
+            string output = HostRun.Run("GenerateMeasuredSurfaceTTMWorkflow");
+
+            // The stand-in has no triangulation engine: the command reports the failure and still
+            // hands the 3D view the control point and the stake (3 cm off: within 5 cm) at its staked height.
+            Assert.Contains("Err_FailedToCreateMeasuredSurface", output);
+            Assert.Contains("finished: Accepted", output);
+            var objects = (List<View3D_MapObject>)args.GetData(ArgKeys.DESGIN_POINTS);
+            Assert.Contains(objects, o => o.ObjectType == View3D_MapObjectTypes.ControlPoint && o.X == 3001.0f && o.Z == 12.0f);
+            Assert.Contains(objects, o => o.ObjectType == View3D_MapObjectTypes.StakePointInTolerance && o.X == 3010.0f && o.Z == 20.25f);
+        }
+    }
+
+    public class SetSaveObjectArgsTests
+    {
+        [Fact]
+        public void AcceptSetsTheSaveObjectTypeFromTheArgs()
+        {
+            GroupB3.Params.SetIntValue(SaveObjectWorkflowArgs.LastObjectType, 1);
+            GroupB3.Params.SetIntValue(SaveObjectWorkflowArgs.LastPointType, 0);
+            GroupB3.Params.SetBoolValue(SaveObjectWorkflowArgs.ShowOnlyCurrentType, false);
+
+            // Its three keys are hidden strings, which the decoder gives back unchanged (all empty):
+            // one value answers "is point", "is surface" and "show only this type".
+            GroupB3.ArgsOf("SetSaveObjectArgsWorkflow").SetData(string.Empty, true);
+
+            string output = HostRun.Run("SetSaveObjectArgsWorkflow");
+
+            Assert.Contains("finished: Accepted", output);
+            Assert.Equal(0, SaveObjectWorkflowArgs.LastObjectType.IntValue);
+            Assert.Equal(4, SaveObjectWorkflowArgs.LastPointType.IntValue);
+            Assert.True(SaveObjectWorkflowArgs.ShowOnlyCurrentType.BoolValue);
+        }
+    }
+}

@@ -30,6 +30,7 @@ using Brimeto.SCS900.Framework.Report.ReportMacrosDefaults;
 using Brimeto.SCS900.Framework.WorkflowArgs;
 using Brimeto.SCS900.Framework.UI;
 using Brimeto.SCS900.UI;
+using Brimeto.SCS900.FeatureSet;
 
 class BenchMyRoverMeasureTask : PointSelectionTask
 {

@@ -1,6 +1,7 @@
 using Brimeto.SCS900.Framework.Workflow;
 using Brimeto.Notelib;
 using Brimeto.SCS900.UI;
+using Brimeto.SCS900.FeatureSet;
 using Brimeto.SCS900.Resources;
 
 class IssuePointTask : MenuPointTask

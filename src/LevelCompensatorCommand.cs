@@ -1,13 +1,13 @@
 using System;
-using Brimeto.TELMELIX.Framework;
-using Brimeto.TELMELIX.Framework.Workflow;
-using Brimeto.TELMELIX.Resources;
+using Brimeto.SCS900.Framework;
+using Brimeto.SCS900.Framework.Workflow;
+using Brimeto.SCS900.Resources;
 
-using Brimeto.TELMELIX.Framework.Position;
+using Brimeto.SCS900.Framework.Position;
 
-using Brimeto.TELMELIX.Framework.Data;
-using Brimeto.TELMELIX.Driver.Instrument.InstrumentsInterface;
-using Brimeto.TELMELIX.Driver.Instrument;
+using Brimeto.SCS900.Framework.Data;
+using static Brimeto.SCS900.Driver.Instrument.InstrumentsInterface;
+using Brimeto.SCS900.Driver.Instrument;
 using WorkflowArgs = Brimeto.SCS900.Framework.WorkflowArgs;
 
 /// <summary>

@@ -7,6 +7,7 @@ using Brimeto.SCS900.Framework.Position;
 using Brimeto.SCS900.Framework.Data;
 using Brimeto.SCS900.Framework.Converter;
 using Brimeto.SCS900.Framework.Workflow;
+using Brimeto.SCS900.FeatureSet;
 
 using Brimeto.SCS900.UI;
 

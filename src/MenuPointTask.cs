@@ -4,6 +4,7 @@ using Brimeto.Notelib;
 using Brimeto.SCS900.Framework;
 using Brimeto.SCS900.Framework.Workflow;
 using Brimeto.SCS900.UI;
+using Brimeto.SCS900.FeatureSet;
 
 class MenuPointTask : WorkflowPanelTask
 {

@@ -39,7 +39,7 @@ internal class OffsetPointPanelTask : WorkflowPanelTask
   protected override bool OnCreatePanel(IGCExpandablePanel panel, IGCUIFactory UIFactory)
   {
     this.isTotalStation = ((OffsetPointWorkflowArgs) this.Args).IsTs;
-    this.referencePointControl = SelectPointControl.Create(UIFactory, (IWorkflowTask) this, new Func<IGCPoint, bool>(this.IsValidPoint), new Action(this.SendCancelEvent));
+    this.referencePointControl = SelectPointControl.Create(UIFactory, this, new Func<IGCPoint, bool>(this.IsValidPoint), new Action(this.SendCancelEvent));
     this.referencePointControl.SelectedPoint = SCS900ShapeObjectDB.Instance.GetPointByName(OffsetPointWorkflowArgs.ReferencePoint.StringValue);
     if (this.isTotalStation)
     {

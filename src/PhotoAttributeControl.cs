@@ -24,6 +24,10 @@ class PhotoAttributeControl : AttributeControl
     protected IGCStaticNewLineControl m_controlNewLine;
     protected IFeature Feature;
 
+    // The work order's media folder under the site: PATH_STRING + work order name + PATH_MEDIA_FOLDER.
+    protected const string PATH_STRING = "";
+    protected static readonly string PATH_MEDIA_FOLDER = Path.DirectorySeparatorChar + "Media";
+
     #endregion
 
     #region Constructor

@@ -11,6 +11,7 @@ using global::Brimeto.SCS900.Framework.Settings;
 using global::Brimeto.SCS900.Framework.WorkflowArgs;
 using global::Brimeto.SCS900.Resources;
 using global::Brimeto.SCS900.UI;
+using global::Brimeto.SCS900.FeatureSet;
 using System;
 using System.Data;
 using System.Drawing;

@@ -7,7 +7,7 @@ using Brimeto.SCS900.Framework.Workflow;
 using Brimeto.SCS900.Framework.Utility;
 using Brimeto.SCS900.Framework.Data;
 using Brimeto.SCS900.FeatureSet;
-using WorkflowArgs = Brimeto.SCS900.Framework.WorkflowArgs;
+using WorkflowArgs = Brimeto.SCS900.Framework.WorkflowArgs.WorkflowArgs;
 
 internal class SelectFolderPanel : WorkflowPanelTask
 {

@@ -10,6 +10,7 @@ using Brimeto.SCS900.Data.DataManagement;
 using Brimeto.SCS900.Resources;
 using Brimeto.SCS900.Driver.GPS;
 using Brimeto.SCS900.UI;
+using Brimeto.SCS900.FeatureSet;
 
 internal class SelectPointStep : PointSelectionTask
 {

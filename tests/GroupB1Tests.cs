@@ -145,10 +145,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             }
             finally
             {
-                for (IWorkflow open = WorkflowManager.Instance.ActiveWorkflow; open != null; open = WorkflowManager.Instance.ActiveWorkflow)
-                {
-                    open.Cancel();
-                }
+                WorkflowManager.Instance.CloseAll();
             }
         }
     }

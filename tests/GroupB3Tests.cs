@@ -85,4 +85,108 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             Assert.True(SaveObjectWorkflowArgs.ShowOnlyCurrentType.BoolValue);
         }
     }
+
+    public class FxlAttributeEditTests
+    {
+        /// <summary>A record of the code TREE (required species of 8 letters at most, height 0 to 50), handed to the workflow.</summary>
+        private static FxlCodeAttribute TreeRecord()
+        {
+            var code = new FxlCode("TREE", FXLFILE_FEATURE.FXLFT_POINT);
+            code.AppendAttribute(new FXLStringAttribute { m_sName = "Species", m_nMaxLength = 8, m_eKeyinProperties = FXLAttribute.KeyinProperties.Required });
+            code.AppendAttribute(new FXLDoubleAttribute { m_sName = "Height", m_dMinValue = 0.0, m_dMaxValue = 50.0, m_eKeyinProperties = FXLAttribute.KeyinProperties.Required });
+            var record = new FxlCodeAttribute(code);
+            GroupB3.ArgsOf("FxlAttributeEditWorkflow").SetData(FxlAttributeEditWorkflowArgs.FxlAttributeData, record);
+            return record;
+        }
+
+        [Fact]
+        public void EnteredValuesAreKeptInTheRecord()
+        {
+            FxlCodeAttribute record = TreeRecord();
+
+            string output = HostRun.Run("FxlAttributeEditWorkflow", "Species=Oak", "Height=12.5");
+
+            Assert.Contains("finished: Accepted", output);
+            record.GetAttribute(0, out FXLAttribute species);
+            record.GetAttribute(1, out FXLAttribute height);
+            Assert.Equal("Oak", ((FXLStringAttribute)species).GetUserValue());
+            Assert.Equal(12.5, ((FXLDoubleAttribute)height).GetUserValue());
+            Assert.Equal(1, ((FXLDoubleAttribute)height).m_nPrecision);
+        }
+
+        [Theory]
+        [InlineData("Species=Eucalyptus", "Err_TextLongerThanMaxFormat")]
+        [InlineData("Height=80", "Err_ValueOutsideMinMaxRangeFormat")]
+        [InlineData("Height=tall", "Err_InvalidNumber")]
+        public void ValuesTheAttributeDoesNotTakeAreRefused(string entry, string message)
+        {
+            TreeRecord();
+
+            string output = HostRun.Run("FxlAttributeEditWorkflow", "Species=Oak", "Height=12.5", entry);
+
+            Assert.Contains(message, output);
+            Assert.Contains("still open", output);
+        }
+    }
+
+    public class FxlCodeListEditTests
+    {
+        /// <summary>The job's code list holds the point code TREE and the line code KERB; the workflow is asked to select one.</summary>
+        private static IWorkflowArgs CodeListWithTwoCodes(bool pointCodesOnly)
+        {
+            FxlFile codes = SCS900ShapeObjectDB.Instance.GetFxlFile();
+            codes.m_CodeLists.Clear();
+            codes.m_CodeLists.Add(new FxlCode("TREE", FXLFILE_FEATURE.FXLFT_POINT));
+            codes.m_CodeLists.Add(new FxlCode("KERB", FXLFILE_FEATURE.FXLFT_LINESTRING));
+            IWorkflowArgs args = GroupB3.ArgsOf("FxlCodeListEditWorkflow");
+            args.SetData(WorkflowArgsData.DATA_SELECT_FXL_CODE, true);
+            args.SetData(WorkflowArgsData.DATA_FXL_POINT_CODE_ONLY, pointCodesOnly);
+            args.SetData(WorkflowArgsData.DATA_LAST_EDITED_FXL_CODE, null);
+            return args;
+        }
+
+        [Fact]
+        public void TheCodePickedInTheListIsHandedBack()
+        {
+            IWorkflowArgs args = CodeListWithTwoCodes(false);
+
+            string output = HostRun.Run("FxlCodeListEditWorkflow", "=KERB");
+
+            Assert.Contains("finished: Accepted", output);
+            Assert.Equal("KERB", args.GetData(WorkflowArgsData.DATA_LAST_EDITED_FXL_CODE));
+        }
+
+        [Fact]
+        public void PointCodesOnlyLeavesLineCodesOutAndAcceptWantsACode()
+        {
+            CodeListWithTwoCodes(true);
+
+            string output = HostRun.Run("FxlCodeListEditWorkflow");
+
+            Assert.Contains("TREE", output);
+            Assert.DoesNotContain("KERB", output);
+            Assert.Contains("Warn_SelectFXLCode", output);
+            Assert.Contains("still open", output);
+        }
+    }
+
+    public class SelectPointListItemTests
+    {
+        [Fact]
+        public void ThePointPickedInTheListIsHandedBack()
+        {
+            GroupB3.PutPoint("LP1", 500.0, 600.0, 7.0);
+            IGCPoint second = GroupB3.PutPoint("LP2", 510.0, 620.0, 8.0);
+            IWorkflowArgs args = GroupB3.ArgsOf("SelectPointListItemWorkflow");
+            args.SetData(CrossDataKeys.IGCSRSID, 1u);
+            args.SetData(CrossDataKeys.HasPointExcludeModelOutFlag, false);
+            args.SetData(CrossDataKeys.SelectedPoint, null);
+
+            string output = HostRun.Run("SelectPointListItemWorkflow", "=LP2");
+
+            Assert.Contains("*LP2", output);
+            Assert.Contains("finished: Accepted", output);
+            Assert.Same(second, args.GetData(CrossDataKeys.SelectedPoint));
+        }
+    }
 }

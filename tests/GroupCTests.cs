@@ -284,13 +284,19 @@ namespace Brimeto.SCS900.FeatureSet.Tests
         public void MeasuredHeightIsThePositionAboveTheGround()
         {
             Instrument.Reset();
+            var antennaHeights = WorkflowManager.Instance.CreateWorkflowArgsQuickModifier(typeof(ConnectGPSArgs));
+            foreach (DoubleParam height in new[] { ConnectGPSArgs.LastAntennaHeight, ConnectGPSArgs.LastWalkingAntennaHeight, ConnectGPSArgs.LastDrivingAntennaHeight, ConnectGPSArgs.LastStaticAntennaHeight })
+            {
+                antennaHeights.SetDoubleValue(height, 0.0);
+            }
+
             GPSInterface.TheReceivers.Connect();
             GPSInterface.TheReceivers.HandPosition(new gpsRawData { m_bValidData = true }, new NLLocation(1000.0, 2000.0, 105.0));
             try
             {
                 string output = HostRun.Run("MeasureHeightWorkflow", "Lbl_GroundElevation=103.2");
 
-                // 105.0 - 103.2 (no antenna height in this measure mode).
+                // 105.0 - 103.2 with no antenna height.
                 Assert.Contains("finished: Accepted", output);
                 Assert.Equal(1.8, MeasureHeightArgs.MeasuredPoleHeightParam.DoubleValue, 6);
             }

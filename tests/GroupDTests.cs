@@ -89,10 +89,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
 
         public static void CloseAll()
         {
-            for (IWorkflow open = WorkflowManager.Instance.ActiveWorkflow; open != null; open = WorkflowManager.Instance.ActiveWorkflow)
-            {
-                open.Cancel();
-            }
+            WorkflowManager.Instance.CloseAll();
         }
     }
 

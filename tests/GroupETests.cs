@@ -64,10 +64,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
 
         public static void CloseAll()
         {
-            for (IWorkflow open = WorkflowManager.Instance.ActiveWorkflow; open != null; open = WorkflowManager.Instance.ActiveWorkflow)
-            {
-                open.Cancel();
-            }
+            WorkflowManager.Instance.CloseAll();
         }
 
         public static WorkflowArgsQuickModifier Params(Type argsType)
@@ -341,6 +338,122 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             string output = HostRun.Run("EnterDesignNameWorkflow", "Lbl_NewDesignName1=road a");
             Assert.Contains("Err_DesignAlreadyExists", output);
             Assert.Contains("still open", output);
+        }
+    }
+
+    public class KeyInRoadSettingsTests
+    {
+        [Fact]
+        public void ChosenEntryMethodsAreStoredAsTheirCodes()
+        {
+            string output = HostRun.Run("KeyInRoadSettingsWorkflow", "Lbl_HalSegmentEntryMethod=Item_HalSegmentEntryMethodPI",
+                "Lbl_ValSymmetricalParabolaMethod=Item_ValSymParabolaMethodCurveLeng");
+
+            Assert.Contains("finished: Accepted", output);
+            Assert.Equal(2, KeyInRoadArgs.HalSegmentEntryMethod.IntValue);
+            Assert.Equal(4, KeyInRoadArgs.ValSymParabolaMethod.IntValue);
+        }
+    }
+
+    /// <summary>The templates a road template editor holds (what its caller hands the template workflows).</summary>
+    internal class TemplateList : Brimeto.SCS900.Framework.Data.IKeyInRoadTemplateEditor
+    {
+        private readonly string[] names;
+
+        public TemplateList(params string[] names)
+        {
+            this.names = names;
+        }
+
+        public void GetTemplateList(System.Collections.Generic.List<string> list)
+        {
+            list.AddRange(names);
+        }
+
+        public void Activate(object road, object hal, double station)
+        {
+        }
+
+        public void Deactivate()
+        {
+        }
+
+        public void DeleteTemplate()
+        {
+        }
+
+        public void ImportTemplate(string name)
+        {
+        }
+    }
+
+    public class RoadTemplateNameTests
+    {
+        [Fact]
+        public void ImportHandsBackTheTemplatePicked()
+        {
+            try
+            {
+                IWorkflow workflow = Drive.Open("ImportRoadTemplateWorkflow", a => a.SetData(BaseWorkflowArgs.Editor_Data, new TemplateList("Crown 2%", "Superelevated")));
+                Drive.Enter(Drive.Controls()[0], "Superelevated");
+                Drive.Accept();
+
+                Assert.True(workflow.IsFinished);
+                Assert.Equal("Superelevated", workflow.Args.GetData(BaseWorkflowArgs.RoadTemplateName_Data));
+            }
+            finally
+            {
+                Drive.CloseAll();
+            }
+        }
+
+        [Fact]
+        public void ExportHandsBackTheNameAndRefusesOneThatCannotBeAFileName()
+        {
+            try
+            {
+                IWorkflow workflow = Drive.Open("ExportRoadTemplateWorkflow");
+                Drive.Enter("Lbl_TemplateName", "Crown/2");
+                Drive.Accept();
+                Assert.Contains("InvalidNameMsg(Substring_Template, 17", Drive.Messages());
+                Assert.False(workflow.IsFinished);
+
+                Drive.Enter("Lbl_TemplateName", "Crown 2");
+                Drive.Accept();
+                Assert.True(workflow.IsFinished);
+                Assert.Equal("Crown 2", workflow.Args.GetData("Roadway_Template_Name"));
+            }
+            finally
+            {
+                Drive.CloseAll();
+            }
+        }
+
+        [Fact]
+        public void SaveWithExportAsksBeforeReplacingATemplateAndNoKeepsItOpen()
+        {
+            GCUIFactory.Answer = MessageBoxResultType.NO;
+            try
+            {
+                IWorkflow workflow = Drive.Open("SaveRoadTemplateWorkflow", a => a.SetData("KeyInRoadTemplateEditInfo", new TemplateList("Crown 2")));
+                Drive.Enter("Lbl_TemplateName", "Crown 2");
+                Drive.Enter(Drive.Controls().Last(), "true");
+                Drive.Accept();
+
+                Assert.Contains("Msg_TemplateExistsFormat(Crown 2)", Drive.Messages());
+                Assert.False(workflow.IsFinished);
+
+                GCUIFactory.Answer = MessageBoxResultType.YES;
+                Drive.Accept();
+                Assert.True(workflow.IsFinished);
+                Assert.Equal("Crown 2", workflow.Args.GetData("Roadway_Template_Name"));
+                Assert.Equal(true, workflow.Args.GetData("Save_And_Not_Export"));
+            }
+            finally
+            {
+                GCUIFactory.Answer = null;
+                Drive.CloseAll();
+            }
         }
     }
 }

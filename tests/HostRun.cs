@@ -25,10 +25,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             finally
             {
                 // A job left open (a refused entry) is closed, so that the next test starts clean.
-                for (IWorkflow open = WorkflowManager.Instance.ActiveWorkflow; open != null; open = WorkflowManager.Instance.ActiveWorkflow)
-                {
-                    open.Cancel();
-                }
+                WorkflowManager.Instance.CloseAll();
             }
 
             return output.ToString();

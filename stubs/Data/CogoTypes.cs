@@ -25,6 +25,11 @@ namespace Brimeto.SCS900.Framework.Data
     /// <summary>An arc segment of a line.</summary>
     public interface IGCArcSegment : IGCSegment
     {
+        /// <summary>The arc's centre.</summary>
+        NLLocation RadiusPoint { get; }
+
+        /// <summary>Whether the arc turns left.</summary>
+        bool Left { get; }
     }
 
     /// <summary>A picked location that is not a stored point.</summary>
@@ -143,6 +148,9 @@ namespace Brimeto.SCS900
     {
         public const string REF_PRO_NAME = "REF_PRO_NAME";
         public const string WORKFLOW_ACTION_PARAM = "WORKFLOW_ACTION_PARAM";
+
+        /// <summary>The separator of the fields of a machine list line.</summary>
+        public const string Comma = ",";
     }
 }
 

@@ -9,7 +9,13 @@ namespace Brimeto.SCS900.DataModel
     {
     }
 
-    public partial class CheckReportDataModel
+    /// <summary>What a check report tells about the design point.</summary>
+    public interface ICheckReportDataModel
+    {
+        string DesignPointName { get; }
+    }
+
+    public partial class CheckReportDataModel : ICheckReportDataModel
     {
     }
 
@@ -21,7 +27,7 @@ namespace Brimeto.SCS900.DataModel
     {
     }
 
-    public partial class StakeoutCatchPointModel
+    public partial class StakeoutCatchPointModel : BaseStakeoutModel, Brimeto.SCS900.Framework.Model.IStakeoutCatchPointModel
     {
     }
 

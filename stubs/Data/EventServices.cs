@@ -30,6 +30,9 @@ namespace Brimeto.SCS900.Data.DataManagement
 
         EventServiceStatuses Status { get; }
 
+        /// <summary>How many transfers in a row have failed.</summary>
+        int SuccessiveFailedAttemptsCount { get; }
+
         event Action<IEventServicesClient> StatusChanged;
     }
 }

@@ -204,7 +204,7 @@ namespace Brimeto.SCS900.Framework.Data
         }
     }
 
-    public partial class SingleNodeXSectionSlope
+    public partial class SingleNodeXSectionSlope : IXSectionSlope
     {
     }
 
@@ -407,7 +407,7 @@ namespace Brimeto.SCS900.Framework.Data
     {
     }
 
-    public partial interface IGCUtilityNodePoint
+    public partial interface IGCUtilityNodePoint : IGCPoint
     {
     }
 
@@ -513,7 +513,7 @@ namespace Brimeto.SCS900.Framework.Data
     {
     }
 
-    public partial interface IGCUtilityLinePolyline
+    public partial interface IGCUtilityLinePolyline : IGCShapeObject
     {
     }
 
@@ -580,7 +580,7 @@ namespace Brimeto.SCS900.Framework.Data
         FXLREC,
     }
 
-    public partial interface IGCUtilityRunPolyline
+    public partial interface IGCUtilityRunPolyline : IGCShapeObject
     {
     }
 
@@ -592,7 +592,7 @@ namespace Brimeto.SCS900.Framework.Data
     {
     }
 
-    public partial interface IGCMainForm
+    public partial interface IGCMainForm : global::Brimeto.SCS900.UI.IGCForm
     {
     }
 

@@ -21,6 +21,19 @@ namespace Brimeto.SCS900.Framework.Data.SQLite
 
     public partial interface IGCShapeLayer
     {
+        /// <summary>The file the layer is stored in.</summary>
+        string FileName { get; }
+    }
+
+    /// <summary>The job's points layer.</summary>
+    public class GCShapeLayer : IGCShapeLayer
+    {
+        public GCShapeLayer(string fileName)
+        {
+            FileName = fileName;
+        }
+
+        public string FileName { get; private set; }
     }
 
 }

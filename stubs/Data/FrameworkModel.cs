@@ -144,15 +144,15 @@ namespace Brimeto.SCS900.Framework.Model
         }
     }
 
-    public partial interface IStakeoutRoadFeatureModel
+    public partial interface IStakeoutRoadFeatureModel : IStakeoutRoadModel
     {
     }
 
-    public partial interface IStakeoutRoadCatchPointModel
+    public partial interface IStakeoutRoadCatchPointModel : IStakeoutRoadModel
     {
     }
 
-    public partial interface IStakeoutRoadSurfaceModel
+    public partial interface IStakeoutRoadSurfaceModel : IStakeoutRoadModel
     {
     }
 

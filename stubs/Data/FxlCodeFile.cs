@@ -14,7 +14,20 @@ namespace Brimeto.SCS900.Framework.Data
 
         public string m_sGroupName { get; set; }
 
+        public string GetGroupName()
+        {
+            return m_sGroupName;
+        }
+
         public List<FxlCode> m_GroupFeatureCodes { get; } = new List<FxlCode>();
+
+        public void AddGroupFeatureCode(FxlCode code)
+        {
+            if (!m_GroupFeatureCodes.Contains(code))
+            {
+                m_GroupFeatureCodes.Add(code);
+            }
+        }
     }
 
     /// <summary>

@@ -53,7 +53,7 @@ namespace Brimeto.SCS900.Data.DataManagement
         {
             return default;
         }
-        public object GetAllUtilityRunPolylines()
+        public System.Collections.Generic.List<global::Brimeto.SCS900.Framework.Data.IGCUtilityRunPolyline> GetAllUtilityRunPolylines()
         {
             return default;
         }
@@ -86,15 +86,15 @@ namespace Brimeto.SCS900.Data.DataManagement
         {
             return default;
         }
-        public object GetJobPointsLayer()
+        public global::Brimeto.SCS900.Framework.Data.SQLite.IGCShapeLayer GetJobPointsLayer()
         {
-            return default;
+            return new global::Brimeto.SCS900.Framework.Data.SQLite.GCShapeLayer(string.Empty);
         }
         public System.Collections.Generic.IEnumerable<global::Brimeto.SCS900.Framework.Data.IGCInspectionDesignCriterion> GetLineInspectionCollection(string arg0, global::Brimeto.SCS900.Framework.Data.IGCUtilityLinePolyline arg1)
         {
             return default;
         }
-        public object GetLineObjectFromObjectId(object arg0)
+        public global::Brimeto.SCS900.Framework.Data.IGCPolyline GetLineObjectFromObjectId(object arg0)
         {
             return default;
         }
@@ -118,9 +118,9 @@ namespace Brimeto.SCS900.Data.DataManagement
         {
             return default;
         }
-        public object GetPoints(global::Brimeto.Notelib.NLExtents arg0)
+        public System.Collections.Generic.List<global::Brimeto.SCS900.Framework.Data.IGCPoint> GetPoints(global::Brimeto.Notelib.NLExtents arg0)
         {
-            return default;
+            return points.FindAll(p => arg0 != null && arg0.IsPointWithinExtents(p.Location));
         }
         public global::Brimeto.SCS900.Framework.Data.IProjectionEngine GetProjectionEngine()
         {
@@ -165,21 +165,28 @@ namespace Brimeto.SCS900.Data.DataManagement
             var staked = GetStakeoutPointsForDesignPoint(designPoint);
             return staked.Count == 0 ? null : staked[staked.Count - 1];
         }
+        /// <summary>The message that a name of this kind is refused (blank, or in use).</summary>
         public global::Brimeto.Notelib.NLSmartString InvalidNameMsg(global::Brimeto.Notelib.NLSmartString arg0)
         {
-            return default;
+            return global::Brimeto.Notelib.NLSmartString.FromFixedText("InvalidNameMsg(" + global::Brimeto.Notelib.NLSmartString.SafeToString(arg0) + ")");
         }
+        /// <summary>The message that a name of this kind is refused, with its longest length and the characters it may hold.</summary>
         public global::Brimeto.Notelib.NLSmartString InvalidNameMsg(global::Brimeto.Notelib.NLSmartString arg0, int arg1, object arg2)
         {
-            return default;
+            return global::Brimeto.Notelib.NLSmartString.FromFixedText(
+                "InvalidNameMsg(" + global::Brimeto.Notelib.NLSmartString.SafeToString(arg0) + ", " + arg1 + ", " + arg2 + ")");
         }
         public bool IsRoadDesign()
         {
             return default;
         }
+        /// <summary>A road or template name is a file name: not blank, no character a file name cannot hold (and only ValidRoadChars when set).</summary>
         public bool IsValidRoadAlignmentName(string arg0)
         {
-            return default;
+            string chars = ValidRoadChars as string;
+            return !string.IsNullOrWhiteSpace(arg0)
+                && arg0.IndexOfAny(System.IO.Path.GetInvalidFileNameChars()) < 0
+                && (chars == null || System.Linq.Enumerable.All(arg0, c => chars.IndexOf(c) >= 0));
         }
         public void LinkDesignAndStakeoutPoint(global::Brimeto.SCS900.Framework.Data.IGCPoint arg0, global::Brimeto.SCS900.Framework.Data.IGCPoint arg1)
         {
@@ -195,11 +202,19 @@ namespace Brimeto.SCS900.Data.DataManagement
         {
             return default;
         }
-        public System.Collections.Generic.IEnumerable<global::Brimeto.SCS900.Framework.Data.IGCPoint> SelectPoints(double arg0, double arg1, object arg2, uint arg3)
+        /// <summary>The job points within the radius of (x, y) in plan, nearest first; the type mask is not told apart.</summary>
+        public System.Collections.Generic.IEnumerable<global::Brimeto.SCS900.Framework.Data.IGCPoint> SelectPoints(double x, double y, double radius, uint objectTypeMask)
         {
-            return default;
+            return System.Linq.Enumerable.ToList(System.Linq.Enumerable.OrderBy(
+                System.Linq.Enumerable.Where(points, p => p.Location != null && Distance(p.Location, x, y) <= radius),
+                p => Distance(p.Location, x, y)));
         }
-        public object SelectPolylines(object arg0, double arg1, double arg2, double arg3)
+
+        private static double Distance(global::Brimeto.Notelib.NLLocation location, double x, double y)
+        {
+            return System.Math.Sqrt((location.x - x) * (location.x - x) + (location.y - y) * (location.y - y));
+        }
+        public System.Collections.Generic.List<global::Brimeto.SCS900.Framework.Data.IGCPolyline> SelectPolylines(object arg0, double arg1, double arg2, double arg3)
         {
             return default;
         }
@@ -227,25 +242,25 @@ namespace Brimeto.SCS900.Data.DataManagement
         public object ObjectStore { get; set; }
         public object OuterBoundary { get; set; }
         public const string SCS900ShapeObjectDBName = "SCS900ShapeObjectDB";
-        public static object STRING_FORMAT_GENERAL { get; set; }
+        public const string STRING_FORMAT_GENERAL = "%d";
         public object ValidRoadChars { get; set; }
     }
 
     public partial class TapHoldHelper
     {
-        public static void DeleteLine(global::Brimeto.SCS900.Framework.Data.IGCPolyline arg0, bool arg1, System.Collections.Generic.List<global::Brimeto.SCS900.Framework.Data.IGCPoint> arg2, object arg3)
+        public static void DeleteLine(global::Brimeto.SCS900.Framework.Data.IGCPolyline arg0, bool arg1, System.Collections.Generic.List<global::Brimeto.SCS900.Framework.Data.IGCPoint> arg2, global::Brimeto.SCS900.Framework.Map.IGCMapManager arg3)
         {
         }
-        public static void DeletePoint(global::Brimeto.SCS900.Framework.Data.IGCPoint arg0, object arg1)
+        public static void DeletePoint(global::Brimeto.SCS900.Framework.Data.IGCPoint arg0, global::Brimeto.SCS900.Framework.Map.IGCMapManager arg1)
         {
         }
-        public static void EditFeatureAttributes(global::Brimeto.SCS900.Framework.Data.IGCShapeObject arg0, object arg1)
+        public static void EditFeatureAttributes(global::Brimeto.SCS900.Framework.Data.IGCShapeObject arg0, System.Func<global::Brimeto.SCS900.Framework.Workflow.IWorkflow, bool> arg1)
         {
         }
-        public static void EditObjectData(global::Brimeto.SCS900.Framework.Data.IGCPoint arg0, global::Brimeto.SCS900.Framework.Map.IGCMapManager arg1, object arg2)
+        public static void EditObjectData(global::Brimeto.SCS900.Framework.Data.IGCPoint arg0, global::Brimeto.SCS900.Framework.Map.IGCMapManager arg1, System.Func<global::Brimeto.SCS900.Framework.Workflow.IWorkflow, bool> arg2)
         {
         }
-        public static void EditObjectData(global::Brimeto.SCS900.Framework.Data.IGCShapeObject arg0, global::Brimeto.SCS900.Framework.Map.IGCMapManager arg1, object arg2)
+        public static void EditObjectData(global::Brimeto.SCS900.Framework.Data.IGCShapeObject arg0, global::Brimeto.SCS900.Framework.Map.IGCMapManager arg1, System.Func<global::Brimeto.SCS900.Framework.Workflow.IWorkflow, bool> arg2)
         {
         }
         public static void FindCheckLines(double arg0, double arg1, double arg2, object arg3, System.Collections.Generic.List<global::Brimeto.SCS900.Framework.Data.IGCShapeObject> arg4, global::Brimeto.SCS900.Framework.Data.IGCUtilityRunPolyline arg5)
@@ -260,21 +275,21 @@ namespace Brimeto.SCS900.Data.DataManagement
         public static void FindPoints(object arg0, object arg1, double arg2, object arg3, System.Collections.Generic.List<global::Brimeto.SCS900.Framework.Data.IGCShapeObject> arg4)
         {
         }
-        public static void SelectFeatureCode(global::Brimeto.SCS900.Framework.Data.IGCShapeObject arg0, global::Brimeto.SCS900.UI.IGCUIFactory arg1, global::Brimeto.SCS900.Framework.Map.IGCMapManager arg2, object arg3)
+        public static void SelectFeatureCode(global::Brimeto.SCS900.Framework.Data.IGCShapeObject arg0, global::Brimeto.SCS900.UI.IGCUIFactory arg1, global::Brimeto.SCS900.Framework.Map.IGCMapManager arg2, System.Func<global::Brimeto.SCS900.Framework.Workflow.IWorkflow, bool> arg3)
         {
         }
-        public static bool SelectReferenceLine(global::Brimeto.SCS900.Framework.Map.IGCMapManager arg0, global::Brimeto.SCS900.Framework.Data.IGCPolyline arg1, object arg2, bool arg3, global::Brimeto.SCS900.UI.IGCUIFactory arg4)
-        {
-            return default;
-        }
-        public static bool SelectReferenceLine(global::Brimeto.SCS900.Framework.Map.IGCMapManager arg0, global::Brimeto.SCS900.Framework.Data.IGCPolyline arg1, bool arg2, object arg3, bool arg4, global::Brimeto.SCS900.UI.IGCUIFactory arg5)
+        public static bool SelectReferenceLine(global::Brimeto.SCS900.Framework.Map.IGCMapManager arg0, global::Brimeto.SCS900.Framework.Data.IGCPolyline arg1, System.Func<global::Brimeto.SCS900.Framework.Workflow.IWorkflow, bool> arg2, bool arg3, global::Brimeto.SCS900.UI.IGCUIFactory arg4)
         {
             return default;
         }
-        public static void ShowPointInformation(global::Brimeto.SCS900.Framework.Data.IGCPoint arg0, object arg1)
+        public static bool SelectReferenceLine(global::Brimeto.SCS900.Framework.Map.IGCMapManager arg0, global::Brimeto.SCS900.Framework.Data.IGCPolyline arg1, bool arg2, System.Func<global::Brimeto.SCS900.Framework.Workflow.IWorkflow, bool> arg3, bool arg4, global::Brimeto.SCS900.UI.IGCUIFactory arg5)
+        {
+            return default;
+        }
+        public static void ShowPointInformation(global::Brimeto.SCS900.Framework.Data.IGCPoint arg0, System.Func<global::Brimeto.SCS900.Framework.Workflow.IWorkflow, bool> arg1)
         {
         }
-        public static bool ShowStakeoutReport(global::Brimeto.SCS900.Framework.Data.IGCPoint arg0, object arg1)
+        public static bool ShowStakeoutReport(global::Brimeto.SCS900.Framework.Data.IGCPoint arg0, System.Func<global::Brimeto.SCS900.Framework.Workflow.IWorkflow, bool> arg1)
         {
             return default;
         }
@@ -292,35 +307,35 @@ namespace Brimeto.SCS900.Data.DataManagement
         public static void onTapAndHold(global::Brimeto.Notelib.NLLocation arg0, global::Brimeto.Notelib.NLLocation arg1, object arg2, global::Brimeto.SCS900.UI.IGCUIFactory arg3, object arg4, object arg5, object arg6, object arg7)
         {
         }
-        public static void onTapAndHold(global::Brimeto.Notelib.NLLocation arg0, global::Brimeto.Notelib.NLLocation arg1, global::Brimeto.SCS900.Framework.Map.IGCMapFrame arg2, global::Brimeto.SCS900.UI.IGCUIFactory arg3, object arg4, object arg5, object arg6, object arg7, bool arg8)
+        public static void onTapAndHold(global::Brimeto.Notelib.NLLocation arg0, global::Brimeto.Notelib.NLLocation arg1, global::Brimeto.SCS900.Framework.Map.IGCMapFrame arg2, global::Brimeto.SCS900.UI.IGCUIFactory arg3, System.Func<int, object, global::Brimeto.Notelib.NLLocation, bool> arg4, System.Func<int, object, bool> arg5, System.Func<System.Collections.Generic.List<global::Brimeto.SCS900.Framework.Data.IGCShapeObject>, bool> arg6, System.Func<System.Collections.Generic.List<global::Brimeto.SCS900.Framework.Data.IGCShapeObject>, bool> arg7, bool arg8)
         {
         }
-        public static int constCheckLine { get; set; }
-        public static int constCheckPoint { get; set; }
-        public static int constContinueMeasuring { get; set; }
-        public static int constDeleteLine { get; set; }
-        public static int constDeletePoint { get; set; }
-        public static int constDisplayMarkUpIssue { get; set; }
-        public static int constEditAttributes { get; set; }
-        public static int constEditControlOrStakeData { get; set; }
-        public static int constEditData { get; set; }
-        public static int constFreeTapInformation { get; set; }
-        public static int constLineInformation { get; set; }
-        public static int constMakeLinePoint { get; set; }
-        public static int constMakePointCurve { get; set; }
-        public static int constMarkUpIssue { get; set; }
-        public static int constPointInformation { get; set; }
-        public static int constRecheckLine { get; set; }
-        public static int constReinspection { get; set; }
-        public static int constSelectAsReferenceLine { get; set; }
-        public static int constSelectFeatureCode { get; set; }
-        public static int constStakeLine { get; set; }
-        public static int constStakeNonRoadSurface { get; set; }
-        public static int constStakePoint { get; set; }
-        public static int constStakeRoadSurface { get; set; }
-        public static int constStakeoutReport { get; set; }
-        public static int constStakeoutRoadway { get; set; }
-        public static int constUnselectRefLine { get; set; }
+        public const int constCheckLine = 1;
+        public const int constCheckPoint = 2;
+        public const int constContinueMeasuring = 3;
+        public const int constDeleteLine = 4;
+        public const int constDeletePoint = 5;
+        public const int constDisplayMarkUpIssue = 6;
+        public const int constEditAttributes = 7;
+        public const int constEditControlOrStakeData = 8;
+        public const int constEditData = 9;
+        public const int constFreeTapInformation = 10;
+        public const int constLineInformation = 11;
+        public const int constMakeLinePoint = 12;
+        public const int constMakePointCurve = 13;
+        public const int constMarkUpIssue = 14;
+        public const int constPointInformation = 15;
+        public const int constRecheckLine = 16;
+        public const int constReinspection = 17;
+        public const int constSelectAsReferenceLine = 18;
+        public const int constSelectFeatureCode = 19;
+        public const int constStakeLine = 20;
+        public const int constStakeNonRoadSurface = 21;
+        public const int constStakePoint = 22;
+        public const int constStakeRoadSurface = 23;
+        public const int constStakeoutReport = 24;
+        public const int constStakeoutRoadway = 25;
+        public const int constUnselectRefLine = 26;
         public global::Brimeto.Notelib.NLLocation m_locTap { get; set; }
         public int m_tapID { get; set; }
         public object m_tapObject { get; set; }

@@ -45,7 +45,7 @@ namespace Brimeto.SCS900.DataModel
         {
         }
         public global::Brimeto.Notelib.NLLocation Location { get; set; }
-        public object OriginalLocation { get; set; }
+        public global::Brimeto.Notelib.NLLocation OriginalLocation { get; set; }
     }
 
     public partial class CheckReportDataModel
@@ -61,7 +61,7 @@ namespace Brimeto.SCS900.DataModel
         {
         }
         public object CreateCheckPointHandler { get; set; }
-        public object DesignPointName { get; set; }
+        public string DesignPointName { get; set; }
         public bool InspectionComplete { get; set; }
         public double? MeasuredBearingToEntrance { get; set; }
         public double? MeasuredDiameter { get; set; }
@@ -131,7 +131,7 @@ namespace Brimeto.SCS900.DataModel
             arg3 = default;
             return default;
         }
-        public object DesignOffset { get; set; }
+        public double DesignOffset { get; set; }
         public double DesignStation { get; set; }
         public double MeasuredOffset { get; set; }
         public double MeasuredStation { get; set; }

@@ -16,20 +16,30 @@ namespace Brimeto.SCS900.Framework.Data
 
     public partial class FXLAttribute
     {
+        /// <summary>True once a value was entered (SetUserValue), until it is deleted.</summary>
+        protected bool HasUserValue { get; set; }
+
         public void DeleteUserValue()
         {
+            HasUserValue = false;
         }
         public bool IsUserValueAvailable()
         {
-            return default;
+            return HasUserValue;
         }
         public bool IsUserValueEmpty()
         {
-            return default;
+            return !HasUserValue;
         }
-        public AttributeType Type()
+        public virtual AttributeType Type()
         {
-            return default;
+            return AttributeType.String;
+        }
+
+        /// <summary>A copy of the attribute (a code's attribute, to hold one record's values).</summary>
+        public FXLAttribute Copy()
+        {
+            return (FXLAttribute)MemberwiseClone();
         }
         public KeyinProperties m_eKeyinProperties { get; set; }
         public string m_sName { get; set; }
@@ -37,40 +47,51 @@ namespace Brimeto.SCS900.Framework.Data
 
     public partial class FXLStringAttribute
     {
+        private string userValue;
+
         public string GetUserValue()
         {
-            return default;
+            return userValue;
         }
         public void SetUserValue(object arg0)
         {
+            userValue = arg0?.ToString();
+            HasUserValue = true;
         }
-        public int m_nMaxLength { get; set; }
+
+        /// <summary>The longest text taken (negative: no limit).</summary>
+        public int m_nMaxLength { get; set; } = -1;
         public string m_sDefault { get; set; }
-        public string m_sName { get; set; }
     }
 
     public partial class FxlCodeAttribute
     {
         private readonly global::Brimeto.SCS900.Framework.Data.FxlCode code;
 
+        /// <summary>The values of one record: copies of the code's attributes.</summary>
+        private readonly System.Collections.Generic.List<global::Brimeto.SCS900.Framework.Data.FXLAttribute> attributes;
+
         public FxlCodeAttribute(global::Brimeto.SCS900.Framework.Data.FxlCode arg0)
         {
             code = arg0;
+            attributes = arg0 == null
+                ? new System.Collections.Generic.List<global::Brimeto.SCS900.Framework.Data.FXLAttribute>()
+                : arg0.Attributes.ConvertAll(a => a.Copy());
         }
         public bool GetAttribute(int arg0, out global::Brimeto.SCS900.Framework.Data.FXLAttribute arg1)
         {
-            arg1 = default;
-            return default;
+            arg1 = arg0 >= 0 && arg0 < attributes.Count ? attributes[arg0] : null;
+            return arg1 != null;
         }
         public int GetAttributeCount()
         {
-            return default;
+            return attributes.Count;
         }
-        public object GetCodeName()
+        public string GetCodeName()
         {
             return code?.GetCodeName();
         }
-        public object GetFxlCode()
+        public global::Brimeto.SCS900.Framework.Data.FxlCode GetFxlCode()
         {
             return code;
         }
@@ -86,38 +107,56 @@ namespace Brimeto.SCS900.Framework.Data
 
     public partial class FxlCode
     {
+        private readonly string codeName;
+        private readonly global::Brimeto.SCS900.Framework.Data.FXLFILE_FEATURE feature;
+
         public FxlCode(object arg0, global::Brimeto.SCS900.Framework.Data.FXLFILE_FEATURE arg1)
         {
+            codeName = arg0?.ToString();
+            feature = arg1;
         }
-        public void AppendAttribute(global::Brimeto.SCS900.Framework.Data.FXLStringAttribute arg0)
+
+        /// <summary>The code's attributes (templates: records hold copies).</summary>
+        public System.Collections.Generic.List<global::Brimeto.SCS900.Framework.Data.FXLAttribute> Attributes { get; } =
+            new System.Collections.Generic.List<global::Brimeto.SCS900.Framework.Data.FXLAttribute>();
+
+        public void AppendAttribute(global::Brimeto.SCS900.Framework.Data.FXLAttribute arg0)
         {
+            if (arg0 != null)
+            {
+                Attributes.Add(arg0);
+            }
         }
         public string GetCategory()
         {
-            return default;
+            return property?.sCategory;
         }
         public string GetCodeName()
         {
-            return default;
+            return codeName;
         }
+        /// <summary>The code's name (its description), else its code.</summary>
         public string GetName()
         {
-            return default;
+            return string.IsNullOrEmpty(property?.sName) ? codeName : property.sName;
         }
         public int GetSupportedAttributeCount()
         {
-            return default;
+            return Attributes.Count;
         }
         public bool IsCodeInSurface()
         {
-            return default;
+            return property != null && property.bIncludeInSurface;
         }
         public bool IsPointFeatureCode()
         {
-            return default;
+            return feature == global::Brimeto.SCS900.Framework.Data.FXLFILE_FEATURE.FXLFT_POINT;
         }
-        public void SetProperty(object arg0)
+        private global::Brimeto.SCS900.Framework.Data.FxlCodeProperty property;
+
+        public void SetProperty(global::Brimeto.SCS900.Framework.Data.FxlCodeProperty arg0)
         {
+            property = arg0;
         }
     }
 
@@ -132,7 +171,7 @@ namespace Brimeto.SCS900.Framework.Data
         public static void ClearReferenceLine(bool arg0)
         {
         }
-        public static object GetLastMap(object arg0)
+        public static global::Brimeto.SCS900.Framework.Map.IGCMap GetLastMap(object arg0)
         {
             return default;
         }
@@ -203,7 +242,7 @@ namespace Brimeto.SCS900.Framework.Data
         global::Brimeto.SCS900.Framework.Data.StationPoint HalStartStationPoint { get; }
         bool IsElevationDefined { get; }
         bool IsXSectionDefined { get; }
-        object LoadTimePoint { get; }
+        int LoadTimePoint { get; }
         string Name { get; }
         global::Brimeto.SCS900.Framework.Data.IGCAlignment OffsetPolyline { get; }
         global::Brimeto.SCS900.Framework.Data.IGCPolyline PolyLine { get; }
@@ -214,11 +253,11 @@ namespace Brimeto.SCS900.Framework.Data
     public partial interface IGCCheckPoint
     {
         void UpdateDesignPtLocation(global::Brimeto.Notelib.NLLocation arg0);
-        object AllInspectionCollections { get; }
+        System.Collections.Generic.Dictionary<System.Guid, global::Brimeto.Notelib.NLSmartString> AllInspectionCollections { get; }
         global::Brimeto.SCS900.Framework.Data.IGCPoint DesignPoint { get; }
         System.Collections.Generic.IEnumerable<global::Brimeto.SCS900.Framework.Data.IGCInspectionDesignCriterion> InspectionCollection { get; }
         System.Guid InspectionCollectionGuid { get; }
-        object IssueId { get; }
+        System.Guid IssueId { get; }
         global::Brimeto.Notelib.NLLocation Location { get; }
         global::Brimeto.SCS900.Framework.Data.IGCShapeObject MeasuredPoint { get; }
         global::Brimeto.SCS900.Framework.Data.IGCUtilityNodePoint OriginalObject { get; }
@@ -229,9 +268,7 @@ namespace Brimeto.SCS900.Framework.Data
     {
         event System.EventHandler OnCheckBoxClicked;
         void AddCheckBoxColumn(global::Brimeto.Notelib.NLSmartString arg0, string arg1, string arg2);
-        void AddCheckBoxColumn(global::Brimeto.Notelib.NLFixedTextSmartString arg0, object arg1, object arg2);
         void AddTextColumn(global::Brimeto.Notelib.NLSmartString arg0, object arg1);
-        void AddTextColumn(global::Brimeto.Notelib.NLFixedTextSmartString arg0, object arg1);
         void RedrawGrids();
         void SetSelectedRowColor(int arg0, System.Drawing.Color arg1, System.Drawing.Color arg2, bool arg3);
         int AutoWidth { get; set; }
@@ -284,7 +321,7 @@ namespace Brimeto.SCS900.Framework.Data
         bool ShowingMenus();
         void SuspendLayout();
         bool InvokeRequired { get; }
-        object MapFrames { get; }
+        System.Collections.Generic.IEnumerable<global::Brimeto.SCS900.Framework.Map.IGCMapFrame> MapFrames { get; }
         bool ShowSwitchViewButton { get; set; }
         object SwitchViewButtonHandler { get; set; }
     }
@@ -298,7 +335,7 @@ namespace Brimeto.SCS900.Framework.Data
         void UpdateStationOrigin();
         int PointCount { get; }
         int SegmentCount { get; }
-        object StationOrigin { get; }
+        double StationOrigin { get; }
         global::Brimeto.SCS900.Data.DataManagement.PolylineType Type { get; }
     }
 
@@ -306,8 +343,8 @@ namespace Brimeto.SCS900.Framework.Data
     {
         global::Brimeto.SCS900.Framework.Data.IGCPoint Point1 { get; }
         global::Brimeto.SCS900.Framework.Data.IGCPoint Point2 { get; }
-        object StartStation { get; }
-        object Type { get; }
+        double StartStation { get; }
+        global::Brimeto.SCS900.Framework.Data.SegmentType Type { get; }
     }
 
     public partial interface IGCShapeObjectDocument
@@ -335,23 +372,24 @@ namespace Brimeto.SCS900.Framework.Data
         object GetPoint(int arg0);
         void Reverse();
         double Station(global::Brimeto.Notelib.NLLocation arg0);
-        System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<System.Guid, global::Brimeto.Notelib.NLSmartString>> AllInspectionCollections { get; }
-        object EndStation { get; }
+        System.Collections.Generic.Dictionary<System.Guid, global::Brimeto.Notelib.NLSmartString> AllInspectionCollections { get; }
+        double EndStation { get; }
         bool HasBell { get; }
-        object InspectionCollectionGuid { get; }
+        System.Guid InspectionCollectionGuid { get; }
         object LineType { get; }
-        object POB { get; }
+        global::Brimeto.Notelib.NLLocation POB { get; }
         int PointCount { get; }
-        object StationOrigin { get; }
+        double StationOrigin { get; }
         double UnitLength { get; }
     }
 
     public partial interface IGCUtilityNodePoint
     {
+        System.Collections.Generic.Dictionary<System.Guid, global::Brimeto.Notelib.NLSmartString> AllInspectionCollections { get; }
         object DisplayObjectTypeString { get; }
-        object Location { get; }
+        global::Brimeto.Notelib.NLLocation Location { get; }
         global::Brimeto.SCS900.Framework.Data.SupportedUtilityNodeType NodeType { get; }
-        object ObjectGuid { get; }
+        System.Guid ObjectGuid { get; }
         object XYTolerance { get; }
     }
 
@@ -382,13 +420,13 @@ namespace Brimeto.SCS900.Framework.Data
     public partial interface IPointItem
     {
         double AntTargetHeight { get; }
-        object Easting { get; }
+        double Easting { get; }
         double Elevation { get; }
-        object Northing { get; }
+        double Northing { get; }
         string PointCode { get; }
         string PointName { get; }
         global::Brimeto.SCS900.Framework.Data.PointTypeFilter PointType { get; }
-        object pointRecord { get; }
+        global::Brimeto.SCS900.Framework.Data.IGCPoint pointRecord { get; }
     }
 
     public partial interface IProjectionEngine
@@ -398,21 +436,21 @@ namespace Brimeto.SCS900.Framework.Data
         void GetRtxDatumShift(out double arg0, out double arg1, out double arg2, out double arg3, out double arg4, out double arg5);
         void Initialize();
         bool IsCalibrated();
-        void LocalizationAddPointToControlPointList(string arg0, double arg1, double arg2, double arg3, double arg4, double arg5, double arg6, object arg7);
+        void LocalizationAddPointToControlPointList(string arg0, double arg1, double arg2, double arg3, double arg4, double arg5, double arg6, global::Brimeto.SCS900.Framework.Data.ProjectionLocalizationDimension arg7);
         bool LocalizationAdjustHorizontalAndVertical(out global::Brimeto.SCS900.Framework.Data.TdsProjectionError arg0);
         void LocalizationApplyAdjustmentToCoordinateSystem(string arg0, string arg1, int arg2);
         void LocalizationApplyAdjustmentToCoordinateSystem(object arg0, string arg1, uint arg2);
         void LocalizationClearControlPointList();
-        void LocalizationGetControlPoint(uint arg0, out double arg1, out double arg2, out double arg3, out double arg4, out double arg5, out double arg6, out object arg7);
+        void LocalizationGetControlPoint(uint arg0, out double arg1, out double arg2, out double arg3, out double arg4, out double arg5, out double arg6, out global::Brimeto.SCS900.Framework.Data.ProjectionLocalizationDimension arg7);
         void LocalizationGetControlPointName(uint arg0, System.Text.StringBuilder arg1);
-        void LocalizationGetControlPointResiduals(uint arg0, out double arg1, out double arg2, out double arg3, out object arg4);
+        void LocalizationGetControlPointResiduals(uint arg0, out double arg1, out double arg2, out double arg3, out global::Brimeto.SCS900.Framework.Data.ProjectionLocalizationDimension arg4);
         bool LocalizationGetNumberOfControlPointsInList(out uint arg0);
         void LocalizationGetResultsHorizontal(out double arg0, out double arg1, out double arg2, out double arg3, out double arg4, out double arg5, out double arg6, out double arg7);
         void LocalizationGetResultsVertical(out double arg0, out double arg1, out double arg2, out double arg3, out double arg4, out double arg5);
         bool LocalizationInitialization(double arg0, double arg1, double arg2, double arg3, double arg4, bool arg5, bool arg6, bool arg7, object arg8, int arg9, string arg10, string arg11);
         bool LocalizationInitialization(double arg0, double arg1, double arg2, object arg3, object arg4, bool arg5, bool arg6, bool arg7, object arg8, uint arg9, string arg10, string arg11);
         void LocalizationRemovePointFromControlPointList(string arg0);
-        void LocalizationSetControlPointDimension(uint arg0, object arg1);
+        void LocalizationSetControlPointDimension(uint arg0, global::Brimeto.SCS900.Framework.Data.ProjectionLocalizationDimension arg1);
         void LogDcFileInfo();
         bool PlaneToGeodeticCoordinate(double arg0, double arg1, double arg2, out double arg3, out double arg4, out double arg5);
         bool ProjectionHasHVAdjustment();
@@ -440,8 +478,8 @@ namespace Brimeto.SCS900.Framework.Data
 
     public partial class JOB_STATIONOFFSET
     {
-        public double dOffset { get; set; }
-        public double dStation { get; set; }
+        public double dOffset;
+        public double dStation;
     }
 
     public partial class JOB_UTILITY_LOCATOR_DATA
@@ -606,6 +644,10 @@ namespace Brimeto.SCS900.Framework.Data
     {
         public void AddSegment(global::Brimeto.SCS900.Framework.Data.IGCSegment arg0)
         {
+            if (arg0 != null)
+            {
+                segments.Add(arg0);
+            }
         }
         public void Copy(global::Brimeto.SCS900.Framework.Data.SCS900Polyline arg0)
         {
@@ -623,9 +665,9 @@ namespace Brimeto.SCS900.Framework.Data
         {
             return default;
         }
-        public object GetSegment(int arg0)
+        public global::Brimeto.SCS900.Framework.Data.IGCSegment GetSegment(int arg0)
         {
-            return default;
+            return arg0 >= 0 && arg0 < segments.Count ? segments[arg0] : null;
         }
         public double GetSlopeLength()
         {
@@ -656,40 +698,48 @@ namespace Brimeto.SCS900.Framework.Data
             return default;
         }
         public bool Closed { get; set; }
-        public int SegmentCount { get; set; }
+        public int SegmentCount { get { return segments.Count; } }
         public double StationOrigin { get; set; }
     }
 
     public partial class SingleNodeXSectionSlope
     {
-        public SingleNodeXSectionSlope(global::Brimeto.Notelib.NLSmartString arg0, object arg1, double arg2, global::Brimeto.SCS900.Framework.Data.SlopeType arg3, global::Brimeto.SCS900.Framework.Data.SlopeDirectionType arg4)
+        public SingleNodeXSectionSlope(global::Brimeto.Notelib.NLSmartString arg0, global::Brimeto.SCS900.Framework.Data.HingePoint arg1, double arg2, global::Brimeto.SCS900.Framework.Data.SlopeType arg3, global::Brimeto.SCS900.Framework.Data.SlopeDirectionType arg4)
         {
+            Name = arg0;
+            HingePoint = arg1;
+            Slope = arg2;
+            SlopeType = arg3;
+            SlopeDirection = arg4;
         }
+        public global::Brimeto.Notelib.NLSmartString Name { get; set; }
+        public global::Brimeto.SCS900.Framework.Data.SlopeType SlopeType { get; set; }
         public double GetSlopeAzimuth()
         {
             return default;
         }
         public bool IsLeftDirection()
         {
-            return default;
+            return SlopeDirection == global::Brimeto.SCS900.Framework.Data.SlopeDirectionType.SlopeDirectionLeft
+                || SlopeDirection == global::Brimeto.SCS900.Framework.Data.SlopeDirectionType.SLOPE_DIRECTION_LEFT;
         }
         public bool SlopeXOffset(double arg0, out global::Brimeto.Notelib.NLLocation arg1)
         {
             arg1 = default;
             return default;
         }
-        public object HingePoint { get; set; }
+        public global::Brimeto.SCS900.Framework.Data.HingePoint HingePoint { get; set; }
         public double Slope { get; set; }
-        public object SlopeDirection { get; set; }
+        public global::Brimeto.SCS900.Framework.Data.SlopeDirectionType SlopeDirection { get; set; }
     }
 
 
     
     public partial class SyncDataPoint
     {
-        public object DesignPoint { get; set; }
-        public object IssueId { get; set; }
-        public object Point { get; set; }
-        public object SyncId { get; set; }
+        public global::Brimeto.SCS900.Framework.Data.IGCPoint DesignPoint { get; set; }
+        public System.Guid IssueId { get; set; }
+        public global::Brimeto.SCS900.Framework.Data.IGCPoint Point { get; set; }
+        public System.Guid SyncId { get; set; }
     }
 }

@@ -135,7 +135,7 @@ namespace Brimeto.SCS900.Framework.Model
         global::Brimeto.SCS900.Framework.Data.Report GenerateReport(global::Brimeto.Notelib.NLLocation arg0, object arg1);
         object GetRecType();
         global::Brimeto.SCS900.Framework.Data.jobPointSubType GetSubType();
-        object IsInspectionComplete(object arg0);
+        bool IsInspectionComplete(global::Brimeto.Notelib.NLLocation arg0);
         bool IsPointCheckable(object arg0);
         global::Brimeto.Notelib.NLSmartString CheckPtCode { get; set; }
         global::Brimeto.Notelib.NLSmartString CheckPtName { get; set; }
@@ -169,10 +169,10 @@ namespace Brimeto.SCS900.Framework.Model
         global::Brimeto.SCS900.Framework.Data.Report GenerateReport(global::Brimeto.Notelib.NLLocation arg0);
         object GetStakedPtAttribute(object arg0);
         bool IsPointStakeable(global::Brimeto.Notelib.NLLocation arg0);
-        object SlopeUsed(global::Brimeto.Notelib.NLLocation arg0);
+        double SlopeUsed(global::Brimeto.Notelib.NLLocation arg0);
         global::Brimeto.SCS900.Framework.Data.FxlCodeAttribute FxlAttribute { get; set; }
-        object HingeAzimuth { get; }
-        object HingeLocation { get; }
+        double HingeAzimuth { get; }
+        global::Brimeto.Notelib.NLLocation HingeLocation { get; }
         global::Brimeto.Notelib.NLSmartString StakePtCode { get; set; }
         global::Brimeto.Notelib.NLSmartString StakePtName { get; set; }
         double TopOfStake { get; set; }
@@ -181,9 +181,9 @@ namespace Brimeto.SCS900.Framework.Model
 
     public partial interface IStakeoutModel
     {
-        object GenerateReport(global::Brimeto.Notelib.NLLocation arg0);
+        global::Brimeto.SCS900.Framework.Data.Report GenerateReport(global::Brimeto.Notelib.NLLocation arg0);
         object GetStakedPtAttribute(object arg0);
-        object GetStakeoutLoc(global::Brimeto.Notelib.NLLocation arg0);
+        global::Brimeto.Notelib.NLLocation GetStakeoutLoc(global::Brimeto.Notelib.NLLocation arg0);
         bool IsPointStakeable(global::Brimeto.Notelib.NLLocation arg0);
         global::Brimeto.Notelib.NLSmartString StakePtCode { get; set; }
         global::Brimeto.Notelib.NLSmartString StakePtName { get; set; }
@@ -193,19 +193,19 @@ namespace Brimeto.SCS900.Framework.Model
     public partial interface IStakeoutRoadCatchPointModel
     {
         object CreateNewStakeoutRoadModel(object arg0);
-        object GetCutFillLoc(global::Brimeto.Notelib.NLLocation arg0);
+        global::Brimeto.Notelib.NLLocation GetCutFillLoc(global::Brimeto.Notelib.NLLocation arg0);
         System.Collections.Generic.List<global::Brimeto.SCS900.Framework.Map.IMapObject> GetPlanMapObjects(global::Brimeto.Notelib.NLLocation arg0, global::Brimeto.SCS900.UI.IGCUIFactory arg1, bool arg2, global::Brimeto.Notelib.NLLocation arg3);
         System.Collections.Generic.List<global::Brimeto.SCS900.Framework.Map.IMapObject> GetPlanMapObjects(global::Brimeto.Notelib.NLLocation arg0, global::Brimeto.SCS900.UI.IGCUIFactory arg1, bool arg2, bool arg3);
         bool IsSameSideAsHingePoint(global::Brimeto.Notelib.NLLocation arg0);
         bool IsSingleTieSlope();
-        object HingeLocation { get; }
+        new global::Brimeto.Notelib.NLLocation HingeLocation { get; }
         object WorkingSlope { get; }
     }
 
     public partial interface IStakeoutRoadFeatureModel
     {
         object CreateNewStakeoutRoadModel(object arg0);
-        object GetDualProjStakeoutLoc(global::Brimeto.Notelib.NLLocation arg0);
+        global::Brimeto.Notelib.NLLocation GetDualProjStakeoutLoc(global::Brimeto.Notelib.NLLocation arg0);
         void GetHorzAndVertOffsets(global::Brimeto.Notelib.NLLocation arg0, out double arg1, out double arg2);
         bool IsDualSegmentOffsetApplied();
         bool IsGuideLineOffsetValid(global::Brimeto.Notelib.NLLocation arg0, out global::Brimeto.Notelib.NLSmartString arg1);
@@ -216,9 +216,9 @@ namespace Brimeto.SCS900.Framework.Model
     {
         object CreateNewStakeoutSurfaceRoadModel(object arg0);
         global::Brimeto.SCS900.Framework.Data.Report GenerateReport(global::Brimeto.Notelib.NLLocation arg0, object arg1);
-        object GetPlanMapObjects(global::Brimeto.Notelib.NLLocation arg0, global::Brimeto.SCS900.UI.IGCUIFactory arg1, object arg2);
+        System.Collections.Generic.List<global::Brimeto.SCS900.Framework.Map.IMapObject> GetPlanMapObjects(global::Brimeto.Notelib.NLLocation arg0, global::Brimeto.SCS900.UI.IGCUIFactory arg1, object arg2);
         global::Brimeto.Notelib.NLLocation GetStakeoutLoc(global::Brimeto.Notelib.NLLocation arg0, object arg1);
-        object GetXSectionMapObjects(global::Brimeto.Notelib.NLLocation arg0, global::Brimeto.SCS900.UI.IGCUIFactory arg1, object arg2);
+        System.Collections.Generic.List<global::Brimeto.SCS900.Framework.Map.IMapObject> GetXSectionMapObjects(global::Brimeto.Notelib.NLLocation arg0, global::Brimeto.SCS900.UI.IGCUIFactory arg1, object arg2);
     }
 
     public partial class IntersectionOfLinesModel

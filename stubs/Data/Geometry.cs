@@ -67,11 +67,11 @@ namespace Brimeto.SCS900.Data.DataManagement
 
         public IGCPoint Point2 { get; }
 
-        public object StartStation { get; set; }
+        public double StartStation { get; set; }
 
-        public object Type
+        public SegmentType Type
         {
-            get { return "Line"; }
+            get { return SegmentType.Line; }
         }
     }
 
@@ -92,9 +92,9 @@ namespace Brimeto.SCS900.Data.DataManagement
 
         public PolylineType Type { get; set; }
 
-        public object StationOrigin { get; set; }
+        public double StationOrigin { get; set; }
 
-        public int SegmentCount
+        public override int SegmentCount
         {
             get { return segments.Count; }
         }
@@ -109,7 +109,7 @@ namespace Brimeto.SCS900.Data.DataManagement
             get { return null; }
         }
 
-        public object this[Brimeto.SCS900.Framework.Data.SQLite.ShapeAttribute attribute]
+        public override object this[Brimeto.SCS900.Framework.Data.SQLite.ShapeAttribute attribute]
         {
             get
             {
@@ -145,7 +145,7 @@ namespace Brimeto.SCS900.Data.DataManagement
             }
         }
 
-        public IGCSegment GetSegment(int index)
+        public override IGCSegment GetSegment(int index)
         {
             return index >= 0 && index < segments.Count ? segments[index] : null;
         }
@@ -203,9 +203,10 @@ namespace Brimeto.SCS900.Data.DataManagement
             return NLSmartString.FromFixedText(ToString());
         }
 
+        /// <summary>The line's name: the one it was given, else the description stored with it.</summary>
         public override string ToString()
         {
-            return Name ?? string.Empty;
+            return Name ?? SCS900ShapeObjectDB.Instance.GetAttributes(this)[PolylineAttributes.Description] as string ?? string.Empty;
         }
     }
 
@@ -234,7 +235,7 @@ namespace Brimeto.SCS900.Data.DataManagement
 
         public double StationInterval { get; set; }
 
-        public object LoadTimePoint
+        public int LoadTimePoint
         {
             get { return 0; }
         }

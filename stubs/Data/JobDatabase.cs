@@ -150,6 +150,13 @@ namespace Brimeto.SCS900.Data.DataManagement
             return alignment.GetStationOffsetOfPoint(point.Location, out station, out offset, true) && Math.Abs(offset) < 0.001;
         }
 
+        /// <summary>True when the point lies on one of the job's lines; that line comes out.</summary>
+        public bool IsPointOnLine(IGCPoint point, out IGCPolyline line)
+        {
+            line = polylines.Find(l => IsPointOnLine(point, l));
+            return line != null;
+        }
+
         public IGCAlignment GetAlignment(IGCPolyline line)
         {
             return line == null ? null : line as IGCAlignment ?? new GCAlignment(line);
@@ -408,6 +415,30 @@ namespace Brimeto.SCS900.Data.DataManagement
         public override string ToString()
         {
             return Name;
+        }
+    }
+
+    /// <summary>
+    /// A control point (a known point of the site), kept in the job as a point.
+    /// </summary>
+    public class ControlShapePoint : JobPoint
+    {
+        public ControlShapePoint(IGCShapeObjectDocument document, NLLocation location, string name, string code)
+            : base(name, location, true)
+        {
+            Code = code;
+        }
+    }
+
+    /// <summary>
+    /// A stakeout point (a design point to stake out), kept in the job as a point.
+    /// </summary>
+    public class StakeoutShapePoint : JobPoint
+    {
+        public StakeoutShapePoint(IGCShapeObjectDocument document, NLLocation location, string name, string code)
+            : base(name, location, false)
+        {
+            Code = code;
         }
     }
 

@@ -45,6 +45,8 @@ namespace Brimeto.SCS900.Framework.Data
     {
         public string wzPointName;
         public double dAzimuth;
+        public double dHOffset;
+        public double dVOffset;
     }
 
     /// <summary>The hinge of a staked slope.</summary>
@@ -141,6 +143,44 @@ namespace Brimeto.SCS900.Framework.Data
         public double dHOffset;
         public double dVOffset;
         public jobOffsetDir eOffsetDir;
+        public double dSourceNorthing;
+        public double dSourceEasting;
+        public double dSourceElevation;
+    }
+
+    /// <summary>The inspection a design point belongs to.</summary>
+    public struct JOB_INSPECTION_ID
+    {
+        public Guid gInspectionID;
+    }
+
+    /// <summary>The inspection a checked pipe point was measured for.</summary>
+    public struct JOB_INSPECTION_INFO
+    {
+        public Guid gInspectionDesignPointID;
+    }
+
+    /// <summary>The road feature a staked point was on.</summary>
+    public struct JOB_ROADWAY_FEATURE
+    {
+        public string wzFeatureName;
+        public double dOffset;
+    }
+
+    public enum jobInspectionResultType
+    {
+        NotInspected,
+        OK,
+        Failed,
+    }
+
+    /// <summary>The inspection result a checked point carries.</summary>
+    public struct JOB_INSPECTION_RESULT_GROUP
+    {
+        public Guid gSyncId;
+        public string wzNote;
+        public string wzPhotos;
+        public jobInspectionResultType eInspectionResult;
     }
 
     public struct JOB_OPERATOR_INFO

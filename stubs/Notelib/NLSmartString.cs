@@ -51,10 +51,16 @@ namespace Brimeto.Notelib
             return new NLFixedTextSmartString(text);
         }
 
-        /// <summary>A composed text: the format with its arguments put in.</summary>
+        /// <summary>A composed text: the format ({0} or @0 for the first argument) with its arguments put in.</summary>
         public static NLFixedTextSmartString FromFixedText(string format, params object[] args)
         {
-            return new NLFixedTextSmartString(string.Format(CultureInfo.CurrentCulture, format ?? string.Empty, args));
+            format = format ?? string.Empty;
+            for (int i = (args?.Length ?? 0) - 1; i >= 0; i--)
+            {
+                format = format.Replace("@" + i, "{" + i + "}");
+            }
+
+            return new NLFixedTextSmartString(string.Format(CultureInfo.CurrentCulture, format, args));
         }
 
         public static NLIntSmartString From(int value)

@@ -17,6 +17,8 @@ namespace Brimeto.SCS900.Resources
         {
             public const string POINT = "ARGUMENT_NAMES.POINT";
             public const string CURRENT_CPT_CAPACITY = "ARGUMENT_NAMES.CURRENT_CPT_CAPACITY";
+            public const string STAKED_POINT_BY_USER = "ARGUMENT_NAMES.STAKED_POINT_BY_USER";
+            public const string SELECTED_POINT_NAME = "ARGUMENT_NAMES.SELECTED_POINT_NAME";
         }
 
         /// <summary>Argument keys of data handed between workflows.</summary>

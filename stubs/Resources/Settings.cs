@@ -35,7 +35,7 @@ namespace Brimeto.SCS900.Framework.Settings
 
         public string MediaPath { get; set; } = string.Empty;
 
-        /// <summary>The first name "Photo_N.jpg" (N from 1) with no file of that name in <see cref="MediaPath"/>.</summary>
+        /// <summary>The path in <see cref="MediaPath"/> of the first name "Photo_N.jpg" (N from 1) with no file there.</summary>
         public string GetNextAvailableWOPhotoName()
         {
             for (int n = 1; ; n++)
@@ -43,7 +43,7 @@ namespace Brimeto.SCS900.Framework.Settings
                 string name = "Photo_" + n + ".jpg";
                 if (string.IsNullOrEmpty(MediaPath) || !File.Exists(Path.Combine(MediaPath, name)))
                 {
-                    return name;
+                    return Path.Combine(MediaPath, name);
                 }
             }
         }

@@ -111,6 +111,8 @@ namespace Brimeto.SCS900.UI
 
         IGCBitmapButtonControl CreateCameraBitmapControl();
 
+        Brimeto.SCS900.Framework.Data.IGCDataGrid CreateDataGrid();
+
         IGCBitmapButtonControl CreateUpButton();
 
         IGCBitmapButtonControl CreateDownButton();
@@ -459,6 +461,11 @@ namespace Brimeto.SCS900.UI
         public IGCBitmapButtonControl CreateCameraBitmapControl()
         {
             return Button(nameof(CreateCameraBitmapControl));
+        }
+
+        public Brimeto.SCS900.Framework.Data.IGCDataGrid CreateDataGrid()
+        {
+            return new GCDataGrid();
         }
 
         public IGCBitmapButtonControl CreateUpButton()

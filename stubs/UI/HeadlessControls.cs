@@ -281,6 +281,19 @@ namespace Brimeto.SCS900.UI
             return Controls.Contains(control);
         }
 
+        /// <summary>The user types into the row's text field (the first visible one).</summary>
+        public override void UserEnter(string value)
+        {
+            GCEditableTextControl field = Controls.OfType<GCEditableTextControl>().FirstOrDefault(c => c.Visible);
+            if (field == null)
+            {
+                base.UserEnter(value);
+                return;
+            }
+
+            field.UserEnter(value);
+        }
+
         public void RemoveAllControls()
         {
             Controls.Clear();
@@ -1612,7 +1625,7 @@ namespace Brimeto.SCS900.UI
 
         public ImageList ImageList { get; set; }
 
-        public IList<int> SelectedIndices { get; } = new List<int>();
+        public List<int> SelectedIndices { get; } = new List<int>();
 
         public event ColumnClickEventHandler ColumnClick;
 
@@ -1817,7 +1830,7 @@ namespace Brimeto.SCS900.UI
             return Point.Empty;
         }
 
-        public void GetBoxSize(out int width, out int height)
+        public void GetBoxSize(out double width, out double height)
         {
             width = 0;
             height = 0;

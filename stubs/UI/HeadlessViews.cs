@@ -247,6 +247,9 @@ namespace Brimeto.SCS900.UI
     /// </summary>
     public class GCSimpleChoiceDialog : IGCSimpleChoiceDialog
     {
+        /// <summary>The name of the entry shown highlighted.</summary>
+        public NLSmartString HighlightName { get; set; }
+
         private sealed class Entry
         {
             public object Choice;
@@ -521,12 +524,37 @@ namespace Brimeto.SCS900.UI
             set { selectedFilePath = value ?? string.Empty; }
         }
 
+        /// <summary>The folder the browser lists: its selection, else the folder it opened in.</summary>
+        public virtual string ShownFolder
+        {
+            get { return Directory.Exists(SelectedFilePath) ? SelectedFilePath : InitialPath; }
+        }
+
+        /// <summary>The selection, then the shown folder's sub-folders (ending in /) and files.</summary>
         public override string Display
         {
-            get { return SelectedFilePath; }
+            get
+            {
+                string folder = ShownFolder;
+                if (string.IsNullOrEmpty(folder) || !Directory.Exists(folder))
+                {
+                    return SelectedFilePath;
+                }
+
+                var entries = Directory.GetDirectories(folder).Select(d => Path.GetFileName(d) + "/")
+                    .Concat(Directory.GetFiles(folder).Where(IsListed).Select(Path.GetFileName))
+                    .OrderBy(e => e, StringComparer.OrdinalIgnoreCase);
+                return SelectedFilePath + " [" + string.Join(", ", entries) + "]";
+            }
         }
 
         public event FileControlSelectItemEvent OnSelectedItemChange;
+
+        /// <summary>Whether the browser lists this file of the shown folder.</summary>
+        protected virtual bool IsListed(string file)
+        {
+            return true;
+        }
 
         /// <summary>Selects the file or folder at this path as a user would.</summary>
         public override void UserEnter(string value)
@@ -539,7 +567,7 @@ namespace Brimeto.SCS900.UI
         {
         }
 
-        public bool IsFolderSelected()
+        public virtual bool IsFolderSelected()
         {
             return SelectedFilePath.Length > 0 && Directory.Exists(SelectedFilePath);
         }
@@ -576,17 +604,61 @@ namespace Brimeto.SCS900.UI
 
         public List<KeyValuePair<NLSmartString, string>> Filters { get; } = new List<KeyValuePair<NLSmartString, string>>();
 
+        private string folder;
+
+        private string fileName = string.Empty;
+
+        /// <summary>The folder shown: the one the user went to, else the initial path.</summary>
+        public override string ShownFolder
+        {
+            get { return folder ?? InitialPath; }
+        }
+
+        /// <summary>The text of the file name box.</summary>
         public string SelectedFileName
         {
-            get { return File.Exists(SelectedFilePath) ? Path.GetFileName(SelectedFilePath) : string.Empty; }
+            get
+            {
+                return fileName;
+            }
+
+            set
+            {
+                fileName = value ?? string.Empty;
+                SelectedFilePath = fileName.Length == 0 ? string.Empty : Path.Combine(ShownFolder ?? string.Empty, fileName);
+            }
         }
 
         public event Action OnFileNameChange;
 
+        /// <summary>A folder's path opens that folder; a full file path opens its folder and picks the file; other text is typed as the file name.</summary>
         public override void UserEnter(string value)
         {
-            base.UserEnter(value);
+            value = value ?? string.Empty;
+            if (Directory.Exists(value))
+            {
+                folder = value;
+                SelectedFileName = string.Empty;
+                SelectedFilePath = value;
+            }
+            else if (Path.IsPathRooted(value))
+            {
+                folder = Path.GetDirectoryName(value);
+                SelectedFileName = Path.GetFileName(value);
+            }
+            else
+            {
+                SelectedFileName = value;
+            }
+
+            RaiseSelected();
             OnFileNameChange?.Invoke();
+        }
+
+        /// <summary>The shown folder exists.</summary>
+        public override bool IsFolderSelected()
+        {
+            return !string.IsNullOrEmpty(ShownFolder) && Directory.Exists(ShownFolder);
         }
 
         public void AddFilter(NLSmartString name, string extension)
@@ -594,23 +666,35 @@ namespace Brimeto.SCS900.UI
             Filters.Add(new KeyValuePair<NLSmartString, string>(name, extension));
         }
 
+        /// <summary>Files whose extension one of the filters names ("*" or "*.*" lists all).</summary>
+        protected override bool IsListed(string file)
+        {
+            return Filters.Count == 0 || Filters.Any(f =>
+                f.Value == "*" || f.Value == "*.*" ||
+                string.Equals(Path.GetExtension(file), "." + (f.Value ?? string.Empty).TrimStart('*', '.'), StringComparison.OrdinalIgnoreCase));
+        }
+
+        /// <summary>Opens the parent of the shown folder.</summary>
         public void UpDirectory()
         {
-            string current = Directory.Exists(SelectedFilePath) ? SelectedFilePath : Path.GetDirectoryName(SelectedFilePath);
+            string current = ShownFolder;
             string parent = string.IsNullOrEmpty(current) ? null : Path.GetDirectoryName(current.TrimEnd(Path.DirectorySeparatorChar));
             if (!string.IsNullOrEmpty(parent))
             {
+                folder = parent;
                 SelectedFilePath = parent;
                 RaiseSelected();
             }
         }
 
+        /// <summary>Opens the root of the shown folder's drive.</summary>
         public void ToRootDirectory()
         {
-            string path = SelectedFilePath.Length > 0 ? SelectedFilePath : InitialPath;
+            string path = ShownFolder;
             string root = string.IsNullOrEmpty(path) ? null : Path.GetPathRoot(Path.GetFullPath(path));
             if (!string.IsNullOrEmpty(root))
             {
+                folder = root;
                 SelectedFilePath = root;
                 RaiseSelected();
             }
@@ -891,6 +975,12 @@ namespace Brimeto.SCS900.UI
         public override string Display
         {
             get { return string.Join(" | ", new HeadlessControl[] { trunnion, sighting, compensator, laserPlummet }.Where(c => c.Visible).Select(c => c.ToString())); }
+        }
+
+        /// <summary>Picks the compensator state the user taps (its item text).</summary>
+        public override void UserEnter(string value)
+        {
+            compensator.UserEnter(value);
         }
 
         public void SetTiltData(double trunnionValue, double sightingValue)

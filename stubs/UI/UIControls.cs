@@ -457,7 +457,7 @@ namespace Brimeto.SCS900.UI
 
         ImageList ImageList { get; set; }
 
-        IList<int> SelectedIndices { get; }
+        List<int> SelectedIndices { get; }
 
         event ColumnClickEventHandler ColumnClick;
 
@@ -530,7 +530,7 @@ namespace Brimeto.SCS900.UI
 
         Point MessageBoxLocation();
 
-        void GetBoxSize(out int width, out int height);
+        void GetBoxSize(out double width, out double height);
     }
 
     /// <summary>An item of the host's status bar.</summary>

@@ -95,6 +95,9 @@ namespace Brimeto.SCS900.UI
         /// <summary>The object of the entry chosen (null when none).</summary>
         object Choice { get; }
 
+        /// <summary>The name of the entry shown highlighted.</summary>
+        global::Brimeto.Notelib.NLSmartString HighlightName { get; set; }
+
         /// <summary>The number given with the entry chosen.</summary>
         int ChoiceID { get; }
 
@@ -172,7 +175,7 @@ namespace Brimeto.SCS900.UI
 
         string SelectedFilePath { get; set; }
 
-        string SelectedFileName { get; }
+        string SelectedFileName { get; set; }
 
         event FileControlSelectItemEvent OnSelectedItemChange;
 

@@ -96,6 +96,11 @@ namespace Brimeto.SCS900.Framework.Workflow
         {
             return GetUIFactory().ShowMessageBox(message, MessageBoxType.YesNo);
         }
+
+        protected MessageBoxResultType ShowYesNoMessage(NLSmartString message, NLSmartString yesText, NLSmartString noText)
+        {
+            return GetUIFactory().ShowMessageBox(message, MessageBoxType.YesNo);
+        }
     }
 
     /// <summary>A command that runs at once: execute, then finish.</summary>

@@ -14,5 +14,7 @@ namespace Brimeto.SCS900.Data.DataManagement.Workflows
     /// <summary>A toolbar of the map view.</summary>
     public interface IGCToolbar
     {
+        /// <summary>Puts a control (a combo, a button) on the toolbar.</summary>
+        void AddControl(global::Brimeto.SCS900.UI.IGCUIControl control);
     }
 }

@@ -127,6 +127,23 @@ namespace Brimeto.SCS900.Framework.Workflow
         {
         }
 
+        /// <summary>Draws a selected location on the map, with a label.</summary>
+        protected void AddSelectedPointToMap(NLLocation loc, System.Drawing.Color color, string name, IMapTemporaryDB mapTempDB)
+        {
+            mapTempDB.AddTempObject(new MapPoint { Location = loc, Color = color, Name = name, SelectFlag = true });
+        }
+
+        protected void AddSelectedPointToMap(NLLocation loc, System.Drawing.Color color, IMapTemporaryDB mapTempDB)
+        {
+            AddSelectedPointToMap(loc, color, string.Empty, mapTempDB);
+        }
+
+        /// <summary>Draws a selected line on the map.</summary>
+        protected void AddSelectedLineToMap(SCS900Polyline line, System.Drawing.Color color, IMapTemporaryDB mapTempDB)
+        {
+            mapTempDB.AddTempObject(new MapPolyline { Color = color, SelectFlag = true });
+        }
+
         /// <summary>Headless: the user taps the map at a location.</summary>
         public void TapMap(NLLocation loc)
         {

@@ -672,6 +672,12 @@ namespace Brimeto.SCS900.Framework.Workflow
 
         protected WorkflowPanelTask Task { get; }
 
+        /// <summary>The one task (the name the host's workflows use).</summary>
+        protected WorkflowPanelTask m_task
+        {
+            get { return Task; }
+        }
+
         /// <summary>The task's name, where the workflow does not name itself.</summary>
         public override NLSmartString WorkflowName
         {

@@ -223,7 +223,13 @@ namespace Brimeto.SCS900.Framework.Workflow
         }
     }
 
-    public class StringParam : Param
+    /// <summary>A param reached through the plain type of its value.</summary>
+    public interface Param<T>
+    {
+        T Value { get; }
+    }
+
+    public class StringParam : Param, Param<string>
     {
         private readonly NLSmartString defaultValue;
         private NLSmartString value;
@@ -249,6 +255,11 @@ namespace Brimeto.SCS900.Framework.Workflow
         public string StringValue
         {
             get { return NLSmartString.SafeToString(value); }
+        }
+
+        string Param<string>.Value
+        {
+            get { return StringValue; }
         }
 
         internal override void SetText(NLSmartString text)

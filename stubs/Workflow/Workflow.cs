@@ -21,6 +21,9 @@ namespace Brimeto.SCS900.Framework.Workflow
     {
         IWorkflowArgs Args { get; }
 
+        /// <summary>How deep the workflow runs inside others (0: started by a feature).</summary>
+        int UseLevel { get; }
+
         NLSmartString WorkflowName { get; }
 
         bool IsTransparentWindow { get; }
@@ -67,6 +70,8 @@ namespace Brimeto.SCS900.Framework.Workflow
         public event EventHandler Finished;
 
         public IWorkflowArgs Args { get; }
+
+        public int UseLevel { get; set; }
 
         public abstract NLSmartString WorkflowName { get; }
 

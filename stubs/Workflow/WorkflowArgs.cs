@@ -35,6 +35,11 @@ namespace Brimeto.SCS900.Framework.Workflow
 
         bool SetData(Param key, object value);
 
+        /// <summary>The value stored under a job data id, or null.</summary>
+        object GetData(Brimeto.SCS900.Data.JobData.DataID id);
+
+        bool SetData(Brimeto.SCS900.Data.JobData.DataID id, object value);
+
         /// <summary>Run the workflow without showing its panels.</summary>
         bool HideUI { get; set; }
 
@@ -113,6 +118,16 @@ namespace Brimeto.SCS900.Framework.Workflow
             }
 
             return SetData(key.Name, value);
+        }
+
+        public object GetData(Brimeto.SCS900.Data.JobData.DataID id)
+        {
+            return GetData("DataID." + id);
+        }
+
+        public bool SetData(Brimeto.SCS900.Data.JobData.DataID id, object value)
+        {
+            return SetData("DataID." + id, value);
         }
 
         public Func<object, bool> GetExternalTask(WORKFLOW_EXTERNAL_TASK_TYPE type)

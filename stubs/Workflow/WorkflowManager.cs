@@ -101,6 +101,13 @@ namespace Brimeto.SCS900.Framework.Workflow
         private static readonly Dictionary<WORKFLOW_TYPE, string> workflowClasses = new Dictionary<WORKFLOW_TYPE, string>
         {
             { WORKFLOW_TYPE.GENERALREPORT, "GeneralReportWorkflow" },
+            { WORKFLOW_TYPE.FIELD_COMPUTE_POINTS_ADD_POINT, "PointManagerAddWorkflow" },
+            { WORKFLOW_TYPE.FXL_ATTRIBUTE_EDIT, "FxlAttributeEditWorkflow" },
+            { WORKFLOW_TYPE.FXLFILE_EDIT, "FxlNewCodeEditWorkflow" },
+            { WORKFLOW_TYPE.COMPACT_OBJECT, "SupervisorReportMarkUpWorkflow" },
+            { WORKFLOW_TYPE.WORKFLOW_ICON_HELP, "IconHelpWorkflow" },
+            { WORKFLOW_TYPE.TAKE_PHOTO, "TakePhotoUsingCameraWorkflow" },
+            { WORKFLOW_TYPE.wfConfigureTopbar, "ConfigureTopbarWorkflow" },
         };
 
         /// <summary>Args classes the host registers for workflow classes whose constructor names only IWorkflowArgs.</summary>
@@ -109,6 +116,11 @@ namespace Brimeto.SCS900.Framework.Workflow
             { "MemoryReportWorkflow", "Brimeto.SCS900.FeatureSet.Workflows.GenerateMemoryReportArgs" },
             { "ReviewDesignFeaturesSaveComputationWorkflow", "Brimeto.TELMELIX.FeatureSet.ReviewDesignFeaturesSaveComputationWorkflowArgs" },
             { "TapHoldStakeoutReport", "Brimeto.SCS900.Framework.WorkflowArgs.TapHoldStakeMarkingWorkflowArgs" },
+            { "OffsetPointWorflow", "Brimeto.SCS900.FeatureSet.OffsetPointWorkflowArgs" },
+            { "IssueFXLMarkUpWorkflow", "Brimeto.SCS900.Framework.WorkflowArgs.SaveObjectWorkflowArgs" },
+            { "ShowDiagramWorkfow", "Brimeto.SCS900.Framework.WorkflowArgs.ShowDiagramWorkflowArgs" },
+            { "TakePhotoUsingCameraWorkflow", "Brimeto.SCS900.Framework.Workflow.TakePhotoArgs" },
+            { "Define2DObjectElevationWorkflow", "Brimeto.SCS900.Framework.WorkflowArgs.Define2DObjectElevationWorkflowArgs" },
         };
 
         private readonly Dictionary<Type, IWorkflowArgs> keptArgs = new Dictionary<Type, IWorkflowArgs>();
@@ -216,6 +228,18 @@ namespace Brimeto.SCS900.Framework.Workflow
                 actions.Enqueue(action);
                 posted++;
                 Monitor.PulseAll(sync);
+            }
+        }
+
+        /// <summary>
+        /// Ends every running workflow, innermost first, as the host does when it closes; the start
+        /// and tests use it so that a job left open does not stay active for the next one.
+        /// </summary>
+        public void CloseAll()
+        {
+            for (int i = 0; i < 100 && ActiveWorkflow is WorkflowBase open; i++)
+            {
+                Invoke(() => open.Finish(WorkflowResult.Cancelled));
             }
         }
 

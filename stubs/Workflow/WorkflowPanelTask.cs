@@ -65,6 +65,18 @@ namespace Brimeto.SCS900.Framework.Workflow
 
         public bool IsTaskNameOnly { get; private set; }
 
+        /// <summary>True while the task's panel stands (from its creation until it is destroyed).</summary>
+        public bool IsOpened
+        {
+            get { return Panel != null; }
+        }
+
+        /// <summary>True while the task shows (its panel stands), so that it acts on device events.</summary>
+        protected bool IsActive
+        {
+            get { return Panel != null; }
+        }
+
         /// <summary>The last text of the wait message box.</summary>
         public NLSmartString WaitMessage { get; private set; }
 
@@ -255,9 +267,11 @@ namespace Brimeto.SCS900.Framework.Workflow
             }
         }
 
-        public void ShowInfoMessage(NLSmartString message)
+        /// <summary>Shows an information message; the user can only acknowledge it.</summary>
+        public MessageBoxResultType ShowInfoMessage(NLSmartString message)
         {
             GetUIFactory().ShowInfoMessage(message);
+            return MessageBoxResultType.OK;
         }
 
         /// <summary>A multi-line text for the panel.</summary>
@@ -428,6 +442,16 @@ namespace Brimeto.SCS900.Framework.Workflow
         public void SetData(Param key, object value)
         {
             Args.SetData(key, value);
+        }
+
+        public object GetData(Brimeto.SCS900.Data.JobData.DataID id)
+        {
+            return Args.GetData(id);
+        }
+
+        public void SetData(Brimeto.SCS900.Data.JobData.DataID id, object value)
+        {
+            Args.SetData(id, value);
         }
 
         protected void SetIntParamValue(IntParam param, int value)

@@ -108,6 +108,11 @@ namespace Brimeto.SCS900.FeatureSet
           MI_DR_AVERAGING,
           MI_VEHICLE_DYNAMIC_TILT,
           MI_UTILITY_LOCATOR_SETUP,
+          MI_LASTPOINTS,
+          MI_QUIT,
+          MI_REFLINE,
+          MI_SHOW_CENTERLINE,
+          MI_STATION_OFFSET,
         }
 
         #region Protected Instance Data

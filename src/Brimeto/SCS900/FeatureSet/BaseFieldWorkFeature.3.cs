@@ -31,7 +31,7 @@ namespace Brimeto.SCS900.FeatureSet
     using Brimeto.SCS900.Testing.API;
     #endif
 
-    public abstract partial class BaseFieldWorkFeature : BaseFeature, Brimeto.SCS900.Data.JobData.IFeatureUsingReferenceLine
+    public abstract partial class BaseFieldWorkFeature : BaseFeature, Brimeto.SCS900.Data.DataManagement.IFeatureUsingReferenceLine
     {
         #region Event Handlers
 

@@ -99,7 +99,7 @@ namespace Brimeto.SCS900.FeatureSet
                 ExecuteWorkflow(disconnectWorkflow);
             }
 
-            Application.Exit();
+            System.Windows.Forms.Application.Exit();
         }
 
         /// <summary>

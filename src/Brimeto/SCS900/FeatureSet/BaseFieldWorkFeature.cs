@@ -230,6 +230,16 @@ namespace Brimeto.SCS900.FeatureSet
             return Formatters.Instance.GetDoubleFormatter(DoubleFormatTypes.HorizontalDistance).ToString(distance, forEdit, appendUnits);
         }
 
+        protected NLSmartString FormatHorizontalDistance(double distance)
+        {
+            return FormatHorizontalDistance(distance, false, true);
+        }
+
+        protected NLSmartString FormatHorizontalDistance(double distance, bool ignoreMapUnits, bool useMapUnits, bool forEdit = false)
+        {
+            return FormatHorizontalDistance(distance, forEdit, true);
+        }
+
         protected NLSmartString FormatStation(double distance, ICustomDoubleFormatter customDoubleFormatter, bool forEdit)
         {
             StationFormats stationFormat = (StationFormats)OpenWOWorkflowArgs.StationFormat.IntValue;

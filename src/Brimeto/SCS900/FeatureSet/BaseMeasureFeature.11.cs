@@ -131,6 +131,21 @@ namespace Brimeto.SCS900.FeatureSet
             GPSInterface.TheReceivers.SetRoverAntennaHeight(this.GetCurrentPoleHeight(), m_measureMode);
         }
 
+        /// <summary>
+        /// Connects the GPS rover through the connect workflow, unless it is connected already.
+        /// </summary>
+        protected bool ConnectToGps(bool bAutoConnect, bool bShowSetup)
+        {
+            if (GPSInterface.TheReceivers.IsReceiverConnected())
+            {
+                return true;
+            }
+
+            IWorkflow connectToGpsWorkFlow = WorkflowManager.Instance.CreateWorkflow(WORKFLOW_TYPE.DROP_CONNECT_TO_GPS);
+            connectToGpsWorkFlow.Args.SetData(ConnectToGPSArgs.IsRover.Arg, true);
+            return ExecuteWorkflow(connectToGpsWorkFlow);
+        }
+
         private void ConnectRover()
         {
             BenchMyRover();

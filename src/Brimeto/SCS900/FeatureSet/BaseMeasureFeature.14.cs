@@ -276,12 +276,12 @@ namespace Brimeto.SCS900.FeatureSet
             return "";
         }
 
-        protected IGCPoint MeasurePoint(bool showUI, jobPointSubType subType, NLLocation shotLocation, IDeviceData rawPosData, IGCPoint refPoint, bool bAdvanceToNext, bool bHasOffsetData)
+        protected IGCPoint MeasurePoint(bool showUI, jobPointSubType subType, NLLocation shotLocation, IDeviceData rawPosData, IGCPoint refPoint, bool bAdvanceToNext, bool bHasOffsetData = false)
         {
             return MeasurePoint(showUI, subType, shotLocation, rawPosData, PointNameTypes.Normal, refPoint, bAdvanceToNext, false, bHasOffsetData, false);
         }
 
-        protected IGCPoint MeasurePoint(bool showUI, jobPointSubType subType, NLLocation shotLocation, IDeviceData rawPosData, PointNameTypes pointNameType, IGCPoint refPoint, bool bAdvanceToNext, bool bHasOffsetData)
+        protected IGCPoint MeasurePoint(bool showUI, jobPointSubType subType, NLLocation shotLocation, IDeviceData rawPosData, PointNameTypes pointNameType, IGCPoint refPoint, bool bAdvanceToNext, bool bHasOffsetData = false)
         {
             return MeasurePoint(showUI, subType, shotLocation, rawPosData, pointNameType, refPoint, bAdvanceToNext, false, bHasOffsetData, false);
         }

@@ -8,7 +8,7 @@ using Brimeto.SCS900.Framework.Map;
 using Brimeto.SCS900.Framework.Position;
 using Brimeto.SCS900.UI;
 using Brimeto.Notelib;
-using RadioDetectionHelper;
+using static Brimeto.SCS900.FeatureSet.RadioDetectionHelper;
 
 namespace Brimeto.SCS900.FeatureSet
 {

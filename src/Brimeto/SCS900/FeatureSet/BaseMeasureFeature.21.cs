@@ -327,7 +327,11 @@ namespace Brimeto.SCS900.FeatureSet
 		{
 			Idle = 0,
 			Pending = 1,
-			Active = 2
+			Active = 2,
+			None,
+			Plan,
+			CrossSection,
+			Horizontal
 		}
 
 		private enum AlertLevel

@@ -235,7 +235,7 @@ namespace Brimeto.SCS900.FeatureSet
             }
         }
 
-        protected override NLLocation GetMeasurement(bool bManualClick, out IDeviceData rawPosData, bool bIgnoreStaticMode)
+        protected override NLLocation GetMeasurement(bool bManualClick, out IDeviceData rawPosData, bool bIgnoreStaticMode = false)
         {
             NLLocation loc = base.GetMeasurement(bManualClick, out rawPosData, bIgnoreStaticMode);
 

@@ -57,6 +57,8 @@ namespace Brimeto.SCS900.FeatureSet
         /// </summary>
         protected IStakeoutMultiStakeCatchpointModel StakeModel;
 
+        private const string CORNER_ALIGNMENT_NAME = "CornerAlignment";
+
 		/// <summary>
 		/// Top Bar 1 text
 		/// </summary>

@@ -76,7 +76,7 @@ namespace Brimeto.SCS900.FeatureSet
             js.SyncID = checkPoint.SyncId;
             js.IssueId = checkPoint.IssueId;
            
-            js.FeatureType = (checkModel.GetSubType() == Brimeto.SCS900.Framework.Data.jobPointSubType.jobPointSubTypeVertex) ? Brimeto.SCS900.Framework.Data.FEATURE_TYPE.INSPECTION_FACILITY : Brimeto.SCS900.Framework.Data.FEATURE_TYPE.INSPECTION_CHECK_POINT;            
+            js.FeatureType = (checkModel.GetSubType() == Brimeto.SCS900.Framework.Data.jobPointSubType.jobPointSubTypeVertex) ? FEATURE_TYPE.INSPECTION_FACILITY : FEATURE_TYPE.INSPECTION_CHECK_POINT;            
 
             // Force the check point to be stored to the inspection result template
             js.ShouldStoreInspectionResults = true;
@@ -181,6 +181,113 @@ namespace Brimeto.SCS900.FeatureSet
             }
 
             return inspectionResultsDisplay;
+        }
+
+        /// <summary>
+        /// The additional data of a check point as XML: one element per key, its value as text.
+        /// </summary>
+        public static string DataToXML(Dictionary<string, string> data)
+        {
+            System.Xml.Linq.XElement root = new System.Xml.Linq.XElement("AdditionalData");
+            foreach (KeyValuePair<string, string> pair in data)
+            {
+                root.Add(new System.Xml.Linq.XElement("Item", new System.Xml.Linq.XAttribute("Key", pair.Key), pair.Value ?? string.Empty));
+            }
+            return root.ToString(System.Xml.Linq.SaveOptions.DisableFormatting);
+        }
+
+        /// <summary>
+        /// The name the design point of the check report gets.
+        /// </summary>
+        protected virtual string GenerateDesignPointName
+        {
+            get
+            {
+                return SCS900ShapeObjectDB.Instance.GetNextAvailablePointName(SCS900ShapeObjectDB.STRING_FORMAT_GENERAL);
+            }
+        }
+
+        /// <summary>
+        /// The check point of a node does not move with the measurement.
+        /// </summary>
+        protected virtual void UpdateCheckPoint()
+        {
+        }
+
+        /// <summary>
+        /// The design location the measurement is checked against, or null to keep the old one.
+        /// </summary>
+        protected virtual NLLocation UpdateDesignLocation(NLLocation oldDesign, NLLocation measuredLoc)
+        {
+            return null;
+        }
+
+        protected virtual IEnumerable<Brimeto.SCS900.Framework.Data.IGCInspectionDesignCriterion> GetInspectionCollection()
+        {
+            return m_checkPoint != null ? m_checkPoint.InspectionCollection : new List<Brimeto.SCS900.Framework.Data.IGCInspectionDesignCriterion>();
+        }
+
+        protected virtual Brimeto.SCS900.UI.CheckMeasurementType GetCheckMeasurementType()
+        {
+            return m_MeasurementType;
+        }
+
+        /// <summary>
+        /// After a node is checked the user picks the next run and object.
+        /// </summary>
+        protected virtual void GetNextCheckPoint()
+        {
+            SelectRunAndObjectWorkflow();
+        }
+
+        protected virtual void GetStakeoutFeatureContextMenuItems(List<MenuItems> items, ref NLSmartString title)
+        {
+            title = Brimeto.SCS900.Resources.SCS900Strings.Menu_Check;
+        }
+
+        protected virtual NLSmartString GetStakeoutReportLogHeader()
+        {
+            return Brimeto.SCS900.Resources.SCS900Strings.Menu_Check;
+        }
+
+        protected virtual BaseCheckModel CreateCheckModel()
+        {
+            return new CheckPointOrLineDataModel(m_checkPoint != null ? m_checkPoint.DesignPoint : null, null, false);
+        }
+
+        protected virtual void InitDataModel(BaseCheckModel dataModel, NLLocation shotLocation)
+        {
+        }
+
+        /// <summary>
+        /// Saves the checked point with its report (the check confirm workflow calls back here).
+        /// </summary>
+        protected virtual Brimeto.SCS900.Framework.Data.IGCPoint CreateCheckPoint(Brimeto.SCS900.Framework.Position.IDeviceData rawPos, CheckReportDataModel checkReportDataModel, Report report, ICheckModel dataModel, Brimeto.SCS900.Framework.Workflow.IWorkflowArgs args)
+        {
+            return ((ICheckPointFeature)this).SaveCheckPoint(UIFactory, m_mapManager, report, dataModel, m_checkPoint, checkReportDataModel, rawPos, m_sCheckReportType, args);
+        }
+
+        /// <summary>
+        /// Lets the user pick the run and the object to check; on accept the picked object
+        /// becomes the check object (and, if asked, the check feature is started on it).
+        /// </summary>
+        protected bool SelectRunAndObjectWorkflow(bool bSwitchFeature = false)
+        {
+            Brimeto.SCS900.Framework.Workflow.IWorkflow workflow = Brimeto.SCS900.Framework.Workflow.WorkflowManager.Instance.CreateWorkflow(Brimeto.SCS900.Framework.Workflow.WORKFLOW_TYPE.CREATE_ROAD_INSPECTION);
+            workflow.ShouldShowPreLoadDialog = true;
+            if (!ExecuteWorkflow(workflow))
+            {
+                return false;
+            }
+
+            IGCUtilityObject activeObject = SCS900ShapeObjectDB.Instance.InspectionDataManager.ActiveObject;
+            GlobalData.LastCheckObject = (IGCShapeObject)activeObject;
+            GlobalData.NewCheckObject = (IGCShapeObject)activeObject;
+            if (bSwitchFeature)
+            {
+                SwitchMode(FEATURE_TYPE.EDIT_CHECK);
+            }
+            return true;
         }
 
         protected virtual void UpdateAdditionalData(Dictionary<string, string> extraDataPairs, NLLocation location)

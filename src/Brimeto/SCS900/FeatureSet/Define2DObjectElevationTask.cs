@@ -16,7 +16,7 @@ using Brimeto.SCS900.Framework.ExceptionHandling;
 using Brimeto.SCS900.Driver.GPS.Impl.BrimetoGpsDriver;
 using Brimeto.SCS900.Data.DataManagement;
 using Brimeto.SCS900.Framework.Data;
-using Framework.Utility;
+using Brimeto.SCS900.Framework.Utility;
 using Brimeto.SCS900.Data.JobData;
 using FeatureSet.Stakeout;
 using Brimeto.SCS900.FeatureSet.CommonControls;
@@ -29,7 +29,7 @@ using Brimeto.SCS900.Resources;
 using Brimeto.SCS900.UI;
 using Brimeto.SCS900.Framework.Workflow.Impl;
 using Brimeto.SCS900.Framework.WorkflowArgs;
-using Framework;
+using Brimeto.SCS900.Framework;
 using Brimeto.SCS900.Framework.Workflow;
 
 

@@ -1,7 +1,7 @@
 using Brimeto.SCS900.Framework;
 using Brimeto.SCS900.Framework.Workflow;
 using Resources = Brimeto.SCS900.Resources;
-using Framework;
+using Brimeto.SCS900.Framework;
 using Brimeto.SCS900.Framework.Workflow.Impl;
 using Brimeto.SCS900.Framework.OutputData.Config;
 using Brimeto.SCS900.Framework.Util.LogFile;

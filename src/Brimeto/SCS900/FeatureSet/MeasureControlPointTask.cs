@@ -40,7 +40,7 @@ namespace Brimeto.SCS900.FeatureSet
 
         protected override bool OnCreatePanel(IGCExpandablePanel panel, IGCUIFactory UIFactory)
         {
-            bool useBluetoothGPS = (bool)Args.GetData(WorkflowArgs.ConnectionMode);
+            bool useBluetoothGPS = (bool)Args.GetData(WorkflowArgs.WorkflowArgs.ConnectionMode);
 
             pointNameControl = UIFactory.CreateEditableTextControl();
             pointNameControl.MaxLength = 15;
@@ -105,7 +105,7 @@ namespace Brimeto.SCS900.FeatureSet
             double vertPrec = WorkflowArgs.ConnectGPSArgs.LastGpsVertPrecision.DoubleValue;
 
             
-            bool useBluetoothGPS = (bool)Args.GetData(WorkflowArgs.ConnectionMode);
+            bool useBluetoothGPS = (bool)Args.GetData(WorkflowArgs.WorkflowArgs.ConnectionMode);
             bool logStaticSettings = (bool)Args.GetData(XorStringDecoder.Decode("", 62853));
 
             // Switch to Static mode. 

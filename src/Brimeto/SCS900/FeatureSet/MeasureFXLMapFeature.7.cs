@@ -28,6 +28,18 @@ namespace Brimeto.SCS900.FeatureSet
 {
     public partial class MeasureFXLMapFeature : MeasurePointFeature
     {
+        // guards the offset reference line while it is rebuilt
+        private readonly object abs = new object();
+
+        /// <summary>
+        /// 测量中弹出参数设置对话框 (the switch-to-stakeout button is the dialog's own)
+        /// </summary>
+        /// <returns>true: OK; false: Cancel</returns>
+        protected bool DisplayObjectChoice(bool bInMeasuring = true, bool showSwitchStakeoutButton = false)
+        {
+            return DisplayObjectChoice(bInMeasuring);
+        }
+
         /// <summary>
         /// 弹出参数设置对话框
         /// </summary>

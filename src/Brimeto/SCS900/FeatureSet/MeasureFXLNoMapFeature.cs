@@ -79,7 +79,7 @@ namespace Brimeto.SCS900.FeatureSet
 
             // Set up the code list filter dropdown control.
             IGCComboBoxControl filterComboBox = m_FxlCodeListControl.GetCodeFiltertComboBox();
-            filterComboBox.LabelText = Resources.SCS900Strings.Label_FXL_Code_Filter;
+            filterComboBox.LabelText = Brimeto.SCS900.Resources.SCS900Strings.Label_FXL_Code_Filter;
             filterComboBox.WidthType = UIControlWidthType.TUCOWT_50_PERCENT;
 
             // The control stays hidden while it is wired up and filled. It is shown again at the

@@ -10,6 +10,13 @@ namespace Brimeto.SCS900.FeatureSet
 {
   public class OffsetPointWorkflowArgs : BaseWorkflowArgs
   {
+    // the offset method combo's items: single measurement, dual measurement
+    public enum OffsetMethodEnum
+    {
+      OffsetFromInstrument = 0,
+      OffsetFromDualMeasurement = 1,
+    }
+
     static string isTsKey;
     public static IntParam OffsetMethod;
     public static IntParam OffsetDirection;

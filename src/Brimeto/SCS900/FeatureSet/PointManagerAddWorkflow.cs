@@ -8,7 +8,7 @@ namespace Brimeto.SCS900.FeatureSet
 
         public PointManagerAddWorkflow(IWorkflowArgs args): base(args)
         {
-            this.SetActionButtonText(Resources.SCS900Strings.Btn_Save);
+            this.SetActionButtonText(Brimeto.SCS900.Resources.SCS900Strings.Btn_Save);
             this.m_Task = new PointManagerAddTask(base.Args);
             this.AddInitialTask(this.m_Task);
             this.SetFinalTask(this.m_Task);
@@ -17,7 +17,7 @@ namespace Brimeto.SCS900.FeatureSet
         public override Brimeto.Notelib.NLSmartString WorkflowName
         {
             get {
-                return Resources.SCS900Strings.Workflow_AddNewPoint;
+                return Brimeto.SCS900.Resources.SCS900Strings.Workflow_AddNewPoint;
             }
         }
 

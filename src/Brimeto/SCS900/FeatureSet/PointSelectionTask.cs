@@ -695,8 +695,8 @@ namespace Brimeto.SCS900.FeatureSet
                         return false;
                 }
             }
-            Args.SetData(ARGUMENT_NAMES.STAKED_POINT_BY_USER, true);
-            Args.SetData(ARGUMENT_NAMES.SELECTED_POINT_NAME, selectedPoint2.Name);
+            Args.SetData(SCS900Constants.ARGUMENT_NAMES.STAKED_POINT_BY_USER, true);
+            Args.SetData(SCS900Constants.ARGUMENT_NAMES.SELECTED_POINT_NAME, selectedPoint2.Name);
             return true;
         }
 

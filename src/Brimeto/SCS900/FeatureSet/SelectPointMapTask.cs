@@ -34,6 +34,10 @@ namespace Brimeto.SCS900.FeatureSet {
         protected MapLine m_tempMapLine = null;
         protected bool m_bRecheckSystem = false;
 
+        public SelectPointMapTask (IWorkflowArgs args)
+            : base(args) {
+        }
+
         // Number of top controls...
         protected override int NumberOfTopControls {
             get {

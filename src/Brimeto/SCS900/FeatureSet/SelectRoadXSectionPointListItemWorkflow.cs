@@ -2,7 +2,7 @@ namespace Brimeto.SCS900.FeatureSet
 {
 	using Framework.Workflow;
 	using Notelib;
-	using Resources;
+	using Brimeto.SCS900.Resources;
 
 	/// <summary>
 	/// A workflow to select a Item from a List and run a workflow the item is tagged with

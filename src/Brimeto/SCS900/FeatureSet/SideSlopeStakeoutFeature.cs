@@ -25,6 +25,7 @@ namespace Brimeto.SCS900.FeatureSet
         protected SlopeCorner CurrentSlopeCorner;
         protected NLLocation LineIntersection;
         private IFeature m_previousMode;
+        private const double MissingDbl = NLConstants.NL_MISSING_DOUBLE;
 
         #endregion
 

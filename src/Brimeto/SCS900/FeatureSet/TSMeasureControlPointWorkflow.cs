@@ -89,9 +89,9 @@ internal class MeasureControlPointPanel : WorkflowPanelTask
 
         panel.AddControl(m_lbPointCode);
 
-        if (Args.GetData(WorkflowArgs.WORKFLOW_ARG_MEASURE_CPT) != null)
+        if (Args.GetData(WorkflowArgs.WorkflowArgs.WORKFLOW_ARG_MEASURE_CPT) != null)
         {
-            m_autoMeasure = (Boolean)Args.GetData(WorkflowArgs.WORKFLOW_ARG_MEASURE_CPT);
+            m_autoMeasure = (Boolean)Args.GetData(WorkflowArgs.WorkflowArgs.WORKFLOW_ARG_MEASURE_CPT);
         }
 
         return true;
@@ -137,7 +137,7 @@ internal class MeasureControlPointPanel : WorkflowPanelTask
         if (m_autoMeasure)
         {
             IWorkflow measureCtrlPointWorkflow = WorkflowManager.Instance.CreateWorkflow(WORKFLOW_TYPE.MeasureControlPointWorkflow);
-            measureCtrlPointWorkflow.Args.SetData(WorkflowArgs.WORKFLOW_ARG_SMALL_IMAGE, false);
+            measureCtrlPointWorkflow.Args.SetData(WorkflowArgs.WorkflowArgs.WORKFLOW_ARG_SMALL_IMAGE, false);
             if (!ExecuteWorkflow(measureCtrlPointWorkflow))
             {
                 return false;
@@ -149,22 +149,22 @@ internal class MeasureControlPointPanel : WorkflowPanelTask
                 return false;
             }
 
-            shot = (TSShotData)repShotsWorkflow.Args.GetData(WorkflowArgs.WORKFLOW_ARG_SHOT_DATA);
-            System.Collections.Generic.List<TsRepShotData> repShots = (System.Collections.Generic.List<TsRepShotData>)repShotsWorkflow.Args.GetData(WorkflowArgs.WORKFLOW_ARG_REP_SHOT_DATA);
+            shot = (TSShotData)repShotsWorkflow.Args.GetData(WorkflowArgs.WorkflowArgs.WORKFLOW_ARG_SHOT_DATA);
+            System.Collections.Generic.List<TsRepShotData> repShots = (System.Collections.Generic.List<TsRepShotData>)repShotsWorkflow.Args.GetData(WorkflowArgs.WorkflowArgs.WORKFLOW_ARG_REP_SHOT_DATA);
 
             deviceData = new TsDeviceData(shot, repShots);
         }
         else
         {
             IWorkflow measureWorkflow = WorkflowManager.Instance.CreateWorkflow(WORKFLOW_TYPE.MeasureWorkflow);
-            measureWorkflow.Args.SetData(WorkflowArgs.WORKFLOW_ARG_SMALL_IMAGE, false);
-            measureWorkflow.Args.SetData(WorkflowArgs.WORKFLOW_ARG_STACK_AUTO_MEASURE, false);
+            measureWorkflow.Args.SetData(WorkflowArgs.WorkflowArgs.WORKFLOW_ARG_SMALL_IMAGE, false);
+            measureWorkflow.Args.SetData(WorkflowArgs.WorkflowArgs.WORKFLOW_ARG_STACK_AUTO_MEASURE, false);
             if (!ExecuteWorkflow(measureWorkflow))
             {
                 return false;
             }
 
-            shot = (TSShotData)measureWorkflow.Args.GetData(WorkflowArgs.WORKFLOW_ARG_SHOT_DATA);
+            shot = (TSShotData)measureWorkflow.Args.GetData(WorkflowArgs.WorkflowArgs.WORKFLOW_ARG_SHOT_DATA);
             deviceData = new TsDeviceData(shot);
         }
 

@@ -53,6 +53,17 @@ namespace Brimeto.SCS900.FeatureSet
         #region Singleton
         public static TopbarConfigurationHelper Instance { get { return instance; } }
         private static readonly TopbarConfigurationHelper instance = new TopbarConfigurationHelper();
+
+        // The initialization table: each item is stored by its name and shown by it.
+        private TopbarConfigurationHelper()
+        {
+            topbarItemsHelperDict = new Dictionary<TopbarItems, TopbarItemInfo>();
+            foreach (TopbarItems item in Enum.GetValues(typeof(TopbarItems)))
+            {
+                if (item != TopbarItems.invalid)
+                    topbarItemsHelperDict.Add(item, new TopbarItemInfo(item.ToString(), NLSmartString.FromFixedText(item.ToString())));
+            }
+        }
         #endregion
         #region Helper class, purely for initialization table
         private struct TopbarItemInfo

@@ -7,6 +7,11 @@ namespace Brimeto.SCS900.FeatureSet
     {
         public const string TopbarSetting1 = "TopbarSetting1";
         public const string TopbarSetting2 = "TopbarSetting2";
+        public const string FIRSTTOPBAR = TopbarSetting1;
+        public const string SECONDTOPBAR = TopbarSetting2;
+        public const string FIRST_TOPBAR_ARG = TopbarSetting1;
+        public const string SECOND_TOPBAR_ARG = TopbarSetting2;
+        public const string CONFIGURE_TOPBARS_MODE_NAME = "ConfigureTopbarsModeName";
          
         public static StringParam MeasureFirstTopbar;
         public static StringParam MeasureSecondTopbar;

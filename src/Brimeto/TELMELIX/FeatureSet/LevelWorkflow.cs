@@ -7,6 +7,7 @@ using Brimeto.SCS900.Resources;
 using static Brimeto.SCS900.Driver.Instrument.InstrumentsInterface;
 using static Brimeto.SCS900.Driver.Instrument.InstrumentConnection;
 using Brimeto.SCS900.Driver.Instrument;
+using Brimeto.SCS900.FeatureSet;
 namespace Brimeto.TELMELIX.FeatureSet
 {
     /// <summary>

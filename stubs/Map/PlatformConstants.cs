@@ -1,0 +1,22 @@
+// Stand-in for the host application: the platform names and the map's pick radius.
+namespace Brimeto.SCS900
+{
+    /// <summary>Names of the platforms the application runs on (IApplication.PlatformInternalName).</summary>
+    public static class CompatibleFunctionLib
+    {
+        public static class PlatformName
+        {
+            public const string CE = "CE";
+        }
+    }
+
+    /// <summary>Radius around a map tap, in device pixels, within which a point is picked.</summary>
+    public static class CSConstants
+    {
+        /// <summary>On a handheld (CE) screen.</summary>
+        public const int SEL_RADIUS = 15;
+
+        /// <summary>On any other screen.</summary>
+        public const int SEL_RADIUS_INTERNAL = 10;
+    }
+}

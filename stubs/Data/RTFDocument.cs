@@ -9,6 +9,21 @@ namespace Brimeto.SCS900.Data.RTF
 
     public static class RTFDocument
     {
+        /// <summary>The supervisor report templates the job holds, by name (none until a test puts some in).</summary>
+        public static System.Collections.Generic.Dictionary<string, FxlCode> SupervisorReports { get; } =
+            new System.Collections.Generic.Dictionary<string, FxlCode>();
+
+        public static System.Collections.Generic.List<string> SupervisorReportNames
+        {
+            get { return new System.Collections.Generic.List<string>(SupervisorReports.Keys); }
+        }
+
+        /// <summary>A blank record of the named template's code, or null when there is no such template.</summary>
+        public static FxlCodeAttribute GetCodeAttribute(string reportName)
+        {
+            return reportName != null && SupervisorReports.TryGetValue(reportName, out FxlCode code) ? new FxlCodeAttribute(code) : null;
+        }
+
         /// <summary>
         /// Writes a plain RTF report of the code and its entered attribute values to
         /// &lt;directory&gt;/&lt;code&gt;.rtf. False when the directory does not exist.

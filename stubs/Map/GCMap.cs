@@ -63,7 +63,8 @@ namespace Brimeto.SCS900.Framework.Map
 
         public NLExtents GetViewExtent()
         {
-            return m_map.GetCurrentMapExtent();
+            // Before any extent is set the view shows nothing: empty extents.
+            return m_map.GetCurrentMapExtent() ?? new NLExtents();
         }
 
         public NLExtents GetClipRect()

@@ -86,7 +86,7 @@ namespace Brimeto.SCS900.UI
             if (check != null)
             {
                 DataRow row = rows[index];
-                row[check.Name] = (CheckBoxState)row[check.Name] == CheckBoxState.CheckBoxChecked
+                row[check.Name] = Convert.ToInt32(row[check.Name]) == (int)CheckBoxState.CheckBoxChecked
                     ? CheckBoxState.CheckBoxUnchecked
                     : CheckBoxState.CheckBoxChecked;
                 OnCheckBoxClicked?.Invoke(this, EventArgs.Empty);
@@ -98,7 +98,8 @@ namespace Brimeto.SCS900.UI
             object value = row[column.Name];
             if (column.IsCheckBox)
             {
-                return value is CheckBoxState state && state == CheckBoxState.CheckBoxChecked ? "[x]" : "[ ]";
+                // A DataTable keeps an enum column's values as numbers.
+                return value != null && value != DBNull.Value && Convert.ToInt32(value) == (int)CheckBoxState.CheckBoxChecked ? "[x]" : "[ ]";
             }
 
             return value is INLFormattableSmartString text ? Text(text) : Convert.ToString(value);

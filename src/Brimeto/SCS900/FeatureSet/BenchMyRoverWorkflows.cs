@@ -7,7 +7,7 @@ namespace Brimeto.SCS900.FeatureSet
     // BenchMyRover
     public class BenchMyRoverWorkflow : FeaturePanelBasedWorkflow
     {
-        public override Notelib.NLSmartString WorkflowName { get { return Resources.SCS900Strings.Log_BenchMyRover; } }
+        public override Notelib.NLSmartString WorkflowName { get { return Brimeto.SCS900.Resources.SCS900Strings.Log_BenchMyRover; } }
 
         public BenchMyRoverWorkflow(IWorkflowArgs args)
             : base(args)
@@ -15,7 +15,7 @@ namespace Brimeto.SCS900.FeatureSet
             BenchMyRoverMeasureTask _pointSelectionTask = new BenchMyRoverMeasureTask(Args);
             AddInitialTask(_pointSelectionTask);
             SetFinalTask(_pointSelectionTask);
-            SetActionButtonText(Resources.SCS900Strings.Btn_Measure);
+            SetActionButtonText(Brimeto.SCS900.Resources.SCS900Strings.Btn_Measure);
 
         }
 
@@ -44,7 +44,7 @@ namespace Brimeto.SCS900.FeatureSet
     //BenchMyRoverResults workflow
     public class BenchMyRoverResultsWorkflow : FeaturePanelBasedWorkflow
     {
-        public override Notelib.NLSmartString WorkflowName { get { return Resources.SCS900Strings.Log_BenchMyRoverResults; } }
+        public override Notelib.NLSmartString WorkflowName { get { return Brimeto.SCS900.Resources.SCS900Strings.Log_BenchMyRoverResults; } }
 
         public BenchMyRoverResultsWorkflow(IWorkflowArgs args)
             : base(args)

@@ -108,13 +108,13 @@ class BenchmarkElevationTask : TakeMeasurementTask
         {
             Brimeto.SCS900.Framework.Converter.IDoubleFormatter heightFormatter = Brimeto.SCS900.Framework.Converter.Formatters.Instance.GetDoubleFormatter(Brimeto.SCS900.Framework.Converter.DoubleFormatTypes.CoordinateDistance);
             Brimeto.SCS900.Framework.Workflow.DoubleParam param = Brimeto.SCS900.Framework.WorkflowArgs.TsSetupArgs.MeasureBenchmarkHI;
-            param.DoubleValue = heightFormatter.FromString((this.m_instrumentHeight.ValueText as string).ToString());
+            param.DoubleValue = heightFormatter.FromString(this.m_instrumentHeight.ValueText.ToString());
             this.SetDoubleParamValue(Brimeto.SCS900.Framework.WorkflowArgs.TsSetupArgs.MeasureBenchmarkHI, param.DoubleValue);
             Brimeto.SCS900.Driver.Instrument.InstrumentsInterface.TheInstruments.HI = Brimeto.SCS900.Framework.WorkflowArgs.TsSetupArgs.MeasureBenchmarkHI.DoubleValue;
         }
 
         Brimeto.SCS900.Framework.Converter.IDoubleFormatter elevationFormatter = Brimeto.SCS900.Framework.Converter.Formatters.Instance.GetDoubleFormatter(Brimeto.SCS900.Framework.Converter.DoubleFormatTypes.Elevation);
-        m_benchMarkElevation = elevationFormatter.FromString((this.m_elevation.ValueText as string).ToString());
+        m_benchMarkElevation = elevationFormatter.FromString(this.m_elevation.ValueText.ToString());
 
         if (false == base.OnValidateData(out errorMsg))
         {

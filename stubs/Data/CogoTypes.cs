@@ -30,6 +30,9 @@ namespace Brimeto.SCS900.Framework.Data
 
         /// <summary>Whether the arc turns left.</summary>
         bool Left { get; }
+
+        /// <summary>The station at the arc's end.</summary>
+        double EndStation { get; }
     }
 
     /// <summary>A picked location that is not a stored point.</summary>

@@ -239,3 +239,24 @@ namespace Brimeto.SCS900.Framework.Data
         public System.Guid gObject;
     }
 }
+
+namespace Brimeto.SCS900.Framework.Data
+{
+    /// <summary>The values written on a stake: the cut or fill from the mark to the design.</summary>
+    public static class StakeReportCalculation
+    {
+        /// <summary>
+        /// The mark is the top of the stake when one was given (else the measured ground); the value is the
+        /// vertical distance from the mark to the design, a cut when the design lies below the mark.
+        /// </summary>
+        public static void ComputeStakeMarkingValues(double measuredElev, double designElev, double topOfStakeElev,
+            ref double stakeMark, ref double stakeMarkOff, ref bool cutMark, ref double stakeMarkElevation)
+        {
+            double mark = topOfStakeElev > -9.99e+26 ? topOfStakeElev : measuredElev;
+            stakeMarkElevation = mark;
+            stakeMark = System.Math.Abs(designElev - mark);
+            stakeMarkOff = 0.0;
+            cutMark = designElev < mark;
+        }
+    }
+}

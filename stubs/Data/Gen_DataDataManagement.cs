@@ -49,9 +49,10 @@ namespace Brimeto.SCS900.Data.DataManagement
         {
             return default;
         }
+        /// <summary>The job's road lines.</summary>
         public System.Collections.Generic.List<global::Brimeto.SCS900.Framework.Data.IGCPolyline> GetAllRoadPolylines()
         {
-            return default;
+            return polylines.FindAll(l => l.Type == global::Brimeto.SCS900.Data.DataManagement.PolylineType.Road);
         }
         public System.Collections.Generic.List<global::Brimeto.SCS900.Framework.Data.IGCUtilityRunPolyline> GetAllUtilityRunPolylines()
         {

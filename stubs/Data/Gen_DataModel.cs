@@ -5,13 +5,33 @@ namespace Brimeto.SCS900.DataModel
     {
         public bool AddNewLine(global::Brimeto.SCS900.Framework.Data.SCS900Polyline arg0, out global::Brimeto.Notelib.NLSmartString arg1)
         {
-            arg1 = default;
-            return default;
+            return AddNewLine((global::Brimeto.SCS900.Framework.Data.IGCPolyline)arg0, out arg1);
         }
-        public bool AddNewLine(global::Brimeto.SCS900.Framework.Data.IGCPolyline arg0, out global::Brimeto.Notelib.NLSmartString arg1)
+        /// <summary>Selects the line: its alignment, tangent points and start station.</summary>
+        public override bool AddNewLine(global::Brimeto.SCS900.Framework.Data.IGCPolyline arg0, out global::Brimeto.Notelib.NLSmartString arg1)
         {
-            arg1 = default;
-            return default;
+            arg1 = null;
+            if (arg0 == null || arg0.PointCount == 0)
+            {
+                return false;
+            }
+            Polyline = arg0;
+            Alignment = global::Brimeto.SCS900.Data.DataManagement.SCS900ShapeObjectDB.Instance.GetAlignment(arg0);
+            TangentPoints = Alignment.GetTangentStations();
+            StationPoint = Alignment.StartStationPoint;
+            return true;
+        }
+        public override bool IsReadyToSave
+        {
+            get { return Alignment != null; }
+        }
+        protected override string Title
+        {
+            get { return string.Empty; }
+        }
+        protected override System.Collections.Generic.IEnumerable<System.Collections.Generic.KeyValuePair<string, double>> Results()
+        {
+            return new System.Collections.Generic.KeyValuePair<string, double>[0];
         }
         public void ReverseAlignment()
         {
@@ -20,7 +40,7 @@ namespace Brimeto.SCS900.DataModel
         public global::Brimeto.SCS900.Framework.Data.IGCPolyline Polyline { get; set; }
         public bool ShouldShowStation { get; set; }
         public global::Brimeto.SCS900.Framework.Data.StationPoint StationPoint { get; set; }
-        public object TangentPoints { get; set; }
+        public System.Collections.Generic.Dictionary<global::Brimeto.SCS900.Framework.Data.StationPoint, global::Brimeto.SCS900.Framework.Data.AlignmentPointType> TangentPoints { get; set; }
     }
 
     public partial class BaseLineCogoModel
@@ -92,11 +112,6 @@ namespace Brimeto.SCS900.DataModel
 
     public partial class RoadSelectionModel
     {
-        public bool AddNewLine(global::Brimeto.SCS900.Framework.Data.IGCPolyline arg0, out global::Brimeto.Notelib.NLSmartString arg1)
-        {
-            arg1 = default;
-            return default;
-        }
         public void AddNewPoint(object arg0, out global::Brimeto.Notelib.NLSmartString arg1)
         {
             arg1 = default;
@@ -105,11 +120,7 @@ namespace Brimeto.SCS900.DataModel
         {
             return default;
         }
-        public global::Brimeto.SCS900.Framework.Data.IGCAlignment Alignment { get; set; }
-        public bool IsReadyToSave { get; set; }
         public object ShapeObjectDB { get; set; }
-        public bool ShouldShowStation { get; set; }
-        public global::Brimeto.SCS900.Framework.Data.StationPoint StationPoint { get; set; }
     }
 
     public partial class StakeoutCatchPointModel

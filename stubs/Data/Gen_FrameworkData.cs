@@ -286,7 +286,7 @@ namespace Brimeto.SCS900.Framework.Data
 
     public partial interface IGCMainForm
     {
-        event System.EventHandler KeyDownActions;
+        event System.Windows.Forms.KeyEventHandler KeyDownActions;
         void AddDualRightButtons(object arg0, object arg1);
         void AddEnterKey(object arg0);
         void AddLeftbar(object arg0);

@@ -76,3 +76,24 @@ namespace Brimeto.SCS900.Framework.Workflow
     /// <summary>Builds the status bar items a panel workflow shows (SCS900ArgsKeys.CreateStatusItems).</summary>
     public delegate System.Collections.Generic.List<IWorkflowStatusItem> CreateStatusItemsDelegate(PanelBasedWorkflow workflow);
 }
+
+namespace Brimeto.SCS900.Framework.Workflow
+{
+    /// <summary>Keys of the connect-to-GPS workflow's arguments.</summary>
+    public static class ConnectToGpsWorkFlow
+    {
+        public static class GeoidSelectionArgs
+        {
+            public static class CurrentGeoidType
+            {
+                public const string Arg = "ConnectToGpsWorkFlow.GeoidSelectionArgs.CurrentGeoidType";
+            }
+        }
+    }
+
+    /// <summary>Keys of the antenna setup workflow's arguments.</summary>
+    public static class AntennaSetupWorkflow
+    {
+        public const string RoverConnectedArg = "AntennaSetupWorkflow.RoverConnectedArg";
+    }
+}

@@ -168,7 +168,7 @@ namespace Brimeto.SCS900.Framework.Workflow
         public double DoubleValue
         {
             get { return doubleValue; }
-            internal set { doubleValue = value; IsValid = true; }
+            set { doubleValue = value; IsValid = true; }
         }
 
         /// <summary>The value shown with its unit.</summary>

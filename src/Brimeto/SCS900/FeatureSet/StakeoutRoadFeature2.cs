@@ -213,7 +213,7 @@ namespace Brimeto.SCS900.FeatureSet
 					{
 						if (!string.IsNullOrEmpty(((IStakeoutModel)this.RoadModel).StakePtCode.ToString()))
 						{
-							FXLCode fxlcode;
+							FxlCode fxlcode;
 							if (SCS900ShapeObjectDB.Instance.GetFxlFile().FindCode(((IStakeoutModel)this.RoadModel).StakePtCode.ToString(), out fxlcode))
 							{
 								WorkflowArgsQuickModifier workflowArgsQuickModifier = WorkflowManager.Instance.CreateWorkflowArgsQuickModifier(typeof(FxlAttributeEditWorkflowArgs));

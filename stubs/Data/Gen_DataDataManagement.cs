@@ -123,9 +123,12 @@ namespace Brimeto.SCS900.Data.DataManagement
         {
             return points.FindAll(p => arg0 != null && arg0.IsPointWithinExtents(p.Location));
         }
+        private readonly global::Brimeto.SCS900.Framework.Data.ProjectionEngine projectionEngine = new global::Brimeto.SCS900.Framework.Data.ProjectionEngine();
+
+        /// <summary>The job's projection: none until a calibration origin is set on it.</summary>
         public global::Brimeto.SCS900.Framework.Data.IProjectionEngine GetProjectionEngine()
         {
-            return default;
+            return projectionEngine;
         }
         public System.Collections.Generic.List<global::Brimeto.SCS900.Framework.Data.IGCPolyline> GetReferenceLines()
         {

@@ -269,7 +269,7 @@ namespace Brimeto.SCS900.FeatureSet
             if (IsTopControlVisible(reverseLineButton))
             {
                 helpIconList.AddToTop(reverseLineButton.Image, SCS900Strings.Lbl_ReverseLine,
-                                      UIBitmapButton.AlignmentMode.LeftAlign);
+                                      UIBitmapButton.AlignmentMode);
             }
 
             return helpIconList;

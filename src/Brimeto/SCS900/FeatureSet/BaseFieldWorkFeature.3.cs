@@ -194,7 +194,7 @@ namespace Brimeto.SCS900.FeatureSet
                 return;
             }
             List<IGCMenuItem> menuItems = new List<IGCMenuItem>(10);
-            bool v10Mode = (string.Compare(GCDocumentManager.Instance.Application.PlatformInternalName, Brimeto.SCS900.Framework.Utilities.V10PlatformName) == 0) ? true : false;
+            bool v10Mode = (string.Compare(GCDocumentManager.Instance.Application.PlatformInternalName, CompatibleFunctionLib.PlatformName.V10) == 0) ? true : false;
 
             if (!v10Mode
                 || GCDocumentManager.Instance.Application.VerifyLicensedForModule(SCS900AppModules.Measure)

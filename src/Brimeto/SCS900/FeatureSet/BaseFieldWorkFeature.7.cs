@@ -53,7 +53,7 @@ namespace Brimeto.SCS900.FeatureSet
                 //If no job is open, open one.
                 if (!EnsureJobOpen()) { return; }
                 IWorkflow workflow = WorkflowManager.Instance.CreateWorkflow(WORKFLOW_TYPE.CHANGE_DESIGN_ELEVATION);
-                RoadBaseView selectedBase;
+                object selectedBase;
                 CogoSettingsArgs.SelectedObjType SelectedObjInCogoSettings = GetSelectedObjForCogo(out selectedBase);
                 workflow.Args.SetData(CogoSettingsArgs.SelectedObjKey, SelectedObjInCogoSettings);
                 workflow.Args.SetData(RoadBaseView.CurrentBaseView, selectedBase);

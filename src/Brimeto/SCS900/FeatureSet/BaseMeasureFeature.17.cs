@@ -91,7 +91,7 @@ namespace Brimeto.SCS900.FeatureSet
             }
 
             // Set the instrument to the specified mode.
-            instruments.SetInstrumentMode(this.m_measureMode);
+            instruments.SetInstrumentMode(m_measureMode);
 
             SetShotEdmMode();
 

@@ -31,7 +31,7 @@ namespace Brimeto.SCS900.FeatureSet
     {
         #region fields - other items
         protected Brimeto.SCS900.Framework.Position.MEASUREMODE lastMeasureMode;        
-        protected Brimeto.SCS900.Framework.Position.EDMMODE lastShotEdmMode;
+        protected InstrumentsInterface.EdmModes lastShotEdmMode;
 	    protected Brimeto.SCS900.Framework.Position.MEASUREMODE measureModeInFeature;
         #endregion
 

@@ -104,7 +104,7 @@ namespace Brimeto.SCS900.FeatureSet
       }
       bool activated = base.Activate(pPreviousMode);
       MapManager.GetPlanMap().DrawLineImmediately(this.m_line);
-      this.UpdateTempLine((object) null);
+      this.UpdateTempLine((NLLocation) null);
       if (activated)
         GlobalData.lastMeasureFeatureType = FEATURE_TYPE.MeasureLineFeature;
       return activated;

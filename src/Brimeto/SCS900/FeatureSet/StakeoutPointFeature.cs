@@ -609,7 +609,7 @@ namespace Brimeto.SCS900.FeatureSet
             {
                 if (moveBackToLastMeasureFeature)
                 {
-                    SwitchMode(GlobalData.lastMeasureFeatureType);
+                    SwitchMode((FEATURE_TYPE)GlobalData.lastMeasureFeatureType);
                 }
             }
         }

@@ -222,7 +222,7 @@ namespace Brimeto.SCS900.Data.DataManagement
         {
             return default;
         }
-        public global::Brimeto.SCS900.Framework.Data.IGCAlignment SelectWorkingAlignment(global::Brimeto.SCS900.Framework.Data.IGCUtilityRunPolyline arg0)
+        public global::Brimeto.SCS900.Framework.Data.IGCAlignment SelectWorkingAlignment<TRun>(TRun arg0) where TRun : global::Brimeto.SCS900.Framework.Data.IGCUtilityRunPolyline
         {
             return default;
         }

@@ -213,7 +213,6 @@ namespace Brimeto.SCS900.Framework.Data
         string GetDesignName();
         bool GetGradeFromSurface(global::Brimeto.Notelib.NLLocation arg0, ref double arg1);
         bool GetGradeFromSurface(global::Brimeto.Notelib.NLLocation arg0, global::Brimeto.SCS900.Framework.Data.SurfaceOffsetType arg1, double arg2, ref double arg3);
-        bool GetGradeFromSurface(global::Brimeto.Notelib.NLLocation arg0, object arg1, int arg2, ref double arg3);
         void GetThicknessToSurface(global::Brimeto.Notelib.NLLocation arg0, global::Brimeto.SCS900.Framework.Data.SurfaceOffsetType arg1, ref double arg2);
         bool HasDesignSurface();
         bool IsLoaded();

@@ -176,7 +176,7 @@ namespace Brimeto.SCS900.Framework.Model
         global::Brimeto.Notelib.NLSmartString StakePtCode { get; set; }
         global::Brimeto.Notelib.NLSmartString StakePtName { get; set; }
         double TopOfStake { get; set; }
-        object WorkingSlope { get; }
+        global::Brimeto.SCS900.Framework.Data.IXSectionSlope WorkingSlope { get; }
     }
 
     public partial interface IStakeoutModel

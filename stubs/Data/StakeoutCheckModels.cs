@@ -30,7 +30,7 @@ namespace Brimeto.SCS900.DataModel
         public FxlCodeAttribute FxlAttribute { get; set; }
         public virtual double HingeAzimuth { get; set; }
         public virtual NLLocation HingeLocation { get; set; }
-        public virtual object WorkingSlope { get; set; }
+        public virtual IXSectionSlope WorkingSlope { get; set; }
 
         public virtual Report GenerateReport(NLLocation measured)
         {

@@ -7,6 +7,7 @@ namespace Brimeto.SCS900
         public static class PlatformName
         {
             public const string CE = "CE";
+            public const string V10 = "V10";
         }
     }
 

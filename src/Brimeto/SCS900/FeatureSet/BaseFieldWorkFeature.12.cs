@@ -100,7 +100,7 @@ namespace Brimeto.SCS900.FeatureSet {
         #endregion
 
         #region Taps & Holds
-        void ExecuteTapHold(TapHoldHelper tapHoldHelper) {
+        void TransferToFeature(TapHoldHelper tapHoldHelper) {
             ProcessTapHold(tapHoldHelper.m_tapID, tapHoldHelper.m_tapObject, tapHoldHelper.m_locTap);
         }
 

@@ -1,6 +1,8 @@
 // The start: does the host application's part and no more. It creates the stand-in's UI factory,
-// runs the workflow that its command line names, prints its panel, enters the Label=value
-// arguments as a user would, presses accept and prints the panel again.
+// runs the workflow that its command line names (or, for a FEATURE_TYPE name, creates the feature
+// controller and changes to that feature), prints its panel or screen, enters the Label=value
+// arguments as a user would (Key=Enter presses a key on the main window), presses accept and
+// prints again.
 namespace Brimeto.SCS900.Host
 {
     using System;
@@ -8,6 +10,10 @@ namespace Brimeto.SCS900.Host
     using System.Linq;
     using System.Reflection;
 
+    using System.Windows.Forms;
+
+    using Brimeto.SCS900.Framework.Application;
+    using Brimeto.SCS900.Framework.Utilities;
     using Brimeto.SCS900.Framework.Workflow;
     using Brimeto.SCS900.UI;
 
@@ -31,14 +37,47 @@ namespace Brimeto.SCS900.Host
             }
 
             // The host loads the feature set plug-in.
-            Assembly.Load("Brimeto.SCS900.FeatureSet");
+            Assembly featureSet = Assembly.Load("Brimeto.SCS900.FeatureSet");
             GCUIFactory.Messages.Clear();
-            WorkflowManager.Instance.UIFactory = new GCUIFactory();
+            var application = new StandInApplication { MainForm = new GCMainForm() };
+            application.UIFactory = new GCUIFactory(application, application.MainForm);
+            WorkflowManager.Instance.UIFactory = application.UIFactory;
+            mainForm = (GCMainForm)application.MainForm;
 
-            IWorkflow workflow = Enum.TryParse(args[0], out WORKFLOW_TYPE type)
-                ? WorkflowManager.Instance.CreateWorkflow(type)
-                : WorkflowManager.Instance.CreateWorkflow(args[0]);
-            workflow.Start();
+            Type featureType = featureSet.GetType("Brimeto.SCS900.FeatureSet.FEATURE_TYPE");
+            IWorkflow workflow = null;
+            if (Enum.TryParse(args[0], out WORKFLOW_TYPE type))
+            {
+                workflow = WorkflowManager.Instance.CreateWorkflow(type);
+            }
+            else if (featureType == null || !Enum.GetNames(featureType).Contains(args[0]))
+            {
+                workflow = WorkflowManager.Instance.CreateWorkflow(args[0]);
+            }
+
+            if (workflow != null)
+            {
+                workflow.Start();
+            }
+            else
+            {
+                // The host creates the feature controller, starts on the work order feature and changes to the feature.
+                Type controllerType = featureSet.GetType("Brimeto.SCS900.FeatureSet.FeatureController");
+                object controller = Activator.CreateInstance(controllerType);
+                object home = Enum.Parse(featureType, "FEATURE_OPEN_WORK_ORDER");
+                controllerType.GetMethod("Init").Invoke(controller, new[] { application, application.UIFactory, application.MainForm,
+                    WorkflowManager.Instance.MapManager, home, home, new ComponentController() });
+                object change = Activator.CreateInstance(featureSet.GetType("Brimeto.SCS900.FeatureSet.FeatureChangeArgs"),
+                    BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new[] { Enum.Parse(featureType, args[0]) }, null);
+                object shown = null;
+                WorkflowManager.Instance.Invoke(() =>
+                {
+                    ((IFeatureController)controller).ActivateInitialFeature();
+                    shown = controllerType.GetMethod("ChangeFeature").Invoke(controller, new[] { controller, change });
+                });
+                output.WriteLine("feature: {0}", shown == null ? "not activated" : shown.GetType().Name);
+            }
+
             Print(output);
 
             foreach (string entry in args.Skip(1))
@@ -46,6 +85,12 @@ namespace Brimeto.SCS900.Host
                 int split = entry.IndexOf('=');
                 string label = split < 0 ? entry : entry.Substring(0, split);
                 string value = split < 0 ? string.Empty : entry.Substring(split + 1);
+                if (label == "Key")
+                {
+                    WorkflowManager.Instance.Invoke(() => mainForm.UserKeyDown((Keys)Enum.Parse(typeof(Keys), value)));
+                    continue;
+                }
+
                 IHeadlessControl control = FindControl(label);
                 if (control == null)
                 {
@@ -70,8 +115,30 @@ namespace Brimeto.SCS900.Host
 
             output.WriteLine("-- accept --");
             Print(output);
-            output.WriteLine(workflow.IsFinished ? "finished: " + workflow.Result : "still open");
+            if (workflow != null)
+            {
+                output.WriteLine(workflow.IsFinished ? "finished: " + workflow.Result : "still open");
+            }
+
             return 0;
+        }
+
+        private static GCMainForm mainForm;
+
+        /// <summary>What the main window shows: each bar's items (their label and value, or text).</summary>
+        private static void PrintScreen(TextWriter output, string place, System.Collections.IEnumerable shown)
+        {
+            foreach (object item in shown ?? new object[0])
+            {
+                var items = (item as GCScrollingTopbarControl)?.Items.Cast<object>() ?? (item as GCFixedTopbarControl)?.Controls.Cast<object>();
+                output.WriteLine("  {0}: {1}", place, items == null ? Describe(item) : string.Join(" | ", items.Select(Describe)));
+            }
+        }
+
+        private static string Describe(object item)
+        {
+            object text = item?.GetType().GetProperty("Text")?.GetValue(item);
+            return item is IHeadlessControl control ? control.ToString() : text != null ? text.ToString() : item?.GetType().Name;
         }
 
         private static IHeadlessControl FindControl(string label)
@@ -94,6 +161,10 @@ namespace Brimeto.SCS900.Host
                 }
             }
 
+            PrintScreen(output, "topbar", mainForm.Topbars);
+            PrintScreen(output, "leftbar", mainForm.Leftbars);
+            PrintScreen(output, "status", mainForm.StatusBarItems);
+            PrintScreen(output, "menu " + mainForm.MenuTitle, mainForm.MenuItems);
             foreach (var message in GCUIFactory.Messages)
             {
                 output.WriteLine("message: {0}", message);

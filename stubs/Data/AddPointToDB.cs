@@ -133,4 +133,10 @@ namespace Brimeto.SCS900.Data.DataManagement
             return name != original;
         }
     }
+
+    /// <summary>The job database's table names.</summary>
+    public static class ProjectDB
+    {
+        public const string POINTS_TABLE = "Points";
+    }
 }

@@ -4,13 +4,6 @@ namespace Brimeto.SCS900.Framework.Data
     using System;
     using Brimeto.Notelib;
 
-    /// <summary>Which report a COGO model makes: the one shown while picking, or the final one.</summary>
-    public enum ReportType
-    {
-        ViewReport,
-        FinalReport,
-    }
-
     /// <summary>The kinds of point a map pick may select (a mask).</summary>
     [Flags]
     public enum PointSelectionTypes : uint

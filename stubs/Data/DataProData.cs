@@ -5,4 +5,10 @@ namespace Brimeto.SCS900.Data.ProData
     {
     }
 
+    /// <summary>Keys of the platform data: the internal name of the survey platform.</summary>
+    public static class PDDataModule
+    {
+        public const string PD_KEY_PLATFORM_SURVEY = "Survey";
+    }
+
 }

@@ -42,6 +42,15 @@ namespace Brimeto.SCS900.Data.DataManagement
         LinePointSequence,
         StockpilePointSequence,
     }
+
+    /// <summary>The data group a saved line goes into (SaveObjectWorkflowArgs.LineDataGroup).</summary>
+    public enum DataGroup
+    {
+        TSLine = 2,
+        SurfaceLine = 3,
+        VolumeBoundaryLine,
+        OuterBoundaryLine,
+    }
 }
 
 namespace Brimeto.SCS900.DataModel

@@ -28,6 +28,13 @@ namespace Brimeto.SCS900.Framework.Data
     {
     }
 
+    /// <summary>Kinds of the points of the job.</summary>
+    public enum jobPointType
+    {
+        Pnzd,
+        SurveyPoint,
+    }
+
     public enum jobPointSubType
     {
         PointMeasurement,
@@ -114,6 +121,11 @@ namespace Brimeto.SCS900.Framework.Data
         jobPtSubType_NTunnelProfile,
         jobPtSubType_InspectedNode,
         jobPtSubType_InspectedPipe,
+        DL_LINE = Line_Survey,
+        DL_AREA = Area,
+        DL_BREAK = Breakline,
+        DL_VOLBOUND = VolumeBoundary,
+        DL_BNDRY = OuterBoundary,
     }
 
 
@@ -275,6 +287,7 @@ namespace Brimeto.SCS900.Framework.Data
 
     public partial interface IGCDataGridColumnDrawer
     {
+        void PaintCell(System.Drawing.Graphics g, System.Drawing.Rectangle bounds, object cellData, int rowNum, System.Drawing.Brush backBrush, System.Drawing.Brush foreBrush, bool alignToRight);
     }
 
     public partial class PointAttributes
@@ -407,7 +420,7 @@ namespace Brimeto.SCS900.Framework.Data
     {
     }
 
-    public partial interface IGCUtilityNodePoint : IGCPoint
+    public partial interface IGCUtilityNodePoint : IGCPoint, IGCUtilityObject
     {
     }
 
@@ -513,7 +526,7 @@ namespace Brimeto.SCS900.Framework.Data
     {
     }
 
-    public partial interface IGCUtilityLinePolyline : IGCShapeObject
+    public partial interface IGCUtilityLinePolyline : IGCShapeObject, IGCUtilityObject
     {
     }
 

@@ -55,10 +55,6 @@ namespace Brimeto.SCS900.Framework.Model
     {
     }
 
-    public partial interface IStakeoutPointLine
-    {
-    }
-
     public partial class RoadStakeCatchPointCustomTieObjModel
     {
     }
@@ -105,11 +101,11 @@ namespace Brimeto.SCS900.Framework.Model
         OFFSETV,
     }
 
-    public partial class AdjacentSegmentBasedRoadFeatureOffsetObject
+    public partial class AdjacentSegmentBasedRoadFeatureOffsetObject : RoadStakeOffsetObject
     {
     }
 
-    public partial class DualSegmentsBasedRoadFeatureOffsetObject
+    public partial class DualSegmentsBasedRoadFeatureOffsetObject : RoadStakeOffsetObject
     {
     }
 

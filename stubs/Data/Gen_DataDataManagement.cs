@@ -3,9 +3,15 @@ namespace Brimeto.SCS900.Data.DataManagement
 {
     public partial class GCDocumentManager
     {
+        /// <summary>A new empty document of the type (CSV point documents and DXF arc and circle documents).</summary>
         public object CreateDocument(global::Brimeto.SCS900.Data.DataManagement.GCDocumentType arg0)
         {
-            return default;
+            if (arg0 == GCDocumentType.kDocDesignDXF || arg0 == GCDocumentType.DxfCircle)
+            {
+                return new DxfDocument(arg0);
+            }
+
+            return arg0 == GCDocumentType.CSV_DOCUMENT ? new CsvDocument() : null;
         }
         public double GetCurrentPoleHeight(global::Brimeto.SCS900.Framework.Position.MEASUREMODE arg0)
         {
@@ -40,14 +46,24 @@ namespace Brimeto.SCS900.Data.DataManagement
         }
         public void AddDocument(global::Brimeto.SCS900.Framework.Data.IGCShapeObjectDocument arg0, global::Brimeto.SCS900.UI.IGCUIFactory arg1)
         {
+            if (arg0 is global::Brimeto.SCS900.Framework.Data.IGCShapeCsvDocument csv)
+            {
+                stakeoutDocument = csv;
+            }
+
+            if (arg0 is DxfDocument dxf && !dxfDocuments.Contains(dxf))
+            {
+                dxfDocuments.Add(dxf);
+            }
         }
         public int CountOfDocuments()
         {
             return default;
         }
+        /// <summary>True when an arc or circle of the job's DXF documents has the name.</summary>
         public bool DoesDxfArcNameExist(string arg0)
         {
-            return default;
+            return dxfDocuments.Exists(d => System.Linq.Enumerable.Contains(d.GetArcNames(), arg0, System.StringComparer.OrdinalIgnoreCase));
         }
         /// <summary>The job's road lines.</summary>
         public System.Collections.Generic.List<global::Brimeto.SCS900.Framework.Data.IGCPolyline> GetAllRoadPolylines()
@@ -67,14 +83,19 @@ namespace Brimeto.SCS900.Data.DataManagement
         {
             return default;
         }
+        /// <summary>The job's DXF document of arcs (added with AddDocument), or null.</summary>
         public object GetDxfArcDoc()
         {
-            return default;
+            return dxfDocuments.Find(d => d.DocumentType == GCDocumentType.kDocDesignDXF);
         }
+
+        /// <summary>The job's DXF document of circles (added with AddDocument), or null.</summary>
         public object GetDxfCircleDoc()
         {
-            return default;
+            return dxfDocuments.Find(d => d.DocumentType == GCDocumentType.DxfCircle);
         }
+
+        private readonly System.Collections.Generic.List<DxfDocument> dxfDocuments = new System.Collections.Generic.List<DxfDocument>();
         public global::Brimeto.SCS900.Framework.Data.FxlFile GetFxlFile()
         {
             return CodeFile;
@@ -103,13 +124,28 @@ namespace Brimeto.SCS900.Data.DataManagement
         {
             return default;
         }
+        /// <summary>The name after this one (Arc1 first) that no arc or circle of the job has.</summary>
         public string GetNextAvailableDxfArcName(string arg0)
         {
-            return default;
+            string name = string.IsNullOrEmpty(arg0) ? "Arc1" : IncrementPointName(arg0);
+            while (DoesDxfArcNameExist(name))
+            {
+                name = IncrementPointName(name);
+            }
+
+            return name;
         }
+
+        /// <summary>The name after this one (Circle1 first) that no arc or circle of the job has.</summary>
         public string GetNextAvailableDxfCircleName(string arg0)
         {
-            return default;
+            string name = string.IsNullOrEmpty(arg0) ? "Circle1" : IncrementPointName(arg0);
+            while (DoesDxfArcNameExist(name))
+            {
+                name = IncrementPointName(name);
+            }
+
+            return name;
         }
         public string GetNextAvailableLineName(object arg0)
         {
@@ -146,10 +182,13 @@ namespace Brimeto.SCS900.Data.DataManagement
         {
             return default;
         }
-        public object GetStakeoutDoc()
+        /// <summary>The job's CSV design document of stakeout points (added with AddDocument), or null.</summary>
+        public global::Brimeto.SCS900.Framework.Data.IGCShapeCsvDocument GetStakeoutDoc()
         {
-            return default;
+            return stakeoutDocument;
         }
+
+        private global::Brimeto.SCS900.Framework.Data.IGCShapeCsvDocument stakeoutDocument;
         public int GetStakeoutPointCountForDesignPoint(global::Brimeto.SCS900.Framework.Data.IGCPoint arg0)
         {
             return GetStakeoutPointsForDesignPoint(arg0).Count;
@@ -311,7 +350,7 @@ namespace Brimeto.SCS900.Data.DataManagement
         public static void onTapAndHold(global::Brimeto.Notelib.NLLocation arg0, global::Brimeto.Notelib.NLLocation arg1, object arg2, global::Brimeto.SCS900.UI.IGCUIFactory arg3, object arg4, object arg5, object arg6, object arg7)
         {
         }
-        public static void onTapAndHold(global::Brimeto.Notelib.NLLocation arg0, global::Brimeto.Notelib.NLLocation arg1, global::Brimeto.SCS900.Framework.Map.IGCMapFrame arg2, global::Brimeto.SCS900.UI.IGCUIFactory arg3, System.Func<int, object, global::Brimeto.Notelib.NLLocation, bool> arg4, System.Func<int, object, bool> arg5, System.Func<System.Collections.Generic.List<global::Brimeto.SCS900.Framework.Data.IGCShapeObject>, bool> arg6, System.Func<System.Collections.Generic.List<global::Brimeto.SCS900.Framework.Data.IGCShapeObject>, bool> arg7, bool arg8)
+        public static void onTapAndHold(global::Brimeto.Notelib.NLLocation arg0, global::Brimeto.Notelib.NLLocation arg1, global::Brimeto.SCS900.Framework.Map.IGCMapFrame arg2, global::Brimeto.SCS900.UI.IGCUIFactory arg3, System.Func<int, object, global::Brimeto.Notelib.NLLocation, bool> arg4, System.Func<int, object, bool> arg5, System.Func<System.Collections.Generic.List<global::Brimeto.SCS900.Framework.Data.IGCShapeObject>, bool> arg6, System.Func<System.Collections.Generic.List<global::Brimeto.SCS900.Framework.Data.IGCShapeObject>, bool> arg7, bool arg8 = false)
         {
         }
         public const int constCheckLine = 1;

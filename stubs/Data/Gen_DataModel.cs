@@ -43,14 +43,6 @@ namespace Brimeto.SCS900.DataModel
         public System.Collections.Generic.Dictionary<global::Brimeto.SCS900.Framework.Data.StationPoint, global::Brimeto.SCS900.Framework.Data.AlignmentPointType> TangentPoints { get; set; }
     }
 
-    public partial class BaseLineCogoModel
-    {
-        public void Reset()
-        {
-        }
-        public System.Collections.Generic.List<global::Brimeto.SCS900.Framework.Data.IGCPoint> Points { get; set; }
-    }
-
     public partial class BaseStakeoutModel
     {
         public static object CreateStakedPointNameGroupItem(object arg0, object arg1)
@@ -126,11 +118,8 @@ namespace Brimeto.SCS900.DataModel
     public partial class StakeoutCatchPointModel
     {
         public StakeoutCatchPointModel(object arg0, global::Brimeto.SCS900.Framework.Data.IGCPoint arg1, bool arg2)
+            : base(arg1)
         {
-        }
-        public global::Brimeto.SCS900.Framework.Data.Report GenerateReport(global::Brimeto.SCS900.Framework.Data.IGCPoint arg0)
-        {
-            return default;
         }
         public bool IsPointStakeable(global::Brimeto.Notelib.NLLocation arg0)
         {

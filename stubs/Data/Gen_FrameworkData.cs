@@ -400,7 +400,7 @@ namespace Brimeto.SCS900.Framework.Data
     public partial interface IGCUtilityRunPolyline
     {
         bool ContainsObject(global::Brimeto.SCS900.Framework.Data.IGCShapeObject arg0);
-        object ConvertToPolySeg();
+        global::Brimeto.SCS900.Framework.Data.SCS900Polyline ConvertToPolySeg();
         global::Brimeto.SCS900.Framework.Data.IGCShapeObject GetFirstObject();
         bool GetNextObject(global::Brimeto.SCS900.Framework.Data.IGCShapeObject arg0, out global::Brimeto.SCS900.Framework.Data.IGCShapeObject arg1);
         void Reverse();
@@ -619,9 +619,9 @@ namespace Brimeto.SCS900.Framework.Data
         public void Dispose()
         {
         }
-        public object GenerateDiagram(bool arg0)
+        public global::Brimeto.Notelib.NLSmartBitmap GenerateDiagram(bool arg0)
         {
-            return default;
+            return null;
         }
         /// <summary>The first group with this display setting, or null.</summary>
         public global::Brimeto.SCS900.Framework.Data.ReportGroupItem GetReportGroupItem(uint arg0)

@@ -4,34 +4,55 @@ namespace Brimeto.SCS900.Framework.Model
     public partial class AdjacentSegmentBasedRoadFeatureOffsetObject
     {
         public AdjacentSegmentBasedRoadFeatureOffsetObject(global::Brimeto.SCS900.Framework.Model.HorizontalOffset arg0)
+            : base(arg0)
         {
+            OffsetType = global::Brimeto.SCS900.Framework.Model.RoadStakeOffsetType.AdjacentSegment;
         }
         public void SetAdjacentSegment(global::Brimeto.SCS900.Framework.Data.IGCSegment arg0, bool arg1)
         {
+            AdjacentSegment = arg0;
+            AdjPreviousSegment = arg1;
         }
         public void SetAdjacentSegment(object arg0, bool arg1)
         {
         }
         public void SetStakeOffsetPoint(global::Brimeto.SCS900.Framework.Data.IGCPoint arg0)
         {
+            StakeOffsetPoint = arg0;
         }
         public bool AdjPreviousSegment { get; set; }
-        public object AdjacentSegment { get; set; }
+        public global::Brimeto.SCS900.Framework.Data.IGCSegment AdjacentSegment { get; set; }
     }
 
     public partial class BaseRoadStakeFeatureObjModel
     {
         public void ApplyOffset(global::Brimeto.SCS900.Framework.Model.AdjacentSegmentBasedRoadFeatureOffsetObject arg0)
         {
+            OffsetObj = arg0;
         }
         public void ApplyOffset(global::Brimeto.SCS900.Framework.Model.DualSegmentsBasedRoadFeatureOffsetObject arg0)
         {
+            OffsetObj = arg0;
         }
+        /// <summary>A slope offset applied to a road feature is a feature slope.</summary>
         public void ApplyOffset(global::Brimeto.SCS900.Framework.Model.SlopeBasedRoadStakeOffsetObject arg0)
         {
+            if (arg0 != null)
+            {
+                arg0.OffsetType = global::Brimeto.SCS900.Framework.Model.RoadStakeOffsetType.FeatureSlope;
+            }
+
+            OffsetObj = arg0;
         }
         public void ApplyOffset(global::Brimeto.SCS900.Framework.Model.RoadStakeOffsetObject arg0)
         {
+            if (arg0 is global::Brimeto.SCS900.Framework.Model.SlopeBasedRoadStakeOffsetObject slopeOffset)
+            {
+                ApplyOffset(slopeOffset);
+                return;
+            }
+
+            OffsetObj = arg0;
         }
         public void ClearSelectedObj()
         {
@@ -60,9 +81,9 @@ namespace Brimeto.SCS900.Framework.Model
         {
             return default;
         }
-        public object GetXSectionMapObjects(object arg0, object arg1, bool arg2)
+        public System.Collections.Generic.List<global::Brimeto.SCS900.Framework.Map.IMapObject> GetXSectionMapObjects(global::Brimeto.Notelib.NLLocation measured, global::Brimeto.SCS900.UI.IGCUIFactory factory, bool showAll)
         {
-            return default;
+            return new System.Collections.Generic.List<global::Brimeto.SCS900.Framework.Map.IMapObject>();
         }
         public bool IsObjectValid()
         {
@@ -84,30 +105,35 @@ namespace Brimeto.SCS900.Framework.Model
         {
             return default;
         }
-        public object FeaturePoint { get; set; }
+        public global::Brimeto.SCS900.Framework.Data.IGCPoint FeaturePoint { get; set; }
         public global::Brimeto.SCS900.Framework.Model.RoadStakeOffsetObject OffsetObj { get; set; }
-        public object StakeRoadFeatureMethod { get; set; }
-        public object WorkingXSection { get; set; }
+        public global::Brimeto.SCS900.Framework.WorkflowArgs.StakeoutRoadSettingWorkflowArgs.StakeRoadFeatureMethod StakeRoadFeatureMethod { get; set; }
+        public global::Brimeto.SCS900.Framework.Data.IGCXSection WorkingXSection { get; set; }
     }
 
     public partial class DualSegmentsBasedRoadFeatureOffsetObject
     {
         public DualSegmentsBasedRoadFeatureOffsetObject(global::Brimeto.SCS900.Framework.Model.HorizontalOffset arg0)
+            : base(arg0)
         {
+            OffsetType = global::Brimeto.SCS900.Framework.Model.RoadStakeOffsetType.DualSeperatedSegments;
         }
         public void SetAdjacentSegment(global::Brimeto.SCS900.Framework.Data.IGCSegment arg0, bool arg1)
         {
+            AdjacentSegment = arg0;
+            AdjPreviousSegment = arg1;
         }
         public void SetAdjacentSegment(object arg0, bool arg1)
         {
         }
         public void SetStakeOffsetPoint(global::Brimeto.SCS900.Framework.Data.IGCPoint arg0)
         {
+            StakeOffsetPoint = arg0;
         }
         public bool AdjPreviousSegment { get; set; }
-        public object AdjacentSegment { get; set; }
+        public global::Brimeto.SCS900.Framework.Data.IGCSegment AdjacentSegment { get; set; }
         public global::Brimeto.SCS900.Framework.Data.IGCSegment ReferenceSegment { get; set; }
-        public object SegmentOffset { get; set; }
+        public double SegmentOffset { get; set; }
         public global::Brimeto.SCS900.Framework.Data.ShapeOffsetType SegmentOffsetType { get; set; }
     }
 
@@ -123,11 +149,13 @@ namespace Brimeto.SCS900.Framework.Model
 
     public partial class HorizontalOffset
     {
-        public HorizontalOffset(int arg0, double arg1)
+        public HorizontalOffset(StakeHorizontalOffset offsetType, double fixedOffset)
         {
+            HorizontalOffsetType = offsetType;
+            FixedHorizontalOffset = fixedOffset;
         }
-        public object FixedHorizontalOffset { get; set; }
-        public object HorizontalOffsetType { get; set; }
+        public double FixedHorizontalOffset { get; set; }
+        public StakeHorizontalOffset HorizontalOffsetType { get; set; }
     }
 
     public partial interface ICheckModel
@@ -156,7 +184,7 @@ namespace Brimeto.SCS900.Framework.Model
         bool IsIntialState { get; }
         bool IsReadyToSave { get; }
         global::Brimeto.Notelib.NLSmartString ProgressMsg { get; }
-        global::Brimeto.SCS900.Framework.Data.ReportType ReportType { get; set; }
+        global::Brimeto.SCS900.Framework.Model.ReportType ReportType { get; set; }
     }
 
     public partial interface IManholeInspectionModel
@@ -219,31 +247,6 @@ namespace Brimeto.SCS900.Framework.Model
         System.Collections.Generic.List<global::Brimeto.SCS900.Framework.Map.IMapObject> GetPlanMapObjects(global::Brimeto.Notelib.NLLocation arg0, global::Brimeto.SCS900.UI.IGCUIFactory arg1, object arg2);
         global::Brimeto.Notelib.NLLocation GetStakeoutLoc(global::Brimeto.Notelib.NLLocation arg0, object arg1);
         System.Collections.Generic.List<global::Brimeto.SCS900.Framework.Map.IMapObject> GetXSectionMapObjects(global::Brimeto.Notelib.NLLocation arg0, global::Brimeto.SCS900.UI.IGCUIFactory arg1, object arg2);
-    }
-
-    public partial class IntersectionOfLinesModel
-    {
-        public bool AutoAdvanceToNextItem()
-        {
-            return default;
-        }
-        public void Reset()
-        {
-        }
-        public void SetCurrentPointIndex(int arg0)
-        {
-        }
-        public void SetCurrentSegmentIndex(int arg0)
-        {
-        }
-        public object CurrentMode { get; set; }
-        public object CurrentPointIndex { get; set; }
-        public object CurrentSegmentIndex { get; set; }
-        public System.Collections.Generic.List<global::Brimeto.SCS900.Framework.Data.IGCPoint> IntersectionPoints { get; set; }
-        public System.Collections.Generic.List<double> Line1Elevations { get; set; }
-        public System.Collections.Generic.List<double> Line2Elevations { get; set; }
-        public int PointCount { get; set; }
-        public int SegmentCount { get; set; }
     }
 
     public partial class ManholeInspectionModel
@@ -344,21 +347,34 @@ namespace Brimeto.SCS900.Framework.Model
 
     public partial class RoadStakeCatchPointCustomTieObjModel
     {
-        public RoadStakeCatchPointCustomTieObjModel(object arg0)
+        public RoadStakeCatchPointCustomTieObjModel(global::Brimeto.SCS900.Framework.Data.IGCXSection crossSection)
         {
+            WorkingXSection = crossSection;
         }
-        public RoadStakeCatchPointCustomTieObjModel(object arg0, object arg1)
+        public RoadStakeCatchPointCustomTieObjModel(global::Brimeto.SCS900.Framework.Data.IXSectionSlope slope, global::Brimeto.SCS900.Framework.Data.IGCXSection crossSection)
         {
+            WorkingSlope = slope;
+            WorkingXSection = crossSection;
         }
         public void ApplyOffset(global::Brimeto.SCS900.Framework.Model.RoadStakeOffsetObject arg0)
         {
+            DefinedOffset = arg0;
         }
-        public void ApplyOffset(global::Brimeto.SCS900.Framework.Model.SlopeBasedRoadStakeOffsetObject arg0)
-        {
-        }
+        /// <summary>The same tie (slope, offset, hinge point) on another cross-section.</summary>
         public object CreateNewStakeoutRoadModel(object arg0)
         {
-            return default;
+            var crossSection = arg0 as global::Brimeto.SCS900.Framework.Data.IGCXSection;
+            if (crossSection == null)
+            {
+                return null;
+            }
+
+            var model = new RoadStakeCatchPointCustomTieObjModel(WorkingSlope, crossSection);
+            model.DefinedOffset = DefinedOffset;
+            model.FeaturePoint = FeaturePoint;
+            model.CutSlopeType = CutSlopeType;
+            model.FillSlopeType = FillSlopeType;
+            return model;
         }
         public void CreateUserDefinedTieSlopes(bool arg0)
         {
@@ -367,16 +383,19 @@ namespace Brimeto.SCS900.Framework.Model
         {
             return default;
         }
-        public object GetSlopes()
+        public System.Collections.Generic.IEnumerable<global::Brimeto.SCS900.Framework.Data.IXSectionSlope> GetSlopes()
         {
-            return default;
+            return WorkingXSection == null ? new global::Brimeto.SCS900.Framework.Data.IXSectionSlope[0] : WorkingXSection.GetSlopes(uint.MaxValue);
         }
-        public object GetXSectionMapObjects(object arg0, object arg1, bool arg2)
+        public System.Collections.Generic.List<global::Brimeto.SCS900.Framework.Map.IMapObject> GetXSectionMapObjects(global::Brimeto.Notelib.NLLocation measured, global::Brimeto.SCS900.UI.IGCUIFactory factory, bool showAll)
         {
-            return default;
+            return new System.Collections.Generic.List<global::Brimeto.SCS900.Framework.Map.IMapObject>();
         }
-        public void ModifySlope(object arg0, object arg1, object arg2)
+        public void ModifySlope(global::Brimeto.SCS900.Framework.Data.IXSectionSlope slope, global::Brimeto.SCS900.Framework.Map.TieSelectionType cutSlopeType, global::Brimeto.SCS900.Framework.Map.TieSelectionType fillSlopeType)
         {
+            WorkingSlope = slope;
+            CutSlopeType = (int)cutSlopeType;
+            FillSlopeType = (int)fillSlopeType;
         }
         public void SelectNextObject(object arg0)
         {
@@ -387,8 +406,9 @@ namespace Brimeto.SCS900.Framework.Model
         public void SelectPreviousObject(object arg0)
         {
         }
-        public void SetCustomTieSlope(object arg0)
+        public void SetCustomTieSlope(global::Brimeto.SCS900.Framework.Data.IXSectionSlope slope)
         {
+            WorkingSlope = slope;
         }
         public void SetSelectedPointFromList(global::Brimeto.SCS900.Framework.Data.IGCPoint arg0, object arg1)
         {
@@ -401,16 +421,16 @@ namespace Brimeto.SCS900.Framework.Model
         public global::Brimeto.SCS900.Framework.Model.RoadStakeOffsetObject DefinedOffset { get; set; }
         public global::Brimeto.SCS900.Framework.Data.IGCPoint FeaturePoint { get; set; }
         public int FillSlopeType { get; set; }
-        public object HingeLocation { get; set; }
         public bool SelectNode { get; set; }
-        public object WorkingSlope { get; set; }
-        public object WorkingXSection { get; set; }
+        public global::Brimeto.SCS900.Framework.Data.IXSectionSlope WorkingSlope { get; set; }
+        public global::Brimeto.SCS900.Framework.Data.IGCXSection WorkingXSection { get; set; }
     }
 
     public partial class RoadStakeCatchPointObjModel
     {
         public RoadStakeCatchPointObjModel(object arg0)
         {
+            WorkingXSection = arg0;
         }
         public void ClearCustomTieSlope()
         {
@@ -466,8 +486,10 @@ namespace Brimeto.SCS900.Framework.Model
     {
         public RoadStakeOffsetObject(global::Brimeto.SCS900.Framework.Model.HorizontalOffset arg0)
         {
+            HorizontalOffset = arg0;
+            OffsetType = global::Brimeto.SCS900.Framework.Model.RoadStakeOffsetType.Basic;
         }
-        public object HorizontalOffset { get; set; }
+        public global::Brimeto.SCS900.Framework.Model.HorizontalOffset HorizontalOffset { get; set; }
         public global::Brimeto.SCS900.Framework.Model.RoadStakeOffsetType OffsetType { get; set; }
         public global::Brimeto.SCS900.Framework.Data.IGCPoint StakeOffsetPoint { get; set; }
     }
@@ -477,12 +499,13 @@ namespace Brimeto.SCS900.Framework.Model
         public SlopeBasedRoadStakeOffsetObject(global::Brimeto.SCS900.Framework.Model.HorizontalOffset arg0)
             : base(arg0)
         {
+            OffsetType = global::Brimeto.SCS900.Framework.Model.RoadStakeOffsetType.Slope;
         }
         public void SetStakeOffsetPoint(global::Brimeto.SCS900.Framework.Data.IGCPoint arg0)
         {
+            StakeOffsetPoint = arg0;
         }
-        public object HorizontalOffset { get; set; }
-        public object Slope { get; set; }
+        public double Slope { get; set; }
     }
 
     public partial class VOffsetBasedRoadStakeOffsetObject
@@ -490,6 +513,7 @@ namespace Brimeto.SCS900.Framework.Model
         public VOffsetBasedRoadStakeOffsetObject(global::Brimeto.SCS900.Framework.Model.HorizontalOffset arg0)
             : base(arg0)
         {
+            OffsetType = global::Brimeto.SCS900.Framework.Model.RoadStakeOffsetType.VOffset;
         }
         public object VOffset { get; set; }
     }

@@ -29,3 +29,92 @@ namespace Brimeto.SCS900.Framework.Data
         }
     }
 }
+
+namespace Brimeto.SCS900.Framework.Data
+{
+    /// <summary>
+    /// A side slope in cross-section coordinates (x = offset, negative left; y = elevation), running
+    /// from its hinge away from the alignment at its grade (rise per unit of offset).
+    /// </summary>
+    public abstract class BasedXSectionSlope
+    {
+        protected abstract NLLocation HingeXSLocation { get; }
+        protected abstract double Grade { get; }
+        protected abstract bool RunsLeft { get; }
+
+        /// <summary>
+        /// Where the slope meets the ground line through <paramref name="ground"/> that rises at
+        /// <paramref name="groundAngle"/> (radians, toward positive offset). False when they do not meet on
+        /// the slope's side of the hinge.
+        /// </summary>
+        public bool SlopeXGround(NLLocation ground, double groundAngle, out NLLocation crossing)
+        {
+            crossing = NLLocation.GetInvalidLoc();
+            NLLocation hinge = HingeXSLocation;
+            if (hinge == null || ground == null || NLConstants.IsMissingValue(ground.x) || NLConstants.IsMissingValue(ground.y)
+                || NLConstants.IsMissingValue(hinge.y))
+            {
+                return false;
+            }
+
+            double side = RunsLeft ? -1.0 : 1.0;
+            double groundGrade = System.Math.Tan(groundAngle);
+            // Slope: y = hy + grade * u, x = hx + side * u (u >= 0). Ground: y = gy + groundGrade * (x - gx).
+            double denominator = Grade - groundGrade * side;
+            if (System.Math.Abs(denominator) < 1e-12)
+            {
+                return false;
+            }
+
+            double u = (ground.y - hinge.y - groundGrade * (ground.x - hinge.x)) / denominator;
+            if (u < 0)
+            {
+                return false;
+            }
+
+            crossing = new NLLocation(hinge.x + side * u, hinge.y + Grade * u);
+            return true;
+        }
+    }
+
+    public partial class SingleNodeXSectionSlope : BasedXSectionSlope
+    {
+        protected override NLLocation HingeXSLocation
+        {
+            get { return HingePoint != null ? HingePoint.xHingeLoc : null; }
+        }
+
+        protected override double Grade
+        {
+            get { return Slope; }
+        }
+
+        protected override bool RunsLeft
+        {
+            get { return IsLeftDirection(); }
+        }
+    }
+
+    /// <summary>The cross-section plane of a catch point: square to the hinge line at the hinge.</summary>
+    public class CPBasedXSectionPlane : XSectionPlane
+    {
+        public CPBasedXSectionPlane(NLLocation hingeLocation, double hingeAzimuth, bool reversed)
+            : base(hingeLocation, hingeAzimuth)
+        {
+            Reversed = reversed;
+        }
+
+        /// <summary>As given by the caller.</summary>
+        public bool Reversed { get; }
+    }
+}
+
+namespace Brimeto.SCS900.FrameWork.UI
+{
+    /// <summary>Argument names of the inspection reselect workflow.</summary>
+    public static class Args
+    {
+        /// <summary>The station point the user reselected to check (a StationPoint).</summary>
+        public const string ReselectedCheckPointArgName = "ReselectedCheckPoint";
+    }
+}

@@ -157,6 +157,12 @@ namespace Brimeto.SCS900.Data.DataManagement
             return line != null;
         }
 
+        /// <summary>As above, for callers that pass the line by reference.</summary>
+        public bool IsPointOnLine(IGCShapeObject point, ref IGCPolyline line)
+        {
+            return IsPointOnLine(point as IGCPoint, out line);
+        }
+
         public IGCAlignment GetAlignment(IGCPolyline line)
         {
             return line == null ? null : line as IGCAlignment ?? new GCAlignment(line);
@@ -210,15 +216,15 @@ namespace Brimeto.SCS900.Data.DataManagement
             return kept;
         }
 
-        /// <summary>A name is valid when it is not empty, has no leading/trailing blanks and is not in use.</summary>
-        public bool IsValidPointName(string name, bool allowExisting)
+        /// <summary>A name is valid when it is not empty and has no leading/trailing blanks; a point name must not be in use.</summary>
+        public bool IsValidPointName(string name, bool isCheckLineName)
         {
             if (string.IsNullOrEmpty(name) || name.Trim() != name)
             {
                 return false;
             }
 
-            return allowExisting || GetPointByName(name) == null;
+            return isCheckLineName || GetPointByName(name) == null;
         }
 
         /// <summary>The name itself when free, else the next name by incrementing its trailing number.</summary>

@@ -53,20 +53,116 @@ namespace Brimeto.SCS900.Data.DataManagement
         {
             get { return pointRecord.IsControlPoint() ? PointTypeFilter.eControlPointType : PointTypeFilter.eDesignPointType; }
         }
+
+        /// <summary>Rows of the same job point are the same row.</summary>
+        public override bool Equals(object obj)
+        {
+            return obj is IPointItem other && ReferenceEquals(other.pointRecord, pointRecord);
+        }
+
+        public override int GetHashCode()
+        {
+            return pointRecord == null ? 0 : pointRecord.GetHashCode();
+        }
+    }
+
+    /// <summary>Rows found by a search.</summary>
+    public class PointItemCollection : List<IPointItem>
+    {
+    }
+
+    /// <summary>The data names of the point manager's columns.</summary>
+    public enum PointManagerColumnMappings
+    {
+        PointType,
+        Name,
+        Code,
+        Northing,
+        Easting,
+        Elevation,
+        Height,
     }
 
     /// <summary>The job's points sorted by name; edits are written to the job points.</summary>
     public class SCS900PointManager : IPointManager
     {
-        private readonly List<IPointItem> items;
+        private readonly List<IPointItem> items = new List<IPointItem>();
         private int current;
+        private bool controlOnly;
 
         public SCS900PointManager()
         {
-            items = SCS900ShapeObjectDB.Instance.GetAllPoints(new NLExtents())
-                .OrderBy(p => p.Name, StringComparer.OrdinalIgnoreCase)
-                .Select(p => (IPointItem)new PointItem(p))
-                .ToList();
+            UpdateCurrentFilter();
+        }
+
+        /// <summary>Reads the job's points again (control points only while that filter is set), sorted by name.</summary>
+        public void UpdateCurrentFilter()
+        {
+            IPointItem kept = GetCurrentPoint();
+            items.Clear();
+            items.AddRange(SCS900ShapeObjectDB.Instance.GetAllPoints(new NLExtents())
+                .Where(p => !controlOnly || p.IsControlPoint())
+                .Select(p => (IPointItem)new PointItem(p)));
+            SortByDefaultPostInit();
+            SetCurrentPoint(kept);
+        }
+
+        public void SortByDefaultPostInit()
+        {
+            items.Sort((a, b) => StringComparer.OrdinalIgnoreCase.Compare(a.PointName, b.PointName));
+        }
+
+        /// <summary>The rows whose name holds the text (partial) or is the text.</summary>
+        public PointItemCollection FindPoints(string text, bool partial)
+        {
+            var found = new PointItemCollection();
+            found.AddRange(items.Where(i => partial
+                ? i.PointName.IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0
+                : string.Equals(i.PointName, text, StringComparison.OrdinalIgnoreCase)));
+            return found;
+        }
+
+        public IPointItem GetRow(int index)
+        {
+            return index >= 0 && index < items.Count ? items[index] : null;
+        }
+
+        /// <summary>Makes the row current (a row not in the list leaves the current one).</summary>
+        public void SetCurrentPoint(IPointItem item)
+        {
+            int index = item == null ? -1 : items.IndexOf(item);
+            if (index >= 0)
+            {
+                current = index;
+            }
+        }
+
+        /// <summary>Stores a control or design point in the job and makes it the current row.</summary>
+        public void AddPoint(PointTypeFilter type, string name, string description, NLLocation location)
+        {
+            SCS900ShapeObjectDB db = SCS900ShapeObjectDB.Instance;
+            IGCPoint point = type == PointTypeFilter.CONTROL ? db.CreateJobControlPoint(location, name) : db.CreateJobPoint(location, name);
+            point.Code = description;
+            var item = new PointItem(point);
+            items.Add(item);
+            SortByDefaultPostInit();
+            SetCurrentPoint(item);
+        }
+
+        /// <summary>Deletes the row's point from the job.</summary>
+        public void DeletePointItem(IPointItem item)
+        {
+            if (item == null)
+            {
+                return;
+            }
+
+            SCS900ShapeObjectDB.Instance.DeletePoint(item.pointRecord);
+            items.Remove(item);
+            if (current >= items.Count && current > 0)
+            {
+                current = items.Count - 1;
+            }
         }
 
         public List<IPointItem> SortedPointList
@@ -109,7 +205,8 @@ namespace Brimeto.SCS900.Data.DataManagement
         /// <summary>Control points only, or all points.</summary>
         public void SetFilter(PointTypeFilter filter)
         {
-            if (filter == PointTypeFilter.ControlPoints)
+            controlOnly = filter == PointTypeFilter.ControlPoints;
+            if (controlOnly)
             {
                 items.RemoveAll(i => !i.pointRecord.IsControlPoint());
             }
@@ -173,5 +270,19 @@ namespace Brimeto.SCS900.Framework.Data
         void SetFilter(PointTypeFilter filter);
 
         void SavePoint(EditedPoint point);
+
+        void UpdateCurrentFilter();
+
+        void SortByDefaultPostInit();
+
+        global::Brimeto.SCS900.Data.DataManagement.PointItemCollection FindPoints(string text, bool partial);
+
+        IPointItem GetRow(int index);
+
+        void SetCurrentPoint(IPointItem item);
+
+        void AddPoint(PointTypeFilter type, string name, string description, global::Brimeto.Notelib.NLLocation location);
+
+        void DeletePointItem(IPointItem item);
     }
 }

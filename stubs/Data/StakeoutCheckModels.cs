@@ -2,9 +2,11 @@
 using System;
 using System.Collections.Generic;
 using Brimeto.Notelib;
+using Brimeto.SCS900.Framework.Converter;
 using Brimeto.SCS900.Framework.Data;
 using Brimeto.SCS900.Framework.Map;
 using Brimeto.SCS900.Framework.Model;
+using Brimeto.SCS900.Resources;
 using Brimeto.SCS900.UI;
 
 namespace Brimeto.SCS900.DataModel
@@ -31,16 +33,63 @@ namespace Brimeto.SCS900.DataModel
         public virtual double HingeAzimuth { get; set; }
         public virtual NLLocation HingeLocation { get; set; }
         public virtual IXSectionSlope WorkingSlope { get; set; }
+        public ReportType ReportType { get; set; }
 
+        /// <summary>
+        /// The stake report: the design location, the measured one and the deltas (measured minus design,
+        /// and the horizontal distance between them); a location that is not valid has no lines.
+        /// </summary>
         public virtual Report GenerateReport(NLLocation measured)
         {
-            return new Report(StakePtName);
+            var report = new Report(StakePtName);
+            NLLocation design = GetStakeoutLoc(measured);
+            report.AddGroupItem(LocationGroup(SCS900Strings.Lbl_DesignPoint, DesignPoint != null ? DesignPoint.Name : null, design));
+            report.AddGroupItem(LocationGroup(SCS900Strings.Item_MeasuredPoint, NLSmartString.SafeToString(StakePtName), measured));
+            var deltas = new ReportGroupItem(0, SCS900Strings.Lbl_DeltaHDist, null);
+            if (design != null && design.IsValid() && measured != null && measured.IsValid())
+            {
+                deltas.AddItem(SCS900Strings.Lbl_DeltaNorthing, Format(DoubleFormatTypes.DeltaNorthing, measured.y - design.y));
+                deltas.AddItem(SCS900Strings.Lbl_DeltaEasting, Format(DoubleFormatTypes.DeltaEasting, measured.x - design.x));
+                deltas.AddItem(SCS900Strings.Lbl_DeltaElev, Format(DoubleFormatTypes.DeltaElevation, measured.z - design.z));
+                deltas.AddItem(SCS900Strings.Lbl_DeltaHDist, Format(DoubleFormatTypes.HorizontalDistance, Math.Sqrt(Math.Pow(measured.x - design.x, 2) + Math.Pow(measured.y - design.y, 2))));
+            }
+
+            report.AddGroupItem(deltas);
+            return report;
         }
 
-        /// <summary>The report of a staked point already stored.</summary>
+        /// <summary>The report of a staked point already stored: its name and location are the measured ones.</summary>
         public Report GenerateReport(IGCPoint stakedPoint)
         {
+            if (stakedPoint != null && string.IsNullOrEmpty(NLSmartString.SafeToString(StakePtName)))
+            {
+                StakePtName = NLSmartString.FromFixedText(stakedPoint.Name);
+            }
+
             return GenerateReport(stakedPoint != null ? stakedPoint.Location : NLLocation.GetInvalidLoc());
+        }
+
+        private static ReportGroupItem LocationGroup(NLSmartString title, string name, NLLocation location)
+        {
+            var group = new ReportGroupItem(0, title, null);
+            if (!string.IsNullOrEmpty(name))
+            {
+                group.AddItem(SCS900Strings.Lbl_PointName, NLSmartString.FromFixedText(name));
+            }
+
+            if (location != null && location.IsValid())
+            {
+                group.AddItem(SCS900Strings.Lbl_Northing, Format(DoubleFormatTypes.Northing, location.y));
+                group.AddItem(SCS900Strings.Lbl_Easting, Format(DoubleFormatTypes.Easting, location.x));
+                group.AddItem(SCS900Strings.Lbl_Elevation, Format(DoubleFormatTypes.Elevation, location.z));
+            }
+
+            return group;
+        }
+
+        private static NLSmartString Format(DoubleFormatTypes type, double value)
+        {
+            return Formatters.Instance.GetDoubleFormatter(type).ToString(value, false, true);
         }
 
         public virtual object GetStakedPtAttribute(object attribute)

@@ -11,6 +11,12 @@ namespace Brimeto.SCS900
         }
     }
 
+    /// <summary>Internal names of the platforms (IApplication.PlatformInternalName).</summary>
+    public static class PlatformNames
+    {
+        public const string HANDHELD = "Handheld";
+    }
+
     /// <summary>Radius around a map tap, in device pixels, within which a point is picked.</summary>
     public static class CSConstants
     {
@@ -19,5 +25,14 @@ namespace Brimeto.SCS900
 
         /// <summary>On any other screen.</summary>
         public const int SEL_RADIUS_INTERNAL = 10;
+    }
+}
+
+namespace Brimeto.SCS900.Framework.SystemConstants
+{
+    /// <summary>Internal platform names (IApplication.PlatformInternalName).</summary>
+    public static class PlatformConstant
+    {
+        public const string DESKTOP_PLATFORM_NAME = "Desktop";
     }
 }

@@ -23,4 +23,23 @@ namespace Brimeto.SCS900.Resources
     {
         DATA_KEY_COGO_POINT = 1,
     }
+
+    /// <summary>Keys of the data the object selection workflows keep in their arguments; each is its own name.</summary>
+    public static class CommonConstants
+    {
+        public const string constPreselectedFacilitys = nameof(constPreselectedFacilitys);
+        public const string constSelectObjectWorkflowArgClassFilter = nameof(constSelectObjectWorkflowArgClassFilter);
+        public const string constSelectObjectWorkflowArgsDefaultObject = nameof(constSelectObjectWorkflowArgsDefaultObject);
+    }
+
+    /// <summary>Keys of the data the inspection workflows keep in their arguments; each is its own name.</summary>
+    public static class IAConst
+    {
+        public const string CreateObjBySelectUpt = nameof(CreateObjBySelectUpt);
+        public const string DesignAlignmentOnlyCheckPoints = nameof(DesignAlignmentOnlyCheckPoints);
+        public const string GroupIndicator = nameof(GroupIndicator);
+        public const string ObjectType = nameof(ObjectType);
+        public const string PointType = nameof(PointType);
+        public const string WorkflowLayoutPattern = nameof(WorkflowLayoutPattern);
+    }
 }

@@ -51,3 +51,12 @@ namespace Brimeto.SCS900.UI
         public IGCStatusBarItem[] Items { get; private set; }
     }
 }
+
+namespace Brimeto.SCS900.UI
+{
+    /// <summary>Numbered keys of the data a workflow hands the UI workflows it starts.</summary>
+    public enum DataKeyType
+    {
+        DATA_KEY_MAP = 2,
+    }
+}

@@ -113,6 +113,8 @@ namespace Brimeto.SCS900.UI
 
         Brimeto.SCS900.Framework.Data.IGCDataGrid CreateDataGrid();
 
+        IGCSortableDataGrid CreateSortableDataGrid();
+
         IGCBitmapButtonControl CreateUpButton();
 
         IGCBitmapButtonControl CreateDownButton();
@@ -466,6 +468,11 @@ namespace Brimeto.SCS900.UI
         public Brimeto.SCS900.Framework.Data.IGCDataGrid CreateDataGrid()
         {
             return new GCDataGrid();
+        }
+
+        public IGCSortableDataGrid CreateSortableDataGrid()
+        {
+            return new GCSortableDataGrid();
         }
 
         public IGCBitmapButtonControl CreateUpButton()

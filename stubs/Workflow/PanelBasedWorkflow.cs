@@ -195,6 +195,17 @@ namespace Brimeto.SCS900.Framework.Workflow
             leftBarButtons.Add(new LeftBarButton { Button = button, Toolbar = toolbar, Handler = handler, TaskType = taskType, Label = label, ShowsHelp = true });
         }
 
+        /// <summary>A button of the given left bar (by its index; the toolbar is that bar).</summary>
+        protected void AddLeftBarButton(UIBitmapButton button, IToolbar toolbar, int barIndex, Type taskType, NLSmartString label)
+        {
+            AddLeftBarButton(button, toolbar, null, taskType, label);
+        }
+
+        protected void AddLeftBarButton(UIBitmapButton button, IToolbar toolbar, int barIndex, EventHandler handler, Type taskType, NLSmartString label)
+        {
+            AddLeftBarButton(button, toolbar, handler, taskType, label);
+        }
+
         /// <summary>A left bar button whose tap runs the handler without showing the help first.</summary>
         protected void AddLeftBarButtonNoHelpClick(UIBitmapButton button, IToolbar toolbar, EventHandler handler, Type taskType, NLSmartString label)
         {

@@ -89,6 +89,7 @@ namespace Brimeto.SCS900.Framework.Workflow
         Feature_DefineVerticalAlignment,
         FxlAttributeEdit,
         FxlAttributeEditWorkflow,
+        FxlCodeListEditWorkflow,
         GENERALREPORT,
         GET_CONTROL_POINTS,
         GET_STAKEOUT_LINE_STARTING_POINT,

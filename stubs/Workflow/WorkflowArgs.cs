@@ -40,6 +40,11 @@ namespace Brimeto.SCS900.Framework.Workflow
 
         bool SetData(Brimeto.SCS900.Data.JobData.DataID id, object value);
 
+        /// <summary>The value stored under a numbered data key (a DataKeyType member), or null.</summary>
+        object GetData(int key);
+
+        bool SetData(int key, object value);
+
         /// <summary>Run the workflow without showing its panels.</summary>
         bool HideUI { get; set; }
 
@@ -128,6 +133,16 @@ namespace Brimeto.SCS900.Framework.Workflow
         public bool SetData(Brimeto.SCS900.Data.JobData.DataID id, object value)
         {
             return SetData("DataID." + id, value);
+        }
+
+        public object GetData(int key)
+        {
+            return GetData("DataKey." + key);
+        }
+
+        public bool SetData(int key, object value)
+        {
+            return SetData("DataKey." + key, value);
         }
 
         public Func<object, bool> GetExternalTask(WORKFLOW_EXTERNAL_TASK_TYPE type)

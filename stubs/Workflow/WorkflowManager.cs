@@ -102,6 +102,8 @@ namespace Brimeto.SCS900.Framework.Workflow
         {
             { WORKFLOW_TYPE.GENERALREPORT, "GeneralReportWorkflow" },
             { WORKFLOW_TYPE.FIELD_COMPUTE_POINTS_ADD_POINT, "PointManagerAddWorkflow" },
+            { WORKFLOW_TYPE.WORKFLOW_FEATURESET_POINT_MANAGER, "PointManagerWorkflow" },
+            { WORKFLOW_TYPE.WORKFLOW_TYPE_POINT_MANAGER, "PointManagerWorkflow" },
             { WORKFLOW_TYPE.FXL_ATTRIBUTE_EDIT, "FxlAttributeEditWorkflow" },
             { WORKFLOW_TYPE.FXLFILE_EDIT, "FxlNewCodeEditWorkflow" },
             { WORKFLOW_TYPE.COMPACT_OBJECT, "SupervisorReportMarkUpWorkflow" },
@@ -121,6 +123,11 @@ namespace Brimeto.SCS900.Framework.Workflow
             { "ShowDiagramWorkfow", "Brimeto.SCS900.Framework.WorkflowArgs.ShowDiagramWorkflowArgs" },
             { "TakePhotoUsingCameraWorkflow", "Brimeto.SCS900.Framework.Workflow.TakePhotoArgs" },
             { "Define2DObjectElevationWorkflow", "Brimeto.SCS900.Framework.WorkflowArgs.Define2DObjectElevationWorkflowArgs" },
+            { "SelectPointFromMapWorkflow", "Brimeto.SCS900.Framework.WorkflowArgs.SelectObjectsWorkflowArgs" },
+            { "SelectPointWithDirectionWorkflow", "Brimeto.SCS900.Framework.WorkflowArgs.SelectObjectsWorkflowArgs" },
+            { "ManholeWorkflow", "Brimeto.SCS900.Framework.WorkflowArgs.ManholeInspectionSettingsArgs" },
+            { "MeasurePointWithFXLCodeWorkflow", "Brimeto.SCS900.Framework.WorkflowArgs.SaveObjectWorkflowArgs" },
+            { "MeasureLineWithFXLCodeWorkflow", "Brimeto.SCS900.Framework.WorkflowArgs.SaveObjectWorkflowArgs" },
         };
 
         private readonly Dictionary<Type, IWorkflowArgs> keptArgs = new Dictionary<Type, IWorkflowArgs>();

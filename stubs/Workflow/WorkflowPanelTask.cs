@@ -39,6 +39,12 @@ namespace Brimeto.SCS900.Framework.Workflow
 
         public IWorkflowArgs Args { get; }
 
+        /// <summary>The application's log under the task's class name.</summary>
+        protected Brimeto.SCS900.Framework.Application.IApplicationLogger Logger
+        {
+            get { return Brimeto.SCS900.Data.DataManagement.GCDocumentManager.Instance.Application.GetApplicationLogger(GetType().FullName); }
+        }
+
         /// <summary>Runs the action at once: headless, the workflow thread is the UI thread.</summary>
         public void PerformAction(System.Action action, bool isLongAction)
         {
@@ -272,6 +278,12 @@ namespace Brimeto.SCS900.Framework.Workflow
         {
             GetUIFactory().ShowInfoMessage(message);
             return MessageBoxResultType.OK;
+        }
+
+        /// <summary>The name of a settings task: the setting's label with the value it holds.</summary>
+        protected NLSmartString GetDefaultSettingTaskName(NLSmartString label, DoubleParam setting)
+        {
+            return global::Brimeto.SCS900.Resources.SCS900Strings.ValueLabelWithValueFormat(label, setting.ValueWithUnit);
         }
 
         /// <summary>A multi-line text for the panel.</summary>

@@ -40,7 +40,9 @@ namespace Brimeto.SCS900.Framework.WorkflowArgs
 
         public enum CheckLineElevations
         {
-            FROM_DESIGN_SURFACE
+            FROM_DESIGN_SURFACE,
+            FROM_LINE,
+            USER_ENTERED
         }
     }
 }

@@ -16,6 +16,12 @@ namespace Brimeto.SCS900.Framework.WorkflowArgs
         public static readonly BoolParam IncludeArcsCircles = new BoolParam("SelectObjectsWorkflowArgs.IncludeArcsCircles", null, false);
         public static readonly IntParam LastObjectMethod = new IntParam("SelectObjectsWorkflowArgs.LastObjectMethod", null, 0);
 
+        /// <summary>Selection takes objects of every class until the caller sets a class filter.</summary>
+        public SelectObjectsWorkflowArgs()
+        {
+            SetData(Brimeto.SCS900.Resources.CommonConstants.constSelectObjectWorkflowArgClassFilter, uint.MaxValue);
+        }
+
         /// <summary>Whether the user may measure a new point instead of picking one.</summary>
         public bool AllowPointMeasuring { get; set; } = true;
 

@@ -44,9 +44,14 @@ namespace Brimeto.SCS900.Framework.WorkflowArgs
             }
         }
 
+        /// <summary>Where a staked line's elevation comes from (the StakeLineElevation values 0..4).</summary>
         public enum StakeLineElevations
         {
-            POINT
+            POINT,
+            DESIGN_SURFACE_ORIGINAL,
+            DESIGN_SURFACE,
+            USER_ENTERED,
+            NONE
         }
 
         public enum StakeMarkingTypes

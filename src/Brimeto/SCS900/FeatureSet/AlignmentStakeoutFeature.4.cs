@@ -11,7 +11,7 @@ using Brimeto.SCS900.Datum;
 using Brimeto.SCS900.Drivers;
 using Brimeto.SCS900.Framework;
 using Brimeto.SCS900.Framework.Data;
-using Brimeto.SCS900.FeatureSet.Control;
+using Brimeto.SCS900.FeatureSet;
 using Brimeto.SCS900.Framework.FeatureServices;
 using Brimeto.SCS900.Framework.Services;
 using Brimeto.SCS900.Framework.WorkflowArgs;

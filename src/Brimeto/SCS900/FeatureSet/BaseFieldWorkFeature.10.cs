@@ -37,6 +37,7 @@ namespace Brimeto.SCS900.FeatureSet
 
       protected virtual bool ProcessTapHold(int iCode, object shObj, NLLocation locTap)
       {
+         m_tapHoldObject = shObj;
          if (m_StockpileScanTimer != null)
          {
             return true;

@@ -8,7 +8,7 @@ using Brimeto.Notelib;
 using Brimeto.SCS900.DataModel;
 using Brimeto.SCS900.Diagnostics;
 using Brimeto.SCS900.Driver.GPS;
-using Brimeto.SCS900.FeatureSet.View;
+using Brimeto.SCS900.FeatureSet;
 using Brimeto.SCS900.FeatureSet.ViewModel;
 using Brimeto.SCS900.Framework;
 using Brimeto.SCS900.Framework.Feature;

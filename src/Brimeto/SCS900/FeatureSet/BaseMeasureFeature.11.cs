@@ -328,7 +328,7 @@ namespace Brimeto.SCS900.FeatureSet
             IWorkflow wf = WorkflowManager.Instance.CreateWorkflow(WORKFLOW_TYPE.SITE_CALIBRATION_STEP);
 
             // skip initial settings
-            wf.Args.SetData(SiteCalibrationWorkflow.ShowInitialSettings.Arg, false);
+            wf.Args.SetData(SiteCalibratioWorkflow.ShowInitialSettings.Arg, false);
             ExecuteWorkflow(wf);
         }
         #endregion // BaseMeasureFeature - "M-menu"

@@ -149,7 +149,7 @@ namespace Brimeto.SCS900.FeatureSet
         protected void minMeasure_Click(object sender, System.EventArgs e)
         {
             InstrumentsInterface.TheInstruments.SetDRSettings(2, 5000, -9.99e+27);
-            EDMMODE previousEdmMode = InstrumentsInterface.TheInstruments.ShotEdmMode;
+            InstrumentsInterface.EdmModes previousEdmMode = InstrumentsInterface.TheInstruments.ShotEdmMode;
             InstrumentsInterface.TheInstruments.SetShotEdmMode(InstrumentsInterface.EdmModes.ShotNavigation);
 
             IWorkflow measureWorkflow = WorkflowManager.Instance.CreateWorkflow(WORKFLOW_TYPE.TS_MEASURE);
@@ -173,7 +173,7 @@ namespace Brimeto.SCS900.FeatureSet
         protected void maxMeasure_Click(object sender, System.EventArgs e)
         {
             InstrumentsInterface.TheInstruments.SetDRSettings(2, 5000, -9.99e+27);
-            EDMMODE previousEdmMode = InstrumentsInterface.TheInstruments.ShotEdmMode;
+            InstrumentsInterface.EdmModes previousEdmMode = InstrumentsInterface.TheInstruments.ShotEdmMode;
             InstrumentsInterface.TheInstruments.SetShotEdmMode(InstrumentsInterface.EdmModes.ShotNavigation);
 
             IWorkflow measureWorkflow = WorkflowManager.Instance.CreateWorkflow(WORKFLOW_TYPE.TS_MEASURE);

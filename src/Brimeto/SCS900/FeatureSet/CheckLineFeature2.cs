@@ -178,7 +178,7 @@ namespace Brimeto.SCS900.FeatureSet
 			base.SetAlignmentOnMap();
 			if (SCS900ShapeObjectDB.Instance.InspectionDataManager.ActiveObject is IGCUtilityLinePolyline)
 			{
-				SetMapAlignment("RefAlignment", SCS900ShapeObjectDB.Instance.InspectionDataManager.ActivePolyline, null, null);
+				SetMapAlignment("RefAlignment", SCS900ShapeObjectDB.Instance.InspectionDataManager.ActivePolyline.ConvertToPolySeg(), null, null);
 			}
 			UpdateTempObjects(null);
 		}

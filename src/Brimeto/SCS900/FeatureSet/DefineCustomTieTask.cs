@@ -398,14 +398,14 @@ namespace Brimeto.SCS900.FeatureSet
 
             IWorkflow workflow = WorkflowManager.Instance.CreateWorkflow(SCS900WFType.SELECT_FEATURE_POINT);
             workflow.Args.SetData(WFArgConstant.CHOOSE_POINT_WORKING_PLANE, _xsection.XSectionPlane);
-            workflow.Args.SetData(WorkflowArgs.ListOfPoints, pointList);
+            workflow.Args.SetData(WorkflowArgs.WorkflowArgs.ListOfPoints, pointList);
 
             if (hingePoint != null)
-                workflow.Args.SetData(WorkflowArgs.SelectedPoint, hingePoint);
+                workflow.Args.SetData(WorkflowArgs.WorkflowArgs.SelectedPoint, hingePoint);
 
             if (ExecuteWorkflow(workflow))
             {
-                IGCPoint selectedPont = workflow.Args.GetData(WorkflowArgs.SelectedPoint) as IGCPoint;
+                IGCPoint selectedPont = workflow.Args.GetData(WorkflowArgs.WorkflowArgs.SelectedPoint) as IGCPoint;
 
                 if (selectedPont != null)
                 {

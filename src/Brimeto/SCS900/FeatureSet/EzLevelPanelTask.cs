@@ -315,17 +315,17 @@ namespace Brimeto.SCS900.FeatureSet
 		        if (Hd - m_EZElevation > m_HighTolerance)
 		        {
                     NLSmartString sDifferenceAboveString = Formatters.Instance.GetDoubleFormatter(DoubleFormatTypes.DISTANCE_ELEVATION_DIFFERENCE_UNITS).ToString(Hd - m_EZElevation, false, false);
-		            NLSmartString sElevationString = Formatters.Instance.GetDoubleFormatter(DoubleFormatTypes.DISTANCE_ELEVATION_DIFFERENCE_UNITS).ToString(Hd, false, true);
+		            NLSmartString sElevationString2 = Formatters.Instance.GetDoubleFormatter(DoubleFormatTypes.DISTANCE_ELEVATION_DIFFERENCE_UNITS).ToString(Hd, false, true);
 
 					if ((string.Compare(GCDocumentManager.Instance.Application.PlatformInternalName, FILE_VALUES.PLATFORM_FC250) == 0) ||
 						(string.Compare(GCDocumentManager.Instance.Application.PlatformInternalName, FILE_VALUES.PLATFORM_TSCE) == 0) ||
 						(string.Compare(GCDocumentManager.Instance.Application.PlatformInternalName, FILE_VALUES.PLATFORM_TSCE_SURVEY) == 0))
 					{
-					    m_pgBmp.SetBitmap(m_pgUIFactory.ScaleBitmap(SCS900Bitmaps.EZLevelAbove_Tablet(sDifferenceAboveString, sElevationString)), true);
+					    m_pgBmp.SetBitmap(m_pgUIFactory.ScaleBitmap(SCS900Bitmaps.EZLevelAbove_Tablet(sDifferenceAboveString, sElevationString2)), true);
 					}
 					else
 					{
-					    m_pgBmp.SetBitmap(m_pgUIFactory.ScaleBitmap(SCS900Bitmaps.EZLevelAbove(sDifferenceAboveString, sElevationString)), true);
+					    m_pgBmp.SetBitmap(m_pgUIFactory.ScaleBitmap(SCS900Bitmaps.EZLevelAbove(sDifferenceAboveString, sElevationString2)), true);
 					}
 			        m_pgBmp.RefreshDisplay();
 			        return;

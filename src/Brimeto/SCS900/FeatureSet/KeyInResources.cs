@@ -38,6 +38,10 @@ internal enum StakeOption
     SecondOption,
     ThirdOption,
     FourthOption,
+    BoundaryPointEast,
+    BoundaryPointWest,
+    BoundaryPointSouth,
+    BoundaryPointNorth,
 }
 
 /// <summary>

@@ -16,7 +16,7 @@ namespace Brimeto.SCS900.FeatureSet
     /// <summary>
     /// DT: No Map & Select FXL code
     /// </summary>
-    public class MeasureFXLNoMapFeature : MeasureFXLMapFeature
+    public partial class MeasureFXLNoMapFeature : MeasureFXLMapFeature
     {
         #region "Fields/Properties"
 

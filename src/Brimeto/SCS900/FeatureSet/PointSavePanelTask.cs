@@ -5,7 +5,7 @@ using Brimeto.SCS900.FeatureSet;
 using Brimeto.SCS900.Framework.WorkflowArgs;
 using Brimeto.SCS900.Framework.Action;
 using Brimeto.SCS900.Data.DataManagement;
-using Brimeto.SCS900.FeatureSet.Action;
+using Brimeto.SCS900.FeatureSet;
 using Brimeto.SCS900.Framework;
 using Brimeto.SCS900.Framework.Computation;
 using Brimeto.SCS900.Resources;

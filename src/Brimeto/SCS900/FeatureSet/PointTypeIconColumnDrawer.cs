@@ -29,7 +29,7 @@ namespace Brimeto.SCS900.FeatureSet
         }
 
         #region IGCDataGridColumnDrawer member
-        void IGCDataGridColumnDrawer.PaintCell(Graphics g, Rectangle bounds, object cellData, 
+        void IGCDataGridColumnDrawer.PaintCell(System.Drawing.Graphics g, Rectangle bounds, object cellData, 
             int rowNum, Brush backBrush, Brush foreBrush, bool alignToRight)
         {
             PointTypeFilter ptFilter = (PointTypeFilter)cellData;

@@ -7,7 +7,7 @@ using WorkflowArgs = Brimeto.SCS900.Framework.WorkflowArgs;
 
 namespace Brimeto.SCS900.FeatureSet
 {
-    public class SiteCalibratioWorkflow : FeaturePanelBasedWorkflow
+    public partial class SiteCalibratioWorkflow : FeaturePanelBasedWorkflow
     {
         public override NLSmartString WorkflowName
         {

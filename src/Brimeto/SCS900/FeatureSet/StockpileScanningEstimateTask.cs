@@ -135,13 +135,13 @@ namespace Brimeto.SCS900.FeatureSet
                                 rect.GetLeftPoint().GetLocation().ToString(), rect.GetRightPoint().GetLocation().ToString(),
                                 rect.GetTopPoint().GetLocation().ToString(), rect.GetBottomPoint().GetLocation().ToString())));
 
-            Logger.Log(LoggingLevels.INFO, (string.Format(Resources.SCS900Strings.Log_TS_Instrument_Location,
+            Logger.Log(LoggingLevels.INFO, (string.Format(SCS900Strings.Log_TS_Instrument_Location,
                                 manager.GetTsInstrumentLoc ().ToString() )));            
 
-            Logger.Log(LoggingLevels.INFO, (string.Format (Resources.SCS900Strings.Log_Scanning_Vertical_Distance_ListItem,
+            Logger.Log(LoggingLevels.INFO, (string.Format (SCS900Strings.Log_Scanning_Vertical_Distance_ListItem,
                                 manager.GetHDInverval (), manager.GetVDInverval())));
 
-            Logger.Log(LoggingLevels.INFO, (string.Format(Resources.SCS900Strings.Log_Identified_Area,
+            Logger.Log(LoggingLevels.INFO, (string.Format(SCS900Strings.Log_Identified_Area,
                                 table.GetTotalGrids(), table.GetXSize(), table.GetYSize())));
 
             bool ret;
@@ -175,7 +175,7 @@ namespace Brimeto.SCS900.FeatureSet
                 InstrumentsInterface.TheInstruments.SetDRSettings(WorkflowArgs.TsScanArgs.ScanMinDistance.DoubleValue,
                     WorkflowArgs.TsScanArgs.ScanMaxDistance.DoubleValue, WorkflowArgs.TsSetupArgs.LastDrStdDev.DoubleValue);
 
-                Logger.Log(LoggingLevels.INFO, (string.Format(Resources.SCS900Strings.Log_Setting_DR_On, WorkflowArgs.TsScanArgs.ScanMinDistance.DoubleValue,
+                Logger.Log(LoggingLevels.INFO, (string.Format(SCS900Strings.Log_Setting_DR_On, WorkflowArgs.TsScanArgs.ScanMinDistance.DoubleValue,
                     WorkflowArgs.TsScanArgs.ScanMaxDistance.DoubleValue, WorkflowArgs.TsSetupArgs.LastDrStdDev.DoubleValue)));
             }
 

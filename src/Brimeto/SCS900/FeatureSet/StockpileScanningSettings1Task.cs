@@ -80,7 +80,7 @@ namespace Brimeto.SCS900.FeatureSet
         {
             ResetRangeLimit(2d, 5000d);
 
-            EDMMODE initialEDMMode = InstrumentsInterface.TheInstruments.ShotEdmMode;
+            InstrumentsInterface.EdmModes initialEDMMode = InstrumentsInterface.TheInstruments.ShotEdmMode;
             InstrumentsInterface.TheInstruments.SetShotEdmMode(InstrumentsInterface.EdmModes.EDM_REFLECTORLESS);
             IWorkflow workflow = WorkflowManager.Instance.CreateWorkflow(WORKFLOW_TYPE.GET_TS_OBSERVATION);
             workflow.Args.SetData(XorStringDecoder.Decode("", 59403), true);
@@ -98,7 +98,7 @@ namespace Brimeto.SCS900.FeatureSet
         {
             ResetRangeLimit(2d, 5000d);
 
-            EDMMODE initialEDMMode = InstrumentsInterface.TheInstruments.ShotEdmMode;
+            InstrumentsInterface.EdmModes initialEDMMode = InstrumentsInterface.TheInstruments.ShotEdmMode;
             InstrumentsInterface.TheInstruments.SetShotEdmMode(InstrumentsInterface.EdmModes.EDM_REFLECTORLESS);
             IWorkflow workflow = WorkflowManager.Instance.CreateWorkflow(WORKFLOW_TYPE.GET_TS_OBSERVATION);
             workflow.Args.SetData(XorStringDecoder.Decode("", 59403), true);

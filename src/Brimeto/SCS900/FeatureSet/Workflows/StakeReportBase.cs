@@ -6,6 +6,7 @@ using Brimeto.Notelib;
 using Brimeto.SCS900.Resources;
 using Brimeto.SCS900.Data.DataManagement;
 using Brimeto.SCS900.DataModel;
+using Brimeto.SCS900.Framework.Model;
 
 namespace Brimeto.SCS900.FeatureSet.Workflows
 {

@@ -1,0 +1,238 @@
+// Stand-in for the host application: road stake out models (offsets and custom tie slopes on a cross-section).
+using System.Collections.Generic;
+using Brimeto.Notelib;
+using Brimeto.SCS900.Framework.Data;
+using Brimeto.SCS900.Framework.Map;
+using Brimeto.SCS900.UI;
+
+namespace Brimeto.SCS900.Framework.Model
+{
+    /// <summary>How the horizontal offset of a road stake point is taken.</summary>
+    public enum StakeHorizontalOffset
+    {
+        Fixed,
+        Random,
+        Horizontal,
+        HORIZONTAL,
+        Left,
+        NONE,
+    }
+
+    /// <summary>Which way the stations of a road run on the screen (StakeoutRoadSettingWorkflowArgs.RoadStationOrientation).</summary>
+    public enum StakeStationOrientation
+    {
+        ForwardInDirectionOfChainage,
+    }
+
+    /// <summary>A custom tie slope model: a slope from a hinge point (the feature point) of one cross-section, with its offset.</summary>
+    public partial class RoadStakeCatchPointCustomTieObjModel : IStakeoutRoadCatchPointModel
+    {
+        public NLLocation HingeLocation
+        {
+            get { return FeaturePoint?.Location ?? NLLocation.GetInvalidLoc(); }
+        }
+
+        object IStakeoutRoadCatchPointModel.WorkingSlope
+        {
+            get { return WorkingSlope; }
+        }
+
+        public NLSmartString StakePtCode { get; set; }
+
+        public NLSmartString StakePtName { get; set; }
+
+        public double TopOfStake { get; set; }
+
+        public FxlCodeAttribute FxlAttribute { get; set; }
+
+        public StationPoint WorkingStation
+        {
+            get { return WorkingXSection == null ? null : new StationPoint(WorkingXSection.StationLoc, WorkingXSection.Station); }
+        }
+
+        public double WorkingStationAzimuth { get; set; }
+
+        public StationPoint MeasuredStation { get; set; }
+
+        public double MeasuredStationOffset { get; set; }
+
+        public global::Brimeto.SCS900.Framework.Data.Report GenerateReport(NLLocation measured)
+        {
+            return null;
+        }
+
+        public object GetStakedPtAttribute(object attribute)
+        {
+            return null;
+        }
+
+        public NLLocation GetStakeoutLoc(NLLocation measured)
+        {
+            return NLLocation.GetInvalidLoc();
+        }
+
+        public bool IsPointStakeable(NLLocation measured)
+        {
+            return false;
+        }
+
+        public NLLocation GetCutFillLoc(NLLocation measured)
+        {
+            return NLLocation.GetInvalidLoc();
+        }
+
+        public List<IMapObject> GetPlanMapObjects(NLLocation measured, IGCUIFactory factory)
+        {
+            return new List<IMapObject>();
+        }
+
+        public List<IMapObject> GetPlanMapObjects(NLLocation measured, IGCUIFactory factory, IGCXSection crossSection)
+        {
+            return new List<IMapObject>();
+        }
+
+        public List<IMapObject> GetPlanMapObjects(NLLocation measured, IGCUIFactory factory, bool showAll, NLLocation tangent)
+        {
+            return new List<IMapObject>();
+        }
+
+        public List<IMapObject> GetPlanMapObjects(NLLocation measured, IGCUIFactory factory, bool showAll, bool showTangent)
+        {
+            return new List<IMapObject>();
+        }
+
+        public List<IMapObject> GetXSectionMapObjects(NLLocation measured, IGCUIFactory factory)
+        {
+            return new List<IMapObject>();
+        }
+
+        public List<IMapObject> GetXSectionMapObjects(NLLocation measured, IGCXSection crossSection, IGCUIFactory factory)
+        {
+            return new List<IMapObject>();
+        }
+
+        public bool IsStakeoutPointInTolerance(NLLocation design, NLLocation measured, out double station, out double offset)
+        {
+            station = NLConstants.MissingValue;
+            offset = NLConstants.MissingValue;
+            return false;
+        }
+
+        public bool IsSameSideAsHingePoint(NLLocation location)
+        {
+            return false;
+        }
+
+        public bool IsSingleTieSlope()
+        {
+            return WorkingSlope != null;
+        }
+    }
+}
+
+namespace Brimeto.SCS900.Framework.Model
+{
+    using System.Collections.Generic;
+    using Brimeto.Notelib;
+    using Brimeto.SCS900.Framework.Data;
+    using Brimeto.SCS900.Framework.Map;
+    using Brimeto.SCS900.UI;
+
+    /// <summary>A road feature (a point of a cross-section) to stake, with the offset applied to it.</summary>
+    public partial class BaseRoadStakeFeatureObjModel : IStakeoutRoadFeatureModel
+    {
+        public NLSmartString StakePtCode { get; set; }
+
+        public NLSmartString StakePtName { get; set; }
+
+        public double TopOfStake { get; set; }
+
+        public FxlCodeAttribute FxlAttribute { get; set; }
+
+        public StationPoint WorkingStation
+        {
+            get { return WorkingXSection == null ? null : new StationPoint(WorkingXSection.StationLoc, WorkingXSection.Station); }
+        }
+
+        public double WorkingStationAzimuth { get; set; }
+
+        public StationPoint MeasuredStation { get; set; }
+
+        public double MeasuredStationOffset { get; set; }
+
+        global::Brimeto.SCS900.Framework.Data.Report IStakeoutModel.GenerateReport(NLLocation measured)
+        {
+            return null;
+        }
+
+        public object GetStakedPtAttribute(object attribute)
+        {
+            return null;
+        }
+
+        /// <summary>The feature point's location: no offsets are worked out in the stand-in.</summary>
+        public NLLocation GetStakeoutLoc(NLLocation measured)
+        {
+            return FeaturePoint == null ? NLLocation.GetInvalidLoc() : FeaturePoint.Location;
+        }
+
+        public bool IsPointStakeable(NLLocation measured)
+        {
+            return FeaturePoint != null;
+        }
+
+        public NLLocation GetDualProjStakeoutLoc(NLLocation measured)
+        {
+            return NLLocation.GetInvalidLoc();
+        }
+
+        public void GetHorzAndVertOffsets(NLLocation measured, out double horizontal, out double vertical)
+        {
+            horizontal = NLConstants.MissingValue;
+            vertical = NLConstants.MissingValue;
+        }
+
+        public bool IsDualSegmentOffsetApplied()
+        {
+            return OffsetObj is DualSegmentsBasedRoadFeatureOffsetObject;
+        }
+
+        public bool IsGuideLineOffsetValid(NLLocation measured, out NLSmartString errorMsg)
+        {
+            errorMsg = null;
+            return true;
+        }
+
+        public bool IsRandomOffsetApplied()
+        {
+            return OffsetObj != null && OffsetObj.HorizontalOffset != null && OffsetObj.HorizontalOffset.HorizontalOffsetType == StakeHorizontalOffset.Random;
+        }
+
+        public List<IMapObject> GetPlanMapObjects(NLLocation measured, IGCUIFactory factory)
+        {
+            return new List<IMapObject>();
+        }
+
+        public List<IMapObject> GetPlanMapObjects(NLLocation measured, IGCUIFactory factory, IGCXSection crossSection)
+        {
+            return new List<IMapObject>();
+        }
+
+        public List<IMapObject> GetXSectionMapObjects(NLLocation measured, IGCUIFactory factory)
+        {
+            return new List<IMapObject>();
+        }
+
+        public List<IMapObject> GetXSectionMapObjects(NLLocation measured, IGCXSection crossSection, IGCUIFactory factory)
+        {
+            return new List<IMapObject>();
+        }
+
+        public bool IsStakeoutPointInTolerance(NLLocation design, NLLocation measured, out double station, out double offset)
+        {
+            station = NLConstants.MissingValue;
+            offset = NLConstants.MissingValue;
+            return false;
+        }
+    }
+}

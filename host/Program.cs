@@ -13,6 +13,7 @@ namespace Brimeto.SCS900.Host
     using System.Windows.Forms;
 
     using Brimeto.SCS900.Framework.Application;
+    using Brimeto.SCS900.Framework.Sounds;
     using Brimeto.SCS900.Framework.Utilities;
     using Brimeto.SCS900.Framework.Workflow;
     using Brimeto.SCS900.UI;
@@ -39,7 +40,7 @@ namespace Brimeto.SCS900.Host
             // The host loads the feature set plug-in.
             Assembly featureSet = Assembly.Load("Brimeto.SCS900.FeatureSet");
             GCUIFactory.Messages.Clear();
-            var application = new StandInApplication { MainForm = new GCMainForm() };
+            var application = new StandInApplication { MainForm = new GCMainForm(), SoundManager = new SoundManager() };
             application.UIFactory = new GCUIFactory(application, application.MainForm);
             WorkflowManager.Instance.UIFactory = application.UIFactory;
             mainForm = (GCMainForm)application.MainForm;
@@ -67,7 +68,7 @@ namespace Brimeto.SCS900.Host
                 object home = Enum.Parse(featureType, "FEATURE_OPEN_WORK_ORDER");
                 controllerType.GetMethod("Init").Invoke(controller, new[] { application, application.UIFactory, application.MainForm,
                     WorkflowManager.Instance.MapManager, home, home, new ComponentController() });
-                object change = Activator.CreateInstance(featureSet.GetType("Brimeto.SCS900.FeatureSet.FeatureChangeArgs"),
+                object change = Activator.CreateInstance(featureSet.GetType("FeatureChangeArgs"),
                     BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new[] { Enum.Parse(featureType, args[0]) }, null);
                 object shown = null;
                 WorkflowManager.Instance.Invoke(() =>
@@ -137,7 +138,7 @@ namespace Brimeto.SCS900.Host
 
         private static string Describe(object item)
         {
-            object text = item?.GetType().GetProperty("Text")?.GetValue(item);
+            object text = (item?.GetType().GetProperty("Text") ?? item?.GetType().GetProperty("Kind"))?.GetValue(item);
             return item is IHeadlessControl control ? control.ToString() : text != null ? text.ToString() : item?.GetType().Name;
         }
 

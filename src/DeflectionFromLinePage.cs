@@ -4,6 +4,7 @@ using Brimeto.Notelib;
 using Brimeto.SCS900.Data.JobData;
 using Brimeto.SCS900.DataModel;
 using Brimeto.SCS900.Driver.Instrument;
+using Brimeto.SCS900.FeatureSet;
 using Brimeto.SCS900.Framework;
 using Brimeto.SCS900.Framework.Converter;
 using Brimeto.SCS900.Framework.Data;

@@ -7,6 +7,7 @@ using Brimeto.SCS900.Data.RTF;
 using Brimeto.SCS900.DataModel;
 using Brimeto.SCS900.Driver.GPS;
 using Brimeto.SCS900.Driver.Instrument;
+using Brimeto.SCS900.FeatureSet;
 using Brimeto.SCS900.Framework.Converter;
 using Brimeto.SCS900.Framework.Data;
 using Brimeto.SCS900.Framework.Map;

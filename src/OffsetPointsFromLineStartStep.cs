@@ -1,4 +1,5 @@
 using Brimeto.SCS900.DataModel;
+using Brimeto.SCS900.FeatureSet;
 using Brimeto.SCS900.Framework.Map;
 using Brimeto.SCS900.Framework.Workflow;
 using Brimeto.SCS900.Resources;

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Windows.Forms;
 using Brimeto.Notelib;
 using Brimeto.SCS900.DataModel;
+using Brimeto.SCS900.FeatureSet;
 using Brimeto.SCS900.Framework.Converter;
 using Brimeto.SCS900.Framework.Data;
 using Brimeto.SCS900.Framework.Model;

@@ -147,6 +147,9 @@ namespace Brimeto.SCS900
 
         /// <summary>The separator of the fields of a machine list line.</summary>
         public const string Comma = ",";
+
+        /// <summary>Joins two texts with a space ("Left Cut").</summary>
+        public const string C_StakeNumberSpaceTemplate = "{0} {1}";
     }
 }
 

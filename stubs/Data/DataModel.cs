@@ -5,7 +5,7 @@ namespace Brimeto.SCS900.DataModel
     {
     }
 
-    public partial class AlignmentSelectionModel : Brimeto.SCS900.Framework.Model.CogoModel
+    public partial class AlignmentSelectionModel : BaseCogoModel
     {
     }
 

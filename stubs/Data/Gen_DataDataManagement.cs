@@ -21,9 +21,10 @@ namespace Brimeto.SCS900.Data.DataManagement
         {
             return default;
         }
+        /// <summary>Whether the stand-in instrument is connected.</summary>
         public bool IsInstrumentConnected()
         {
-            return default;
+            return global::Brimeto.SCS900.Driver.Instrument.InstrumentsInterface.TheInstruments.ConnectedToInstrument;
         }
         public bool IsBNABuild { get; set; }
         public GCTaskLogger TaskLogger { get; } = new GCTaskLogger();
@@ -79,9 +80,11 @@ namespace Brimeto.SCS900.Data.DataManagement
         {
             return GetAllPoints(arg0).FindAll(p => p.IsControlPoint());
         }
+        /// <summary>The job's design surface (none loaded unless a test sets one).</summary>
+        public global::Brimeto.SCS900.Framework.Data.IDesignSurface DesignSurface { get; set; } = new global::Brimeto.SCS900.Framework.Data.DesignSurface();
         public global::Brimeto.SCS900.Framework.Data.IDesignSurface GetDesignSurface()
         {
-            return default;
+            return DesignSurface;
         }
         /// <summary>The job's DXF document of arcs (added with AddDocument), or null.</summary>
         public object GetDxfArcDoc()
@@ -178,9 +181,11 @@ namespace Brimeto.SCS900.Data.DataManagement
         {
             return RoadDocument;
         }
+        /// <summary>The job's second design surface (none loaded unless a test sets one).</summary>
+        public global::Brimeto.SCS900.Framework.Data.IDesignSurface SecondDesignSurface { get; set; } = new global::Brimeto.SCS900.Framework.Data.DesignSurface();
         public global::Brimeto.SCS900.Framework.Data.IDesignSurface GetSecondDesignSurface()
         {
-            return default;
+            return SecondDesignSurface;
         }
         /// <summary>The job's CSV design document of stakeout points (added with AddDocument), or null.</summary>
         public global::Brimeto.SCS900.Framework.Data.IGCShapeCsvDocument GetStakeoutDoc()

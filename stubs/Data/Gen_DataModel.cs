@@ -89,19 +89,6 @@ namespace Brimeto.SCS900.DataModel
         public bool TieMeasurementToLastReport { get; set; }
     }
 
-    public partial class OffsetPointsFromLineModel
-    {
-        public OffsetPointsFromLineModel(object arg0)
-        {
-        }
-        public void CreateOffsetPoints(object arg0, System.Action arg1, object arg2)
-        {
-        }
-        public int PointCreationMethod { get; set; }
-        public object PointInterval { get; set; }
-        public System.Collections.Generic.List<global::Brimeto.SCS900.Framework.Data.IGCPoint> Points { get; set; }
-    }
-
     public partial class RoadSelectionModel
     {
         public void AddNewPoint(object arg0, out global::Brimeto.Notelib.NLSmartString arg1)

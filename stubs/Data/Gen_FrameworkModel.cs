@@ -340,6 +340,8 @@ namespace Brimeto.SCS900.Framework.Model
     {
         public RoadElevationObject(double arg0, bool arg1)
         {
+            Elevation = arg0;
+            Entered = arg1;
         }
         public double Elevation { get; set; }
         public bool Entered { get; set; }
@@ -478,7 +480,7 @@ namespace Brimeto.SCS900.Framework.Model
         public void SelectPreviousObject(object arg0)
         {
         }
-        public object WorkingSlope { get; set; }
+        public global::Brimeto.SCS900.Framework.Data.IXSectionSlope WorkingSlope { get; set; }
         public object WorkingXSection { get; set; }
     }
 

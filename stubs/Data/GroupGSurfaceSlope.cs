@@ -118,3 +118,87 @@ namespace Brimeto.SCS900.FrameWork.UI
         public const string ReselectedCheckPointArgName = "ReselectedCheckPoint";
     }
 }
+
+namespace Brimeto.SCS900.Framework.Data
+{
+    /// <summary>
+    /// A design surface: a plane through <see cref="Origin"/> with the given grades once one is set,
+    /// else none loaded (every query answers that there is no design).
+    /// </summary>
+    public class DesignSurface : IDesignSurface
+    {
+        /// <summary>A point of the plane; null: no design loaded.</summary>
+        public NLLocation Origin { get; set; }
+
+        /// <summary>Rise per unit east and per unit north.</summary>
+        public double GradeEast { get; set; }
+        public double GradeNorth { get; set; }
+
+        public string Name { get; set; } = string.Empty;
+        public string FileName { get; set; } = string.Empty;
+
+        public string GetDesignFilename()
+        {
+            return FileName;
+        }
+
+        public string GetDesignName()
+        {
+            return Name;
+        }
+
+        public bool HasDesignSurface()
+        {
+            return Origin != null;
+        }
+
+        public bool IsLoaded()
+        {
+            return Origin != null;
+        }
+
+        public bool IsRoad()
+        {
+            return false;
+        }
+
+        public bool IsTTM()
+        {
+            return Origin != null;
+        }
+
+        public bool GetGradeFromSurface(NLLocation location, ref double elevation)
+        {
+            if (Origin == null || location == null || NLConstants.IsMissingValue(location.x) || NLConstants.IsMissingValue(location.y))
+            {
+                return false;
+            }
+
+            elevation = Origin.z + GradeEast * (location.x - Origin.x) + GradeNorth * (location.y - Origin.y);
+            return true;
+        }
+
+        /// <summary>A perpendicular offset is taken square to the plane; other offsets are added vertically.</summary>
+        public bool GetGradeFromSurface(NLLocation location, SurfaceOffsetType offsetType, double offset, ref double elevation)
+        {
+            if (!GetGradeFromSurface(location, ref elevation))
+            {
+                return false;
+            }
+
+            double slopeFactor = System.Math.Sqrt(1 + GradeEast * GradeEast + GradeNorth * GradeNorth);
+            elevation += offsetType == SurfaceOffsetType.Perpendicular ? offset * slopeFactor : offset;
+            return true;
+        }
+
+        /// <summary>The vertical distance from the location up to the surface.</summary>
+        public void GetThicknessToSurface(NLLocation location, SurfaceOffsetType offsetType, ref double thickness)
+        {
+            double elevation = NLConstants.MissingValue;
+            if (location != null && !NLConstants.IsMissingValue(location.z) && GetGradeFromSurface(location, ref elevation))
+            {
+                thickness = elevation - location.z;
+            }
+        }
+    }
+}

@@ -202,6 +202,12 @@ namespace Brimeto.SCS900.Data.DataManagement
             }
 
             values.CopyTo(GetAttributes(shape));
+
+            // A point's description is its code.
+            if (shape is JobPoint point && values[PointAttributes.Description] is string description)
+            {
+                point.Code = description;
+            }
         }
 
         internal ShapeAttributeMap GetAttributes(IGCShapeObject shape)

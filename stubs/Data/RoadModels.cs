@@ -236,3 +236,60 @@ namespace Brimeto.SCS900.Framework.Model
         }
     }
 }
+
+namespace Brimeto.SCS900.Framework.Model
+{
+    using System.Collections.Generic;
+    using Brimeto.Notelib;
+    using Brimeto.SCS900.Framework.Data;
+    using Brimeto.SCS900.Framework.Map;
+    using Brimeto.SCS900.UI;
+
+    /// <summary>A road object to stake on a cross-section.</summary>
+    public class BaseRoadStakeObjModel
+    {
+        /// <summary>What the cross-section view draws of it: the stand-in draws nothing.</summary>
+        public List<IMapObject> GetXSectionMapObjects(NLLocation measured, IGCUIFactory factory, bool showAll)
+        {
+            return new List<IMapObject>();
+        }
+    }
+
+    public partial class RoadStakeCatchPointObjModel : BaseRoadStakeObjModel
+    {
+    }
+
+    /// <summary>A catch point of a road made of horizontal and vertical alignments: its tie slope, offset and elevation are defined by the user.</summary>
+    public class RoadStakeHalValCatchPointObjModel : RoadStakeCatchPointObjModel
+    {
+        public RoadStakeHalValCatchPointObjModel(IXSectionSlope slope, IGCXSection crossSection)
+            : base(crossSection)
+        {
+            WorkingSlope = slope;
+            WorkingXSection = crossSection;
+        }
+
+        public RoadStakeOffsetObject DefinedOffset { get; private set; }
+
+        public RoadElevationObject DefinedElevation { get; private set; }
+
+        public void ApplyOffsetAndElevation(RoadStakeOffsetObject offset, RoadElevationObject elevation)
+        {
+            DefinedOffset = offset;
+            DefinedElevation = elevation;
+        }
+
+        public void ModifySlope(IXSectionSlope slope)
+        {
+            WorkingSlope = slope;
+        }
+    }
+
+    public partial class RoadStakeOffsetObject
+    {
+        public double FixedHorizontalOffset
+        {
+            get { return HorizontalOffset == null ? 0.0 : HorizontalOffset.FixedHorizontalOffset; }
+        }
+    }
+}

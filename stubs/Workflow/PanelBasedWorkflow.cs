@@ -520,8 +520,10 @@ namespace Brimeto.SCS900.Framework.Workflow
             }
 
             bool isFinal = finalTasks.Any(p => p.Value == task && (p.Key == null || p.Key()));
+            // A link whose condition holds goes before a plain one from the same task.
             WorkflowPanelTask next = isFinal ? null : links
                 .Where(l => l.From == task && (l.Condition == null || l.Condition()))
+                .OrderBy(l => l.Condition == null)
                 .Select(l => l.To)
                 .FirstOrDefault();
 

@@ -47,6 +47,7 @@ namespace Brimeto.SCS900.Host
 
             Type featureType = featureSet.GetType("Brimeto.SCS900.FeatureSet.FEATURE_TYPE");
             IWorkflow workflow = null;
+            object controller = null;
             if (Enum.TryParse(args[0], out WORKFLOW_TYPE type))
             {
                 workflow = WorkflowManager.Instance.CreateWorkflow(type);
@@ -64,7 +65,7 @@ namespace Brimeto.SCS900.Host
             {
                 // The host creates the feature controller, starts on the work order feature and changes to the feature.
                 Type controllerType = featureSet.GetType("Brimeto.SCS900.FeatureSet.FeatureController");
-                object controller = Activator.CreateInstance(controllerType);
+                controller = Activator.CreateInstance(controllerType);
                 object home = Enum.Parse(featureType, "FEATURE_OPEN_WORK_ORDER");
                 controllerType.GetMethod("Init").Invoke(controller, new[] { application, application.UIFactory, application.MainForm,
                     WorkflowManager.Instance.MapManager, home, home, new ComponentController() });
@@ -119,6 +120,13 @@ namespace Brimeto.SCS900.Host
             if (workflow != null)
             {
                 output.WriteLine(workflow.IsFinished ? "finished: " + workflow.Result : "still open");
+            }
+            else
+            {
+                // The host closes: the feature on top lets go of the devices, timers and main window.
+                WorkflowManager.Instance.CloseAll();
+                object top = controller.GetType().GetMethod("GetTopFeature").Invoke(controller, null);
+                WorkflowManager.Instance.Invoke(() => top.GetType().GetMethod("Deactivate").Invoke(top, new object[] { false }));
             }
 
             return 0;

@@ -52,11 +52,17 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             Assert.Equal(2, StakeoutPlaneSettingsArgs.PlaneType.IntValue);
             Assert.Equal("PL2", StakeoutPlaneSettingsArgs.PlaneSecondPoint.StringValue);
 
-            // The plane rises 1 m in 10 m east (0.1) and falls 4 m in 20 m north (-0.2): the corner
-            // 500 m east and 500 m north of the centre (PL1) lies at 50 + 50 - 100 = 0.
-            string[] corner = File.ReadAllLines(Path.Combine(project, "Site1", "Designs", "Plane1", "Plane1.tgc"))
-                .Where(l => l.StartsWith("v ")).Select(l => l.Split(' ')).Single(v => v[1] == "2500" && v[2] == "1500");
-            Assert.Equal(0.0, double.Parse(corner[3], CultureInfo.InvariantCulture), 9);
+            // The plane rises 1 m in 10 m east (0.1) and falls 4 m in 20 m north (-0.2): every corner of
+            // the saved surface lies at 50 + 0.1 (E - 2000) - 0.2 (N - 1000).
+            string[][] corners = File.ReadAllLines(Path.Combine(project, "Site1", "Designs", "Plane1", "Plane1.tgc"))
+                .Where(l => l.StartsWith("v ")).Select(l => l.Split(' ')).ToArray();
+            Assert.Equal(4, corners.Length);
+            foreach (string[] v in corners)
+            {
+                double e = double.Parse(v[1], CultureInfo.InvariantCulture);
+                double n = double.Parse(v[2], CultureInfo.InvariantCulture);
+                Assert.Equal(50.0 + 0.1 * (e - 2000.0) - 0.2 * (n - 1000.0), double.Parse(v[3], CultureInfo.InvariantCulture), 6);
+            }
         }
 
         [Theory]

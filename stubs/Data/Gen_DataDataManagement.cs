@@ -152,11 +152,18 @@ namespace Brimeto.SCS900.Data.DataManagement
         }
         public string GetNextAvailableLineName(object arg0)
         {
-            return default;
+            return GetNextAvailableLineName(arg0 == null ? null : arg0.ToString());
         }
+        /// <summary>The name itself when no line of the job has it, else the next one counting up its trailing number.</summary>
         public string GetNextAvailableLineName(string arg0)
         {
-            return default;
+            string candidate = string.IsNullOrEmpty(arg0) ? "1" : arg0;
+            while (GetLineByName(candidate) != null)
+            {
+                candidate = IncrementPointName(candidate);
+            }
+
+            return candidate;
         }
         public System.Collections.Generic.List<global::Brimeto.SCS900.Framework.Data.IGCPoint> GetPoints(global::Brimeto.Notelib.NLExtents arg0)
         {

@@ -80,6 +80,22 @@ namespace Brimeto.SCS900.Host
                 output.WriteLine("feature: {0}", shown == null ? "not activated" : shown.GetType().Name);
             }
 
+            try
+            {
+                return Interact(args, output, workflow);
+            }
+            finally
+            {
+                if (controller != null)
+                {
+                    Close(controller, output);
+                }
+            }
+        }
+
+        /// <summary>Enters the Label=value arguments, presses accept and prints what shows.</summary>
+        private static int Interact(string[] args, TextWriter output, IWorkflow workflow)
+        {
             Print(output);
 
             foreach (string entry in args.Skip(1))
@@ -121,15 +137,23 @@ namespace Brimeto.SCS900.Host
             {
                 output.WriteLine(workflow.IsFinished ? "finished: " + workflow.Result : "still open");
             }
-            else
-            {
-                // The host closes: the feature on top lets go of the devices, timers and main window.
-                WorkflowManager.Instance.CloseAll();
-                object top = controller.GetType().GetMethod("GetTopFeature").Invoke(controller, null);
-                WorkflowManager.Instance.Invoke(() => top.GetType().GetMethod("Deactivate").Invoke(top, new object[] { false }));
-            }
 
             return 0;
+        }
+
+        /// <summary>The host closes: the feature on top lets go of the devices, timers and main window.</summary>
+        private static void Close(object controller, TextWriter output)
+        {
+            WorkflowManager.Instance.CloseAll();
+            object top = controller.GetType().GetMethod("GetTopFeature").Invoke(controller, null);
+            try
+            {
+                WorkflowManager.Instance.Invoke(() => top.GetType().GetMethod("Deactivate").Invoke(top, new object[] { false }));
+            }
+            catch (InvalidOperationException e)
+            {
+                output.WriteLine("closing: {0}", e.InnerException?.InnerException?.Message ?? e.Message);
+            }
         }
 
         private static GCMainForm mainForm;

@@ -57,31 +57,9 @@ namespace Brimeto.SCS900.Host
                 workflow = WorkflowManager.Instance.CreateWorkflow(args[0]);
             }
 
-            if (workflow != null)
-            {
-                workflow.Start();
-            }
-            else
-            {
-                // The host creates the feature controller, starts on the work order feature and changes to the feature.
-                Type controllerType = featureSet.GetType("Brimeto.SCS900.FeatureSet.FeatureController");
-                controller = Activator.CreateInstance(controllerType);
-                object home = Enum.Parse(featureType, "FEATURE_OPEN_WORK_ORDER");
-                controllerType.GetMethod("Init").Invoke(controller, new[] { application, application.UIFactory, application.MainForm,
-                    WorkflowManager.Instance.MapManager, home, home, new ComponentController() });
-                object change = Activator.CreateInstance(featureSet.GetType("FeatureChangeArgs"),
-                    BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new[] { Enum.Parse(featureType, args[0]) }, null);
-                object shown = null;
-                WorkflowManager.Instance.Invoke(() =>
-                {
-                    ((IFeatureController)controller).ActivateInitialFeature();
-                    shown = controllerType.GetMethod("ChangeFeature").Invoke(controller, new[] { controller, change });
-                });
-                output.WriteLine("feature: {0}", shown == null ? "not activated" : shown.GetType().Name);
-            }
-
             try
             {
+                Open(args[0], featureSet, featureType, application, workflow, ref controller, output);
                 return Interact(args, output, workflow);
             }
             finally
@@ -90,6 +68,34 @@ namespace Brimeto.SCS900.Host
                 {
                     Close(controller, output);
                 }
+            }
+        }
+
+        /// <summary>Starts the workflow, or creates the feature controller and changes to the feature.</summary>
+        private static void Open(string name, Assembly featureSet, Type featureType, StandInApplication application, IWorkflow workflow,
+            ref object controller, TextWriter output)
+        {
+            if (workflow != null)
+            {
+                workflow.Start();
+            }
+            else
+            {
+                // The host creates the feature controller, starts on the work order feature and changes to the feature.
+                Type controllerType = featureSet.GetType("Brimeto.SCS900.FeatureSet.FeatureController");
+                object created = controller = Activator.CreateInstance(controllerType);
+                object home = Enum.Parse(featureType, "FEATURE_OPEN_WORK_ORDER");
+                controllerType.GetMethod("Init").Invoke(created, new[] { application, application.UIFactory, application.MainForm,
+                    WorkflowManager.Instance.MapManager, home, home, new ComponentController() });
+                object change = Activator.CreateInstance(featureSet.GetType("FeatureChangeArgs"),
+                    BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new[] { Enum.Parse(featureType, name) }, null);
+                object shown = null;
+                WorkflowManager.Instance.Invoke(() =>
+                {
+                    ((IFeatureController)created).ActivateInitialFeature();
+                    shown = controllerType.GetMethod("ChangeFeature").Invoke(created, new[] { created, change });
+                });
+                output.WriteLine("feature: {0}", shown == null ? "not activated" : shown.GetType().Name);
             }
         }
 

@@ -165,8 +165,8 @@ class PointInDirectionTask : PointSelectionBaseTask
 
                 IWorkflow mappingChecks = WorkflowManager.Instance.CreateWorkflow(WORKFLOW_TYPE.WF_MAPPINGCHECK);
                 pointList.Add(pointSelectionModel.Point);
-                mappingChecks.Args.SetData(Brimeto.SCS900.Notelib.Constants.CONTROL, pointList);
-                mappingChecks.Args.SetData(Brimeto.SCS900.Notelib.Constants.CURR_MAP_KEY, CurrentMap as IGCAlignmentBasedMap);
+                mappingChecks.Args.SetData(Brimeto.SCS900.Constants.CONTROL, pointList);
+                mappingChecks.Args.SetData(Brimeto.SCS900.Constants.CURR_MAP_KEY, CurrentMap as IGCAlignmentBasedMap);
 
                 // delegate to workflow manager for selection
                 bool returnFlag = ExecuteWorkflow(mappingChecks);

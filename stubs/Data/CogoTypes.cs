@@ -144,6 +144,8 @@ namespace Brimeto.SCS900
     {
         public const string REF_PRO_NAME = "REF_PRO_NAME";
         public const string WORKFLOW_ACTION_PARAM = "WORKFLOW_ACTION_PARAM";
+        public const string CONTROL = "CONTROL";
+        public const string CURR_MAP_KEY = "CURR_MAP_KEY";
 
         /// <summary>The separator of the fields of a machine list line.</summary>
         public const string Comma = ",";
@@ -193,6 +195,9 @@ namespace Brimeto.SCS900.Data.DataManagement
     public interface IGCShapeRoadDocument
     {
         int ContextId { get; }
+
+        /// <summary>Whether the road file was made by this application (only those are editable).</summary>
+        bool IsSCS900Road();
     }
 
     /// <summary>The job's file as the start or a test names it.</summary>

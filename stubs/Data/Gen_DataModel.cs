@@ -95,9 +95,10 @@ namespace Brimeto.SCS900.DataModel
         {
             arg1 = default;
         }
-        public object GetXSection()
+        /// <summary>The cross-section of the road at the selected station.</summary>
+        public global::Brimeto.SCS900.Framework.Data.IGCXSection GetXSection()
         {
-            return default;
+            return Alignment == null || StationPoint == null ? null : Alignment.GetXSection(StationPoint);
         }
         public object ShapeObjectDB { get; set; }
     }

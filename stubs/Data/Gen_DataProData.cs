@@ -5,6 +5,7 @@ namespace Brimeto.SCS900.Data.ProData
     {
         public RoadTemplateSelectionModel(global::Brimeto.SCS900.Framework.Data.IKeyInRoadTemplateEditor arg0, object arg1)
         {
+            ShapeObjectDB = arg1;
         }
         public bool GoToNextTemplateStation()
         {
@@ -32,12 +33,10 @@ namespace Brimeto.SCS900.Data.ProData
         public void UpdateTemplateInfo(global::Brimeto.SCS900.Framework.Data.StationPoint arg0)
         {
         }
-        public global::Brimeto.SCS900.Framework.Data.IGCAlignment Alignment { get; set; }
         public object CurrentMapControl { get; set; }
         public bool HasNextTemplate { get; set; }
         public bool HasPrevTemplate { get; set; }
-        public global::Brimeto.SCS900.Framework.Data.StationPoint StationPoint { get; set; }
-        public object TemplateInfo { get; set; }
+        public global::Brimeto.Notelib.NLSmartString TemplateInfo { get; set; }
         public string TemplateName { get; set; }
     }
 }

@@ -265,7 +265,7 @@ namespace Brimeto.SCS900.Framework.Data
 
     public partial interface IGCDataGrid
     {
-        event System.EventHandler OnCheckBoxClicked;
+        event global::Brimeto.SCS900.UI.DataGridCheckBoxEventHandler OnCheckBoxClicked;
         void AddCheckBoxColumn(global::Brimeto.Notelib.NLSmartString arg0, string arg1, string arg2);
         void AddTextColumn(global::Brimeto.Notelib.NLSmartString arg0, object arg1);
         void RedrawGrids();

@@ -350,10 +350,11 @@ namespace Brimeto.SCS900.Framework.Model
     public partial class RoadStakeCatchPointCustomTieObjModel
     {
         public RoadStakeCatchPointCustomTieObjModel(global::Brimeto.SCS900.Framework.Data.IGCXSection crossSection)
+            : base(crossSection)
         {
-            WorkingXSection = crossSection;
         }
         public RoadStakeCatchPointCustomTieObjModel(global::Brimeto.SCS900.Framework.Data.IXSectionSlope slope, global::Brimeto.SCS900.Framework.Data.IGCXSection crossSection)
+            : base(crossSection)
         {
             WorkingSlope = slope;
             WorkingXSection = crossSection;
@@ -385,28 +386,11 @@ namespace Brimeto.SCS900.Framework.Model
         {
             return default;
         }
-        public System.Collections.Generic.IEnumerable<global::Brimeto.SCS900.Framework.Data.IXSectionSlope> GetSlopes()
-        {
-            return WorkingXSection == null ? new global::Brimeto.SCS900.Framework.Data.IXSectionSlope[0] : WorkingXSection.GetSlopes(uint.MaxValue);
-        }
-        public System.Collections.Generic.List<global::Brimeto.SCS900.Framework.Map.IMapObject> GetXSectionMapObjects(global::Brimeto.Notelib.NLLocation measured, global::Brimeto.SCS900.UI.IGCUIFactory factory, bool showAll)
-        {
-            return new System.Collections.Generic.List<global::Brimeto.SCS900.Framework.Map.IMapObject>();
-        }
         public void ModifySlope(global::Brimeto.SCS900.Framework.Data.IXSectionSlope slope, global::Brimeto.SCS900.Framework.Map.TieSelectionType cutSlopeType, global::Brimeto.SCS900.Framework.Map.TieSelectionType fillSlopeType)
         {
             WorkingSlope = slope;
             CutSlopeType = (int)cutSlopeType;
             FillSlopeType = (int)fillSlopeType;
-        }
-        public void SelectNextObject(object arg0)
-        {
-        }
-        public void SelectObjectOnNewMousePosition(global::Brimeto.Notelib.NLLocation arg0, global::Brimeto.SCS900.Framework.Map.SelectionRoadObjType arg1, object arg2)
-        {
-        }
-        public void SelectPreviousObject(object arg0)
-        {
         }
         public void SetCustomTieSlope(global::Brimeto.SCS900.Framework.Data.IXSectionSlope slope)
         {
@@ -424,15 +408,13 @@ namespace Brimeto.SCS900.Framework.Model
         public global::Brimeto.SCS900.Framework.Data.IGCPoint FeaturePoint { get; set; }
         public int FillSlopeType { get; set; }
         public bool SelectNode { get; set; }
-        public global::Brimeto.SCS900.Framework.Data.IXSectionSlope WorkingSlope { get; set; }
-        public global::Brimeto.SCS900.Framework.Data.IGCXSection WorkingXSection { get; set; }
     }
 
     public partial class RoadStakeCatchPointObjModel
     {
-        public RoadStakeCatchPointObjModel(object arg0)
+        public RoadStakeCatchPointObjModel(global::Brimeto.SCS900.Framework.Data.IGCXSection crossSection)
         {
-            WorkingXSection = arg0;
+            WorkingXSection = crossSection;
         }
         public void ClearCustomTieSlope()
         {
@@ -456,32 +438,20 @@ namespace Brimeto.SCS900.Framework.Model
             arg0 = default;
             arg1 = default;
         }
-        public object GetSlopes()
+        /// <summary>The tie slopes of the cross-section.</summary>
+        public System.Collections.Generic.IEnumerable<global::Brimeto.SCS900.Framework.Data.IXSectionSlope> GetSlopes()
         {
-            return default;
-        }
-        public object GetXSectionMapObjects(object arg0, object arg1, bool arg2)
-        {
-            return default;
+            return WorkingXSection == null ? new global::Brimeto.SCS900.Framework.Data.IXSectionSlope[0] : WorkingXSection.GetSlopes(uint.MaxValue);
         }
         public bool IsObjectValid()
         {
             return default;
         }
-        public void SelectNextObject(object arg0)
-        {
-        }
         public void SelectObjectFromList(object arg0)
         {
         }
-        public void SelectObjectOnNewMousePosition(global::Brimeto.Notelib.NLLocation arg0, global::Brimeto.SCS900.Framework.Map.SelectionRoadObjType arg1, object arg2)
-        {
-        }
-        public void SelectPreviousObject(object arg0)
-        {
-        }
         public global::Brimeto.SCS900.Framework.Data.IXSectionSlope WorkingSlope { get; set; }
-        public object WorkingXSection { get; set; }
+        public global::Brimeto.SCS900.Framework.Data.IGCXSection WorkingXSection { get; set; }
     }
 
     public partial class RoadStakeOffsetObject

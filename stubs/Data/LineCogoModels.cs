@@ -110,7 +110,8 @@ namespace Brimeto.SCS900.Framework.Model
     {
         private readonly NLLocation[] ends = new NLLocation[4];
 
-        public Mode CurrentMode { get; set; }
+        /// <summary>Point mode (two points a line) until the task says otherwise.</summary>
+        public Mode CurrentMode { get; set; } = Mode.PointPointMode;
 
         public int CurrentPointIndex { get; private set; }
 
@@ -415,11 +416,36 @@ namespace Brimeto.SCS900.DataModel
             get { return 3; }
         }
 
-        /// <summary>The centre, or null until three points not on one line are picked.</summary>
+        private IGCArcSegment arc;
+
+        /// <summary>An arc picked gives its centre and radius; any other segment gives its end points.</summary>
+        public override bool AddNewSegment(IGCSegment segment, out NLSmartString error)
+        {
+            arc = segment as IGCArcSegment;
+            if (arc != null)
+            {
+                base.Reset();
+            }
+
+            return base.AddNewSegment(segment, out error);
+        }
+
+        public override void Reset()
+        {
+            arc = null;
+            base.Reset();
+        }
+
+        /// <summary>The centre of the arc picked, else of three points not on one line, else null.</summary>
         public NLLocation RadiusLoc
         {
             get
             {
+                if (arc != null)
+                {
+                    return arc.RadiusPoint;
+                }
+
                 if (base.Points.Count < 3)
                 {
                     return null;

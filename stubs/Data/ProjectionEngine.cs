@@ -175,16 +175,36 @@ namespace Brimeto.SCS900.Framework.Data
             controlPoints[(int)index].Dimension = dimension;
         }
 
-        /// <summary>Fitted minus known: horizontal distance, vertical difference and their 3D length.</summary>
-        public void LocalizationGetControlPointResiduals(uint index, out double horizontal, out double vertical, out double residual3d, out ProjectionLocalizationDimension dimension)
+        /// <summary>Fitted minus known: the north, east and vertical residuals (the missing value for a dimension the point does not take part in).</summary>
+        public void LocalizationGetControlPointResiduals(uint index, out double north, out double east, out double vertical, out ProjectionLocalizationDimension dimension)
         {
             ControlPoint p = controlPoints[(int)index];
             double n, e, z;
             GeodeticToPlaneCoordinate(p.Lat, p.Lng, p.Height, out n, out e, out z);
-            horizontal = UsesHorizontal(p) ? Math.Sqrt(((n - p.North) * (n - p.North)) + ((e - p.East) * (e - p.East))) : Missing;
+            north = UsesHorizontal(p) ? n - p.North : Missing;
+            east = UsesHorizontal(p) ? e - p.East : Missing;
             vertical = UsesVertical(p) ? z - p.Elevation : Missing;
-            residual3d = UsesHorizontal(p) && UsesVertical(p) ? Math.Sqrt((horizontal * horizontal) + (vertical * vertical)) : Missing;
             dimension = p.Dimension;
+        }
+
+        /// <summary>Root mean square of the residuals of the points that take part (the missing value when none).</summary>
+        private double Rms(Func<ControlPoint, bool> uses, Func<ControlPoint, double, double, double, double> residual)
+        {
+            double sum = 0.0;
+            int count = 0;
+            foreach (ControlPoint p in controlPoints)
+            {
+                if (uses(p))
+                {
+                    double n, e, z;
+                    GeodeticToPlaneCoordinate(p.Lat, p.Lng, p.Height, out n, out e, out z);
+                    double r = residual(p, n, e, z);
+                    sum += r * r;
+                    count++;
+                }
+            }
+
+            return count == 0 ? Missing : Math.Sqrt(sum / count);
         }
 
         /// <summary>Least squares: a similarity transform on the horizontal points, a height shift on the vertical ones.</summary>
@@ -267,8 +287,8 @@ namespace Brimeto.SCS900.Framework.Data
             calibrated = hasOrigin;
         }
 
-        /// <summary>Origin east and north, elevation shift, slopes (none: 0), scale factor, and the translation north and east.</summary>
-        public void LocalizationGetResultsHorizontal(out double east, out double north, out double elevation, out double slopeNorth, out double slopeEast, out double scale, out double translationNorth, out double translationEast)
+        /// <summary>Origin east and north, elevation shift, slopes (none: 0), scale factor, and the RMS of the north and east residuals.</summary>
+        public void LocalizationGetResultsHorizontal(out double east, out double north, out double elevation, out double slopeNorth, out double slopeEast, out double scale, out double residualNorth, out double residualEast)
         {
             east = originEast;
             north = originNorth;
@@ -276,11 +296,11 @@ namespace Brimeto.SCS900.Framework.Data
             slopeNorth = 0.0;
             slopeEast = 0.0;
             scale = Math.Sqrt((a * a) + (b * b));
-            translationNorth = shiftNorth;
-            translationEast = shiftEast;
+            residualNorth = Rms(UsesHorizontal, (p, n, e, z) => n - p.North);
+            residualEast = Rms(UsesHorizontal, (p, n, e, z) => e - p.East);
         }
 
-        /// <summary>Origin east and north, the constant height shift, slopes (none: 0), and the shift again as the result.</summary>
+        /// <summary>Origin east and north, the constant height shift, slopes (none: 0), and the RMS of the vertical residuals.</summary>
         public void LocalizationGetResultsVertical(out double east, out double north, out double elevation, out double slopeNorth, out double slopeEast, out double result)
         {
             east = originEast;
@@ -288,7 +308,7 @@ namespace Brimeto.SCS900.Framework.Data
             elevation = shiftHeight;
             slopeNorth = 0.0;
             slopeEast = 0.0;
-            result = shiftHeight;
+            result = Rms(UsesVertical, (p, n, e, z) => z - p.Elevation);
         }
 
         public void GetRtxDatumShift(out double dx, out double dy, out double dz, out double rx, out double ry, out double rz)

@@ -25,7 +25,7 @@ namespace Brimeto.SCS900.Framework.Model
     }
 
     /// <summary>A custom tie slope model: a slope from a hinge point (the feature point) of one cross-section, with its offset.</summary>
-    public partial class RoadStakeCatchPointCustomTieObjModel : IStakeoutRoadCatchPointModel
+    public partial class RoadStakeCatchPointCustomTieObjModel : RoadStakeCatchPointObjModel, IStakeoutRoadCatchPointModel
     {
         public NLLocation HingeLocation
         {
@@ -139,7 +139,7 @@ namespace Brimeto.SCS900.Framework.Model
     using Brimeto.SCS900.UI;
 
     /// <summary>A road feature (a point of a cross-section) to stake, with the offset applied to it.</summary>
-    public partial class BaseRoadStakeFeatureObjModel : IStakeoutRoadFeatureModel
+    public partial class BaseRoadStakeFeatureObjModel : BaseRoadStakeObjModel, IStakeoutRoadFeatureModel
     {
         public NLSmartString StakePtCode { get; set; }
 
@@ -253,6 +253,25 @@ namespace Brimeto.SCS900.Framework.Model
         {
             return new List<IMapObject>();
         }
+
+        /// <summary>Whether the object of that kind (start point, end point, segment) is selected.</summary>
+        public virtual bool IsObjectValid(SelectionRoadObjType type)
+        {
+            return false;
+        }
+
+        /// <summary>Picks the object of that kind nearest the tapped location: nothing is drawn to pick from in the stand-in.</summary>
+        public virtual void SelectObjectOnNewMousePosition(NLLocation location, SelectionRoadObjType type, object tolerance)
+        {
+        }
+
+        public virtual void SelectNextObject(object type)
+        {
+        }
+
+        public virtual void SelectPreviousObject(object type)
+        {
+        }
     }
 
     public partial class RoadStakeCatchPointObjModel : BaseRoadStakeObjModel
@@ -290,6 +309,86 @@ namespace Brimeto.SCS900.Framework.Model
         public double FixedHorizontalOffset
         {
             get { return HorizontalOffset == null ? 0.0 : HorizontalOffset.FixedHorizontalOffset; }
+        }
+    }
+}
+
+namespace Brimeto.SCS900.Framework.Model
+{
+    using Brimeto.SCS900.Framework.Data;
+    using Brimeto.SCS900.Framework.Map;
+
+    public partial class DesignRoadStakeFeatureObjModel
+    {
+        /// <summary>The offset is valid once a feature point of the cross-section is selected.</summary>
+        public bool IsOffsetValid(out bool segmentMidSelected)
+        {
+            segmentMidSelected = false;
+            return FeaturePoint != null;
+        }
+    }
+
+    /// <summary>A road feature the user defines on a cross-section by a start point and an end point.</summary>
+    public abstract class BaseCustomRoadStakeFeatureObjModel : BaseRoadStakeFeatureObjModel
+    {
+        protected BaseCustomRoadStakeFeatureObjModel(IGCXSection crossSection)
+        {
+            WorkingXSection = crossSection;
+        }
+
+        public IGCPoint CustomStartPoint { get; set; }
+
+        public IGCPoint CustomEndPoint { get; set; }
+
+        public ShapeOffsetType CustomSegmentOffsetType { get; set; }
+
+        public double CustomSegmentOffset { get; set; }
+
+        public override bool IsObjectValid(SelectionRoadObjType type)
+        {
+            switch (type)
+            {
+                case SelectionRoadObjType.SRSPOINT_START_POINT:
+                    return CustomStartPoint != null;
+                case SelectionRoadObjType.SRSPOINT_END_POINT:
+                    return CustomEndPoint != null;
+                default:
+                    return false;
+            }
+        }
+    }
+
+    /// <summary>A custom road feature: a segment picked between the start and end points.</summary>
+    public class CustomRoadStakeFeatureObjModel : BaseCustomRoadStakeFeatureObjModel
+    {
+        public CustomRoadStakeFeatureObjModel(IGCXSection crossSection)
+            : base(crossSection)
+        {
+        }
+
+        public IGCSegment CustomSegment { get; set; }
+
+        public override bool IsObjectValid(SelectionRoadObjType type)
+        {
+            return type == SelectionRoadObjType.SRSPOINT_SEGMENT ? CustomSegment != null : base.IsObjectValid(type);
+        }
+    }
+
+    /// <summary>A custom road feature: the segment from the start point to the end point.</summary>
+    public class CustomSegmentRoadStakeFeatureObjModel : BaseCustomRoadStakeFeatureObjModel
+    {
+        public CustomSegmentRoadStakeFeatureObjModel(IGCXSection crossSection)
+            : base(crossSection)
+        {
+        }
+    }
+
+    /// <summary>Stakes a surface of a road made of horizontal and vertical alignments only, at an elevation and offset.</summary>
+    public class RoadStakeHalValSurfaceObjModel : RoadStakeSurfaceObjModel
+    {
+        public RoadStakeHalValSurfaceObjModel(RoadElevationObject elevation, RoadStakeOffsetObject offset, IGCXSection crossSection)
+            : base(elevation, offset, crossSection)
+        {
         }
     }
 }

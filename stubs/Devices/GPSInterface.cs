@@ -421,6 +421,17 @@ namespace Brimeto.SCS900.Driver.GPS
             m_elevationMask = mask;
         }
 
+        /// <summary>The horizontal and vertical precision tolerances last sent to the receiver (0 until sent).</summary>
+        public double HorizontalPrecisionTolerance { get; private set; }
+
+        public double VerticalPrecisionTolerance { get; private set; }
+
+        public void SetPrecisionTolerances(double horizontal, double vertical)
+        {
+            HorizontalPrecisionTolerance = horizontal;
+            VerticalPrecisionTolerance = vertical;
+        }
+
         public void SetDitherForSPS985L(bool on)
         {
         }

@@ -72,9 +72,14 @@ namespace Brimeto.SCS900.Framework.Map
     }
 
     /// <summary>Converts between world and device (screen) coordinates.</summary>
-    public interface IGCMapTransformer
+    /// <summary>Maps between world and view: the view's extent.</summary>
+    public interface ITransformer
     {
         NLExtents GetViewExtent();
+    }
+
+    public interface IGCMapTransformer : ITransformer
+    {
         NLExtents GetClipRect();
         void WorldToDevice(NLLocation world, out System.Drawing.Point device);
         int GetBufferDeviceX();

@@ -8,6 +8,12 @@ namespace Brimeto.SCS900.Resources
         public const string SetTargetIdPort = "DataKeys.SetTargetIdPort";
     }
 
+    /// <summary>Keys of the cross-section (template) workflow's arguments; each is its own name.</summary>
+    public static class XSecWorkflowArgKeys
+    {
+        public const string PARAM_TEMPLATE_NAME = "XSecWorkflowArgKeys.PARAM_TEMPLATE_NAME";
+    }
+
     /// <summary>Keys of the road data a road workflow keeps in its arguments; each is its own name.</summary>
     public static class EnumData
     {

@@ -733,27 +733,16 @@ namespace Brimeto.SCS900.UI
         }
     }
 
-    public class GCDropDownMenuControl : HeadlessChoiceControl, IGCDropDownMenuControl
+    /// <summary>A drop-down menu is a combo box (the code uses it as one) labelled by its value text.</summary>
+    public class GCDropDownMenuControl : GCComboBoxControl, IGCDropDownMenuControl
     {
         public NLSmartString ValueText { get; set; } = NLSmartString.Empty;
 
-        public UIControlWidthType WidthType { get; set; }
-
         public TextDisplayPositionType TextDisplayPositionType { get; set; }
-
-        public event EventHandler OnSelectedItemChanged;
 
         public override string Label
         {
             get { return NLSmartString.SafeToString(ValueText); }
-        }
-
-        public override void UserEnter(string value)
-        {
-            if (Select(value))
-            {
-                OnSelectedItemChanged?.Invoke(this, EventArgs.Empty);
-            }
         }
     }
 

@@ -21,9 +21,12 @@ namespace Brimeto.SCS900.UI
         {
             public string Name;
             public bool IsCheckBox;
+
+            /// <summary>The text column shown beside the check box (none if empty).</summary>
+            public string TextName;
         }
 
-        public event EventHandler OnCheckBoxClicked;
+        public event DataGridCheckBoxEventHandler OnCheckBoxClicked;
 
         public DataTable DataSource { get; set; }
 
@@ -51,7 +54,7 @@ namespace Brimeto.SCS900.UI
 
         public void AddCheckBoxColumn(NLSmartString heading, string dataName, string controlName)
         {
-            columns.Add(new Column { Name = dataName, IsCheckBox = true });
+            columns.Add(new Column { Name = dataName, IsCheckBox = true, TextName = controlName });
         }
 
         public void AddTextColumn(NLSmartString heading, object dataName)
@@ -79,22 +82,61 @@ namespace Brimeto.SCS900.UI
         public override void UserEnter(string value)
         {
             Column text = columns.FirstOrDefault(c => !c.IsCheckBox);
-            List<DataRow> rows = DataSource == null ? new List<DataRow>() : DataSource.Rows.Cast<DataRow>().ToList();
-            int index = FindIndex(rows.Select(r => text == null ? string.Empty : Cell(r, text)).ToList(), value);
-            CurrentRow = index;
             Column check = columns.FirstOrDefault(c => c.IsCheckBox);
+            List<DataRow> rows = DataSource == null ? new List<DataRow>() : DataSource.Rows.Cast<DataRow>().ToList();
+            int index = FindIndex(rows.Select(r => text != null ? Cell(r, text) : check != null ? Text(r, check) : string.Empty).ToList(), value);
+            CurrentRow = index;
             if (check != null)
             {
                 DataRow row = rows[index];
-                row[check.Name] = Convert.ToInt32(row[check.Name]) == (int)CheckBoxState.CheckBoxChecked
+                DataColumn data = DataColumnOf(check);
+                row[data] = Convert.ToInt32(row[data]) == (int)CheckBoxState.CheckBoxChecked
                     ? CheckBoxState.CheckBoxUnchecked
                     : CheckBoxState.CheckBoxChecked;
-                OnCheckBoxClicked?.Invoke(this, EventArgs.Empty);
+                OnCheckBoxClicked?.Invoke(this, new DataGridCheckBoxEventArgs(index, columns.IndexOf(check)));
             }
         }
 
-        private static string Cell(DataRow row, Column column)
+        /// <summary>
+        /// The table column of a check box column: by its data name, or where the name is empty
+        /// (a hidden name), the table's check box column at the same place among check box columns.
+        /// </summary>
+        private DataColumn DataColumnOf(Column column)
         {
+            if (DataSource.Columns.Contains(column.Name))
+            {
+                return DataSource.Columns[column.Name];
+            }
+
+            int place = columns.Where(c => c.IsCheckBox).ToList().IndexOf(column);
+            return DataSource.Columns.Cast<DataColumn>().Where(c => c.DataType == typeof(CheckBoxState)).ElementAt(place);
+        }
+
+        /// <summary>
+        /// The text beside a check box: by its name, or where the name is empty, the table's other
+        /// (not check box) column at the same place among check box columns.
+        /// </summary>
+        private string Text(DataRow row, Column column)
+        {
+            if (string.IsNullOrEmpty(column.TextName) && DataSource.Columns.Contains(column.Name))
+            {
+                return string.Empty;
+            }
+
+            int place = columns.Where(c => c.IsCheckBox).ToList().IndexOf(column);
+            object value = DataSource.Columns.Contains(column.TextName ?? string.Empty) ? row[column.TextName]
+                : row[DataSource.Columns.Cast<DataColumn>().Where(c => c.DataType != typeof(CheckBoxState)).ElementAt(place)];
+            return value is INLFormattableSmartString text ? Text(text) : Convert.ToString(value);
+        }
+
+        private string Cell(DataRow row, Column column)
+        {
+            if (column.IsCheckBox && !DataSource.Columns.Contains(column.Name))
+            {
+                object state = row[DataColumnOf(column)];
+                return (Convert.ToInt32(state) == (int)CheckBoxState.CheckBoxChecked ? "[x] " : "[ ] ") + Text(row, column);
+            }
+
             object value = row[column.Name];
             if (column.IsCheckBox)
             {

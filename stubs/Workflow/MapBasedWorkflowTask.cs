@@ -198,6 +198,22 @@ namespace Brimeto.SCS900.Framework.Workflow
         {
         }
 
+        /// <summary>Data key a task sets to have the road info bar redraw its cross-section info.</summary>
+        protected const string XSEC_INFO_UPDATE = "XSEC_INFO_UPDATE";
+
+        /// <summary>Whether the road info bar's button that switches its view mode is enabled.</summary>
+        public bool SwitchViewEnabled { get; private set; } = true;
+
+        protected void DisableSwitchView()
+        {
+            SwitchViewEnabled = false;
+        }
+
+        protected void EnableSwitchView()
+        {
+            SwitchViewEnabled = true;
+        }
+
         /// <summary>The map takes the focus first when the panel shows.</summary>
         protected bool InitialFocusOnMap { get; set; }
 
@@ -270,26 +286,37 @@ namespace Brimeto.SCS900.Framework.Workflow
         private void UpdateRow(int row)
         {
             IGCCompoundControl control = topControls[row];
-            if (control == null)
+            if (control == null || updatingRows.Contains(row))
             {
+                // A row that asks for its own refresh while it is being built is only repainted.
                 return;
             }
 
-            control.RemoveAllControls();
-            IGCUIFactory factory = GetUIFactory();
-            if (row == 0)
+            updatingRows.Add(row);
+            try
             {
-                OnUpdateFirstTopControl(control, factory);
+                control.RemoveAllControls();
+                IGCUIFactory factory = GetUIFactory();
+                if (row == 0)
+                {
+                    OnUpdateFirstTopControl(control, factory);
+                }
+                else if (row == 1)
+                {
+                    OnUpdateSecondTopControl(control, factory);
+                }
+                else
+                {
+                    OnUpdateThirdTopControl(control, factory);
+                }
             }
-            else if (row == 1)
+            finally
             {
-                OnUpdateSecondTopControl(control, factory);
-            }
-            else
-            {
-                OnUpdateThirdTopControl(control, factory);
+                updatingRows.Remove(row);
             }
         }
+
+        private readonly HashSet<int> updatingRows = new HashSet<int>();
 
         protected virtual int NumberOfTopControls
         {

@@ -529,8 +529,9 @@ namespace Brimeto.SCS900.Framework.Workflow
 
             if (next != null)
             {
+                // The task stays alive under the next one (Back shows it again); only its panel goes.
                 history.Push(task);
-                HideTask();
+                HideTask(false);
                 ShowTask(next);
                 return;
             }
@@ -641,9 +642,9 @@ namespace Brimeto.SCS900.Framework.Workflow
             }
         }
 
-        private void HideTask()
+        private void HideTask(bool destroy = true)
         {
-            if (currentTask != null)
+            if (currentTask != null && destroy)
             {
                 currentTask.DestroyPanel();
             }
@@ -660,6 +661,12 @@ namespace Brimeto.SCS900.Framework.Workflow
         private void End(WorkflowResult result)
         {
             HideTask();
+            foreach (WorkflowPanelTask covered in history.Distinct().ToList())
+            {
+                covered.DestroyPanel();
+            }
+
+            history.Clear();
             foreach (IWorkflowStatusItem item in statusItems)
             {
                 item.Cleanup();

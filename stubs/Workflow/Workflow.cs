@@ -54,6 +54,9 @@ namespace Brimeto.SCS900.Framework.Workflow
 
         WorkflowResult Result { get; }
 
+        /// <summary>The manager that runs the workflow.</summary>
+        WorkflowManager Manager { get; }
+
         event EventHandler Finished;
     }
 
@@ -70,6 +73,11 @@ namespace Brimeto.SCS900.Framework.Workflow
         public event EventHandler Finished;
 
         public IWorkflowArgs Args { get; }
+
+        public WorkflowManager Manager
+        {
+            get { return WorkflowManager.Instance; }
+        }
 
         public int UseLevel { get; set; }
 

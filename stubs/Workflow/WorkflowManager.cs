@@ -47,6 +47,9 @@ namespace Brimeto.SCS900.Framework.Workflow
             get { return instance; }
         }
 
+        /// <summary>The keys of the data workflows hand back.</summary>
+        public WorkflowManagerKeys Keys { get; } = new WorkflowManagerKeys();
+
         /// <summary>The UI factory workflows build their panels with (set by the start or a test).</summary>
         public IGCUIFactory UIFactory { get; set; }
 
@@ -110,6 +113,10 @@ namespace Brimeto.SCS900.Framework.Workflow
             { WORKFLOW_TYPE.WORKFLOW_ICON_HELP, "IconHelpWorkflow" },
             { WORKFLOW_TYPE.TAKE_PHOTO, "TakePhotoUsingCameraWorkflow" },
             { WORKFLOW_TYPE.wfConfigureTopbar, "ConfigureTopbarWorkflow" },
+            { WORKFLOW_TYPE.POINT_SAVING, "StoreCreatedPointsWorkflow" },
+            { WORKFLOW_TYPE.WORKFLOW_TYPE_CREATE_STATION_FROM_CURVE, "StoreCreatedPointsWorkflow" },
+            { WORKFLOW_TYPE.WORKFLOW_TYPE_CREATE_STAKEOUT_POINT_WORKFLOW, "StoreCreatedPointsWorkflow" },
+            { WORKFLOW_TYPE.WORKFLOW_TYPE_STAKEOUT_POINT, "StoreCreatedPointsWorkflow" },
         };
 
         /// <summary>Args classes the host registers for workflow classes whose constructor names only IWorkflowArgs.</summary>
@@ -415,6 +422,19 @@ namespace Brimeto.SCS900.Framework.Workflow
             {
                 throw e.InnerException ?? e;
             }
+        }
+    }
+}
+
+namespace Brimeto.SCS900.Framework.Workflow
+{
+    /// <summary>The keys under which workflows hand back what they made.</summary>
+    public sealed class WorkflowManagerKeys
+    {
+        /// <summary>The key of the objects a checking workflow hands back.</summary>
+        public string CONTROL
+        {
+            get { return Brimeto.SCS900.Constants.CONTROL; }
         }
     }
 }

@@ -15,6 +15,14 @@ namespace Brimeto.SCS900.Framework.WorkflowArgs
         }
     }
 
+    /// <summary>Keys of the road selection data the road tasks share: the same keys as the road workflow's arguments.</summary>
+    public static class DataKey
+    {
+        public const string StakeoutTargetType_CHAR = StakeoutRoadSettingWorkflowArgs.RoadObjType;
+        public const string RoadSurfaceCrossSection_CHAR = StakeoutRoadSettingWorkflowArgs.RoadDiscoverXSection;
+        public const string RoadSelectionTaskPath_CHAR = StakeoutRoadSettingWorkflowArgs.ROAD_SELECTION_TASK_PATH;
+    }
+
     public static class WorkflowDataString
     {
         public const string kCrossSection = "WorkflowDataString.kCrossSection";

@@ -656,7 +656,7 @@ namespace Brimeto.SCS900.FeatureSet
         {
             gridTable = new DataTable("GridDataRowSet");
 
-            gridTable.Columns.Add(XorStringDecoder.Decode("", 61645), Type.GetType(XorStringDecoder.Decode("", 59619)));
+            gridTable.Columns.Add(XorStringDecoder.Decode("", 61645), Type.GetType(XorStringDecoder.Decode("", 59619)) ?? typeof(string));  // hidden type name; the column holds the point names
             gridTable.Columns.Add(XorStringDecoder.Decode("", 57546), typeof(CheckBoxState));
             gridTable.Columns.Add(XorStringDecoder.Decode("", 62106), typeof(NLSmartString));
             gridTable.Columns.Add(XorStringDecoder.Decode("", 62091), typeof(CheckBoxState));

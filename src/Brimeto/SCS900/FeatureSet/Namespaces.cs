@@ -2,6 +2,7 @@
 // in this source; declared here so that their using lines resolve.
 namespace Brimeto.SCS900.FeatureSet.BaseLib { }
 namespace Brimeto.SCS900.FeatureSet.Common { }
+namespace Brimeto.SCS900.FeatureSet.Configurations { }
 namespace Brimeto.SCS900.FeatureSet.FeatureEdit { }
 namespace Brimeto.SCS900.FeatureSet.FeatureGraphic { }
 namespace Brimeto.SCS900.FeatureSet.Features { }
@@ -10,6 +11,7 @@ namespace Brimeto.SCS900.FeatureSet.MultiRTKReceiverGPS { }
 namespace Brimeto.SCS900.FeatureSet.Stakeout { }
 namespace Brimeto.SCS900.FeatureSet.Tilt { }
 namespace Brimeto.SCS900.FeatureSet.TopBase.MessageBroadcast { }
+namespace Brimeto.SCS900.FeatureSet.Utilities.UI { }
 namespace Brimeto.SCS900.FeatureSet.ViewModel { }
 namespace Brimeto.SCS900.FeatureSet.WorkOrder { }
 namespace Brimeto.TELMELIX.FeatureSet.CoordinateDefinition { }

@@ -303,7 +303,7 @@ namespace Brimeto.SCS900.FeatureSet
             }
         }
 
-        protected override bool AdjustMarkerToValidLocation(ref double dLocation, IGCAlignment halignment)
+        protected override bool ValidateInputStation(ref double dLocation, IGCAlignment halignment)
         {
             if (halignment == null) return false;
 

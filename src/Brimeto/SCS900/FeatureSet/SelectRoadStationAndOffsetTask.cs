@@ -31,6 +31,14 @@ namespace Brimeto.SCS900.FeatureSet
         private OutcomeDefinitions.Outcome m_RoadElevSelectType;   //Currently selected road elevation computation option
         private ModeDefinitions.Mode2 m_roadOffsetOptCtrl;        //Currently selected road offset computation option
 
+        /// <summary>
+        /// Constructor.
+        /// </summary>
+        public SelectRoadStationAndOffsetTask(IWorkflowArgs args)
+            : base(args)
+        {
+        }
+
         protected override int NumberOfTopControls
         {
             get { return 3; }

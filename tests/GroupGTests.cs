@@ -1,6 +1,7 @@
 namespace Brimeto.SCS900.FeatureSet.Tests
 {
     using Brimeto.Notelib;
+    using Brimeto.SCS900.Data.DataManagement;
     using Brimeto.SCS900.Driver.GPS;
     using Brimeto.SCS900.Driver.Instrument;
     using Brimeto.SCS900.Framework.Data;
@@ -46,6 +47,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
         [Fact]
         public void MeasureOnAnUncalibratedSiteIsRefused()
         {
+            SCS900ShapeObjectDB.Instance.GetProjectionEngine().Initialize();
             GPSInterface.TheReceivers.Connect();
             GPSInterface.TheReceivers.HandPosition(new gpsRawData { m_bValidData = true, m_dHt = 105.0, m_iNumSatsUsedInPos = 8 }, new NLLocation(1000, 2000, 105));
             try
@@ -68,6 +70,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
         [Fact]
         public void StakeoutPointShowsTheDeltasAndRefusesToMeasureOnAnUncalibratedSite()
         {
+            SCS900ShapeObjectDB.Instance.GetProjectionEngine().Initialize();
             GlobalData.NewStakeObject = new LocationPoint(new NLLocation(1010, 2020, 100), "P1");
             GPSInterface.TheReceivers.Connect();
             GPSInterface.TheReceivers.HandPosition(new gpsRawData { m_bValidData = true, m_dHt = 105.0, m_iNumSatsUsedInPos = 8 }, new NLLocation(1000, 2000, 105));

@@ -61,9 +61,18 @@ namespace Brimeto.SCS900.FeatureSet
             }
 
             // A time below one second or a tolerance that is not above zero is refused by the validators.
-            staticTime = Formatters.Instance.GetIntFormatter(IntFormatTypes.UNSIGNED_INT, new MinMaxValidator<int>(1, 3600)).FromString(timeControl.ValueText.ToString());
-            horzPrecision = Formatters.Instance.GetDoubleFormatter(DoubleFormatTypes.HorizontalPrecision, new MinMaxValidator<double>(0.001, 100.0)).FromString(horzControl.ValueText.ToString());
-            vertPrecision = Formatters.Instance.GetDoubleFormatter(DoubleFormatTypes.VerticalPrecision, new MinMaxValidator<double>(0.001, 100.0)).FromString(vertControl.ValueText.ToString());
+            try
+            {
+                staticTime = Formatters.Instance.GetIntFormatter(IntFormatTypes.UNSIGNED_INT, new MinMaxValidator<int>(1, 3600)).FromString(timeControl.ValueText.ToString());
+                horzPrecision = Formatters.Instance.GetDoubleFormatter(DoubleFormatTypes.HorizontalPrecision, new MinMaxValidator<double>(0.001, 100.0)).FromString(horzControl.ValueText.ToString());
+                vertPrecision = Formatters.Instance.GetDoubleFormatter(DoubleFormatTypes.VerticalPrecision, new MinMaxValidator<double>(0.001, 100.0)).FromString(vertControl.ValueText.ToString());
+            }
+            catch (NLSmartStringException ex)
+            {
+                errorMsg = ex.SmartMessage;
+                return false;
+            }
+
             return true;
         }
 

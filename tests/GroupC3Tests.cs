@@ -222,6 +222,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
         [Fact]
         public void ExistingLineIsRefusedWhenTheJobHasNoLine()
         {
+            HostRun.FreshDevicesAndJob();
             Params.SetBoolValue(SaveObjectWorkflowArgs.ShowOnlyCurrentType, true);
             Params.SetIntValue(SaveObjectWorkflowArgs.LastObjectType, 2);
 

@@ -15,6 +15,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
         [Fact]
         public void ChangeToMeasureFeatureShowsItsScreen()
         {
+            HostRun.FreshDevicesAndJob();
             string output = HostRun.Run("FEATURE_NEW_FXL_MAP");
 
             Assert.Contains("feature: MeasureFXLMapFeature", output);
@@ -24,6 +25,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
         [Fact]
         public void FailedActivationBringsBackTheEarlierFeature()
         {
+            HostRun.FreshDevicesAndJob();
             // Nothing to stake out is picked: the stake out feature refuses and the work order feature comes back.
             string output = HostRun.Run("FEATURE_STAKE_OUT_POINT");
 
@@ -37,6 +39,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
         [Fact]
         public void MeasureWithoutDeviceAsksForAConnection()
         {
+            HostRun.FreshDevicesAndJob();
             GPSInterface.TheReceivers.DisconnectGps();
             InstrumentsInterface.TheInstruments.Disconnect();
             string output = HostRun.Run("FEATURE_NEW_FXL_MAP", "Key=Enter");
@@ -47,6 +50,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
         [Fact]
         public void MeasureOnAnUncalibratedSiteIsRefused()
         {
+            HostRun.FreshDevicesAndJob();
             SCS900ShapeObjectDB.Instance.GetProjectionEngine().Initialize();
             GPSInterface.TheReceivers.Connect();
             GPSInterface.TheReceivers.HandPosition(new gpsRawData { m_bValidData = true, m_dHt = 105.0, m_iNumSatsUsedInPos = 8 }, new NLLocation(1000, 2000, 105));
@@ -70,6 +74,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
         [Fact]
         public void StakeoutPointShowsTheDeltasAndRefusesToMeasureOnAnUncalibratedSite()
         {
+            HostRun.FreshDevicesAndJob();
             SCS900ShapeObjectDB.Instance.GetProjectionEngine().Initialize();
             GlobalData.NewStakeObject = new LocationPoint(new NLLocation(1010, 2020, 100), "P1");
             GPSInterface.TheReceivers.Connect();
@@ -97,6 +102,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
         [Fact]
         public void InstrumentWithoutStationSetupIsRefused()
         {
+            HostRun.FreshDevicesAndJob();
             InstrumentsInterface.TheInstruments.Connect();
             try
             {

@@ -5,6 +5,10 @@ namespace Brimeto.SCS900.FeatureSet.Tests
     using System;
     using System.IO;
 
+    using Brimeto.SCS900.Data.DataManagement;
+    using Brimeto.SCS900.Driver.GPS;
+    using Brimeto.SCS900.Driver.Instrument;
+    using Brimeto.SCS900.Framework.Data;
     using Brimeto.SCS900.Framework.Workflow;
     using Brimeto.SCS900.Host;
 
@@ -29,6 +33,22 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             }
 
             return output.ToString();
+        }
+
+        /// <summary>
+        /// Puts the stand-in devices and job back as a fresh start finds them (no instrument or
+        /// receiver connected, no station, no site calibration, no lines), for tests that rely on it.
+        /// </summary>
+        public static void FreshDevicesAndJob()
+        {
+            InstrumentsInterface.TheInstruments.Disconnect();
+            InstrumentsInterface.TheInstruments.ResetStationData();
+            GPSInterface.TheReceivers.DisconnectGps();
+            SCS900ShapeObjectDB.Instance.GetProjectionEngine().Initialize();
+            foreach (IGCPolyline line in SCS900ShapeObjectDB.Instance.GetAllRegularPolylines())
+            {
+                SCS900ShapeObjectDB.Instance.DeleteJobPolyline(line);
+            }
         }
     }
 }

@@ -1,8 +1,8 @@
-// The start: does the host application's part and no more. It creates the stand-in's UI factory,
-// runs the workflow that its command line names (or, for a FEATURE_TYPE name, creates the feature
-// controller and changes to that feature), prints its panel or screen, enters the Label=value
-// arguments as a user would (Key=Enter presses a key on the main window), presses accept and
-// prints again.
+// The start: does the host application's part and no more. It creates the stand-in's application,
+// UI factory, main form and map manager, creates the feature controller and calls Init, runs the
+// workflow that its command line names (or, for a FEATURE_TYPE name, changes to that feature),
+// prints its panel or screen, enters the Label=value arguments as a user would (Key=Enter presses
+// a key on the main window), presses accept and prints again.
 namespace Brimeto.SCS900.Host
 {
     using System;
@@ -64,39 +64,38 @@ namespace Brimeto.SCS900.Host
             }
             finally
             {
-                if (controller != null)
+                if (controller != null && workflow == null)
                 {
                     Close(controller, output);
                 }
             }
         }
 
-        /// <summary>Starts the workflow, or creates the feature controller and changes to the feature.</summary>
+        /// <summary>Creates the feature controller and calls Init, then starts the workflow or changes to the feature.</summary>
         private static void Open(string name, Assembly featureSet, Type featureType, StandInApplication application, IWorkflow workflow,
             ref object controller, TextWriter output)
         {
+            // The host creates the feature controller; a feature run starts on the work order feature.
+            Type controllerType = featureSet.GetType("Brimeto.SCS900.FeatureSet.FeatureController");
+            object created = controller = Activator.CreateInstance(controllerType);
+            object home = Enum.Parse(featureType, "FEATURE_OPEN_WORK_ORDER");
+            controllerType.GetMethod("Init").Invoke(created, new[] { application, application.UIFactory, application.MainForm,
+                WorkflowManager.Instance.MapManager, home, home, new ComponentController() });
             if (workflow != null)
             {
                 workflow.Start();
+                return;
             }
-            else
+
+            object change = Activator.CreateInstance(featureSet.GetType("FeatureChangeArgs"),
+                BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new[] { Enum.Parse(featureType, name) }, null);
+            object shown = null;
+            WorkflowManager.Instance.Invoke(() =>
             {
-                // The host creates the feature controller, starts on the work order feature and changes to the feature.
-                Type controllerType = featureSet.GetType("Brimeto.SCS900.FeatureSet.FeatureController");
-                object created = controller = Activator.CreateInstance(controllerType);
-                object home = Enum.Parse(featureType, "FEATURE_OPEN_WORK_ORDER");
-                controllerType.GetMethod("Init").Invoke(created, new[] { application, application.UIFactory, application.MainForm,
-                    WorkflowManager.Instance.MapManager, home, home, new ComponentController() });
-                object change = Activator.CreateInstance(featureSet.GetType("FeatureChangeArgs"),
-                    BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new[] { Enum.Parse(featureType, name) }, null);
-                object shown = null;
-                WorkflowManager.Instance.Invoke(() =>
-                {
-                    ((IFeatureController)created).ActivateInitialFeature();
-                    shown = controllerType.GetMethod("ChangeFeature").Invoke(created, new[] { created, change });
-                });
-                output.WriteLine("feature: {0}", shown == null ? "not activated" : shown.GetType().Name);
-            }
+                ((IFeatureController)created).ActivateInitialFeature();
+                shown = controllerType.GetMethod("ChangeFeature").Invoke(created, new[] { created, change });
+            });
+            output.WriteLine("feature: {0}", shown == null ? "not activated" : shown.GetType().Name);
         }
 
         /// <summary>Enters the Label=value arguments, presses accept and prints what shows.</summary>

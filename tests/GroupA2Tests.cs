@@ -548,3 +548,26 @@ namespace Brimeto.SCS900.FeatureSet.Tests
         }
     }
 }
+
+namespace Brimeto.SCS900.FeatureSet.Tests
+{
+    using Xunit;
+
+    public class SystemSettingsTests
+    {
+        [Fact]
+        public void AboutShowsTheVersionAndTheModulesPageShowsNoLicensedModule()
+        {
+            string about = HostRun.Run("SystemSettingsWorkflow");
+            string modules = HostRun.Run("SystemSettingsWorkflow", "Tabs=Task_Modules");
+
+            Assert.Contains("[Task_AboutInfo]", about);
+            Assert.Contains("Value_App_VersionFormat", about);
+            Assert.Contains("finished: Accepted", about);
+
+            // Every licence check of the stand-in refuses, so no module shows as installed.
+            Assert.Contains("[Task_Modules]", modules);
+            Assert.Contains("Value_NoInstalledModules", modules);
+        }
+    }
+}

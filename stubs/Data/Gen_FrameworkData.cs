@@ -713,19 +713,10 @@ namespace Brimeto.SCS900.Framework.Data
         }
         public global::Brimeto.Notelib.NLSmartString Name { get; set; }
         public global::Brimeto.SCS900.Framework.Data.SlopeType SlopeType { get; set; }
-        public double GetSlopeAzimuth()
-        {
-            return default;
-        }
         public bool IsLeftDirection()
         {
             return SlopeDirection == global::Brimeto.SCS900.Framework.Data.SlopeDirectionType.SlopeDirectionLeft
                 || SlopeDirection == global::Brimeto.SCS900.Framework.Data.SlopeDirectionType.SLOPE_DIRECTION_LEFT;
-        }
-        public bool SlopeXOffset(double arg0, out global::Brimeto.Notelib.NLLocation arg1)
-        {
-            arg1 = default;
-            return default;
         }
         public global::Brimeto.SCS900.Framework.Data.HingePoint HingePoint { get; set; }
         public double Slope { get; set; }

@@ -43,6 +43,33 @@ namespace Brimeto.SCS900.Framework.Data
         protected abstract bool RunsLeft { get; }
 
         /// <summary>
+        /// The direction of the slope line in the cross-section (clockwise from +y, the elevation axis):
+        /// one unit of run away from the hinge (toward negative offset when it runs left) rises by the grade.
+        /// </summary>
+        public double GetSlopeAzimuth()
+        {
+            return NLMath.Mod2PI(System.Math.Atan2(RunsLeft ? -1.0 : 1.0, Grade));
+        }
+
+        /// <summary>
+        /// The slope at <paramref name="offset"/>: x is the offset, y the height of the slope above its
+        /// hinge there (grade times the run from the hinge; the caller adds it to the hinge elevation).
+        /// False when the offset or the hinge is missing.
+        /// </summary>
+        public bool SlopeXOffset(double offset, out NLLocation location)
+        {
+            location = NLLocation.GetInvalidLoc();
+            NLLocation hinge = HingeXSLocation;
+            if (hinge == null || NLConstants.IsMissingValue(offset) || NLConstants.IsMissingValue(hinge.x))
+            {
+                return false;
+            }
+
+            location = new NLLocation(offset, Grade * System.Math.Abs(offset - hinge.x));
+            return true;
+        }
+
+        /// <summary>
         /// Where the slope meets the ground line through <paramref name="ground"/> that rises at
         /// <paramref name="groundAngle"/> (radians, toward positive offset). False when they do not meet on
         /// the slope's side of the hinge.

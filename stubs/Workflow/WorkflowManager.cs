@@ -117,6 +117,7 @@ namespace Brimeto.SCS900.Framework.Workflow
             { WORKFLOW_TYPE.WORKFLOW_TYPE_CREATE_STATION_FROM_CURVE, "StoreCreatedPointsWorkflow" },
             { WORKFLOW_TYPE.WORKFLOW_TYPE_CREATE_STAKEOUT_POINT_WORKFLOW, "StoreCreatedPointsWorkflow" },
             { WORKFLOW_TYPE.WORKFLOW_TYPE_STAKEOUT_POINT, "StoreCreatedPointsWorkflow" },
+            { WORKFLOW_TYPE.STAKEOUT_CATCHPOINT_SETTING, "StakeoutCatchPointSettingWorkflow" },
         };
 
         /// <summary>Args classes the host registers for workflow classes whose constructor names only IWorkflowArgs.</summary>
@@ -135,6 +136,7 @@ namespace Brimeto.SCS900.Framework.Workflow
             { "ManholeWorkflow", "Brimeto.SCS900.Framework.WorkflowArgs.ManholeInspectionSettingsArgs" },
             { "MeasurePointWithFXLCodeWorkflow", "Brimeto.SCS900.Framework.WorkflowArgs.SaveObjectWorkflowArgs" },
             { "MeasureLineWithFXLCodeWorkflow", "Brimeto.SCS900.Framework.WorkflowArgs.SaveObjectWorkflowArgs" },
+            { "StakeoutCatchPointSettingWorkflow", "Brimeto.SCS900.Framework.WorkflowArgs.StakeoutCatchPointSettingWorkflowArgs" },
         };
 
         private readonly Dictionary<Type, IWorkflowArgs> keptArgs = new Dictionary<Type, IWorkflowArgs>();

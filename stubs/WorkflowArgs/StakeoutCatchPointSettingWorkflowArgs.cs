@@ -7,8 +7,21 @@ using Brimeto.SCS900.Framework.Workflow;
 
 namespace Brimeto.SCS900.Framework.WorkflowArgs
 {
-    public static class StakeoutCatchPointSettingWorkflowArgs
+    public class StakeoutCatchPointSettingWorkflowArgs : BaseWorkflowArgs
     {
+        /// <summary>
+        /// The catch point settings' args start with the last top bars set to the host's own top bar settings
+        /// (no items until a stake out feature hands over its top bars with STAKEOUT_CP_LASTTOPBAR1/2).
+        /// </summary>
+        public StakeoutCatchPointSettingWorkflowArgs()
+        {
+            SetData(STAKEOUT_CP_LASTTOPBAR1, LastTopbar1);
+            SetData(STAKEOUT_CP_LASTTOPBAR2, LastTopbar2);
+        }
+
+        public static readonly StringParam LastTopbar1 = new StringParam("StakeoutCatchPointSettingWorkflowArgs.LastTopbar1", null, string.Empty);
+        public static readonly StringParam LastTopbar2 = new StringParam("StakeoutCatchPointSettingWorkflowArgs.LastTopbar2", null, string.Empty);
+
         public const string STAKEOUT_CP_ALINGMENT = "StakeoutCatchPointSettingWorkflowArgs.STAKEOUT_CP_ALINGMENT";
         public const string STAKEOUT_CP_CORNER_LARGE_ANGLE = "StakeoutCatchPointSettingWorkflowArgs.STAKEOUT_CP_CORNER_LARGE_ANGLE";
         public const string STAKEOUT_CP_CORNER_SMALL_ANGLE = "StakeoutCatchPointSettingWorkflowArgs.STAKEOUT_CP_CORNER_SMALL_ANGLE";

@@ -145,6 +145,11 @@ namespace Brimeto.SCS900.Data.DataManagement
             }
         }
 
+        internal void ClearSegments()
+        {
+            segments.Clear();
+        }
+
         public override IGCSegment GetSegment(int index)
         {
             return index >= 0 && index < segments.Count ? segments[index] : null;

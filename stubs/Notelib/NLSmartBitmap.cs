@@ -22,6 +22,9 @@ namespace Brimeto.Notelib
 
         public Bitmap Bitmap { get; }
 
+        /// <summary>The texts drawn on a formatted picture (its name and args); null for plain art.</summary>
+        public string Text { get; set; }
+
         public int Width
         {
             get { return Bitmap.Width; }

@@ -13,6 +13,12 @@ namespace Brimeto.SCS900.Resources
             return new NLSmartBitmap(16, 16);
         }
 
+        /// <summary>A blank picture that keeps the texts drawn on it, as resource strings keep their args.</summary>
+        private static NLSmartBitmap Blank(string name, params object[] texts)
+        {
+            return new NLSmartBitmap(16, 16) { Text = name + "(" + string.Join(", ", texts) + ")" };
+        }
+
         public static NLSmartBitmap ControlPointType => Blank();
         public static NLSmartBitmap CoverageMapSettings => Blank();
         public static NLSmartBitmap CoverageMapSettings_Portrait => Blank();
@@ -82,11 +88,11 @@ namespace Brimeto.SCS900.Resources
         public static NLSmartBitmap VehicleHeight_QR => Blank();
         public static NLSmartBitmap walkingheight => Blank();
         public static NLSmartBitmap walkingheight_QR => Blank();
-        public static NLSmartBitmap EZLevelAbove(object arg0, object arg1) => Blank();
-        public static NLSmartBitmap EZLevelAbove_Tablet(object arg0, object arg1) => Blank();
-        public static NLSmartBitmap EZLevelBelow(object arg0, object arg1) => Blank();
-        public static NLSmartBitmap EZLevelBelow_Tablet(object arg0, object arg1) => Blank();
-        public static NLSmartBitmap EZLevelWithin(object arg0, object arg1, object arg2) => Blank();
-        public static NLSmartBitmap EZLevelWithin_Tablet(object arg0, object arg1, object arg2) => Blank();
+        public static NLSmartBitmap EZLevelAbove(object arg0, object arg1) => Blank(nameof(EZLevelAbove), arg0, arg1);
+        public static NLSmartBitmap EZLevelAbove_Tablet(object arg0, object arg1) => Blank(nameof(EZLevelAbove_Tablet), arg0, arg1);
+        public static NLSmartBitmap EZLevelBelow(object arg0, object arg1) => Blank(nameof(EZLevelBelow), arg0, arg1);
+        public static NLSmartBitmap EZLevelBelow_Tablet(object arg0, object arg1) => Blank(nameof(EZLevelBelow_Tablet), arg0, arg1);
+        public static NLSmartBitmap EZLevelWithin(object arg0, object arg1, object arg2) => Blank(nameof(EZLevelWithin), arg0, arg1, arg2);
+        public static NLSmartBitmap EZLevelWithin_Tablet(object arg0, object arg1, object arg2) => Blank(nameof(EZLevelWithin_Tablet), arg0, arg1, arg2);
     }
 }

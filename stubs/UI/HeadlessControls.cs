@@ -995,7 +995,7 @@ namespace Brimeto.SCS900.UI
 
         public override string Display
         {
-            get { return SmartBitmap == null ? "[no picture]" : "[picture " + (BitmapName ?? string.Empty) + "]"; }
+            get { return SmartBitmap == null ? "[no picture]" : "[picture " + (BitmapName ?? SmartBitmap.Text ?? string.Empty) + "]"; }
         }
 
         /// <summary>Clicks the region with this index.</summary>

@@ -118,6 +118,7 @@ namespace Brimeto.SCS900.Framework.Workflow
             { WORKFLOW_TYPE.WORKFLOW_TYPE_CREATE_STAKEOUT_POINT_WORKFLOW, "StoreCreatedPointsWorkflow" },
             { WORKFLOW_TYPE.WORKFLOW_TYPE_STAKEOUT_POINT, "StoreCreatedPointsWorkflow" },
             { WORKFLOW_TYPE.STAKEOUT_CATCHPOINT_SETTING, "StakeoutCatchPointSettingWorkflow" },
+            { WORKFLOW_TYPE.WORKFLOW_EZLEVEL, "EZLevelWindowWorkflow" },
         };
 
         /// <summary>Args classes the host registers for workflow classes whose constructor names only IWorkflowArgs.</summary>
@@ -158,7 +159,8 @@ namespace Brimeto.SCS900.Framework.Workflow
                 IWorkflowArgs args;
                 if (!keptArgs.TryGetValue(type, out args))
                 {
-                    args = ((IWorkflow)CreateWithArgs(type, null)).Args;
+                    ConstructorInfo ctor;
+                    args = NewArgs(type, out ctor) ?? ((IWorkflow)CreateWithArgs(type, null)).Args;
                     keptArgs[type] = args;
                 }
 
@@ -376,12 +378,38 @@ namespace Brimeto.SCS900.Framework.Workflow
         /// <summary>Constructs the workflow with the kept args, else fresh ones (the args class its constructor names, or the host registers, when it can be made).</summary>
         private static object CreateWithArgs(Type type, IWorkflowArgs kept)
         {
+            ConstructorInfo ctor;
+            IWorkflowArgs args = NewArgs(type, out ctor, kept == null);
+            if (ctor != null)
+            {
+                return Invoke(ctor, new object[] { kept ?? args });
+            }
+
+            const BindingFlags flags = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance;
+            ConstructorInfo plain = type.GetConstructor(flags, null, Type.EmptyTypes, null);
+            if (plain == null)
+            {
+                throw new MissingMethodException(type.FullName + " has no constructor taking IWorkflowArgs.");
+            }
+
+            return Invoke(plain, new object[0]);
+        }
+
+        /// <summary>The args the host makes for a workflow class (null where it takes none), and the constructor that takes them.</summary>
+        private static IWorkflowArgs NewArgs(Type type, out ConstructorInfo argsCtor, bool create = true)
+        {
             const BindingFlags flags = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance;
             foreach (ConstructorInfo ctor in type.GetConstructors(flags))
             {
                 ParameterInfo[] parameters = ctor.GetParameters();
                 if (parameters.Length == 1 && typeof(IWorkflowArgs).IsAssignableFrom(parameters[0].ParameterType))
                 {
+                    argsCtor = ctor;
+                    if (!create)
+                    {
+                        return null;
+                    }
+
                     Type argsType = parameters[0].ParameterType;
                     bool canCreate = !argsType.IsAbstract && !argsType.IsInterface &&
                                      argsType.GetConstructor(flags, null, Type.EmptyTypes, null) != null;
@@ -400,18 +428,12 @@ namespace Brimeto.SCS900.Framework.Workflow
                         }
                     }
 
-                    object args = kept ?? (canCreate ? Activator.CreateInstance(argsType, true) : new BaseWorkflowArgs());
-                    return Invoke(ctor, new[] { args });
+                    return (IWorkflowArgs)(canCreate ? Activator.CreateInstance(argsType, true) : new BaseWorkflowArgs());
                 }
             }
 
-            ConstructorInfo plain = type.GetConstructor(flags, null, Type.EmptyTypes, null);
-            if (plain == null)
-            {
-                throw new MissingMethodException(type.FullName + " has no constructor taking IWorkflowArgs.");
-            }
-
-            return Invoke(plain, new object[0]);
+            argsCtor = null;
+            return null;
         }
 
         private static object Invoke(ConstructorInfo ctor, object[] args)

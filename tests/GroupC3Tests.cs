@@ -6,6 +6,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
     using Brimeto.Notelib;
     using Brimeto.SCS900.Data.DataManagement;
     using Brimeto.SCS900.Driver.Instrument;
+    using Brimeto.SCS900.Framework.Position;
     using Brimeto.SCS900.Framework.Workflow;
     using Brimeto.SCS900.Framework.WorkflowArgs;
     using Brimeto.SCS900.UI;
@@ -37,6 +38,37 @@ namespace Brimeto.SCS900.FeatureSet.Tests
                 Enter("Lbl_PointName", pick[1]);
                 WorkflowManager.Instance.ActiveWorkflow.Accept();
             }
+        }
+
+        /// <summary>
+        /// Runs the wizard over the boundary (25 m by 9 m cells: 6) to the scan, which measures the shots handed to the
+        /// instrument on its own thread and pauses when the instrument gives no more; gives back what shows then.
+        /// </summary>
+        public static string Scan(params TSShotData[] shots)
+        {
+            HostRun.FreshDevicesAndJob();
+            PutBoundaryInJob();
+            InstrumentsInterface.TheInstruments.Connect();
+            InstrumentsInterface.TheInstruments.SetStation(new NLLocation(150.0, 180.0, 12.0));
+            InstrumentsInterface.TheInstruments.HandScanShots(shots);
+            MeasureFeature.HandTo("StockpileScanWorkflow");
+            OpenAndPickBoundary();
+            WorkflowManager.Instance.ActiveWorkflow.Accept();
+            Enter("Lbl_HorizontalInterval", "25");
+            Enter("Lbl_VerticalInterval", "9");
+            WorkflowManager.Instance.ActiveWorkflow.Accept();
+            WorkflowManager.Instance.ActiveWorkflow.Accept();
+
+            string paused = null;
+            for (int i = 0; i < 200 && paused != "Btn_Resume"; i++)
+            {
+                System.Threading.Thread.Sleep(50);
+                WorkflowManager.Instance.Invoke(() => paused = ((PanelBasedWorkflow)WorkflowManager.Instance.ActiveWorkflow).ActionButtonText?.ToString());
+            }
+
+            string shown = null;
+            WorkflowManager.Instance.Invoke(() => shown = Shown());
+            return shown;
         }
 
         public static void Enter(string label, string value)
@@ -172,11 +204,21 @@ namespace Brimeto.SCS900.FeatureSet.Tests
         [Fact]
         public void SummaryShowsTheNumberOfScannedPoints()
         {
+            try
+            {
+                Stockpile.Scan(new TSShotData { m_bValidData = true, m_dAngleRight = 2.0, m_dZenithAngle = 1.5, m_dSlopeDistance = 40.0 });
+            }
+            finally
+            {
+                WorkflowManager.Instance.CloseAll();
+                HostRun.FreshDevicesAndJob();
+            }
+
             string output = HostRun.Run("StockpileScanResultWorkflow");
 
-            // No scan has filled a grid cell: the summary counts none.
+            // The scan filled one grid cell with its one shot.
             Assert.Contains("[Task_Stockpile_Scanning_Results]", output);
-            Assert.Contains("Msg_Scanning_Complete_ResultFormat(0)", output);
+            Assert.Contains("Msg_Scanning_Complete_ResultFormat(1)", output);
             Assert.Contains("finished: Accepted", output);
         }
     }

@@ -4,6 +4,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
     using System.Linq;
 
     using Brimeto.Notelib;
+    using Brimeto.SCS900.Data.DataManagement;
     using Brimeto.SCS900.Driver.Instrument;
     using Brimeto.SCS900.Framework.Position;
     using Brimeto.SCS900.Framework.Workflow;
@@ -49,6 +50,33 @@ namespace Brimeto.SCS900.FeatureSet.Tests
                 WorkflowManager.Instance.CloseAll();
                 HostRun.FreshDevicesAndJob();
             }
+        }
+    }
+
+    public class StockpileScanRunningTests
+    {
+        [Fact]
+        public void ScanStoresAPointAShotAndPausesWhenTheInstrumentMeasuresNoMore()
+        {
+            Stockpile.PutBoundaryInJob();
+            int points = SCS900ShapeObjectDB.Instance.GetAllPoints(null).Count;
+            try
+            {
+                string shown = Stockpile.Scan(Shot(2.0), Shot(2.1), Shot(2.2));
+
+                Assert.Contains("Lbl_Points_RecordedFormat(3)", shown);
+                Assert.Equal(points + 3, SCS900ShapeObjectDB.Instance.GetAllPoints(null).Count);
+            }
+            finally
+            {
+                WorkflowManager.Instance.CloseAll();
+                HostRun.FreshDevicesAndJob();
+            }
+        }
+
+        private static TSShotData Shot(double angle)
+        {
+            return new TSShotData { m_bValidData = true, m_dAngleRight = angle, m_dZenithAngle = 1.5, m_dSlopeDistance = 40.0 };
         }
     }
 }

@@ -6,8 +6,13 @@ namespace Brimeto.SCS900.Data.ProData
     }
 
     /// <summary>The template editor of a keyed-in road: which road and station it edits while active.</summary>
-    public class KeyInProTemplateEditor : global::Brimeto.SCS900.Framework.Data.IKeyInRoadTemplateEditor
+    public class KeyInProTemplateEditor : global::Brimeto.SCS900.Framework.Data.IKeyInRoadTemplateEditor, global::Brimeto.SCS900.Framework.Data.IKeyInRoadTemplateStore
     {
+        private readonly System.Collections.Generic.Dictionary<string, object> templates = new System.Collections.Generic.Dictionary<string, object>();
+
+        private readonly System.Collections.Generic.Dictionary<double, System.Collections.Generic.KeyValuePair<string, object>> stationTemplates =
+            new System.Collections.Generic.Dictionary<double, System.Collections.Generic.KeyValuePair<string, object>>();
+
         public bool IsActive { get; private set; }
 
         public object RoadId { get; private set; }
@@ -29,17 +34,49 @@ namespace Brimeto.SCS900.Data.ProData
             IsActive = false;
         }
 
-        /// <summary>No template is kept in the stand-in, so there is none to delete.</summary>
+        /// <summary>Takes the template off the road at the active station.</summary>
         public void DeleteTemplate()
         {
+            stationTemplates.Remove(Station);
         }
 
         public void GetTemplateList(System.Collections.Generic.List<string> templates)
         {
+            templates.AddRange(this.templates.Keys);
         }
 
+        /// <summary>Makes the listed template of that name the road's template at the active station.</summary>
         public void ImportTemplate(string fileName)
         {
+            object template;
+            if (templates.TryGetValue(fileName, out template))
+            {
+                SaveTemplate(fileName, template);
+            }
+        }
+
+        public object GetActiveTemplate(out string name)
+        {
+            System.Collections.Generic.KeyValuePair<string, object> held = default;
+            bool found = IsActive && stationTemplates.TryGetValue(Station, out held);
+            name = found ? held.Key : null;
+            return found ? held.Value : null;
+        }
+
+        public void SaveTemplate(string name, object template)
+        {
+            stationTemplates[Station] = new System.Collections.Generic.KeyValuePair<string, object>(name, template);
+        }
+
+        public void ExportTemplate(string name, object template)
+        {
+            templates[name] = template;
+        }
+
+        public object GetTemplate(string name)
+        {
+            object template;
+            return name != null && templates.TryGetValue(name, out template) ? template : null;
         }
     }
 

@@ -189,7 +189,7 @@ namespace Brimeto.SCS900.Framework.Model
 
     public partial interface IManholeInspectionModel
     {
-        object GetPlanMapObjects(object arg0, global::Brimeto.SCS900.UI.IGCUIFactory arg1);
+        System.Collections.Generic.List<global::Brimeto.SCS900.Framework.Map.IMapObject> GetPlanMapObjects(global::Brimeto.Notelib.NLLocation arg0, global::Brimeto.SCS900.UI.IGCUIFactory arg1);
     }
 
     public partial interface IStakeoutCatchPointModel

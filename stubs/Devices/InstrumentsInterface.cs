@@ -543,15 +543,30 @@ namespace Brimeto.SCS900.Driver.Instrument
             return TakeShot(out shot);
         }
 
+        /// <summary>Takes the next of the scan shots handed in (<see cref="HandScanShots"/>); none left, no shot.</summary>
         public bool TakeDRScanningShot(ref TSShotData shotData)
         {
-            if (!ConnectedToInstrument || m_lastShot == null)
+            TSShotData shot;
+            if (!ConnectedToInstrument || !m_scanShots.TryDequeue(out shot))
             {
                 return false;
             }
-            shotData = m_lastShot;
+            ComputeHdVd(ref shot);
+            shot.m_shotTimeInUTC = DateTime.UtcNow.AddTicks(m_scanShots.Count + 1);
+            m_lastShot = shotData = shot;
             return true;
         }
+
+        /// <summary>Hands the instrument the shots it measures, one a scanning shot, in order.</summary>
+        public void HandScanShots(params TSShotData[] shots)
+        {
+            foreach (TSShotData shot in shots)
+            {
+                m_scanShots.Enqueue(shot);
+            }
+        }
+
+        private readonly System.Collections.Concurrent.ConcurrentQueue<TSShotData> m_scanShots = new System.Collections.Concurrent.ConcurrentQueue<TSShotData>();
 
         public bool TakeDRScanPoints(double predictedDistance, List<ScanPointShot> shots, Func<ScanPointShotResult, bool> onResult, WaitHandle stop)
         {

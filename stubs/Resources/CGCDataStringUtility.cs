@@ -10,9 +10,9 @@ namespace Brimeto.SCS900.Framework.Utilities
             public const string kNameIsRoadTemplateMofied = "GeneralDataStrings.kNameIsRoadTemplateMofied";
             public const string kNameKeyInRoadTemplateEditor = "GeneralDataStrings.kNameKeyInRoadTemplateEditor";
             public const string kNameRoadSelectionModel = "GeneralDataStrings.kNameRoadSelectionModel";
-            public const string kNameSaveWithModelQuestion = "GeneralDataStrings.kNameSaveWithModelQuestion";
-            public const string kNameSaveXSectionAsCheck = "GeneralDataStrings.kNameSaveXSectionAsCheck";
-            public const string kNameXSectionTemplateName = "GeneralDataStrings.kNameXSectionTemplateName";
+            public const string kNameSaveWithModelQuestion = "Save_And_Not_Export"; // the key the save template task answers under
+            public const string kNameSaveXSectionAsCheck = "KeyInRoadTemplateEditInfo"; // the key the template name tasks read the template editor from
+            public const string kNameXSectionTemplateName = "Roadway_Template_Name"; // the key the template name tasks hand the name back under
         }
     }
 }

@@ -116,12 +116,12 @@ namespace Brimeto.SCS900.UI
         }
     }
 
-    /// <summary>A window that is never shown; work handed to it runs at once.</summary>
+    /// <summary>A window that is never shown; work handed to it runs at once, or on the workflow thread when handed to its WinForm.</summary>
     public class GCForm : HeadlessControl, IGCForm
     {
         public Form WinForm
         {
-            get { return null; }
+            get { return Brimeto.SCS900.Framework.Workflow.WorkflowManager.Instance.Window; }
         }
 
         /// <summary>A blank placeholder picture.</summary>
@@ -1501,6 +1501,15 @@ namespace Brimeto.SCS900.UI
                 case SlopeMethod.SurfaceElevation:
                     return TryNumber(s, v => SurfaceElevation = v);
                 case SlopeMethod.NoElevation:
+                    return true;
+                case SlopeMethod.SlopeAndVDist:
+                    // A slope typed where a slope or a vertical distance is taken: the vertical distance is not given.
+                    if (!TryParseSlope(s))
+                    {
+                        return false;
+                    }
+
+                    VDist = NLConstants.MissingValue;
                     return true;
                 default:
                     return TryParseSlope(s);

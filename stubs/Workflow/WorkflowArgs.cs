@@ -63,11 +63,11 @@ namespace Brimeto.SCS900.Framework.Workflow
     public class BaseWorkflowArgs : IWorkflowArgs
     {
         public const string Feature_Data = "Feature_Data";
-        public const string Editor_Data = "Editor_Data";
+        public const string Editor_Data = "KeyInRoadTemplateEditInfo"; // the template editor the template workflows are handed
         public const string Job_Identifier = "Job_Identifier";
         public const string Point_Location = "Point_Location";
         public const string Point_Name_Suffix = "Point_Name_Suffix";
-        public const string RoadTemplateName_Data = "RoadTemplateName_Data";
+        public const string RoadTemplateName_Data = "Roadway_Template_Name"; // as the template workflows hand the name back
 
         private readonly Dictionary<string, object> data = new Dictionary<string, object>();
         private readonly Dictionary<string, Type> dataTypes = new Dictionary<string, Type>();

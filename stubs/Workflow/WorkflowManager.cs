@@ -118,7 +118,11 @@ namespace Brimeto.SCS900.Framework.Workflow
             { WORKFLOW_TYPE.WORKFLOW_TYPE_CREATE_STAKEOUT_POINT_WORKFLOW, "StoreCreatedPointsWorkflow" },
             { WORKFLOW_TYPE.WORKFLOW_TYPE_STAKEOUT_POINT, "StoreCreatedPointsWorkflow" },
             { WORKFLOW_TYPE.STAKEOUT_CATCHPOINT_SETTING, "StakeoutCatchPointSettingWorkflow" },
+            { WORKFLOW_TYPE.COGO_WORKFLOW_IMPORT_XSECTION, "ImportRoadTemplateWorkflow" },
+            { WORKFLOW_TYPE.COGO_WORKFLOW_SAVE_ROAD_TEMPLATE, "ExportRoadTemplateWorkflow" },
+            { WORKFLOW_TYPE.COGO_WORKFLOW_SAVE_ROAD_TEMPLATE_WITH_MODEL, "SaveRoadTemplateWorkflow" },
             { WORKFLOW_TYPE.WORKFLOW_EZLEVEL, "EZLevelWindowWorkflow" },
+            { WORKFLOW_TYPE.SCANNING_MEASURE_WORKFLOW, "StockpileScanRunningWorkflow" },
         };
 
         /// <summary>Args classes the host registers for workflow classes whose constructor names only IWorkflowArgs.</summary>
@@ -249,6 +253,27 @@ namespace Brimeto.SCS900.Framework.Workflow
             }
         }
 
+        /// <summary>A hidden window of the workflow thread, for code that hands work to a WinForms window from other threads.</summary>
+        public System.Windows.Forms.Form Window
+        {
+            get
+            {
+                Invoke(() =>
+                {
+                    if (window == null)
+                    {
+                        var form = new System.Windows.Forms.Form();
+                        form.CreateControl();
+                        IntPtr handle = form.Handle;
+                        window = form;
+                    }
+                });
+                return window;
+            }
+        }
+
+        private System.Windows.Forms.Form window;
+
         /// <summary>
         /// Ends every running workflow, innermost first, as the host does when it closes; the start
         /// and tests use it so that a job left open does not stay active for the next one.
@@ -322,7 +347,23 @@ namespace Brimeto.SCS900.Framework.Workflow
                 {
                     waiting = true;
                     Monitor.PulseAll(sync);
-                    Monitor.Wait(sync);
+                    if (window == null)
+                    {
+                        Monitor.Wait(sync);
+                        continue;
+                    }
+
+                    // Work handed to the window from other threads runs here while the thread waits.
+                    Monitor.Wait(sync, 10);
+                    Monitor.Exit(sync);
+                    try
+                    {
+                        System.Windows.Forms.Application.DoEvents();
+                    }
+                    finally
+                    {
+                        Monitor.Enter(sync);
+                    }
                 }
 
                 waiting = false;

@@ -426,10 +426,31 @@ namespace Brimeto.SCS900.Framework.Workflow
             });
         }
 
-        /// <summary>Runs a child workflow modally (it becomes the active one until it ends).</summary>
+        /// <summary>Runs a child workflow modally (it becomes the active one until it ends), for the feature this task runs for.</summary>
         public bool ExecuteWorkflow(IWorkflow workflow)
         {
-            return workflow != null && workflow.Execute(GetUIFactory(), null);
+            if (workflow == null)
+            {
+                return false;
+            }
+
+            bool handOn = workflow.Args.GetData(BaseWorkflowArgs.Feature_Data) == null;
+            if (handOn)
+            {
+                workflow.Args.SetData(BaseWorkflowArgs.Feature_Data, GetData(BaseWorkflowArgs.Feature_Data));
+            }
+
+            try
+            {
+                return workflow.Execute(GetUIFactory(), null);
+            }
+            finally
+            {
+                if (handOn)
+                {
+                    workflow.Args.SetData(BaseWorkflowArgs.Feature_Data, null);
+                }
+            }
         }
 
         #endregion

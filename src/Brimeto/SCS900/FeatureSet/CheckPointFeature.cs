@@ -110,6 +110,9 @@ namespace Brimeto.SCS900.FeatureSet
 
 		public const double DETAILMODE_DISTANCE = 2.0;
 
+		// The key of the inspection results in a check point's additional data (as SaveCheckPoint stores them).
+		public const string INSPECTION_RESULT = Brimeto.SCS900.Framework.Util.StringConstants.str_InspectionResultsKey;
+
 		#region ICogoSettingsFeature Members
 
 		protected override CogoSettingsArgs.SelectedObjType GetSelectedObjForCogo(out object selectedObj)

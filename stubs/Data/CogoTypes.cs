@@ -198,6 +198,9 @@ namespace Brimeto.SCS900.Data.DataManagement
 
         /// <summary>Whether the road file was made by this application (only those are editable).</summary>
         bool IsSCS900Road();
+
+        /// <summary>Writes the road file.</summary>
+        void SaveRoadFile();
     }
 
     /// <summary>The job's file as the start or a test names it.</summary>

@@ -224,18 +224,22 @@ namespace Brimeto.SCS900.Framework.Data
     {
     }
 
+    /// <summary>
+    /// The kinds of horizontal alignment elements, numbered as the key-in road lists key them
+    /// (an empty row is Empty, Unknown and Undefined alike).
+    /// </summary>
     public enum HalElementType
     {
-        Unknown,
-        Line,
-        Arc,
-        Spiral,
-        POB,
-        Empty,
-        CombiningSpiral,
-        SpiralIn,
-        SpiralOut,
-        Undefined,
+        POB = 0,
+        Arc = 1,
+        Line = 2,
+        SpiralIn = 3,
+        SpiralOut = 4,
+        CombiningSpiral = 5,
+        Spiral = 8,
+        Empty = 255,
+        Unknown = 255,
+        Undefined = 255,
     }
 
     public partial class JOB_STATIONOFFSET
@@ -264,17 +268,18 @@ namespace Brimeto.SCS900.Framework.Data
         Exe,
     }
 
+    /// <summary>The kinds of vertical alignment elements, numbered as the key-in road lists key them.</summary>
     public enum ValElementType
     {
-        None,
-        Invalid,
-        GradeBreak,
-        Empty,
-        Arc,
-        GradeBreakPoint,
-        SymParabolaWithLength,
-        SymParabolaWithRadius,
-        AsymParabola,
+        None = -1,
+        Invalid = -2,
+        GradeBreak = 0,
+        Arc = 1,
+        GradeBreakPoint = 2,
+        SymParabolaWithLength = 3,
+        SymParabolaWithRadius = 4,
+        AsymParabola = 5,
+        Empty = 255,
     }
 
     public partial interface IGCInspectionDesignCriterion

@@ -180,9 +180,10 @@ namespace Brimeto.SCS900.Data.DataManagement
         {
             return default;
         }
+        /// <summary>The job's road line with this name, or null.</summary>
         public global::Brimeto.SCS900.Framework.Data.IGCPolyline GetRoadByName(string arg0)
         {
-            return default;
+            return GetAllRoadPolylines().Find(l => l.ToString() == arg0);
         }
         public IGCShapeRoadDocument GetRoadDoc()
         {

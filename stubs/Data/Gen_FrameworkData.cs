@@ -3,13 +3,7 @@ namespace Brimeto.SCS900.Framework.Data
 {
     public partial class DataGridDoubleTextBoxCell
     {
-        public void AddStringMapping(string arg0, double arg1)
-        {
-        }
-        public bool ContainsStringMapping(string arg0)
-        {
-            return default;
-        }
+        // AddStringMapping and ContainsStringMapping: see stubs/UI/HeadlessDynamicGrid.cs.
         public bool IsEmptyStringValueAllowed { get; set; }
         public bool IsReadOnly { get; set; }
     }
@@ -196,7 +190,7 @@ namespace Brimeto.SCS900.Framework.Data
         public static global::Brimeto.SCS900.Framework.Data.IGCAlignment ReferenceAlignment { get; set; }
         public static global::Brimeto.SCS900.Data.DataManagement.PolylineType ReferenceLineType { get; set; }
         public static global::Brimeto.SCS900.Framework.Data.IGCPolyline ReferencePolyLine { get; set; }
-        public static object RoadContext { get; set; }
+        public static IRoadContext RoadContext { get; set; }
         public static global::Brimeto.SCS900.Data.DataManagement.TapHoldHelper TapObject { get; set; }
         public static bool bHideRefLineCrossSections { get; set; }
         public static bool bIsReinspection { get; set; }

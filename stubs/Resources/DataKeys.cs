@@ -18,10 +18,10 @@ namespace Brimeto.SCS900.Resources
     public static class EnumData
     {
         public const string DT_ROADWAY_ALIGNMENT = "EnumData.DT_ROADWAY_ALIGNMENT";
-        public const string DT_ROADWAY_HAL_ELEMENT_TABLE = "EnumData.DT_ROADWAY_HAL_ELEMENT_TABLE";
-        public const string DT_ROADWAY_KEYIN_RECIPE = "EnumData.DT_ROADWAY_KEYIN_RECIPE";
+        public const string DT_ROADWAY_HAL_ELEMENT_TABLE = KeyInRoadDataKeys.DK_HAL_ELEMENTS;
+        public const string DT_ROADWAY_KEYIN_RECIPE = KeyInRoadDataKeys.DK_KEYINROAD_BUILDER;
         public const string DT_ROADWAY_LOADED_FEATURE = "EnumData.DT_ROADWAY_LOADED_FEATURE";
-        public const string DT_ROADWAY_VAL_ELEMENT_TABLE = "EnumData.DT_ROADWAY_VAL_ELEMENT_TABLE";
+        public const string DT_ROADWAY_VAL_ELEMENT_TABLE = KeyInRoadDataKeys.DK_VAL_ELEMENTS;
     }
 
     /// <summary>Numbered keys of data handed to the COGO workflows.</summary>

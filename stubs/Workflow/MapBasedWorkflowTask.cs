@@ -77,6 +77,20 @@ namespace Brimeto.SCS900.Framework.Workflow
             map.SetAlignmentCrossSectionLines(id, crossSectionLines);
         }
 
+        /// <summary>Shows an alignment's profile (shape and its points) on the cross-section map.</summary>
+        protected void SetXSectionMapAlignment(SCS900Polyline shape, Dictionary<StationPoint, AlignmentPointType> tangentPoints)
+        {
+            IGCMapManager manager = m_mapManager ?? WorkflowManager.Instance.MapManager;
+            IGCAlignmentBasedMap map = manager?.GetXSectionMap() as IGCAlignmentBasedMap;
+            if (map == null)
+            {
+                return;
+            }
+
+            map.SetAlignmentShape(string.Empty, shape);
+            map.SetAlignmentTangentPoints(string.Empty, tangentPoints);
+        }
+
         /// <summary>Builds the map: the manager and control, then OnInitMap.</summary>
         internal void InitializeMap()
         {

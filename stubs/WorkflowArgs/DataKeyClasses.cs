@@ -136,8 +136,8 @@ namespace Brimeto.SCS900.Framework.WorkflowArgs
 
     public static class SCS900ArgumentType
     {
-        public const string HalElements = "SCS900ArgumentType.HalElements";
-        public const string KeyInRoadBuilder = "SCS900ArgumentType.KeyInRoadBuilder";
+        public const string HalElements = Brimeto.SCS900.Resources.KeyInRoadDataKeys.DK_HAL_ELEMENTS;
+        public const string KeyInRoadBuilder = Brimeto.SCS900.Resources.KeyInRoadDataKeys.DK_KEYINROAD_BUILDER;
         public const string POBInformation = "SCS900ArgumentType.POBInformation";
     }
 }

@@ -129,6 +129,10 @@ namespace Brimeto.SCS900.FeatureSet
         /// </summary>
         public static readonly NLSmartString COL_VAL_DEPARTURE_CURVE_LENGTH = SCS900Strings.Col_DepartureCurveLength;
         /// <summary>
+        /// The column selected in the vertical alignment table
+        /// </summary>
+        public static readonly NLSmartString TBL_SELECT_CELL = SCS900Strings.Col_StationVPI;
+        /// <summary>
         /// Initialize static memmber
         /// </summary>
         static KeyInRoadConstants()
@@ -144,8 +148,8 @@ namespace Brimeto.SCS900.FeatureSet
 
             // HAL PI types
             HalPITypes.Add(0, SCS900Strings.Lbl_POB);
-            HalPITypes.Add(6, SCS900Strings.Lbl_Arc);
-            HalPITypes.Add(7, SCS900Strings.Lbl_Line);
+            HalPITypes.Add(1, SCS900Strings.Lbl_Arc);
+            HalPITypes.Add(2, SCS900Strings.Lbl_Line);
             HalPITypes.Add(8, SCS900Strings.Lbl_Spiral);
             HalPITypes.Add(255, SCS900Strings.Lbl_Empty);
 
@@ -161,8 +165,8 @@ namespace Brimeto.SCS900.FeatureSet
             HalSegmentSelectableTypes.Add(HalSegmentTypes.GetByKey(5));
 
             // HAL PI selectable segment types
-            HalPISegmentSelectableTypes.Add(HalPITypes.GetByKey(6));
-            HalPISegmentSelectableTypes.Add(HalPITypes.GetByKey(7));
+            HalPISegmentSelectableTypes.Add(HalPITypes.GetByKey(1));
+            HalPISegmentSelectableTypes.Add(HalPITypes.GetByKey(2));
             HalPISegmentSelectableTypes.Add(HalPITypes.GetByKey(8));
 
             // VAL segment types

@@ -17,3 +17,6 @@ namespace Brimeto.SCS900.FeatureSet.WorkOrder { }
 namespace Brimeto.TELMELIX.FeatureSet.CoordinateDefinition { }
 namespace Brimeto.TELMELIX.FeatureSet.DynamicCoordinateDefinition { }
 namespace Brimeto.TELMELIX.FeatureSet.Generic { }
+namespace Brimeto.SCS900.FeatureSet.Controls.GridsAndGroups { }
+namespace Brimeto.SCS900.FeatureSet.Data { }
+namespace Brimeto.SCS900.FeatureSet.Work { }

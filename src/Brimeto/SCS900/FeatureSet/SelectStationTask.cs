@@ -369,7 +369,7 @@ namespace Brimeto.SCS900.FeatureSet
 
         protected override bool TapHoldProcess(int id, object obj, NLLocation locTap)
         {
-            if (id == Data.DataManagement.TapHoldHelper.constDeleteLine)
+            if (id == SCS900.Data.DataManagement.TapHoldHelper.constDeleteLine)
             {
                 if (stakeLine == obj)
                 {
@@ -378,7 +378,7 @@ namespace Brimeto.SCS900.FeatureSet
                 }
             }
 
-            if (id == Data.DataManagement.TapHoldHelper.constDeletePoint)
+            if (id == SCS900.Data.DataManagement.TapHoldHelper.constDeletePoint)
             {
                 if (stakeLine != null)
                 {

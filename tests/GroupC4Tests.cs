@@ -79,4 +79,20 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             return new TSShotData { m_bValidData = true, m_dAngleRight = angle, m_dZenithAngle = 1.5, m_dSlopeDistance = 40.0 };
         }
     }
+
+    public class MeasureRoadSettingTests
+    {
+        [Fact]
+        public void AcceptStoresTheSettingsAndSizesTheFeaturesCoverageGrid()
+        {
+            WorkflowManager.Instance.CreateWorkflowArgsQuickModifier(typeof(MeasurementSettingBaseArgs)).SetDoubleValue(MeasurementSettingBaseArgs.GridSize, 2.5);
+            MeasureFeature.HandTo("MeasureRoadSettingWorkflow");
+
+            string output = HostRun.Run("MeasureRoadSettingWorkflow", "Lbl_SubgradeOffset=0.15");
+
+            Assert.Contains("finished: Accepted", output);
+            Assert.Equal(0.15, StakeoutRoadSettingWorkflowArgs.RoadSubgrade.DoubleValue, 6);
+            Assert.Equal(2.5, ((Brimeto.SCS900.Framework.Map.GCMapManager)WorkflowManager.Instance.MapManager).CoverageSize, 6);
+        }
+    }
 }

@@ -86,6 +86,8 @@ namespace Brimeto.SCS900.FeatureSet.Tests
         public void AcceptStoresTheSettingsAndSizesTheFeaturesCoverageGrid()
         {
             WorkflowManager.Instance.CreateWorkflowArgsQuickModifier(typeof(MeasurementSettingBaseArgs)).SetDoubleValue(MeasurementSettingBaseArgs.GridSize, 2.5);
+            // A subgrade offset left below the design by an earlier test would preselect "below".
+            WorkflowManager.Instance.CreateWorkflowArgsQuickModifier(typeof(StakeoutRoadSettingWorkflowArgs)).SetDoubleValue(StakeoutRoadSettingWorkflowArgs.RoadSubgrade, 0.0);
             MeasureFeature.HandTo("MeasureRoadSettingWorkflow");
 
             string output = HostRun.Run("MeasureRoadSettingWorkflow", "Lbl_SubgradeOffset=0.15");

@@ -53,8 +53,11 @@ namespace Brimeto.SCS900.DataModel
 
     public partial class CheckMeasurement
     {
+        /// <summary>A measured location (the offset and side of an offset measurement are not applied: both locations are the one measured).</summary>
         public CheckMeasurement(global::Brimeto.Notelib.NLLocation arg0, global::Brimeto.SCS900.UI.CheckMeasurementType arg1, double arg2, object arg3)
         {
+            Location = arg0;
+            OriginalLocation = arg0;
         }
         public global::Brimeto.Notelib.NLLocation Location { get; set; }
         public global::Brimeto.Notelib.NLLocation OriginalLocation { get; set; }
@@ -64,6 +67,7 @@ namespace Brimeto.SCS900.DataModel
     {
         public CheckReportDataModel(string arg0, global::Brimeto.Notelib.NLLocation arg1, bool arg2)
         {
+            DesignPointName = arg0;
         }
         public string BuildCriteriaText(global::Brimeto.SCS900.Framework.Data.IGCInspectionDesignCriterion arg0)
         {
@@ -72,7 +76,7 @@ namespace Brimeto.SCS900.DataModel
         public void SetAllowUserToOffsetMeasurement(global::Brimeto.Notelib.NLSmartString arg0)
         {
         }
-        public object CreateCheckPointHandler { get; set; }
+        public System.Func<global::Brimeto.SCS900.Framework.Workflow.IWorkflowArgs, global::Brimeto.SCS900.Framework.Data.IGCPoint> CreateCheckPointHandler { get; set; }
         public string DesignPointName { get; set; }
         public bool InspectionComplete { get; set; }
         public double? MeasuredBearingToEntrance { get; set; }

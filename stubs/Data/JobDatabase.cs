@@ -165,7 +165,7 @@ namespace Brimeto.SCS900.Data.DataManagement
 
         public IGCAlignment GetAlignment(IGCPolyline line)
         {
-            return line == null ? null : line as IGCAlignment ?? new GCAlignment(line);
+            return line == null ? null : line as IGCAlignment ?? RoadLineAlignment.For(line) ?? new GCAlignment(line);
         }
 
         public IGCAlignment GetWorkingAlignment()

@@ -69,7 +69,7 @@ namespace Brimeto.SCS900.DataModel
             return GenerateReport(stakedPoint != null ? stakedPoint.Location : NLLocation.GetInvalidLoc());
         }
 
-        private static ReportGroupItem LocationGroup(NLSmartString title, string name, NLLocation location)
+        internal static ReportGroupItem LocationGroup(NLSmartString title, string name, NLLocation location)
         {
             var group = new ReportGroupItem(0, title, null);
             if (!string.IsNullOrEmpty(name))
@@ -87,7 +87,7 @@ namespace Brimeto.SCS900.DataModel
             return group;
         }
 
-        private static NLSmartString Format(DoubleFormatTypes type, double value)
+        internal static NLSmartString Format(DoubleFormatTypes type, double value)
         {
             return Formatters.Instance.GetDoubleFormatter(type).ToString(value, false, true);
         }

@@ -117,15 +117,15 @@ namespace Brimeto.SCS900.DataModel
             }
         }
 
-        /// <summary>The bearing of the line at the station (radians, clockwise from north).</summary>
+        /// <summary>The bearing of the line at the station (radians, clockwise from north); on an arc the short step keeps it tangent.</summary>
         protected double Bearing(double station)
         {
             IGCAlignment alignment = AlignmentSelectionModel?.Alignment;
             NLLocation a = alignment?.GetOffsetLocToOriginal(station, 0.0);
-            NLLocation b = alignment?.GetOffsetLocToOriginal(station + 0.01, 0.0);
+            NLLocation b = alignment?.GetOffsetLocToOriginal(station + 0.0001, 0.0);
             if (a == null || b == null || PlanDistance(a, b) < 1e-9)
             {
-                a = alignment?.GetOffsetLocToOriginal(station - 0.01, 0.0);
+                a = alignment?.GetOffsetLocToOriginal(station - 0.0001, 0.0);
                 b = alignment?.GetOffsetLocToOriginal(station, 0.0);
             }
 
@@ -148,17 +148,32 @@ namespace Brimeto.SCS900.DataModel
         }
     }
 
-    /// <summary>The point at the entered station and offset.</summary>
+    /// <summary>The point at the entered station and offset, once created (a reset drops it).</summary>
     public class OffsetPointAtStationModel : BaseLineStationOffsetModel
     {
+        private bool created;
+
         public OffsetPointAtStationModel(AlignmentSelectionModel selection)
             : base(selection)
         {
         }
 
-        /// <summary>The point follows the station and offsets at once; nothing is kept.</summary>
+        /// <summary>Null until CreateStationOffsetPoint; then it follows the station and offsets.</summary>
+        public override IGCPoint Point
+        {
+            get { return created ? base.Point : null; }
+        }
+
+        /// <summary>Creates the point; it follows the station and offsets from then on.</summary>
         public void CreateStationOffsetPoint()
         {
+            created = true;
+        }
+
+        public override void Reset()
+        {
+            base.Reset();
+            created = false;
         }
     }
 

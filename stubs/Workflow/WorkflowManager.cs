@@ -123,6 +123,8 @@ namespace Brimeto.SCS900.Framework.Workflow
             { WORKFLOW_TYPE.COGO_WORKFLOW_SAVE_ROAD_TEMPLATE_WITH_MODEL, "SaveRoadTemplateWorkflow" },
             { WORKFLOW_TYPE.WORKFLOW_EZLEVEL, "EZLevelWindowWorkflow" },
             { WORKFLOW_TYPE.SCANNING_MEASURE_WORKFLOW, "StockpileScanRunningWorkflow" },
+            { WORKFLOW_TYPE.CHECK_CONFIRM, "CheckConfirmWorkflow" },
+            { WORKFLOW_TYPE.VIEW_RESULTS, "ViewResultsWorkflow" },
         };
 
         /// <summary>Args classes the host registers for workflow classes whose constructor names only IWorkflowArgs.</summary>

@@ -94,6 +94,27 @@ namespace Brimeto.SCS900.FeatureSet
         }
 
         /// <summary>
+        /// A measured point is checked against the check object: its data model is built and the check point created.
+        /// </summary>
+        protected override IGCPoint MeasurePoint(bool showUI, NLLocation shotLocation, IDeviceData rawPosData, IGCPoint refPoint, bool bAdvanceToNext)
+        {
+            if (shotLocation == null || m_checkPoint == null)
+            {
+                return null;
+            }
+
+            BaseCheckModel dataModel = CreateCheckModel();
+            InitDataModel(dataModel, shotLocation);
+
+            IGCPoint checkedPt = DoCheckPoint(rawPosData, new CheckMeasurement(shotLocation, GetCheckMeasurementType(), 0.0, NLMath.SideType.Undefined), dataModel);
+            if (checkedPt != null && bAdvanceToNext)
+            {
+                GetNextCheckPoint();
+            }
+            return checkedPt;
+        }
+
+        /// <summary>
         /// Creates the Check Point.
         /// Calls the check confrirm window and retunrs the pionter to Check Points based on data model information
         /// </summary>

@@ -18,6 +18,7 @@ namespace Brimeto.SCS900.Data.DataManagement
     using Brimeto.SCS900.Framework.Data;
     using Brimeto.SCS900.Framework.Position;
     using Brimeto.SCS900.Framework.Workflow;
+    using Brimeto.SCS900.Framework.WorkflowArgs;
 
     /// <summary>
     /// Stores the point of its args in the job. The static helpers write the point's attributes
@@ -35,9 +36,40 @@ namespace Brimeto.SCS900.Data.DataManagement
             get { return NLSmartString.FromFixedText("AddPointToDBWorkflow"); }
         }
 
+        /// <summary>Stores the point at once (its callers hide its UI); with no location it is cancelled.</summary>
         internal override void OnStartRun()
         {
-            Finish(WorkflowResult.Accepted);
+            Finish(StorePoint() != null ? WorkflowResult.Accepted : WorkflowResult.Cancelled);
+        }
+
+        /// <summary>
+        /// Stores a measured point at the args' location, named after the last point name of its kind
+        /// (a line point's or a point's, the next free one) plus the suffix, with its sub type and raw data.
+        /// </summary>
+        private IGCPoint StorePoint()
+        {
+            NLLocation location = Args.GetData(BaseWorkflowArgs.Point_Location) as NLLocation;
+            if (location == null || !location.IsValid())
+            {
+                return null;
+            }
+
+            object nameType = Args.GetData(PointWorkflowArgs.Point_Name_Type);
+            string lastName = nameType is PointNameTypes && (PointNameTypes)nameType == PointNameTypes.LINE_POINT
+                ? SaveObjectWorkflowArgs.LastLinePointName.StringValue
+                : SaveObjectWorkflowArgs.LastPointName.StringValue;
+            string name = SCS900ShapeObjectDB.Instance.GetNextAvailablePointName(lastName + (Args.GetData(BaseWorkflowArgs.Point_Name_Suffix) as string));
+            IGCPoint point = SCS900ShapeObjectDB.Instance.CreateJobPoint(location, name);
+
+            IDeviceData raw = Args.GetData(PointWorkflowArgs.Raw_Position) as IDeviceData;
+            object subType = Args.GetData(PointWorkflowArgs.Point_Sub_Type);
+            IShapeAttributeMap attributes = SCS900ShapeObjectDB.Instance.CreateAttributeMap(point);
+            attributes[PointAttributes.RecordType] = new JOB_POINT_RECORD_TYPE(jobPointRecType.Measured,
+                subType is jobPointSubType ? (jobPointSubType)subType : default(jobPointSubType), GetPrecisionType(raw));
+            attributes[PointAttributes.Curve] = false;
+            SaveRawData(raw, attributes, 0.0);
+            SCS900ShapeObjectDB.Instance.SetAttributeValues(point, attributes);
+            return point;
         }
 
         internal override void OnUserAccept()
@@ -50,10 +82,10 @@ namespace Brimeto.SCS900.Data.DataManagement
             Finish(WorkflowResult.Cancelled);
         }
 
-        /// <summary>Stores the args' point without showing anything; true when the shot is to be dropped.</summary>
+        /// <summary>Stores the args' point without showing anything (continuous measuring); true when it was stored.</summary>
         public bool AddPointToDB(ref string lastPointName, ref string lastLinePointName)
         {
-            return false;
+            return StorePoint() != null;
         }
 
         /// <summary>The precision of a position: a total station shot is basic, a receiver's unknown until it says.</summary>

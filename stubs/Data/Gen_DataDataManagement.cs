@@ -338,9 +338,11 @@ namespace Brimeto.SCS900.Data.DataManagement
         {
             return default;
         }
+        /// <summary>The line handed in becomes the job's reference line (null clears it); the stand-in shows no settings.</summary>
         public static bool SelectReferenceLine(global::Brimeto.SCS900.Framework.Map.IGCMapManager arg0, global::Brimeto.SCS900.Framework.Data.IGCPolyline arg1, bool arg2, System.Func<global::Brimeto.SCS900.Framework.Workflow.IWorkflow, bool> arg3, bool arg4, global::Brimeto.SCS900.UI.IGCUIFactory arg5)
         {
-            return default;
+            global::Brimeto.SCS900.Framework.Data.GlobalData.SetReferenceLine(arg1, SCS900ShapeObjectDB.Instance.GetAlignment(arg1));
+            return true;
         }
         public static void ShowPointInformation(global::Brimeto.SCS900.Framework.Data.IGCPoint arg0, System.Func<global::Brimeto.SCS900.Framework.Workflow.IWorkflow, bool> arg1)
         {

@@ -175,8 +175,11 @@ namespace Brimeto.SCS900.Framework.Data
         public static void SetReferenceLine(global::Brimeto.SCS900.Framework.Data.IGCUtilityRunPolyline arg0, global::Brimeto.SCS900.Framework.Data.IGCAlignment arg1)
         {
         }
+        /// <summary>Keeps the reference line and its alignment (null clears them).</summary>
         public static void SetReferenceLine(global::Brimeto.SCS900.Framework.Data.IGCPolyline arg0, global::Brimeto.SCS900.Framework.Data.IGCAlignment arg1)
         {
+            ReferencePolyLine = arg0;
+            ReferenceAlignment = arg1;
         }
         public static bool HasReferenceAlignment { get; set; }
         public static bool HasReferenceRoad { get; set; }

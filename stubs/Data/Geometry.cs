@@ -78,7 +78,7 @@ namespace Brimeto.SCS900.Data.DataManagement
     /// <summary>
     /// A line of the job: straight segments through its points.
     /// </summary>
-    public class JobPolyline : Brimeto.SCS900.Data.JobData.GCJobPolyline, IGCPolyline
+    public class JobPolyline : Brimeto.SCS900.Data.JobData.GCJobPolyline, IGCPolyline, IGCReadonlyPolyline
     {
         private readonly List<IGCSegment> segments = new List<IGCSegment>();
 

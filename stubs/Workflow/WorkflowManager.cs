@@ -125,6 +125,8 @@ namespace Brimeto.SCS900.Framework.Workflow
             { WORKFLOW_TYPE.SCANNING_MEASURE_WORKFLOW, "StockpileScanRunningWorkflow" },
             { WORKFLOW_TYPE.CHECK_CONFIRM, "CheckConfirmWorkflow" },
             { WORKFLOW_TYPE.VIEW_RESULTS, "ViewResultsWorkflow" },
+            { WORKFLOW_TYPE.WF_COLLECT_WITH_TS, "CollectWithTSWorkflow" },
+            { WORKFLOW_TYPE.WORKFLOW_ADD_POINT_TO_DB, "AddPointToDBWorkflow" },
         };
 
         /// <summary>Args classes the host registers for workflow classes whose constructor names only IWorkflowArgs.</summary>

@@ -31,19 +31,21 @@ namespace Brimeto.SCS900.Framework.WorkflowArgs
         /// <summary>Whether only points with an elevation may be picked.</summary>
         public bool NeedToCheckFor3DPoints { get; set; }
 
+        /// <summary>Which objects a selection takes: flags, as the code combines and tests them bit by bit.</summary>
+        [Flags]
         public enum SelectionFilters
         {
-            Alignment,
-            All,
-            AllValidFilterFlags,
-            CheckPoints,
-            DesignSurfaces,
-            LineWorkItems,
-            Point,
-            Polyline,
-            RoadWorkItems,
-            UtilityLines,
-            UtilityObjects
+            CheckPoints = 1,
+            LineWorkItems = 2,
+            RoadWorkItems = 4,
+            DesignSurfaces = 8,
+            UtilityObjects = 16,
+            UtilityLines = 32,
+            Point = CheckPoints,
+            Polyline = LineWorkItems | RoadWorkItems,
+            Alignment = LineWorkItems | RoadWorkItems,
+            All = CheckPoints | LineWorkItems | RoadWorkItems | DesignSurfaces | UtilityObjects,
+            AllValidFilterFlags = All | UtilityLines
         }
     }
 }

@@ -37,7 +37,9 @@ namespace Brimeto.SCS900.FeatureSet
         /// <returns>true: OK; false: Cancel</returns>
         protected bool DisplayObjectChoice(bool bInMeasuring = true, bool showSwitchStakeoutButton = false)
         {
-            return DisplayObjectChoice(bInMeasuring);
+            // Through a delegate: a direct call binds to this overload again and never returns.
+            System.Func<bool, bool> choice = DisplayObjectChoice;
+            return choice(bInMeasuring);
         }
 
         /// <summary>

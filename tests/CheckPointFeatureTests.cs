@@ -23,10 +23,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
     /// </summary>
     public class CheckPointFeatureTests : IDisposable
     {
-        private static readonly Assembly FeatureSet = Assembly.Load("Brimeto.SCS900.FeatureSet");
-
-        private readonly GCMainForm mainForm = new GCMainForm();
-        private readonly object controller;
+        private readonly HostController host;
         private readonly System.Collections.Generic.List<IGCPoint> pointsBefore = SCS900ShapeObjectDB.Instance.GetAllPoints(new NLExtents());
 
         public CheckPointFeatureTests()
@@ -48,15 +45,9 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             GPSInterface.TheReceivers.Connect();
             GPSInterface.TheReceivers.HandPosition(new gpsRawData { m_bValidData = true, m_dHt = 99.8, m_iNumSatsUsedInPos = 8 }, new NLLocation(1000.03, 2000, 99.8));
 
-            var application = new Brimeto.SCS900.Framework.Application.StandInApplication { MainForm = mainForm, SoundManager = new Brimeto.SCS900.Framework.Sounds.SoundManager() };
-            application.UIFactory = new GCUIFactory(application, mainForm);
-            WorkflowManager.Instance.UIFactory = application.UIFactory;
-            controller = Activator.CreateInstance(FeatureSet.GetType("Brimeto.SCS900.FeatureSet.FeatureController"));
-            object home = Feature("FEATURE_OPEN_WORK_ORDER");
-            Call("Init", application, application.UIFactory, mainForm, WorkflowManager.Instance.MapManager, home, home, new Brimeto.SCS900.Framework.Utilities.ComponentController());
-            Call("ActivateInitialFeature");
-            Call("ChangeFeature", controller, Change("FEATURE_CHECK_LINE"));
-            Assert.Equal("CheckPointFeature", Call("ChangeFeature", controller, Change("FEATURE_CHECK_POINT")).GetType().Name);
+            host = new HostController();
+            host.Change("ChangeFeature", "FEATURE_CHECK_LINE");
+            Assert.Equal("CheckPointFeature", host.Change("ChangeFeature", "FEATURE_CHECK_POINT").GetType().Name);
         }
 
         [Fact]
@@ -99,9 +90,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
 
         public void Dispose()
         {
-            WorkflowManager.Instance.CloseAll();
-            object top = Call("GetTopFeature");
-            WorkflowManager.Instance.Invoke(() => top.GetType().GetMethod("Deactivate").Invoke(top, new object[] { false }));
+            host.Close();
             SetOperator(string.Empty);
             GlobalData.NewCheckObject = null;
             GlobalData.LastCheckObject = null;
@@ -118,7 +107,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
         /// <summary>The user presses Enter on the main window; the check confirm workflow shows.</summary>
         private IWorkflow PressEnter()
         {
-            WorkflowManager.Instance.Invoke(() => mainForm.UserKeyDown(Keys.Enter));
+            WorkflowManager.Instance.Invoke(() => host.MainForm.UserKeyDown(Keys.Enter));
             IWorkflow confirm = WorkflowManager.Instance.ActiveWorkflow;
             Assert.Equal("CheckConfirmWorkflow", confirm.GetType().Name);
             return confirm;
@@ -138,23 +127,6 @@ namespace Brimeto.SCS900.FeatureSet.Tests
         private static void SetOperator(string name)
         {
             WorkflowManager.Instance.CreateWorkflowArgsQuickModifier(typeof(OpenWOWorkflowArgs)).SetValue(OpenWOWorkflowArgs.CurrentOperatorName, NLSmartString.FromFixedText(name));
-        }
-
-        private static object Feature(string name)
-        {
-            return Enum.Parse(FeatureSet.GetType("Brimeto.SCS900.FeatureSet.FEATURE_TYPE"), name);
-        }
-
-        private static object Change(string feature)
-        {
-            return Activator.CreateInstance(FeatureSet.GetType("FeatureChangeArgs"), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new[] { Feature(feature) }, null);
-        }
-
-        private object Call(string method, params object[] args)
-        {
-            object result = null;
-            WorkflowManager.Instance.Invoke(() => result = controller.GetType().GetMethod(method).Invoke(controller, args));
-            return result;
         }
     }
 }

@@ -101,24 +101,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
         /// <summary>Puts the measure feature in the args the host keeps for the workflow class, as the feature does when it runs it.</summary>
         public static void HandTo(string workflowClass)
         {
-            Assembly featureSet = Assembly.Load("Brimeto.SCS900.FeatureSet");
-            var application = new Brimeto.SCS900.Framework.Application.StandInApplication { MainForm = new GCMainForm(), SoundManager = new Brimeto.SCS900.Framework.Sounds.SoundManager() };
-            application.UIFactory = new GCUIFactory(application, application.MainForm);
-            WorkflowManager.Instance.UIFactory = application.UIFactory;
-            System.Type featureType = featureSet.GetType("Brimeto.SCS900.FeatureSet.FEATURE_TYPE");
-            System.Type controllerType = featureSet.GetType("Brimeto.SCS900.FeatureSet.FeatureController");
-            object controller = System.Activator.CreateInstance(controllerType);
-            object home = System.Enum.Parse(featureType, "FEATURE_OPEN_WORK_ORDER");
-            controllerType.GetMethod("Init").Invoke(controller, new[] { application, application.UIFactory, application.MainForm,
-                WorkflowManager.Instance.MapManager, home, home, new Brimeto.SCS900.Framework.Utilities.ComponentController() });
-            object change = System.Activator.CreateInstance(featureSet.GetType("FeatureChangeArgs"),
-                BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new[] { System.Enum.Parse(featureType, "FEATURE_NEW_FXL_MAP") }, null);
-            object feature = null;
-            WorkflowManager.Instance.Invoke(() =>
-            {
-                controllerType.GetMethod("ActivateInitialFeature").Invoke(controller, null);
-                feature = controllerType.GetMethod("ChangeFeature").Invoke(controller, new[] { controller, change });
-            });
+            object feature = new HostController().Change("ChangeFeature", "FEATURE_NEW_FXL_MAP");
             WorkflowManager.Instance.GetWorkflowArgs(workflowClass).SetData(BaseWorkflowArgs.Feature_Data, feature);
         }
     }

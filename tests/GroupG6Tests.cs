@@ -102,31 +102,13 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             return point;
         }
 
-        /// <summary>Runs the feature from the start with Key=Enter on the instrument's shot, the last point names set to P100 and L100.</summary>
+        /// <summary>Runs the feature from the start with Key=Enter on the instrument's shot (StakeStandIn), the last point names set to P100 and L100.</summary>
         private static string Measure(string feature)
         {
             WorkflowArgsQuickModifier names = WorkflowManager.Instance.CreateWorkflowArgsQuickModifier(typeof(SaveObjectWorkflowArgs));
             names.SetValue(SaveObjectWorkflowArgs.LastPointName, NLSmartString.FromFixedText("P100"));
             names.SetValue(SaveObjectWorkflowArgs.LastLinePointName, NLSmartString.FromFixedText("L100"));
-            InstrumentsInterface instrument = InstrumentsInterface.TheInstruments;
-            instrument.Connect();
-            foreach (InstrumentCapabilities capability in Enum.GetValues(typeof(InstrumentCapabilities)))
-            {
-                instrument.SetCapability(capability, false);
-            }
-
-            instrument.SetStation(new NLLocation(990, 2000, 100));
-            instrument.HI = 0.0;
-            instrument.HR = 0.0;
-            instrument.HandShot(new TSShotData { m_dAngleRight = Math.PI / 2, m_dZenithAngle = Math.PI / 2, m_dSlopeDistance = 7.0 });
-            try
-            {
-                return HostRun.Run(feature, "Key=Enter");
-            }
-            finally
-            {
-                instrument.Disconnect();
-            }
+            return StakeStandIn.Run(null, feature, "Key=Enter");
         }
     }
 }

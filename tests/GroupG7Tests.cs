@@ -22,10 +22,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
     /// </summary>
     internal sealed class SelectionFeatureRun : IDisposable
     {
-        private static readonly Assembly FeatureSet = Assembly.Load("Brimeto.SCS900.FeatureSet");
-
-        private readonly GCMainForm mainForm = new GCMainForm();
-        private readonly object controller;
+        private readonly HostController host;
 
         public SelectionFeatureRun(string feature)
         {
@@ -42,14 +39,8 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             Line.AddSegment(new JobSegment(new LocationPoint(new NLLocation(1000, 2000, 100), "A"), new LocationPoint(new NLLocation(1000, 2100, 110), "B")));
             SCS900ShapeObjectDB.Instance.AddJobPolyline(Line);
 
-            var application = new Brimeto.SCS900.Framework.Application.StandInApplication { MainForm = mainForm, SoundManager = new Brimeto.SCS900.Framework.Sounds.SoundManager() };
-            application.UIFactory = new GCUIFactory(application, mainForm);
-            WorkflowManager.Instance.UIFactory = application.UIFactory;
-            controller = Activator.CreateInstance(FeatureSet.GetType("Brimeto.SCS900.FeatureSet.FeatureController"));
-            object home = Feature("FEATURE_OPEN_WORK_ORDER");
-            Call("Init", application, application.UIFactory, mainForm, WorkflowManager.Instance.MapManager, home, home, new Brimeto.SCS900.Framework.Utilities.ComponentController());
-            Call("ActivateInitialFeature");
-            Shown = Call("ChangeFeature", controller, Change(feature)).GetType().Name;
+            host = new HostController();
+            Shown = host.Change("ChangeFeature", feature).GetType().Name;
         }
 
         public IGCPoint Point { get; }
@@ -61,13 +52,13 @@ namespace Brimeto.SCS900.FeatureSet.Tests
 
         public string Top
         {
-            get { return Call("GetTopFeature").GetType().Name; }
+            get { return host.Top; }
         }
 
         /// <summary>The top bars as the start prints them: each control's label and value.</summary>
         public string Topbar
         {
-            get { return string.Join("\n", mainForm.Topbars.OfType<GCFixedTopbarControl>().Select(t => string.Join(" | ", t.Controls.OfType<IHeadlessControl>().Select(c => c.ToString())))); }
+            get { return string.Join("\n", host.MainForm.Topbars.OfType<GCFixedTopbarControl>().Select(t => string.Join(" | ", t.Controls.OfType<IHeadlessControl>().Select(c => c.ToString())))); }
         }
 
         public string Messages
@@ -78,21 +69,19 @@ namespace Brimeto.SCS900.FeatureSet.Tests
         /// <summary>The user keys a value into the top bar control with this label.</summary>
         public void Enter(string label, string value)
         {
-            IHeadlessControl control = mainForm.Topbars.OfType<GCFixedTopbarControl>().SelectMany(t => t.Controls).OfType<IHeadlessControl>().Single(c => c.Label == label);
+            IHeadlessControl control = host.MainForm.Topbars.OfType<GCFixedTopbarControl>().SelectMany(t => t.Controls).OfType<IHeadlessControl>().Single(c => c.Label == label);
             WorkflowManager.Instance.Invoke(() => control.UserEnter(value));
         }
 
         /// <summary>The user presses Enter on the main window.</summary>
         public void PressEnter()
         {
-            WorkflowManager.Instance.Invoke(() => mainForm.UserKeyDown(Keys.Enter));
+            WorkflowManager.Instance.Invoke(() => host.MainForm.UserKeyDown(Keys.Enter));
         }
 
         public void Dispose()
         {
-            WorkflowManager.Instance.CloseAll();
-            object top = Call("GetTopFeature");
-            WorkflowManager.Instance.Invoke(() => top.GetType().GetMethod("Deactivate").Invoke(top, new object[] { false }));
+            host.Close();
             SCS900ShapeObjectDB.Instance.DeletePoint(Point);
             GlobalData.LastSelectedPoint = null;
             GlobalData.LastStakeoutObject = null;
@@ -106,24 +95,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
         /// <summary>The number of a FEATURE_TYPE member, as the args keep it.</summary>
         public static int FeatureValue(string name)
         {
-            return (int)Feature(name);
-        }
-
-        private static object Feature(string name)
-        {
-            return Enum.Parse(FeatureSet.GetType("Brimeto.SCS900.FeatureSet.FEATURE_TYPE"), name);
-        }
-
-        private static object Change(string feature)
-        {
-            return Activator.CreateInstance(FeatureSet.GetType("FeatureChangeArgs"), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new[] { Feature(feature) }, null);
-        }
-
-        private object Call(string method, params object[] args)
-        {
-            object result = null;
-            WorkflowManager.Instance.Invoke(() => result = controller.GetType().GetMethod(method).Invoke(controller, args));
-            return result;
+            return (int)HostController.Feature(name);
         }
     }
 

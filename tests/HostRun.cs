@@ -4,13 +4,18 @@ namespace Brimeto.SCS900.FeatureSet.Tests
 {
     using System;
     using System.IO;
+    using System.Reflection;
 
     using Brimeto.SCS900.Data.DataManagement;
     using Brimeto.SCS900.Driver.GPS;
     using Brimeto.SCS900.Driver.Instrument;
+    using Brimeto.SCS900.Framework.Application;
     using Brimeto.SCS900.Framework.Data;
+    using Brimeto.SCS900.Framework.Sounds;
+    using Brimeto.SCS900.Framework.Utilities;
     using Brimeto.SCS900.Framework.Workflow;
     using Brimeto.SCS900.Host;
+    using Brimeto.SCS900.UI;
 
     using Xunit;
 
@@ -51,6 +56,65 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             }
 
             SCS900ShapeObjectDB.Instance.RoadDocument = null;
+        }
+    }
+
+    /// <summary>
+    /// The feature controller set up as the start sets it up (the stand-in application, Init, the work
+    /// order feature activated), for tests that drive features further than the start's one change.
+    /// </summary>
+    internal sealed class HostController
+    {
+        private static readonly Assembly FeatureSet = Assembly.Load("Brimeto.SCS900.FeatureSet");
+
+        private readonly object controller;
+
+        public HostController()
+        {
+            var application = new StandInApplication { MainForm = MainForm, SoundManager = new SoundManager() };
+            application.UIFactory = new GCUIFactory(application, MainForm);
+            WorkflowManager.Instance.UIFactory = application.UIFactory;
+            controller = Activator.CreateInstance(FeatureSet.GetType("Brimeto.SCS900.FeatureSet.FeatureController"));
+            object home = Feature("FEATURE_OPEN_WORK_ORDER");
+            Call("Init", application, application.UIFactory, MainForm, WorkflowManager.Instance.MapManager, home, home, new ComponentController());
+            Call("ActivateInitialFeature");
+        }
+
+        public GCMainForm MainForm { get; } = new GCMainForm();
+
+        /// <summary>The class name of the feature on top of the stack.</summary>
+        public string Top
+        {
+            get { return Call("GetTopFeature").GetType().Name; }
+        }
+
+        /// <summary>A FEATURE_TYPE member by its name.</summary>
+        public static object Feature(string name)
+        {
+            return Enum.Parse(FeatureSet.GetType("Brimeto.SCS900.FeatureSet.FEATURE_TYPE"), name);
+        }
+
+        /// <summary>ChangeFeature, StackFeature or PopFeature to that FEATURE_TYPE, as a feature's event calls it; the feature it gives back.</summary>
+        public object Change(string method, string feature)
+        {
+            object args = Activator.CreateInstance(FeatureSet.GetType("FeatureChangeArgs"),
+                BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new[] { Feature(feature) }, null);
+            return Call(method, controller, args);
+        }
+
+        /// <summary>The host closes: every workflow ends and the feature on top lets go.</summary>
+        public void Close()
+        {
+            WorkflowManager.Instance.CloseAll();
+            object top = Call("GetTopFeature");
+            WorkflowManager.Instance.Invoke(() => top.GetType().GetMethod("Deactivate").Invoke(top, new object[] { false }));
+        }
+
+        private object Call(string method, params object[] args)
+        {
+            object result = null;
+            WorkflowManager.Instance.Invoke(() => result = controller.GetType().GetMethod(method).Invoke(controller, args));
+            return result;
         }
     }
 }

@@ -75,12 +75,13 @@ namespace Brimeto.SCS900.Host
         private static void Open(string name, Assembly featureSet, Type featureType, StandInApplication application, IWorkflow workflow,
             ref object controller, TextWriter output)
         {
-            // The host creates the feature controller; a feature run starts on the work order feature.
+            // The host creates the feature controller, handing it the plug-in's component (version) controller;
+            // a feature run starts on the work order feature.
             Type controllerType = featureSet.GetType("Brimeto.SCS900.FeatureSet.FeatureController");
             object created = controller = Activator.CreateInstance(controllerType);
             object home = Enum.Parse(featureType, "FEATURE_OPEN_WORK_ORDER");
             controllerType.GetMethod("Init").Invoke(created, new[] { application, application.UIFactory, application.MainForm,
-                WorkflowManager.Instance.MapManager, home, home, new ComponentController() });
+                WorkflowManager.Instance.MapManager, home, home, Activator.CreateInstance(featureSet.GetType("Brimeto.SCS900.FeatureSet.VersionInfoController")) });
             if (workflow != null)
             {
                 workflow.Start();

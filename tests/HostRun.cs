@@ -12,7 +12,6 @@ namespace Brimeto.SCS900.FeatureSet.Tests
     using Brimeto.SCS900.Framework.Application;
     using Brimeto.SCS900.Framework.Data;
     using Brimeto.SCS900.Framework.Sounds;
-    using Brimeto.SCS900.Framework.Utilities;
     using Brimeto.SCS900.Framework.Workflow;
     using Brimeto.SCS900.Host;
     using Brimeto.SCS900.UI;
@@ -76,7 +75,8 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             WorkflowManager.Instance.UIFactory = application.UIFactory;
             controller = Activator.CreateInstance(FeatureSet.GetType("Brimeto.SCS900.FeatureSet.FeatureController"));
             object home = Feature("FEATURE_OPEN_WORK_ORDER");
-            Call("Init", application, application.UIFactory, MainForm, WorkflowManager.Instance.MapManager, home, home, new ComponentController());
+            Call("Init", application, application.UIFactory, MainForm, WorkflowManager.Instance.MapManager, home, home,
+                Activator.CreateInstance(FeatureSet.GetType("Brimeto.SCS900.FeatureSet.VersionInfoController")));
             Call("ActivateInitialFeature");
         }
 

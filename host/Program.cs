@@ -14,7 +14,6 @@ namespace Brimeto.SCS900.Host
 
     using Brimeto.SCS900.Framework.Application;
     using Brimeto.SCS900.Framework.Sounds;
-    using Brimeto.SCS900.Framework.Utilities;
     using Brimeto.SCS900.Framework.Workflow;
     using Brimeto.SCS900.UI;
 

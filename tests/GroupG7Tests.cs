@@ -2,7 +2,6 @@ namespace Brimeto.SCS900.FeatureSet.Tests
 {
     using System;
     using System.Linq;
-    using System.Reflection;
     using System.Windows.Forms;
 
     using Brimeto.Notelib;

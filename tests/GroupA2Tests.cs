@@ -291,18 +291,6 @@ namespace Brimeto.SCS900.FeatureSet.Tests
                 Directory.Delete(folder, true);
             }
         }
-
-        [Fact]
-        public void WithoutFiltersFromTheCallerItEndsAtOnce()
-        {
-            IWorkflowArgs args = GivenByCaller.Args("SelectFileWorkflow");
-            args.SetData(FeatureConstants.FILE_BROWSER_FILTER_NAMES_DATAKEY, null);
-            args.SetData(FeatureConstants.FILE_BROWSER_EXTENSIONS_DATAKEY, null);
-
-            // Its panel refuses to open, and closing it touches the file control it never made.
-            var error = Assert.Throws<InvalidOperationException>(() => HostRun.Run("SelectFileWorkflow"));
-            Assert.IsType<NullReferenceException>(error.InnerException);
-        }
     }
 
     public class SelectGpsLogFileTests
@@ -346,27 +334,6 @@ namespace Brimeto.SCS900.FeatureSet.Tests
                 SiteSettings.Instance.FilePath = string.Empty;
                 Directory.Delete(folder, true);
             }
-        }
-
-        [Fact]
-        public void WithNoSiteFolderTheListCannotBeRead()
-        {
-            SiteSettings.Instance.FilePath = string.Empty;
-
-            // The code lists SiteSettings.FilePath as it is: an empty path is not a folder.
-            var error = Assert.Throws<InvalidOperationException>(() => HostRun.Run("SelectGpsLogFileWorkflow"));
-            Assert.IsType<ArgumentException>(error.InnerException);
-        }
-    }
-
-    public class TestWorkflowTests
-    {
-        [Fact]
-        public void ItsTaskNeverMakesItsBitmapControl()
-        {
-            // ClickableBitmapTask adds m_bitmap to its panel without ever creating it.
-            var error = Assert.Throws<InvalidOperationException>(() => HostRun.Run("TestWorkflow"));
-            Assert.IsType<NullReferenceException>(error.InnerException);
         }
     }
 

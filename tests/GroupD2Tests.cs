@@ -6,6 +6,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
     using Brimeto.Notelib;
     using Brimeto.SCS900.Data.DataManagement;
     using Brimeto.SCS900.Driver.GPS;
+    using Brimeto.SCS900.Framework.Converter;
     using Brimeto.SCS900.Framework.Data;
     using Brimeto.SCS900.Framework.Position;
     using Brimeto.SCS900.Framework.Workflow;
@@ -437,8 +438,9 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             {
                 IWorkflow workflow = Gps.Start("NoControlPointCalibrationWorkflow");
                 Site.Enter("Lbl_PointName", "CAL1");
-                Site.Enter("Lbl_Easting", "1000");
-                Site.Enter("Lbl_Northing", "2000");
+                // The task shows and reads its northing and easting boxes with the latitude and longitude formatters.
+                Site.Enter("Lbl_Easting", Formatters.Instance.GetDoubleFormatter(DoubleFormatTypes.Longitude).ToString(1000.0).ToString());
+                Site.Enter("Lbl_Northing", Formatters.Instance.GetDoubleFormatter(DoubleFormatTypes.Latitude).ToString(2000.0).ToString());
                 Site.Enter("Lbl_Elevation", "100");
 
                 // The panel set the receiver to static; it measures 45 N 93 W, 250 m on the point.

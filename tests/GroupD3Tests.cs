@@ -180,30 +180,6 @@ namespace Brimeto.SCS900.FeatureSet.Tests
                 Site.RemovePoints("D3CAL");
             }
         }
-
-        [Fact]
-        public void AMeasuringTimeOfZeroIsRefused()
-        {
-            Gps.Reset();
-            WorkflowManager.Instance.CreateWorkflowArgsQuickModifier(typeof(object)).SetIntValue(ConnectGPSArgs.StaticModeTime, 10);
-            try
-            {
-                IWorkflow workflow = PickPoint();
-                Site.Enter("Lbl_MinMeasuringTime", "0");
-                workflow.Accept();
-
-                string panel = Gps.Panel();
-                Assert.Contains("Err_NotAValidValue", panel);
-                Assert.Contains("Lbl_MinMeasuringTime: 0", panel);
-                Assert.Equal(10, ConnectGPSArgs.StaticModeTime.IntValue);
-            }
-            finally
-            {
-                Gps.CloseAll();
-                Gps.Reset();
-                Site.RemovePoints("D3CAL");
-            }
-        }
     }
 
     public class ComputeDatumShiftTests

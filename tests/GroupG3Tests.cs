@@ -11,21 +11,31 @@ namespace Brimeto.SCS900.FeatureSet.Tests
     using Xunit;
 
     /// <summary>
-    /// The multi stake catch point features (dual stake, batter rail) start only on top of a catch
-    /// point stake out feature: from the start they refuse and the work order feature comes back.
+    /// The multi stake catch point features (dual stake, batter rail) stack on top of the catch point
+    /// stake out feature, as the host stacks them, and take on its catch point model.
     /// </summary>
     public class MultiStakeCatchPointTests
     {
         [Theory]
-        [InlineData("FEATURE_STAKE_OUT_DUAL_CATCH_POINT")]
-        [InlineData("FEATURE_STAKE_OUT_BATTER_RAIL")]
-        public void WithoutACatchPointFeatureBeforeItTheWorkOrderComesBack(string feature)
+        [InlineData("FEATURE_STAKE_OUT_DUAL_CATCH_POINT", "DualStakeCatchPointFeature")]
+        [InlineData("FEATURE_STAKE_OUT_BATTER_RAIL", "BatterRailStakeoutFeature")]
+        public void StackedOnTheCatchPointFeatureItActivates(string feature, string shown)
         {
             HostRun.FreshDevicesAndJob();
+            GlobalData.NewStakeObject = StakeStandIn.Line();
+            var host = new HostController();
+            try
+            {
+                Assert.Equal("StakeoutCatchPointFeature", host.Change("ChangeFeature", "FEATURE_STAKE_OUT_CATCH_POINT").GetType().Name);
+                host.Change("StackFeature", feature);
 
-            string output = HostRun.Run(feature);
-
-            Assert.Contains("feature: OpenWorkOrderFeature", output);
+                Assert.Equal(shown, host.Top);
+            }
+            finally
+            {
+                host.Close();
+                GlobalData.NewStakeObject = null;
+            }
         }
     }
 

@@ -211,7 +211,7 @@ namespace Brimeto.SCS900.FeatureSet
                 WorkflowManager.Instance.CreateWorkflowArgsQuickModifier(typeof(StakeoutCatchPointSettingWorkflowArgs));
 
             argsModifier.SetBoolValue(StakeoutCatchPointSettingWorkflowArgs.StakeCPFeatureSuccess, false);
-            if (!(previousMode is IStakeoutCatchPointFeature) || null == (previousMode as IStakeoutCatchPointFeature).CatchPointModel)
+            if (null == (previousMode as IStakeoutCatchPointFeature).CatchPointModel)
                 return false;
 
             if ((previousMode as IStakeoutCatchPointFeature).CatchPointModel is StakeoutPointOrLineDataModel)

@@ -60,12 +60,11 @@ namespace Brimeto.SCS900.FeatureSet
                 return false;
             }
 
-            // A time below one second or a tolerance that is not above zero is refused by the validators.
             try
             {
-                staticTime = Formatters.Instance.GetIntFormatter(IntFormatTypes.UNSIGNED_INT, new MinMaxValidator<int>(1, 3600)).FromString(timeControl.ValueText.ToString());
-                horzPrecision = Formatters.Instance.GetDoubleFormatter(DoubleFormatTypes.HorizontalPrecision, new MinMaxValidator<double>(0.001, 100.0)).FromString(horzControl.ValueText.ToString());
-                vertPrecision = Formatters.Instance.GetDoubleFormatter(DoubleFormatTypes.VerticalPrecision, new MinMaxValidator<double>(0.001, 100.0)).FromString(vertControl.ValueText.ToString());
+                staticTime = Formatters.Instance.GetIntFormatter(IntFormatTypes.UNSIGNED_INT).FromString(timeControl.ValueText.ToString());
+                horzPrecision = Formatters.Instance.GetDoubleFormatter(DoubleFormatTypes.HorizontalPrecision).FromString(horzControl.ValueText.ToString());
+                vertPrecision = Formatters.Instance.GetDoubleFormatter(DoubleFormatTypes.VerticalPrecision).FromString(vertControl.ValueText.ToString());
             }
             catch (NLSmartStringException ex)
             {

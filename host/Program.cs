@@ -2,17 +2,27 @@
 // UI factory, main form and map manager, creates the feature controller and calls Init, runs the
 // workflow that its command line names (or, for a FEATURE_TYPE name, changes to that feature),
 // prints its panel or screen, enters the Label=value arguments as a user would (Key=Enter presses
-// a key on the main window), presses accept and prints again.
+// a key on the main window; Point, Line, Stake, Station and Position put what the job finds in the job
+// and on the devices before it opens; Tap, Button and Shot hand it a map tap, a left-bar button and a shot),
+// presses accept and prints again.
 namespace Brimeto.SCS900.Host
 {
     using System;
+    using System.Globalization;
     using System.IO;
     using System.Linq;
     using System.Reflection;
 
     using System.Windows.Forms;
 
+    using Brimeto.Notelib;
+    using Brimeto.SCS900.Data.DataManagement;
+    using Brimeto.SCS900.Driver.GPS;
+    using Brimeto.SCS900.Driver.Instrument;
     using Brimeto.SCS900.Framework.Application;
+    using Brimeto.SCS900.Framework.Data;
+    using Brimeto.SCS900.Framework.Map;
+    using Brimeto.SCS900.Framework.Position;
     using Brimeto.SCS900.Framework.Sounds;
     using Brimeto.SCS900.Framework.Workflow;
     using Brimeto.SCS900.UI;
@@ -53,12 +63,29 @@ namespace Brimeto.SCS900.Host
             }
             else if (featureType == null || !Enum.GetNames(featureType).Contains(args[0]))
             {
+                if (!featureSet.GetTypes().Any(t => t.Name == args[0] && !t.IsAbstract && typeof(IWorkflow).IsAssignableFrom(t)))
+                {
+                    output.WriteLine("'{0}' is neither a WORKFLOW_TYPE member, a workflow class nor a FEATURE_TYPE member", args[0]);
+                    return 2;
+                }
+
                 workflow = WorkflowManager.Instance.CreateWorkflow(args[0]);
+            }
+
+            foreach (string entry in args.Skip(1))
+            {
+                string value;
+                string label = Label(entry, out value);
+                if (BeforeOpen.Contains(label) && !Prepare(label, value, application, output))
+                {
+                    return 1;
+                }
             }
 
             try
             {
                 Open(args[0], featureSet, featureType, application, workflow, ref controller, output);
+                GlobalData.NewStakeObject = null; // what to stake is handed only while the feature opens
                 return Interact(args, output, workflow);
             }
             finally
@@ -105,12 +132,10 @@ namespace Brimeto.SCS900.Host
 
             foreach (string entry in args.Skip(1))
             {
-                int split = entry.IndexOf('=');
-                string label = split < 0 ? entry : entry.Substring(0, split);
-                string value = split < 0 ? string.Empty : entry.Substring(split + 1);
-                if (label == "Key")
+                string value;
+                string label = Label(entry, out value);
+                if (Hand(label, value) || BeforeOpen.Contains(label))
                 {
-                    WorkflowManager.Instance.Invoke(() => mainForm.UserKeyDown((Keys)Enum.Parse(typeof(Keys), value)));
                     continue;
                 }
 
@@ -144,6 +169,128 @@ namespace Brimeto.SCS900.Host
             }
 
             return 0;
+        }
+
+        /// <summary>The entries that the job finds when it opens: job points and lines, what to stake, the station, the position.</summary>
+        private static readonly string[] BeforeOpen = { "Point", "Line", "Stake", "Station", "Position" };
+
+        private static string Label(string entry, out string value)
+        {
+            int split = entry.IndexOf('=');
+            value = split < 0 ? string.Empty : entry.Substring(split + 1);
+            return split < 0 ? entry : entry.Substring(0, split);
+        }
+
+        /// <summary>The numbers of a comma-separated value, from the first one on.</summary>
+        private static double[] Numbers(string value, int first = 0)
+        {
+            return value.Split(',').Skip(first).Select(n => double.Parse(n, CultureInfo.InvariantCulture)).ToArray();
+        }
+
+        /// <summary>
+        /// Point=NAME,N,E,Z and Line=NAME,P1,P2,... (in the job), Stake=NAME (the job point or line that the
+        /// feature stakes, as a tap and hold's stake hands it), Station=N,E,Z,HI (the host supports an
+        /// instrument, which is connected and set up there), Position=N,E,Z (the receiver is connected and reports it).
+        /// </summary>
+        private static bool Prepare(string label, string value, StandInApplication application, TextWriter output)
+        {
+            SCS900ShapeObjectDB db = SCS900ShapeObjectDB.Instance;
+            string[] names = value.Split(',');
+            string missing = label == "Line" ? names.Skip(1).FirstOrDefault(name => db.GetPointByName(name) == null) : null;
+            if (label == "Point")
+            {
+                double[] point = Numbers(value, 1);
+                db.CreateJobPoint(new NLLocation(point[1], point[0], point[2]), names[0]);
+            }
+            else if (label == "Line" && missing == null)
+            {
+                var line = new JobPolyline { Name = names[0], Type = PolylineType.Line };
+                for (int i = 2; i < names.Length; i++)
+                {
+                    line.AddSegment(new JobSegment(db.GetPointByName(names[i - 1]), db.GetPointByName(names[i])));
+                }
+
+                db.AddJobPolyline(line);
+            }
+            else if (label == "Stake")
+            {
+                GlobalData.NewStakeObject = (IGCShapeObject)db.GetPointByName(value) ?? db.GetLineByName(value);
+                missing = GlobalData.NewStakeObject == null ? value : null;
+            }
+            else if (label == "Station")
+            {
+                double[] station = Numbers(value);
+                application.SupportsTS = true;
+                InstrumentsInterface.TheInstruments.Connect();
+                InstrumentsInterface.TheInstruments.SetStation(new NLLocation(station[1], station[0], station[2]));
+                InstrumentsInterface.TheInstruments.HI = station[3];
+            }
+            else if (label == "Position")
+            {
+                GPSInterface.TheReceivers.Connect();
+                Hand(label, value);
+            }
+
+            if (missing != null)
+            {
+                output.WriteLine("nothing in the job named '{0}'", missing);
+            }
+
+            return missing == null;
+        }
+
+        /// <summary>
+        /// Key=NAME (a key on the main window), Tap=N,E (on the map: the active workflow's task or else the
+        /// feature takes it), Button=NAME (the left-bar button), Shot=HA,VA,SD (degrees, metres: the instrument
+        /// hands it), Position=N,E,Z (the receiver reports it again); false for any other label.
+        /// </summary>
+        private static bool Hand(string label, string value)
+        {
+            IWorkflow active = WorkflowManager.Instance.ActiveWorkflow;
+            if (label == "Key")
+            {
+                WorkflowManager.Instance.Invoke(() => mainForm.UserKeyDown((Keys)Enum.Parse(typeof(Keys), value)));
+            }
+            else if (label == "Tap")
+            {
+                double[] tap = Numbers(value);
+                var location = new NLLocation(tap[1], tap[0]);
+                if (active?.CurrentTask is MapBasedWorkflowTask task)
+                {
+                    task.TapMap(location);
+                }
+                else
+                {
+                    WorkflowManager.Instance.Invoke(() => mainForm.Frames.OfType<GCMapFrame>().LastOrDefault()?.MoveTo(location));
+                }
+            }
+            else if (label == "Button")
+            {
+                ((PanelBasedWorkflow)active).PressLeftBarButton((UIBitmapButton)Enum.Parse(typeof(UIBitmapButton), value));
+            }
+            else if (label == "Shot")
+            {
+                double[] shot = Numbers(value);
+                WorkflowManager.Instance.Invoke(() => InstrumentsInterface.TheInstruments.HandShot(new TSShotData
+                {
+                    m_dRawAngleRight = shot[0] * Math.PI / 180,
+                    m_dRawZenithAngle = shot[1] * Math.PI / 180,
+                    m_dRawSlopeDistance = shot[2],
+                    m_bValidData = true,
+                }));
+            }
+            else if (label == "Position")
+            {
+                double[] position = Numbers(value);
+                WorkflowManager.Instance.Invoke(() => GPSInterface.TheReceivers.HandPosition(new gpsRawData { m_bValidData = true, m_dHt = position[2] },
+                    new NLLocation(position[1], position[0], position[2])));
+            }
+            else
+            {
+                return false;
+            }
+
+            return true;
         }
 
         /// <summary>The host closes: the feature on top lets go of the devices, timers and main window.</summary>
@@ -184,7 +331,7 @@ namespace Brimeto.SCS900.Host
             IGCExpandablePanel panel = WorkflowManager.Instance.ActiveWorkflow?.CurrentPanel;
             return panel == null
                 ? null
-                : ((GCExpandablePanel)panel).Controls.OfType<IHeadlessControl>().FirstOrDefault(c => c.Label == label);
+                : ((GCExpandablePanel)panel).AllControls().OfType<IHeadlessControl>().FirstOrDefault(c => c.Label == label);
         }
 
         private static void Print(TextWriter output)

@@ -1,0 +1,73 @@
+namespace Brimeto.SCS900.FeatureSet.Tests
+{
+    using System;
+    using System.IO;
+
+    using Brimeto.SCS900.Host;
+
+    using Xunit;
+
+    /// <summary>
+    /// The start's entries that do the host's part: points and lines in the job, what to stake, a map tap,
+    /// a left-bar button, the instrument's station and shot, the receiver's position; and its refusals.
+    /// </summary>
+    public class StartEntryTests : IDisposable
+    {
+        /// <summary>The instrument and receiver that an entry connected are let go, the job's lines dropped.</summary>
+        public void Dispose()
+        {
+            HostRun.FreshDevicesAndJob();
+        }
+
+        [Fact]
+        public void DistanceBetweenTwoJobPointsTappedAfterTheLeftBarButton()
+        {
+            string output = HostRun.Run("ReviewEditDataWorkflow", "Point=SE1,21000,21000,10", "Point=SE2,21004,21003,12",
+                "Button=ComputeDistance", "Tap=21000.3,21000.4", "Tap=21003.9,21003.2");
+
+            // dN 4, dE 3: 5.000 in plan; dZ 2: sqrt(29) = 5.385 along the slope.
+            Assert.Contains("Horizontal distance: 5.000", output);
+            Assert.Contains("Slope distance: 5.385", output);
+        }
+
+        [Fact]
+        public void StakingAJobLineShowsTheWayFromTheShotToTheLine()
+        {
+            string output = HostRun.Run("FEATURE_STAKE_OUT_LINE", "Point=SEL1,22000,22000,100", "Point=SEL2,22100,22000,110",
+                "Line=SEL,SEL1,SEL2", "Stake=SEL", "Station=22000,21990,100,0", "Shot=90,90,7");
+
+            // The shot lands 7 m east of the station, 3 m left of the line's start, which lies due east.
+            Assert.Contains("topbar: 90.0000° 3.000", output);
+            Assert.Contains("ValueLabelWithValueFormat(Lbl_Station_Abbr, 0.000 m) | ValueLabelWithValueFormat(Lbl_Offset_Abbr, -3.000 m)", output);
+        }
+
+        [Fact]
+        public void TheReceiverPositionGivesTheWayToTheTappedPoint()
+        {
+            string output = HostRun.Run("SiteCalibrationAddPointWorkflow", "Point=SEC,23000,23000,100", "Tap=23000,23000", "Position=22996,22997,100");
+
+            // From N 22996 / E 22997 the point lies 4 m north and 3 m east.
+            Assert.Contains("Lbl_PointName: SEC", output);
+            Assert.Contains("N 4.000 E 3.000", output);
+        }
+
+        [Fact]
+        public void ALabelInsideACompoundControlTakesItsValue()
+        {
+            string output = HostRun.Run("SiteCalibrationAddPointWorkflow", "Point=SED,24000,24000,100", "Lbl_PointName=SED");
+
+            Assert.Contains("Lbl_PointName: SED", output);
+            Assert.Contains("[Task_StaticModeSettings]", output);
+        }
+
+        [Fact]
+        public void ANameThatIsNoWorkflowOrFeatureExitsNonZero()
+        {
+            var output = new StringWriter();
+
+            // RoadStationOffsetWorkflow is a task.
+            Assert.Equal(2, Program.Run(new[] { "RoadStationOffsetWorkflow" }, output));
+            Assert.Contains("'RoadStationOffsetWorkflow' is neither a WORKFLOW_TYPE member, a workflow class nor a FEATURE_TYPE member", output.ToString());
+        }
+    }
+}

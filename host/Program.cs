@@ -6,15 +6,18 @@
 namespace Brimeto.SCS900.Host
 {
     using System;
+    using System.Globalization;
     using System.IO;
     using System.Linq;
     using System.Reflection;
+    using System.Text;
 
     using System.Windows.Forms;
 
     using Brimeto.SCS900.Framework.Application;
     using Brimeto.SCS900.Framework.Sounds;
     using Brimeto.SCS900.Framework.Workflow;
+    using Brimeto.SCS900.Testing.API;
     using Brimeto.SCS900.UI;
 
     public static class Program
@@ -43,6 +46,12 @@ namespace Brimeto.SCS900.Host
             application.UIFactory = new GCUIFactory(application, application.MainForm);
             WorkflowManager.Instance.UIFactory = application.UIFactory;
             mainForm = (GCMainForm)application.MainForm;
+
+            // The host's display languages (here the installed ones), the one the program runs in active; the regional settings list them.
+            var languages = CultureInfo.GetCultures(CultureTypes.NeutralCultures).Select(c => (IApplicationLanguage)new ApplicationLanguage(c.Name, c.NativeName, Encoding.UTF8)).ToList();
+            application.LanguageController = new LanguageController(languages);
+            application.LanguageController.SwitchLanguage(languages.Find(l => ((ITestLanguage)l).CultureName == CultureInfo.CurrentUICulture.TwoLetterISOLanguageName), false);
+            featureSet.GetType("Brimeto.SCS900.FeatureSet.Workflows.RegionalSettingsTask").GetProperty("ApplicationLanguages").SetValue(null, application.LanguageController);
 
             Type featureType = featureSet.GetType("Brimeto.SCS900.FeatureSet.FEATURE_TYPE");
             IWorkflow workflow = null;

@@ -39,7 +39,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
 
             // On a calibrated site the receiver is 3 cm east of the valve and 0.2 m lower: 1000.03 E 2000 N 99.8 Z.
             IProjectionEngine engine = SCS900ShapeObjectDB.Instance.GetProjectionEngine();
-            engine.LocalizationInitialization(45.0, -93.0, 250.0, 2000.0, 1000.0, true, false, false, "SITE", 0, string.Empty, string.Empty);
+            engine.LocalizationInitialization(NLMath.DEG2RAD(45.0), NLMath.DEG2RAD(-93.0), 250.0, 2000.0, 1000.0, true, false, false, "SITE", 0, string.Empty, string.Empty);
             engine.LocalizationApplyAdjustmentToCoordinateSystem("SITE", string.Empty, 0);
             GPSInterface.TheReceivers.Connect();
             GPSInterface.TheReceivers.HandPosition(new gpsRawData { m_bValidData = true, m_dHt = 99.8, m_iNumSatsUsedInPos = 8 }, new NLLocation(1000.03, 2000, 99.8));

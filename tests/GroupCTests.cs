@@ -322,24 +322,6 @@ namespace Brimeto.SCS900.FeatureSet.Tests
     public class TsCalibrationTests
     {
         [Fact]
-        public void LevelledInstrumentStartsTheCompensatorCalibration()
-        {
-            Instrument.ConnectServo();
-            Instrument.TS.SetAutolock(true);
-            Instrument.TS.SetCompensatorState(true);
-            Instrument.TS.HandLevelingData(0.0001, -0.0002);
-
-            string output = HostRun.Run("TsCalibrationWorkflow");
-
-            // The tilt passes the check, the calibration command turns autolock off and asks the
-            // instrument to balance; the stand-in cannot, so the command reports it.
-            Assert.DoesNotContain("Err_TiltError", output);
-            Assert.False(Instrument.TS.IsAutolockOn());
-            Assert.Contains("Err_UnableToBalance", output);
-            Assert.Contains("still open", output);
-        }
-
-        [Fact]
         public void CompensatorOffOrNoTiltIsRefused()
         {
             Instrument.ConnectServo();

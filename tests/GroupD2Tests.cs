@@ -441,8 +441,8 @@ namespace Brimeto.SCS900.FeatureSet.Tests
                 Site.Enter("Lbl_Northing", "2000");
                 Site.Enter("Lbl_Elevation", "100");
 
-                // The panel set the receiver to static; it measures 45 N 93 W, 250 m on the point.
-                gps.HandPosition(Gps.Solution(45.0, -93.0, 250.0, 0.01, 0.02, 8), new NLLocation(0.0, 0.0, 0.0));
+                // The panel set the receiver to static; it measures 45 N 93 W (radians), 250 m on the point.
+                gps.HandPosition(Gps.Solution(NLMath.DEG2RAD(45.0), NLMath.DEG2RAD(-93.0), 250.0, 0.01, 0.02, 8), new NLLocation(0.0, 0.0, 0.0));
                 workflow.Accept();
 
                 Assert.True(engine.IsCalibrated());
@@ -458,7 +458,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
                 // a(1-e2)/(1-e2 sin2 45)^1.5 = 6367381.8 m, so 111.132 m further north; 1 m higher
                 // on the ellipsoid is 1 m higher on the site (height shift 100 - 250).
                 double north, east, elevation;
-                engine.GeodeticToPlaneCoordinate(45.001, -93.0, 251.0, out north, out east, out elevation);
+                engine.GeodeticToPlaneCoordinate(NLMath.DEG2RAD(45.001), NLMath.DEG2RAD(-93.0), 251.0, out north, out east, out elevation);
                 Assert.Equal(2111.132, north, 3);
                 Assert.Equal(1000.0, east, 6);
                 Assert.Equal(101.0, elevation, 6);

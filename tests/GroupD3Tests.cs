@@ -32,9 +32,9 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             return string.Format(
                 System.Globalization.CultureInfo.InvariantCulture,
                 "<CalibrationPointList><Point_Name>{0}</Point_Name><Northing>{1}</Northing><Easting>1000</Easting><Elevation>{2}</Elevation>"
-                + "<Latitude>{3}</Latitude><Longitude>-93</Longitude><Height>250</Height><UseHoriz>true</UseHoriz><UseVert>true</UseVert>"
+                + "<Latitude>{3}</Latitude><Longitude>{4}</Longitude><Height>250</Height><UseHoriz>true</UseHoriz><UseVert>true</UseVert>"
                 + "<AntennaHeight>2</AntennaHeight></CalibrationPointList>",
-                name, north, elevation, lat);
+                name, north, elevation, NLMath.DEG2RAD(lat), NLMath.DEG2RAD(-93.0));
         }
 
         /// <summary>Opens the calibration on the stored points (the args' hidden "viewing" entry is set).</summary>
@@ -224,7 +224,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
         {
             IProjectionEngine engine = SCS900ShapeObjectDB.Instance.GetProjectionEngine();
             engine.Initialize();
-            engine.LocalizationInitialization(45.0, -93.0, 0.0, 2000.0, 1000.0, true, false, false, string.Empty, 0, string.Empty, string.Empty);
+            engine.LocalizationInitialization(NLMath.DEG2RAD(45.0), NLMath.DEG2RAD(-93.0), 0.0, 2000.0, 1000.0, true, false, false, string.Empty, 0, string.Empty, string.Empty);
             Site.RemovePoints("D3DS");
             SCS900ShapeObjectDB.Instance.CreateJobControlPoint(new NLLocation(1000.5, 2000.25, 100.0), "D3DS");
             Gps.Set(ConnectGPSArgs.LastGpsHorzPrecision, 0.03);
@@ -237,7 +237,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
                 // Measured static on the origin, 99.9 m high: grid 1000, 2000, 99.9 (no height shift).
                 // Its precisions are within the 0.15 m that the measurement holds to (a position
                 // outside them would make the task measure again and again).
-                gps.HandPosition(Gps.Solution(45.0, -93.0, 99.9, 0.01, 0.02, 9), new NLLocation(1000.0, 2000.0, 99.9));
+                gps.HandPosition(Gps.Solution(NLMath.DEG2RAD(45.0), NLMath.DEG2RAD(-93.0), 99.9, 0.01, 0.02, 9), new NLLocation(1000.0, 2000.0, 99.9));
                 IWorkflow workflow = Gps.Start("ComputeDatumShiftWorkflow");
                 Site.Enter("Lbl_PointName", "D3DS");
                 workflow.Accept();

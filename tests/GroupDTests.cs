@@ -103,13 +103,20 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             try
             {
                 Gps.Start("SatelliteViewWorkflow");
-                WorkflowManager.Instance.Invoke(() => gps.HandPosition(Gps.Solution(45.0, -93.0, 250.0, 0.012, 0.025, 9), new NLLocation(1000.0, 2000.0, 250.0)));
+                gpsRawData solution = Gps.Solution(0.785, -1.623, 250.0, 0.012, 0.025, 9);
+                solution.m_dPdop = 1.84;
+                solution.m_dHdop = 0.96;
+                solution.m_dVdop = 1.57;
+                WorkflowManager.Instance.Invoke(() => gps.HandPosition(solution, new NLLocation(1000.0, 2000.0, 250.0)));
                 string panel = Gps.Panel();
 
                 Assert.Contains("Lbl_SatsInUse, 9", panel);
                 Assert.Contains("Lbl_PositionFix, RTK_SOLUTION_RTK", panel);
                 Assert.Contains("Lbl_HorzPrecision_Abbr, 0.012", panel);
                 Assert.Contains("Lbl_VertPrecision_Abbr, 0.025", panel);
+                Assert.Contains("PDOP:, 1.8)", panel);
+                Assert.Contains("HDOP:, 1.0)", panel);
+                Assert.Contains("VDOP:, 1.6)", panel);
             }
             finally
             {

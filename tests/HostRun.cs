@@ -68,9 +68,11 @@ namespace Brimeto.SCS900.FeatureSet.Tests
 
         private readonly object controller;
 
-        public HostController()
+        /// <param name="setUp">What the host sets up in its application before Init (services it registers).</param>
+        public HostController(Action<StandInApplication> setUp = null)
         {
             var application = new StandInApplication { MainForm = MainForm, SoundManager = new SoundManager() };
+            setUp?.Invoke(application);
             application.UIFactory = new GCUIFactory(application, MainForm);
             WorkflowManager.Instance.UIFactory = application.UIFactory;
             controller = Activator.CreateInstance(FeatureSet.GetType("Brimeto.SCS900.FeatureSet.FeatureController"));

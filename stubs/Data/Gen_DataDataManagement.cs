@@ -241,7 +241,7 @@ namespace Brimeto.SCS900.Data.DataManagement
         {
             string chars = ValidRoadChars as string;
             return !string.IsNullOrWhiteSpace(arg0)
-                && arg0.IndexOfAny(System.IO.Path.GetInvalidFileNameChars()) < 0
+                && arg0.IndexOfAny(global::Brimeto.Notelib.NLHelper.InvalidFileNameChars) < 0
                 && (chars == null || System.Linq.Enumerable.All(arg0, c => chars.IndexOf(c) >= 0));
         }
         public void LinkDesignAndStakeoutPoint(global::Brimeto.SCS900.Framework.Data.IGCPoint arg0, global::Brimeto.SCS900.Framework.Data.IGCPoint arg1)

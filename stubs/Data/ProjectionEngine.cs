@@ -7,11 +7,12 @@ namespace Brimeto.SCS900.Framework.Data
 
     /// <summary>
     /// A plain projection for a local site: until a calibration origin is set (LocalizationInitialization)
-    /// there is no projection and conversions answer the missing value. The origin's latitude and longitude
-    /// map to the given northing and easting; other positions are placed by the WGS84 meridian and
-    /// prime-vertical radii at the origin. The localization (site calibration) fits a similarity transform
-    /// (translation, rotation, scale) to the horizontal control points by least squares, and a constant
-    /// height shift to the vertical ones; residuals are the fitted minus the known coordinates.
+    /// there is no projection and conversions answer the missing value. Latitudes and longitudes are in
+    /// radians, as the receiver gives them. The origin's latitude and longitude map to the given northing
+    /// and easting; other positions are placed by the WGS84 meridian and prime-vertical radii at the origin.
+    /// The localization (site calibration) fits a similarity transform (translation, rotation, scale) to the
+    /// horizontal control points by least squares, and a constant height shift to the vertical ones;
+    /// residuals are the fitted minus the known coordinates.
     /// </summary>
     public class ProjectionEngine : IProjectionEngine
     {
@@ -81,8 +82,8 @@ namespace Brimeto.SCS900.Framework.Data
             double pn = ((a * dn) - (b * de)) / k;
             double m, n;
             Radii(out m, out n);
-            lat = originLat + ((pn - originNorth) / m * 180.0 / Math.PI);
-            lng = originLng + ((pe - originEast) / (n * Math.Cos(originLat * Math.PI / 180.0)) * 180.0 / Math.PI);
+            lat = originLat + ((pn - originNorth) / m);
+            lng = originLng + ((pe - originEast) / (n * Math.Cos(originLat)));
             height = elevation - shiftHeight;
             return true;
         }
@@ -375,7 +376,7 @@ namespace Brimeto.SCS900.Framework.Data
         private void Radii(out double m, out double n)
         {
             double e2 = Flattening * (2.0 - Flattening);
-            double s = Math.Sin(originLat * Math.PI / 180.0);
+            double s = Math.Sin(originLat);
             double w = 1.0 - (e2 * s * s);
             m = SemiMajorAxis * (1.0 - e2) / Math.Pow(w, 1.5);
             n = SemiMajorAxis / Math.Sqrt(w);
@@ -386,8 +387,8 @@ namespace Brimeto.SCS900.Framework.Data
         {
             double m, n;
             Radii(out m, out n);
-            north = originNorth + ((lat - originLat) * Math.PI / 180.0 * m);
-            east = originEast + ((lng - originLng) * Math.PI / 180.0 * n * Math.Cos(originLat * Math.PI / 180.0));
+            north = originNorth + ((lat - originLat) * m);
+            east = originEast + ((lng - originLng) * n * Math.Cos(originLat));
         }
     }
 }

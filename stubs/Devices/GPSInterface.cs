@@ -174,6 +174,9 @@ namespace Brimeto.SCS900.Driver.GPS
                 m_bValidData = solution.m_bValidData,
                 m_dHRms = solution.m_dHRms,
                 m_dVRms = solution.m_dVRms,
+                m_dPdop = solution.m_dPdop,
+                m_dHdop = solution.m_dHdop,
+                m_dVdop = solution.m_dVdop,
                 SolutionType = solution.SolutionType,
             };
             NewStatusData?.Invoke(this, new StatusUpdateEventArg(status));

@@ -1,6 +1,7 @@
 // Stand-in for the host application: the total station (instrument) driver.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading;
 using Brimeto.Notelib;
 using Brimeto.Notelib.Units;
@@ -265,6 +266,7 @@ namespace Brimeto.SCS900.Driver.Instrument
                 shot.m_shotTimeTickCount = unchecked((uint)Environment.TickCount);
             }
             m_lastShot = shot;
+            m_faceShots[Face(shot)] = shot;
             m_lastShotData = new TsDeviceData(shot);
             NLLocation location;
             m_lastShotLocation = ShotToStationLocation(shot, out location) ? location : null;
@@ -300,6 +302,14 @@ namespace Brimeto.SCS900.Driver.Instrument
 
         private double m_tiltTrunnion = Missing;
         private double m_tiltSighting = Missing;
+
+        /// <summary>The shot last handed in face one [0] and face two [1] (zenith angle above 180°).</summary>
+        private readonly TSShotData[] m_faceShots = new TSShotData[2];
+
+        private static int Face(TSShotData shot)
+        {
+            return shot.m_dZenithAngle > Math.PI ? 1 : 0;
+        }
 
         // ---- State ----
 
@@ -615,6 +625,7 @@ namespace Brimeto.SCS900.Driver.Instrument
         public void ResetHAVA()
         {
             m_lastShot = null;
+            m_faceShots[0] = m_faceShots[1] = null;
             m_lastShotData = null;
             m_lastShotLocation = null;
         }
@@ -699,9 +710,11 @@ namespace Brimeto.SCS900.Driver.Instrument
         {
         }
 
+        /// <summary>The instrument keeps the search window (sent as a command); a connected instrument takes it.</summary>
         public bool SetSearchWindow(double leftHA, double rightHA, double topVA, double bottomVA)
         {
-            return false;
+            Sent("SearchWindow {0:F6} {1:F6} {2:F6} {3:F6}", leftHA, rightHA, topVA, bottomVA);
+            return ConnectedToInstrument;
         }
 
         /// <summary>No search can run on the stand-in: no operation starts.</summary>
@@ -759,12 +772,22 @@ namespace Brimeto.SCS900.Driver.Instrument
             return location != null && TurnTo(ComputeHAToDesign(location), ComputeVAToDesign(location), false);
         }
 
+        /// <summary>A servo instrument turns to the other face: it then reads the shot last handed in that face (none handed: it reads as before).</summary>
         public void Flip()
         {
+            Sent("Flip");
+            if (HasServo && m_lastShot != null && m_faceShots[1 - Face(m_lastShot)] != null)
+            {
+                HandShot(m_faceShots[1 - Face(m_lastShot)]);
+            }
         }
 
         public void SetInstrumentInFace1()
         {
+            if (m_lastShot != null && Face(m_lastShot) == 1)
+            {
+                Flip();
+            }
         }
 
         // ---- Target, autolock, lights ----
@@ -1127,57 +1150,118 @@ namespace Brimeto.SCS900.Driver.Instrument
             return new List<NLLocation>();
         }
 
-        // ---- Collimation and calibration: not possible without an instrument. ----
+        // ---- Collimation and calibration ----
 
+        private InstrumentAPIWrapper.COLLIMATIONTYPE m_collimationType;
+        private List<TSShotData>[] m_collimationShots;
+        private double[] m_collimationResult;
+        private readonly Dictionary<InstrumentAPIWrapper.COLLIMATIONTYPE, double[]> m_collimationErrors = new Dictionary<InstrumentAPIWrapper.COLLIMATIONTYPE, double[]>();
+
+        /// <summary>A connected instrument starts collecting the face one and face two readings of a collimation.</summary>
         public bool StartCollimation(InstrumentAPIWrapper.COLLIMATIONTYPE type)
         {
-            return false;
+            if (!ConnectedToInstrument)
+            {
+                return false;
+            }
+            m_collimationType = type;
+            m_collimationShots = new[] { new List<TSShotData>(), new List<TSShotData>() };
+            m_collimationResult = null;
+            return true;
         }
 
+        /// <summary>Takes the current reading (the last shot handed in) as an observation of the face it is in.</summary>
         public bool MeasureCollimationC1()
         {
-            return false;
+            if (!ConnectedToInstrument || m_collimationShots == null || m_lastShot == null || m_lastShot.m_dZenithAngle == Missing)
+            {
+                return false;
+            }
+            m_collimationShots[Face(m_lastShot)].Add(m_lastShot);
+            return true;
         }
 
         public bool MeasureCollimationC2()
         {
-            return false;
+            return MeasureCollimationC1();
         }
 
+        /// <summary>
+        /// From the mean face one and face two readings: horizontal collimation (HA1 - (HA2 - 180°)) / 2,
+        /// vertical index error (VA1 + VA2 - 360°) / 2 (radians). No third error is computed. False
+        /// without a reading in each face.
+        /// </summary>
         public bool FinishCollimation(out double horizontalError, out double verticalError, out double extraError)
         {
             horizontalError = Missing;
             verticalError = Missing;
             extraError = Missing;
-            return false;
+            if (m_collimationShots == null || m_collimationShots[0].Count == 0 || m_collimationShots[1].Count == 0)
+            {
+                return false;
+            }
+            double ha1 = MeanDirection(m_collimationShots[0]), ha2 = MeanDirection(m_collimationShots[1]);
+            double va1 = m_collimationShots[0].Average(shot => shot.m_dZenithAngle), va2 = m_collimationShots[1].Average(shot => shot.m_dZenithAngle);
+            horizontalError = Math.IEEERemainder(ha1 - (ha2 - Math.PI), 2.0 * Math.PI) / 2.0;
+            verticalError = (va1 + va2 - 2.0 * Math.PI) / 2.0;
+            m_collimationResult = new[] { horizontalError, verticalError };
+            return true;
+        }
+
+        private static double MeanDirection(List<TSShotData> shots)
+        {
+            return Math.Atan2(shots.Sum(shot => Math.Sin(shot.m_dAngleRight)), shots.Sum(shot => Math.Cos(shot.m_dAngleRight)));
         }
 
         public void CancelCollimationProcess()
         {
+            m_collimationShots = null;
+            m_collimationResult = null;
         }
 
+        /// <summary>The finished collimation's errors become the instrument's errors of that kind.</summary>
         public void StoreCollimationResults()
         {
+            if (m_collimationResult != null)
+            {
+                m_collimationErrors[m_collimationType] = m_collimationResult;
+            }
+            CancelCollimationProcess();
         }
 
         public bool GetCurrentCollimationErrorH(ref double error)
         {
-            return false;
+            return GetStoredCollimationError(0, ref error);
         }
 
         public bool GetCurrentCollimationErrorV(ref double error)
         {
-            return false;
+            return GetStoredCollimationError(1, ref error);
         }
 
+        /// <summary>The stored horizontal [0] or vertical [1] error of the running collimation's kind; false (error untouched) when none was stored.</summary>
+        private bool GetStoredCollimationError(int index, ref double error)
+        {
+            double[] stored;
+            if (!m_collimationErrors.TryGetValue(m_collimationType, out stored))
+            {
+                return false;
+            }
+            error = stored[index];
+            return true;
+        }
+
+        /// <summary>A connected instrument with its compensator on balances on its tilt reading.</summary>
         public bool StartCompensatorCalibration()
         {
-            return false;
+            return ConnectedToInstrument && m_compensatorOn && m_tiltTrunnion != Missing;
         }
 
+        /// <summary>Finding the tilt offset turns the instrument through both faces: it needs a servo and a tilt reading.</summary>
         public bool StartFindTiltOffset()
         {
-            return false;
+            Sent("FindTiltOffset");
+            return HasServo && m_tiltTrunnion != Missing;
         }
 
         // ---- Computations ----

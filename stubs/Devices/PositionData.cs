@@ -53,6 +53,9 @@ namespace Brimeto.SCS900.Framework.Position
         public double m_dHt;
         public double m_dHRms;
         public double m_dVRms;
+        public double m_dPdop;
+        public double m_dHdop;
+        public double m_dVdop;
         public float m_fSigmaE;
         public float m_fSigmaN;
         public float m_fSigmaU;

@@ -34,11 +34,14 @@ namespace Brimeto.Notelib
             return SlopeMeasureRadius;
         }
 
+        /// <summary>What a file name may not hold: the platform's invalid characters and those of the device's file names.</summary>
+        internal static readonly char[] InvalidFileNameChars = (new string(System.IO.Path.GetInvalidFileNameChars()) + "\\/:*?\"<>|").ToCharArray();
+
         /// <summary>The characters of the file name that a file name may not hold, each once; empty if none.</summary>
         public static string GetInvalidFileNameChars(string fileName)
         {
             StringBuilder found = new StringBuilder();
-            char[] invalid = System.IO.Path.GetInvalidFileNameChars();
+            char[] invalid = InvalidFileNameChars;
             foreach (char c in fileName ?? string.Empty)
             {
                 if (Array.IndexOf(invalid, c) >= 0 && found.ToString().IndexOf(c) < 0)

@@ -66,5 +66,9 @@ namespace Brimeto.SCS900.Framework.Converter
     /// <summary>Raised when a text typed by the user is not a valid value.</summary>
     public class FormatInvalidValueException : System.FormatException
     {
+        public FormatInvalidValueException()
+            : base(Brimeto.Notelib.NLSmartString.SafeToString(Brimeto.SCS900.Resources.SCS900Strings.Err_NotAValidValue))
+        {
+        }
     }
 }

@@ -1364,9 +1364,12 @@ namespace Brimeto.SCS900.UI
             return elevation;
         }
 
+        /// <summary>Reads the box: a number, or "?" (a missing value, as the formatters show and read it).</summary>
         public bool Parse(out double value)
         {
-            return double.TryParse(valueText.Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out value);
+            value = NLConstants.MissingValue;
+            return valueText.Trim() == NLSmartString.SafeToString(NLConstants.NL_MISSING_SMARTSTRING)
+                || double.TryParse(valueText.Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out value);
         }
 
         public void CloseDropDown()
@@ -1376,7 +1379,8 @@ namespace Brimeto.SCS900.UI
         private void ShowCurrent()
         {
             double d = type == DoubleValueType.ePointHeight ? height : elevation;
-            valueText = double.IsNaN(d) ? string.Empty : d.ToString("F3", CultureInfo.InvariantCulture);
+            valueText = double.IsNaN(d) ? string.Empty
+                : NLConstants.IsMissingValue(d) ? NLSmartString.SafeToString(NLConstants.NL_MISSING_SMARTSTRING) : d.ToString("F3", CultureInfo.InvariantCulture);
         }
     }
 

@@ -152,6 +152,10 @@ namespace Brimeto.SCS900.Framework.Workflow
             return preCommands.All(command => command.Run());
         }
 
+        /// <summary>
+        /// The task checks its entries; an entry error it lets out (a text that is not a number) is
+        /// caught as the host's engine catches it: its message is the error and the panel stays open.
+        /// </summary>
         internal bool ValidateData(out NLSmartString errorMsg)
         {
             IsAcceptingData = true;
@@ -159,12 +163,18 @@ namespace Brimeto.SCS900.Framework.Workflow
             {
                 return OnValidateData(out errorMsg);
             }
+            catch (Exception e) when (EntryError(e) != null)
+            {
+                errorMsg = EntryError(e);
+                return false;
+            }
             finally
             {
                 IsAcceptingData = false;
             }
         }
 
+        /// <summary>The task acts on accept; an entry error it lets out is shown and the panel stays open.</summary>
         internal bool PerformAction()
         {
             IsAcceptingData = true;
@@ -172,10 +182,21 @@ namespace Brimeto.SCS900.Framework.Workflow
             {
                 return PostCommandOnly || OnAction();
             }
+            catch (Exception e) when (EntryError(e) != null)
+            {
+                ShowErrorMessage(EntryError(e));
+                return false;
+            }
             finally
             {
                 IsAcceptingData = false;
             }
+        }
+
+        /// <summary>The message of an entry error (a formatter's or a param's refusal of a text), or null for any other exception.</summary>
+        private static NLSmartString EntryError(Exception e)
+        {
+            return (e as NLSmartStringException)?.SmartMessage ?? (e is FormatException ? NLSmartString.FromFixedText(e.Message) : null);
         }
 
         internal bool RunPostCommands()

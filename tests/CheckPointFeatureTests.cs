@@ -17,8 +17,8 @@ namespace Brimeto.SCS900.FeatureSet.Tests
 
     /// <summary>
     /// The check of a design point (a utility valve of the job), run as the host changes features: the
-    /// check start feature, then the check point feature. From the start alone the check point feature
-    /// has no check start feature before it and refuses (StakeSelectionTests).
+    /// check start feature, which switches to the check point feature. From the start alone the check
+    /// point feature has no check start feature before it and refuses (StakeSelectionTests).
     /// </summary>
     public class CheckPointFeatureTests : IDisposable
     {
@@ -44,9 +44,12 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             GPSInterface.TheReceivers.Connect();
             GPSInterface.TheReceivers.HandPosition(new gpsRawData { m_bValidData = true, m_dHt = 99.8, m_iNumSatsUsedInPos = 8 }, new NLLocation(1000.03, 2000, 99.8));
 
+            // The check start feature, on a point checked by the check point method, switches to
+            // STAKEOUT_CHECK_POINT: the check point feature, which takes the point from it.
+            WorkflowManager.Instance.CreateWorkflowArgsQuickModifier(typeof(SelectObjectsWorkflowArgs)).SetIntValue(SelectObjectsWorkflowArgs.LastObjectMethod, (int)HostController.Feature("STAKEOUT_CHECK_POINT"));
             host = new HostController();
             host.Change("ChangeFeature", "FEATURE_CHECK_LINE");
-            Assert.Equal("CheckPointFeature", host.Change("ChangeFeature", "FEATURE_CHECK_POINT").GetType().Name);
+            Assert.Equal("CheckPointFeature", host.Top);
         }
 
         [Fact]

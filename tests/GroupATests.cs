@@ -293,7 +293,9 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             {
                 string output = HostRun.Run("EZLevelSettingsWorkflow", "Lbl_Benchmark_Elevation=100", "Lbl_EZ_Level_ElevationFormat(Menu_EZ_Level)=101.5");
 
-                Assert.Contains("finished: Accepted", output);
+                // Accept opens the settings again (EZLEVELSETTINGSNEW) to re-measure, on the stored elevations.
+                Assert.Contains("Lbl_Benchmark_Elevation: 100.000 m", output);
+                Assert.Contains("still open", output);
                 Assert.Equal(100.0, EZLevelSettingsArgs.BenchmarkElevation.DoubleValue, 6);
                 Assert.Equal(101.5, EZLevelSettingsArgs.EZLevelElevation.DoubleValue, 6);
 

@@ -31,6 +31,32 @@ namespace Brimeto.SCS900.FeatureSet.Tests
 
     public class DefinePlaneTests
     {
+        /// <summary>
+        /// Opens the plane definition and picks the three-point plane: the point picking
+        /// (Define_Plane_Points) opens on the plane's points kept in the settings; the user accepts
+        /// it, or cancels it and keys the names in.
+        /// </summary>
+        private static IWorkflow ThreePointPlane(string first, string second, string third, bool accept)
+        {
+            GroupB2.Params.SetValue(StakeoutPlaneSettingsArgs.PlaneFirstPoint, NLSmartString.FromFixedText(first));
+            GroupB2.Params.SetValue(StakeoutPlaneSettingsArgs.PlaneSecondPoint, NLSmartString.FromFixedText(second));
+            GroupB2.Params.SetValue(StakeoutPlaneSettingsArgs.PlaneThirdPoint, NLSmartString.FromFixedText(third));
+            GroupB2.Params.SetIntValue(StakeoutPlaneSettingsArgs.PlaneType, 0);
+            IWorkflow workflow = Gps.Start("DefinePlaneWorkflow");
+            Site.Enter("Lbl_PlaneType", "Txt_ThreePointPlane");
+            Assert.Equal("ThreePointPlaneWorkflow", WorkflowManager.Instance.ActiveWorkflow.GetType().Name);
+            if (accept)
+            {
+                WorkflowManager.Instance.ActiveWorkflow.Accept();
+            }
+            else
+            {
+                WorkflowManager.Instance.ActiveWorkflow.Cancel();
+            }
+
+            return workflow;
+        }
+
         [Fact]
         public void ThreePointPlaneIsSavedAsADesignThroughTheThreePoints()
         {
@@ -42,13 +68,22 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             GroupB2.PutPoint("PL1", 2000.0, 1000.0, 50.0);
             GroupB2.PutPoint("PL2", 2010.0, 1000.0, 51.0);
             GroupB2.PutPoint("PL3", 2000.0, 1020.0, 46.0);
+            try
+            {
+                IWorkflow workflow = ThreePointPlane("PL1", "PL2", "PL3", true);
+                Assert.Contains("Lbl_SecondPoint: PL2", Gps.Panel());
+                Site.Enter("Lbl_SavePlaneAsDesign", "true");
+                Site.Enter("Lbl_NewDesignName1", "Plane1");
+                workflow.Accept();
 
-            string output = HostRun.Run("DefinePlaneWorkflow", "Lbl_PlaneType=Txt_ThreePointPlane",
-                "Lbl_FirstPoint=PL1", "Lbl_SecondPoint=PL2", "Lbl_ThirdPoint=PL3",
-                "Lbl_SavePlaneAsDesign=true", "Lbl_NewDesignName1=Plane1");
+                Assert.Contains("Lbl_StakeoutPlaneSaved", Gps.Panel());
+                Assert.Equal(WorkflowResult.Accepted, workflow.Result);
+            }
+            finally
+            {
+                Gps.CloseAll();
+            }
 
-            Assert.Contains("Lbl_StakeoutPlaneSaved", output);
-            Assert.Contains("finished: Accepted", output);
             Assert.Equal(2, StakeoutPlaneSettingsArgs.PlaneType.IntValue);
             Assert.Equal("PL2", StakeoutPlaneSettingsArgs.PlaneSecondPoint.StringValue);
 
@@ -76,17 +111,28 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             GroupB2.PutPoint("PR3", 0.0, 10.0, 10.0);
             SCS900ShapeObjectDB.Instance.DeletePoint(SCS900ShapeObjectDB.Instance.GetPointByName("PR2D"));
             SCS900ShapeObjectDB.Instance.CreateJobPoint(new NLLocation(5.0, 5.0), "PR2D");
+            try
+            {
+                IWorkflow workflow = ThreePointPlane(string.Empty, string.Empty, string.Empty, false);
+                Site.Enter("Lbl_FirstPoint", first);
+                Site.Enter("Lbl_SecondPoint", second);
+                Site.Enter("Lbl_ThirdPoint", third);
+                workflow.Accept();
 
-            string output = HostRun.Run("DefinePlaneWorkflow", "Lbl_PlaneType=Txt_ThreePointPlane",
-                "Lbl_FirstPoint=" + first, "Lbl_SecondPoint=" + second, "Lbl_ThirdPoint=" + third);
-
-            Assert.Contains(message, output);
-            Assert.Contains("still open", output);
+                Assert.Contains(message, Gps.Panel());
+                Assert.False(workflow.IsFinished);
+            }
+            finally
+            {
+                Gps.CloseAll();
+            }
         }
 
         [Fact]
         public void SavingTheSlopingPlaneNeedsADesignName()
         {
+            // A three-point plane left without its points would open the point picking first.
+            GroupB2.Params.SetIntValue(StakeoutPlaneSettingsArgs.PlaneType, 0);
             GroupB2.PutPoint("PO1", 0.0, 0.0, 10.0);
 
             string output = HostRun.Run("DefinePlaneWorkflow", "Lbl_PlaneType=Txt_SlopingPlane", "Lbl_OriginPt=PO1",

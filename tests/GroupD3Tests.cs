@@ -38,7 +38,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
         }
 
         /// <summary>Opens the calibration on the stored points (the args' hidden "viewing" entry is set).</summary>
-        private static IProjectionEngine Resume(double toleranceV)
+        internal static IProjectionEngine Resume(double toleranceV)
         {
             IProjectionEngine engine = SCS900ShapeObjectDB.Instance.GetProjectionEngine();
             engine.Initialize();

@@ -22,6 +22,21 @@ namespace Brimeto.SCS900.FeatureSet.Tests
         {
             GlobalData.NewStakeObject = stakeObject;
             GlobalData.NewCheckObject = null;
+            InstrumentsInterface instrument = Instrument();
+            try
+            {
+                return HostRun.Run(args);
+            }
+            finally
+            {
+                instrument.Disconnect();
+                GlobalData.NewStakeObject = null;
+            }
+        }
+
+        /// <summary>The instrument connected and set up as described above, holding its shot.</summary>
+        public static InstrumentsInterface Instrument()
+        {
             InstrumentsInterface instrument = InstrumentsInterface.TheInstruments;
             instrument.Connect();
             foreach (InstrumentCapabilities capability in Enum.GetValues(typeof(InstrumentCapabilities)))
@@ -33,15 +48,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             instrument.HI = 0.0;
             instrument.HR = 0.0;
             instrument.HandShot(new TSShotData { m_dAngleRight = Math.PI / 2, m_dZenithAngle = Math.PI / 2, m_dSlopeDistance = 7.0 });
-            try
-            {
-                return HostRun.Run(args);
-            }
-            finally
-            {
-                instrument.Disconnect();
-                GlobalData.NewStakeObject = null;
-            }
+            return instrument;
         }
 
         /// <summary>The design point 1000 E 2000 N 100 Z.</summary>
@@ -143,7 +150,6 @@ namespace Brimeto.SCS900.FeatureSet.Tests
         }
 
         [Theory]
-        [InlineData("FEATURE_STAKE_OUT_START", "StakeoutStartFeature")]
         [InlineData("FEATURE_STAKE_SELECT_DESIGN_ELEMENT", "FeatureVariantFortyThree")]
         [InlineData("FEATURE_COGO_STAKE_REFERENCE_STRING", "StakeoutRoadFeature")]
         [InlineData("FEATURE_CHECK_LINE", "CheckLineFeature")]

@@ -54,10 +54,14 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             get { return host.Top; }
         }
 
-        /// <summary>The top bars as the start prints them: each control's label and value.</summary>
+        /// <summary>The top bars as the start prints them: each control's label and value, each scrolling item's text.</summary>
         public string Topbar
         {
-            get { return string.Join("\n", host.MainForm.Topbars.OfType<GCFixedTopbarControl>().Select(t => string.Join(" | ", t.Controls.OfType<IHeadlessControl>().Select(c => c.ToString())))); }
+            get
+            {
+                return string.Join("\n", host.MainForm.Topbars.OfType<GCFixedTopbarControl>().Select(t => string.Join(" | ", t.Controls.OfType<IHeadlessControl>().Select(c => c.ToString())))
+                    .Concat(host.MainForm.Topbars.OfType<GCScrollingTopbarControl>().Select(t => string.Join(" | ", t.Items.Select(i => i.Text)))));
+            }
         }
 
         public string Messages
@@ -70,6 +74,12 @@ namespace Brimeto.SCS900.FeatureSet.Tests
         {
             IHeadlessControl control = host.MainForm.Topbars.OfType<GCFixedTopbarControl>().SelectMany(t => t.Controls).OfType<IHeadlessControl>().Single(c => c.Label == label);
             WorkflowManager.Instance.Invoke(() => control.UserEnter(value));
+        }
+
+        /// <summary>The host changes to another feature, as a feature's event asks it.</summary>
+        public void Change(string feature)
+        {
+            host.Change("ChangeFeature", feature);
         }
 
         /// <summary>The user presses Enter on the main window.</summary>
@@ -151,12 +161,15 @@ namespace Brimeto.SCS900.FeatureSet.Tests
                 Assert.Contains("Lbl_PointName: P7 | List_List: [button] | SelectLine: [button]", run.Topbar);
 
                 // Enter runs the stake out licensing workflow (the stand-in has none: it ends accepted),
-                // keeps the point method as the last object method and stacks FEATURE_TYPE.STAKEOUT_OBJECT,
-                // which finds no feature, so this one stays.
+                // keeps the point method as the last object method and stacks FEATURE_TYPE.STAKEOUT_OBJECT:
+                // the stake start feature, which takes the point from this one and stakes it with its side
+                // slope, then the point stake out.
                 WorkflowManager.Instance.CreateWorkflowArgsQuickModifier(typeof(SelectObjectsWorkflowArgs)).SetIntValue(SelectObjectsWorkflowArgs.LastObjectMethod, 0);
                 run.PressEnter();
                 Assert.Equal(SelectionFeatureRun.FeatureValue("STAKEOUT_POINT"), SelectObjectsWorkflowArgs.LastObjectMethod.IntValue);
-                Assert.Equal("StakeTapHandler", run.Top);
+                Assert.Equal("SideSlopeWorkflow", WorkflowManager.Instance.ActiveWorkflow.GetType().Name);
+                WorkflowManager.Instance.ActiveWorkflow.Accept();
+                Assert.Equal("StakeoutPointFeature", run.Top);
                 Assert.Equal(string.Empty, run.Messages);
             }
         }

@@ -194,6 +194,9 @@ namespace Brimeto.SCS900.UI
 
         public MessageBoxResultType Answer { get; set; }
 
+        /// <summary>The floating message box shown (null for the other kinds), which a user can tap.</summary>
+        public GCFloatingMessageBox Floating { get; set; }
+
         public override string ToString()
         {
             string title = Title == null || Title.IsEmpty() ? string.Empty : Title + ": ";
@@ -644,7 +647,8 @@ namespace Brimeto.SCS900.UI
         {
             ShownMessage shown = new ShownMessage { Kind = "Floating", Text = message, Type = MessageBoxType.Information, Answer = MessageBoxResultType.None };
             Messages.Add(shown);
-            return new GCFloatingMessageBox(shown);
+            shown.Floating = new GCFloatingMessageBox(shown);
+            return shown.Floating;
         }
 
         /// <summary>Message boxes answer at once: none is ever showing.</summary>

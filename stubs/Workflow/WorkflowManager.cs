@@ -127,6 +127,20 @@ namespace Brimeto.SCS900.Framework.Workflow
             { WORKFLOW_TYPE.VIEW_RESULTS, "ViewResultsWorkflow" },
             { WORKFLOW_TYPE.WF_COLLECT_WITH_TS, "CollectWithTSWorkflow" },
             { WORKFLOW_TYPE.WORKFLOW_ADD_POINT_TO_DB, "AddPointToDBWorkflow" },
+            // Members the code opens the project's own workflows by (README: Joined names).
+            { WORKFLOW_TYPE.CALIBRATIONREPORT, "CalibrationReportWorkflow" },
+            { WORKFLOW_TYPE.MOVEBASE, "MoveBaseWorkflow" },
+            { WORKFLOW_TYPE.CAMERA_SETTINGS, "CameraSettingsWorkflow" },
+            { WORKFLOW_TYPE.EDIT_CHANGE_TARGET, "ChangeTargetWorkflow" },
+            { WORKFLOW_TYPE.TURN_TO_TARGET, "TurnToTargetWorkflow" },
+            { WORKFLOW_TYPE.SearchTarget, "SearchTargetWorkflow" },
+            { WORKFLOW_TYPE.DEFINE_PLANE, "DefinePlaneWorkflow" },
+            { WORKFLOW_TYPE.Define_Plane_Points, "ThreePointPlaneWorkflow" },
+            { WORKFLOW_TYPE.EZLEVELSETTINGSNEW, "EZLevelSettingsWorkflow" },
+            { WORKFLOW_TYPE.KeyInRoadSettings, "KeyInRoadSettingsWorkflow" },
+            { WORKFLOW_TYPE.Stakeout_Road_Settings, "StakeoutRoadSettingWorkflow" },
+            { WORKFLOW_TYPE.wfRoadSettings, "StakeoutRoadFeatureSettingWorkflow" },
+            { WORKFLOW_TYPE._SideSlopeWorkflow, "SideSlopeWorkflow" },
         };
 
         /// <summary>Args classes the host registers for workflow classes whose constructor names only IWorkflowArgs.</summary>

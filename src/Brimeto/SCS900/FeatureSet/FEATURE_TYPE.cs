@@ -165,7 +165,6 @@ namespace Brimeto.SCS900.FeatureSet
         INS_LINE,
         STAKEOUT_CHECK_LINE_START,
         STAKEOUT_CHECK_LINE_START_OPTIONS,
-        STAKEOUT_CHECK_POINT,
         SELECT_OBJECT,
         STAKEOUT_LINE_START_PT_OPTIONS,
         STAKEOUT_LINE_SELECT_START_PT_AND_CHECK,
@@ -191,8 +190,6 @@ namespace Brimeto.SCS900.FeatureSet
         fPlanPt,
         EZ_LEVEL_WINDOW_FEATURE,
         FEATURE_TYPE_SELECT_OBJECT,
-        FEATURE_TYPE_STAKE_MAP_POINT,
-        FEATURE_TYPE_STAKE_MAP_ALIGNMENT,
         STAKEOUT_POINT_SLOPE,
         STAKEOUT_POINT_CATCH,
         STAKEOUT_ROAD_POINT,
@@ -208,7 +205,6 @@ namespace Brimeto.SCS900.FeatureSet
         UTILITY_INSPECT_CIRCUIT,
         UTILITY_INSPECT_NODE,
         UTILITY_INSPECTION,
-        STAKEOUT_OBJECT,
         COMMAND_MENU,
         STAKEOUT_LEAVE,
         UNKNOWN,
@@ -217,10 +213,16 @@ namespace Brimeto.SCS900.FeatureSet
         _StakePatternCollectionContext,
         _StakeoutPatternPointChecker,
         _PointParamCollectionContext,
-        _PointStakeout,
         _LineSelectionContext,
         _CADStakeout,
         _AlignmentStakeout,
-        _LineStakeout,
+
+        // Names that features switch or stack to, joined to the feature that answers them (see the README).
+        STAKEOUT_CHECK_POINT = FEATURE_CHECK_POINT,
+        _PointStakeout = FEATURE_STAKE_OUT_POINT,
+        _LineStakeout = FEATURE_STAKE_OUT_LINE,
+        FEATURE_TYPE_STAKE_MAP_POINT = FEATURE_STAKE_OUT_POINT,
+        FEATURE_TYPE_STAKE_MAP_ALIGNMENT = FEATURE_STAKE_OUT_LINE,
+        STAKEOUT_OBJECT = FEATURE_STAKE_OUT_START,
     }
 }

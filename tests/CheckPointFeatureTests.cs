@@ -63,7 +63,9 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             confirm.Accept();
 
             Assert.Equal(WorkflowResult.Accepted, confirm.Result);
-            IGCPoint stored = SCS900ShapeObjectDB.Instance.GetPointByName(name);
+            // Stored after the design point, which takes the job's next free number as its name too.
+            IGCPoint stored = SCS900ShapeObjectDB.Instance.GetLastStoredJobPoint();
+            Assert.Equal(name, stored.Name);
             Assert.Equal(1000.03, stored.Location.x, 6);
             Assert.Equal(99.8, stored.Location.z, 6);
         }

@@ -163,7 +163,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
         }
 
         [Fact]
-        public void ANameInTheJobIsRefusedAndOneAddedBeforeMovesOnToTheNextFree()
+        public void ANameInTheJobOrAddedBeforeMovesOnToTheNextFree()
         {
             // B4P7 is stored in the job; B4Q1 was added in this session but is not stored yet.
             IWorkflow workflow = Open(B4.Point("B4P7", 10, 10, 0), new ControlShapePoint(null, new NLLocation(20, 20, 0), "B4Q1", string.Empty));
@@ -174,7 +174,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
                 Enter("Lbl_Northing", "2");
                 Enter("Lbl_Elevation", "3");
                 workflow.Accept();
-                Assert.Contains("InvalidNameMsg(Substring_Point)", B4.Messages());
+                Assert.Equal("B4P8", B4.Panel().Find("Lbl_PointName").Display);
 
                 Enter("Lbl_PointName", "B4Q1");
                 workflow.Accept();
@@ -191,7 +191,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
 
     public class PointManagerEditTests
     {
-        private static IWorkflow Open()
+        internal static IWorkflow Open()
         {
             // The point manager hands over its list: sorted by name, the point comes first.
             var manager = new SCS900PointManager();
@@ -202,20 +202,20 @@ namespace Brimeto.SCS900.FeatureSet.Tests
         }
 
         /// <summary>The value box that follows the field's label.</summary>
-        private static void Edit(string label, string value)
+        internal static void Edit(string label, string value)
         {
             var controls = B4.Panel().AllControls().OfType<IHeadlessControl>().ToList();
             int at = controls.FindIndex(c => c.Label == label && !(c is IGCCompoundControl));
             B4.Enter(controls.Skip(at + 1).OfType<GCEditableTextControl>().First(), value);
         }
 
-        private static void Save()
+        internal static void Save()
         {
             B4.Enter(B4.Panel().AllControls().OfType<IHeadlessControl>().First(c => c.Display == "[Btn_Save]"), "Btn_Save");
         }
 
         /// <summary>A control point whose name sorts first in the job.</summary>
-        private static IGCPoint FirstPoint()
+        internal static IGCPoint FirstPoint()
         {
             return SCS900ShapeObjectDB.Instance.GetPointByName("000B4EDIT")
                 ?? SCS900ShapeObjectDB.Instance.CreateJobControlPoint(new NLLocation(500, 600, 7), "000B4EDIT");
@@ -257,7 +257,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
                 Edit("Lbl_PointName", "B4TAKEN");
                 Save();
 
-                Assert.Contains("InvalidNameMsg(Substring_Point)", B4.Messages());
+                Assert.Contains("Err_Next_PointFormat(B4TAKEN, B4TAKEN1)", B4.Messages());
                 Assert.Equal("000B4EDIT", point.Name);
             }
             finally

@@ -184,7 +184,8 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             arc.AddSegment(new NLArcSegment(new NLLocation(12200, 12000, 5), new NLLocation(12300, 12000, 5), new NLLocation(12300, 12100, 5), false, false, 0, 157.08));
             Db.AddJobPolyline(arc);
 
-            List<IGCPoint> created = Create(UIBitmapButton.iconPointCreationRadiusPoint, new[] { arc }, null, new NLLocation(12250, 12050, 0));
+            // The tap lies on the arc (100 m from the centre), 28 m off its chord.
+            List<IGCPoint> created = Create(UIBitmapButton.iconPointCreationRadiusPoint, new[] { arc }, null, new NLLocation(12240, 12080, 0));
 
             AssertAt(Assert.Single(created), 12300, 12000, 5);
         }

@@ -319,11 +319,28 @@ namespace Brimeto.SCS900.Data.DataManagement
         public static void EditObjectData(global::Brimeto.SCS900.Framework.Data.IGCShapeObject arg0, global::Brimeto.SCS900.Framework.Map.IGCMapManager arg1, System.Func<global::Brimeto.SCS900.Framework.Workflow.IWorkflow, bool> arg2)
         {
         }
+        /// <summary>Adds the job's utility lines that pass within the distance of (x, y) in plan.</summary>
         public static void FindCheckLines(double arg0, double arg1, double arg2, object arg3, System.Collections.Generic.List<global::Brimeto.SCS900.Framework.Data.IGCShapeObject> arg4, global::Brimeto.SCS900.Framework.Data.IGCUtilityRunPolyline arg5)
         {
+            var at = new global::Brimeto.Notelib.NLLocation(arg0, arg1);
+            foreach (global::Brimeto.SCS900.Framework.Data.IGCPolyline line in SCS900ShapeObjectDB.Instance.InspectionDataManager.UtilityLines())
+            {
+                for (int i = 0; i < line.SegmentCount; i++)
+                {
+                    if (global::Brimeto.SCS900.Framework.Workflow.MapBasedWorkflowTaskWithTopControls.DistanceToSegment(at, line.GetSegment(i)) <= arg2)
+                    {
+                        arg4.Add((global::Brimeto.SCS900.Framework.Data.IGCShapeObject)line);
+                        break;
+                    }
+                }
+            }
         }
+        /// <summary>Adds the job's points within the distance of (x, y) in plan, nearest first.</summary>
         public static void FindCheckPoints(double arg0, double arg1, double arg2, object arg3, System.Collections.Generic.List<global::Brimeto.SCS900.Framework.Data.IGCShapeObject> arg4, global::Brimeto.SCS900.Framework.Data.IGCUtilityRunPolyline arg5)
         {
+            var at = new global::Brimeto.Notelib.NLLocation(arg0, arg1);
+            arg4.AddRange(System.Linq.Enumerable.OrderBy(System.Linq.Enumerable.Where(SCS900ShapeObjectDB.Instance.GetAllPoints(null),
+                p => p.Location != null && p.Location.Inverse(at) <= arg2), p => p.Location.Inverse(at)));
         }
         public static void FindLinesAndRoads(object arg0, object arg1, double arg2, object arg3, System.Collections.Generic.List<global::Brimeto.SCS900.Framework.Data.IGCShapeObject> arg4, bool arg5, bool arg6)
         {

@@ -51,12 +51,14 @@ namespace Brimeto.SCS900.Data.DataManagement
 {
     using System;
     using System.Collections.Generic;
+    using System.Linq;
     using Brimeto.Notelib;
     using Brimeto.SCS900.Framework.Data;
 
     /// <summary>
     /// The utility inspection of the job: the run and object the user checks, and the job's runs.
-    /// The stand-in job holds no inspection records: lookups answer nothing found.
+    /// The job's utility nodes and lines are looked up by name; the stand-in job holds no inspection
+    /// records, so lookups of those answer nothing found.
     /// </summary>
     public class InspectionDataManager
     {
@@ -74,14 +76,21 @@ namespace Brimeto.SCS900.Data.DataManagement
             return RunPolylines.FindAll(r => r.ContainsObject(selected as IGCShapeObject));
         }
 
+        /// <summary>The job's utility lines: its lines that are utility lines, and the runs of the inspection that are lines.</summary>
+        internal IEnumerable<IGCPolyline> UtilityLines()
+        {
+            return SCS900ShapeObjectDB.Instance.GetAllRegularPolylines().OfType<IGCUtilityLinePolyline>().OfType<IGCPolyline>()
+                .Concat(RunPolylines.OfType<IGCPolyline>()).Distinct();
+        }
+
         public IGCUtilityNodePoint GetUtilityNodeByName(string name)
         {
-            return null;
+            return SCS900ShapeObjectDB.Instance.GetAllPoints(null).OfType<IGCUtilityNodePoint>().FirstOrDefault(n => string.Equals(n.ToString(), name, StringComparison.OrdinalIgnoreCase));
         }
 
         public IGCUtilityLinePolyline GetUtilityLinePolylineByName(string name)
         {
-            return null;
+            return UtilityLines().OfType<IGCUtilityLinePolyline>().FirstOrDefault(l => string.Equals(l.ToString(), name, StringComparison.OrdinalIgnoreCase));
         }
 
         public IGCUtilityRunPolyline GetUtilityRunPolylineByName(string name)

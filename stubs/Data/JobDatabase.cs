@@ -222,20 +222,29 @@ namespace Brimeto.SCS900.Data.DataManagement
             return kept;
         }
 
-        /// <summary>A name is valid when it is not empty and has no leading/trailing blanks; a point name must not be in use.</summary>
+        /// <summary>A name is valid when it is not empty and has no leading/trailing blanks (its form only: callers check clashes themselves).</summary>
         public bool IsValidPointName(string name, bool isCheckLineName)
         {
-            if (string.IsNullOrEmpty(name) || name.Trim() != name)
-            {
-                return false;
-            }
-
-            return isCheckLineName || GetPointByName(name) == null;
+            return !string.IsNullOrEmpty(name) && name.Trim() == name;
         }
 
-        /// <summary>The name itself when free, else the next name by incrementing its trailing number.</summary>
+        /// <summary>
+        /// The name itself when free, else the next name by incrementing its trailing number; a format
+        /// ("%d") gives the first number from 1 up whose name in that format is free.
+        /// </summary>
         public string GetNextAvailablePointName(string name)
         {
+            if (name != null && name.Contains("%d"))
+            {
+                int number = 1;
+                while (GetPointByName(name.Replace("%d", number.ToString(CultureInfo.InvariantCulture))) != null)
+                {
+                    number++;
+                }
+
+                return name.Replace("%d", number.ToString(CultureInfo.InvariantCulture));
+            }
+
             string candidate = string.IsNullOrEmpty(name) ? "1" : name;
             while (GetPointByName(candidate) != null)
             {

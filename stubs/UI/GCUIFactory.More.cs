@@ -127,6 +127,8 @@ namespace Brimeto.SCS900.UI
 
         IGCMapFrame CreateMapFrame();
 
+        IGCPanel3DMapControl Create3DMapControl(IGCMap map);
+
         IGCMapManager GetMapManager();
 
         IGCGUISettings GetGUISettings();
@@ -484,6 +486,12 @@ namespace Brimeto.SCS900.UI
         public IGCMapFrame CreateMapFrame()
         {
             return new GCMapFrame(MapManager?.GetPlanMap());
+        }
+
+        /// <summary>The 3D view of the map, for a task that shows the map in 3D.</summary>
+        public IGCPanel3DMapControl Create3DMapControl(IGCMap map)
+        {
+            return new GCPanel3DMapControl(new GCMapFrame(map));
         }
 
         public IGCMapManager GetMapManager()

@@ -22,7 +22,7 @@ namespace Brimeto.SCS900.Framework.Workflow
         /// <summary>The maps of the application (the workflow manager's when not set).</summary>
         protected IGCMapManager m_mapManager;
 
-        /// <summary>The map control the task's panel shows (a headless one when not set).</summary>
+        /// <summary>The map control the task's panel shows (a headless one, in 3D where the task asks for it, when not set).</summary>
         protected IGCMapControl m_mapControl;
 
         /// <summary>The map the task works on (set by the start or a test; else the plan map).</summary>
@@ -106,7 +106,7 @@ namespace Brimeto.SCS900.Framework.Workflow
 
             if (m_mapControl == null)
             {
-                m_mapControl = new GCMapControl(new GCMapFrame(CurrentMap));
+                m_mapControl = Is3DView ? GetUIFactory().Create3DMapControl(CurrentMap) : new GCMapControl(new GCMapFrame(CurrentMap));
             }
 
             OnInitMap(CurrentMap);
@@ -116,6 +116,12 @@ namespace Brimeto.SCS900.Framework.Workflow
         protected virtual eMapViewMode InitMapMode
         {
             get { return default(eMapViewMode); }
+        }
+
+        /// <summary>True for a task that shows the map in 3D.</summary>
+        protected virtual bool Is3DView
+        {
+            get { return false; }
         }
 
         protected override bool OnCreatePanel(IGCExpandablePanel panel, IGCUIFactory UIFactory)
@@ -391,10 +397,24 @@ namespace Brimeto.SCS900.Framework.Workflow
         /// <summary>The args key under which the point list workflow hands back the picked point.</summary>
         public const string SelectedPointKey = "SelectedPoint";
 
-        private static double DistanceToSegment(NLLocation loc, IGCSegment segment)
+        /// <summary>
+        /// The plan distance from the location to the segment: to the nearest point of a line, or of an
+        /// arc within its sweep (else to the nearer end).
+        /// </summary>
+        internal static double DistanceToSegment(NLLocation loc, IGCSegment segment)
         {
             NLLocation a = segment.Point1.Location;
             NLLocation b = segment.Point2.Location;
+            var arc = segment as IGCArcSegment;
+            if (arc != null && arc.RadiusPoint != null)
+            {
+                NLLocation center = arc.RadiusPoint;
+                ArcDirection direction = arc.Left ? ArcDirection.Counterclockwise : ArcDirection.Clockwise;
+                return NLMath.IsAngleBetween(center.Azimuth(loc), center.Azimuth(a), center.Azimuth(b), direction)
+                    ? System.Math.Abs(center.Inverse(loc) - center.Inverse(a))
+                    : System.Math.Min(loc.Inverse(a), loc.Inverse(b));
+            }
+
             double dx = b.x - a.x;
             double dy = b.y - a.y;
             double length2 = dx * dx + dy * dy;
@@ -405,11 +425,6 @@ namespace Brimeto.SCS900.Framework.Workflow
         }
 
         protected virtual bool DelayRefresh
-        {
-            get { return false; }
-        }
-
-        protected virtual bool Is3DView
         {
             get { return false; }
         }

@@ -142,7 +142,11 @@ namespace Brimeto.SCS900.Framework.Workflow
             links.Add(new Link { From = from, Condition = condition, To = to });
         }
 
-        /// <summary>A run of tasks shown one after another.</summary>
+        /// <summary>
+        /// Names a run of steps (the header shows the name and the step; the condition says when the
+        /// name applies). The steps' order is not set here: the workflows link each step to the next
+        /// themselves (AddTaskLink), some only under a condition.
+        /// </summary>
         protected void AddWizard(NLSmartString name, params WorkflowPanelTask[] tasks)
         {
             AddWizard(name, null, tasks);
@@ -150,14 +154,9 @@ namespace Brimeto.SCS900.Framework.Workflow
 
         protected void AddWizard(NLSmartString name, ConditionChecker condition, WorkflowPanelTask[] tasks)
         {
-            for (int i = 0; i + 1 < tasks.Length; i++)
+            foreach (WorkflowPanelTask task in tasks)
             {
-                AddTaskLink(tasks[i], i == 0 ? condition : null, tasks[i + 1]);
-            }
-
-            if (tasks.Length == 1)
-            {
-                Attach(tasks[0]);
+                Attach(task);
             }
         }
 

@@ -140,4 +140,116 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             Assert.IsType<RoadStakeHalValSurfaceObjModel>(args.GetData(StakeoutRoadSettingWorkflowArgs.RoadDiscoverStakeoutRoadModel));
         }
     }
+    /// <summary>The review's volume and contour tasks, computed from the job's points and the boundary picked.</summary>
+    public class ReviewVolumeAndContourTests
+    {
+        /// <summary>A 20 m square boundary at elevation 10 (open: the task closes it), with points at 12 and 13 inside.</summary>
+        private static void SquareWithTwoPoints(double x, double y)
+        {
+            SCS900ShapeObjectDB db = SCS900ShapeObjectDB.Instance;
+            var line = new JobPolyline { Name = "I16B" + x, Type = PolylineType.Line };
+            IGCPoint[] corners =
+            {
+                B4.Point("I16C1" + x, x, y, 10), B4.Point("I16C2" + x, x + 20, y, 10),
+                B4.Point("I16C3" + x, x + 20, y + 20, 10), B4.Point("I16C4" + x, x, y + 20, 10),
+            };
+            for (int i = 1; i < corners.Length; i++)
+            {
+                line.AddSegment(new JobSegment(corners[i - 1], corners[i]));
+            }
+
+            db.AddJobPolyline(line);
+            B4.Point("I16P1" + x, x + 5, y + 5, 12);
+            B4.Point("I16P2" + x, x + 15, y + 15, 13);
+        }
+
+        private static string Report()
+        {
+            IWorkflow report = WorkflowManager.Instance.ActiveWorkflow;
+            Assert.Equal("ReportWorkflow", report.GetType().Name);
+            return string.Join("\n", ((GCExpandablePanel)report.CurrentPanel).AllControls().OfType<IHeadlessControl>().Select(c => c.Display));
+        }
+
+        [Fact]
+        public void StockpileVolumeOverTheBoundarysMeanElevation()
+        {
+            SquareWithTwoPoints(17000, 17000);
+            IWorkflow workflow = B4.Open("ReviewEditDataWorkflow");
+            try
+            {
+                B4.Tap(new NLLocation(17010, 17000));
+                workflow.Accept();
+
+                // Each point stands for half of the 400 m2: 200 * (2 + 3) above the base at 10.
+                string report = Report();
+                Assert.Contains("Area: 400.000", report);
+                Assert.Contains("Cut: 1000.000", report);
+                Assert.Contains("Volume: 1000.000", report);
+            }
+            finally
+            {
+                B4.CloseAll();
+            }
+        }
+
+        [Fact]
+        public void VolumeToAnElevationTakesCutLessFillShrunkByTheFactor()
+        {
+            SquareWithTwoPoints(17100, 17000);
+            IWorkflow workflow = B4.Open("ReviewEditDataWorkflow");
+            try
+            {
+                B4.Tap(new NLLocation(17110, 17000));
+                B4.Enter(B4.Panel().AllControls().OfType<GCDropDownMenuControl>().First(), "Item_VolumeType_MeasuredToElevation");
+                B4.Enter(B4.Panel().Find("Lbl_EnterElevation"), "12.25");
+                B4.Enter(B4.Panel().AllControls().OfType<GCDropDownMenuControl>().Last(), "Item_Shrinkage");
+                B4.Enter(B4.Panel().AllControls().OfType<GCEditableTextControl>().Last(), "0.1");
+                workflow.Accept();
+
+                // 200 * 0.75 cut, 200 * 0.25 fill: 100 net, shrunk by a tenth.
+                string report = Report();
+                Assert.Contains("Cut: 150.000", report);
+                Assert.Contains("Fill: 50.000", report);
+                Assert.Contains("Volume: 90.000", report);
+            }
+            finally
+            {
+                B4.CloseAll();
+            }
+        }
+
+        [Fact]
+        public void ContoursAreNoCloserThanTheSurfacesRangeAllows()
+        {
+            IGCPoint[] surface = { B4.Point("I16K1", 18000, 18000, -50000), B4.Point("I16K2", 18010, 18000, 0), B4.Point("I16K3", 18000, 18010, 50000) };
+            var workflow = (PanelBasedWorkflow)B4.Open("ReviewEditDataWorkflow");
+            try
+            {
+                workflow.PressLeftBarButton(UIBitmapButton.GenerateSurfaceContourMap);
+                IHeadlessControl interval = B4.Panel().AllControls().OfType<GCEditableTextControl>().Last();
+                Assert.Equal("1000.000 m", interval.Display);
+
+                // A tap on the map shows the task's accept button.
+                B4.Tap(new NLLocation(18005, 18005));
+                B4.Enter(interval, "500");
+                workflow.Accept();
+                Assert.Contains("Err_ValueOutsideMinRangeFormat(1000.000 m)", B4.Messages());
+
+                B4.Enter(interval, "2500");
+                workflow.Accept();
+
+                Assert.Equal(2500.0, ((GCMap)WorkflowManager.Instance.MapManager.GetPlanMap()).UserDefinedContours.DistInterval, 6);
+                Assert.Contains("Lowest contour: -50000.000", Report());
+                Assert.Contains("Highest contour: 50000.000", Report());
+            }
+            finally
+            {
+                B4.CloseAll();
+                foreach (IGCPoint point in surface)
+                {
+                    SCS900ShapeObjectDB.Instance.DeletePoint(point);
+                }
+            }
+        }
+    }
 }

@@ -271,12 +271,27 @@ namespace Brimeto.SCS900.Framework.Model
         }
     }
 
-    /// <summary>Contours of the measured surface at an interval (a plain stand-in: no surface is built).</summary>
+    /// <summary>
+    /// Contours of the measured surface (the job's points with an elevation) at an interval: the
+    /// lowest and highest contour elevations. The interval can be no finer than the surface's
+    /// elevation range over MaxContours lines.
+    /// </summary>
     public partial class GenerateContoursModel : CogoModel
     {
+        /// <summary>The most contour lines drawn over the surface's elevation range.</summary>
+        public const int MaxContours = 100;
+
+        private double lowest;
+        private double highest;
+
+        public double DistInterval { get; set; }
+
+        public double MinDistInterval { get; private set; }
+
+        /// <summary>Ready once a surface was made (three points and a rise between them).</summary>
         public override bool IsReadyToSave
         {
-            get { return false; }
+            get { return MinDistInterval > 0; }
         }
 
         protected override string Title
@@ -284,9 +299,25 @@ namespace Brimeto.SCS900.Framework.Model
             get { return "Contours"; }
         }
 
+        public void GenerateContours(out NLSmartString error)
+        {
+            error = null;
+            List<double> elevations = Brimeto.SCS900.Data.DataManagement.SCS900ShapeObjectDB.Instance.GetAllPoints(null)
+                .Where(p => p.Location != null && p.Location.IsValid() && p.Location.IsVerticalValid()).Select(p => p.Location.z).ToList();
+            lowest = elevations.Count < 3 ? 0 : elevations.Min();
+            highest = elevations.Count < 3 ? 0 : elevations.Max();
+            MinDistInterval = (highest - lowest) / MaxContours;
+            if (MinDistInterval <= 0)
+            {
+                error = Brimeto.SCS900.Resources.SCS900Strings.Err_FailedToCreateMeasuredSurface;
+            }
+        }
+
         protected override IEnumerable<KeyValuePair<string, double>> Results()
         {
-            yield break;
+            double interval = DistInterval > 0 ? DistInterval : MinDistInterval;
+            yield return Result("Lowest contour", Math.Ceiling(lowest / interval) * interval);
+            yield return Result("Highest contour", Math.Floor(highest / interval) * interval);
         }
     }
 }
@@ -430,18 +461,23 @@ namespace Brimeto.SCS900.Framework.Model
     using Brimeto.SCS900.Data.DataManagement;
     using Brimeto.SCS900.Framework.Data;
     using Brimeto.SCS900.Framework.WorkflowArgs;
+    using Brimeto.SCS900.Resources;
 
-    /// <summary>What a volume is computed against.</summary>
+    /// <summary>What a volume is computed against, in the order the volume task's menu lists them.</summary>
     public enum VOLCOMP_TYPE
     {
-        MeasuredToDesign,
-        MeasuredToElevation,
         Stockpile,
+        MeasuredToElevation,
+        MeasuredToDesign,
     }
 
     /// <summary>
-    /// The volume inside a boundary (a plain stand-in: it keeps the boundary and the settings but
-    /// builds no surfaces, so it never has a volume to report).
+    /// The volume inside the closed boundary lines picked, by prisms (no surface is triangulated):
+    /// each of the job's points inside a boundary (its vertices left out) stands for an equal share of
+    /// the boundary's plan area, at its height above the base. The base is the boundary's mean
+    /// elevation for a stockpile, the elevation entered, or the design surface raised by the vertical
+    /// offset. Heights above the base are cut, below it fill; the volume is cut less fill, expanded
+    /// (or, negative, shrunk) by the scale factor as a fraction.
     /// </summary>
     public class ComputeVolumeModel : CogoModel, IDisposable
     {
@@ -483,9 +519,10 @@ namespace Brimeto.SCS900.Framework.Model
             get { return base.IsIntialState && BoundaryLines.Count == 0; }
         }
 
+        /// <summary>Ready once a boundary holds one of the job's points.</summary>
         public override bool IsReadyToSave
         {
-            get { return false; }
+            get { return BoundaryLines.Any(l => Inside(Polygon(l)).Any()); }
         }
 
         protected override string Title
@@ -493,12 +530,31 @@ namespace Brimeto.SCS900.Framework.Model
             get { return "Volume"; }
         }
 
+        /// <summary>A boundary must be closed: an open line is closed in the job when the user agrees.</summary>
         public override bool AddNewLine(IGCPolyline line, out NLSmartString error)
         {
             error = null;
-            if (line == null)
+            if (line == null || BoundaryLines.Contains(line))
             {
                 return false;
+            }
+
+            if (Polygon(line).Count < 3)
+            {
+                error = SCS900Strings.Err_CannotCloseLineWithLessThan3Pts;
+                return false;
+            }
+
+            if (!line.GetPoint(0).Location.IsEqual2d(line.GetPoint(line.PointCount - 1).Location))
+            {
+                if (OnCloseLineRequest == null || !OnCloseLineRequest(SCS900Strings.Msg_CloseBoundary))
+                {
+                    return false;
+                }
+
+                OnBeforeCloseLine?.Invoke();
+                line.AddSegment(new JobSegment(line.GetPoint(line.PointCount - 1), line.GetPoint(0)));
+                OnAfterCloseLine?.Invoke();
             }
 
             BoundaryLines.Add(line);
@@ -522,7 +578,91 @@ namespace Brimeto.SCS900.Framework.Model
 
         protected override IEnumerable<KeyValuePair<string, double>> Results()
         {
-            yield break;
+            double area = 0;
+            double cut = 0;
+            double fill = 0;
+            foreach (IGCPolyline line in BoundaryLines)
+            {
+                List<NLLocation> polygon = Polygon(line);
+                double twiceArea = 0;
+                for (int i = 0; i < polygon.Count; i++)
+                {
+                    NLLocation p = polygon[i];
+                    NLLocation q = polygon[(i + 1) % polygon.Count];
+                    twiceArea += p.x * q.y - q.x * p.y;
+                }
+
+                List<double> heights = Inside(polygon).Select(at => at.z - BaseElevation(polygon, at)).Where(h => !double.IsNaN(h)).ToList();
+                double share = heights.Count == 0 ? 0 : Math.Abs(twiceArea) / 2.0 / heights.Count;
+                area += Math.Abs(twiceArea) / 2.0;
+                cut += share * heights.Where(h => h > 0).Sum();
+                fill -= share * heights.Where(h => h < 0).Sum();
+            }
+
+            yield return Result("Area", area);
+            yield return Result("Cut", cut);
+            yield return Result("Fill", fill);
+            yield return Result("Volume", (cut - fill) * (1 + ScaleFactor));
+        }
+
+        /// <summary>The line's vertices in plan, the closing one left out.</summary>
+        private static List<NLLocation> Polygon(IGCPolyline line)
+        {
+            var polygon = new List<NLLocation>();
+            for (int i = 0; i < line.PointCount; i++)
+            {
+                polygon.Add(line.GetPoint(i).Location);
+            }
+
+            if (polygon.Count > 1 && polygon[0].IsEqual2d(polygon[polygon.Count - 1]))
+            {
+                polygon.RemoveAt(polygon.Count - 1);
+            }
+
+            return polygon;
+        }
+
+        /// <summary>The locations of the job's points with an elevation inside the polygon (crossing count), its vertices left out.</summary>
+        private static IEnumerable<NLLocation> Inside(List<NLLocation> polygon)
+        {
+            foreach (IGCPoint point in SCS900ShapeObjectDB.Instance.GetAllPoints(null))
+            {
+                NLLocation at = point.Location;
+                if (at == null || !at.IsValid() || !at.IsVerticalValid() || polygon.Count < 3 || polygon.Any(v => v.IsEqual2d(at)))
+                {
+                    continue;
+                }
+
+                bool inside = false;
+                for (int i = 0, j = polygon.Count - 1; i < polygon.Count; j = i++)
+                {
+                    if ((polygon[i].y > at.y) != (polygon[j].y > at.y)
+                        && at.x < polygon[j].x + (at.y - polygon[j].y) * (polygon[i].x - polygon[j].x) / (polygon[i].y - polygon[j].y))
+                    {
+                        inside = !inside;
+                    }
+                }
+
+                if (inside)
+                {
+                    yield return at;
+                }
+            }
+        }
+
+        /// <summary>The base under the location for the volume type (NaN where the design surface has none).</summary>
+        private double BaseElevation(List<NLLocation> polygon, NLLocation at)
+        {
+            switch (CurrentVolumeType)
+            {
+                case VOLCOMP_TYPE.Stockpile:
+                    return polygon.Average(v => v.z);
+                case VOLCOMP_TYPE.MeasuredToElevation:
+                    return Elevation;
+                default:
+                    double design = NLConstants.MissingValue;
+                    return DesignSurface != null && DesignSurface.GetGradeFromSurface(at, ref design) ? design + VerticalDesignOffset : double.NaN;
+            }
         }
     }
 

@@ -22,19 +22,20 @@ namespace Brimeto.SCS900.Data.DataManagement
     {
     }
 
+    /// <summary>Kinds of line: bits of the masks the selection tasks hand over (EnableLineSelection(3u)); None is no kind.</summary>
     public enum PolylineType
     {
-        Line,
-        Chord,
-        RoadFeature,
-        None,
-        Road,
-        POLY_NORMAL,
-        Alignment,
-        Unknown,
-        Arc,
-        Design,
-        plRayBasedEarthWork,
+        Line = 1,
+        Chord = 2,
+        RoadFeature = 4,
+        None = 0,
+        Road = 8,
+        POLY_NORMAL = 16,
+        Alignment = 32,
+        Unknown = 64,
+        Arc = 128,
+        Design = 256,
+        plRayBasedEarthWork = 512,
     }
 
     public enum GCDocumentType

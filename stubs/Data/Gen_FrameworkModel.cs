@@ -137,16 +137,6 @@ namespace Brimeto.SCS900.Framework.Model
         public global::Brimeto.SCS900.Framework.Data.ShapeOffsetType SegmentOffsetType { get; set; }
     }
 
-    public partial class GenerateContoursModel
-    {
-        public void GenerateContours(out global::Brimeto.Notelib.NLSmartString arg0)
-        {
-            arg0 = default;
-        }
-        public double DistInterval { get; set; }
-        public double MinDistInterval { get; set; }
-    }
-
     public partial class HorizontalOffset
     {
         public HorizontalOffset(StakeHorizontalOffset offsetType, double fixedOffset)

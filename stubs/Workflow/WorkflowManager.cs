@@ -126,6 +126,7 @@ namespace Brimeto.SCS900.Framework.Workflow
             { WORKFLOW_TYPE.CHECK_CONFIRM, "CheckConfirmWorkflow" },
             { WORKFLOW_TYPE.VIEW_RESULTS, "ViewResultsWorkflow" },
             { WORKFLOW_TYPE.WF_COLLECT_WITH_TS, "CollectWithTSWorkflow" },
+            { WORKFLOW_TYPE.WORKFLOW_REPORT, "ReportWorkflow" },
             { WORKFLOW_TYPE.WORKFLOW_ADD_POINT_TO_DB, "AddPointToDBWorkflow" },
         };
 

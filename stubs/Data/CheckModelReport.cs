@@ -57,10 +57,10 @@ namespace Brimeto.SCS900.DataModel
             return jobPointSubType.SUB_POINT;
         }
 
-        /// <summary>A point check is complete with its one measurement.</summary>
+        /// <summary>A point check is complete with its one measurement (a valid location).</summary>
         public virtual bool IsInspectionComplete(NLLocation measured)
         {
-            return true;
+            return measured != null && measured.IsValid();
         }
 
         /// <summary>A valid measured location can be checked against a design point with a valid location.</summary>

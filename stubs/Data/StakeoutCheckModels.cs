@@ -416,6 +416,21 @@ namespace Brimeto.SCS900.DataModel
         public double DesignStation { get; set; }
         public double MeasuredOffset { get; set; }
         public double DesignOffset { get; set; }
+
+        /// <summary>
+        /// A check along the line being inspected is complete once no further check interval (the
+        /// line's unit length) fits between the measurement's station and the line's end.
+        /// </summary>
+        public override bool IsInspectionComplete(NLLocation measured)
+        {
+            var line = Brimeto.SCS900.Data.DataManagement.SCS900ShapeObjectDB.Instance.InspectionDataManager.ActivePolyline as IGCUtilityLinePolyline;
+            if (!IsLine || line == null || !base.IsInspectionComplete(measured))
+            {
+                return base.IsInspectionComplete(measured);
+            }
+
+            return line.Station(measured) + Math.Max(line.UnitLength, 0.0) > line.EndStation - NLMath.DistanceTolerance;
+        }
     }
 }
 

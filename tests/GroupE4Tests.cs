@@ -92,7 +92,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
 
     public class SelectRoadObjectsTests
     {
-        private static IWorkflowArgs Give(StakeoutRoadSettingWorkflowArgs.RoadSelectionTaskPath path)
+        internal static IWorkflowArgs Give(StakeoutRoadSettingWorkflowArgs.RoadSelectionTaskPath path)
         {
             IWorkflowArgs args = RoadCaller.Give("SelectRoadObjectsWorkflow");
             args.SetData(WorkflowArgNames.ROAD_SELECTION_TASK_PATH, path);

@@ -127,11 +127,8 @@ namespace Brimeto.SCS900.FeatureSet.Tests
         [Fact]
         public void AcceptAtTheStationAndOffsetMakesTheSurfaceToStake()
         {
-            IWorkflowArgs args = RoadCaller.Give("SelectRoadObjectsWorkflow");
-            args.SetData(WorkflowArgNames.ROAD_SELECTION_TASK_PATH, StakeoutRoadSettingWorkflowArgs.RoadSelectionTaskPath.DEFAULT);
-            args.SetData(WorkflowArgNames.SELECTED_ROAD_OBJ_TYPE, StakeoutRoadSettingWorkflowArgs.StakeRoadObjType.ALIGN);
-            args.SetData(WorkflowArgNames.GCALIGNMENT, args.GetData(StakeoutRoadSettingWorkflowArgs.SakeoutRoadAlignmentData));
-            args.SetData(StakeoutRoadSettingWorkflowArgs.RoadStakeObjType, StakeoutRoadSettingWorkflowArgs.StakeRoadObjType.Surface);
+            // The road stake out feature hands over a road and the default path (its line, no cross-sections).
+            IWorkflowArgs args = SelectRoadObjectsTests.Give(StakeoutRoadSettingWorkflowArgs.RoadSelectionTaskPath.DEFAULT);
 
             string output = HostRun.Run("SelectRoadObjectsWorkflow");
 
@@ -170,21 +167,17 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             return string.Join("\n", ((GCExpandablePanel)report.CurrentPanel).AllControls().OfType<IHeadlessControl>().Select(c => c.Display));
         }
 
-        [Fact]
-        public void StockpileVolumeOverTheBoundarysMeanElevation()
+        /// <summary>Opens the review on the volume task, taps the square's boundary at x, lets the user set the task, accepts: the report shown.</summary>
+        private static string Volume(double x, System.Action settings)
         {
-            SquareWithTwoPoints(17000, 17000);
+            SquareWithTwoPoints(x, 17000);
             IWorkflow workflow = B4.Open("ReviewEditDataWorkflow");
             try
             {
-                B4.Tap(new NLLocation(17010, 17000));
+                B4.Tap(new NLLocation(x + 10, 17000));
+                settings();
                 workflow.Accept();
-
-                // Each point stands for half of the 400 m2: 200 * (2 + 3) above the base at 10.
-                string report = Report();
-                Assert.Contains("Area: 400.000", report);
-                Assert.Contains("Cut: 1000.000", report);
-                Assert.Contains("Volume: 1000.000", report);
+                return Report();
             }
             finally
             {
@@ -193,29 +186,31 @@ namespace Brimeto.SCS900.FeatureSet.Tests
         }
 
         [Fact]
+        public void StockpileVolumeOverTheBoundarysMeanElevation()
+        {
+            string report = Volume(17000, () => { });
+
+            // Each point stands for half of the 400 m2: 200 * (2 + 3) above the base at 10.
+            Assert.Contains("Area: 400.000", report);
+            Assert.Contains("Cut: 1000.000", report);
+            Assert.Contains("Volume: 1000.000", report);
+        }
+
+        [Fact]
         public void VolumeToAnElevationTakesCutLessFillShrunkByTheFactor()
         {
-            SquareWithTwoPoints(17100, 17000);
-            IWorkflow workflow = B4.Open("ReviewEditDataWorkflow");
-            try
+            string report = Volume(17100, () =>
             {
-                B4.Tap(new NLLocation(17110, 17000));
                 B4.Enter(B4.Panel().AllControls().OfType<GCDropDownMenuControl>().First(), "Item_VolumeType_MeasuredToElevation");
                 B4.Enter(B4.Panel().Find("Lbl_EnterElevation"), "12.25");
                 B4.Enter(B4.Panel().AllControls().OfType<GCDropDownMenuControl>().Last(), "Item_Shrinkage");
                 B4.Enter(B4.Panel().AllControls().OfType<GCEditableTextControl>().Last(), "0.1");
-                workflow.Accept();
+            });
 
-                // 200 * 0.75 cut, 200 * 0.25 fill: 100 net, shrunk by a tenth.
-                string report = Report();
-                Assert.Contains("Cut: 150.000", report);
-                Assert.Contains("Fill: 50.000", report);
-                Assert.Contains("Volume: 90.000", report);
-            }
-            finally
-            {
-                B4.CloseAll();
-            }
+            // 200 * 0.75 cut, 200 * 0.25 fill: 100 net, shrunk by a tenth.
+            Assert.Contains("Cut: 150.000", report);
+            Assert.Contains("Fill: 50.000", report);
+            Assert.Contains("Volume: 90.000", report);
         }
 
         [Fact]

@@ -424,12 +424,8 @@ namespace Brimeto.SCS900.DataModel
         public override bool IsInspectionComplete(NLLocation measured)
         {
             var line = Brimeto.SCS900.Data.DataManagement.SCS900ShapeObjectDB.Instance.InspectionDataManager.ActivePolyline as IGCUtilityLinePolyline;
-            if (!IsLine || line == null || !base.IsInspectionComplete(measured))
-            {
-                return base.IsInspectionComplete(measured);
-            }
-
-            return line.Station(measured) + Math.Max(line.UnitLength, 0.0) > line.EndStation - NLMath.DistanceTolerance;
+            return base.IsInspectionComplete(measured)
+                && (!IsLine || line == null || line.Station(measured) + Math.Max(line.UnitLength, 0.0) > line.EndStation - NLMath.DistanceTolerance);
         }
     }
 }

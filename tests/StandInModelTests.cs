@@ -1,0 +1,250 @@
+namespace Brimeto.SCS900.FeatureSet.Tests
+{
+    using System.Collections.Generic;
+    using System.Linq;
+
+    using Brimeto.Notelib;
+    using Brimeto.SCS900.Data.DataManagement;
+    using Brimeto.SCS900.Framework.Data;
+    using Brimeto.SCS900.Framework.Map;
+    using Brimeto.SCS900.Framework.Model;
+    using Brimeto.SCS900.Framework.Workflow;
+    using Brimeto.SCS900.Framework.WorkflowArgs;
+    using Brimeto.SCS900.Map;
+    using Brimeto.SCS900.UI;
+
+    using Xunit;
+
+    /// <summary>The job's points and utility objects looked up as the point manager and the check selection ask for them.</summary>
+    public class JobLookupTests
+    {
+        [Fact]
+        public void PointManagerEditSavesAPointUnderItsOwnName()
+        {
+            IGCPoint point = PointManagerEditTests.FirstPoint();
+            PointManagerEditTests.Open();
+            try
+            {
+                PointManagerEditTests.Edit("Lbl_PointCode", "HYDRANT");
+                PointManagerEditTests.Save();
+
+                Assert.Equal(string.Empty, B4.Messages());
+                Assert.Equal("000B4EDIT", point.Name);
+                Assert.Equal("HYDRANT", point.Code);
+            }
+            finally
+            {
+                B4.CloseAll();
+            }
+        }
+
+        /// <summary>A valve and a water line 30 m east of it, in the job.</summary>
+        private static IGCPoint UtilityJob()
+        {
+            SCS900ShapeObjectDB db = SCS900ShapeObjectDB.Instance;
+            if (db.GetLineByName("I16W") == null)
+            {
+                var line = new UtilityLinePolyline { Name = "I16W", UnitLength = 10.0 };
+                line.AddSegment(new JobSegment(new LocationPoint(new NLLocation(16030, 16000, 50)), new LocationPoint(new NLLocation(16030, 16100, 50))));
+                db.AddJobPolyline(line);
+                db.SavePoint(new UtilityNodePoint("I16V", new NLLocation(16000, 16000, 50), SupportedUtilityNodeType.Valve));
+            }
+
+            WorkflowManager.Instance.CreateWorkflowArgsQuickModifier(typeof(MapOptionArgs)).SetBoolValue(MapOptionArgs.ShowDesignMap, true);
+            return db.GetPointByName("I16V");
+        }
+
+        [Fact]
+        public void CheckSelectionTakesTheUtilityNodeTappedOnTheMap()
+        {
+            IGCPoint valve = UtilityJob();
+            IWorkflow workflow = B4.Open("SelectCheckObjFromMapWorkflow");
+            try
+            {
+                B4.Tap(new NLLocation(16002, 16001));
+                workflow.Accept();
+
+                Assert.Equal(WorkflowResult.Accepted, workflow.Result);
+                Assert.Same(valve, SCS900ShapeObjectDB.Instance.InspectionDataManager.ActiveObject);
+            }
+            finally
+            {
+                SCS900ShapeObjectDB.Instance.InspectionDataManager.ActiveObject = null;
+                B4.CloseAll();
+            }
+        }
+
+        [Theory]
+        [InlineData("I16V")]
+        [InlineData("i16w")]
+        public void CheckSelectionTakesTheUtilityObjectNamed(string name)
+        {
+            UtilityJob();
+            IWorkflow workflow = B4.Open("SelectCheckObjFromMapWorkflow");
+            try
+            {
+                B4.Enter(B4.Panel().AllControls().OfType<GCEditableTextControl>().Single(c => c.Display == "Value_Pick"), name);
+                workflow.Accept();
+
+                Assert.Equal(WorkflowResult.Accepted, workflow.Result);
+                Assert.Equal(name.ToUpperInvariant(), SCS900ShapeObjectDB.Instance.InspectionDataManager.ActiveObject.ToString());
+            }
+            finally
+            {
+                SCS900ShapeObjectDB.Instance.InspectionDataManager.ActiveObject = null;
+                B4.CloseAll();
+            }
+        }
+    }
+
+    public class ThreeDViewTests
+    {
+        [Fact]
+        public void TheViewKeepsTheSurfaceAndObjectsItIsHanded()
+        {
+            var objects = new List<View3D_MapObject> { new View3D_MapObject { ObjectType = View3D_MapObjectTypes.ControlPoint, X = 10, Y = 20, Z = 3 } };
+            IWorkflowArgs args = WorkflowManager.Instance.GetWorkflowArgs("Show3DViewWorkflow");
+            args.SetData("MeasuredSurfaceFileName", "measured.ttm");
+            args.SetData(View3D_MapObject.InitMapObjects, objects);
+            B4.Open("Show3DViewWorkflow");
+            try
+            {
+                var view = (GCPanel3DMapControl)((MapBasedWorkflowTask)WorkflowManager.Instance.ActiveWorkflow.CurrentTask).CurrentMapControl;
+                Assert.Equal("measured.ttm", view.MeasuredSurfaceTTMFileName);
+                Assert.Same(objects, view.MapObjects);
+            }
+            finally
+            {
+                args.SetData("MeasuredSurfaceFileName", null);
+                args.SetData(View3D_MapObject.InitMapObjects, null);
+                B4.CloseAll();
+            }
+        }
+    }
+
+    public class SelectRoadObjectsDefaultPathTests
+    {
+        [Fact]
+        public void AcceptAtTheStationAndOffsetMakesTheSurfaceToStake()
+        {
+            // The road stake out feature hands over a road and the default path (its line, no cross-sections).
+            IWorkflowArgs args = SelectRoadObjectsTests.Give(StakeoutRoadSettingWorkflowArgs.RoadSelectionTaskPath.DEFAULT);
+
+            string output = HostRun.Run("SelectRoadObjectsWorkflow");
+
+            Assert.Contains("[Lbl_SelectStation]", output);
+            Assert.Contains("finished: Accepted", output);
+            Assert.IsType<RoadStakeHalValSurfaceObjModel>(args.GetData(StakeoutRoadSettingWorkflowArgs.RoadDiscoverStakeoutRoadModel));
+        }
+    }
+    /// <summary>The review's volume and contour tasks, computed from the job's points and the boundary picked.</summary>
+    public class ReviewVolumeAndContourTests
+    {
+        /// <summary>A 20 m square boundary at elevation 10 (open: the task closes it), with points at 12 and 13 inside.</summary>
+        private static void SquareWithTwoPoints(double x, double y)
+        {
+            SCS900ShapeObjectDB db = SCS900ShapeObjectDB.Instance;
+            var line = new JobPolyline { Name = "I16B" + x, Type = PolylineType.Line };
+            IGCPoint[] corners =
+            {
+                B4.Point("I16C1" + x, x, y, 10), B4.Point("I16C2" + x, x + 20, y, 10),
+                B4.Point("I16C3" + x, x + 20, y + 20, 10), B4.Point("I16C4" + x, x, y + 20, 10),
+            };
+            for (int i = 1; i < corners.Length; i++)
+            {
+                line.AddSegment(new JobSegment(corners[i - 1], corners[i]));
+            }
+
+            db.AddJobPolyline(line);
+            B4.Point("I16P1" + x, x + 5, y + 5, 12);
+            B4.Point("I16P2" + x, x + 15, y + 15, 13);
+        }
+
+        private static string Report()
+        {
+            IWorkflow report = WorkflowManager.Instance.ActiveWorkflow;
+            Assert.Equal("ReportWorkflow", report.GetType().Name);
+            return string.Join("\n", ((GCExpandablePanel)report.CurrentPanel).AllControls().OfType<IHeadlessControl>().Select(c => c.Display));
+        }
+
+        /// <summary>Opens the review on the volume task, taps the square's boundary at x, lets the user set the task, accepts: the report shown.</summary>
+        private static string Volume(double x, System.Action settings)
+        {
+            SquareWithTwoPoints(x, 17000);
+            IWorkflow workflow = B4.Open("ReviewEditDataWorkflow");
+            try
+            {
+                B4.Tap(new NLLocation(x + 10, 17000));
+                settings();
+                workflow.Accept();
+                return Report();
+            }
+            finally
+            {
+                B4.CloseAll();
+            }
+        }
+
+        [Fact]
+        public void StockpileVolumeOverTheBoundarysMeanElevation()
+        {
+            string report = Volume(17000, () => { });
+
+            // Each point stands for half of the 400 m2: 200 * (2 + 3) above the base at 10.
+            Assert.Contains("Area: 400.000", report);
+            Assert.Contains("Cut: 1000.000", report);
+            Assert.Contains("Volume: 1000.000", report);
+        }
+
+        [Fact]
+        public void VolumeToAnElevationTakesCutLessFillShrunkByTheFactor()
+        {
+            string report = Volume(17100, () =>
+            {
+                B4.Enter(B4.Panel().AllControls().OfType<GCDropDownMenuControl>().First(), "Item_VolumeType_MeasuredToElevation");
+                B4.Enter(B4.Panel().Find("Lbl_EnterElevation"), "12.25");
+                B4.Enter(B4.Panel().AllControls().OfType<GCDropDownMenuControl>().Last(), "Item_Shrinkage");
+                B4.Enter(B4.Panel().AllControls().OfType<GCEditableTextControl>().Last(), "0.1");
+            });
+
+            // 200 * 0.75 cut, 200 * 0.25 fill: 100 net, shrunk by a tenth.
+            Assert.Contains("Cut: 150.000", report);
+            Assert.Contains("Fill: 50.000", report);
+            Assert.Contains("Volume: 90.000", report);
+        }
+
+        [Fact]
+        public void ContoursAreNoCloserThanTheSurfacesRangeAllows()
+        {
+            IGCPoint[] surface = { B4.Point("I16K1", 18000, 18000, -50000), B4.Point("I16K2", 18010, 18000, 0), B4.Point("I16K3", 18000, 18010, 50000) };
+            var workflow = (PanelBasedWorkflow)B4.Open("ReviewEditDataWorkflow");
+            try
+            {
+                workflow.PressLeftBarButton(UIBitmapButton.GenerateSurfaceContourMap);
+                IHeadlessControl interval = B4.Panel().AllControls().OfType<GCEditableTextControl>().Last();
+                Assert.Equal("1000.000 m", interval.Display);
+
+                // A tap on the map shows the task's accept button.
+                B4.Tap(new NLLocation(18005, 18005));
+                B4.Enter(interval, "500");
+                workflow.Accept();
+                Assert.Contains("Err_ValueOutsideMinRangeFormat(1000.000 m)", B4.Messages());
+
+                B4.Enter(interval, "2500");
+                workflow.Accept();
+
+                Assert.Equal(2500.0, ((GCMap)WorkflowManager.Instance.MapManager.GetPlanMap()).UserDefinedContours.DistInterval, 6);
+                Assert.Contains("Lowest contour: -50000.000", Report());
+                Assert.Contains("Highest contour: 50000.000", Report());
+            }
+            finally
+            {
+                B4.CloseAll();
+                foreach (IGCPoint point in surface)
+                {
+                    SCS900ShapeObjectDB.Instance.DeletePoint(point);
+                }
+            }
+        }
+    }
+}

@@ -143,8 +143,8 @@ namespace Brimeto.SCS900.FeatureSet.Tests
         [Fact]
         public void APointWithNoElevationShowsAQuestionMarkInTheElevationBox()
         {
-            IGCPoint point = SCS900ShapeObjectDB.Instance.GetPointByName("000SIPLAN")
-                ?? SCS900ShapeObjectDB.Instance.CreateJobControlPoint(new NLLocation(500, 600, NLConstants.MissingValue), "000SIPLAN");
+            IGCPoint point = SCS900ShapeObjectDB.Instance.GetPointByName("0000NOELEV")
+                ?? SCS900ShapeObjectDB.Instance.CreateJobControlPoint(new NLLocation(500, 600, NLConstants.MissingValue), "0000NOELEV");
             var manager = new SCS900PointManager();
             var args = new BaseWorkflowArgs();
             args.SetData(string.Empty, manager);

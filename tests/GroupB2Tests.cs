@@ -7,6 +7,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
 
     using Brimeto.Notelib;
     using Brimeto.SCS900.Data.DataManagement;
+    using Brimeto.SCS900.Framework.Map;
     using Brimeto.SCS900.Framework.Settings;
     using Brimeto.SCS900.Framework.Workflow;
     using Brimeto.SCS900.Framework.WorkflowArgs;
@@ -32,28 +33,49 @@ namespace Brimeto.SCS900.FeatureSet.Tests
     public class DefinePlaneTests
     {
         [Fact]
-        public void ThreePointPlaneIsSavedAsADesignThroughTheThreePoints()
+        public void ThreePointPlaneIsSavedAsADesignThroughTheThreePointsAroundTheCentreAskedFor()
         {
             string project = Path.Combine(Path.GetTempPath(), "gB2_project_" + Guid.NewGuid().ToString("N"));
             AllSiteSettings.ProjectPath = project;
             GroupB2.Params.SetValue(OpenWOWorkflowArgs.SelectedSite, "Site1");
-            GroupB2.Params.SetDoubleValue(StakeoutPlaneCenterLocationArgs.PtNorthing, 1000.0);
-            GroupB2.Params.SetDoubleValue(StakeoutPlaneCenterLocationArgs.PtEasting, 2000.0);
             GroupB2.PutPoint("PL1", 2000.0, 1000.0, 50.0);
             GroupB2.PutPoint("PL2", 2010.0, 1000.0, 51.0);
             GroupB2.PutPoint("PL3", 2000.0, 1020.0, 46.0);
+            var map = (GCMap)WorkflowManager.Instance.MapManager.GetPlanMap();
+            NLExtents full = map.FullExtent;
+            NLExtents current = map.CurrentExtent;
+            map.FullExtent = map.CurrentExtent = null;
+            try
+            {
+                IWorkflow workflow = Gps.Start("DefinePlaneWorkflow");
+                Site.Enter("Lbl_PlaneType", "Txt_ThreePointPlane");
+                foreach (string[] entry in new[] { new[] { "Lbl_FirstPoint", "PL1" }, new[] { "Lbl_SecondPoint", "PL2" }, new[] { "Lbl_ThirdPoint", "PL3" }, new[] { "Lbl_SavePlaneAsDesign", "true" }, new[] { "Lbl_NewDesignName1", "Plane1" } })
+                {
+                    Site.Enter(entry[0], entry[1]);
+                }
 
-            string output = HostRun.Run("DefinePlaneWorkflow", "Lbl_PlaneType=Txt_ThreePointPlane",
-                "Lbl_FirstPoint=PL1", "Lbl_SecondPoint=PL2", "Lbl_ThirdPoint=PL3",
-                "Lbl_SavePlaneAsDesign=true", "Lbl_NewDesignName1=Plane1");
+                workflow.Accept();
 
-            Assert.Contains("Lbl_StakeoutPlaneSaved", output);
-            Assert.Contains("finished: Accepted", output);
+                // The map shows nothing to cover, so the plane's centre is asked for.
+                Site.Enter("Lbl_Northing", "1000");
+                Site.Enter("Lbl_Easting", "2000");
+                WorkflowManager.Instance.ActiveWorkflow.Accept();
+
+                Assert.Contains("Lbl_StakeoutPlaneSaved", Gps.Panel());
+                Assert.Equal(WorkflowResult.Accepted, workflow.Result);
+            }
+            finally
+            {
+                Gps.CloseAll();
+                map.FullExtent = full;
+                map.CurrentExtent = current;
+            }
+
             Assert.Equal(2, StakeoutPlaneSettingsArgs.PlaneType.IntValue);
             Assert.Equal("PL2", StakeoutPlaneSettingsArgs.PlaneSecondPoint.StringValue);
 
             // The plane rises 1 m in 10 m east (0.1) and falls 4 m in 20 m north (-0.2): every corner of
-            // the saved surface lies at 50 + 0.1 (E - 2000) - 0.2 (N - 1000).
+            // the saved surface, 500 m each way from the centre 2000 E 1000 N, lies at 50 + 0.1 (E - 2000) - 0.2 (N - 1000).
             string[][] corners = File.ReadAllLines(Path.Combine(project, "Site1", "Designs", "Plane1", "Plane1.tgc"))
                 .Where(l => l.StartsWith("v ")).Select(l => l.Split(' ')).ToArray();
             Assert.Equal(4, corners.Length);
@@ -61,6 +83,8 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             {
                 double e = double.Parse(v[1], CultureInfo.InvariantCulture);
                 double n = double.Parse(v[2], CultureInfo.InvariantCulture);
+                Assert.Equal(500.0, Math.Abs(e - 2000.0), 6);
+                Assert.Equal(500.0, Math.Abs(n - 1000.0), 6);
                 Assert.Equal(50.0 + 0.1 * (e - 2000.0) - 0.2 * (n - 1000.0), double.Parse(v[3], CultureInfo.InvariantCulture), 6);
             }
         }

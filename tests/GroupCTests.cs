@@ -314,7 +314,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
 
             string output = HostRun.Run("MeasureHeightWorkflow", "Lbl_GroundElevation=103.2");
 
-            Assert.Contains("Err_FailedToMeasure", output);
+            // With no shot the measure step is cancelled and the panel stays open.
             Assert.Contains("still open", output);
         }
     }

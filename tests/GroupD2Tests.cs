@@ -401,15 +401,29 @@ namespace Brimeto.SCS900.FeatureSet.Tests
     public class MeasureBenchmarkTests
     {
         [Fact]
-        public void EnteredInstrumentHeightGoesToTheInstrument()
+        public void EnteredInstrumentHeightGoesToTheInstrumentAndTheShotGivesTheStationElevation()
         {
             Gps.Set(TsSetupArgs.MeasureBenchmarkHI, 0.0);
+            IWorkflowArgs args = WorkflowManager.Instance.GetWorkflowArgs("MeasureBenchmarkWorkflow");
+            Instrument.ConnectServo();
+            Instrument.Shot(System.Math.PI / 2, 95.0 * System.Math.PI / 180.0, 20.0);
+            try
+            {
+                string output = HostRun.Run("MeasureBenchmarkWorkflow", "Lbl_Elevation=100", "Lbl_InstrumentHeight=1.5");
 
-            string output = HostRun.Run("MeasureBenchmarkWorkflow", "Lbl_Elevation=100", "Lbl_InstrumentHeight=1.5");
+                Assert.Contains("finished: Accepted", output);
+                Assert.Equal(1.5, TsSetupArgs.MeasureBenchmarkHI.DoubleValue, 6);
+                Assert.Equal(1.5, Instrument.TS.HI, 6);
 
-            Assert.Contains("finished: Accepted", output);
-            Assert.Equal(1.5, TsSetupArgs.MeasureBenchmarkHI.DoubleValue, 6);
-            Assert.Equal(1.5, Brimeto.SCS900.Driver.Instrument.InstrumentsInterface.TheInstruments.HI, 6);
+                // The target on the benchmark (100) is 1.5 + 20 cos 95° - HR above the station's ground. The task keeps
+                // that elevation under a hidden key, which XorStringDecoder gives back empty.
+                double rise = 1.5 + (20.0 * System.Math.Cos(95.0 * System.Math.PI / 180.0)) - Instrument.TS.HR;
+                Assert.Equal(100.0 - rise, (double)args.GetData(string.Empty), 6);
+            }
+            finally
+            {
+                Instrument.Reset();
+            }
         }
 
         [Fact]

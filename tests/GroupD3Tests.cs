@@ -4,7 +4,6 @@ namespace Brimeto.SCS900.FeatureSet.Tests
     using Brimeto.SCS900.Data.DataManagement;
     using Brimeto.SCS900.Driver.GPS;
     using Brimeto.SCS900.Framework.Data;
-    using Brimeto.SCS900.Framework.Position;
     using Brimeto.SCS900.Framework.Workflow;
     using Brimeto.SCS900.Framework.WorkflowArgs;
     using Brimeto.SCS900.UI;
@@ -222,16 +221,12 @@ namespace Brimeto.SCS900.FeatureSet.Tests
         [Fact]
         public void ShiftIsTheKnownPointLessTheStaticPositionAndTheTolerancesAreRestored()
         {
-            IProjectionEngine engine = SCS900ShapeObjectDB.Instance.GetProjectionEngine();
-            engine.Initialize();
-            engine.LocalizationInitialization(45.0, -93.0, 0.0, 2000.0, 1000.0, true, false, false, string.Empty, 0, string.Empty, string.Empty);
             Site.RemovePoints("D3DS");
             SCS900ShapeObjectDB.Instance.CreateJobControlPoint(new NLLocation(1000.5, 2000.25, 100.0), "D3DS");
             Gps.Set(ConnectGPSArgs.LastGpsHorzPrecision, 0.03);
             Gps.Set(ConnectGPSArgs.LastGpsVertPrecision, 0.05);
-            GPSInterface gps = Gps.Reset();
-            gps.Connect();
-            gps.SetRoverAntennaHeight(0.0, MEASUREMODE.STATIC);
+            GPSInterface gps = Gps.StaticOnCalibratedSite();
+            IProjectionEngine engine = SCS900ShapeObjectDB.Instance.GetProjectionEngine();
             try
             {
                 // Measured static on the origin, 99.9 m high: grid 1000, 2000, 99.9 (no height shift).
@@ -241,6 +236,10 @@ namespace Brimeto.SCS900.FeatureSet.Tests
                 IWorkflow workflow = Gps.Start("ComputeDatumShiftWorkflow");
                 Site.Enter("Lbl_PointName", "D3DS");
                 workflow.Accept();
+
+                // The results step shows the shift; accepting it sets the shift.
+                Assert.Contains("Lbl_DeltaEasting: 0.500", Gps.Panel());
+                WorkflowManager.Instance.ActiveWorkflow.Accept();
 
                 double dx, dy, dz, rx, ry, rz;
                 engine.GetRtxDatumShift(out dx, out dy, out dz, out rx, out ry, out rz);
@@ -254,11 +253,8 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             }
             finally
             {
-                Gps.CloseAll();
-                gps.SetRoverAntennaHeight(0.0, MEASUREMODE.NONE);
-                Gps.Reset();
+                Gps.LeaveCalibratedSite();
                 Site.RemovePoints("D3DS");
-                engine.Initialize();
             }
         }
     }

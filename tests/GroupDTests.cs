@@ -5,7 +5,9 @@ namespace Brimeto.SCS900.FeatureSet.Tests
     using System.Linq;
 
     using Brimeto.Notelib;
+    using Brimeto.SCS900.Data.DataManagement;
     using Brimeto.SCS900.Driver.GPS;
+    using Brimeto.SCS900.Framework.Data;
     using Brimeto.SCS900.Framework.Position;
     using Brimeto.SCS900.Framework.Workflow;
     using Brimeto.SCS900.Framework.WorkflowArgs;
@@ -90,6 +92,27 @@ namespace Brimeto.SCS900.FeatureSet.Tests
         public static void CloseAll()
         {
             WorkflowManager.Instance.CloseAll();
+        }
+
+        /// <summary>A receiver connected and measuring static (no antenna height) on a site calibrated at 45 N 93 W = 2000 N 1000 E.</summary>
+        public static GPSInterface StaticOnCalibratedSite()
+        {
+            IProjectionEngine engine = SCS900ShapeObjectDB.Instance.GetProjectionEngine();
+            engine.Initialize();
+            engine.LocalizationInitialization(45.0, -93.0, 0.0, 2000.0, 1000.0, true, false, false, string.Empty, 0, string.Empty, string.Empty);
+            GPSInterface gps = Reset();
+            gps.Connect();
+            gps.SetRoverAntennaHeight(0.0, MEASUREMODE.STATIC);
+            return gps;
+        }
+
+        /// <summary>Ends the workflows, disconnects the receiver and takes the calibration away.</summary>
+        public static void LeaveCalibratedSite()
+        {
+            CloseAll();
+            GPSInterface.TheReceivers.SetRoverAntennaHeight(0.0, MEASUREMODE.NONE);
+            Reset();
+            SCS900ShapeObjectDB.Instance.GetProjectionEngine().Initialize();
         }
     }
 

@@ -7,6 +7,8 @@ namespace Brimeto.SCS900.FeatureSet.Tests
     using Brimeto.SCS900.Driver.Instrument;
     using Brimeto.SCS900.Framework.Data;
     using Brimeto.SCS900.Framework.Position;
+    using Brimeto.SCS900.Framework.Workflow;
+    using Brimeto.SCS900.Framework.WorkflowArgs;
 
     using Xunit;
 
@@ -20,6 +22,23 @@ namespace Brimeto.SCS900.FeatureSet.Tests
     {
         public static string Run(IGCShapeObject stakeObject, params string[] args)
         {
+            return Run(new NLLocation(990, 2000, 100), stakeObject, args);
+        }
+
+        /// <summary>
+        /// As <see cref="Run(IGCShapeObject, string[])"/>, with the instrument set up at <paramref name="station"/> (the shot
+        /// lands 7 m east of it), and the side slope and catch point settings as a new job has them (other jobs change them).
+        /// </summary>
+        public static string Run(NLLocation station, IGCShapeObject stakeObject, params string[] args)
+        {
+            foreach (Param setting in new Param[] { LineSideSlopeArgs.IsLeft, LineSideSlopeArgs.UseCutSlope, LineSideSlopeArgs.CutSlope, LineSideSlopeArgs.UseFillSlope, LineSideSlopeArgs.FillSlope,
+                PointSideSlopeArgs.Azimuth, PointSideSlopeArgs.UseCutSlope, PointSideSlopeArgs.CutSlope, PointSideSlopeArgs.UseFillSlope, PointSideSlopeArgs.FillSlope,
+                StakeoutCatchPointSettingWorkflowArgs.StakeCPMethod, StakeoutCatchPointSettingWorkflowArgs.SelectedCPMethod,
+                StakeoutCatchPointSettingWorkflowArgs.StakeCPSingleVOffsetToNail, StakeoutCatchPointSettingWorkflowArgs.StakeCPDualVOffsetToNail })
+            {
+                WorkflowManager.Instance.CreateWorkflowArgsQuickModifier(typeof(BaseWorkflowArgs)).ResetParamValue(setting);
+            }
+
             GlobalData.NewStakeObject = stakeObject;
             GlobalData.NewCheckObject = null;
             InstrumentsInterface instrument = InstrumentsInterface.TheInstruments;
@@ -29,7 +48,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
                 instrument.SetCapability(capability, false);
             }
 
-            instrument.SetStation(new NLLocation(990, 2000, 100));
+            instrument.SetStation(station);
             instrument.HI = 0.0;
             instrument.HR = 0.0;
             instrument.HandShot(new TSShotData { m_dAngleRight = Math.PI / 2, m_dZenithAngle = Math.PI / 2, m_dSlopeDistance = 7.0 });

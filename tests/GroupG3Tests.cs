@@ -1,12 +1,8 @@
 namespace Brimeto.SCS900.FeatureSet.Tests
 {
-    using System;
-
     using Brimeto.Notelib;
     using Brimeto.SCS900.Data.DataManagement;
-    using Brimeto.SCS900.Driver.Instrument;
     using Brimeto.SCS900.Framework.Data;
-    using Brimeto.SCS900.Framework.Position;
 
     using Xunit;
 
@@ -35,28 +31,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
         /// <summary>As StakeStandIn.Run, with the instrument set up at <paramref name="easting"/> E 2000 N 100 Z (the shot lands 7 m east).</summary>
         private static string RunFrom(double easting, IGCShapeObject stakeObject, params string[] args)
         {
-            GlobalData.NewStakeObject = stakeObject;
-            GlobalData.NewCheckObject = null;
-            InstrumentsInterface instrument = InstrumentsInterface.TheInstruments;
-            instrument.Connect();
-            foreach (InstrumentCapabilities capability in Enum.GetValues(typeof(InstrumentCapabilities)))
-            {
-                instrument.SetCapability(capability, false);
-            }
-
-            instrument.SetStation(new NLLocation(easting, 2000, 100));
-            instrument.HI = 0.0;
-            instrument.HR = 0.0;
-            instrument.HandShot(new TSShotData { m_dAngleRight = Math.PI / 2, m_dZenithAngle = Math.PI / 2, m_dSlopeDistance = 7.0 });
-            try
-            {
-                return HostRun.Run(args);
-            }
-            finally
-            {
-                instrument.Disconnect();
-                GlobalData.NewStakeObject = null;
-            }
+            return StakeStandIn.Run(new NLLocation(easting, 2000, 100), stakeObject, args);
         }
 
         [Theory]
@@ -66,12 +41,13 @@ namespace Brimeto.SCS900.FeatureSet.Tests
         {
             HostRun.FreshDevicesAndJob();
 
-            string output = RunFrom(980, StakeStandIn.Line(), feature);
+            string output = RunFrom(1000, StakeStandIn.Line(), feature);
 
-            // The shot 987 E 2000 N is 13 m left of the line's start, the hinge, which lies 13 m due east.
+            // The slope runs left of the line; the shot 1007 E 2000 N is 7 m right of the line's start,
+            // the hinge, which lies 7 m due west (inward) on the same cross section.
             Assert.Contains("feature: " + shown, output);
-            Assert.Contains("topbar: 90.0000° 13.000 | ValueLabelWithValueFormat(Lbl_Back_Abrv, 13.000)", output);
-            Assert.Contains("ValueLabelWithValueFormat(Lbl_Offset_Abbr, -13.000 m)", output);
+            Assert.Contains("topbar: 270.0000° 7.000 | ValueLabelWithValueFormat(Lbl_Back_Abrv, 0.000) | ValueLabelWithValueFormat(Lbl_Inward_Abrv, 7.000)", output);
+            Assert.Contains("ValueLabelWithValueFormat(Lbl_Offset_Abbr, 7.000 m)", output);
         }
 
         [Fact]

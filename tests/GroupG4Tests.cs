@@ -53,9 +53,9 @@ namespace Brimeto.SCS900.FeatureSet.Tests
                 inspection.ActiveRunPolyline = null;
             }
 
-            // The shot 997 E 2000 N lies 3 m off the line (west of its start).
+            // The shot 997 E 2000 N lies 3 m off the line, west of its start: on the start's cross section.
             Assert.Contains("feature: CheckLineFeature2", output);
-            Assert.Contains("ValueLabelWithValueFormat(Lbl_Ahead_Abrv, 3.000)", output);
+            Assert.Contains("ValueLabelWithValueFormat(Lbl_Back_Abrv, 0.000)", output);
         }
     }
 }

@@ -90,12 +90,6 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             WorkflowManager.Instance.CreateWorkflowArgsQuickModifier(typeof(StakeoutSettingArgs)).SetIntValue(StakeoutSettingArgs.HasBeenShown, 0);
             HostRun.FreshDevicesAndJob();
         }
-
-        /// <summary>The number of a FEATURE_TYPE member, as the args keep it.</summary>
-        public static int FeatureValue(string name)
-        {
-            return (int)HostController.Feature(name);
-        }
     }
 
     /// <summary>The point pick of FEATURE_COGO_KEYIN_OCCUPY.</summary>
@@ -139,7 +133,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
     public class StakeTapHandlerTests
     {
         [Fact]
-        public void APointKeyedInBecomesTheStakeoutObjectAndEnterKeepsThePointMethod()
+        public void APointKeyedInBecomesTheStakeoutObjectAndEnterStopsAtTheRefusedLicence()
         {
             using (var run = new SelectionFeatureRun("FEATURE_CODE_FXL_NO_MAP"))
             {
@@ -150,12 +144,11 @@ namespace Brimeto.SCS900.FeatureSet.Tests
                 Assert.Same(run.Point, GlobalData.LastStakeoutObject);
                 Assert.Contains("Lbl_PointName: P7 | List_List: [button] | SelectLine: [button]", run.Topbar);
 
-                // Enter runs the stake out licensing workflow (the stand-in has none: it ends accepted),
-                // keeps the point method as the last object method and stacks FEATURE_TYPE.STAKEOUT_OBJECT,
-                // which finds no feature, so this one stays.
+                // Enter runs the stake out licensing workflow, which refuses: Enter goes no further (the
+                // point method is not kept as the last object method, nothing is stacked) and this feature stays.
                 WorkflowManager.Instance.CreateWorkflowArgsQuickModifier(typeof(SelectObjectsWorkflowArgs)).SetIntValue(SelectObjectsWorkflowArgs.LastObjectMethod, 0);
                 run.PressEnter();
-                Assert.Equal(SelectionFeatureRun.FeatureValue("STAKEOUT_POINT"), SelectObjectsWorkflowArgs.LastObjectMethod.IntValue);
+                Assert.Equal(0, SelectObjectsWorkflowArgs.LastObjectMethod.IntValue);
                 Assert.Equal("StakeTapHandler", run.Top);
                 Assert.Equal(string.Empty, run.Messages);
             }

@@ -27,7 +27,8 @@ namespace Brimeto.SCS900.DataModel
     {
     }
 
-    public partial class StakeoutCatchPointModel : BaseStakeoutModel, Brimeto.SCS900.Framework.Model.IStakeoutCatchPointModel
+    /// <summary>Stakes the catch point of a slope from a line: a stake on a line (station and offset).</summary>
+    public partial class StakeoutCatchPointModel : StakeoutPointOrLineDataModel
     {
     }
 

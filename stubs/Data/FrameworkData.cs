@@ -129,20 +129,21 @@ namespace Brimeto.SCS900.Framework.Data
     }
 
 
+    /// <summary>The side a slope runs to (each side under the names the code uses for it), or its fall.</summary>
     public enum SlopeDirectionType
     {
         SlopeDirectionRight,
         SlopeDirectionLeft,
-        SLOPE_DIRECTION_RIGHT,
-        SLOPE_DIRECTION_LEFT,
+        SLOPE_DIRECTION_RIGHT = SlopeDirectionRight,
+        SLOPE_DIRECTION_LEFT = SlopeDirectionLeft,
         DOWNHILL,
         UPHILL,
-        Left,
-        Right,
-        daACC_SLOPETYPE_LEFT,
-        daACC_SLOPETYPE_RIGHT,
-        SLOPE_ON_ONESIDE_DIRECTION,
-        SLOPE_ON_TWOSIDE_DIRECTION,
+        Left = SlopeDirectionLeft,
+        Right = SlopeDirectionRight,
+        daACC_SLOPETYPE_LEFT = SlopeDirectionLeft,
+        daACC_SLOPETYPE_RIGHT = SlopeDirectionRight,
+        SLOPE_ON_ONESIDE_DIRECTION = SlopeDirectionLeft,
+        SLOPE_ON_TWOSIDE_DIRECTION = SlopeDirectionRight,
         Up,
         Down,
     }

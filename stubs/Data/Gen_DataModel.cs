@@ -110,12 +110,8 @@ namespace Brimeto.SCS900.DataModel
     public partial class StakeoutCatchPointModel
     {
         public StakeoutCatchPointModel(object arg0, global::Brimeto.SCS900.Framework.Data.IGCPoint arg1, bool arg2)
-            : base(arg1)
+            : base(arg1, null, arg2)
         {
-        }
-        public bool IsPointStakeable(global::Brimeto.Notelib.NLLocation arg0)
-        {
-            return default;
         }
         public bool IsStakeoutPointInTolerance(global::Brimeto.Notelib.NLLocation arg0, global::Brimeto.Notelib.NLLocation arg1, out double arg2, out double arg3)
         {
@@ -123,10 +119,5 @@ namespace Brimeto.SCS900.DataModel
             arg3 = default;
             return default;
         }
-        public double DesignOffset { get; set; }
-        public double DesignStation { get; set; }
-        public double MeasuredOffset { get; set; }
-        public double MeasuredStation { get; set; }
-        public double TopOfStake { get; set; }
     }
 }

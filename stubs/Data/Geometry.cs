@@ -342,7 +342,10 @@ namespace Brimeto.SCS900.Data.DataManagement
             return found;
         }
 
-        /// <summary>The location at the station, moved the offset square to the line (right positive).</summary>
+        /// <summary>
+        /// The location at the station, moved the offset square to the line (right positive), and the
+        /// azimuth it is moved along (square to the line, to the right).
+        /// </summary>
         public bool GetOffsetLoc(StationPoint stationPoint, double offset, out NLLocation location, out double azimuth)
         {
             location = NLLocation.GetInvalidLoc();
@@ -358,7 +361,8 @@ namespace Brimeto.SCS900.Data.DataManagement
                 return false;
             }
 
-            location = onLine.Traverse2D(azimuth + Math.PI / 2.0, offset);
+            azimuth = NLMath.Mod2PI(azimuth + Math.PI / 2.0);
+            location = onLine.Traverse2D(azimuth, offset);
             return true;
         }
 

@@ -167,6 +167,7 @@ namespace Brimeto.SCS900.Data.DataManagement
             get { return hasVertical; }
         }
 
+        /// <summary>The location at the station, moved the offset square to the road (right positive), and the azimuth it is moved along.</summary>
         public new bool GetOffsetLoc(StationPoint stationPoint, double offset, out NLLocation location, out double azimuth)
         {
             location = NLLocation.GetInvalidLoc();
@@ -177,7 +178,8 @@ namespace Brimeto.SCS900.Data.DataManagement
                 return false;
             }
 
-            location = onLine.Traverse2D(azimuth + Math.PI / 2.0, offset);
+            azimuth = NLMath.Mod2PI(azimuth + Math.PI / 2.0);
+            location = onLine.Traverse2D(azimuth, offset);
             return true;
         }
 

@@ -37,12 +37,15 @@ namespace Brimeto.SCS900.DataModel
 
         /// <summary>
         /// The stake report: the design location, the measured one and the deltas (measured minus design,
-        /// and the horizontal distance between them); a location that is not valid has no lines.
+        /// and the horizontal distance between them); a location that is not valid has no lines. The
+        /// staked point's cut/fill (measured less design elevation: a cut is positive) is recorded with it.
         /// </summary>
         public virtual Report GenerateReport(NLLocation measured)
         {
             var report = new Report(StakePtName);
             NLLocation design = GetStakeoutLoc(measured);
+            bool heights = design != null && measured != null && !NLConstants.IsMissingValue(design.z) && !NLConstants.IsMissingValue(measured.z);
+            attributes[PointAttributes.CutFill] = new JOB_CUTFILL { dCutFill = heights ? measured.z - design.z : NLConstants.MissingValue };
             report.AddGroupItem(LocationGroup(SCS900Strings.Lbl_DesignPoint, DesignPoint != null ? DesignPoint.Name : null, design));
             report.AddGroupItem(LocationGroup(SCS900Strings.Item_MeasuredPoint, NLSmartString.SafeToString(StakePtName), measured));
             var deltas = new ReportGroupItem(0, SCS900Strings.Lbl_DeltaHDist, null);
@@ -50,7 +53,7 @@ namespace Brimeto.SCS900.DataModel
             {
                 deltas.AddItem(SCS900Strings.Lbl_DeltaNorthing, Format(DoubleFormatTypes.DeltaNorthing, measured.y - design.y));
                 deltas.AddItem(SCS900Strings.Lbl_DeltaEasting, Format(DoubleFormatTypes.DeltaEasting, measured.x - design.x));
-                deltas.AddItem(SCS900Strings.Lbl_DeltaElev, Format(DoubleFormatTypes.DeltaElevation, measured.z - design.z));
+                deltas.AddItem(SCS900Strings.Lbl_DeltaElev, Format(DoubleFormatTypes.DeltaElevation, heights ? measured.z - design.z : NLConstants.MissingValue));
                 deltas.AddItem(SCS900Strings.Lbl_DeltaHDist, Format(DoubleFormatTypes.HorizontalDistance, Math.Sqrt(Math.Pow(measured.x - design.x, 2) + Math.Pow(measured.y - design.y, 2))));
             }
 
@@ -141,11 +144,11 @@ namespace Brimeto.SCS900.DataModel
         public double DesignOffset { get; set; }
     }
 
-    /// <summary>Stakes a side slope from its hinge.</summary>
-    public class StakeoutSideSlopeDataModel : BaseStakeoutModel, IStakeoutCatchPointModel
+    /// <summary>Stakes a side slope from its hinge: a stake on a line (station and offset) whose design follows the slope.</summary>
+    public class StakeoutSideSlopeDataModel : StakeoutPointOrLineDataModel
     {
         public StakeoutSideSlopeDataModel(object slopeObject, IGCPoint designPoint, bool onAlignment)
-            : base(designPoint)
+            : base(designPoint, null, onAlignment)
         {
             SlopeObject = slopeObject;
             OnAlignment = onAlignment;
@@ -153,7 +156,6 @@ namespace Brimeto.SCS900.DataModel
 
         public object SlopeObject { get; private set; }
         public bool OnAlignment { get; private set; }
-        public double DesignOffset { get; set; }
     }
 
     /// <summary>Stakes a point on a design surface.</summary>

@@ -392,7 +392,7 @@ namespace Brimeto.SCS900.Driver.GPS
         /// <summary>Direction from one location to another: azimuth (degrees) and distance.</summary>
         public NLSmartString GetGpsDirectionText(NLLocation source, NLLocation target, bool northEast)
         {
-            if (source == null || target == null)
+            if (NLLocation.IsNullOrInvalid(source) || NLLocation.IsNullOrInvalid(target))
             {
                 return NLSmartString.FromFixedText(string.Empty);
             }

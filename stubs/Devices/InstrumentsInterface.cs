@@ -1314,7 +1314,7 @@ namespace Brimeto.SCS900.Driver.Instrument
         /// <summary>Direction from one location to another: the horizontal circle reading and the distance.</summary>
         public NLSmartString GetTSDirectionText(NLLocation source, NLLocation target)
         {
-            if (source == null || target == null)
+            if (NLLocation.IsNullOrInvalid(source) || NLLocation.IsNullOrInvalid(target))
             {
                 return NLSmartString.FromFixedText(string.Empty);
             }

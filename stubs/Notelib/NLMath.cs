@@ -222,14 +222,16 @@ namespace Brimeto.Notelib
                 return SideType.SideOfLine_Unknown;
             }
 
-            // Signed distance of the point from the line; positive to the left (x east, y north).
+            // Signed distance of the point from the line, positive to the left with x east and y north. The host
+            // names the sides the other way round (as the features that tell the sides of a line, a cross section
+            // or a slope expect): that left is its right.
             double cross = (dx * (point.y - lineStart.y) - dy * (point.x - lineStart.x)) / length;
             if (Math.Abs(cross) < DistanceTolerance)
             {
                 return SideType.SideOfLine_On;
             }
 
-            return cross > 0.0 ? SideType.SideOfLine_Left : SideType.SideOfLine_Right;
+            return cross > 0.0 ? SideType.SideOfLine_Right : SideType.SideOfLine_Left;
         }
 
         public static SideType GetSideOfLine(NLLocation point, NLLocation lineStart, NLLocation lineEnd)

@@ -6,8 +6,9 @@ namespace Brimeto.SCS900.Resources
     {
         public const string MAP_POINTS_DISPLAY_MODE = nameof(MAP_POINTS_DISPLAY_MODE);
         public const string SETUP_UI_DEST_POINT = nameof(SETUP_UI_DEST_POINT);
-        public const string SETUP_UI_REPS_SHOT_DATA = nameof(SETUP_UI_REPS_SHOT_DATA);
-        public const string SETUP_UI_SHOT_DATA = nameof(SETUP_UI_SHOT_DATA);
+        // The shot and repeated shots a measure task keeps in its args: the same keys as DataID.RECORDSHOT_TSSHOTDATA and DataID.RECORDSHOT_TSREPSHOTDATALIST.
+        public const string SETUP_UI_REPS_SHOT_DATA = "DataID." + nameof(Brimeto.SCS900.Data.JobData.DataID.RECORDSHOT_TSREPSHOTDATALIST);
+        public const string SETUP_UI_SHOT_DATA = "DataID." + nameof(Brimeto.SCS900.Data.JobData.DataID.RECORDSHOT_TSSHOTDATA);
         public const string WORKING_ROAD_ALIGNMENT = nameof(WORKING_ROAD_ALIGNMENT);
         public const string ProMarkX_Platform = nameof(ProMarkX_Platform);
         public const string Promark200_Platform = nameof(Promark200_Platform);

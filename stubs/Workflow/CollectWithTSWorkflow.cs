@@ -1,5 +1,6 @@
-// Stand-in for the host application: the workflow that takes one shot with the total station (WF_COLLECT_WITH_TS).
+// Stand-in for the host application: the workflows that take one shot with the total station (WF_COLLECT_WITH_TS, and the measure steps Measure, MeasureWorkflow and TS_SHOT_COLLECTION).
 using Brimeto.Notelib;
+using Brimeto.SCS900.Data.JobData;
 using Brimeto.SCS900.Driver.Instrument;
 using Brimeto.SCS900.Framework.Position;
 using Brimeto.SCS900.Framework.WorkflowArgs;
@@ -8,7 +9,9 @@ namespace Brimeto.SCS900.Framework.Workflow
 {
     /// <summary>
     /// Takes a shot with the instrument (the shot a test or the start handed it) and hands it to its
-    /// caller in CollectWithTSWorkflowArgs.NewShotDataHandle; with no shot it is cancelled.
+    /// caller under the key each caller of these steps reads (CollectWithTSWorkflowArgs.NewShotDataHandle,
+    /// MeasureArgs.LastTSShot, SaveObjectWorkflowArgs.ShotData, WorkflowArgs.WORKFLOW_ARG_SHOT_DATA,
+    /// DataID.RECORDSHOT_TSSHOTDATA); with no shot it is cancelled.
     /// </summary>
     public class CollectWithTSWorkflow : WorkflowBase
     {
@@ -32,6 +35,10 @@ namespace Brimeto.SCS900.Framework.Workflow
             }
 
             Args.SetData(CollectWithTSWorkflowArgs.NewShotDataHandle, shot);
+            Args.SetData(MeasureArgs.LastTSShot, shot);
+            Args.SetData(SaveObjectWorkflowArgs.ShotData, shot);
+            Args.SetData(Brimeto.SCS900.Framework.WorkflowArgs.WorkflowArgs.WORKFLOW_ARG_SHOT_DATA, shot);
+            Args.SetData(DataID.RECORDSHOT_TSSHOTDATA, shot);
             Finish(WorkflowResult.Accepted);
         }
 

@@ -127,6 +127,18 @@ namespace Brimeto.SCS900.Framework.Workflow
             { WORKFLOW_TYPE.VIEW_RESULTS, "ViewResultsWorkflow" },
             { WORKFLOW_TYPE.WF_COLLECT_WITH_TS, "CollectWithTSWorkflow" },
             { WORKFLOW_TYPE.WORKFLOW_ADD_POINT_TO_DB, "AddPointToDBWorkflow" },
+            // Host steps a job waits on (issue 14): the licence step, shots, top of stake and record steps, and the project classes that answer others.
+            { WORKFLOW_TYPE.STAKEOUT_DESIGN_LICENSING, "StakeoutLicensingWorkflow" },
+            { WORKFLOW_TYPE.Measure, "CollectWithTSWorkflow" },
+            { WORKFLOW_TYPE.MeasureWorkflow, "CollectWithTSWorkflow" },
+            { WORKFLOW_TYPE.TS_SHOT_COLLECTION, "CollectWithTSWorkflow" },
+            { WORKFLOW_TYPE.WORKFLOW_TYPE_MEASURETSDATA, "TsMeasureControlPointWorkflow" },
+            { WORKFLOW_TYPE.FOOTPRINT, "FootprintWorkflow" },
+            { WORKFLOW_TYPE.StakeoutRecordPrompt, "StakeoutRecordPromptWorkflow" },
+            { WORKFLOW_TYPE.StakeoutRecordPromptWithDiagram, "StakeoutRecordPromptWorkflow" },
+            { WORKFLOW_TYPE.ControlPointCoordModify, "CheckControlPointResultWorkflow" },
+            { WORKFLOW_TYPE.RequestMapCenterLocation, "EnterPlaneCenterPointWorkflow" },
+            { WORKFLOW_TYPE.WORKFLOW_TYPE_SELECT_LOCATION, "ComputeDatumShiftResultsWorkflow" },
         };
 
         /// <summary>Args classes the host registers for workflow classes whose constructor names only IWorkflowArgs.</summary>

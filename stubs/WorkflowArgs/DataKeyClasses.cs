@@ -118,10 +118,11 @@ namespace Brimeto.SCS900.Framework.WorkflowArgs
 
     public static class ArgDictionary
     {
-        public const string BaseLocation = "ArgDictionary.BaseLocation";
+        // The control point, the measured position and the result: the keys the check result tasks read and write.
+        public const string BaseLocation = "CalcPos";
         public const string FromMenu = "ArgDictionary.FromMenu";
-        public const string LogResult = "ArgDictionary.LogResult";
-        public const string MovedTo = "ArgDictionary.MovedTo";
+        public const string LogResult = "DispResult";
+        public const string MovedTo = "MeasPos";
         public const string OpenSessionPointName = "ArgDictionary.OpenSessionPointName";
         public const string SetAsBase = "ArgDictionary.SetAsBase";
     }

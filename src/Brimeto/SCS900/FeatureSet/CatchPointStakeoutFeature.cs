@@ -143,6 +143,12 @@ namespace Brimeto.SCS900.FeatureSet
         return;
       }
 
+      // The catch point is worked out on a stake point of its own, so the design point keeps its location.
+      if (m_stakeoutPoint == UnadjustedStakeoutPoint)
+      {
+        m_stakeoutPoint = new StakePoint { Name = m_stakeoutPoint.Name };
+      }
+
       m_stakeoutPoint.Location = NLLocation.GetInvalidLoc();
 
       // Compute the target location on the cross section
@@ -410,7 +416,7 @@ namespace Brimeto.SCS900.FeatureSet
       {
         case 0:
 
-          return base.StakePoint(rawPos, shotLocation, dataModel);
+          return base.StakePoint(rawPos, shotLocation, CatchPointStakeModel);
 
         default:
           {

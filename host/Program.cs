@@ -96,6 +96,13 @@ namespace Brimeto.SCS900.Host
                 GlobalData.NewStakeObject = null; // what to stake is handed only while the feature opens
                 return Interact(args, output, workflow);
             }
+            catch (InvalidOperationException e) when (e.InnerException != null)
+            {
+                // The job stopped on an error of its own code: say where, as the host's error report does.
+                output.WriteLine("failed: {0} ({1} in {2}.{3})", e.InnerException.Message, e.InnerException.GetType().Name,
+                    e.InnerException.TargetSite?.DeclaringType?.Name, e.InnerException.TargetSite?.Name);
+                return 1;
+            }
             finally
             {
                 if (controller != null && workflow == null)
@@ -130,7 +137,7 @@ namespace Brimeto.SCS900.Host
                 ((IFeatureController)created).ActivateInitialFeature();
                 shown = controllerType.GetMethod("ChangeFeature").Invoke(created, new[] { created, change });
             });
-            output.WriteLine("feature: {0}", shown == null ? "not activated" : shown.GetType().Name);
+            output.WriteLine("feature: {0}", shown != null ? shown.GetType().Name : WorkflowManager.Instance.ActiveWorkflow != null ? "opening (its workflow shows)" : "not activated");
         }
 
         /// <summary>Enters the Label=value arguments, presses accept and prints what shows.</summary>

@@ -41,7 +41,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
 
             GlobalData.NewStakeObject = stakeObject;
             GlobalData.NewCheckObject = null;
-            InstrumentsInterface instrument = Instrument();
+            InstrumentsInterface instrument = Instrument(station);
             try
             {
                 return HostRun.Run(args);
@@ -53,8 +53,8 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             }
         }
 
-        /// <summary>The instrument connected and set up as described above, holding its shot.</summary>
-        public static InstrumentsInterface Instrument()
+        /// <summary>The instrument connected and set up as described above (at 990 E 2000 N 100 Z unless given), holding its shot.</summary>
+        public static InstrumentsInterface Instrument(NLLocation station = null)
         {
             InstrumentsInterface instrument = InstrumentsInterface.TheInstruments;
             instrument.Connect();
@@ -63,7 +63,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
                 instrument.SetCapability(capability, false);
             }
 
-            instrument.SetStation(station);
+            instrument.SetStation(station ?? new NLLocation(990, 2000, 100));
             instrument.HI = 0.0;
             instrument.HR = 0.0;
             instrument.HandShot(new TSShotData { m_dAngleRight = Math.PI / 2, m_dZenithAngle = Math.PI / 2, m_dSlopeDistance = 7.0 });

@@ -1,10 +1,15 @@
 namespace Brimeto.SCS900.FeatureSet.Tests
 {
+    using System.IO;
+
     using Brimeto.Notelib;
     using Brimeto.SCS900.Data.DataManagement;
+    using Brimeto.SCS900.Driver.Instrument;
     using Brimeto.SCS900.Framework.Data;
+    using Brimeto.SCS900.Framework.Settings;
     using Brimeto.SCS900.Framework.Workflow;
     using Brimeto.SCS900.Framework.WorkflowArgs;
+    using Brimeto.SCS900.UI;
 
     using Xunit;
 
@@ -107,6 +112,44 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             Assert.Contains("[Task_DefineSearchWindow]", output);
             Assert.Contains("Err_NeedBothCorners", output);
             Assert.Contains("still open", output);
+        }
+
+        [Fact]
+        public void SetupRunsFromTheSearchWindowThroughTheMachineListToMachineControlMode()
+        {
+            Instrument.ConnectServo();
+            string folder = GivenByCaller.TempFolder("gC2_site_");
+            SiteSettings.Instance.FilePath = folder;
+            IWorkflow workflow = GroupARun.Start("MachineControlWorkflow");
+            try
+            {
+                Instrument.MeasureSearchWindowCorners();
+                workflow.Accept();
+
+                // Network 7 is picked and Add opens the channel edit (it offers channel 31); it, the list and the instructions are accepted.
+                GroupARun.Enter(GroupARun.Control<GCComboBoxControl>(0), "7");
+                GroupARun.Enter(GroupARun.Control<GCButtonGroupControl>(0), "Btn_Add");
+                GroupARun.Enter(GroupARun.Control<GCEditableTextControl>(0), "Dozer1");
+                workflow.Accept();
+                workflow.Accept();
+                workflow.Accept();
+
+                Assert.Equal(WorkflowResult.Accepted, workflow.Result);
+                Assert.Equal("Dozer1,31,7", File.ReadAllText(Path.Combine(folder, MachineControlArgs.MACHINE_LIST_FILE)).Trim());
+                Assert.Contains("SetMCMode", Instrument.TS.SentCommands);
+
+                // The instrument, in machine control mode, let go of the connection; it keeps the list.
+                Instrument.TS.Connect("S7");
+                var list = new InstrumentAPIWrapper.RADIONETWORKLIST();
+                Assert.True(Instrument.TS.GetRadioNetworkList(ref list));
+                Assert.Equal(new[] { 7, 1, 31 }, new[] { list.iNetworkID, list.iNumOfChannels, list.iChannelList[0] });
+            }
+            finally
+            {
+                GroupARun.CloseAll();
+                SiteSettings.Instance.FilePath = string.Empty;
+                Directory.Delete(folder, true);
+            }
         }
     }
 

@@ -8,6 +8,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
     using Brimeto.SCS900.Framework.Position;
     using Brimeto.SCS900.Framework.Workflow;
     using Brimeto.SCS900.Framework.WorkflowArgs;
+    using Brimeto.SCS900.UI;
 
     using Xunit;
 
@@ -52,6 +53,15 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             shot.m_dRawSlopeDistance = sd;
             shot.m_bValidData = true;
             TS.HandShot(shot);
+        }
+
+        /// <summary>On the search window panel: the upper left corner is measured at 10° / 80°, the lower right at 40° / 95°.</summary>
+        public static void MeasureSearchWindowCorners()
+        {
+            Shot(NLMath.DEG2RAD(10.0), NLMath.DEG2RAD(80.0), 20.0);
+            GroupARun.Enter(GroupARun.Control<GCButtonGroupControl>(0), "Btn_Set");
+            Shot(NLMath.DEG2RAD(40.0), NLMath.DEG2RAD(95.0), 20.0);
+            GroupARun.Enter(GroupARun.Control<GCButtonGroupControl>(5), "Btn_Set");
         }
     }
 

@@ -72,11 +72,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             IWorkflow workflow = GroupARun.Start("DefineSearchWindowWorkflow");
             try
             {
-                // Upper left at 10° / 80°, lower right at 40° / 95°.
-                Instrument.Shot(NLMath.DEG2RAD(10.0), NLMath.DEG2RAD(80.0), 20.0);
-                GroupARun.Enter(GroupARun.Control<GCButtonGroupControl>(0), "Btn_Set");
-                Instrument.Shot(NLMath.DEG2RAD(40.0), NLMath.DEG2RAD(95.0), 20.0);
-                GroupARun.Enter(GroupARun.Control<GCButtonGroupControl>(5), "Btn_Set");
+                Instrument.MeasureSearchWindowCorners();
                 workflow.Accept();
 
                 Assert.Equal(WorkflowResult.Accepted, workflow.Result);

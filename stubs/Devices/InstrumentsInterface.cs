@@ -62,7 +62,7 @@ namespace Brimeto.SCS900.Driver.Instrument
             public int[] iChannelList;
         }
 
-        /// <summary>No radio is attached to the stand-in: nothing is set.</summary>
+        /// <summary>No connection radio is attached to the stand-in (the instrument keeps its own radio settings): nothing is set.</summary>
         public static bool SetRadioConnectSettings(bool enable, int channel, int networkId)
         {
             return false;
@@ -528,14 +528,18 @@ namespace Brimeto.SCS900.Driver.Instrument
         {
         }
 
+        /// <summary>The instrument is readied for machine control (sent as a command); a connected instrument takes it.</summary>
         public bool SetupForMachineControl()
         {
-            return false;
+            Sent("SetupForMachineControl");
+            return ConnectedToInstrument;
         }
 
+        /// <summary>The instrument goes into machine control mode (sent as a command); a connected instrument takes it.</summary>
         public bool SetMCMode()
         {
-            return false;
+            Sent("SetMCMode");
+            return ConnectedToInstrument;
         }
 
         // ---- Measuring ----
@@ -937,27 +941,54 @@ namespace Brimeto.SCS900.Driver.Instrument
 
         // ---- Radio ----
 
+        /// <summary>The radio channel and station address set on the instrument (none until set).</summary>
+        private int[] m_radioSettings;
+
+        /// <summary>The radio network list set on the instrument (none until set).</summary>
+        private InstrumentAPIWrapper.RADIONETWORKLIST? m_radioNetworkList;
+
+        /// <summary>The radio settings last set on the connected instrument; none set, nothing.</summary>
         public bool GetRadioSettingsOnInst(out int channel, out int stationAddress)
         {
-            channel = 0;
-            stationAddress = 0;
-            return false;
+            bool known = ConnectedToInstrument && m_radioSettings != null;
+            channel = known ? m_radioSettings[0] : 0;
+            stationAddress = known ? m_radioSettings[1] : 0;
+            return known;
         }
 
+        /// <summary>A connected instrument keeps the radio settings.</summary>
         public bool SetRadioSettings(int channel, int stationAddress)
         {
-            return false;
+            if (ConnectedToInstrument)
+            {
+                m_radioSettings = new[] { channel, stationAddress };
+            }
+            return ConnectedToInstrument;
         }
 
+        /// <summary>The radio network list last set on the connected instrument; none set, no channels.</summary>
         public bool GetRadioNetworkList(ref InstrumentAPIWrapper.RADIONETWORKLIST list)
         {
-            list.iNumOfChannels = 0;
-            return false;
+            if (!ConnectedToInstrument || m_radioNetworkList == null)
+            {
+                list.iNumOfChannels = 0;
+                return false;
+            }
+            list.iNetworkID = m_radioNetworkList.Value.iNetworkID;
+            list.iNumOfChannels = m_radioNetworkList.Value.iNumOfChannels;
+            list.iChannelList = (int[])m_radioNetworkList.Value.iChannelList.Clone();
+            return true;
         }
 
+        /// <summary>A connected instrument keeps the radio network list.</summary>
         public bool SetRadioNetworkList(InstrumentAPIWrapper.RADIONETWORKLIST list)
         {
-            return false;
+            if (ConnectedToInstrument)
+            {
+                list.iChannelList = (int[])list.iChannelList.Clone();
+                m_radioNetworkList = list;
+            }
+            return ConnectedToInstrument;
         }
 
         public bool OpenRawDataOutputPort()

@@ -67,19 +67,34 @@ namespace Brimeto.SCS900.FeatureSet.Tests
     public class DefineCustomTieTests
     {
         // A road running north through (1000, 2040, 10) at station 40: edges 6 m left 0.3 m lower and 6 m right 0.12 m lower.
-        private static IWorkflow OpenOnACrossSection(RoadStakeCatchPointCustomTieObjModel model)
+        internal static readonly GCXSection CrossSection = new GCXSection(40.0, new NLLocation(1000.0, 2040.0, 10.0), 0.0,
+            new[] { new NLLocation(-6.0, 9.7), new NLLocation(0.0, 10.0), new NLLocation(6.0, 9.88) });
+
+        internal static JobPolyline Road()
         {
-            var line = new SCS900Polyline();
-            line.AddSegment(new NLLineSegment(new NLLocation(1000.0, 2000.0, 10.0), new NLLocation(1000.0, 2100.0, 10.0), false, 0, 0));
-            var crossSection = new GCXSection(40.0, new NLLocation(1000.0, 2040.0, 10.0), 0.0,
-                new[] { new NLLocation(-6.0, 9.7), new NLLocation(0.0, 10.0), new NLLocation(6.0, 9.88) });
+            var road = new JobPolyline { Name = "E3Road", Type = PolylineType.Road };
+            road.AddSegment(new NLLineSegment(new NLLocation(1000.0, 2000.0, 10.0), new NLLocation(1000.0, 2100.0, 10.0), false, 0, 0));
+            return road;
+        }
+
+        internal static IWorkflow OpenOnACrossSection(RoadStakeCatchPointCustomTieObjModel model, IGCAlignment road = null)
+        {
             return Drive.Open("DefineCustomTieWorkflow", args =>
             {
-                args.SetData(WFArgConstant.CURRENT_ALIGNMENT, new SCS900PolyAlignment(line));
-                args.SetData(WFArgConstant.CURRENT_XSECTION, crossSection);
+                args.SetData(WFArgConstant.CURRENT_ALIGNMENT, road ?? new SCS900PolyAlignment(Road()));
+                args.SetData(WFArgConstant.CURRENT_XSECTION, CrossSection);
                 args.SetData(WFArgConstant.STAKEOUT_ROAD_OBJECT, model);
                 args.SetData(WFArgConstant.ROAD_SELECTION_TASK_PATH, StakeoutRoadSettingWorkflowArgs.RoadSelectionTaskPath.CustomTie);
             });
+        }
+
+        /// <summary>The user keys in a cut tie rising 0.5 a metre.</summary>
+        internal static void KeyInCutTie()
+        {
+            Drive.Enter(Drive.Controls().OfType<GCDropDownMenuControl>().First(), "Item_KeyInRoadCutTIe");
+            var cutSlope = Drive.Controls().OfType<GCEnterSlopeControl>().First();
+            Drive.Enter(cutSlope, "Slope_1_to_N");
+            Drive.Enter(cutSlope, "50");
         }
 
         [Fact]
@@ -93,10 +108,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             IWorkflow workflow = OpenOnACrossSection(model);
             try
             {
-                Drive.Enter(Drive.Controls().OfType<GCDropDownMenuControl>().First(), "Item_KeyInRoadCutTIe");
-                var cutSlope = Drive.Controls().OfType<GCEnterSlopeControl>().First();
-                Drive.Enter(cutSlope, "Slope_1_to_N");
-                Drive.Enter(cutSlope, "50");
+                KeyInCutTie();
                 Drive.Accept();
 
                 Assert.Equal("Accepted", workflow.Result.ToString());

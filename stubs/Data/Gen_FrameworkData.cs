@@ -712,8 +712,7 @@ namespace Brimeto.SCS900.Framework.Data
         public global::Brimeto.SCS900.Framework.Data.SlopeType SlopeType { get; set; }
         public bool IsLeftDirection()
         {
-            return SlopeDirection == global::Brimeto.SCS900.Framework.Data.SlopeDirectionType.SlopeDirectionLeft
-                || SlopeDirection == global::Brimeto.SCS900.Framework.Data.SlopeDirectionType.SLOPE_DIRECTION_LEFT;
+            return global::Brimeto.SCS900.Framework.Data.XSectionSlopeDirectionExtensions.IsLeftDirection(this);
         }
         public global::Brimeto.SCS900.Framework.Data.HingePoint HingePoint { get; set; }
         public double Slope { get; set; }

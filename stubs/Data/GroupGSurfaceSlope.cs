@@ -22,10 +22,11 @@ namespace Brimeto.SCS900.Framework.Data
     /// <summary>The side of the alignment a slope runs to.</summary>
     public static class XSectionSlopeDirectionExtensions
     {
+        /// <summary>Down is left too: a custom tie hinged left of the alignment runs Down (DefineCustomTieTask.cs:631-644).</summary>
         public static bool IsLeftDirection(this IXSectionSlope slope)
         {
             return slope != null && (slope.SlopeDirection == SlopeDirectionType.SlopeDirectionLeft
-                || slope.SlopeDirection == SlopeDirectionType.SLOPE_DIRECTION_LEFT);
+                || slope.SlopeDirection == SlopeDirectionType.SLOPE_DIRECTION_LEFT || slope.SlopeDirection == SlopeDirectionType.Down);
         }
     }
 }

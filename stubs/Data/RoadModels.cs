@@ -50,15 +50,28 @@ namespace Brimeto.SCS900.Framework.Model
             get { return WorkingXSection == null ? null : new StationPoint(WorkingXSection.StationLoc, WorkingXSection.Station); }
         }
 
-        public double WorkingStationAzimuth { get; set; }
+        /// <summary>
+        /// The azimuth of the working cross-section, to the right of the alignment: the feature measures ahead and
+        /// back square to it (BaseStakeoutRoadFeature.cs:1381-1396, ComputeAheadOrBack's dXSectionAngle).
+        /// </summary>
+        public double WorkingStationAzimuth
+        {
+            get
+            {
+                XSectionPlane plane = WorkingXSection == null ? null : WorkingXSection.XSectionPlane as XSectionPlane;
+                return plane == null ? NLConstants.MissingValue : NLMath.Mod2PI(plane.Azimuth + System.Math.PI / 2);
+            }
+        }
 
         public StationPoint MeasuredStation { get; set; }
 
         public double MeasuredStationOffset { get; set; }
 
+        /// <summary>The stake report of the measured position against the catch point computed from it, as a point's stake report.</summary>
         public global::Brimeto.SCS900.Framework.Data.Report GenerateReport(NLLocation measured)
         {
-            return null;
+            var catchPoint = new global::Brimeto.SCS900.DataModel.BaseStakeoutModel(new LocationPoint(GetStakeoutLoc(measured))) { StakePtName = StakePtName };
+            return catchPoint.GenerateReport(measured);
         }
 
         public object GetStakedPtAttribute(object attribute)
@@ -66,14 +79,42 @@ namespace Brimeto.SCS900.Framework.Model
             return null;
         }
 
+        /// <summary>
+        /// The catch point: where the tie slope from the hinge meets the ground at the measured position (taken
+        /// level across the working cross-section); invalid where the slope does not reach it beyond the hinge.
+        /// </summary>
         public NLLocation GetStakeoutLoc(NLLocation measured)
         {
-            return NLLocation.GetInvalidLoc();
+            NLLocation ground;
+            NLLocation crossing;
+            var slope = SlopeAt(measured) as BasedXSectionSlope;
+            if (slope == null || WorkingXSection == null || !WorkingXSection.XSectionPlane.MapPointOntoXSection(measured, out ground)
+                || !slope.SlopeXGround(ground, 0.0, out crossing))
+            {
+                return NLLocation.GetInvalidLoc();
+            }
+
+            NLLocation plan = WorkingXSection.GetOffsetLoc(crossing.x);
+            return new NLLocation(plan.x, plan.y, crossing.y);
         }
 
+        /// <summary>A position is stakeable where the tie slope meets the ground at it.</summary>
         public bool IsPointStakeable(NLLocation measured)
         {
-            return false;
+            return GetStakeoutLoc(measured).IsValid();
+        }
+
+        /// <summary>The slope the position is staked on: of a cut and fill tie, the fill at or below the hinge where there is one, else the cut.</summary>
+        private IXSectionSlope SlopeAt(NLLocation measured)
+        {
+            var tie = WorkingSlope as CutFillXSectionSlope;
+            if (tie == null)
+            {
+                return WorkingSlope;
+            }
+
+            bool belowHinge = measured != null && tie.HingePoint != null && measured.z <= tie.HingePoint.xHingeLoc.y;
+            return tie.CutSlope == null || (belowHinge && tie.FillSlope != null) ? tie.FillSlope : tie.CutSlope;
         }
 
         public NLLocation GetCutFillLoc(NLLocation measured)
@@ -118,9 +159,13 @@ namespace Brimeto.SCS900.Framework.Model
             return false;
         }
 
+        /// <summary>Whether the location lies on the hinge's side of the alignment, seen in the working cross-section.</summary>
         public bool IsSameSideAsHingePoint(NLLocation location)
         {
-            return false;
+            NLLocation onSection;
+            return WorkingSlope != null && WorkingSlope.HingePoint != null && WorkingXSection != null
+                && WorkingXSection.XSectionPlane.MapPointOntoXSection(location, out onSection)
+                && onSection.x * WorkingSlope.HingePoint.xHingeLoc.x > 0;
         }
 
         public bool IsSingleTieSlope()

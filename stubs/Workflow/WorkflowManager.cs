@@ -142,6 +142,9 @@ namespace Brimeto.SCS900.Framework.Workflow
             { WORKFLOW_TYPE.Stakeout_Road_Settings, "StakeoutRoadSettingWorkflow" },
             { WORKFLOW_TYPE.wfRoadSettings, "StakeoutRoadFeatureSettingWorkflow" },
             { WORKFLOW_TYPE._SideSlopeWorkflow, "SideSlopeWorkflow" },
+            // The host's road selection, and what it made as the catch point feature reads it (StakeoutRoadSelectionWorkflow).
+            { WORKFLOW_TYPE.Stakeout_Roadway_Selection, "StakeoutRoadSelectionWorkflow" },
+            { WORKFLOW_TYPE.WORKFLOW_TYPE_CREATE_STAKEOUT_ROAD_CATCHPOINT_MODEL, "StakeoutRoadSelectionWorkflow" },
         };
 
         /// <summary>Args classes the host registers for workflow classes whose constructor names only IWorkflowArgs.</summary>

@@ -20,7 +20,14 @@ namespace Brimeto.SCS900.Framework.WorkflowArgs
         public const string RoadObjType = "StakeoutRoadSettingWorkflowArgs.RoadObjType";
         public const string RoadPathOption = "StakeoutRoadSettingWorkflowArgs.RoadPathOption";
         public const string RoadReferenceData = "StakeoutRoadSettingWorkflowArgs.RoadReferenceData";
-        public const string RoadStakeCatchPoints = "StakeoutRoadSettingWorkflowArgs.RoadStakeCatchPoints";
+        /// <summary>
+        /// The road catch point model: one key under three names. The tie slope selection hands its model back
+        /// under this name (SelectRoadTieSlopeTask.cs:456, 496) and the catch point feature reads it after that
+        /// selection as StakeoutRoadCatchPointMODEL.STAKEOUT_MODEL (StakeoutRoadCatchPointFeature.cs:180-184);
+        /// the station and offset task keeps any catch point model under StakeoutRoadCatchPointsModel and checks
+        /// its type (SelectRoadStationAndOffsetTask.cs:792-795, 886-887).
+        /// </summary>
+        public const string RoadStakeCatchPoints = StakeoutRoadCatchPointsModel;
         public const string RoadStakeFeature = "StakeoutRoadSettingWorkflowArgs.RoadStakeFeature";
         public const string RoadStakeObjType = "StakeoutRoadSettingWorkflowArgs.RoadStakeObjType";
         public const string RoadWorkingXSection = "StakeoutRoadSettingWorkflowArgs.RoadWorkingXSection";

@@ -142,7 +142,7 @@ namespace Brimeto.SCS900.Framework.Workflow
             { WORKFLOW_TYPE.Stakeout_Road_Settings, "StakeoutRoadSettingWorkflow" },
             { WORKFLOW_TYPE.wfRoadSettings, "StakeoutRoadFeatureSettingWorkflow" },
             { WORKFLOW_TYPE._SideSlopeWorkflow, "SideSlopeWorkflow" },
-            // Host steps a job waits on (issue 14): the licence step, shots, top of stake and record steps, and the project classes that answer others.
+            // Host steps a job waits on: the licence step, shots, top of stake and record steps, and the project classes that answer others.
             { WORKFLOW_TYPE.STAKEOUT_DESIGN_LICENSING, "StakeoutLicensingWorkflow" },
             { WORKFLOW_TYPE.Measure, "CollectWithTSWorkflow" },
             { WORKFLOW_TYPE.MeasureWorkflow, "CollectWithTSWorkflow" },
@@ -154,6 +154,9 @@ namespace Brimeto.SCS900.Framework.Workflow
             { WORKFLOW_TYPE.ControlPointCoordModify, "CheckControlPointResultWorkflow" },
             { WORKFLOW_TYPE.RequestMapCenterLocation, "EnterPlaneCenterPointWorkflow" },
             { WORKFLOW_TYPE.WORKFLOW_TYPE_SELECT_LOCATION, "ComputeDatumShiftResultsWorkflow" },
+            // The host's road selection, and what it made as the catch point feature reads it (StakeoutRoadSelectionWorkflow).
+            { WORKFLOW_TYPE.Stakeout_Roadway_Selection, "StakeoutRoadSelectionWorkflow" },
+            { WORKFLOW_TYPE.WORKFLOW_TYPE_CREATE_STAKEOUT_ROAD_CATCHPOINT_MODEL, "StakeoutRoadSelectionWorkflow" },
         };
 
         /// <summary>Args classes the host registers for workflow classes whose constructor names only IWorkflowArgs.</summary>

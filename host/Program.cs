@@ -65,19 +65,27 @@ namespace Brimeto.SCS900.Host
             Type featureType = featureSet.GetType("Brimeto.SCS900.FeatureSet.FEATURE_TYPE");
             IWorkflow workflow = null;
             object controller = null;
-            if (Enum.TryParse(args[0], out WORKFLOW_TYPE type))
+            try
             {
-                workflow = WorkflowManager.Instance.CreateWorkflow(type);
-            }
-            else if (featureType == null || !Enum.GetNames(featureType).Contains(args[0]))
-            {
-                if (!featureSet.GetTypes().Any(t => t.Name == args[0] && !t.IsAbstract && typeof(IWorkflow).IsAssignableFrom(t)))
+                if (Enum.TryParse(args[0], out WORKFLOW_TYPE type))
                 {
-                    output.WriteLine("'{0}' is neither a WORKFLOW_TYPE member, a workflow class nor a FEATURE_TYPE member", args[0]);
-                    return 2;
+                    workflow = WorkflowManager.Instance.CreateWorkflow(type);
                 }
+                else if (featureType == null || !Enum.GetNames(featureType).Contains(args[0]))
+                {
+                    if (!featureSet.GetTypes().Any(t => t.Name == args[0] && !t.IsAbstract && typeof(IWorkflow).IsAssignableFrom(t)))
+                    {
+                        output.WriteLine("'{0}' is neither a WORKFLOW_TYPE member, a workflow class nor a FEATURE_TYPE member", args[0]);
+                        return 2;
+                    }
 
-                workflow = WorkflowManager.Instance.CreateWorkflow(args[0]);
+                    workflow = WorkflowManager.Instance.CreateWorkflow(args[0]);
+                }
+            }
+            catch (Exception e)
+            {
+                // The workflow's constructor failed.
+                return Failed(output, e);
             }
 
             foreach (string entry in args.Skip(1))
@@ -98,10 +106,7 @@ namespace Brimeto.SCS900.Host
             }
             catch (InvalidOperationException e) when (e.InnerException != null)
             {
-                // The job stopped on an error of its own code: say where, as the host's error report does.
-                output.WriteLine("failed: {0} ({1} in {2}.{3})", e.InnerException.Message, e.InnerException.GetType().Name,
-                    e.InnerException.TargetSite?.DeclaringType?.Name, e.InnerException.TargetSite?.Name);
-                return 1;
+                return Failed(output, e.InnerException);
             }
             finally
             {
@@ -110,6 +115,13 @@ namespace Brimeto.SCS900.Host
                     Close(controller, output);
                 }
             }
+        }
+
+        /// <summary>The job stopped on an error of its own code: says where, as the host's error report does.</summary>
+        private static int Failed(TextWriter output, Exception e)
+        {
+            output.WriteLine("failed: {0} ({1} in {2}.{3})", e.Message, e.GetType().Name, e.TargetSite?.DeclaringType?.Name, e.TargetSite?.Name);
+            return 1;
         }
 
         /// <summary>Creates the feature controller and calls Init, then starts the workflow or changes to the feature.</summary>

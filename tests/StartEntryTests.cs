@@ -61,6 +61,16 @@ namespace Brimeto.SCS900.FeatureSet.Tests
         }
 
         [Fact]
+        public void AWorkflowWhoseConstructorFailsSaysWhereAndExitsOne()
+        {
+            var output = new StringWriter();
+
+            // Run alone, the point manager's edit finds no point manager, which its caller hands it, while it is created.
+            Assert.Equal(1, Program.Run(new[] { "PointManagerEditWorkflow" }, output));
+            Assert.Contains("failed: Object reference not set to an instance of an object (NullReferenceException in PointManagerEditWorkflow..ctor)", output.ToString());
+        }
+
+        [Fact]
         public void ANameThatIsNoWorkflowOrFeatureExitsNonZero()
         {
             var output = new StringWriter();

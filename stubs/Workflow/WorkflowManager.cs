@@ -515,7 +515,8 @@ namespace Brimeto.SCS900.Framework.Workflow
         {
             try
             {
-                return ctor.Invoke(args);
+                // Where the runtime can (DoNotWrapExceptions), the constructor's error comes out as it was thrown, with where it stood.
+                return ctor.Invoke((BindingFlags)0x02000000, null, args, null);
             }
             catch (TargetInvocationException e)
             {

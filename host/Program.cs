@@ -3,11 +3,12 @@
 // workflow that its command line names (or, for a FEATURE_TYPE name, changes to that feature),
 // prints its panel or screen, enters the Label=value arguments as a user would (Key=Enter presses
 // a key on the main window; Point, Line, Stake, Station and Position put what the job finds in the job
-// and on the devices before it opens; Tap, Button and Shot hand it a map tap, a left-bar button and a shot),
+// and on the devices before it opens; Tap, Button and Shot hand it a map tap, a left-bar or panel button and a shot),
 // presses accept and prints again.
 namespace Brimeto.SCS900.Host
 {
     using System;
+    using System.Collections.Generic;
     using System.Globalization;
     using System.IO;
     using System.Linq;
@@ -161,7 +162,13 @@ namespace Brimeto.SCS900.Host
             {
                 string value;
                 string label = Label(entry, out value);
-                if (Hand(label, value) || BeforeOpen.Contains(label))
+                if (label == "Button" && !Press(value))
+                {
+                    output.WriteLine("no button '{0}' on the left bar or the panel", value);
+                    return 2;
+                }
+
+                if (label == "Button" || Hand(label, value) || BeforeOpen.Contains(label))
                 {
                     continue;
                 }
@@ -268,7 +275,7 @@ namespace Brimeto.SCS900.Host
 
         /// <summary>
         /// Key=NAME (a key on the main window), Tap=N,E (on the map: the active workflow's task or else the
-        /// feature takes it), Button=NAME (the left-bar button), Shot=HA,VA,SD (degrees, metres: the instrument
+        /// feature takes it), Shot=HA,VA,SD (degrees, metres: the instrument
         /// hands it), Position=N,E,Z (the receiver reports it again); false for any other label.
         /// </summary>
         private static bool Hand(string label, string value)
@@ -290,10 +297,6 @@ namespace Brimeto.SCS900.Host
                 {
                     WorkflowManager.Instance.Invoke(() => mainForm.Frames.OfType<GCMapFrame>().LastOrDefault()?.MoveTo(location));
                 }
-            }
-            else if (label == "Button")
-            {
-                ((PanelBasedWorkflow)active).PressLeftBarButton((UIBitmapButton)Enum.Parse(typeof(UIBitmapButton), value));
             }
             else if (label == "Shot")
             {
@@ -318,6 +321,25 @@ namespace Brimeto.SCS900.Host
             }
 
             return true;
+        }
+
+        /// <summary>Button=NAME: the workflow's left-bar button of that UIBitmapButton member, else the panel button with that text; false when there is none.</summary>
+        private static bool Press(string name)
+        {
+            var active = WorkflowManager.Instance.ActiveWorkflow as PanelBasedWorkflow;
+            if (active != null && Enum.TryParse(name, out UIBitmapButton button) && active.LeftBarButtons.Any(b => b.Button == button))
+            {
+                active.PressLeftBarButton(button);
+                return true;
+            }
+
+            IHeadlessControl pressed = PanelControls().FirstOrDefault(c => (c as GCButtonGroupControl)?.Texts.Contains(name) == true || (c is GCBitmapButtonControl && c.Label == name));
+            if (pressed != null)
+            {
+                WorkflowManager.Instance.Invoke(() => pressed.UserEnter(name));
+            }
+
+            return pressed != null;
         }
 
         /// <summary>The host closes: the feature on top lets go of the devices, timers and main window.</summary>
@@ -355,10 +377,14 @@ namespace Brimeto.SCS900.Host
 
         private static IHeadlessControl FindControl(string label)
         {
+            return PanelControls().FirstOrDefault(c => c.Label == label);
+        }
+
+        /// <summary>The controls of the active workflow's panel, those inside compound controls too.</summary>
+        private static IEnumerable<IHeadlessControl> PanelControls()
+        {
             IGCExpandablePanel panel = WorkflowManager.Instance.ActiveWorkflow?.CurrentPanel;
-            return panel == null
-                ? null
-                : ((GCExpandablePanel)panel).AllControls().OfType<IHeadlessControl>().FirstOrDefault(c => c.Label == label);
+            return panel == null ? Enumerable.Empty<IHeadlessControl>() : ((GCExpandablePanel)panel).AllControls().OfType<IHeadlessControl>();
         }
 
         private static void Print(TextWriter output)

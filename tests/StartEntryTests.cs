@@ -3,13 +3,15 @@ namespace Brimeto.SCS900.FeatureSet.Tests
     using System;
     using System.IO;
 
+    using Brimeto.SCS900.Framework.Workflow;
+    using Brimeto.SCS900.Framework.WorkflowArgs;
     using Brimeto.SCS900.Host;
 
     using Xunit;
 
     /// <summary>
     /// The start's entries that do the host's part: points and lines in the job, what to stake, a map tap,
-    /// a left-bar button, the instrument's station and shot, the receiver's position; and its refusals.
+    /// a left-bar or panel button, the instrument's station and shot, the receiver's position; and its refusals.
     /// </summary>
     public class StartEntryTests : IDisposable
     {
@@ -58,6 +60,33 @@ namespace Brimeto.SCS900.FeatureSet.Tests
 
             Assert.Contains("Lbl_PointName: SED", output);
             Assert.Contains("[Task_StaticModeSettings]", output);
+        }
+
+        [Fact]
+        public void ButtonPressesAPanelButtonByItsText()
+        {
+            WorkflowManager.Instance.CreateWorkflowArgsQuickModifier(typeof(object)).SetBoolValue(CalibrationArgs.CalibrationFinalized, false);
+            string output = HostRun.Run("SiteCalibratioWorkflow", "Button=Btn_Report");
+
+            // The report of a calibration with no points yet asks for three measurements.
+            Assert.Contains("[Workflow_CalibrationReport]", output);
+            Assert.Contains("Msg_ThreeMeasurementsNeed", output);
+        }
+
+        [Fact]
+        public void AButtonThatIsNeitherOnTheLeftBarNorOnThePanelIsRefused()
+        {
+            var output = new StringWriter();
+            try
+            {
+                // ComputeDistance is a left-bar button of the review, not of the site calibration.
+                Assert.Equal(2, Program.Run(new[] { "SiteCalibratioWorkflow", "Button=ComputeDistance" }, output));
+                Assert.Contains("no button 'ComputeDistance' on the left bar or the panel", output.ToString());
+            }
+            finally
+            {
+                WorkflowManager.Instance.CloseAll();
+            }
         }
 
         [Fact]

@@ -902,6 +902,12 @@ namespace Brimeto.SCS900.UI
             get { return string.Join(" ", texts.Select(t => "[" + t + "]")); }
         }
 
+        /// <summary>The buttons' texts (the start presses one by its text).</summary>
+        public IEnumerable<string> Texts
+        {
+            get { return texts.Select(t => NLSmartString.SafeToString(t)); }
+        }
+
         /// <summary>Presses the button with this text or index.</summary>
         public override void UserEnter(string value)
         {

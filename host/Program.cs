@@ -4,7 +4,7 @@
 // prints its panel or screen, enters the Label=value arguments as a user would (Key=Enter presses
 // a key on the main window; Point, Line, Stake, Station and Position put what the job finds in the job
 // and on the devices before it opens; Tap, Button and Shot hand it a map tap, a left-bar or panel button and a shot),
-// presses accept and prints again.
+// presses accept (an Accept entry presses it where it stands, for a wizard's next step) and prints again.
 namespace Brimeto.SCS900.Host
 {
     using System;
@@ -153,7 +153,7 @@ namespace Brimeto.SCS900.Host
             output.WriteLine("feature: {0}", shown != null ? shown.GetType().Name : WorkflowManager.Instance.ActiveWorkflow != null ? "opening (its workflow shows)" : "not activated");
         }
 
-        /// <summary>Enters the Label=value arguments, presses accept and prints what shows.</summary>
+        /// <summary>Enters the Label=value arguments (an Accept entry presses accept where it stands), presses accept and prints what shows.</summary>
         private static int Interact(string[] args, TextWriter output, IWorkflow workflow)
         {
             Print(output);
@@ -162,6 +162,12 @@ namespace Brimeto.SCS900.Host
             {
                 string value;
                 string label = Label(entry, out value);
+                if (entry == "Accept")
+                {
+                    Accept(output, true);
+                    continue;
+                }
+
                 if (label == "Button" && !Press(value))
                 {
                     output.WriteLine("no button '{0}' on the left bar or the panel", value);
@@ -183,7 +189,23 @@ namespace Brimeto.SCS900.Host
                 WorkflowManager.Instance.Invoke(() => control.UserEnter(value));
             }
 
-            if (args.Length > 1)
+            if (args.Last() != "Accept")
+            {
+                Accept(output, args.Length > 1);
+            }
+
+            if (workflow != null)
+            {
+                output.WriteLine(workflow.IsFinished ? "finished: " + workflow.Result : "still open");
+            }
+
+            return 0;
+        }
+
+        /// <summary>Prints what was entered (where anything was), presses accept on the workflow that shows and prints what shows then.</summary>
+        private static void Accept(TextWriter output, bool entered)
+        {
+            if (entered)
             {
                 output.WriteLine("-- entered --");
                 Print(output);
@@ -197,12 +219,6 @@ namespace Brimeto.SCS900.Host
 
             output.WriteLine("-- accept --");
             Print(output);
-            if (workflow != null)
-            {
-                output.WriteLine(workflow.IsFinished ? "finished: " + workflow.Result : "still open");
-            }
-
-            return 0;
         }
 
         /// <summary>The entries that the job finds when it opens: job points and lines, what to stake, the station, the position.</summary>

@@ -3,6 +3,8 @@ namespace Brimeto.SCS900.FeatureSet.Tests
     using System;
     using System.IO;
 
+    using Brimeto.SCS900.Data.DataManagement;
+    using Brimeto.SCS900.Framework.Data;
     using Brimeto.SCS900.Framework.Workflow;
     using Brimeto.SCS900.Framework.WorkflowArgs;
     using Brimeto.SCS900.Host;
@@ -87,6 +89,22 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             {
                 WorkflowManager.Instance.CloseAll();
             }
+        }
+
+        [Fact]
+        public void AnAcceptEntryTakesTheWizardToItsNextStepWhichTheEntriesAfterItFill()
+        {
+            string output = HostRun.Run("PointCreationWorkflow", "Point=SEA,25000,25000,12", "Button=iconPointCreationPointInDirection",
+                "Tap=25000,25000", "Accept", "Lbl_HorizontalOffset=25", "PointInDirection_ArrowRight=1");
+
+            // The second step took the distance; 25 m turned 90 degrees right of north from the origin is 25 m east.
+            Assert.Contains("Lbl_HorizontalOffset: 25.000 m", output);
+            IGCPoint created = SCS900ShapeObjectDB.Instance.GetLastStoredJobPoint();
+            SCS900ShapeObjectDB.Instance.DeletePoint(created);
+            SCS900ShapeObjectDB.Instance.DeletePoint(SCS900ShapeObjectDB.Instance.GetPointByName("SEA"));
+            Assert.Equal(25025.0, created.Location.x, 3);
+            Assert.Equal(25000.0, created.Location.y, 3);
+            Assert.Equal(12.0, created.Location.z, 3);
         }
 
         [Fact]

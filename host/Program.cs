@@ -240,7 +240,7 @@ namespace Brimeto.SCS900.Host
         /// <summary>
         /// Point=NAME,N,E,Z and Line=NAME,P1,P2,... (in the job), Stake=NAME (the job point or line that the
         /// feature stakes, as a tap and hold's stake hands it), Station=N,E,Z,HI (the host supports an
-        /// instrument, which is connected and set up there), Position=N,E,Z (the receiver is connected and reports it).
+        /// instrument, which is connected and set up there), Position=N,E,Z[,SATS,HPREC,VPREC] (the receiver is connected and reports it).
         /// </summary>
         private static bool Prepare(string label, string value, StandInApplication application, TextWriter output)
         {
@@ -292,7 +292,7 @@ namespace Brimeto.SCS900.Host
         /// <summary>
         /// Key=NAME (a key on the main window), Tap=N,E (on the map: the active workflow's task or else the
         /// feature takes it), Shot=HA,VA,SD (degrees, metres: the instrument
-        /// hands it), Position=N,E,Z (the receiver reports it again); false for any other label.
+        /// hands it), Position=N,E,Z[,SATS,HPREC,VPREC] (the receiver reports it again); false for any other label.
         /// </summary>
         private static bool Hand(string label, string value)
         {
@@ -327,9 +327,19 @@ namespace Brimeto.SCS900.Host
             }
             else if (label == "Position")
             {
+                // The latitude, longitude and height that the job's projection gives for the grid position; the
+                // receiver stands still there, so it is the static position as well.
                 double[] position = Numbers(value);
-                WorkflowManager.Instance.Invoke(() => GPSInterface.TheReceivers.HandPosition(new gpsRawData { m_bValidData = true, m_dHt = position[2] },
-                    new NLLocation(position[1], position[0], position[2])));
+                double lat, lng, height;
+                SCS900ShapeObjectDB.Instance.GetProjectionEngine().PlaneToGeodeticCoordinate(position[0], position[1], position[2], out lat, out lng, out height);
+                var solution = new gpsRawData(lat, lng, height)
+                {
+                    m_bValidData = true,
+                    m_iNumSatsUsedInPos = (int)position.ElementAtOrDefault(3),
+                    m_dHRms = position.ElementAtOrDefault(4),
+                    m_dVRms = position.ElementAtOrDefault(5),
+                };
+                WorkflowManager.Instance.Invoke(() => GPSInterface.TheReceivers.HandPosition(solution, new NLLocation(position[1], position[0], position[2]), true));
             }
             else
             {

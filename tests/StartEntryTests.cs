@@ -3,6 +3,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
     using System;
     using System.IO;
 
+    using Brimeto.Notelib;
     using Brimeto.SCS900.Data.DataManagement;
     using Brimeto.SCS900.Framework.Data;
     using Brimeto.SCS900.Framework.Workflow;
@@ -53,6 +54,30 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             // From N 22996 / E 22997 the point lies 4 m north and 3 m east.
             Assert.Contains("Lbl_PointName: SEC", output);
             Assert.Contains("N 4.000 E 3.000", output);
+        }
+
+        [Fact]
+        public void ThePositionIsAStaticFixWithItsSatellitesAndPrecisionsOnTheSitesProjection()
+        {
+            // The site's projection: 45 N 93 W at N 2000 / E 1000; the receiver's tolerances 0.02 m and 0.03 m.
+            SCS900ShapeObjectDB.Instance.GetProjectionEngine().LocalizationInitialization(NLMath.DEG2RAD(45.0), NLMath.DEG2RAD(-93.0), 0.0,
+                2000.0, 1000.0, true, false, false, string.Empty, 0, string.Empty, string.Empty);
+            Gps.Set(ConnectGPSArgs.LastGpsHorzPrecision, 0.02);
+            Gps.Set(ConnectGPSArgs.LastGpsVertPrecision, 0.03);
+            try
+            {
+                string output = HostRun.Run("GpsSystemCheckWorkflow", "Point=SEG,1999.96,1000.03,100", "Position=2000,1000,100.02,9,0.01,0.02", "Lbl_PointName=SEG");
+
+                // 9 satellites and precisions within the tolerances: the static position lies 0.040 m north, 0.030 m west and 0.020 m above the point.
+                Assert.Contains("Lbl_DeltaNorthing: 0.040 m", output);
+                Assert.Contains("Lbl_DeltaEasting: 0.030 m", output);
+                Assert.Contains("Lbl_DeltaElev: 0.020 m", output);
+            }
+            finally
+            {
+                Gps.Set(ConnectGPSArgs.LastGpsHorzPrecision, 0.0);
+                Gps.Set(ConnectGPSArgs.LastGpsVertPrecision, 0.0);
+            }
         }
 
         [Fact]

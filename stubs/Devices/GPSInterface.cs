@@ -152,10 +152,11 @@ namespace Brimeto.SCS900.Driver.GPS
 
         /// <summary>
         /// Hands the receiver a solution and its grid location: it becomes the last position
-        /// (and the last static one when measuring static) and the status, satellite and position
-        /// events are raised.
+        /// (and the last static one when measuring static, or when <paramref name="standing"/>: the
+        /// receiver stands still there, so a static measurement gives this position) and the status,
+        /// satellite and position events are raised.
         /// </summary>
-        public void HandPosition(gpsRawData solution, NLLocation mapLocation)
+        public void HandPosition(gpsRawData solution, NLLocation mapLocation, bool standing = false)
         {
             if (solution == null)
             {
@@ -164,7 +165,7 @@ namespace Brimeto.SCS900.Driver.GPS
             var data = new GpsDeviceData(solution);
             m_lastData = data;
             m_lastMapLocation = mapLocation;
-            if (m_measureMode == MEASUREMODE.MODE_STATIC || m_measureMode == MEASUREMODE.STATIC)
+            if (standing || m_measureMode == MEASUREMODE.MODE_STATIC || m_measureMode == MEASUREMODE.STATIC)
             {
                 m_lastStaticData = data;
                 m_lastStaticMapLocation = mapLocation;

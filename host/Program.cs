@@ -221,8 +221,8 @@ namespace Brimeto.SCS900.Host
             Print(output);
         }
 
-        /// <summary>The entries that the job finds when it opens: job points and lines, what to stake, the station, the position.</summary>
-        private static readonly string[] BeforeOpen = { "Point", "Line", "Stake", "Station", "Position" };
+        /// <summary>The entries that the job finds when it opens: job points and lines, what to stake, the station, the site's projection, the position.</summary>
+        private static readonly string[] BeforeOpen = { "Point", "Line", "Stake", "Station", "Site", "Position" };
 
         private static string Label(string entry, out string value)
         {
@@ -240,7 +240,8 @@ namespace Brimeto.SCS900.Host
         /// <summary>
         /// Point=NAME,N,E,Z and Line=NAME,P1,P2,... (in the job), Stake=NAME (the job point or line that the
         /// feature stakes, as a tap and hold's stake hands it), Station=N,E,Z,HI (the host supports an
-        /// instrument, which is connected and set up there), Position=N,E,Z[,SATS,HPREC,VPREC] (the receiver is connected and reports it).
+        /// instrument, which is connected and set up there), Site=LAT,LON,N,E (the job's projection: that latitude and
+        /// longitude in degrees at that grid position), Position=N,E,Z[,SATS,HPREC,VPREC] (the receiver is connected and reports it).
         /// </summary>
         private static bool Prepare(string label, string value, StandInApplication application, TextWriter output)
         {
@@ -274,6 +275,11 @@ namespace Brimeto.SCS900.Host
                 InstrumentsInterface.TheInstruments.Connect();
                 InstrumentsInterface.TheInstruments.SetStation(new NLLocation(station[1], station[0], station[2]));
                 InstrumentsInterface.TheInstruments.HI = station[3];
+            }
+            else if (label == "Site")
+            {
+                double[] site = Numbers(value);
+                db.GetProjectionEngine().LocalizationInitialization(NLMath.DEG2RAD(site[0]), NLMath.DEG2RAD(site[1]), 0.0, site[2], site[3], true, false, false, string.Empty, 0, string.Empty, string.Empty);
             }
             else if (label == "Position")
             {

@@ -60,13 +60,11 @@ namespace Brimeto.SCS900.FeatureSet.Tests
         public void ThePositionIsAStaticFixWithItsSatellitesAndPrecisionsOnTheSitesProjection()
         {
             // The site's projection: 45 N 93 W at N 2000 / E 1000; the receiver's tolerances 0.02 m and 0.03 m.
-            SCS900ShapeObjectDB.Instance.GetProjectionEngine().LocalizationInitialization(NLMath.DEG2RAD(45.0), NLMath.DEG2RAD(-93.0), 0.0,
-                2000.0, 1000.0, true, false, false, string.Empty, 0, string.Empty, string.Empty);
             Gps.Set(ConnectGPSArgs.LastGpsHorzPrecision, 0.02);
             Gps.Set(ConnectGPSArgs.LastGpsVertPrecision, 0.03);
             try
             {
-                string output = HostRun.Run("GpsSystemCheckWorkflow", "Point=SEG,1999.96,1000.03,100", "Position=2000,1000,100.02,9,0.01,0.02", "Lbl_PointName=SEG");
+                string output = HostRun.Run("GpsSystemCheckWorkflow", "Point=SEG,1999.96,1000.03,100", "Site=45,-93,2000,1000", "Position=2000,1000,100.02,9,0.01,0.02", "Lbl_PointName=SEG");
 
                 // 9 satellites and precisions within the tolerances: the static position lies 0.040 m north, 0.030 m west and 0.020 m above the point.
                 Assert.Contains("Lbl_DeltaNorthing: 0.040 m", output);

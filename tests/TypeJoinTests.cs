@@ -133,6 +133,25 @@ namespace Brimeto.SCS900.FeatureSet.Tests
                 Instrument.Reset();
             }
         }
+
+        [Fact]
+        public void TheThreeDSurfaceViewerButtonShowsTheLoadedDesignInThreeD()
+        {
+            // A design surface (a plane) is loaded.
+            SCS900ShapeObjectDB.Instance.DesignSurface = new DesignSurface { Origin = new NLLocation(1000.0, 2000.0, 100.0) };
+            try
+            {
+                var workflow = (PanelBasedWorkflow)Gps.Start("ReviewEditDataWorkflow");
+                workflow.PressLeftBarButton(UIBitmapButton.Show3DSurfaceViewer);
+
+                Shows("Show3DViewWorkflow", "Lbl_3DSurfaceViewer");
+            }
+            finally
+            {
+                Gps.CloseAll();
+                SCS900ShapeObjectDB.Instance.DesignSurface = new DesignSurface();
+            }
+        }
     }
 
     /// <summary>

@@ -142,6 +142,7 @@ namespace Brimeto.SCS900.Framework.Workflow
             { WORKFLOW_TYPE.Stakeout_Road_Settings, "StakeoutRoadSettingWorkflow" },
             { WORKFLOW_TYPE.wfRoadSettings, "StakeoutRoadFeatureSettingWorkflow" },
             { WORKFLOW_TYPE._SideSlopeWorkflow, "SideSlopeWorkflow" },
+            { WORKFLOW_TYPE.SHOW_3D_SURFACE_GRAPH, "Show3DViewWorkflow" },
             // Host steps a job waits on: the licence step, shots, top of stake and record steps, and the project classes that answer others.
             { WORKFLOW_TYPE.STAKEOUT_DESIGN_LICENSING, "StakeoutLicensingWorkflow" },
             { WORKFLOW_TYPE.Measure, "CollectWithTSWorkflow" },

@@ -356,6 +356,48 @@ namespace Brimeto.SCS900.FeatureSet.Tests
         }
 
         [Fact]
+        public void TheStaticPositionOnTheBenchShowsItsOffsetsAndKeepsThem()
+        {
+            WorkflowManager.Instance.CreateWorkflowArgsQuickModifier(typeof(object)).SetIntValue(OpenWOWorkflowArgs.CoordinateOrder, 0);
+            Gps.Set(ConnectGPSArgs.LastGpsHorzPrecision, 0.05);
+            Gps.Set(ConnectGPSArgs.LastGpsVertPrecision, 0.08);
+            Site.RemovePoints("BM1");
+            SCS900ShapeObjectDB.Instance.AppendControlPoint(new NLLocation(1000.03, 1999.96, 100.0), "BM1", string.Empty);
+            GPSInterface gps = Gps.StaticOnCalibratedSite();
+            try
+            {
+                // Static on the calibration's origin, 100.02 m high: grid 1000 E, 2000 N, 100.02.
+                gps.HandPosition(Gps.Solution(NLMath.DEG2RAD(45.0), NLMath.DEG2RAD(-93.0), 100.02, 0.01, 0.02, 9), new NLLocation(1000.0, 2000.0, 100.02));
+                IWorkflow workflow = Gps.Start("BenchMyRoverWorkflow");
+                Site.Enter("Lbl_PointName", "BM1");
+                workflow.Accept();
+
+                Assert.Equal("BenchMyRoverResultsWorkflow", WorkflowManager.Instance.ActiveWorkflow.GetType().Name);
+                string panel = Gps.Panel();
+                Assert.Contains("Lbl_DeltaEasting: 0.030", panel);
+                Assert.Contains("Lbl_DeltaNorthing: 0.040", panel);
+                Assert.Contains("Lbl_DeltaElev: 0.020", panel);
+
+                // The bench less the rover is kept for the rover's positions.
+                WorkflowManager.Instance.ActiveWorkflow.Accept();
+                Assert.Equal("BM1", BenchMyRoverArgs.BenchPointName.StringValue);
+                Assert.Equal(-0.04, BenchMyRoverArgs.DeltaNorthing.DoubleValue, 6);
+                Assert.Equal(0.03, BenchMyRoverArgs.DeltaEasting.DoubleValue, 6);
+                Assert.Equal(-0.02, BenchMyRoverArgs.DeltaElevation.DoubleValue, 6);
+            }
+            finally
+            {
+                Gps.LeaveCalibratedSite();
+                Site.RemovePoints("BM1");
+                WorkflowArgsQuickModifier bench = WorkflowManager.Instance.CreateWorkflowArgsQuickModifier(typeof(BenchMyRoverArgs));
+                bench.ResetParamValue(BenchMyRoverArgs.BenchPointName);
+                bench.ResetParamValue(BenchMyRoverArgs.DeltaNorthing);
+                bench.ResetParamValue(BenchMyRoverArgs.DeltaEasting);
+                bench.ResetParamValue(BenchMyRoverArgs.DeltaElevation);
+            }
+        }
+
+        [Fact]
         public void WithAReceiverAPointMustBeSelected()
         {
             Gps.Reset().Connect();

@@ -307,6 +307,26 @@ namespace Brimeto.SCS900.FeatureSet.Tests
                 GPSInterface.TheReceivers.DisconnectGps();
             }
         }
+
+        [Fact]
+        public void AcceptMeasuresTheBenchmarkWithTheInstrument()
+        {
+            HostRun.FreshDevicesAndJob();
+            WorkflowManager.Instance.CreateWorkflowArgsQuickModifier(typeof(EZLevelSettingsArgs)).SetBoolValue(EZLevelSettingsArgs.Remasure, false);
+            try
+            {
+                string output = HostRun.Run("EZLevelSettingsWorkflow", "Station=1000,2000,50,1.5", "Shot=0,60,4",
+                    "Lbl_Benchmark_Elevation=100", "Lbl_EZ_Level_ElevationFormat(Menu_EZ_Level)=101.5", "Lbl_TargetHeight=0.5");
+
+                // The target step hands the shot: 4 cos 60° = 2 up, less the 0.5 target height.
+                Assert.Contains("still open", output);
+                Assert.Equal(1.5, EZLevelSettingsArgs.OffsetElevation.DoubleValue, 6);
+            }
+            finally
+            {
+                HostRun.FreshDevicesAndJob();
+            }
+        }
     }
 
     public class CheckBoxSettingsTests

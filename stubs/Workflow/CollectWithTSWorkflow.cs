@@ -1,4 +1,4 @@
-// Stand-in for the host application: the workflows that take one shot with the total station (WF_COLLECT_WITH_TS, and the measure steps Measure, MeasureWorkflow and TS_SHOT_COLLECTION).
+// Stand-in for the host application: the workflows that take one shot with the total station (WF_COLLECT_WITH_TS, and the measure steps Measure, MeasureWorkflow, TS_SHOT_COLLECTION and TS_TARGET_SETUP_ELEVATION).
 using Brimeto.Notelib;
 using Brimeto.SCS900.Data.JobData;
 using Brimeto.SCS900.Driver.Instrument;
@@ -11,7 +11,7 @@ namespace Brimeto.SCS900.Framework.Workflow
     /// Takes a shot with the instrument (the shot a test or the start handed it) and hands it to its
     /// caller under the key each caller of these steps reads (CollectWithTSWorkflowArgs.NewShotDataHandle,
     /// MeasureArgs.LastTSShot, SaveObjectWorkflowArgs.ShotData, WorkflowArgs.WORKFLOW_ARG_SHOT_DATA,
-    /// DataID.RECORDSHOT_TSSHOTDATA); with no shot it is cancelled.
+    /// DataID.RECORDSHOT_TSSHOTDATA, TargetSetupElevationArgs.MeasuredData); with no shot it is cancelled.
     /// </summary>
     public class CollectWithTSWorkflow : WorkflowBase
     {
@@ -39,6 +39,7 @@ namespace Brimeto.SCS900.Framework.Workflow
             Args.SetData(SaveObjectWorkflowArgs.ShotData, shot);
             Args.SetData(Brimeto.SCS900.Framework.WorkflowArgs.WorkflowArgs.WORKFLOW_ARG_SHOT_DATA, shot);
             Args.SetData(DataID.RECORDSHOT_TSSHOTDATA, shot);
+            Args.SetData(TargetSetupElevationArgs.MeasuredData, shot);
             Finish(WorkflowResult.Accepted);
         }
 

@@ -149,6 +149,7 @@ namespace Brimeto.SCS900.Framework.Workflow
             { WORKFLOW_TYPE.Measure, "CollectWithTSWorkflow" },
             { WORKFLOW_TYPE.MeasureWorkflow, "CollectWithTSWorkflow" },
             { WORKFLOW_TYPE.TS_SHOT_COLLECTION, "CollectWithTSWorkflow" },
+            { WORKFLOW_TYPE.TS_TARGET_SETUP_ELEVATION, "CollectWithTSWorkflow" },
             { WORKFLOW_TYPE.WORKFLOW_TYPE_MEASURETSDATA, "TsMeasureControlPointWorkflow" },
             { WORKFLOW_TYPE.FOOTPRINT, "FootprintWorkflow" },
             { WORKFLOW_TYPE.StakeoutRecordPrompt, "StakeoutRecordPromptWorkflow" },

@@ -6,6 +6,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
     using Brimeto.Notelib;
     using Brimeto.SCS900.Data.DataManagement;
     using Brimeto.SCS900.Framework.Data;
+    using Brimeto.SCS900.Framework.Utilities;
     using Brimeto.SCS900.Framework.Workflow;
     using Brimeto.SCS900.Framework.WorkflowArgs;
     using Brimeto.SCS900.UI;
@@ -150,6 +151,41 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             {
                 Gps.CloseAll();
                 SCS900ShapeObjectDB.Instance.DesignSurface = new DesignSurface();
+            }
+        }
+
+        [Fact]
+        public void AnOutdatedComponentOpensTheVersionWarningWhichStopsAtTheHiddenKey()
+        {
+            var host = new HostController();
+            var item = new VersionedComponentItem(NLSmartString.FromFixedText("Radio"), NLSmartString.FromFixedText("Firmware"), "1.0", "2.0", VersionCompare.Same);
+            try
+            {
+                // The controller hands the item under a hidden key (""); the task reads "BadVersionItem".
+                var error = Assert.Throws<InvalidOperationException>(() => WorkflowManager.Instance.Invoke(() =>
+                    new VersionInfoController().DisplayVersionWarning(new Component(item), DisplayVersionWarningFlags.DisplayVersionWarning)));
+
+                Assert.IsType<NullReferenceException>(error.InnerException);
+                Assert.Contains("VersionWarningTask.OnCreatePanel", error.InnerException.StackTrace);
+            }
+            finally
+            {
+                host.Close();
+            }
+        }
+
+        private sealed class Component : IComponentObject
+        {
+            private readonly ComponentItem item;
+
+            public Component(ComponentItem item)
+            {
+                this.item = item;
+            }
+
+            public void GetComponentItems(System.Collections.Generic.List<ComponentItem> items)
+            {
+                items.Add(item);
             }
         }
     }

@@ -144,6 +144,7 @@ namespace Brimeto.SCS900.Framework.Workflow
             { WORKFLOW_TYPE._SideSlopeWorkflow, "SideSlopeWorkflow" },
             { WORKFLOW_TYPE.SHOW_3D_SURFACE_GRAPH, "Show3DViewWorkflow" },
             { WORKFLOW_TYPE.ComputeDeltaValues, "BenchMyRoverResultsWorkflow" },
+            { WORKFLOW_TYPE.VersionWarning, "VersionWarningWorkflow" },
             // Host steps a job waits on: the licence step, shots, top of stake and record steps, and the project classes that answer others.
             { WORKFLOW_TYPE.STAKEOUT_DESIGN_LICENSING, "StakeoutLicensingWorkflow" },
             { WORKFLOW_TYPE.Measure, "CollectWithTSWorkflow" },

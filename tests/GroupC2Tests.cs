@@ -217,5 +217,37 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             Assert.Contains("[Task_TakeMeasurement]", output);
             Assert.DoesNotContain("Err_", output);
         }
+
+        [Fact]
+        public void SystemCheckMeasuresThePickedControlPointAndStopsAtTheResultsHiddenKeys()
+        {
+            // Station 2000 N 1000 E; the shot, HA 0 (north), level, 10 m, lands on the control point 2010 N 1000 E.
+            Instrument.ConnectServo();
+            Instrument.TS.SetStation(new NLLocation(1000.0, 2000.0, 50.0));
+            Instrument.Shot(0.0, System.Math.PI / 2, 10.0);
+            PutControlPoint("CHK1", 1000.0, 2010.0, 50.0);
+            try
+            {
+                IWorkflow workflow = Gps.Start("TsSystemCheckWorkflow");
+                Site.Enter(string.Empty, "CHK1");
+                workflow.Accept();
+                var error = Assert.Throws<System.InvalidOperationException>(workflow.Accept);
+
+                // The measure step kept the picked point and the shot's location for the result.
+                Assert.Equal(2010.0, ((NLLocation)workflow.Args.GetData(SCS900Const.DS_SSShotLocation)).y, 6);
+                NLLocation shot = (NLLocation)workflow.Args.GetData(SCS900Const.DS_SSShotHD);
+                Assert.Equal(1000.0, shot.x, 6);
+                Assert.Equal(2010.0, shot.y, 6);
+
+                // The result step reads the shot location under a hidden key that nothing sets.
+                Assert.IsType<System.NullReferenceException>(error.InnerException);
+                Assert.Contains("TsCheckControlResultTask.OnCreatePanel", error.InnerException.StackTrace);
+            }
+            finally
+            {
+                Gps.CloseAll();
+                Instrument.Reset();
+            }
+        }
     }
 }

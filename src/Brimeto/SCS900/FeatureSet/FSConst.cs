@@ -5,7 +5,7 @@ namespace Brimeto.SCS900.FeatureSet
     /// </summary>
     public static class FSConst
     {
-        /// <summary>The control point picked to check the station against (an IGCPoint).</summary>
-        public const string START_PT_LOCATIONS = "FSConst.START_PT_LOCATIONS";
+        /// <summary>The control point picked to check the station against (an IGCPoint), as the point step stores it.</summary>
+        public const string START_PT_LOCATIONS = Brimeto.SCS900.Framework.WorkflowArgs.TsSetupArgs.SelectedPt;
     }
 }

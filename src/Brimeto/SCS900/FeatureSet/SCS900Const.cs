@@ -5,8 +5,8 @@ namespace Brimeto.SCS900.FeatureSet
     /// </summary>
     public static class SCS900Const
     {
-        /// <summary>The shot the instrument took (a TSShotData).</summary>
-        public const string DS_SSShotData = "SCS900Const.DS_SSShotData";
+        /// <summary>The shot the instrument took (a TSShotData), as the measure step stores it.</summary>
+        public const Brimeto.SCS900.Data.JobData.DataID DS_SSShotData = Brimeto.SCS900.Data.JobData.DataID.RECORDSHOT_TSSHOTDATA;
 
         /// <summary>The location of the point that was shot at.</summary>
         public const string DS_SSShotLocation = "SCS900Const.DS_SSShotLocation";

@@ -103,8 +103,8 @@ internal class ControlPointGpsCalibrationTask : WorkflowPanelTask
 			GPSInterface.TheReceivers.GetLastMapLocation(ref lastMapLocation);
 			if (lastMapLocation != null)
 			{
-				this.ctlTbNorthing.ValueText = Formatters.Instance.GetDoubleFormatter(DoubleFormatTypes.Latitude).ToString(lastMapLocation.y);
-				this.ctlTbEasting.ValueText = Formatters.Instance.GetDoubleFormatter(DoubleFormatTypes.Longitude).ToString(lastMapLocation.x);
+				this.ctlTbNorthing.ValueText = Formatters.Instance.GetDoubleFormatter(DoubleFormatTypes.Northing).ToString(lastMapLocation.y);
+				this.ctlTbEasting.ValueText = Formatters.Instance.GetDoubleFormatter(DoubleFormatTypes.Easting).ToString(lastMapLocation.x);
 				this.ctlTbElevation.ValueText = Formatters.Instance.GetDoubleFormatter(DoubleFormatTypes.Elevation).ToString(lastMapLocation.z);
 			}
 		}
@@ -116,8 +116,8 @@ internal class ControlPointGpsCalibrationTask : WorkflowPanelTask
 	{
 		errorMsg = null;
 		this.SetParamValue(WorkflowArgs.CalibrationArgs.ControlPtName, this.ctlTbPointName.ValueText);
-		this.SetDoubleParamValue(WorkflowArgs.CalibrationArgs.ControlPtNorthing, Formatters.Instance.GetDoubleFormatter(DoubleFormatTypes.Latitude).FromString(this.ctlTbNorthing.ValueText.ToString()));
-		this.SetDoubleParamValue(WorkflowArgs.CalibrationArgs.ControlPtEasting, Formatters.Instance.GetDoubleFormatter(DoubleFormatTypes.Longitude).FromString(this.ctlTbEasting.ValueText.ToString()));
+		this.SetDoubleParamValue(WorkflowArgs.CalibrationArgs.ControlPtNorthing, Formatters.Instance.GetDoubleFormatter(DoubleFormatTypes.Northing).FromString(this.ctlTbNorthing.ValueText.ToString()));
+		this.SetDoubleParamValue(WorkflowArgs.CalibrationArgs.ControlPtEasting, Formatters.Instance.GetDoubleFormatter(DoubleFormatTypes.Easting).FromString(this.ctlTbEasting.ValueText.ToString()));
 		this.SetDoubleParamValue(WorkflowArgs.CalibrationArgs.ControlPtElevation, Formatters.Instance.GetDoubleFormatter(DoubleFormatTypes.Elevation).FromString(this.ctlTbElevation.ValueText.ToString()));
 		if (WorkflowArgs.CalibrationArgs.ControlPtName.StringValue.Length <= 0)
 		{

@@ -494,9 +494,8 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             {
                 IWorkflow workflow = Gps.Start("NoControlPointCalibrationWorkflow");
                 Site.Enter("Lbl_PointName", "CAL1");
-                // The task shows and reads its northing and easting boxes with the latitude and longitude formatters.
-                Site.Enter("Lbl_Easting", Formatters.Instance.GetDoubleFormatter(DoubleFormatTypes.Longitude).ToString(1000.0).ToString());
-                Site.Enter("Lbl_Northing", Formatters.Instance.GetDoubleFormatter(DoubleFormatTypes.Latitude).ToString(2000.0).ToString());
+                Site.Enter("Lbl_Easting", "1000");
+                Site.Enter("Lbl_Northing", "2000");
                 Site.Enter("Lbl_Elevation", "100");
 
                 // The panel set the receiver to static; it measures 45 N 93 W (radians), 250 m on the point.

@@ -263,6 +263,11 @@ class AntennaHeightTask : WorkflowPanelTask
                 SetDoubleParamValue(WorkflowArgs.ConnectGPSArgs.LastDrivingAntennaHeight, fAntennaHeight);
                 break;
             }
+        case MEASUREMODE.MEASUREMODE_STATIC:
+            {
+                SetDoubleParamValue(WorkflowArgs.ConnectGPSArgs.LastStaticAntennaHeight, fAntennaHeight);
+                break;
+            }
         default:
             {
                 break;
@@ -303,6 +308,11 @@ class AntennaHeightTask : WorkflowPanelTask
         case MEASUREMODE.MEASUREMODE_DRIVING:
             {
                 fAntennaHeight = WorkflowArgs.ConnectGPSArgs.LastDrivingAntennaHeight.DoubleValue;
+                break;
+            }
+        case MEASUREMODE.MEASUREMODE_STATIC:
+            {
+                fAntennaHeight = WorkflowArgs.ConnectGPSArgs.LastStaticAntennaHeight.DoubleValue;
                 break;
             }
         default:

@@ -192,6 +192,31 @@ namespace Brimeto.SCS900.FeatureSet.Tests
         }
 
         [Fact]
+        public void EnteredStaticHeightIsStoredAndSentToTheReceiverInStaticMode()
+        {
+            GPSInterface gps = Gps.Reset();
+            Gps.Set(ConnectGPSArgs.LastStaticAntennaHeight, 0.0);
+            Gps.Set(ConnectGPSArgs.LastAntennaHeight, 1.8);
+            try
+            {
+                IWorkflow workflow = Gps.Start("EnterAntennaHeightWorkflow", (WorkflowParams.WFP_AntennaMeasureMode, MEASUREMODE.MEASUREMODE_STATIC));
+                Site.Enter("Lbl_AntennaHeight", "1.25");
+                workflow.Accept();
+
+                Assert.Equal(WorkflowResult.Accepted, workflow.Result);
+                Assert.Equal(1.25, ConnectGPSArgs.LastStaticAntennaHeight.DoubleValue, 6);
+                Assert.Equal(1.25, gps.RoverAntennaHeight, 6);
+                Assert.Equal(MEASUREMODE.MEASUREMODE_STATIC, gps.currentMeasureMode());
+            }
+            finally
+            {
+                Gps.CloseAll();
+                gps.SetRoverAntennaHeight(0.0, MEASUREMODE.NONE);
+                Gps.Set(ConnectGPSArgs.LastStaticAntennaHeight, 0.0);
+            }
+        }
+
+        [Fact]
         public void EmptyHeightIsRefused()
         {
             Gps.Reset();

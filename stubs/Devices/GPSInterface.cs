@@ -132,6 +132,9 @@ namespace Brimeto.SCS900.Driver.GPS
         /// <summary>The antenna the receiver reports (a test sets it; empty until then).</summary>
         public GpsAPIWrapper.RTK_ANTENNAINFO Antenna { get; set; }
 
+        /// <summary>The rover antenna height the receiver was last sent (SetRoverAntennaHeight).</summary>
+        public double RoverAntennaHeight => m_antennaHeight;
+
         public void GetAntenna(bool fromReceiver, out GpsAPIWrapper.RTK_ANTENNAINFO antenna)
         {
             antenna = Antenna;

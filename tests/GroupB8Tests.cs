@@ -162,6 +162,16 @@ namespace Brimeto.SCS900.FeatureSet.Tests
         }
 
         [Fact]
+        public void ATapFiveCentimetresOffTheLinePicksIt()
+        {
+            IGCPolyline line = EastLine();
+
+            List<IGCPoint> created = Create(UIBitmapButton.iconPointCreationMidPointsOfLine, new[] { line }, null, new NLLocation(12040, 12200.05, 0));
+
+            AssertAt(Assert.Single(created), 12050, 12200, 25);
+        }
+
+        [Fact]
         public void SubdivideALineIntoFourSegmentsGivesItsThreeInnerPoints()
         {
             IGCPolyline line = EastLine();

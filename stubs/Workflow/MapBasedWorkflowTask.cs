@@ -429,9 +429,10 @@ namespace Brimeto.SCS900.Framework.Workflow
             get { return false; }
         }
 
+        /// <summary>How far from a tap the map picks: a touch (LineThicknessTouch pixels) in map units as the map's scale gives it.</summary>
         public virtual double SearchRadius
         {
-            get { return 0.0; }
+            get { return CurrentMapControl.DeviceDistanceToView((int)LineThickness.LineThicknessTouch); }
         }
 
         public virtual bool ShouldEnableTapAndHold

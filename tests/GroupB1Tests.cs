@@ -25,6 +25,15 @@ namespace Brimeto.SCS900.FeatureSet.Tests
         }
 
         [Fact]
+        public void TheHelpButtonOpensTheIconHelp()
+        {
+            // The distance task shows its list button: the help lists it with the task's other icons.
+            string output = HostRun.Run("ReviewEditDataWorkflow", "Button=ComputeDistance", "Button_Help=");
+
+            Assert.Contains("[Task_IconHelp]", output);
+        }
+
+        [Fact]
         public void DistanceBetweenTwoTappedJobPoints()
         {
             Point("B1D1", 1000, 1000, 10);

@@ -484,9 +484,10 @@ namespace Brimeto.SCS900.Framework.Workflow
             return false;
         }
 
+        /// <summary>The icons the help lists; the stand-in task has none of its own (an empty list).</summary>
         protected virtual EntryItemList<NLSmartBitmap> GetHelpIconList()
         {
-            return null;
+            return new EntryItemList<NLSmartBitmap>();
         }
 
         protected virtual void OnUpdateXSectionObjects(IMapTemporaryDB mapTempDB)

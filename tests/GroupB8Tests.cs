@@ -2,13 +2,16 @@ namespace Brimeto.SCS900.FeatureSet.Tests
 {
     using System;
     using System.Collections.Generic;
+    using System.IO;
     using System.Linq;
     using System.Reflection;
 
     using Brimeto.Notelib;
     using Brimeto.SCS900.Data.DataManagement;
     using Brimeto.SCS900.Framework.Data;
+    using Brimeto.SCS900.Framework.Settings;
     using Brimeto.SCS900.Framework.Workflow;
+    using Brimeto.SCS900.Framework.WorkflowArgs;
     using Brimeto.SCS900.UI;
 
     using Xunit;
@@ -226,6 +229,42 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             Create(UIBitmapButton.iconPointCreationArc, new[] { a, b, c }, workflow => panel = Panel(workflow), a.Location, b.Location, c.Location);
 
             Assert.Contains("70.711 m", panel);
+        }
+
+        [Fact]
+        public void AnArcThroughAThirdPointSweepsTheWayThatPassesIt()
+        {
+            // Round the centre (12000, 12900), radius 100: start due west, end due north, third point north-west.
+            // The arc runs clockwise from west to north: the DXF file (arcs counterclockwise) has it from 90° to 180°.
+            IGCPoint a = Point("B8WA", 11900, 12900, 10);
+            IGCPoint b = Point("B8WB", 12000, 13000, 10);
+            IGCPoint c = Point("B8WC", 12000 - (50 * Math.Sqrt(2)), 12900 + (50 * Math.Sqrt(2)), 10);
+            string project = Path.Combine(Path.GetTempPath(), "b8_arc_" + Guid.NewGuid().ToString("N"));
+            var modifier = WorkflowManager.Instance.CreateWorkflowArgsQuickModifier(typeof(OpenWOWorkflowArgs));
+            modifier.SetValue(OpenWOWorkflowArgs.SelectedSite, NLSmartString.FromFixedText("Site1"));
+            modifier.SetValue(OpenWOWorkflowArgs.SelectedDesign, NLSmartString.FromFixedText("D1"));
+            AllSiteSettings.ProjectPath = project;
+            var documents = (List<DxfDocument>)Db.GetType().GetField("dxfDocuments", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Db);
+            List<DxfDocument> documentsBefore = documents.ToList();
+            try
+            {
+                Create(UIBitmapButton.iconPointCreationArc, new[] { a, b, c }, null, a.Location, b.Location, c.Location);
+
+                string[] dxf = File.ReadAllLines(Path.Combine(project, "Site1", "Designs", "D1", "Default.dxf"));
+                Assert.Equal("90", dxf[Array.IndexOf(dxf, "50") + 1]);
+                Assert.Equal("180", dxf[Array.IndexOf(dxf, "51") + 1]);
+            }
+            finally
+            {
+                documents.RemoveAll(d => !documentsBefore.Contains(d));
+                modifier.ResetParamValue(OpenWOWorkflowArgs.SelectedSite);
+                modifier.ResetParamValue(OpenWOWorkflowArgs.SelectedDesign);
+                AllSiteSettings.ProjectPath = string.Empty;
+                if (Directory.Exists(project))
+                {
+                    Directory.Delete(project, true);
+                }
+            }
         }
 
         [Fact]

@@ -134,7 +134,10 @@ namespace Brimeto.SCS900.Data.DxfData
 
             double start = Degrees(centre, ArcStartPoint.Location);
             double end = Degrees(centre, ArcEndPoint.Location);
-            bool counterClockwise = !centreOnRight ^ largeArc;
+            // Through a third point the arc sweeps the way that passes it; else by the side of the centre.
+            bool counterClockwise = TopOfArcPoint != null
+                ? (Degrees(centre, TopOfArcPoint.Location) - start + 360.0) % 360.0 < (end - start + 360.0) % 360.0
+                : !centreOnRight ^ largeArc;
             file.Entities.AddRange(new[]
             {
                 "0", "ARC", "8", name,

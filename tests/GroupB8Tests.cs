@@ -300,6 +300,25 @@ namespace Brimeto.SCS900.FeatureSet.Tests
         }
 
         [Fact]
+        public void PointInDirectionRisesByTheTypedSlope()
+        {
+            // 20 m straight ahead at 10 %: 2 m above the origin's 12.
+            IGCPoint origin = Point("B8PS", 12600, 12400, 12);
+
+            List<IGCPoint> created = Create(UIBitmapButton.iconPointCreationPointInDirection, new[] { origin }, workflow =>
+            {
+                workflow.Accept();
+                WorkflowManager.Instance.Invoke(() =>
+                {
+                    Control(workflow, c => c.Label == "Lbl_HorizontalOffset").UserEnter("20");
+                    Control(workflow, c => c.Label == "Lbl_VerticalOffset").UserEnter("10%");
+                });
+            }, origin.Location);
+
+            AssertAt(Assert.Single(created), 12600, 12420, 14);
+        }
+
+        [Fact]
         public void APointInDirectionWithinHalfAFootOfTheOriginAsksFirstAndNoStoresNothing()
         {
             IGCPoint origin = Point("B8PC", 12500, 12400, 12);

@@ -1506,8 +1506,8 @@ namespace Brimeto.SCS900.UI
                     return TryNumber(s, v => SurfaceElevation = v);
                 case SlopeMethod.NoElevation:
                     return true;
-                case SlopeMethod.SlopeAndVDist:
-                    // A slope typed where a slope or a vertical distance is taken: the vertical distance is not given.
+                default:
+                    // A slope typed: the vertical distance is not given.
                     if (!TryParseSlope(s))
                     {
                         return false;
@@ -1515,8 +1515,6 @@ namespace Brimeto.SCS900.UI
 
                     VDist = NLConstants.MissingValue;
                     return true;
-                default:
-                    return TryParseSlope(s);
             }
         }
 

@@ -410,6 +410,35 @@ namespace Brimeto.SCS900.FeatureSet.Tests
         }
     }
 
+    public class StaticMeasurementEndTests
+    {
+        [Fact]
+        public void WhenTheTimeIsUpInToleranceTheMeasurementEnds()
+        {
+            GPSInterface gps = Gps.Reset();
+            gps.Connect();
+            Gps.Set(ConnectGPSArgs.LastGpsHorzPrecision, 0.05);
+            Gps.Set(ConnectGPSArgs.LastGpsVertPrecision, 0.08);
+            var settings = WorkflowManager.Instance.CreateWorkflowArgsQuickModifier(typeof(object));
+            settings.SetIntValue(ConnectGPSArgs.StaticModeTime, 0);
+            try
+            {
+                IWorkflow workflow = Gps.Start("StaticMeasurementWorkflow", ("StaticModeStartTime", false), ("DataLoggingEnabled", "CP1"));
+
+                // A second into a 0 s measurement the time is up; 0.02 and 0.03 are within 0.05 and 0.08: the task posts OK.
+                System.Threading.Thread.Sleep(1100);
+                WorkflowManager.Instance.Invoke(() => gps.HandPosition(Gps.Solution(45.0, -93.0, 250.0, 0.02, 0.03, 8), new NLLocation(1000.0, 2000.0, 250.0)));
+
+                Assert.Equal(WorkflowResult.Accepted, workflow.Result);
+            }
+            finally
+            {
+                settings.ResetParamValue(ConnectGPSArgs.StaticModeTime);
+                Gps.CloseAll();
+            }
+        }
+    }
+
     public class UtilityLocatorTestTests
     {
         [Fact]

@@ -351,7 +351,7 @@ namespace Brimeto.SCS900.Framework.Workflow
             {
                 if (!IsFinished && currentTask != null)
                 {
-                    OnUserAccept();
+                    AcceptTask();
                 }
             });
         }
@@ -480,14 +480,18 @@ namespace Brimeto.SCS900.Framework.Workflow
 
         internal override void OnUserAccept()
         {
+            // A hidden OK button cannot be pressed.
+            if (currentTask == null || currentTask.IsOkButtonVisible)
+            {
+                AcceptTask();
+            }
+        }
+
+        /// <summary>Accepts the current task: an OK the code posts or sends runs as a pressed one, even while the OK button is hidden.</summary>
+        internal void AcceptTask()
+        {
             WorkflowPanelTask task = currentTask;
             if (task == null || IsFinished)
-            {
-                return;
-            }
-
-            // A hidden OK button cannot be pressed.
-            if (!task.IsOkButtonVisible)
             {
                 return;
             }

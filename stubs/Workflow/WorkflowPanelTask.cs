@@ -412,7 +412,7 @@ namespace Brimeto.SCS900.Framework.Workflow
             {
                 if (workflow != null && workflow.CurrentTask == this)
                 {
-                    workflow.OnUserAccept();
+                    workflow.AcceptTask();
                 }
             });
         }
@@ -422,7 +422,7 @@ namespace Brimeto.SCS900.Framework.Workflow
         {
             if (Workflow != null && Workflow.CurrentTask == this)
             {
-                Workflow.OnUserAccept();
+                Workflow.AcceptTask();
             }
         }
 

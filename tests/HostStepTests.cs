@@ -81,6 +81,26 @@ namespace Brimeto.SCS900.FeatureSet.Tests
         }
 
         [Fact]
+        public void ATopOfStakeThatIsNoNumberShowsTheErrorAndStaysOpen()
+        {
+            HostRun.FreshDevicesAndJob();
+            IGCShapeObject stakeObject = StakeObject("point");
+            string name = SCS900ShapeObjectDB.Instance.GetNextAvailablePointName(StakeMarkingWorkflowArgs.LastStakePointName.StringValue);
+            try
+            {
+                string output = StakeStandIn.Run(new NLLocation(990, 2000, 100), stakeObject, "FEATURE_STAKE_OUT_POINT", "Key=Enter", "Item_StakePlacement_TopOfStake=abc");
+
+                Assert.Contains("Err_InvalidNumber", output);
+                Assert.Null(SCS900ShapeObjectDB.Instance.GetPointByName(name));
+            }
+            finally
+            {
+                SCS900ShapeObjectDB.Instance.DeletePoint((IGCPoint)stakeObject);
+                HostRun.FreshDevicesAndJob();
+            }
+        }
+
+        [Fact]
         public void MeasureHeightOnTheInstrumentIsTheShotAboveTheGround()
         {
             HostRun.FreshDevicesAndJob();

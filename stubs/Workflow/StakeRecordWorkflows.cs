@@ -42,7 +42,18 @@ namespace Brimeto.SCS900.Framework.Workflow
 
         internal override void OnUserAccept()
         {
-            double topOfStake = Formatters.Instance.GetDoubleFormatter(DoubleFormatTypes.Elevation).FromString(topOfStakeControl.ValueText.ToString());
+            double topOfStake;
+            try
+            {
+                topOfStake = Formatters.Instance.GetDoubleFormatter(DoubleFormatTypes.Elevation).FromString(topOfStakeControl.ValueText.ToString());
+            }
+            catch (NLSmartStringException e)
+            {
+                // No number: the error shows and the step stays open.
+                ShowErrorMessage(e.SmartMessage);
+                return;
+            }
+
             Args.SetData(FootprintWorkflowArgs.FOOTPRINT_ARG_Vertical_OFFSET, topOfStake);
             Finish(WorkflowResult.Accepted);
         }

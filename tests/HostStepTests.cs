@@ -134,7 +134,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
                 string output = StakeStandIn.Run(null, "FEATURE_MEASURE_CP", "Key=Enter", "Lbl_PointName=CP9", "Lbl_PointCode=CTRL");
 
                 Assert.Contains("[Task_MeasureControlPt]", output);
-                Assert.True(SCS900ShapeObjectDB.Instance.GetPointByName("CP9").Location.IsEqual(new NLLocation(997, 2000, 100)));
+                Assert.True(Assert.Single(SCS900ShapeObjectDB.Instance.GetAllPoints(null), p => p.Name == "CP9").Location.IsEqual(new NLLocation(997, 2000, 100)));
             }
             finally
             {

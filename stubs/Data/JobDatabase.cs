@@ -16,6 +16,7 @@ namespace Brimeto.SCS900.Data.DataManagement
 
         private readonly List<IGCPoint> points = new List<IGCPoint>();
         private readonly List<IGCPolyline> polylines = new List<IGCPolyline>();
+        private readonly List<JobPoint> controlFile = new List<JobPoint>();
         private readonly Dictionary<IGCShapeObject, ShapeAttributeMap> attributes =
             new Dictionary<IGCShapeObject, ShapeAttributeMap>(ReferenceComparer.Instance);
 
@@ -37,14 +38,18 @@ namespace Brimeto.SCS900.Data.DataManagement
             return Store(new JobPoint(name, location, false));
         }
 
+        /// <summary>A control point of the job; the one just filed in the control point file under that name at that place is it (one point).</summary>
         public IGCPoint CreateJobControlPoint(NLLocation location, string name)
         {
-            return Store(new JobPoint(name, location, true));
+            IGCPoint filed = controlFile.Find(p => p.Name == name && location != null && p.Location.IsEqual(location) && points.Contains(p));
+            return filed ?? Store(new JobPoint(name, location, true));
         }
 
+        /// <summary>Files the point in the control point file, whose points the job shows.</summary>
         public IGCPoint AppendControlPoint(NLLocation location, string name, string code)
         {
             var point = new JobPoint(name, location, true) { Code = code };
+            controlFile.Add(point);
             return Store(point);
         }
 

@@ -1,6 +1,7 @@
 namespace Brimeto.SCS900.FeatureSet.Tests
 {
     using System.Collections.Generic;
+    using System.IO;
     using System.Linq;
 
     using Brimeto.Notelib;
@@ -41,8 +42,9 @@ namespace Brimeto.SCS900.FeatureSet.Tests
     public class GenerateMeasuredSurfaceTests
     {
         [Fact]
-        public void SurfaceFailsWithoutTriangulationButThe3DObjectsAreHandedOn()
+        public void TheSurfaceInsideTheBoundaryIsStoredAndThe3DObjectsAreHandedOn()
         {
+            HostRun.FreshDevicesAndJob();
             GroupB3.Params.SetDoubleValue(StakeoutSettingArgs.HorizontalTolerance, 0.05);
             GroupB3.PutPoint("GMC1", 3001.0, 4001.0, 12.0, true);
             IGCPoint design = GroupB3.PutPoint("GMD1", 3010.0, 4010.0, 20.0);
@@ -50,17 +52,45 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             var record = new ShapeAttributeMap();
             record[PointAttributes.DesignPoint] = new JOB_DESIGN_POINT { wzDesignPointName = "GMD1", dDesignE = 3010.0, dDesignN = 4010.0, dDesignElv = 20.0 };
             SCS900ShapeObjectDB.Instance.SetAttributeValues(staked, record);
-            IWorkflowArgs args = GroupB3.ArgsOf("GenerateMeasuredSurfaceTTMWorkflow");
 
-            string output = HostRun.Run("GenerateMeasuredSurfaceTTMWorkflow");
+            // A 40 m by 30 m pad far from the other points: its boundary line through its corners, and its centre.
+            var boundary = new JobPolyline { Name = "GMBL" };
+            IGCPoint[] corners =
+            {
+                GroupB3.PutPoint("GMB1", 60000, 60000, 10), GroupB3.PutPoint("GMB2", 60040, 60000, 10),
+                GroupB3.PutPoint("GMB3", 60040, 60030, 10), GroupB3.PutPoint("GMB4", 60000, 60030, 10), null,
+            };
+            corners[4] = corners[0];
+            for (int i = 1; i < corners.Length; i++)
+            {
+                boundary.AddSegment(new JobSegment(corners[i - 1], corners[i]));
+            }
 
-            // The stand-in has no triangulation engine: the command reports the failure and still
-            // hands the 3D view the control point and the stake (3 cm off: within 5 cm) at its staked height.
-            Assert.Contains("Err_FailedToCreateMeasuredSurface", output);
-            Assert.Contains("finished: Accepted", output);
-            var objects = (List<View3D_MapObject>)args.GetData(ArgKeys.DESGIN_POINTS);
-            Assert.Contains(objects, o => o.ObjectType == View3D_MapObjectTypes.ControlPoint && o.X == 3001.0f && o.Z == 12.0f);
-            Assert.Contains(objects, o => o.ObjectType == View3D_MapObjectTypes.StakePointInTolerance && o.X == 3010.0f && o.Z == 20.25f);
+            SCS900ShapeObjectDB.Instance.AddJobPolyline(boundary);
+            GroupB3.PutPoint("GMB5", 60020, 60015, 18);
+            try
+            {
+                IWorkflowArgs args = GroupB3.ArgsOf("GenerateMeasuredSurfaceTTMWorkflow");
+                args.SetData(ArgKeys.MEASURED_SURFACE_PATH, null);
+
+                string output = HostRun.Run("GenerateMeasuredSurfaceTTMWorkflow");
+
+                // Inside the boundary the surface is the four triangles from the centre to the pad's sides.
+                Assert.Contains("finished: Accepted", output);
+                Assert.DoesNotContain("Err_", output);
+                string[] surface = File.ReadAllLines((string)args.GetData(ArgKeys.MEASURED_SURFACE_PATH));
+                Assert.Equal(new[] { "points 5", "faces 4" }, surface.Where(l => l.StartsWith("points") || l.StartsWith("faces")));
+                Assert.Contains("60020 60015 18", surface);
+
+                // The 3D view is handed the control point and the stake (3 cm off: within 5 cm) at its staked height.
+                var objects = (List<View3D_MapObject>)args.GetData(ArgKeys.DESGIN_POINTS);
+                Assert.Contains(objects, o => o.ObjectType == View3D_MapObjectTypes.ControlPoint && o.X == 3001.0f && o.Z == 12.0f);
+                Assert.Contains(objects, o => o.ObjectType == View3D_MapObjectTypes.StakePointInTolerance && o.X == 3010.0f && o.Z == 20.25f);
+            }
+            finally
+            {
+                HostRun.FreshDevicesAndJob();
+            }
         }
     }
 

@@ -140,15 +140,15 @@ namespace Brimeto.SCS900.FeatureSet.Tests
     /// <summary>The review's volume and contour tasks, computed from the job's points and the boundary picked.</summary>
     public class ReviewVolumeAndContourTests
     {
-        /// <summary>A 20 m square boundary at elevation 10 (open: the task closes it), with points at 12 and 13 inside.</summary>
-        private static void SquareWithTwoPoints(double x, double y)
+        /// <summary>A 40 m by 30 m pad: its boundary at elevation 10 (open: the task closes it), its centre point at 18.</summary>
+        private static void Pad(double x, double y)
         {
             SCS900ShapeObjectDB db = SCS900ShapeObjectDB.Instance;
             var line = new JobPolyline { Name = "I16B" + x, Type = PolylineType.Line };
             IGCPoint[] corners =
             {
-                B4.Point("I16C1" + x, x, y, 10), B4.Point("I16C2" + x, x + 20, y, 10),
-                B4.Point("I16C3" + x, x + 20, y + 20, 10), B4.Point("I16C4" + x, x, y + 20, 10),
+                B4.Point("I16C1" + x, x, y, 10), B4.Point("I16C2" + x, x + 40, y, 10),
+                B4.Point("I16C3" + x, x + 40, y + 30, 10), B4.Point("I16C4" + x, x, y + 30, 10),
             };
             for (int i = 1; i < corners.Length; i++)
             {
@@ -156,8 +156,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             }
 
             db.AddJobPolyline(line);
-            B4.Point("I16P1" + x, x + 5, y + 5, 12);
-            B4.Point("I16P2" + x, x + 15, y + 15, 13);
+            B4.Point("I16P1" + x, x + 20, y + 15, 18);
         }
 
         private static string Report()
@@ -167,14 +166,14 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             return string.Join("\n", ((GCExpandablePanel)report.CurrentPanel).AllControls().OfType<IHeadlessControl>().Select(c => c.Display));
         }
 
-        /// <summary>Opens the review on the volume task, taps the square's boundary at x, lets the user set the task, accepts: the report shown.</summary>
+        /// <summary>Opens the review on the volume task, taps the pad's boundary at x, lets the user set the task, accepts: the report shown.</summary>
         private static string Volume(double x, System.Action settings)
         {
-            SquareWithTwoPoints(x, 17000);
+            Pad(x, 17000);
             IWorkflow workflow = B4.Open("ReviewEditDataWorkflow");
             try
             {
-                B4.Tap(new NLLocation(x + 10, 17000));
+                B4.Tap(new NLLocation(x + 20, 17000));
                 settings();
                 workflow.Accept();
                 return Report();
@@ -190,10 +189,10 @@ namespace Brimeto.SCS900.FeatureSet.Tests
         {
             string report = Volume(17000, () => { });
 
-            // Each point stands for half of the 400 m2: 200 * (2 + 3) above the base at 10.
-            Assert.Contains("Area: 400.000", report);
-            Assert.Contains("Cut: 1000.000", report);
-            Assert.Contains("Volume: 1000.000", report);
+            // A pyramid 8 m above the base at 10 on the 1200 m2 pad: 1200 * 8 / 3.
+            Assert.Contains("Area: 1200.000", report);
+            Assert.Contains("Cut: 3200.000", report);
+            Assert.Contains("Volume: 3200.000", report);
         }
 
         [Fact]
@@ -202,15 +201,16 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             string report = Volume(17100, () =>
             {
                 B4.Enter(B4.Panel().AllControls().OfType<GCDropDownMenuControl>().First(), "Item_VolumeType_MeasuredToElevation");
-                B4.Enter(B4.Panel().Find("Lbl_EnterElevation"), "12.25");
+                B4.Enter(B4.Panel().Find("Lbl_EnterElevation"), "12");
                 B4.Enter(B4.Panel().AllControls().OfType<GCDropDownMenuControl>().Last(), "Item_Shrinkage");
                 B4.Enter(B4.Panel().AllControls().OfType<GCEditableTextControl>().Last(), "0.1");
             });
 
-            // 200 * 0.75 cut, 200 * 0.25 fill: 100 net, shrunk by a tenth.
-            Assert.Contains("Cut: 150.000", report);
-            Assert.Contains("Fill: 50.000", report);
-            Assert.Contains("Volume: 90.000", report);
+            // Above 12 the pyramid's top 6 m of 8: a pyramid on 1200 * 0.75^2 = 675 m2, 675 * 6 / 3 = 1350 cut;
+            // the whole pyramid and the pad's 2 m up to 12 net 3200 - 2400 = 800, so 550 fill; 800 shrunk by a tenth.
+            Assert.Contains("Cut: 1350.000", report);
+            Assert.Contains("Fill: 550.000", report);
+            Assert.Contains("Volume: 720.000", report);
         }
 
         [Fact]

@@ -472,9 +472,9 @@ namespace Brimeto.SCS900.Framework.Model
     }
 
     /// <summary>
-    /// The volume inside the closed boundary lines picked, by prisms (no surface is triangulated):
-    /// each of the job's points inside a boundary (its vertices left out) stands for an equal share of
-    /// the boundary's plan area, at its height above the base. The base is the boundary's mean
+    /// The volume inside the closed boundary lines picked, by prisms over a triangulation (the surface
+    /// library's) of the boundary's vertices with an elevation and the job's points inside it: the
+    /// triangles inside the boundary, each corner at its height above the base. The base is the boundary's mean
     /// elevation for a stockpile, the elevation entered, or the design surface raised by the vertical
     /// offset. Heights above the base are cut, below it fill; the volume is cut less fill, expanded
     /// (or, negative, shrunk) by the scale factor as a fraction.
@@ -592,17 +592,46 @@ namespace Brimeto.SCS900.Framework.Model
                     twiceArea += p.x * q.y - q.x * p.y;
                 }
 
-                List<double> heights = Inside(polygon).Select(at => at.z - BaseElevation(polygon, at)).Where(h => !double.IsNaN(h)).ToList();
-                double share = heights.Count == 0 ? 0 : Math.Abs(twiceArea) / 2.0 / heights.Count;
                 area += Math.Abs(twiceArea) / 2.0;
-                cut += share * heights.Where(h => h > 0).Sum();
-                fill -= share * heights.Where(h => h < 0).Sum();
+
+                // The prisms over the surface library's triangulation of the boundary's vertices with an
+                // elevation and the points inside, each corner's height taken against the base under it.
+                List<NLLocation> points = polygon.Where(v => v.IsVerticalValid()).Concat(Inside(polygon)).ToList();
+                foreach (int[] t in SCS900SurfaceUnmanaged.Tin.Triangulate(points))
+                {
+                    NLLocation a = points[t[0]], b = points[t[1]], c = points[t[2]];
+                    double[] h = t.Select(i => points[i].z - BaseElevation(polygon, points[i])).ToArray();
+                    if (h.Any(double.IsNaN) || !SCS900SurfaceUnmanaged.Tin.Inside(polygon, (a.x + b.x + c.x) / 3.0, (a.y + b.y + c.y) / 3.0))
+                    {
+                        continue;
+                    }
+
+                    double size = Math.Abs(((b.x - a.x) * (c.y - a.y)) - ((c.x - a.x) * (b.y - a.y))) / 2.0;
+                    double above = Above(size, h);
+                    cut += above;
+                    fill += above - (size * h.Sum() / 3.0);
+                }
             }
 
             yield return Result("Area", area);
             yield return Result("Cut", cut);
             yield return Result("Fill", fill);
             yield return Result("Volume", (cut - fill) * (1 + ScaleFactor));
+        }
+
+        /// <summary>The volume above the base of a prism over a triangle of that size whose corners stand h above it (the top plane between them).</summary>
+        private static double Above(double size, double[] h)
+        {
+            double[] up = h.Where(v => v > 0).ToArray();
+            double[] down = h.Where(v => v <= 0).ToArray();
+            if (up.Length < 2)
+            {
+                // Only the corner above, if any, tops the small triangle where the plane is above the base.
+                return up.Length == 0 ? 0 : size * Math.Pow(up[0], 3) / ((up[0] - down[0]) * (up[0] - down[1])) / 3.0;
+            }
+
+            // All of it but the small triangle under the base at the corner below, if any.
+            return (size * h.Sum() / 3.0) - (down.Length == 0 ? 0 : size * Math.Pow(down[0], 3) / ((down[0] - up[0]) * (down[0] - up[1])) / 3.0);
         }
 
         /// <summary>The line's vertices in plan, the closing one left out.</summary>

@@ -81,6 +81,26 @@ namespace Brimeto.SCS900.FeatureSet.Tests
         }
 
         [Fact]
+        public void ATopOfStakeThatIsNoNumberShowsTheErrorAndStaysOpen()
+        {
+            HostRun.FreshDevicesAndJob();
+            IGCShapeObject stakeObject = StakeObject("point");
+            string name = SCS900ShapeObjectDB.Instance.GetNextAvailablePointName(StakeMarkingWorkflowArgs.LastStakePointName.StringValue);
+            try
+            {
+                string output = StakeStandIn.Run(new NLLocation(990, 2000, 100), stakeObject, "FEATURE_STAKE_OUT_POINT", "Key=Enter", "Item_StakePlacement_TopOfStake=abc");
+
+                Assert.Contains("Err_InvalidNumber", output);
+                Assert.Null(SCS900ShapeObjectDB.Instance.GetPointByName(name));
+            }
+            finally
+            {
+                SCS900ShapeObjectDB.Instance.DeletePoint((IGCPoint)stakeObject);
+                HostRun.FreshDevicesAndJob();
+            }
+        }
+
+        [Fact]
         public void MeasureHeightOnTheInstrumentIsTheShotAboveTheGround()
         {
             HostRun.FreshDevicesAndJob();
@@ -114,7 +134,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
                 string output = StakeStandIn.Run(null, "FEATURE_MEASURE_CP", "Key=Enter", "Lbl_PointName=CP9", "Lbl_PointCode=CTRL");
 
                 Assert.Contains("[Task_MeasureControlPt]", output);
-                Assert.True(SCS900ShapeObjectDB.Instance.GetPointByName("CP9").Location.IsEqual(new NLLocation(997, 2000, 100)));
+                Assert.True(Assert.Single(SCS900ShapeObjectDB.Instance.GetAllPoints(null), p => p.Name == "CP9").Location.IsEqual(new NLLocation(997, 2000, 100)));
             }
             finally
             {

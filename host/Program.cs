@@ -99,11 +99,20 @@ namespace Brimeto.SCS900.Host
                 }
             }
 
+            var before = new HashSet<IGCPoint>(SCS900ShapeObjectDB.Instance.GetAllPoints(null));
             try
             {
                 Open(args[0], featureSet, featureType, application, workflow, ref controller, output);
                 GlobalData.NewStakeObject = null; // what to stake is handed only while the feature opens
-                return Interact(args, output, workflow);
+                int result = Interact(args, output, workflow);
+
+                // The points that the job stored, as the job's point list shows them.
+                foreach (IGCPoint point in SCS900ShapeObjectDB.Instance.GetAllPoints(null).Where(p => !before.Contains(p)))
+                {
+                    output.WriteLine("stored: {0} N {1:F3} E {2:F3} Z {3:F3}", point.Name, point.Location.y, point.Location.x, point.Location.z);
+                }
+
+                return result;
             }
             catch (InvalidOperationException e) when (e.InnerException != null)
             {
@@ -298,7 +307,8 @@ namespace Brimeto.SCS900.Host
         /// <summary>
         /// Key=NAME (a key on the main window), Tap=N,E (on the map: the active workflow's task or else the
         /// feature takes it), Shot=HA,VA,SD (degrees, metres: the instrument
-        /// hands it), Position=N,E,Z[,SATS,HPREC,VPREC] (the receiver reports it again); false for any other label.
+        /// hands it), Position=N,E,Z[,SATS,HPREC,VPREC] (the receiver reports it again), Wait=SECONDS (the user
+        /// waits, as for a static measurement's time); false for any other label.
         /// </summary>
         private static bool Hand(string label, string value)
         {
@@ -330,6 +340,10 @@ namespace Brimeto.SCS900.Host
                     m_dRawSlopeDistance = shot[2],
                     m_bValidData = true,
                 }));
+            }
+            else if (label == "Wait")
+            {
+                System.Threading.Thread.Sleep(TimeSpan.FromSeconds(Numbers(value)[0]));
             }
             else if (label == "Position")
             {

@@ -118,16 +118,37 @@ namespace Brimeto.SCS900.FeatureSet.Tests
         public void AnAcceptEntryTakesTheWizardToItsNextStepWhichTheEntriesAfterItFill()
         {
             string output = HostRun.Run("PointCreationWorkflow", "Point=SEA,25000,25000,12", "Button=iconPointCreationPointInDirection",
-                "Tap=25000,25000", "Accept", "Lbl_HorizontalOffset=25", "PointInDirection_ArrowRight=1");
+                "Tap=25000,25000", "Accept", "Lbl_HorizontalOffset=25", "Lbl_VerticalOffset=10%", "PointInDirection_ArrowRight=1");
 
-            // The second step took the distance; 25 m turned 90 degrees right of north from the origin is 25 m east.
+            // The second step took the distance and slope; 25 m turned 90 degrees right of north from the origin is 25 m east, 2.5 m up.
             Assert.Contains("Lbl_HorizontalOffset: 25.000 m", output);
-            IGCPoint created = SCS900ShapeObjectDB.Instance.GetLastStoredJobPoint();
-            SCS900ShapeObjectDB.Instance.DeletePoint(created);
+            SCS900ShapeObjectDB.Instance.DeletePoint(SCS900ShapeObjectDB.Instance.GetLastStoredJobPoint());
             SCS900ShapeObjectDB.Instance.DeletePoint(SCS900ShapeObjectDB.Instance.GetPointByName("SEA"));
-            Assert.Equal(25025.0, created.Location.x, 3);
-            Assert.Equal(25000.0, created.Location.y, 3);
-            Assert.Equal(12.0, created.Location.z, 3);
+            Assert.Matches(@"stored: \S+ N 25000\.000 E 25025\.000 Z 14\.500", output);
+        }
+
+        [Fact]
+        public void AfterAWaitTheStaticMeasurementEndsOnThePositionInTolerance()
+        {
+            // The site calibration's add point: the point, the static settings (0 s, 0.02 / 0.03 m), then a second
+            // into the measurement the receiver reports 0.01 m: the measurement ends and with it the step.
+            string output;
+            try
+            {
+                output = HostRun.Run("SiteCalibrationAddPointWorkflow", "Point=SEW,6200,3500,55.5", "Site=38.5,-121.25,6200,3500",
+                    "Position=6200,3500,55.5,9,0,0", "Lbl_PointName=SEW", "Accept", "Lbl_MinMeasuringTime=0", "Lbl_HorizontalTolerance=0.02",
+                    "Lbl_VerticalTolerance=0.03", "Accept", "Wait=1.1", "Position=6200,3500,55.5,9,0.01,0.01");
+            }
+            finally
+            {
+                SCS900ShapeObjectDB.Instance.DeletePoint(SCS900ShapeObjectDB.Instance.GetPointByName("SEW"));
+                Gps.Set(ConnectGPSArgs.LastGpsHorzPrecision, 0.0);
+                Gps.Set(ConnectGPSArgs.LastGpsVertPrecision, 0.0);
+                WorkflowManager.Instance.CreateWorkflowArgsQuickModifier(typeof(object)).ResetParamValue(ConnectGPSArgs.StaticModeTime);
+            }
+
+            Assert.Contains("[Task_StaticMeasurement]", output);
+            Assert.EndsWith("finished: Accepted", output.Trim());
         }
 
         [Fact]

@@ -187,7 +187,7 @@ namespace Brimeto.SCS900.Host
         }
 
         /// <summary>The entries that the job finds when it opens: job points and lines, what to stake, the station, the position.</summary>
-        private static readonly string[] BeforeOpen = { "Point", "Line", "Stake", "Station", "Position" };
+        private static readonly string[] BeforeOpen = { "Point", "Line", "Stake", "Station", "Position", "Road" };
 
         private static string Label(string entry, out string value)
         {
@@ -239,6 +239,13 @@ namespace Brimeto.SCS900.Host
                 InstrumentsInterface.TheInstruments.Connect();
                 InstrumentsInterface.TheInstruments.SetStation(new NLLocation(station[1], station[0], station[2]));
                 InstrumentsInterface.TheInstruments.HI = station[3];
+            }
+            else if (label == "Road")
+            {
+                // Road=NAME,N1,E1,Z1,N2,E2,Z2,STATION,OFFSET,HEIGHT,...: a straight road, its template (offset, height above the
+                // centreline) selected at the station, as the host's road selection leaves it (StakeoutRoadSelectionWorkflow.LeaveRoad).
+                double[] road = Numbers(value, 1);
+                StakeoutRoadSelectionWorkflow.LeaveRoad(names[0], new NLLocation(road[1], road[0], road[2]), new NLLocation(road[4], road[3], road[5]), road[6], road.Skip(7).ToArray());
             }
             else if (label == "Position")
             {

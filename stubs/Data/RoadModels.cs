@@ -67,16 +67,18 @@ namespace Brimeto.SCS900.Framework.Model
 
         public double MeasuredStationOffset { get; set; }
 
-        /// <summary>The stake report of the measured position against the catch point computed from it, as a point's stake report.</summary>
+        private RoadStakedPoint staked;
+
+        /// <summary>The stake report of the measured position against the catch point computed from it, as a staked road point's.</summary>
         public global::Brimeto.SCS900.Framework.Data.Report GenerateReport(NLLocation measured)
         {
-            var catchPoint = new global::Brimeto.SCS900.DataModel.BaseStakeoutModel(new LocationPoint(GetStakeoutLoc(measured))) { StakePtName = StakePtName };
-            return catchPoint.GenerateReport(measured);
+            staked = new RoadStakedPoint(this, measured);
+            return staked.GenerateReport(measured);
         }
 
         public object GetStakedPtAttribute(object attribute)
         {
-            return null;
+            return staked == null ? null : staked.GetStakedPtAttribute(attribute);
         }
 
         /// <summary>
@@ -205,14 +207,18 @@ namespace Brimeto.SCS900.Framework.Model
 
         public double MeasuredStationOffset { get; set; }
 
+        private RoadStakedPoint staked;
+
+        /// <summary>The stake report of the measured position against the feature point, as a staked road point's.</summary>
         global::Brimeto.SCS900.Framework.Data.Report IStakeoutModel.GenerateReport(NLLocation measured)
         {
-            return null;
+            staked = new RoadStakedPoint(this, measured);
+            return staked.GenerateReport(measured);
         }
 
         public object GetStakedPtAttribute(object attribute)
         {
-            return null;
+            return staked == null ? null : staked.GetStakedPtAttribute(attribute);
         }
 
         /// <summary>The feature point's location: no offsets are worked out in the stand-in.</summary>

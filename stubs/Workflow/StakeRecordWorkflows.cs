@@ -85,4 +85,38 @@ namespace Brimeto.SCS900.Framework.Workflow
             Finish(WorkflowResult.Cancelled);
         }
     }
+
+    /// <summary>
+    /// The road stake report: names the staked point (the job's next free point name after the last stake point name, in
+    /// WorkflowArgNames.STAKEOUT_POINT_NAME) and ends at once; the code box starts empty and keeps the code it is handed.
+    /// </summary>
+    public class StakeoutRoadReportWorkflow : WorkflowBase
+    {
+        public StakeoutRoadReportWorkflow(IWorkflowArgs args)
+            : base(args)
+        {
+            Args.SetData(WorkflowArgNames.STAKEOUT_POINT_CODE, NLSmartString.Empty);
+        }
+
+        public override NLSmartString WorkflowName
+        {
+            get { return NLSmartString.FromFixedText("StakeoutRoadReportWorkflow"); }
+        }
+
+        internal override void OnStartRun()
+        {
+            string name = SCS900ShapeObjectDB.Instance.GetNextAvailablePointName(StakeMarkingWorkflowArgs.LastStakePointName.StringValue);
+            Args.SetData(WorkflowArgNames.STAKEOUT_POINT_NAME, NLSmartString.FromFixedText(name));
+            Finish(WorkflowResult.Accepted);
+        }
+
+        internal override void OnUserAccept()
+        {
+        }
+
+        internal override void OnUserCancel()
+        {
+            Finish(WorkflowResult.Cancelled);
+        }
+    }
 }

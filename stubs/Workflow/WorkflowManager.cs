@@ -157,6 +157,15 @@ namespace Brimeto.SCS900.Framework.Workflow
             // The host's road selection, and what it made as the catch point feature reads it (StakeoutRoadSelectionWorkflow).
             { WORKFLOW_TYPE.Stakeout_Roadway_Selection, "StakeoutRoadSelectionWorkflow" },
             { WORKFLOW_TYPE.WORKFLOW_TYPE_CREATE_STAKEOUT_ROAD_CATCHPOINT_MODEL, "StakeoutRoadSelectionWorkflow" },
+            // The same selection as the road features read its road feature and road surface models (StakeoutRoadSelectionWorkflow).
+            { WORKFLOW_TYPE.Stakeout_Road_Feature_Setting, "StakeoutRoadSelectionWorkflow" },
+            { WORKFLOW_TYPE.wfFeatureBegin, "StakeoutRoadSelectionWorkflow" },
+            { WORKFLOW_TYPE.Workflow_ISRoadSurfaceStakeoutSettings, "StakeoutRoadSelectionWorkflow" },
+            // The road features' stake report, which names the staked point (StakeoutRoadReportWorkflow).
+            { WORKFLOW_TYPE.Stakeout_Report, "StakeoutRoadReportWorkflow" },
+            { WORKFLOW_TYPE.Stakeout_Diagram_Report, "StakeoutRoadReportWorkflow" },
+            { WORKFLOW_TYPE.Workflow_NLStakeMarking, "StakeoutRoadReportWorkflow" },
+            { WORKFLOW_TYPE.Workflow_NLStakeMarkingWithGraphic, "StakeoutRoadReportWorkflow" },
         };
 
         /// <summary>Args classes the host registers for workflow classes whose constructor names only IWorkflowArgs.</summary>

@@ -5,13 +5,16 @@ namespace Brimeto.SCS900.Framework.WorkflowArgs
     {
         public static class ArgsData
         {
-            public const string RoadAlignment = "Property.ArgsData.RoadAlignment";
-            public const string RoadCatchPointStakeoutOption = "Property.ArgsData.RoadCatchPointStakeoutOption";
+            // One model, one key: the road selection's road feature, catch point and surface models are read under these
+            // names by StakeoutRoadFeature (StakeoutRoadFeature.cs:99-101, 328-344) and under the others by the features it
+            // switches to (StakeoutRoadXSectionFeature.cs:130, StakeoutRoadCatchPointFeature.cs:157, StakeoutRoadFeature2.cs:91).
+            public const string RoadAlignment = WorkflowParameterNames.ROAD_FEATURE_MODEL;
+            public const string RoadCatchPointStakeoutOption = StakeoutRoadCatchPointMODEL.STAKEOUT_MODEL;
             public const string RoadSelectFromBrowseOther = "Property.ArgsData.RoadSelectFromBrowseOther";
             public const string RoadSelectedAlignment = "Property.ArgsData.RoadSelectedAlignment";
             public const string RoadSelectionTaskPath = "Property.ArgsData.RoadSelectionTaskPath";
             public const string RoadStakeoutObj = "Property.ArgsData.RoadStakeoutObj";
-            public const string RoadSurface = "Property.ArgsData.RoadSurface";
+            public const string RoadSurface = "STAKEOUTROADSURFACE";
         }
     }
 

@@ -8,6 +8,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
     using Brimeto.SCS900.Data.JobData;
     using Brimeto.SCS900.Driver.Instrument;
     using Brimeto.SCS900.Framework.Data;
+    using Brimeto.SCS900.Framework.Model;
     using Brimeto.SCS900.Framework.Workflow;
     using Brimeto.SCS900.Framework.WorkflowArgs;
 
@@ -25,6 +26,12 @@ namespace Brimeto.SCS900.FeatureSet.Tests
         /// <summary>Runs the job on road R1 and checks the points it stored; then puts the job and the road selection back.</summary>
         private static void OnRoadR1(System.Action<List<IGCPoint>> check, params string[] job)
         {
+            OnRoadR1(null, check, job.Concat(new[] { Road }).ToArray());
+        }
+
+        /// <summary>The same, on road R1 left by the selection before the job runs, with the catch point model the selection holds then.</summary>
+        private static void OnRoadR1(IStakeoutRoadCatchPointModel catchPoint, System.Action<List<IGCPoint>> check, params string[] job)
+        {
             HostRun.FreshDevicesAndJob();
             InstrumentsInterface.TheInstruments.HR = 0.0;
             WorkflowManager.Instance.CreateWorkflowArgsQuickModifier(typeof(TsSetupArgs)).SetDoubleValue(TsSetupArgs.LastHR, 0.0);
@@ -32,7 +39,14 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             var selection = (StakeoutRoadSettingWorkflowArgs)WorkflowManager.Instance.GetWorkflowArgs("StakeoutRoadSelectionWorkflow");
             try
             {
-                HostRun.Run(job.Concat(new[] { Road }).ToArray());
+                if (catchPoint != null)
+                {
+                    System.Reflection.Assembly.Load("Brimeto.SCS900.FeatureSet"); // the road settings workflow is the plug-in's, as the start loads it
+                    StakeoutRoadSelectionWorkflow.LeaveRoad("R1", new NLLocation(2000, 1000, 10), new NLLocation(2000, 1100, 11), 40, new[] { 4, -0.08, -8, 0.88, -6, -0.12, 0, 0 });
+                    selection.SetData(StakeoutRoadCatchPointMODEL.STAKEOUT_MODEL, catchPoint);
+                }
+
+                HostRun.Run(job);
                 check(SCS900ShapeObjectDB.Instance.GetAllPoints(new NLExtents()).Except(before).ToList());
             }
             finally
@@ -77,6 +91,22 @@ namespace Brimeto.SCS900.FeatureSet.Tests
                 Assert.Equal(designOffset, ((JOB_STATIONOFFSET)staked[PointAttributes.DesignStationOffset]).dOffset, 6);
                 Assert.Equal(offset, ((JOB_STATIONOFFSET)staked[PointAttributes.MeasuredStationOffset]).dOffset, 6);
             }, feature, "Station=1040,1990," + height + ",0", "Shot=90,90," + distance, "Key=Enter");
+        }
+
+        /// <summary>
+        /// A cut tie made before its cross-section was handed (rising 0.5 a metre from 5 m left at 9.9) is made on the cross-section the
+        /// selection works on when the feature creates it: from 9 m left at 11.4 the tie meets 11.4 3 m out, 8 m left.
+        /// </summary>
+        [Fact]
+        public void ATieMadeOnNoCrossSectionIsStakedOnTheSelectedOne()
+        {
+            var tie = new SingleNodeXSectionSlope(NLSmartString.Empty, new HingePoint(new NLLocation(-5, 9.9)), 0.5, SlopeType.Cut, SlopeDirectionType.SlopeDirectionLeft);
+            OnRoadR1(new RoadStakeCatchPointCustomTieObjModel(tie, null), stored =>
+            {
+                IGCPoint staked = stored.Single(p => p.Location.IsEqual(new NLLocation(1991, 1040, 11.4)));
+                var design = (JOB_DESIGN_POINT)staked[PointAttributes.DesignPoint];
+                Assert.True(new NLLocation(design.dDesignE, design.dDesignN, design.dDesignElv).IsEqual(new NLLocation(1992, 1040, 11.4)));
+            }, "FEATURE_STAKE_OUT_ROAD_CATCH_POINT", "Station=1040,1990,11.4,0", "Shot=90,90,1", "Key=Enter");
         }
 
         /// <summary>A shot 6 m right, beyond the template (4 m right), has no surface to stake: Enter stores nothing.</summary>

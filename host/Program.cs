@@ -230,8 +230,8 @@ namespace Brimeto.SCS900.Host
             Print(output);
         }
 
-        /// <summary>The entries that the job finds when it opens: job points and lines, what to stake, the station, the site's projection, the position.</summary>
-        private static readonly string[] BeforeOpen = { "Point", "Line", "Stake", "Station", "Site", "Position" };
+        /// <summary>The entries that the job finds when it opens: job points and lines, what to stake, the station, the site's projection, the position, the road.</summary>
+        private static readonly string[] BeforeOpen = { "Point", "Line", "Stake", "Station", "Site", "Position", "Road" };
 
         private static string Label(string entry, out string value)
         {
@@ -289,6 +289,13 @@ namespace Brimeto.SCS900.Host
             {
                 double[] site = Numbers(value);
                 db.GetProjectionEngine().LocalizationInitialization(NLMath.DEG2RAD(site[0]), NLMath.DEG2RAD(site[1]), 0.0, site[2], site[3], true, false, false, string.Empty, 0, string.Empty, string.Empty);
+            }
+            else if (label == "Road")
+            {
+                // Road=NAME,N1,E1,Z1,N2,E2,Z2,STATION,OFFSET,HEIGHT,...: a straight road, its template (offset, height above the
+                // centreline) selected at the station, as the host's road selection leaves it (StakeoutRoadSelectionWorkflow.LeaveRoad).
+                double[] road = Numbers(value, 1);
+                StakeoutRoadSelectionWorkflow.LeaveRoad(names[0], new NLLocation(road[1], road[0], road[2]), new NLLocation(road[4], road[3], road[5]), road[6], road.Skip(7).ToArray());
             }
             else if (label == "Position")
             {

@@ -30,6 +30,11 @@ namespace Brimeto.SCS900.DataModel
     /// <summary>Stakes the catch point of a slope from a line: a stake on a line (station and offset).</summary>
     public partial class StakeoutCatchPointModel : StakeoutPointOrLineDataModel
     {
+        /// <summary>The catch point is worked out from the slope, not a design point: it has no name of its own (the stake names it).</summary>
+        protected override string DesignName
+        {
+            get { return null; }
+        }
     }
 
     public partial class CheckMeasurement

@@ -38,7 +38,8 @@ namespace Brimeto.SCS900.DataModel
         /// <summary>
         /// The stake report: the design location, the measured one and the deltas (measured minus design,
         /// and the horizontal distance between them); a location that is not valid has no lines. The
-        /// staked point's cut/fill (measured less design elevation: a cut is positive) is recorded with it.
+        /// staked point's cut/fill (measured less design elevation: a cut is positive), the cut/fill tolerances set
+        /// (MeasurementSettingWorkflowArgs) and the design point (its name and the design location) are recorded with it.
         /// </summary>
         public virtual Report GenerateReport(NLLocation measured)
         {
@@ -46,6 +47,10 @@ namespace Brimeto.SCS900.DataModel
             NLLocation design = GetStakeoutLoc(measured);
             bool heights = design != null && measured != null && !NLConstants.IsMissingValue(design.z) && !NLConstants.IsMissingValue(measured.z);
             attributes[PointAttributes.CutFill] = new JOB_CUTFILL { dCutFill = heights ? measured.z - design.z : NLConstants.MissingValue };
+            attributes[PointAttributes.CutFillTolerances] = new JOB_CUTFILL_TOLERANCE { dHighTolerance = Brimeto.SCS900.Framework.WorkflowArgs.MeasurementSettingWorkflowArgs.HighTolerance.DoubleValue,
+                dLowTolerance = Brimeto.SCS900.Framework.WorkflowArgs.MeasurementSettingWorkflowArgs.LowTolerance.DoubleValue };
+            attributes[PointAttributes.DesignPoint] = new JOB_DESIGN_POINT { wzDesignPointName = DesignName,
+                dDesignE = design != null ? design.x : NLConstants.MissingValue, dDesignN = design != null ? design.y : NLConstants.MissingValue, dDesignElv = design != null ? design.z : NLConstants.MissingValue };
             report.AddGroupItem(LocationGroup(SCS900Strings.Lbl_DesignPoint, DesignPoint != null ? DesignPoint.Name : null, design));
             report.AddGroupItem(LocationGroup(SCS900Strings.Item_MeasuredPoint, NLSmartString.SafeToString(StakePtName), measured));
             var deltas = new ReportGroupItem(0, SCS900Strings.Lbl_DeltaHDist, null);
@@ -93,6 +98,12 @@ namespace Brimeto.SCS900.DataModel
         internal static NLSmartString Format(DoubleFormatTypes type, double value)
         {
             return Formatters.Instance.GetDoubleFormatter(type).ToString(value, false, true);
+        }
+
+        /// <summary>The name of the design the stake was made to: the design point's.</summary>
+        protected virtual string DesignName
+        {
+            get { return DesignPoint != null ? DesignPoint.Name : null; }
         }
 
         public virtual object GetStakedPtAttribute(object attribute)

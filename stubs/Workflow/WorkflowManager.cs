@@ -142,6 +142,8 @@ namespace Brimeto.SCS900.Framework.Workflow
             { WORKFLOW_TYPE.Stakeout_Road_Settings, "StakeoutRoadSettingWorkflow" },
             { WORKFLOW_TYPE.wfRoadSettings, "StakeoutRoadFeatureSettingWorkflow" },
             { WORKFLOW_TYPE._SideSlopeWorkflow, "SideSlopeWorkflow" },
+            { WORKFLOW_TYPE.MARK_CP_SETTING, "StakeoutCatchPointSettingWorkflow" },
+            { WORKFLOW_TYPE.STAKEOUT_CATCH_SETTING, "StakeoutCatchPointSettingWorkflow" },
             // Host steps a job waits on: the licence step, shots, top of stake and record steps, and the project classes that answer others.
             { WORKFLOW_TYPE.STAKEOUT_DESIGN_LICENSING, "StakeoutLicensingWorkflow" },
             { WORKFLOW_TYPE.Measure, "CollectWithTSWorkflow" },
@@ -149,6 +151,10 @@ namespace Brimeto.SCS900.Framework.Workflow
             { WORKFLOW_TYPE.TS_SHOT_COLLECTION, "CollectWithTSWorkflow" },
             { WORKFLOW_TYPE.WORKFLOW_TYPE_MEASURETSDATA, "TsMeasureControlPointWorkflow" },
             { WORKFLOW_TYPE.FOOTPRINT, "FootprintWorkflow" },
+            { WORKFLOW_TYPE.STAKE_SIMPLE_POINT_AND_LINE_RESULT, "StakeResultWorkflow" },
+            { WORKFLOW_TYPE.STAKE_ROAD_RESULT, "StakeResultWorkflow" },
+            { WORKFLOW_TYPE.WF_TEXT_REPORT, "StakeMarkResultWorkflow" },
+            { WORKFLOW_TYPE.WF_DIAGRAM_REPORT, "StakeMarkResultWorkflow" },
             { WORKFLOW_TYPE.StakeoutRecordPrompt, "StakeoutRecordPromptWorkflow" },
             { WORKFLOW_TYPE.StakeoutRecordPromptWithDiagram, "StakeoutRecordPromptWorkflow" },
             { WORKFLOW_TYPE.ControlPointCoordModify, "CheckControlPointResultWorkflow" },
@@ -221,7 +227,17 @@ namespace Brimeto.SCS900.Framework.Workflow
                 keptArgs.TryGetValue(type, out kept);
             }
 
-            return (IWorkflow)CreateWithArgs(type, kept);
+            // The host keeps one args object per workflow class, from its first creation on.
+            var workflow = (IWorkflow)CreateWithArgs(type, kept);
+            lock (sync)
+            {
+                if (!keptArgs.ContainsKey(type))
+                {
+                    keptArgs[type] = workflow.Args;
+                }
+            }
+
+            return workflow;
         }
 
         public WorkflowArgsQuickModifier CreateWorkflowArgsQuickModifier(Type argsType)

@@ -1,8 +1,14 @@
 namespace Brimeto.SCS900.FeatureSet.Tests
 {
+    using System.Collections.Generic;
+    using System.Linq;
+    using System.Windows.Forms;
+
     using Brimeto.Notelib;
     using Brimeto.SCS900.Data.DataManagement;
     using Brimeto.SCS900.Framework.Data;
+    using Brimeto.SCS900.Framework.Workflow;
+    using Brimeto.SCS900.Framework.WorkflowArgs;
 
     using Xunit;
 
@@ -32,6 +38,66 @@ namespace Brimeto.SCS900.FeatureSet.Tests
                 host.Close();
                 GlobalData.NewStakeObject = null;
             }
+        }
+    }
+
+    /// <summary>
+    /// The catch point features' Enter with the dual stake (1) or batter rail (2) method: the multi-stake feature
+    /// takes the catch point and stakes its marks (dual stake: one more shot; batter rail: inner and outer rail),
+    /// each after its top of stake, then records the catch point against its design.
+    /// </summary>
+    public class MultiStakeEnterTests
+    {
+        [Theory]
+        [InlineData("FEATURE_STAKE_OUT_LINE_CATCH_POINT", 1, "DualStakeCatchPointFeature", 1)]
+        [InlineData("FEATURE_STAKE_OUT_LINE_CATCH_POINT", 2, "BatterRailStakeoutFeature", 2)]
+        [InlineData("FEATURE_STAKE_OUT_CATCH_POINT", 1, "DualStakeCatchPointFeature", 1)]
+        [InlineData("FEATURE_STAKE_OUT_CATCH_POINT", 2, "BatterRailStakeoutFeature", 2)]
+        public void EnterStakesTheMarksAndStoresTheCatchPoint(string feature, int method, string multiStake, int marks)
+        {
+            // The point catch point stakes the slope from P1 987 E 1990 N 100 Z, the shot is 997 E 1990 N 95 Z:
+            // 5 m below the hinge, so the 1:1 fill slope meets the ground 5 m out, at 992 E 1990 N 95 Z.
+            // The line catch point stakes the slope left of the line due north from 1000 E 2000 N 100 Z, the shot is
+            // 987 E 2000 N 100 Z: level with the hinge, so the slope meets the ground at the hinge, 1000 E 2000 N 100 Z.
+            bool point = feature == "FEATURE_STAKE_OUT_LINE_CATCH_POINT";
+            HostRun.FreshDevicesAndJob();
+            List<IGCPoint> before = SCS900ShapeObjectDB.Instance.GetAllPoints(new NLExtents());
+            GlobalData.NewStakeObject = point ? SCS900ShapeObjectDB.Instance.CreateJobPoint(new NLLocation(987, 1990, 100), "P1") : (IGCShapeObject)StakeStandIn.Line();
+            StakeStandIn.Instrument(point ? new NLLocation(990, 1990, 95) : new NLLocation(980, 2000, 100));
+            var settings = WorkflowManager.Instance.CreateWorkflowArgsQuickModifier(typeof(BaseWorkflowArgs));
+            var host = new HostController();
+            List<IGCPoint> stored;
+            try
+            {
+                host.Change("ChangeFeature", feature);
+                settings.SetIntValue(StakeoutCatchPointSettingWorkflowArgs.StakeCPMethod, method);
+                WorkflowManager.Instance.Invoke(() => host.MainForm.UserKeyDown(Keys.Enter));
+                Assert.Equal(multiStake, host.Top);
+                for (int mark = method == 1 ? 0 : 1; mark <= marks; mark++)
+                {
+                    // The dual stake asks the catch point's top of stake as it opens; each mark is staked with Enter.
+                    if (mark > 0)
+                    {
+                        WorkflowManager.Instance.Invoke(() => host.MainForm.UserKeyDown(Keys.Enter));
+                    }
+
+                    Site.Enter("Item_StakePlacement_TopOfStake", "96");
+                    WorkflowManager.Instance.ActiveWorkflow.Accept();
+                }
+
+                stored = SCS900ShapeObjectDB.Instance.GetAllPoints(new NLExtents()).Except(before).ToList();
+            }
+            finally
+            {
+                host.Close();
+                GlobalData.NewStakeObject = null;
+                settings.ResetParamValue(StakeoutCatchPointSettingWorkflowArgs.StakeCPMethod);
+                SCS900ShapeObjectDB.Instance.GetAllPoints(new NLExtents()).Except(before).ToList().ForEach(SCS900ShapeObjectDB.Instance.DeletePoint);
+                HostRun.FreshDevicesAndJob();
+            }
+
+            Assert.Contains(stored, p => p.Location.IsEqual(point ? new NLLocation(997, 1990, 95) : new NLLocation(987, 2000, 100)));
+            Assert.Contains(stored, p => p.Name.StartsWith("CP") && p.Location.IsEqual(point ? new NLLocation(992, 1990, 95) : new NLLocation(1000, 2000, 100)));
         }
     }
 

@@ -31,7 +31,8 @@ namespace Brimeto.SCS900.DataModel
                 double horizontal = Math.Sqrt(Math.Pow(measured.x - design.x, 2) + Math.Pow(measured.y - design.y, 2));
                 deltas.AddItem(SCS900Strings.Lbl_DeltaNorthing, BaseStakeoutModel.Format(DoubleFormatTypes.DeltaNorthing, measured.y - design.y));
                 deltas.AddItem(SCS900Strings.Lbl_DeltaEasting, BaseStakeoutModel.Format(DoubleFormatTypes.DeltaEasting, measured.x - design.x));
-                deltas.AddItem(SCS900Strings.Lbl_DeltaElev, BaseStakeoutModel.Format(DoubleFormatTypes.DeltaElevation, measured.z - design.z));
+                bool heights = !NLConstants.IsMissingValue(design.z) && !NLConstants.IsMissingValue(measured.z);
+                deltas.AddItem(SCS900Strings.Lbl_DeltaElev, BaseStakeoutModel.Format(DoubleFormatTypes.DeltaElevation, heights ? measured.z - design.z : NLConstants.MissingValue));
                 deltas.AddItem(SCS900Strings.Lbl_DeltaHDist, BaseStakeoutModel.Format(DoubleFormatTypes.HorizontalDistance, horizontal));
                 double? tolerance = xyTolerance as double?;
                 if (tolerance.HasValue)

@@ -256,7 +256,7 @@ namespace Brimeto.SCS900.Framework.Data
         System.Guid IssueId { get; }
         global::Brimeto.Notelib.NLLocation Location { get; }
         global::Brimeto.SCS900.Framework.Data.IGCShapeObject MeasuredPoint { get; }
-        global::Brimeto.SCS900.Framework.Data.IGCUtilityNodePoint OriginalObject { get; }
+        global::Brimeto.SCS900.Framework.Data.IGCUtilityObject OriginalObject { get; }
         System.Guid SyncId { get; }
     }
 
@@ -368,7 +368,6 @@ namespace Brimeto.SCS900.Framework.Data
         object GetPoint(int arg0);
         void Reverse();
         double Station(global::Brimeto.Notelib.NLLocation arg0);
-        System.Collections.Generic.Dictionary<System.Guid, global::Brimeto.Notelib.NLSmartString> AllInspectionCollections { get; }
         double EndStation { get; }
         bool HasBell { get; }
         System.Guid InspectionCollectionGuid { get; }
@@ -381,16 +380,16 @@ namespace Brimeto.SCS900.Framework.Data
 
     public partial interface IGCUtilityNodePoint
     {
-        System.Collections.Generic.Dictionary<System.Guid, global::Brimeto.Notelib.NLSmartString> AllInspectionCollections { get; }
         object DisplayObjectTypeString { get; }
         global::Brimeto.Notelib.NLLocation Location { get; }
         global::Brimeto.SCS900.Framework.Data.SupportedUtilityNodeType NodeType { get; }
         System.Guid ObjectGuid { get; }
-        object XYTolerance { get; }
     }
 
     public partial interface IGCUtilityObject
     {
+        object XYTolerance { get; }
+        System.Collections.Generic.Dictionary<System.Guid, global::Brimeto.Notelib.NLSmartString> AllInspectionCollections { get; }
         System.Collections.Generic.IEnumerable<global::Brimeto.SCS900.Framework.Data.IGCInspectionDesignCriterion> InspectionCollection { get; }
     }
 

@@ -521,7 +521,7 @@ namespace Brimeto.SCS900.Framework.Data
         public Guid IssueId { get; private set; }
         public NLLocation Location { get { return location; } }
         public IGCShapeObject MeasuredPoint { get; private set; }
-        public IGCUtilityNodePoint OriginalObject { get { return null; } }
+        public IGCUtilityObject OriginalObject { get { return line; } }
         public Guid SyncId { get; private set; }
 
         public void UpdateDesignPtLocation(NLLocation newLocation)
@@ -560,7 +560,7 @@ namespace Brimeto.SCS900.Framework.Data
         public Guid IssueId { get; private set; }
         public NLLocation Location { get { return location; } }
         public IGCShapeObject MeasuredPoint { get; private set; }
-        public IGCUtilityNodePoint OriginalObject { get; private set; }
+        public IGCUtilityObject OriginalObject { get; private set; }
         public Guid SyncId { get; private set; }
 
         public void UpdateDesignPtLocation(NLLocation newLocation)

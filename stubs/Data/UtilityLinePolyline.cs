@@ -21,6 +21,9 @@ namespace Brimeto.SCS900.Framework.Data
 
         public bool HasBell { get; set; }
 
+        /// <summary>The horizontal tolerance of a check against this line (null: none).</summary>
+        public object XYTolerance { get; set; }
+
         public object LineType { get; set; }
 
         public double UnitLength { get; set; }

@@ -25,7 +25,7 @@ namespace Brimeto.SCS900.Framework.Data
         /// <summary>The horizontal tolerance of a check of this node (null: none).</summary>
         public double? XYTolerance { get; set; }
 
-        object IGCUtilityNodePoint.XYTolerance
+        object IGCUtilityObject.XYTolerance
         {
             get { return XYTolerance; }
         }

@@ -96,6 +96,7 @@ namespace Brimeto.SCS900.FeatureSet
             // This runs after m_currentLocationStation is set above, because the design station is
             // derived from it.
             UpdateDesignStation(newLoc);
+            UpdateCheckPoint(newLoc);
 
             base.PositionUpdated(data, lastData, newLoc);
         }

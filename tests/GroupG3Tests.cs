@@ -9,6 +9,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
     using Brimeto.SCS900.Framework.Data;
     using Brimeto.SCS900.Framework.Workflow;
     using Brimeto.SCS900.Framework.WorkflowArgs;
+    using Brimeto.SCS900.UI;
 
     using Xunit;
 
@@ -44,7 +45,8 @@ namespace Brimeto.SCS900.FeatureSet.Tests
     /// <summary>
     /// The catch point features' Enter with the dual stake (1) or batter rail (2) method: the multi-stake feature
     /// takes the catch point and stakes its marks (dual stake: one more shot; batter rail: inner and outer rail),
-    /// each after its top of stake, then records the catch point against its design.
+    /// each after its top of stake, then records the catch point against its design. The method is chosen in the
+    /// feature's catch point marking menu entry.
     /// </summary>
     public class MultiStakeEnterTests
     {
@@ -70,7 +72,18 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             try
             {
                 host.Change("ChangeFeature", feature);
-                settings.SetIntValue(StakeoutCatchPointSettingWorkflowArgs.StakeCPMethod, method);
+
+                // The method is chosen in the feature's catch point marking (MARK_CP_SETTING, STAKEOUT_CATCH_SETTING).
+                WorkflowManager.Instance.Invoke(((GCBitmapButtonControl)host.MainForm.MenuButtons[1]).PerformButtonClick);
+                foreach (string entry in new[] { "Btn_Settings", "Menu_CatchPointMarking" })
+                {
+                    WorkflowManager.Instance.Invoke(host.MainForm.MenuItems.OfType<GCMenuItem>().Single(m => m.Text.ToString() == entry).UserChoose);
+                }
+
+                Assert.Equal("StakeoutCatchPointSettingWorkflow", WorkflowManager.Instance.ActiveWorkflow.GetType().Name);
+                Site.Enter("Lbl_SelectCatchpointMethodPrompt", method == 1 ? "Item_DualStake" : "Item_BatterRail");
+                WorkflowManager.Instance.ActiveWorkflow.Accept();
+                Assert.Equal(method, StakeoutCatchPointSettingWorkflowArgs.StakeCPMethod.IntValue);
                 WorkflowManager.Instance.Invoke(() => host.MainForm.UserKeyDown(Keys.Enter));
                 Assert.Equal(multiStake, host.Top);
                 for (int mark = method == 1 ? 0 : 1; mark <= marks; mark++)

@@ -83,8 +83,6 @@ namespace Brimeto.SCS900.FeatureSet.Tests
         [Theory]
         [InlineData("FEATURE_STAKE_OUT_PLANE", "Menu_DefinePlane", "DefinePlaneWorkflow", "Menu_DefinePlane")]
         [InlineData("FEATURE_STAKE_OUT_ROAD_CATCH_POINT", "Btn_Settings,Workflow_StakeoutRoadSetting", "StakeoutRoadSettingWorkflow", "Lbl_StationInterval")]
-        [InlineData("FEATURE_STAKE_OUT_LINE_CATCH_POINT", "Btn_Settings,Menu_CatchPointMarking", "StakeoutCatchPointSettingWorkflow", "Menu_CatchPointMarking")]
-        [InlineData("FEATURE_STAKE_OUT_CATCH_POINT", "Btn_Settings,Menu_CatchPointMarking", "StakeoutCatchPointSettingWorkflow", "Menu_CatchPointMarking")]
         [InlineData("FEATURE_STAKE_OUT_ROAD_XSECTION", "Btn_Settings,Workflow_StakeoutRoadSetting", "StakeoutRoadFeatureSettingWorkflow", "Lbl_StationInterval")]
         public void AFeatureMenuEntryOpensIt(string feature, string entries, string workflow, string task)
         {

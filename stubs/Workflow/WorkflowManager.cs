@@ -187,6 +187,12 @@ namespace Brimeto.SCS900.Framework.Workflow
         private readonly Dictionary<Type, IWorkflowArgs> keptArgs = new Dictionary<Type, IWorkflowArgs>();
 
         /// <summary>
+        /// Workflow classes whose args the code writes into one creation and reads from a later one (the catch point
+        /// features hand the multi-stake features their data so: BaseMultiStakeCatchPointFeature.cs:266, 300, 551).
+        /// </summary>
+        private static readonly HashSet<string> keptFromCreation = new HashSet<string> { "StakeoutCatchPointSettingWorkflow" };
+
+        /// <summary>
         /// The args the host keeps for a workflow class (made on the first ask), which a calling feature fills
         /// before it runs the workflow: workflows of that class created afterwards run with this object.
         /// </summary>
@@ -227,11 +233,11 @@ namespace Brimeto.SCS900.Framework.Workflow
                 keptArgs.TryGetValue(type, out kept);
             }
 
-            // The host keeps one args object per workflow class, from its first creation on.
+            // The host keeps one args object per settings workflow class that the code reads back later, from its first creation on.
             var workflow = (IWorkflow)CreateWithArgs(type, kept);
             lock (sync)
             {
-                if (!keptArgs.ContainsKey(type))
+                if (!keptArgs.ContainsKey(type) && keptFromCreation.Contains(type.Name))
                 {
                     keptArgs[type] = workflow.Args;
                 }

@@ -145,6 +145,8 @@ namespace Brimeto.SCS900.Framework.Workflow
             { WORKFLOW_TYPE.SHOW_3D_SURFACE_GRAPH, "Show3DViewWorkflow" },
             { WORKFLOW_TYPE.ComputeDeltaValues, "BenchMyRoverResultsWorkflow" },
             { WORKFLOW_TYPE.VersionWarning, "VersionWarningWorkflow" },
+            { WORKFLOW_TYPE.MARK_CP_SETTING, "StakeoutCatchPointSettingWorkflow" },
+            { WORKFLOW_TYPE.STAKEOUT_CATCH_SETTING, "StakeoutCatchPointSettingWorkflow" },
             // Host steps a job waits on: the licence step, shots, top of stake and record steps, and the project classes that answer others.
             { WORKFLOW_TYPE.STAKEOUT_DESIGN_LICENSING, "StakeoutLicensingWorkflow" },
             { WORKFLOW_TYPE.Measure, "CollectWithTSWorkflow" },
@@ -153,6 +155,10 @@ namespace Brimeto.SCS900.Framework.Workflow
             { WORKFLOW_TYPE.TS_TARGET_SETUP_ELEVATION, "CollectWithTSWorkflow" },
             { WORKFLOW_TYPE.WORKFLOW_TYPE_MEASURETSDATA, "TsMeasureControlPointWorkflow" },
             { WORKFLOW_TYPE.FOOTPRINT, "FootprintWorkflow" },
+            { WORKFLOW_TYPE.STAKE_SIMPLE_POINT_AND_LINE_RESULT, "StakeResultWorkflow" },
+            { WORKFLOW_TYPE.STAKE_ROAD_RESULT, "StakeResultWorkflow" },
+            { WORKFLOW_TYPE.WF_TEXT_REPORT, "StakeMarkResultWorkflow" },
+            { WORKFLOW_TYPE.WF_DIAGRAM_REPORT, "StakeMarkResultWorkflow" },
             { WORKFLOW_TYPE.StakeoutRecordPrompt, "StakeoutRecordPromptWorkflow" },
             { WORKFLOW_TYPE.StakeoutRecordPromptWithDiagram, "StakeoutRecordPromptWorkflow" },
             { WORKFLOW_TYPE.ControlPointCoordModify, "CheckControlPointResultWorkflow" },
@@ -192,6 +198,12 @@ namespace Brimeto.SCS900.Framework.Workflow
         };
 
         private readonly Dictionary<Type, IWorkflowArgs> keptArgs = new Dictionary<Type, IWorkflowArgs>();
+
+        /// <summary>
+        /// Workflow classes whose args the code writes into one creation and reads from a later one (the catch point
+        /// features hand the multi-stake features their data so: BaseMultiStakeCatchPointFeature.cs:266, 300, 551).
+        /// </summary>
+        private static readonly HashSet<string> keptFromCreation = new HashSet<string> { "StakeoutCatchPointSettingWorkflow" };
 
         /// <summary>
         /// The args the host keeps for a workflow class (made on the first ask), which a calling feature fills
@@ -234,7 +246,17 @@ namespace Brimeto.SCS900.Framework.Workflow
                 keptArgs.TryGetValue(type, out kept);
             }
 
-            return (IWorkflow)CreateWithArgs(type, kept);
+            // The host keeps one args object per settings workflow class that the code reads back later, from its first creation on.
+            var workflow = (IWorkflow)CreateWithArgs(type, kept);
+            lock (sync)
+            {
+                if (!keptArgs.ContainsKey(type) && keptFromCreation.Contains(type.Name))
+                {
+                    keptArgs[type] = workflow.Args;
+                }
+            }
+
+            return workflow;
         }
 
         public WorkflowArgsQuickModifier CreateWorkflowArgsQuickModifier(Type argsType)

@@ -98,36 +98,15 @@ namespace Brimeto.SCS900.Framework.Workflow
     }
 
     /// <summary>
-    /// The road stake report: names the staked point (the job's next free point name after the last stake point name, in
-    /// WorkflowArgNames.STAKEOUT_POINT_NAME) and ends at once; the code box starts empty and keeps the code it is handed.
+    /// The road stake report (Stakeout_Report, Stakeout_Diagram_Report): the stake result step under the
+    /// WorkflowArgNames keys; the code box starts empty and keeps the code it is handed.
     /// </summary>
-    public class StakeoutRoadReportWorkflow : WorkflowBase
+    public class StakeoutRoadReportWorkflow : StakeResultWorkflow
     {
         public StakeoutRoadReportWorkflow(IWorkflowArgs args)
-            : base(args)
+            : base(args, WorkflowArgNames.STAKEOUT_POINT_NAME, WorkflowArgNames.STAKEOUT_POINT_CODE)
         {
             Args.SetData(WorkflowArgNames.STAKEOUT_POINT_CODE, NLSmartString.Empty);
-        }
-
-        public override NLSmartString WorkflowName
-        {
-            get { return NLSmartString.FromFixedText("StakeoutRoadReportWorkflow"); }
-        }
-
-        internal override void OnStartRun()
-        {
-            string name = SCS900ShapeObjectDB.Instance.GetNextAvailablePointName(StakeMarkingWorkflowArgs.LastStakePointName.StringValue);
-            Args.SetData(WorkflowArgNames.STAKEOUT_POINT_NAME, NLSmartString.FromFixedText(name));
-            Finish(WorkflowResult.Accepted);
-        }
-
-        internal override void OnUserAccept()
-        {
-        }
-
-        internal override void OnUserCancel()
-        {
-            Finish(WorkflowResult.Cancelled);
         }
     }
 }

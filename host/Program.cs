@@ -109,7 +109,7 @@ namespace Brimeto.SCS900.Host
                 // The points that the job stored, as the job's point list shows them.
                 foreach (IGCPoint point in SCS900ShapeObjectDB.Instance.GetAllPoints(null).Where(p => !before.Contains(p)))
                 {
-                    output.WriteLine("stored: {0} N {1:F3} E {2:F3} Z {3:F3}", point.Name, point.Location.y, point.Location.x, point.Location.z);
+                    output.WriteLine("stored: {0} N {1:F3} E {2:F3} Z {3}", point.Name, point.Location.y, point.Location.x, point.Location.z < -1e27 ? "?" : point.Location.z.ToString("F3"));
                 }
 
                 return result;
@@ -130,6 +130,7 @@ namespace Brimeto.SCS900.Host
         /// <summary>The job stopped on an error of its own code: says where, as the host's error report does.</summary>
         private static int Failed(TextWriter output, Exception e)
         {
+            e = (e as TargetInvocationException)?.InnerException ?? e;
             output.WriteLine("failed: {0} ({1} in {2}.{3})", e.Message, e.GetType().Name, e.TargetSite?.DeclaringType?.Name, e.TargetSite?.Name);
             return 1;
         }
@@ -230,8 +231,8 @@ namespace Brimeto.SCS900.Host
             Print(output);
         }
 
-        /// <summary>The entries that the job finds when it opens: job points and lines, what to stake, the station, the site's projection, the position, the road.</summary>
-        private static readonly string[] BeforeOpen = { "Point", "Line", "Stake", "Station", "Site", "Position", "Road" };
+        /// <summary>The entries that the job finds when it opens: job points and lines, what to stake, the station, the site's projection, the position, the road, the utility line to check.</summary>
+        private static readonly string[] BeforeOpen = { "Point", "Line", "Stake", "Station", "Site", "Position", "Road", "Utility" };
 
         private static string Label(string entry, out string value)
         {
@@ -297,6 +298,17 @@ namespace Brimeto.SCS900.Host
                 double[] road = Numbers(value, 1);
                 StakeoutRoadSelectionWorkflow.LeaveRoad(names[0], new NLLocation(road[1], road[0], road[2]), new NLLocation(road[4], road[3], road[5]), road[6], road.Skip(7).ToArray());
             }
+            else if (label == "Utility")
+            {
+                // Utility=NAME,N1,E1,Z1,N2,E2,Z2: a utility line of the job's inspection data, picked to check (as picking it leaves it).
+                double[] ends = Numbers(value, 1);
+                var line = new UtilityLinePolyline { Name = names[0] };
+                line.AddSegment(new JobSegment(new LocationPoint(new NLLocation(ends[1], ends[0], ends[2]), "A"), new LocationPoint(new NLLocation(ends[4], ends[3], ends[5]), "B")));
+                db.InspectionDataManager.ActivePolyline = line;
+                db.InspectionDataManager.ActiveRunPolyline = line;
+                db.InspectionDataManager.ActiveObject = line;
+                GlobalData.NewCheckObject = line;
+            }
             else if (label == "Position")
             {
                 GPSInterface.TheReceivers.Connect();
@@ -314,7 +326,8 @@ namespace Brimeto.SCS900.Host
         /// <summary>
         /// Key=NAME (a key on the main window), Tap=N,E (on the map: the active workflow's task or else the
         /// feature takes it), Shot=HA,VA,SD (degrees, metres: the instrument
-        /// hands it), Position=N,E,Z[,SATS,HPREC,VPREC] (the receiver reports it again), Wait=SECONDS (the user
+        /// hands it), Position=N,E,Z[,SATS,HPREC,VPREC] (the receiver reports it again), Menu=ENTRY (the feature's
+        /// menu entry with that text), Wait=SECONDS (the user
         /// waits, as for a static measurement's time); false for any other label.
         /// </summary>
         private static bool Hand(string label, string value)
@@ -347,6 +360,19 @@ namespace Brimeto.SCS900.Host
                     m_dRawSlopeDistance = shot[2],
                     m_bValidData = true,
                 }));
+            }
+            else if (label == "Menu")
+            {
+                // The feature's menu (its feature button opens it when none shows), and the entry with that text.
+                WorkflowManager.Instance.Invoke(() =>
+                {
+                    if (!mainForm.ShowingMenus())
+                    {
+                        mainForm.MenuButtons.OfType<GCBitmapButtonControl>().FirstOrDefault(b => b.Text.ToString() == "FeatureButton")?.PerformButtonClick();
+                    }
+
+                    mainForm.MenuItems?.OfType<GCMenuItem>().FirstOrDefault(m => m.Text.ToString() == value)?.UserChoose();
+                });
             }
             else if (label == "Wait")
             {

@@ -21,35 +21,21 @@ namespace Brimeto.SCS900.FeatureSet.Tests
         public void ReportsTheDeltasOfTheShotToTheLine()
         {
             HostRun.FreshDevicesAndJob();
-            var line = new UtilityLinePolyline { Name = "W1", UnitLength = 10.0 };
-            line.AddSegment(new JobSegment(new LocationPoint(new NLLocation(1000, 2000, 100), "A"), new LocationPoint(new NLLocation(1000, 2100, 110), "B")));
-            InspectionDataManager inspection = SCS900ShapeObjectDB.Instance.InspectionDataManager;
-            inspection.ActivePolyline = line;
-            inspection.ActiveRunPolyline = line;
-            inspection.ActiveObject = line; // as picking the line to check leaves it (BaseFieldWorkFeature.12.cs:38)
             WorkflowManager.Instance.CreateWorkflowArgsQuickModifier(typeof(CheckSettingArgs)).SetBoolValue(CheckSettingArgs.CheckLineIsFixedInterval, false);
-            GlobalData.NewCheckObject = line;
-            GlobalData.NewStakeObject = null;
-
-            // The instrument set up at 990 E 2010 N 100 Z holds a shot 7 m due east: 997 E 2010 N 100 Z.
             InstrumentsInterface instrument = InstrumentsInterface.TheInstruments;
-            instrument.Connect();
             foreach (InstrumentCapabilities capability in Enum.GetValues(typeof(InstrumentCapabilities)))
             {
                 instrument.SetCapability(capability, false);
             }
 
-            instrument.SetStation(new NLLocation(990, 2010, 100));
-            instrument.HI = 0.0;
             instrument.HR = 0.0;
-            instrument.HandShot(new TSShotData { m_dAngleRight = Math.PI / 2, m_dZenithAngle = Math.PI / 2, m_dSlopeDistance = 7.0 });
-            string output;
             List<IGCPoint> before = SCS900ShapeObjectDB.Instance.GetAllPoints(new NLExtents());
-            List<IGCPoint> stored;
+            InspectionDataManager inspection = SCS900ShapeObjectDB.Instance.InspectionDataManager;
+            string output;
             try
             {
-                output = HostRun.Run("FEATURE_CHECK_POINT_MAP", "Key=Enter");
-                stored = SCS900ShapeObjectDB.Instance.GetAllPoints(new NLExtents()).Except(before).ToList();
+                // The utility line W1 runs north from 1000 E 2000 N 100 Z; the instrument at 990 E 2010 N 100 Z shoots 7 m due east: 997 E 2010 N 100 Z.
+                output = HostRun.Run("FEATURE_CHECK_POINT_MAP", "Utility=W1,2000,1000,100,2100,1000,110", "Station=2010,990,100,0", "Shot=90,90,7", "Key=Enter");
             }
             finally
             {
@@ -65,11 +51,10 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             Assert.Contains("feature: CheckLineFeature2", output);
             Assert.Contains("topbar: 90.0000° 3.000 | ValueLabelWithValueFormat(Lbl_Back_Abrv, 0.000) | ValueLabelWithValueFormat(Lbl_Inward_Abrv, 3.000)", output);
 
-            // Enter confirms the check (dN 0, dE -3, dHDist 3; the line's point has no elevation) and stores the shot and the line's point.
+            // Enter confirms the check (dN 0, dE -3, dHDist 3; no design surface gives the line's point an elevation) and stores the shot and the line's point.
             Assert.Contains("Lbl_DeltaNorthing: 0.000 m | Lbl_DeltaEasting: -3.000 m | Lbl_DeltaElev: ? | Lbl_DeltaHDist: 3.000 m", output);
-            Assert.DoesNotContain("failed", output);
-            Assert.Contains(stored, p => p.Location.IsEqual(new NLLocation(997, 2010, 100)));
-            Assert.Contains(stored, p => p.Location.x == 1000 && p.Location.y == 2010);
+            Assert.Matches(@"stored: \S+ N 2010\.000 E 997\.000 Z 100\.000", output);
+            Assert.Matches(@"stored: \S+ N 2010\.000 E 1000\.000 Z \?", output);
         }
     }
 }

@@ -231,8 +231,8 @@ namespace Brimeto.SCS900.Host
             Print(output);
         }
 
-        /// <summary>The entries that the job finds when it opens: job points and lines, what to stake, the station, the site's projection, the position, the road, the utility line to check.</summary>
-        private static readonly string[] BeforeOpen = { "Point", "Line", "Stake", "Station", "Site", "Position", "Road", "Utility" };
+        /// <summary>The entries that the job finds when it opens: job points and lines, what to stake, the station, the site's projection, the position, the road, the utility line to check, the design.</summary>
+        private static readonly string[] BeforeOpen = { "Point", "Line", "Stake", "Station", "Site", "Position", "Road", "Utility", "Design" };
 
         private static string Label(string entry, out string value)
         {
@@ -308,6 +308,12 @@ namespace Brimeto.SCS900.Host
                 db.InspectionDataManager.ActiveRunPolyline = line;
                 db.InspectionDataManager.ActiveObject = line;
                 GlobalData.NewCheckObject = line;
+            }
+            else if (label == "Design")
+            {
+                // Design=N,E,Z[,GRADE_E,GRADE_N]: the design surface loaded, a plane through that point (grades: rise per metre east and north).
+                double[] plane = Numbers(value);
+                db.DesignSurface = new DesignSurface { Origin = new NLLocation(plane[1], plane[0], plane[2]), GradeEast = plane.ElementAtOrDefault(3), GradeNorth = plane.ElementAtOrDefault(4) };
             }
             else if (label == "Position")
             {

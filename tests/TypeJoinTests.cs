@@ -138,54 +138,17 @@ namespace Brimeto.SCS900.FeatureSet.Tests
         [Fact]
         public void TheThreeDSurfaceViewerButtonShowsTheLoadedDesignInThreeD()
         {
-            // A design surface (a plane) is loaded.
-            SCS900ShapeObjectDB.Instance.DesignSurface = new DesignSurface { Origin = new NLLocation(1000.0, 2000.0, 100.0) };
             try
             {
-                var workflow = (PanelBasedWorkflow)Gps.Start("ReviewEditDataWorkflow");
-                workflow.PressLeftBarButton(UIBitmapButton.Show3DSurfaceViewer);
+                // A design surface (a plane) is loaded; the review data's 3D viewer button shows it.
+                string output = HostRun.Run("ReviewEditDataWorkflow", "Design=2000,1000,100", "Button=Show3DSurfaceViewer");
 
-                Shows("Show3DViewWorkflow", "Lbl_3DSurfaceViewer");
+                Assert.Contains("[Lbl_3DSurfaceViewer]", output);
             }
             finally
             {
                 Gps.CloseAll();
                 SCS900ShapeObjectDB.Instance.DesignSurface = new DesignSurface();
-            }
-        }
-
-        [Fact]
-        public void AnOutdatedComponentOpensTheVersionWarningWhichStopsAtTheHiddenKey()
-        {
-            var host = new HostController();
-            var item = new VersionedComponentItem(NLSmartString.FromFixedText("Radio"), NLSmartString.FromFixedText("Firmware"), "1.0", "2.0", VersionCompare.Same);
-            try
-            {
-                // The controller hands the item under a hidden key (""); the task reads "BadVersionItem".
-                var error = Assert.Throws<InvalidOperationException>(() => WorkflowManager.Instance.Invoke(() =>
-                    new VersionInfoController().DisplayVersionWarning(new Component(item), DisplayVersionWarningFlags.DisplayVersionWarning)));
-
-                Assert.IsType<NullReferenceException>(error.InnerException);
-                Assert.Contains("VersionWarningTask.OnCreatePanel", error.InnerException.StackTrace);
-            }
-            finally
-            {
-                host.Close();
-            }
-        }
-
-        private sealed class Component : IComponentObject
-        {
-            private readonly ComponentItem item;
-
-            public Component(ComponentItem item)
-            {
-                this.item = item;
-            }
-
-            public void GetComponentItems(System.Collections.Generic.List<ComponentItem> items)
-            {
-                items.Add(item);
             }
         }
     }

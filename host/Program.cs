@@ -27,6 +27,7 @@ namespace Brimeto.SCS900.Host
     using Brimeto.SCS900.Framework.Position;
     using Brimeto.SCS900.Framework.Sounds;
     using Brimeto.SCS900.Framework.Workflow;
+    using Brimeto.SCS900.Framework.WorkflowArgs;
     using Brimeto.SCS900.Testing.API;
     using Brimeto.SCS900.UI;
 
@@ -100,16 +101,24 @@ namespace Brimeto.SCS900.Host
             }
 
             var before = new HashSet<IGCPoint>(SCS900ShapeObjectDB.Instance.GetAllPoints(null));
+            var linesBefore = new HashSet<string>(SCS900ShapeObjectDB.Instance.GetAllRegularPolylines().Select(LineText));
             try
             {
                 Open(args[0], featureSet, featureType, application, workflow, ref controller, output);
                 GlobalData.NewStakeObject = null; // what to stake is handed only while the feature opens
+                GlobalData.NewMeasureLine = null;
                 int result = Interact(args, output, workflow);
 
                 // The points that the job stored, as the job's point list shows them.
                 foreach (IGCPoint point in SCS900ShapeObjectDB.Instance.GetAllPoints(null).Where(p => !before.Contains(p)))
                 {
                     output.WriteLine("stored: {0} N {1:F3} E {2:F3} Z {3:F3}", point.Name, point.Location.y, point.Location.x, point.Location.z);
+                }
+
+                // The lines that the job stored or went on with, each with its points.
+                foreach (string line in SCS900ShapeObjectDB.Instance.GetAllRegularPolylines().Select(LineText).Where(l => !linesBefore.Contains(l)))
+                {
+                    output.WriteLine("stored line: {0}", line);
                 }
 
                 return result;
@@ -125,6 +134,12 @@ namespace Brimeto.SCS900.Host
                     Close(controller, output);
                 }
             }
+        }
+
+        /// <summary>A job line as the start lists it: its name and its points.</summary>
+        private static string LineText(IGCPolyline line)
+        {
+            return line + ": " + string.Join(" ", Enumerable.Range(0, line.PointCount).Select(i => line.GetPoint(i)?.Name));
         }
 
         /// <summary>The job stopped on an error of its own code: says where, as the host's error report does.</summary>
@@ -231,7 +246,7 @@ namespace Brimeto.SCS900.Host
         }
 
         /// <summary>The entries that the job finds when it opens: job points and lines, what to stake, the station, the site's projection, the position, the road.</summary>
-        private static readonly string[] BeforeOpen = { "Point", "Line", "Stake", "Station", "Site", "Position", "Road" };
+        private static readonly string[] BeforeOpen = { "Point", "Line", "Stake", "Measure", "Station", "Site", "Position", "Road" };
 
         private static string Label(string entry, out string value)
         {
@@ -271,11 +286,30 @@ namespace Brimeto.SCS900.Host
                 }
 
                 db.AddJobPolyline(line);
+                // As the job keeps a measured line: its data group (MeasureFXLMapFeature.CreateNewLine), its points' record type and curve flag.
+                IShapeAttributeMap attributes = db.CreateAttributeMap(line);
+                attributes[PolylineAttributes.DataGroup] = jobDataGroup.Line;
+                db.SetAttributeValues(line, attributes);
+                foreach (IGCPoint point in names.Skip(1).Select(db.GetPointByName))
+                {
+                    attributes = db.CreateAttributeMap(point);
+                    attributes[PointAttributes.RecordType] = new JOB_POINT_RECORD_TYPE(jobPointRecType.Measured, jobPointSubType.JOB_PT_ROUTELINE, jobPrecisionType.PrecisionBasic);
+                    attributes[PointAttributes.Curve] = false;
+                    db.SetAttributeValues(point, attributes);
+                }
             }
             else if (label == "Stake")
             {
                 GlobalData.NewStakeObject = (IGCShapeObject)db.GetPointByName(value) ?? db.GetLineByName(value);
                 missing = GlobalData.NewStakeObject == null ? value : null;
+            }
+            else if (label == "Measure")
+            {
+                // As the map's tap and hold's measure line hands it (BaseFieldWorkFeature.ModifyMeasureLine): the line to go on
+                // with (none for Measure= alone) and the last object type a line.
+                GlobalData.NewMeasureLine = db.GetLineByName(value);
+                missing = value.Length > 0 && GlobalData.NewMeasureLine == null ? value : null;
+                WorkflowManager.Instance.CreateWorkflowArgsQuickModifier(typeof(SaveObjectWorkflowArgs)).SetIntValue(SaveObjectWorkflowArgs.LastObjectType, (int)ObjectType.MeasureLine);
             }
             else if (label == "Station")
             {

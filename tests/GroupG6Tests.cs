@@ -1,7 +1,10 @@
 namespace Brimeto.SCS900.FeatureSet.Tests
 {
 
+    using System.Linq;
+
     using Brimeto.Notelib;
+    using Brimeto.SCS900.Data.JobData;
     using Brimeto.SCS900.Data.DataManagement;
     using Brimeto.SCS900.Framework.Data;
     using Brimeto.SCS900.Framework.Workflow;
@@ -54,58 +57,75 @@ namespace Brimeto.SCS900.FeatureSet.Tests
         {
             HostRun.FreshDevicesAndJob();
 
-            // The line L1 of the job, from 1000 E 2010 N to 1000 E 2000 N, picked on the map to go on with.
-            IGCPoint start = JobLinePoint("A1", new NLLocation(1000, 2010, 100));
-            IGCPoint end = JobLinePoint("A2", new NLLocation(1000, 2000, 100));
-            var line = new JobPolyline { Name = "L1" };
-            line.AddSegment(new JobSegment(start, end));
-            IShapeAttributeMap lineAttributes = SCS900ShapeObjectDB.Instance.CreateAttributeMap(line);
-            lineAttributes[PolylineAttributes.DataGroup] = jobDataGroup.Line;
-            SCS900ShapeObjectDB.Instance.SetAttributeValues(line, lineAttributes);
-            SCS900ShapeObjectDB.Instance.AddJobPolyline(line);
-            GlobalData.NewMeasureLine = line;
-            string output;
-            try
-            {
-                output = Measure("FEATURE_CODE_FXL_MAP");
-            }
-            finally
-            {
-                GlobalData.NewMeasureLine = null;
-                SCS900ShapeObjectDB.Instance.DeleteJobPolyline(line);
-                SCS900ShapeObjectDB.Instance.DeletePoint(start);
-                SCS900ShapeObjectDB.Instance.DeletePoint(end);
-            }
-
+            // The line L1 of the job, from 1000 E 2010 N to 1000 E 2000 N, picked on the map to go on with (Measure=L1).
+            string output = Measure("FEATURE_CODE_FXL_MAP", "Point=A1,2010,1000,100", "Point=A2,2000,1000,100", "Line=L1,A1,A2", "Measure=L1");
+            IGCPolyline line = SCS900ShapeObjectDB.Instance.GetLineByName("L1");
             IGCPoint stored = SCS900ShapeObjectDB.Instance.GetPointByName("L100");
-            SCS900ShapeObjectDB.Instance.DeletePoint(stored);
+            SCS900ShapeObjectDB.Instance.DeleteJobPolyline(line);
+            foreach (string name in new[] { "A1", "A2", "L100" })
+            {
+                SCS900ShapeObjectDB.Instance.DeletePoint(SCS900ShapeObjectDB.Instance.GetPointByName(name));
+            }
 
             // The shot 997 E 2000 N is stored as the next line point and the line goes on from A2 to it.
             Assert.Contains("feature: MeasureExistingLineFeature", output);
-            Assert.NotNull(stored);
+            Assert.Contains("stored line: L1: A1 A2 L100", output);
             Assert.Equal(new NLLocation(997, 2000, 100).ToString(), stored.Location.ToString());
-            Assert.Equal(3, line.PointCount);
             Assert.Same(stored, line.GetPoint(2));
         }
 
-        /// <summary>A point of a measured line as the job keeps it: with its record type and curve flag.</summary>
-        private static IGCPoint JobLinePoint(string name, NLLocation location)
+        [Theory]
+        [InlineData("FEATURE_EXISTING_FXL_MAP")]
+        [InlineData("FEATURE_EXISTING_FXL_NO_MAP")]
+        public void MeasuringANewLineWithALineCodeStoresTheLineWithItsCode(string feature)
         {
-            IGCPoint point = SCS900ShapeObjectDB.Instance.CreateJobPoint(location, name);
-            IShapeAttributeMap attributes = SCS900ShapeObjectDB.Instance.CreateAttributeMap(point);
-            attributes[PointAttributes.RecordType] = new JOB_POINT_RECORD_TYPE(jobPointRecType.Measured, jobPointSubType.SINGLE_POINT, jobPrecisionType.PrecisionBasic);
-            attributes[PointAttributes.Curve] = false;
-            SCS900ShapeObjectDB.Instance.SetAttributeValues(point, attributes);
-            return point;
+            HostRun.FreshDevicesAndJob();
+            FxlFile codes = SCS900ShapeObjectDB.Instance.GetFxlFile();
+            var kerb = new FxlCode("G6KERB", FXLFILE_FEATURE.FXLFT_LINESTRING);
+            codes.m_CodeLists.Add(kerb);
+            codes.SetCodeAttribute("G6KERB");
+            WorkflowArgsQuickModifier selected = WorkflowManager.Instance.CreateWorkflowArgsQuickModifier(typeof(FxlFavoriteEditWorkflowArgs));
+            selected.SetValue(FxlFavoriteEditWorkflowArgs.GetSelectedCode(), NLSmartString.FromFixedText("G6KERB"));
+            string output;
+            try
+            {
+                // Two shots from 990 E 2000 N: 7 m due east, then 5 m due north (HA 0), each stored with Enter.
+                output = Measure(feature, "Measure=", "Key=Enter", "Shot=0,90,5");
+            }
+            finally
+            {
+                codes.m_CodeLists.Remove(kerb);
+                codes.SetCodeAttribute("");
+                selected.SetValue(FxlFavoriteEditWorkflowArgs.GetSelectedCode(), NLSmartString.Empty);
+            }
+
+            IGCPolyline line = SCS900ShapeObjectDB.Instance.GetAllRegularPolylines().Find(l => l.ToString() == "G6KERB");
+            string code = ((FxlJobFileHandler)SCS900ShapeObjectDB.Instance.GetJobFxlHandler()).ReadCodeNameFromPolyHeaderRecord((GCJobPolyline)line);
+            SCS900ShapeObjectDB.Instance.DeleteJobPolyline(line);
+            SCS900ShapeObjectDB.Instance.DeletePoint(SCS900ShapeObjectDB.Instance.GetPointByName("L100"));
+            SCS900ShapeObjectDB.Instance.DeletePoint(SCS900ShapeObjectDB.Instance.GetPointByName("L101"));
+
+            // The line, named after its code, runs from 997 E 2000 N to 990 E 2005 N, and its header record holds the code.
+            Assert.Contains("stored: L100 N 2000.000 E 997.000 Z 100.000", output);
+            Assert.Contains("stored: L101 N 2005.000 E 990.000 Z 100.000", output);
+            Assert.Contains("stored line: G6KERB: L100 L101", output);
+            Assert.Equal("G6KERB", code);
         }
 
-        /// <summary>Runs the feature from the start with Key=Enter on the instrument's shot (StakeStandIn), the last point names set to P100 and L100.</summary>
-        private static string Measure(string feature)
+        /// <summary>Runs the feature from the start with the entries and Key=Enter on the instrument's shot (StakeStandIn), the last point names set to P100 and L100.</summary>
+        private static string Measure(string feature, params string[] entries)
         {
             WorkflowArgsQuickModifier names = WorkflowManager.Instance.CreateWorkflowArgsQuickModifier(typeof(SaveObjectWorkflowArgs));
             names.SetValue(SaveObjectWorkflowArgs.LastPointName, NLSmartString.FromFixedText("P100"));
             names.SetValue(SaveObjectWorkflowArgs.LastLinePointName, NLSmartString.FromFixedText("L100"));
-            return StakeStandIn.Run(null, feature, "Key=Enter");
+            try
+            {
+                return StakeStandIn.Run(null, new[] { feature }.Concat(entries).Concat(new[] { "Key=Enter" }).ToArray());
+            }
+            finally
+            {
+                names.ResetParamValue(SaveObjectWorkflowArgs.LastObjectType); // Measure= makes a line the last object measured
+            }
         }
     }
 }

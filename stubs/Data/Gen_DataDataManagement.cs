@@ -107,10 +107,13 @@ namespace Brimeto.SCS900.Data.DataManagement
         {
             return JobDocument;
         }
+        /// <summary>The job's FXL records: the codes of its lines' header records and of its points.</summary>
         public object GetJobFxlHandler()
         {
-            return default;
+            return jobFxlHandler;
         }
+
+        private readonly global::Brimeto.SCS900.Data.JobData.FxlJobFileHandler jobFxlHandler = new global::Brimeto.SCS900.Data.JobData.FxlJobFileHandler();
         public global::Brimeto.SCS900.Framework.Data.SQLite.IGCShapeLayer GetJobPointsLayer()
         {
             return new global::Brimeto.SCS900.Framework.Data.SQLite.GCShapeLayer(string.Empty);

@@ -93,9 +93,10 @@ namespace Brimeto.SCS900.Framework.Data
         {
             return default;
         }
+        /// <summary>Whether the record holds a code.</summary>
         public bool IsDataValid()
         {
-            return default;
+            return code != null;
         }
     }
 

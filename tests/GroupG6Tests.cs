@@ -112,21 +112,6 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             Assert.Equal("G6KERB", code);
         }
 
-        [Fact]
-        public void TheFirstEnterOfANewLineAsksItsNameInTheMeasureType()
-        {
-            HostRun.FreshDevicesAndJob();
-
-            // WT_SAVE_POINT is the measure type (SelectMeasureMethod): for a line last measured, its new line panel names the line.
-            string output = Measure("FEATURE_EXISTING_FXL_MAP", "Measure=", "Key=Enter", "Lbl_LineName=G6EDGE", "Accept", "Shot=0,90,5");
-            SCS900ShapeObjectDB.Instance.DeleteJobPolyline(SCS900ShapeObjectDB.Instance.GetLineByName("G6EDGE"));
-            SCS900ShapeObjectDB.Instance.DeletePoint(SCS900ShapeObjectDB.Instance.GetPointByName("L100"));
-            SCS900ShapeObjectDB.Instance.DeletePoint(SCS900ShapeObjectDB.Instance.GetPointByName("L101"));
-
-            Assert.Contains("[Menu_Measuring_NewLine]", output);
-            Assert.Contains("stored line: G6EDGE: L100 L101", output);
-        }
-
         /// <summary>Runs the feature from the start with the entries and Key=Enter on the instrument's shot (StakeStandIn), the last point names set to P100 and L100.</summary>
         private static string Measure(string feature, params string[] entries)
         {

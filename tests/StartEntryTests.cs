@@ -149,7 +149,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             }
 
             Assert.Matches(@"stored: \S+ N 1990\.000 E 997\.000 Z 95\.000", output);
-            Assert.Matches(@"stored: CP\S* N 1990\.000 E 992\.000 Z 95\.000", output);
+            Assert.Contains("stored: CP N 1990.000 E 992.000 Z 95.000", output);
         }
 
         [Fact]

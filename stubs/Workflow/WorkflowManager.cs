@@ -145,7 +145,6 @@ namespace Brimeto.SCS900.Framework.Workflow
             { WORKFLOW_TYPE.SHOW_3D_SURFACE_GRAPH, "Show3DViewWorkflow" },
             { WORKFLOW_TYPE.ComputeDeltaValues, "BenchMyRoverResultsWorkflow" },
             { WORKFLOW_TYPE.VersionWarning, "VersionWarningWorkflow" },
-            { WORKFLOW_TYPE.WT_SAVE_POINT, "SelectMeasureMethod" },
             { WORKFLOW_TYPE.MARK_CP_SETTING, "StakeoutCatchPointSettingWorkflow" },
             { WORKFLOW_TYPE.STAKEOUT_CATCH_SETTING, "StakeoutCatchPointSettingWorkflow" },
             // Host steps a job waits on: the licence step, shots, top of stake and record steps, and the project classes that answer others.

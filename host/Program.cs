@@ -465,14 +465,19 @@ namespace Brimeto.SCS900.Host
         private static void Close(object controller, TextWriter output)
         {
             WorkflowManager.Instance.CloseAll();
-            object top = controller.GetType().GetMethod("GetTopFeature").Invoke(controller, null);
-            try
+
+            // Every feature on the stack, the top one first, lets go of the devices.
+            var features = (IEnumerable<object>)controller.GetType().GetField("Features", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(controller);
+            foreach (object feature in features.ToList())
             {
-                WorkflowManager.Instance.Invoke(() => top.GetType().GetMethod("Deactivate").Invoke(top, new object[] { false }));
-            }
-            catch (InvalidOperationException e)
-            {
-                output.WriteLine("closing: {0}", e.InnerException?.InnerException?.Message ?? e.Message);
+                try
+                {
+                    WorkflowManager.Instance.Invoke(() => feature.GetType().GetMethod("Deactivate").Invoke(feature, new object[] { false }));
+                }
+                catch (InvalidOperationException e)
+                {
+                    output.WriteLine("closing: {0}", e.InnerException?.InnerException?.Message ?? e.Message);
+                }
             }
         }
 

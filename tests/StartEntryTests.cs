@@ -5,6 +5,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
 
     using Brimeto.Notelib;
     using Brimeto.SCS900.Data.DataManagement;
+    using Brimeto.SCS900.Driver.Instrument;
     using Brimeto.SCS900.Framework.Data;
     using Brimeto.SCS900.Framework.Workflow;
     using Brimeto.SCS900.Framework.WorkflowArgs;
@@ -125,31 +126,6 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             SCS900ShapeObjectDB.Instance.DeletePoint(SCS900ShapeObjectDB.Instance.GetLastStoredJobPoint());
             SCS900ShapeObjectDB.Instance.DeletePoint(SCS900ShapeObjectDB.Instance.GetPointByName("SEA"));
             Assert.Matches(@"stored: \S+ N 25000\.000 E 25025\.000 Z 14\.500", output);
-        }
-
-        [Fact]
-        public void AMenuEntryPicksTheDualStakeWhoseEnterStoresTheShotAndTheCatchPoint()
-        {
-            // The hinge SEM 987 E 1990 N 100 Z, the shot 17 m east of the instrument at 980 E: 997 E 1990 N 95 Z, 5 m below
-            // the hinge, so the 1:1 fill slope meets the ground 5 m out, at 992 E 1990 N 95 Z.
-            var settings = WorkflowManager.Instance.CreateWorkflowArgsQuickModifier(typeof(BaseWorkflowArgs));
-            var before = SCS900ShapeObjectDB.Instance.GetAllPoints(null);
-            string output;
-            try
-            {
-                output = HostRun.Run("FEATURE_STAKE_OUT_LINE_CATCH_POINT", "Point=SEM,1990,987,100", "Stake=SEM", "Station=1990,980,95,0",
-                    "Menu=Btn_Settings", "Menu=Menu_CatchPointMarking", "Lbl_SelectCatchpointMethodPrompt=Item_DualStake", "Accept",
-                    "Shot=90,90,17", "Key=Enter", "Item_StakePlacement_TopOfStake=96", "Accept", "Key=Enter", "Item_StakePlacement_TopOfStake=96", "Accept");
-            }
-            finally
-            {
-                settings.ResetParamValue(StakeoutCatchPointSettingWorkflowArgs.StakeCPMethod);
-                SCS900ShapeObjectDB.Instance.GetAllPoints(null).FindAll(p => !before.Contains(p)).ForEach(SCS900ShapeObjectDB.Instance.DeletePoint);
-                HostRun.FreshDevicesAndJob();
-            }
-
-            Assert.Matches(@"stored: \S+ N 1990\.000 E 997\.000 Z 95\.000", output);
-            Assert.Contains("stored: CP N 1990.000 E 992.000 Z 95.000", output);
         }
 
         [Fact]

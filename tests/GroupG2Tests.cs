@@ -31,14 +31,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
         /// </summary>
         public static string Run(NLLocation station, IGCShapeObject stakeObject, params string[] args)
         {
-            foreach (Param setting in new Param[] { LineSideSlopeArgs.IsLeft, LineSideSlopeArgs.UseCutSlope, LineSideSlopeArgs.CutSlope, LineSideSlopeArgs.UseFillSlope, LineSideSlopeArgs.FillSlope,
-                PointSideSlopeArgs.Azimuth, PointSideSlopeArgs.UseCutSlope, PointSideSlopeArgs.CutSlope, PointSideSlopeArgs.UseFillSlope, PointSideSlopeArgs.FillSlope,
-                StakeoutCatchPointSettingWorkflowArgs.StakeCPMethod, StakeoutCatchPointSettingWorkflowArgs.SelectedCPMethod,
-                StakeoutCatchPointSettingWorkflowArgs.StakeCPSingleVOffsetToNail, StakeoutCatchPointSettingWorkflowArgs.StakeCPDualVOffsetToNail })
-            {
-                WorkflowManager.Instance.CreateWorkflowArgsQuickModifier(typeof(BaseWorkflowArgs)).ResetParamValue(setting);
-            }
-
+            NewJobSettings();
             GlobalData.NewStakeObject = stakeObject;
             GlobalData.NewCheckObject = null;
             InstrumentsInterface instrument = Instrument(station);
@@ -50,6 +43,18 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             {
                 instrument.Disconnect();
                 GlobalData.NewStakeObject = null;
+            }
+        }
+
+        /// <summary>The side slope and catch point settings as a new job has them (other jobs, in any order, change them).</summary>
+        public static void NewJobSettings()
+        {
+            foreach (Param setting in new Param[] { LineSideSlopeArgs.IsLeft, LineSideSlopeArgs.UseCutSlope, LineSideSlopeArgs.CutSlope, LineSideSlopeArgs.UseFillSlope, LineSideSlopeArgs.FillSlope,
+                PointSideSlopeArgs.Azimuth, PointSideSlopeArgs.UseCutSlope, PointSideSlopeArgs.CutSlope, PointSideSlopeArgs.UseFillSlope, PointSideSlopeArgs.FillSlope,
+                StakeoutCatchPointSettingWorkflowArgs.StakeCPMethod, StakeoutCatchPointSettingWorkflowArgs.SelectedCPMethod,
+                StakeoutCatchPointSettingWorkflowArgs.StakeCPSingleVOffsetToNail, StakeoutCatchPointSettingWorkflowArgs.StakeCPDualVOffsetToNail })
+            {
+                WorkflowManager.Instance.CreateWorkflowArgsQuickModifier(typeof(BaseWorkflowArgs)).ResetParamValue(setting);
             }
         }
 

@@ -63,6 +63,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             // 987 E 2000 N 100 Z: level with the hinge, so the slope meets the ground at the hinge, 1000 E 2000 N 100 Z.
             bool point = feature == "FEATURE_STAKE_OUT_LINE_CATCH_POINT";
             HostRun.FreshDevicesAndJob();
+            StakeStandIn.NewJobSettings();
             List<IGCPoint> before = SCS900ShapeObjectDB.Instance.GetAllPoints(new NLExtents());
             GlobalData.NewStakeObject = point ? SCS900ShapeObjectDB.Instance.CreateJobPoint(new NLLocation(987, 1990, 100), "P1") : (IGCShapeObject)StakeStandIn.Line();
             StakeStandIn.Instrument(point ? new NLLocation(990, 1990, 95) : new NLLocation(980, 2000, 100));

@@ -33,6 +33,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
         private static void OnRoadR1(IStakeoutRoadCatchPointModel catchPoint, System.Action<List<IGCPoint>> check, params string[] job)
         {
             HostRun.FreshDevicesAndJob();
+            StakeStandIn.NewJobSettings(); // the catch point method: staked at any station
             InstrumentsInterface.TheInstruments.HR = 0.0;
             WorkflowManager.Instance.CreateWorkflowArgsQuickModifier(typeof(TsSetupArgs)).SetDoubleValue(TsSetupArgs.LastHR, 0.0);
             List<IGCPoint> before = SCS900ShapeObjectDB.Instance.GetAllPoints(new NLExtents());

@@ -103,6 +103,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
         public void TheViewKeepsTheSurfaceAndObjectsItIsHanded()
         {
             var objects = new List<View3D_MapObject> { new View3D_MapObject { ObjectType = View3D_MapObjectTypes.ControlPoint, X = 10, Y = 20, Z = 3 } };
+            System.Reflection.Assembly.Load("Brimeto.SCS900.FeatureSet"); // the view's workflow is the plug-in's, as the start loads it
             IWorkflowArgs args = WorkflowManager.Instance.GetWorkflowArgs("Show3DViewWorkflow");
             args.SetData("MeasuredSurfaceFileName", "measured.ttm");
             args.SetData(View3D_MapObject.InitMapObjects, objects);

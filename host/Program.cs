@@ -2,7 +2,7 @@
 // UI factory, main form and map manager, creates the feature controller and calls Init, runs the
 // workflow that its command line names (or, for a FEATURE_TYPE name, changes to that feature),
 // prints its panel or screen, enters the Label=value arguments as a user would (Key=Enter presses
-// a key on the main window; Point, Line, Stake, Station and Position put what the job finds in the job
+// a key on the main window; Point, Line, Stake, Measure, Station, Site, Position, Road, Utility and Design put what the job finds in the job
 // and on the devices before it opens; Tap, Button and Shot hand it a map tap, a left-bar or panel button and a shot),
 // presses accept (an Accept entry presses it where it stands, for a wizard's next step) and prints again.
 namespace Brimeto.SCS900.Host
@@ -465,19 +465,14 @@ namespace Brimeto.SCS900.Host
         private static void Close(object controller, TextWriter output)
         {
             WorkflowManager.Instance.CloseAll();
-
-            // Every feature on the stack, the top one first, lets go of the devices.
-            var features = (IEnumerable<object>)controller.GetType().GetField("Features", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(controller);
-            foreach (object feature in features.ToList())
+            object top = controller.GetType().GetMethod("GetTopFeature").Invoke(controller, null);
+            try
             {
-                try
-                {
-                    WorkflowManager.Instance.Invoke(() => feature.GetType().GetMethod("Deactivate").Invoke(feature, new object[] { false }));
-                }
-                catch (InvalidOperationException e)
-                {
-                    output.WriteLine("closing: {0}", e.InnerException?.InnerException?.Message ?? e.Message);
-                }
+                WorkflowManager.Instance.Invoke(() => top.GetType().GetMethod("Deactivate").Invoke(top, new object[] { false }));
+            }
+            catch (InvalidOperationException e)
+            {
+                output.WriteLine("closing: {0}", e.InnerException?.InnerException?.Message ?? e.Message);
             }
         }
 

@@ -3,10 +3,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
     using System;
     using System.IO;
 
-    using Brimeto.Notelib;
     using Brimeto.SCS900.Data.DataManagement;
-    using Brimeto.SCS900.Driver.Instrument;
-    using Brimeto.SCS900.Framework.Data;
     using Brimeto.SCS900.Framework.Workflow;
     using Brimeto.SCS900.Framework.WorkflowArgs;
     using Brimeto.SCS900.Host;

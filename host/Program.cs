@@ -266,7 +266,7 @@ namespace Brimeto.SCS900.Host
         /// Point=NAME,N,E,Z and Line=NAME,P1,P2,... (in the job), Stake=NAME (the job point or line that the
         /// feature stakes, as a tap and hold's stake hands it), Station=N,E,Z,HI (the host supports an
         /// instrument, which is connected and set up there), Site=LAT,LON,N,E (the job's projection: that latitude and
-        /// longitude in degrees at that grid position), Position=N,E,Z[,SATS,HPREC,VPREC] (the receiver is connected and reports it).
+        /// longitude in degrees at that grid position; the site calibrated on it), Position=N,E,Z[,SATS,HPREC,VPREC] (the receiver is connected and reports it).
         /// </summary>
         private static bool Prepare(string label, string value, StandInApplication application, TextWriter output)
         {
@@ -324,6 +324,8 @@ namespace Brimeto.SCS900.Host
             {
                 double[] site = Numbers(value);
                 db.GetProjectionEngine().LocalizationInitialization(NLMath.DEG2RAD(site[0]), NLMath.DEG2RAD(site[1]), 0.0, site[2], site[3], true, false, false, string.Empty, 0, string.Empty, string.Empty);
+                // The job's site is calibrated on that projection (as a site calibration's apply leaves it), so its features measure with the receiver.
+                db.GetProjectionEngine().LocalizationApplyAdjustmentToCoordinateSystem(string.Empty, string.Empty, 0);
             }
             else if (label == "Road")
             {

@@ -13,13 +13,26 @@ namespace Brimeto.SCS900.Data.DataManagement
 
             return arg0 == GCDocumentType.CSV_DOCUMENT ? new CsvDocument() : null;
         }
+        /// <summary>The antenna height stored for the measure mode, as AntennaHeightTask stores and sends it (any other mode: the standing one).</summary>
         public double GetCurrentPoleHeight(global::Brimeto.SCS900.Framework.Position.MEASUREMODE arg0)
         {
-            return default;
+            switch (arg0)
+            {
+                case global::Brimeto.SCS900.Framework.Position.MEASUREMODE.MEASUREMODE_WALKING:
+                    return global::Brimeto.SCS900.Framework.WorkflowArgs.ConnectGPSArgs.LastWalkingAntennaHeight.DoubleValue;
+                case global::Brimeto.SCS900.Framework.Position.MEASUREMODE.MEASUREMODE_KINEMATIC:
+                case global::Brimeto.SCS900.Framework.Position.MEASUREMODE.MEASUREMODE_DRIVING:
+                    return global::Brimeto.SCS900.Framework.WorkflowArgs.ConnectGPSArgs.LastDrivingAntennaHeight.DoubleValue;
+                case global::Brimeto.SCS900.Framework.Position.MEASUREMODE.MEASUREMODE_STATIC:
+                    return global::Brimeto.SCS900.Framework.WorkflowArgs.ConnectGPSArgs.LastStaticAntennaHeight.DoubleValue;
+                default:
+                    return global::Brimeto.SCS900.Framework.WorkflowArgs.ConnectGPSArgs.LastAntennaHeight.DoubleValue;
+            }
         }
+        /// <summary>Whether the stand-in receiver is connected.</summary>
         public bool IsGPSConnected()
         {
-            return default;
+            return global::Brimeto.SCS900.Driver.GPS.GPSInterface.TheReceivers.IsReceiverConnected();
         }
         /// <summary>Whether the stand-in instrument is connected.</summary>
         public bool IsInstrumentConnected()

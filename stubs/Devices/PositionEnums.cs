@@ -101,7 +101,6 @@ namespace Brimeto.SCS900.Framework.Position
         STATIC_TILT,
         Scanning,
         StakeoutPoint,
-        Standing,
         Static,
         TRACK,
         TUNNELING,
@@ -116,12 +115,15 @@ namespace Brimeto.SCS900.Framework.Position
         WALKDR,
         WALKING,
         WALKING_RTK,
-        Walking,
         grdfl_Move,
         grdfl_Setups,
         grdfl_Shot,
         grdfl_Vehicle,
         grdfl_Walk,
+
+        // One mode under two names: the features' Standing and Walking are the modes AntennaHeightTask keys its heights by.
+        Standing = MEASUREMODE_STANDING,
+        Walking = MEASUREMODE_WALKING,
     }
 
     /// <summary>EDM modes of an instrument.</summary>

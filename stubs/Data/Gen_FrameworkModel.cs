@@ -1,4 +1,7 @@
 // Stand-in for the host application: members of Brimeto.SCS900.Framework.Model that the feature set calls.
+using System.Collections.Generic;
+using System.Linq;
+
 namespace Brimeto.SCS900.Framework.Model
 {
     public partial class AdjacentSegmentBasedRoadFeatureOffsetObject
@@ -61,21 +64,63 @@ namespace Brimeto.SCS900.Framework.Model
         {
             return default;
         }
+        /// <summary>The point of the working cross-section nearest the location tapped on it (offset, elevation), within the tolerance; else null.</summary>
         public global::Brimeto.SCS900.Framework.Data.IGCPoint GetClosestPoint(global::Brimeto.Notelib.NLLocation arg0, object arg1, bool arg2)
         {
-            return default;
+            return XSectionPoints.Where(p => Distance(arg0, InXSection(p), InXSection(p)) <= System.Convert.ToDouble(arg1))
+                .OrderBy(p => Distance(arg0, InXSection(p), InXSection(p))).FirstOrDefault();
         }
+        /// <summary>The segment of the working cross-section nearest the location tapped on it (offset, elevation), within the tolerance; else null.</summary>
         public global::Brimeto.SCS900.Framework.Data.IGCSegment GetClosestSegment(global::Brimeto.Notelib.NLLocation arg0, object arg1)
         {
-            return default;
+            return Segments.Where(s => Distance(arg0, InXSection(s.Point1), InXSection(s.Point2)) <= System.Convert.ToDouble(arg1))
+                .OrderBy(s => Distance(arg0, InXSection(s.Point1), InXSection(s.Point2))).FirstOrDefault();
         }
+        /// <summary>The segment of the working cross-section that goes on to the right from the point (a point of it); else null.</summary>
         public global::Brimeto.SCS900.Framework.Data.IGCSegment GetNextSegment(object arg0)
         {
-            return default;
+            int index = PointIndex(arg0 as global::Brimeto.SCS900.Framework.Data.IGCPoint);
+            return index < 0 || index >= Segments.Count ? null : Segments[index];
         }
+        /// <summary>The segment of the working cross-section that comes to the point from the left (a point of it); else null.</summary>
         public global::Brimeto.SCS900.Framework.Data.IGCSegment GetPreviousSegment(object arg0)
         {
-            return default;
+            int index = PointIndex(arg0 as global::Brimeto.SCS900.Framework.Data.IGCPoint);
+            return index < 1 ? null : Segments[index - 1];
+        }
+        /// <summary>The segments of the working cross-section, left to right.</summary>
+        private List<global::Brimeto.SCS900.Framework.Data.IGCSegment> Segments
+        {
+            get
+            {
+                var crossSection = WorkingXSection as global::Brimeto.SCS900.Framework.Data.GCXSection;
+                return crossSection == null ? new List<global::Brimeto.SCS900.Framework.Data.IGCSegment>() : crossSection.GetSegments();
+            }
+        }
+        /// <summary>The points of the working cross-section, left to right: its segments' ends.</summary>
+        private List<global::Brimeto.SCS900.Framework.Data.IGCPoint> XSectionPoints
+        {
+            get { return Segments.Select(s => s.Point1).Concat(Segments.Skip(Segments.Count - 1).Select(s => s.Point2)).ToList(); }
+        }
+        /// <summary>The index of the cross-section point at the point, or -1.</summary>
+        private int PointIndex(global::Brimeto.SCS900.Framework.Data.IGCPoint point)
+        {
+            global::Brimeto.Notelib.NLLocation at = point == null || Segments.Count == 0 ? null : InXSection(point);
+            return at == null || !at.IsValid() ? -1 : XSectionPoints.FindIndex(p => Distance(at, InXSection(p), InXSection(p)) < global::Brimeto.Notelib.NLMath.DistanceTolerance);
+        }
+        /// <summary>Where the point lies seen in the working cross-section (offset, elevation).</summary>
+        private global::Brimeto.Notelib.NLLocation InXSection(global::Brimeto.SCS900.Framework.Data.IGCPoint point)
+        {
+            global::Brimeto.Notelib.NLLocation onSection;
+            WorkingXSection.XSectionPlane.MapPointOntoXSection(point.Location, out onSection);
+            return onSection;
+        }
+        /// <summary>The distance from the location to the segment from a to b, in the cross-section.</summary>
+        private static double Distance(global::Brimeto.Notelib.NLLocation location, global::Brimeto.Notelib.NLLocation a, global::Brimeto.Notelib.NLLocation b)
+        {
+            double dx = b.x - a.x, dy = b.y - a.y, length2 = dx * dx + dy * dy;
+            double t = length2 == 0 ? 0 : System.Math.Max(0, System.Math.Min(1, ((location.x - a.x) * dx + (location.y - a.y) * dy) / length2));
+            return System.Math.Sqrt(System.Math.Pow(location.x - a.x - t * dx, 2) + System.Math.Pow(location.y - a.y - t * dy, 2));
         }
         public System.Collections.Generic.List<global::Brimeto.SCS900.Framework.Data.IGCPoint> GetSelectablePointList(object arg0, ref global::Brimeto.SCS900.Framework.Data.IGCPoint arg1, bool arg2)
         {
@@ -372,9 +417,15 @@ namespace Brimeto.SCS900.Framework.Model
         public void CreateUserDefinedTieSlopes(bool arg0)
         {
         }
+        /// <summary>The points of the working cross-section, left to right; the selected point is handed back as the one of them at its place.</summary>
         public System.Collections.Generic.List<global::Brimeto.SCS900.Framework.Data.IGCPoint> GetSelectablePointList(object arg0, ref global::Brimeto.SCS900.Framework.Data.IGCPoint arg1, bool arg2)
         {
-            return default;
+            var crossSection = WorkingXSection as global::Brimeto.SCS900.Framework.Data.GCXSection;
+            List<global::Brimeto.SCS900.Framework.Data.IGCSegment> segments = crossSection == null ? new List<global::Brimeto.SCS900.Framework.Data.IGCSegment>() : crossSection.GetSegments();
+            List<global::Brimeto.SCS900.Framework.Data.IGCPoint> points = segments.Select(s => s.Point1).Concat(segments.Skip(segments.Count - 1).Select(s => s.Point2)).ToList();
+            global::Brimeto.SCS900.Framework.Data.IGCPoint selected = arg1;
+            arg1 = selected == null ? null : points.FirstOrDefault(p => p.Location.IsEqual(selected.Location)) ?? selected;
+            return points;
         }
         public void ModifySlope(global::Brimeto.SCS900.Framework.Data.IXSectionSlope slope, global::Brimeto.SCS900.Framework.Map.TieSelectionType cutSlopeType, global::Brimeto.SCS900.Framework.Map.TieSelectionType fillSlopeType)
         {

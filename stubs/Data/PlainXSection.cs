@@ -111,6 +111,20 @@ namespace Brimeto.SCS900.Framework.Data
             return (b.y - a.y) / (b.x - a.x);
         }
 
+        private List<IGCSegment> segments;
+
+        /// <summary>The segments joining its points left to right, their ends on plan at the points' offsets and elevations (the same objects each time).</summary>
+        public List<IGCSegment> GetSegments()
+        {
+            if (segments == null)
+            {
+                List<IGCPoint> ends = points.Select(p => (IGCPoint)new LocationPoint(new NLLocation(StationLoc.x + p.x * System.Math.Cos(azimuth), StationLoc.y - p.x * System.Math.Sin(azimuth), p.y))).ToList();
+                segments = ends.Skip(1).Select((end, i) => (IGCSegment)new Brimeto.SCS900.Data.DataManagement.JobSegment(ends[i], end)).ToList();
+            }
+
+            return segments;
+        }
+
         public IGCPoint GetSimilarPoint(IGCPoint point, IGCXSection otherXSection)
         {
             return null;

@@ -1,0 +1,106 @@
+namespace Brimeto.SCS900.FeatureSet.Tests
+{
+    using System.Linq;
+
+    using Brimeto.Notelib;
+    using Brimeto.SCS900.Data.DataManagement;
+    using Brimeto.SCS900.Framework.Data;
+    using Brimeto.SCS900.Framework.Model;
+    using Brimeto.SCS900.Framework.Workflow;
+    using Brimeto.SCS900.Framework.WorkflowArgs;
+    using Brimeto.SCS900.UI;
+
+    using Xunit;
+
+    /// <summary>The road feature's offset by the adjacent segment of its cross-section (SelectRoadFeatureOffsetWorkflow).</summary>
+    public class RoadSegmentTests
+    {
+        /// <summary>
+        /// Road R7 runs east from N 500 E 300 Z 20 to E 400 Z 21 (Road=R7,500,300,20,500,400,21,50,-5,-0.1,-7,0.5,0,0,4,-0.08):
+        /// at station 50 the centre is E 350 N 500 Z 20.5, left is north. The feature, the left edge 5 m left 0.1 lower, is
+        /// N 505 Z 20.4; the segment after it runs to the centre, the one before it from the slope's top 7 m left (N 507, Z 21).
+        /// On the left, the adjacent segment first taken is the next one (inward); the back arrow takes the previous one; a tap
+        /// 2 m left at 20.47 (0.01 above the inner segment) takes the next one again; with the stake marks shown, a tap 6.9 m
+        /// left at 20.9 picks the slope's top as the stake location.
+        /// </summary>
+        [Fact]
+        public void TheArrowsAndTapsPickTheSegmentsBesideTheFeature()
+        {
+            HostRun.FreshDevicesAndJob();
+            System.Reflection.Assembly.Load("Brimeto.SCS900.FeatureSet");
+            Drive.Params(typeof(StakeoutRoadSettingWorkflowArgs)).SetBoolValue(StakeoutRoadSettingWorkflowArgs.RoadFeatureOffsetMissing, false);
+            StakeoutRoadSelectionWorkflow.LeaveRoad("R7", new NLLocation(300, 500, 20), new NLLocation(400, 500, 21), 50, new[] { -5, -0.1, -7, 0.5, 0, 0, 4, -0.08 });
+            var selection = (StakeoutRoadSettingWorkflowArgs)WorkflowManager.Instance.GetWorkflowArgs("StakeoutRoadSelectionWorkflow");
+            var feature = (BaseRoadStakeFeatureObjModel)selection.GetData(Property.ArgsData.RoadAlignment);
+            try
+            {
+                IWorkflow workflow = Drive.Open("SelectRoadFeatureOffsetWorkflow", args =>
+                {
+                    args.SetData(StakeoutRoadSettingWorkflowArgs.StakeoutRoadSetting.SelectedTaskDataModel, feature);
+                    args.SetData(StakeoutRoadSettingWorkflowArgs.StakeoutRoadSetting.SelectedTaskPath, StakeoutRoadSettingWorkflowArgs.RoadSelectionTaskPath.FeatureOffsetPage);
+                });
+                System.Action<double, double> tap = (offset, elevation) => ((MapBasedWorkflowTask)WorkflowManager.Instance.ActiveWorkflow.CurrentTask).TapMap(new NLLocation(offset, elevation));
+                System.Func<NLLocation[], bool> adjacent = ends =>
+                {
+                    IGCSegment segment = ((AdjacentSegmentBasedRoadFeatureOffsetObject)feature.OffsetObj).AdjacentSegment;
+                    return segment.Point1.Location.IsEqual(ends[0]) && segment.Point2.Location.IsEqual(ends[1]);
+                };
+                var inner = new[] { new NLLocation(350, 505, 20.4), new NLLocation(350, 500, 20.5) };
+                var outer = new[] { new NLLocation(350, 507, 21), new NLLocation(350, 505, 20.4) };
+
+                Drive.Enter(Drive.Controls().OfType<GCDropDownMenuControl>().Last(), "Lbl_SelectAdjacentSegment");
+                Assert.True(adjacent(inner));
+                Drive.Enter("BackArrow", string.Empty);
+                Assert.True(adjacent(outer));
+                Assert.True(((AdjacentSegmentBasedRoadFeatureOffsetObject)feature.OffsetObj).AdjPreviousSegment);
+                tap(-2, 20.47);
+                Assert.True(adjacent(inner));
+                Drive.Enter("StakeCross", string.Empty);
+                tap(-6.9, 20.9);
+                Drive.Accept();
+
+                Assert.Equal("Accepted", workflow.Result.ToString());
+                Assert.True(adjacent(inner));
+                Assert.False(((AdjacentSegmentBasedRoadFeatureOffsetObject)feature.OffsetObj).AdjPreviousSegment);
+                Assert.True(outer[0].IsEqual(feature.OffsetObj.StakeOffsetPoint.Location));
+            }
+            finally
+            {
+                Drive.CloseAll();
+                foreach (string key in new[] { Property.ArgsData.RoadSelectedAlignment, Property.ArgsData.RoadAlignment, Property.ArgsData.RoadSurface, Property.ArgsData.RoadCatchPointStakeoutOption })
+                {
+                    selection.SetData(key, null);
+                }
+
+                selection.SetCurrentXSection(null);
+                WorkflowManager.Instance.GetWorkflowArgs("StakeoutRoadSettingWorkflow").SetData(WorkflowArgNames.STAKEOUT_ROADWAY_FILE, null);
+                WorkflowManager.Instance.CreateWorkflowArgsQuickModifier(typeof(StakeoutRoadSettingWorkflowArgs)).SetValue(StakeoutRoadSettingWorkflowArgs.RoadLastAlignmentName, NLSmartString.Empty);
+                HostRun.FreshDevicesAndJob();
+            }
+        }
+
+        /// <summary>
+        /// The custom tie's point list button (DefineCustomTieTask.SelectButtonClicked) lists the cross-section's three points for the
+        /// host's point pick; the hinge picked before, 6 m right, stays (the pick step stands in and picks nothing).
+        /// </summary>
+        [Fact]
+        public void TheCustomTiesPointListButtonOpensThePick()
+        {
+            var hinge = new LocationPoint(new NLLocation(1006.0, 2040.0, 9.88));
+            var model = new RoadStakeCatchPointCustomTieObjModel((IGCXSection)null) { FeaturePoint = hinge };
+            IWorkflow workflow = DefineCustomTieTests.OpenOnACrossSection(model);
+            try
+            {
+                var tie = (RoadStakeCatchPointCustomTieObjModel)workflow.Args.GetData(WFArgConstant.STAKEOUT_ROAD_OBJECT);
+                Drive.Enter("List_List", string.Empty); // was: a null list (ArgumentNullException in the button's handler)
+
+                Assert.Same(hinge, tie.FeaturePoint);
+                Assert.False(workflow.IsFinished);
+            }
+            finally
+            {
+                Drive.CloseAll();
+            }
+        }
+    }
+}

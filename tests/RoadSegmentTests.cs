@@ -34,11 +34,8 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             var feature = (BaseRoadStakeFeatureObjModel)selection.GetData(Property.ArgsData.RoadAlignment);
             try
             {
-                IWorkflow workflow = Drive.Open("SelectRoadFeatureOffsetWorkflow", args =>
-                {
-                    args.SetData(StakeoutRoadSettingWorkflowArgs.StakeoutRoadSetting.SelectedTaskDataModel, feature);
-                    args.SetData(StakeoutRoadSettingWorkflowArgs.StakeoutRoadSetting.SelectedTaskPath, StakeoutRoadSettingWorkflowArgs.RoadSelectionTaskPath.FeatureOffsetPage);
-                });
+                // The road selection leaves the road feature model and the page for the feature offset (wfRoadSettingRoadFeatureOffset).
+                IWorkflow workflow = Drive.Open("SelectRoadFeatureOffsetWorkflow");
                 System.Action<double, double> tap = (offset, elevation) => ((MapBasedWorkflowTask)WorkflowManager.Instance.ActiveWorkflow.CurrentTask).TapMap(new NLLocation(offset, elevation));
                 System.Func<NLLocation[], bool> adjacent = ends =>
                 {
@@ -77,6 +74,16 @@ namespace Brimeto.SCS900.FeatureSet.Tests
                 WorkflowManager.Instance.CreateWorkflowArgsQuickModifier(typeof(StakeoutRoadSettingWorkflowArgs)).SetValue(StakeoutRoadSettingWorkflowArgs.RoadLastAlignmentName, NLSmartString.Empty);
                 HostRun.FreshDevicesAndJob();
             }
+        }
+
+        /// <summary>The road cross-section feature's Menu_Road_Feature_Offset opens the feature offset on the road the selection left.</summary>
+        [Fact]
+        public void TheCrossSectionFeaturesMenuOpensTheFeatureOffset()
+        {
+            HostRun.FreshDevicesAndJob();
+            string shown = HostRun.Run("FEATURE_STAKE_OUT_ROAD_XSECTION", "Road=R8,500,300,20,500,400,21,50,-5,-0.1,0,0", "Menu=Menu_Road_Feature_Offset");
+
+            Assert.Contains("[Lbl_DefineFeatureOffset]", shown);
         }
 
         /// <summary>

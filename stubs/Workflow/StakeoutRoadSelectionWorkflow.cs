@@ -61,10 +61,14 @@ namespace Brimeto.SCS900.Framework.Workflow
             var selection = (StakeoutRoadSettingWorkflowArgs)WorkflowManager.Instance.GetWorkflowArgs("StakeoutRoadSelectionWorkflow");
             selection.SetData(Property.ArgsData.RoadSelectedAlignment, road);
             selection.SetCurrentXSection(crossSection);
-            selection.SetData(Property.ArgsData.RoadAlignment, new DesignRoadStakeFeatureObjModel(crossSection)
+            var feature = new DesignRoadStakeFeatureObjModel(crossSection)
             {
                 WorkingXSection = crossSection, WorkingStationAzimuth = right, FeaturePoint = new LocationPoint(crossSection.GetOffsetLoc(template[0])),
-            });
+            };
+            selection.SetData(Property.ArgsData.RoadAlignment, feature);
+            IWorkflowArgs offset = WorkflowManager.Instance.GetWorkflowArgs("SelectRoadFeatureOffsetWorkflow");
+            offset.SetData(StakeoutRoadSettingWorkflowArgs.StakeoutRoadSetting.SelectedTaskDataModel, feature);
+            offset.SetData(StakeoutRoadSettingWorkflowArgs.StakeoutRoadSetting.SelectedTaskPath, StakeoutRoadSettingWorkflowArgs.RoadSelectionTaskPath.FeatureOffsetPage);
             selection.SetData(Property.ArgsData.RoadSurface, new RoadSurfaceStakeModel(crossSection));
             selection.SetData(Property.ArgsData.RoadCatchPointStakeoutOption, new RoadStakeCatchPointCustomTieObjModel(tie, crossSection));
             WorkflowManager.Instance.CreateWorkflowArgsQuickModifier(typeof(StakeoutRoadSettingWorkflowArgs))

@@ -155,6 +155,7 @@ namespace Brimeto.SCS900.Framework.Workflow
             { WORKFLOW_TYPE.TS_TARGET_SETUP_ELEVATION, "CollectWithTSWorkflow" },
             { WORKFLOW_TYPE.WORKFLOW_TYPE_MEASURETSDATA, "TsMeasureControlPointWorkflow" },
             { WORKFLOW_TYPE.WORKFLOW_TYPE_MEASUREPROGRESS, "MeasureProgressWorkflow" },
+            { WORKFLOW_TYPE.wfRoadSettingRoadFeatureOffset, "SelectRoadFeatureOffsetWorkflow" },
             { WORKFLOW_TYPE.FOOTPRINT, "FootprintWorkflow" },
             { WORKFLOW_TYPE.STAKE_SIMPLE_POINT_AND_LINE_RESULT, "StakeResultWorkflow" },
             { WORKFLOW_TYPE.STAKE_ROAD_RESULT, "StakeResultWorkflow" },

@@ -40,7 +40,7 @@ namespace Brimeto.SCS900.Framework.WorkflowArgs
         public const string TOPBAR1 = "TopbarSetting1";
         public const string TOPBAR2 = "TopbarSetting2";
         public const string ROAD_FEATURE_MODEL = "WorkflowParameterNames.ROAD_FEATURE_MODEL";
-        public const string SHOW_ROAD_SELECTION_PAGE_FROM = "WorkflowParameterNames.SHOW_ROAD_SELECTION_PAGE_FROM";
+        public const string SHOW_ROAD_SELECTION_PAGE_FROM = StakeoutRoadSettingWorkflowArgs.StakeoutRoadSetting.SelectedTaskPath;
     }
 
     /// <summary>Keys of the measure method arguments.</summary>

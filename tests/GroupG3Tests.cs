@@ -15,24 +15,26 @@ namespace Brimeto.SCS900.FeatureSet.Tests
 
     /// <summary>
     /// The multi stake catch point features (dual stake, batter rail) stack on top of the catch point
-    /// stake out feature, as the host stacks them, and take on its catch point model.
+    /// stake out feature, as the host stacks them; with no catch point handed over (the catch point
+    /// feature's Enter hands it: MultiStakeEnterTests) they refuse and hand back to it.
     /// </summary>
     public class MultiStakeCatchPointTests
     {
         [Theory]
-        [InlineData("FEATURE_STAKE_OUT_DUAL_CATCH_POINT", "DualStakeCatchPointFeature")]
-        [InlineData("FEATURE_STAKE_OUT_BATTER_RAIL", "BatterRailStakeoutFeature")]
-        public void StackedOnTheCatchPointFeatureItActivates(string feature, string shown)
+        [InlineData("FEATURE_STAKE_OUT_DUAL_CATCH_POINT")]
+        [InlineData("FEATURE_STAKE_OUT_BATTER_RAIL")]
+        public void StackedWithNoCatchPointItHandsBack(string feature)
         {
             HostRun.FreshDevicesAndJob();
             GlobalData.NewStakeObject = StakeStandIn.Line();
+            GroupB3.ArgsOf("StakeoutCatchPointSettingWorkflow").SetData(StakeoutCatchPointSettingWorkflowArgs.STAKEOUT_CP_LASTLOC, null);
             var host = new HostController();
             try
             {
                 Assert.Equal("StakeoutCatchPointFeature", host.Change("ChangeFeature", "FEATURE_STAKE_OUT_CATCH_POINT").GetType().Name);
                 host.Change("StackFeature", feature);
 
-                Assert.Equal(shown, host.Top);
+                Assert.Equal("StakeoutCatchPointFeature", host.Top);
             }
             finally
             {

@@ -107,17 +107,40 @@ namespace Brimeto.SCS900.DataModel
         public object ShapeObjectDB { get; set; }
     }
 
+    public partial interface IStakeoutPointLine
+    {
+        /// <summary>The azimuth along which the slope runs out from the hinge.</summary>
+        double HingeAzimuth { get; }
+    }
+
     public partial class StakeoutCatchPointModel
     {
+        private readonly IStakeoutPointLine feature;
+
+        /// <summary>The model of the catch point feature <paramref name="arg0"/>, which stakes <paramref name="arg1"/>.</summary>
         public StakeoutCatchPointModel(object arg0, global::Brimeto.SCS900.Framework.Data.IGCPoint arg1, bool arg2)
             : base(arg1, null, arg2)
         {
+            feature = arg0 as IStakeoutPointLine;
         }
+
+        /// <summary>The hinge azimuth of the feature that made the model, as it stands.</summary>
+        public override double HingeAzimuth
+        {
+            get { return feature != null ? feature.HingeAzimuth : base.HingeAzimuth; }
+        }
+
+        /// <summary>
+        /// In tolerance when the shot <paramref name="arg1"/> lies closer to the target <paramref name="arg0"/> than the stake's horizontal
+        /// tolerance (StakeoutSettingArgs.HorizontalTolerance, as GenerateMeasuredSurfaceCommand.cs:230 judges a stake); the deltas of the
+        /// shot from the target: across the cross-section (right of the hinge azimuth positive) and along it (away from the hinge positive).
+        /// </summary>
         public bool IsStakeoutPointInTolerance(global::Brimeto.Notelib.NLLocation arg0, global::Brimeto.Notelib.NLLocation arg1, out double arg2, out double arg3)
         {
-            arg2 = default;
-            arg3 = default;
-            return default;
+            double dE = arg1.x - arg0.x, dN = arg1.y - arg0.y;
+            arg2 = dE * System.Math.Cos(HingeAzimuth) - dN * System.Math.Sin(HingeAzimuth);
+            arg3 = dE * System.Math.Sin(HingeAzimuth) + dN * System.Math.Cos(HingeAzimuth);
+            return System.Math.Sqrt(dE * dE + dN * dN) < global::Brimeto.SCS900.Framework.WorkflowArgs.StakeoutSettingArgs.HorizontalTolerance.DoubleValue;
         }
     }
 }

@@ -6,6 +6,7 @@ using Brimeto.SCS900.Framework.Converter;
 using Brimeto.SCS900.Framework.Data;
 using Brimeto.SCS900.Framework.Map;
 using Brimeto.SCS900.Framework.Model;
+using Brimeto.SCS900.Framework.WorkflowArgs;
 using Brimeto.SCS900.Resources;
 using Brimeto.SCS900.UI;
 
@@ -256,14 +257,19 @@ namespace Brimeto.SCS900.DataModel
         }
     }
 
-    /// <summary>Stakes two marks from a catch point: the catch point and its offset along the plane.</summary>
+    /// <summary>
+    /// Stakes two marks from a catch point: the catch point, then the second mark, the catch point moved by the
+    /// lateral offset set (StakeoutCatchPointSettingWorkflowArgs.StakeCPDualLateralOffset) along the cross-section
+    /// plane away from the hinge (the catch point features hand the plane that runs out from the hinge along the hinge azimuth, CPBasedXSectionPlane).
+    /// </summary>
     public class DualStakeCatchPointModel : BaseMultiStakeCatchPointModel
     {
         public DualStakeCatchPointModel(IStakeoutCatchPointModel refModel, NLLocation catchPoint, object plane)
             : base(refModel)
         {
             Plane = plane;
-            StakingLocation = catchPoint ?? NLLocation.GetInvalidLoc();
+            StakingLocation = catchPoint == null ? NLLocation.GetInvalidLoc()
+                : catchPoint.Traverse2D(((XSectionPlane)plane).Azimuth, StakeoutCatchPointSettingWorkflowArgs.StakeCPDualLateralOffset.DoubleValue);
         }
 
         public object Plane { get; private set; }
@@ -293,14 +299,22 @@ namespace Brimeto.SCS900.DataModel
         public NLLocation CatchPointLocation { get; private set; }
         public BatterRailStakeType StakeState { get; private set; }
 
+        public NLLocation InnerRailLocation { get; private set; }
+        public NLLocation OuterRailLocation { get; private set; }
+
         public bool CalculateCatchPointLocation(NLLocation target)
         {
             CatchPointLocation = target;
             return target != null && target.IsValid();
         }
 
-        /// <summary>The rail is staked at the catch point, raised by the hinge grade over the offset from it.</summary>
-        public bool CalculateRailLocations(NLLocation measured, double hingeGrade)
+        /// <summary>
+        /// The rails out from the catch point along the hinge azimuth (away from the hinge, along the cross-section plane):
+        /// the inner rail at the inner offset, the outer rail the rail width further, with the cut values
+        /// (StakeoutCatchPointSettingWorkflowArgs.StakeCPBatterRailCut...) where the catch point lies above the hinge,
+        /// else the fill values. The rail of the stake state is the one staked.
+        /// </summary>
+        public bool CalculateRailLocations(NLLocation measured, double hingeAzimuth)
         {
             if (CatchPointLocation == null || !CatchPointLocation.IsValid())
             {
@@ -310,7 +324,12 @@ namespace Brimeto.SCS900.DataModel
             {
                 StakeState = BatterRailStakeType.Inner;
             }
-            StakingLocation = CatchPointLocation;
+            bool cut = CatchPointLocation.z > ((XSectionPlane)Plane).StationLocation.z;
+            double inner = (cut ? StakeoutCatchPointSettingWorkflowArgs.StakeCPBatterRailCutInnerOffset : StakeoutCatchPointSettingWorkflowArgs.StakeCPBatterRailFillInnerOffset).DoubleValue;
+            double width = (cut ? StakeoutCatchPointSettingWorkflowArgs.StakeCPBatterRailCutRailWidth : StakeoutCatchPointSettingWorkflowArgs.StakeCPBatterRailFillRailWidth).DoubleValue;
+            InnerRailLocation = CatchPointLocation.Traverse2D(hingeAzimuth, inner);
+            OuterRailLocation = CatchPointLocation.Traverse2D(hingeAzimuth, inner + width);
+            StakingLocation = StakeState == BatterRailStakeType.Outer ? OuterRailLocation : InnerRailLocation;
             return true;
         }
 
@@ -318,11 +337,13 @@ namespace Brimeto.SCS900.DataModel
         {
             previousState = StakeState;
             StakeState = state;
+            StakingLocation = StakeState == BatterRailStakeType.Outer ? OuterRailLocation : InnerRailLocation;
         }
 
         public void RestorePreviousState()
         {
             StakeState = previousState;
+            StakingLocation = StakeState == BatterRailStakeType.Outer ? OuterRailLocation : InnerRailLocation;
         }
     }
 

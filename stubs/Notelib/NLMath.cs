@@ -177,7 +177,8 @@ namespace Brimeto.Notelib
             return Math.PI / 2.0 - verticalAngle;
         }
 
-        /// <summary>Design minus actual elevation: positive is fill, negative is cut; missing if either is missing.</summary>
+        /// <summary>Actual minus design elevation: positive is cut, negative is fill, as the feature set reads it (StakeoutRoadXSectionFeature.cs:331-346,
+        /// GeneralReportTask.cs:478-482, StakeoutCatchPointFeature.cs:222-225); missing if either is missing.</summary>
         public static double ComputeCutFill(double designElevation, double elevation)
         {
             if (NLConstants.IsMissingValue(designElevation) || NLConstants.IsMissingValue(elevation))
@@ -185,12 +186,12 @@ namespace Brimeto.Notelib
                 return NLConstants.MissingValue;
             }
 
-            return designElevation - elevation;
+            return elevation - designElevation;
         }
 
         public static bool IsCut(double cutFill)
         {
-            return !NLConstants.IsMissingValue(cutFill) && cutFill < 0.0;
+            return !NLConstants.IsMissingValue(cutFill) && cutFill > 0.0;
         }
 
         /// <summary>Offsets to the left of a line are negative.</summary>

@@ -53,10 +53,13 @@ namespace Brimeto.SCS900.UI
             ImageText = imageText;
         }
 
+        /// <summary>Shows the value as the road's cut/fill item does (StakeoutRoadXSectionFeature.cs:333-346): fill below the design, else cut, and the size ("?" when missing).</summary>
         public void CutFillValueWithParam(double cutFill, int index)
         {
             CutFill = cutFill;
             CutFillIndex = index;
+            Text = Brimeto.SCS900.Resources.SCS900Strings.ValueLabelWithValueFormat(cutFill < 0 ? Brimeto.SCS900.Resources.SCS900Strings.Lbl_Fill_ParamFormat(index) : Brimeto.SCS900.Resources.SCS900Strings.Lbl_Cut_ParamFormat(index),
+                Brimeto.SCS900.Framework.Converter.Formatters.Instance.GetDoubleFormatter(Brimeto.SCS900.Framework.Converter.DoubleFormatTypes.HorizontalDistance).ToString(NLConstants.IsMissingValue(cutFill) ? cutFill : Math.Abs(cutFill), false, false));
         }
 
         public void AddDataItemCutFillChangeListener(IDataItemCutFillChangeListener listener)

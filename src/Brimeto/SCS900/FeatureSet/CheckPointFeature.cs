@@ -204,13 +204,13 @@ namespace Brimeto.SCS900.FeatureSet
 					IGCPoint pPoint;
 					IGCUtilityLinePolyline pDesignPoint;
 
-					if (!SCS900ShapeObjectDB.Instance.InspectionDataManager.GetDesignPointInfo(pJobPt, out pDesignPoint, out pPoint, out ReportGuid, out collectionGuid, out m_sCheckReportType)
-						|| m_sCheckReportType.Key == Guid.Empty)
+					bool found = SCS900ShapeObjectDB.Instance.InspectionDataManager.GetDesignPointInfo(pJobPt, out pDesignPoint, out pPoint, out ReportGuid, out collectionGuid, out m_sCheckReportType);
+                    m_checkPoint = new LinePtCheckPoint(pDesignPoint, pJobPt, pPoint, ReportGuid, collectionGuid);
+					if (!found || m_sCheckReportType.Key == Guid.Empty)
 					{
 						// fall back to the default collection if no report type is specified
 						m_sCheckReportType = m_checkPoint.AllInspectionCollections.FirstOrDefault(IsDefaultCollection);
 					}
-                    m_checkPoint = new LinePtCheckPoint(pDesignPoint, pJobPt, pPoint, ReportGuid, collectionGuid);
 
 				}
 				else

@@ -57,9 +57,10 @@ namespace Brimeto.SCS900.Data.DataManagement
                 dxfDocuments.Add(dxf);
             }
         }
+        /// <summary>The job's open documents: the job itself, its stakeout CSV, DXF and road documents.</summary>
         public int CountOfDocuments()
         {
-            return default;
+            return (JobDocument != null ? 1 : 0) + (stakeoutDocument != null ? 1 : 0) + dxfDocuments.Count + (RoadDocument != null ? 1 : 0);
         }
         /// <summary>True when an arc or circle of the job's DXF documents has the name.</summary>
         public bool DoesDxfArcNameExist(string arg0)
@@ -71,9 +72,16 @@ namespace Brimeto.SCS900.Data.DataManagement
         {
             return polylines.FindAll(l => l.Type == global::Brimeto.SCS900.Data.DataManagement.PolylineType.Road);
         }
+        /// <summary>The job's utility runs: its utility lines (each its own run), the inspection's runs and its active run.</summary>
         public System.Collections.Generic.List<global::Brimeto.SCS900.Framework.Data.IGCUtilityRunPolyline> GetAllUtilityRunPolylines()
         {
-            return default;
+            var runs = System.Linq.Enumerable.ToList(System.Linq.Enumerable.OfType<global::Brimeto.SCS900.Framework.Data.IGCUtilityRunPolyline>(InspectionDataManager.UtilityLines()));
+            if (InspectionDataManager.ActiveRunPolyline != null && !runs.Contains(InspectionDataManager.ActiveRunPolyline))
+            {
+                runs.Add(InspectionDataManager.ActiveRunPolyline);
+            }
+
+            return runs;
         }
         /// <summary>The job's control points inside the extents (all when the extents are empty).</summary>
         public System.Collections.Generic.List<global::Brimeto.SCS900.Framework.Data.IGCPoint> GetControlPoints(global::Brimeto.Notelib.NLExtents arg0)
@@ -235,9 +243,12 @@ namespace Brimeto.SCS900.Data.DataManagement
             return global::Brimeto.Notelib.NLSmartString.FromFixedText(
                 "InvalidNameMsg(" + global::Brimeto.Notelib.NLSmartString.SafeToString(arg0) + ", " + arg1 + ", " + arg2 + ")");
         }
+        /// <summary>True while the road of the road settings (the road the road selection left) is one of the job's roads.</summary>
         public bool IsRoadDesign()
         {
-            return default;
+            var road = global::Brimeto.SCS900.Framework.Workflow.WorkflowManager.Instance.GetWorkflowArgs("StakeoutRoadSettingWorkflow")
+                .GetData(global::Brimeto.SCS900.Framework.WorkflowArgs.WorkflowArgNames.STAKEOUT_ROADWAY_FILE) as global::Brimeto.SCS900.Framework.Data.IGCAlignment;
+            return road != null && GetAllRoadPolylines().Contains(road.PolyLine);
         }
         /// <summary>A road or template name is a file name: not blank, no character a file name cannot hold (and only ValidRoadChars when set).</summary>
         public bool IsValidRoadAlignmentName(string arg0)
@@ -253,13 +264,33 @@ namespace Brimeto.SCS900.Data.DataManagement
         public void RemoveChangingPoint(global::Brimeto.SCS900.Framework.Data.IGCPoint arg0)
         {
         }
+        /// <summary>True when the segment crosses (not only touches) a segment of one of the job's surface lines (a data group other than a plain line), in plan.</summary>
         public bool SegmentLinesCrossed(global::Brimeto.Notelib.NLLocation arg0, global::Brimeto.Notelib.NLLocation arg1)
         {
-            return default;
+            return polylines.Exists(l => l[PolylineAttributes.DataGroup] is global::Brimeto.SCS900.Framework.Data.jobDataGroup group
+                && group != global::Brimeto.SCS900.Framework.Data.jobDataGroup.Line && SegmentCrosses(arg0, arg1, l));
         }
+        /// <summary>True when the segment crosses (not only touches) a segment of the line, in plan.</summary>
         public bool SegmentSelfLinesCrossed(global::Brimeto.Notelib.NLLocation arg0, global::Brimeto.Notelib.NLLocation arg1, object arg2)
         {
-            return default;
+            var line = arg2 as global::Brimeto.SCS900.Framework.Data.IGCPolyline;
+            return line != null && SegmentCrosses(arg0, arg1, line);
+        }
+
+        private static bool SegmentCrosses(global::Brimeto.Notelib.NLLocation a, global::Brimeto.Notelib.NLLocation b, global::Brimeto.SCS900.Framework.Data.IGCPolyline line)
+        {
+            System.Func<global::Brimeto.Notelib.NLLocation, global::Brimeto.Notelib.NLLocation, global::Brimeto.Notelib.NLLocation, double> side = (p, q, r) => (q.x - p.x) * (r.y - p.y) - (q.y - p.y) * (r.x - p.x);
+            for (int i = 0; i < line.SegmentCount; i++)
+            {
+                global::Brimeto.Notelib.NLLocation p = line.GetSegment(i).Point1.Location;
+                global::Brimeto.Notelib.NLLocation q = line.GetSegment(i).Point2.Location;
+                if (side(p, q, a) * side(p, q, b) < -1e-12 && side(a, b, p) * side(a, b, q) < -1e-12)
+                {
+                    return true;
+                }
+            }
+
+            return false;
         }
         /// <summary>The job points within the radius of (x, y) in plan, nearest first; the type mask is not told apart.</summary>
         public System.Collections.Generic.IEnumerable<global::Brimeto.SCS900.Framework.Data.IGCPoint> SelectPoints(double x, double y, double radius, uint objectTypeMask)
@@ -277,9 +308,10 @@ namespace Brimeto.SCS900.Data.DataManagement
         {
             return default;
         }
+        /// <summary>The run's line becomes the working alignment, as a line does (none for no run).</summary>
         public global::Brimeto.SCS900.Framework.Data.IGCAlignment SelectWorkingAlignment<TRun>(TRun arg0) where TRun : global::Brimeto.SCS900.Framework.Data.IGCUtilityRunPolyline
         {
-            return default;
+            return SelectWorkingAlignment(arg0 as global::Brimeto.SCS900.Framework.Data.IGCPolyline);
         }
         public void SetAttributeValue(global::Brimeto.SCS900.Framework.Data.IGCPoint arg0, object arg1, bool arg2)
         {

@@ -89,9 +89,10 @@ namespace Brimeto.SCS900.Framework.Data
         {
             return code;
         }
+        /// <summary>The record's attributes (those of its code).</summary>
         public int GetSupportedAttributeCount()
         {
-            return default;
+            return attributes.Count;
         }
         /// <summary>Whether the record holds a code.</summary>
         public bool IsDataValid()
@@ -173,8 +174,10 @@ namespace Brimeto.SCS900.Framework.Data
         public static void SetLastMap(object arg0, object arg1)
         {
         }
+        /// <summary>Keeps the run's line and its alignment as the reference line (null clears them).</summary>
         public static void SetReferenceLine(global::Brimeto.SCS900.Framework.Data.IGCUtilityRunPolyline arg0, global::Brimeto.SCS900.Framework.Data.IGCAlignment arg1)
         {
+            SetReferenceLine(arg0 as global::Brimeto.SCS900.Framework.Data.IGCPolyline, arg1);
         }
         /// <summary>Keeps the reference line and its alignment (null clears them).</summary>
         public static void SetReferenceLine(global::Brimeto.SCS900.Framework.Data.IGCPolyline arg0, global::Brimeto.SCS900.Framework.Data.IGCAlignment arg1)
@@ -648,30 +651,86 @@ namespace Brimeto.SCS900.Framework.Data
         public void Copy(global::Brimeto.SCS900.Framework.Data.SCS900Polyline arg0)
         {
         }
+        /// <summary>The elevation at the station (from the ends of its segment, straight between them) and the segment's grade; missing off the line or without elevations.</summary>
         public void ElevationAndGradeAtStation(double arg0, out double arg1, out double arg2)
         {
-            arg1 = default;
-            arg2 = default;
+            arg1 = global::Brimeto.Notelib.NLConstants.NL_MISSING_DOUBLE;
+            arg2 = global::Brimeto.Notelib.NLConstants.NL_MISSING_DOUBLE;
+            double start = StationOrigin;
+            foreach (var segment in segments)
+            {
+                double length = PlanLength(segment);
+                global::Brimeto.Notelib.NLLocation a = segment.Point1.Location;
+                global::Brimeto.Notelib.NLLocation b = segment.Point2.Location;
+                if (arg0 >= start - 1e-9 && arg0 <= start + length + 1e-9 && a.IsVerticalValid() && b.IsVerticalValid() && length > 0)
+                {
+                    arg2 = (b.z - a.z) / length;
+                    arg1 = a.z + arg2 * (arg0 - start);
+                    return;
+                }
+
+                start += length;
+            }
         }
+        /// <summary>The area inside the line (its segments, arcs as they bulge, closed back to its start), in plan.</summary>
         public double GetArea()
         {
-            return default;
+            double twice = 0.0;
+            foreach (var segment in segments)
+            {
+                global::Brimeto.Notelib.NLLocation a = segment.Point1.Location;
+                global::Brimeto.Notelib.NLLocation b = segment.Point2.Location;
+                var arc = segment as IGCArcSegment;
+                if (arc == null)
+                {
+                    twice += a.x * b.y - b.x * a.y;
+                    continue;
+                }
+
+                // Along a circle about c: x dy - y dx = (r^2 + cx r cos(t) + cy r sin(t)) dt.
+                global::Brimeto.Notelib.NLLocation c = arc.RadiusPoint;
+                double r = c.Inverse(a);
+                double turn = (arc.Left ? 1.0 : -1.0) * PlanLength(segment) / r;
+                twice += r * r * turn + c.x * (b.y - a.y) - c.y * (b.x - a.x);
+            }
+
+            if (segments.Count > 0)
+            {
+                global::Brimeto.Notelib.NLLocation last = segments[segments.Count - 1].Point2.Location;
+                global::Brimeto.Notelib.NLLocation first = segments[0].Point1.Location;
+                twice += last.x * first.y - first.x * last.y;
+            }
+
+            return System.Math.Abs(twice) / 2.0;
         }
+        /// <summary>The length of the line in plan (arcs along their curve).</summary>
         public double GetHLength()
         {
-            return default;
+            double length = 0.0;
+            segments.ForEach(s => length += PlanLength(s));
+            return length;
         }
         public global::Brimeto.SCS900.Framework.Data.IGCSegment GetSegment(int arg0)
         {
             return arg0 >= 0 && arg0 < segments.Count ? segments[arg0] : null;
         }
+        /// <summary>The length of the line along its slope: each segment's plan length with its rise (plan length alone where an elevation is missing).</summary>
         public double GetSlopeLength()
         {
-            return default;
+            double length = 0.0;
+            foreach (var segment in segments)
+            {
+                double rise;
+                double plan = PlanLength(segment);
+                length += segment.Point1.Location.VerticalDistance(segment.Point2.Location, out rise) ? System.Math.Sqrt(plan * plan + rise * rise) : plan;
+            }
+
+            return length;
         }
+        /// <summary>The station at the line's end.</summary>
         public double GetStationEnd()
         {
-            return default;
+            return StationOrigin + GetHLength();
         }
         public void ReStation()
         {
@@ -685,13 +744,70 @@ namespace Brimeto.SCS900.Framework.Data
         public void SetPOB(object arg0)
         {
         }
+        /// <summary>
+        /// Station and offset (right positive) of the location from the nearest segment (its foot kept within the
+        /// segment), the foot on the line (elevation between the segment's ends) and that segment; false for a line without any.
+        /// </summary>
         public bool StationOffsetOfPoint(global::Brimeto.Notelib.NLLocation arg0, out double arg1, out double arg2, out global::Brimeto.Notelib.NLLocation arg3, out global::Brimeto.SCS900.Framework.Data.SCS900PLineSegment arg4)
         {
-            arg1 = default;
-            arg2 = default;
-            arg3 = default;
-            arg4 = default;
-            return default;
+            arg1 = arg2 = global::Brimeto.Notelib.NLConstants.NL_MISSING_DOUBLE;
+            arg3 = null;
+            arg4 = null;
+            double best = double.MaxValue;
+            double start = StationOrigin;
+            foreach (var segment in segments)
+            {
+                global::Brimeto.Notelib.NLLocation a = segment.Point1.Location;
+                global::Brimeto.Notelib.NLLocation b = segment.Point2.Location;
+                double length = PlanLength(segment);
+                double along;
+                double offset;
+                global::Brimeto.Notelib.NLLocation foot;
+                var arc = segment as IGCArcSegment;
+                if (arc == null)
+                {
+                    double t = length > 0 ? System.Math.Max(0.0, System.Math.Min(length, ((arg0.x - a.x) * (b.x - a.x) + (arg0.y - a.y) * (b.y - a.y)) / length)) : 0.0;
+                    along = t;
+                    foot = length > 0 ? new global::Brimeto.Notelib.NLLocation(a.x + (b.x - a.x) * t / length, a.y + (b.y - a.y) * t / length) : new global::Brimeto.Notelib.NLLocation(a.x, a.y);
+                    offset = length > 0 ? ((arg0.x - a.x) * (b.y - a.y) - (arg0.y - a.y) * (b.x - a.x)) / length : 0.0;
+                }
+                else
+                {
+                    global::Brimeto.Notelib.NLLocation c = arc.RadiusPoint;
+                    double r = c.Inverse(a);
+                    double turn = arc.Left ? -1.0 : 1.0;
+                    along = r * global::Brimeto.Notelib.NLMath.Mod2PI(turn * (c.Azimuth(arg0) - c.Azimuth(a)));
+                    along = along <= length ? along : a.Inverse(arg0) < b.Inverse(arg0) ? 0.0 : length;
+                    foot = c.Traverse2D(c.Azimuth(a) + turn * along / r, r);
+                    offset = -turn * (c.Inverse(arg0) - r);
+                }
+
+                double distance = foot.Inverse(arg0);
+                if (distance < best)
+                {
+                    best = distance;
+                    arg1 = start + along;
+                    arg2 = offset;
+                    foot.z = a.IsVerticalValid() && b.IsVerticalValid() && length > 0 ? a.z + (b.z - a.z) * along / length : global::Brimeto.Notelib.NLConstants.NL_MISSING_DOUBLE;
+                    arg3 = foot;
+                    arg4 = new global::Brimeto.SCS900.Framework.Data.SCS900PLineSegment { Point1 = segment.Point1, Point2 = segment.Point2 };
+                }
+
+                start += length;
+            }
+
+            return arg4 != null;
+        }
+
+        /// <summary>A segment's length in plan: a line's chord, an arc's curve (turning left or right from its start about its centre).</summary>
+        private static double PlanLength(global::Brimeto.SCS900.Framework.Data.IGCSegment segment)
+        {
+            var arc = segment as IGCArcSegment;
+            global::Brimeto.Notelib.NLLocation a = segment.Point1.Location;
+            global::Brimeto.Notelib.NLLocation b = segment.Point2.Location;
+            return arc == null
+                ? a.Inverse(b)
+                : arc.RadiusPoint.Inverse(a) * global::Brimeto.Notelib.NLMath.Mod2PI((arc.Left ? -1.0 : 1.0) * (arc.RadiusPoint.Azimuth(b) - arc.RadiusPoint.Azimuth(a)));
         }
         public bool Closed { get; set; }
         public int SegmentCount { get { return segments.Count; } }

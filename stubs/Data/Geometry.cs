@@ -182,9 +182,12 @@ namespace Brimeto.SCS900.Data.DataManagement
             return list;
         }
 
+        /// <summary>The line as a polyline of its segments, from its start station; closed when it ends on its first point.</summary>
         public SCS900Polyline ConvertToPolySeg()
         {
-            return null;
+            var polyline = new SCS900Polyline { StationOrigin = StationOrigin, Closed = Closed || PointCount > 3 && GetPoint(0) == GetPoint(PointCount - 1) };
+            segments.ForEach(polyline.AddSegment);
+            return polyline;
         }
 
         public void UpdateStationOrigin()

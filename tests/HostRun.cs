@@ -11,6 +11,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
     using Brimeto.SCS900.Driver.Instrument;
     using Brimeto.SCS900.Framework.Application;
     using Brimeto.SCS900.Framework.Data;
+    using Brimeto.SCS900.Framework.Position;
     using Brimeto.SCS900.Framework.Sounds;
     using Brimeto.SCS900.Framework.Workflow;
     using Brimeto.SCS900.Host;
@@ -41,12 +42,19 @@ namespace Brimeto.SCS900.FeatureSet.Tests
 
         /// <summary>
         /// Puts the stand-in devices and job back as a fresh start finds them (no instrument or
-        /// receiver connected, no station, no site calibration, no lines, no road file), for tests that rely on it.
+        /// receiver connected, no instrument capability or shot, no station, no site calibration, no lines, no road file), for tests that rely on it.
         /// </summary>
         public static void FreshDevicesAndJob()
         {
             InstrumentsInterface.TheInstruments.Disconnect();
             InstrumentsInterface.TheInstruments.ResetStationData();
+            InstrumentsInterface.TheInstruments.ResetHAVA();
+            foreach (InstrumentCapabilities capability in Enum.GetValues(typeof(InstrumentCapabilities)))
+            {
+                // A servo (autolock) left by another test keeps a feature from replaying the last shot when it subscribes again.
+                InstrumentsInterface.TheInstruments.SetCapability(capability, false);
+            }
+
             GPSInterface.TheReceivers.DisconnectGps();
             SCS900ShapeObjectDB.Instance.GetProjectionEngine().Initialize();
             foreach (IGCPolyline line in SCS900ShapeObjectDB.Instance.GetAllRegularPolylines())

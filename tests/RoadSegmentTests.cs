@@ -64,15 +64,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             finally
             {
                 Drive.CloseAll();
-                foreach (string key in new[] { Property.ArgsData.RoadSelectedAlignment, Property.ArgsData.RoadAlignment, Property.ArgsData.RoadSurface, Property.ArgsData.RoadCatchPointStakeoutOption })
-                {
-                    selection.SetData(key, null);
-                }
-
-                selection.SetCurrentXSection(null);
-                WorkflowManager.Instance.GetWorkflowArgs("StakeoutRoadSettingWorkflow").SetData(WorkflowArgNames.STAKEOUT_ROADWAY_FILE, null);
-                WorkflowManager.Instance.CreateWorkflowArgsQuickModifier(typeof(StakeoutRoadSettingWorkflowArgs)).SetValue(StakeoutRoadSettingWorkflowArgs.RoadLastAlignmentName, NLSmartString.Empty);
-                HostRun.FreshDevicesAndJob();
+                ForgetTheRoad();
             }
         }
 
@@ -81,9 +73,32 @@ namespace Brimeto.SCS900.FeatureSet.Tests
         public void TheCrossSectionFeaturesMenuOpensTheFeatureOffset()
         {
             HostRun.FreshDevicesAndJob();
-            string shown = HostRun.Run("FEATURE_STAKE_OUT_ROAD_XSECTION", "Road=R8,500,300,20,500,400,21,50,-5,-0.1,0,0", "Menu=Menu_Road_Feature_Offset");
+            try
+            {
+                string shown = HostRun.Run("FEATURE_STAKE_OUT_ROAD_XSECTION", "Road=R8,500,300,20,500,400,21,50,-5,-0.1,0,0", "Menu=Menu_Road_Feature_Offset");
 
-            Assert.Contains("[Lbl_DefineFeatureOffset]", shown);
+                Assert.Contains("[Lbl_DefineFeatureOffset]", shown);
+            }
+            finally
+            {
+                ForgetTheRoad();
+            }
+        }
+
+        /// <summary>The road selection forgets the road and its models, and the job its roads.</summary>
+        private static void ForgetTheRoad()
+        {
+            var selection = (StakeoutRoadSettingWorkflowArgs)WorkflowManager.Instance.GetWorkflowArgs("StakeoutRoadSelectionWorkflow");
+            foreach (string key in new[] { Property.ArgsData.RoadSelectedAlignment, Property.ArgsData.RoadAlignment, Property.ArgsData.RoadSurface, Property.ArgsData.RoadCatchPointStakeoutOption })
+            {
+                selection.SetData(key, null);
+            }
+
+            selection.SetCurrentXSection(null);
+            WorkflowManager.Instance.GetWorkflowArgs("StakeoutRoadSettingWorkflow").SetData(WorkflowArgNames.STAKEOUT_ROADWAY_FILE, null);
+            WorkflowManager.Instance.CreateWorkflowArgsQuickModifier(typeof(StakeoutRoadSettingWorkflowArgs)).SetValue(StakeoutRoadSettingWorkflowArgs.RoadLastAlignmentName, NLSmartString.Empty);
+            SCS900ShapeObjectDB.Instance.GetAllRoadPolylines().ForEach(SCS900ShapeObjectDB.Instance.DeleteJobPolyline);
+            HostRun.FreshDevicesAndJob();
         }
 
         /// <summary>

@@ -83,7 +83,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
     /// <summary>A BNA build's Check entry of the home menu: the job's utility run lines are listed before the check object is picked.</summary>
     public class SelectCheckObjectTests
     {
-        /// <summary>The utility line W1 the start's Utility= entry leaves picked to check (the inspection data's active run and object).</summary>
+        /// <summary>The home menu's Check opens the pick of the run and object (CREATE_ROAD_INSPECTION); the utility line W1, a run of the inspection, picked on the map, is the check object.</summary>
         [Fact]
         public void TheCheckEntryTakesThePickedUtilityLineAsTheCheckObject()
         {
@@ -92,9 +92,8 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             var line = new UtilityLinePolyline { Name = "W1" };
             line.AddSegment(new JobSegment(new LocationPoint(new NLLocation(2000, 1000, 50), "A"), new LocationPoint(new NLLocation(2100, 1000, 50), "B")));
             InspectionDataManager inspection = SCS900ShapeObjectDB.Instance.InspectionDataManager;
-            inspection.ActivePolyline = line;
-            inspection.ActiveRunPolyline = line;
-            inspection.ActiveObject = line;
+            inspection.RunPolylines.Add(line);
+            WorkflowManager.Instance.CreateWorkflowArgsQuickModifier(typeof(MapOptionArgs)).SetBoolValue(MapOptionArgs.ShowDesignMap, true);
             GCDocumentManager.Instance.IsBNABuild = true;
             var host = new HostController();
             try
@@ -105,6 +104,8 @@ namespace Brimeto.SCS900.FeatureSet.Tests
                     host.MainForm.MenuButtons.OfType<GCBitmapButtonControl>().First(b => b.Text.ToString() == "HomeButton").PerformButtonClick();
                     host.MainForm.MenuItems.OfType<GCMenuItem>().First(m => m.Text.ToString() == "Menu_Check").UserChoose();
                 });
+                B4.Tap(new NLLocation(2040, 1001));
+                Drive.Accept();
 
                 // No Err_UtilityNetworkNeededForFeature: the check object is the picked line.
                 Assert.Empty(GCUIFactory.Messages);
@@ -114,6 +115,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             {
                 host.Close();
                 GCDocumentManager.Instance.IsBNABuild = false;
+                inspection.RunPolylines.Remove(line);
                 inspection.ActivePolyline = null;
                 inspection.ActiveRunPolyline = null;
                 inspection.ActiveObject = null;

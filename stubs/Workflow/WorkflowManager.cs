@@ -156,6 +156,7 @@ namespace Brimeto.SCS900.Framework.Workflow
             { WORKFLOW_TYPE.WORKFLOW_TYPE_MEASURETSDATA, "TsMeasureControlPointWorkflow" },
             { WORKFLOW_TYPE.WORKFLOW_TYPE_MEASUREPROGRESS, "MeasureProgressWorkflow" },
             { WORKFLOW_TYPE.wfRoadSettingRoadFeatureOffset, "SelectRoadFeatureOffsetWorkflow" },
+            { WORKFLOW_TYPE.CREATE_ROAD_INSPECTION, "SelectCheckObjFromMapWorkflow" },
             { WORKFLOW_TYPE.FOOTPRINT, "FootprintWorkflow" },
             { WORKFLOW_TYPE.STAKE_SIMPLE_POINT_AND_LINE_RESULT, "StakeResultWorkflow" },
             { WORKFLOW_TYPE.STAKE_ROAD_RESULT, "StakeResultWorkflow" },

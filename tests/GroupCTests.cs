@@ -271,11 +271,20 @@ namespace Brimeto.SCS900.FeatureSet.Tests
         {
             Instrument.ConnectServo();
 
-            string output = HostRun.Run("EnterTargetHeightWorkflow", "Lbl_TargetHeight=1.8");
+            try
+            {
+                string output = HostRun.Run("EnterTargetHeightWorkflow", "Lbl_TargetHeight=1.8");
 
-            Assert.Contains("finished: Accepted", output);
-            Assert.Equal(1.8, TsSetupArgs.LastHR.DoubleValue, 6);
-            Assert.Equal(1.8, Instrument.TS.HR, 6);
+                Assert.Contains("finished: Accepted", output);
+                Assert.Equal(1.8, TsSetupArgs.LastHR.DoubleValue, 6);
+                Assert.Equal(1.8, Instrument.TS.HR, 6);
+            }
+            finally
+            {
+                // The target height is the next test's too: a shot's elevation comes down by it.
+                WorkflowManager.Instance.CreateWorkflowArgsQuickModifier(typeof(BaseWorkflowArgs)).ResetParamValue(TsSetupArgs.LastHR);
+                Instrument.TS.HR = 0.0;
+            }
         }
 
         [Fact]

@@ -4,6 +4,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
 
     using Brimeto.Notelib;
     using Brimeto.SCS900.Data.DataManagement;
+    using Brimeto.SCS900.Driver.GPS;
     using Brimeto.SCS900.Driver.Instrument;
     using Brimeto.SCS900.Framework.Data;
     using Brimeto.SCS900.Framework.Position;
@@ -27,11 +28,12 @@ namespace Brimeto.SCS900.FeatureSet.Tests
 
         /// <summary>
         /// As <see cref="Run(IGCShapeObject, string[])"/>, with the instrument set up at <paramref name="station"/> (the shot
-        /// lands 7 m east of it), and the side slope and catch point settings as a new job has them (other jobs change them).
+        /// lands 7 m east of it), no receiver connected, and the side slope and catch point settings as a new job has them (other jobs change them).
         /// </summary>
         public static string Run(NLLocation station, IGCShapeObject stakeObject, params string[] args)
         {
             NewJobSettings();
+            GPSInterface.TheReceivers.DisconnectGps();
             GlobalData.NewStakeObject = stakeObject;
             GlobalData.NewCheckObject = null;
             InstrumentsInterface instrument = Instrument(station);
@@ -152,6 +154,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
         [InlineData("FEATURE_STAKE_OUT_ROAD_CATCH_POINT", "StakeoutRoadCatchPointFeature", "StakeoutRoadCatchPoint")]
         public void ActivatesWithNoTarget(string feature, string shown, string status)
         {
+            HostRun.FreshDevicesAndJob();
             string output = HostRun.Run(feature);
 
             Assert.Contains("feature: " + shown, output);

@@ -42,13 +42,14 @@ namespace Brimeto.SCS900.FeatureSet.Tests
 
         /// <summary>
         /// Puts the stand-in devices and job back as a fresh start finds them (no instrument or
-        /// receiver connected, no instrument capability or shot, no station, no site calibration, no lines, no road file), for tests that rely on it.
+        /// receiver connected, no instrument capability, shot or target height, no station, no site calibration, no lines, no road file), for tests that rely on it.
         /// </summary>
         public static void FreshDevicesAndJob()
         {
             InstrumentsInterface.TheInstruments.Disconnect();
             InstrumentsInterface.TheInstruments.ResetStationData();
             InstrumentsInterface.TheInstruments.ResetHAVA();
+            InstrumentsInterface.TheInstruments.HR = 0.0;
             foreach (InstrumentCapabilities capability in Enum.GetValues(typeof(InstrumentCapabilities)))
             {
                 // A servo (autolock) left by another test keeps a feature from replaying the last shot when it subscribes again.

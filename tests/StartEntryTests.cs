@@ -47,11 +47,18 @@ namespace Brimeto.SCS900.FeatureSet.Tests
         [Fact]
         public void TheReceiverPositionGivesTheWayToTheTappedPoint()
         {
-            string output = HostRun.Run("SiteCalibrationAddPointWorkflow", "Point=SEC,23000,23000,100", "Tap=23000,23000", "Position=22996,22997,100");
+            try
+            {
+                string output = HostRun.Run("SiteCalibrationAddPointWorkflow", "Point=SEC,23000,23000,100", "Tap=23000,23000", "Position=22996,22997,100");
 
-            // From N 22996 / E 22997 the point lies 4 m north and 3 m east.
-            Assert.Contains("Lbl_PointName: SEC", output);
-            Assert.Contains("N 4.000 E 3.000", output);
+                // From N 22996 / E 22997 the point lies 4 m north and 3 m east.
+                Assert.Contains("Lbl_PointName: SEC", output);
+                Assert.Contains("N 4.000 E 3.000", output);
+            }
+            finally
+            {
+                HostRun.FreshDevicesAndJob();
+            }
         }
 
         [Fact]
@@ -73,6 +80,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             {
                 Gps.Set(ConnectGPSArgs.LastGpsHorzPrecision, 0.0);
                 Gps.Set(ConnectGPSArgs.LastGpsVertPrecision, 0.0);
+                HostRun.FreshDevicesAndJob();
             }
         }
 

@@ -37,6 +37,25 @@ namespace Brimeto.SCS900.FeatureSet.Tests
                 ? SCS900ShapeObjectDB.Instance.CreateJobControlPoint(location, name)
                 : SCS900ShapeObjectDB.Instance.CreateJobPoint(location, name);
         }
+
+        /// <summary>A 40 m by 30 m pad from (<paramref name="origin"/>, <paramref name="origin"/>): its boundary line in the job through its corners (10 Z), and its centre (18 Z); points PREFIX1 to PREFIX5.</summary>
+        public static void PutPad(string prefix, double origin)
+        {
+            var boundary = new JobPolyline { Name = prefix + "L" };
+            IGCPoint[] corners =
+            {
+                PutPoint(prefix + "1", origin, origin, 10), PutPoint(prefix + "2", origin + 40, origin, 10),
+                PutPoint(prefix + "3", origin + 40, origin + 30, 10), PutPoint(prefix + "4", origin, origin + 30, 10), null,
+            };
+            corners[4] = corners[0];
+            for (int i = 1; i < corners.Length; i++)
+            {
+                boundary.AddSegment(new JobSegment(corners[i - 1], corners[i]));
+            }
+
+            SCS900ShapeObjectDB.Instance.AddJobPolyline(boundary);
+            PutPoint(prefix + "5", origin + 20, origin + 15, 18);
+        }
     }
 
     public class GenerateMeasuredSurfaceTests
@@ -54,20 +73,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             SCS900ShapeObjectDB.Instance.SetAttributeValues(staked, record);
 
             // A 40 m by 30 m pad far from the other points: its boundary line through its corners, and its centre.
-            var boundary = new JobPolyline { Name = "GMBL" };
-            IGCPoint[] corners =
-            {
-                GroupB3.PutPoint("GMB1", 60000, 60000, 10), GroupB3.PutPoint("GMB2", 60040, 60000, 10),
-                GroupB3.PutPoint("GMB3", 60040, 60030, 10), GroupB3.PutPoint("GMB4", 60000, 60030, 10), null,
-            };
-            corners[4] = corners[0];
-            for (int i = 1; i < corners.Length; i++)
-            {
-                boundary.AddSegment(new JobSegment(corners[i - 1], corners[i]));
-            }
-
-            SCS900ShapeObjectDB.Instance.AddJobPolyline(boundary);
-            GroupB3.PutPoint("GMB5", 60020, 60015, 18);
+            GroupB3.PutPad("GMB", 60000);
             try
             {
                 IWorkflowArgs args = GroupB3.ArgsOf("GenerateMeasuredSurfaceTTMWorkflow");

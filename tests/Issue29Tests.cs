@@ -170,20 +170,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
         public void MeasuredSurfaceLeavesOutAPointWithNoElevation()
         {
             HostRun.FreshDevicesAndJob();
-            var boundary = new JobPolyline { Name = "I29BL" };
-            IGCPoint[] corners =
-            {
-                GroupB3.PutPoint("I29B1", 70000, 70000, 10), GroupB3.PutPoint("I29B2", 70040, 70000, 10),
-                GroupB3.PutPoint("I29B3", 70040, 70030, 10), GroupB3.PutPoint("I29B4", 70000, 70030, 10), null,
-            };
-            corners[4] = corners[0];
-            for (int i = 1; i < corners.Length; i++)
-            {
-                boundary.AddSegment(new JobSegment(corners[i - 1], corners[i]));
-            }
-
-            SCS900ShapeObjectDB.Instance.AddJobPolyline(boundary);
-            GroupB3.PutPoint("I29B5", 70020, 70015, 18);
+            GroupB3.PutPad("I29B", 70000);
             GroupB3.PutPoint("I29B6", 70030, 70010, NLConstants.MissingValue);
             try
             {

@@ -100,7 +100,11 @@ namespace Brimeto.SCS900.Framework.Model
         /// <summary>The points of the working cross-section, left to right: its segments' ends.</summary>
         private List<global::Brimeto.SCS900.Framework.Data.IGCPoint> XSectionPoints
         {
-            get { return Segments.Select(s => s.Point1).Concat(Segments.Skip(Segments.Count - 1).Select(s => s.Point2)).ToList(); }
+            get
+            {
+                var crossSection = WorkingXSection as global::Brimeto.SCS900.Framework.Data.GCXSection;
+                return crossSection == null ? new List<global::Brimeto.SCS900.Framework.Data.IGCPoint>() : crossSection.GetSegmentPoints();
+            }
         }
         /// <summary>The index of the cross-section point at the point, or -1.</summary>
         private int PointIndex(global::Brimeto.SCS900.Framework.Data.IGCPoint point)
@@ -421,8 +425,7 @@ namespace Brimeto.SCS900.Framework.Model
         public System.Collections.Generic.List<global::Brimeto.SCS900.Framework.Data.IGCPoint> GetSelectablePointList(object arg0, ref global::Brimeto.SCS900.Framework.Data.IGCPoint arg1, bool arg2)
         {
             var crossSection = WorkingXSection as global::Brimeto.SCS900.Framework.Data.GCXSection;
-            List<global::Brimeto.SCS900.Framework.Data.IGCSegment> segments = crossSection == null ? new List<global::Brimeto.SCS900.Framework.Data.IGCSegment>() : crossSection.GetSegments();
-            List<global::Brimeto.SCS900.Framework.Data.IGCPoint> points = segments.Select(s => s.Point1).Concat(segments.Skip(segments.Count - 1).Select(s => s.Point2)).ToList();
+            List<global::Brimeto.SCS900.Framework.Data.IGCPoint> points = crossSection == null ? new List<global::Brimeto.SCS900.Framework.Data.IGCPoint>() : crossSection.GetSegmentPoints();
             global::Brimeto.SCS900.Framework.Data.IGCPoint selected = arg1;
             arg1 = selected == null ? null : points.FirstOrDefault(p => p.Location.IsEqual(selected.Location)) ?? selected;
             return points;

@@ -125,6 +125,13 @@ namespace Brimeto.SCS900.Framework.Data
             return segments;
         }
 
+        /// <summary>The ends of its segments, left to right (the same objects each time).</summary>
+        public List<IGCPoint> GetSegmentPoints()
+        {
+            List<IGCSegment> all = GetSegments();
+            return all.Select(s => s.Point1).Concat(all.Skip(all.Count - 1).Select(s => s.Point2)).ToList();
+        }
+
         public IGCPoint GetSimilarPoint(IGCPoint point, IGCXSection otherXSection)
         {
             return null;

@@ -263,7 +263,7 @@ namespace Brimeto.SCS900.Host
         }
 
         /// <summary>
-        /// Point=NAME,N,E,Z and Line=NAME,P1,P2,... (in the job), Stake=NAME (the job point or line that the
+        /// Point=NAME,N,E[,Z] (no Z: the missing elevation) and Line=NAME,P1,P2,... (in the job), Stake=NAME (the job point or line that the
         /// feature stakes, as a tap and hold's stake hands it), Station=N,E,Z,HI (the host supports an
         /// instrument, which is connected and set up there), Site=LAT,LON,N,E (the job's projection: that latitude and
         /// longitude in degrees at that grid position; the site calibrated on it), Position=N,E,Z[,SATS,HPREC,VPREC] (the receiver is connected and reports it).
@@ -276,7 +276,7 @@ namespace Brimeto.SCS900.Host
             if (label == "Point")
             {
                 double[] point = Numbers(value, 1);
-                db.CreateJobPoint(new NLLocation(point[1], point[0], point[2]), names[0]);
+                db.CreateJobPoint(new NLLocation(point[1], point[0], point.Length > 2 ? point[2] : NLConstants.MissingValue), names[0]);
             }
             else if (label == "Line" && missing == null)
             {

@@ -41,7 +41,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
         [Fact]
         public void AFeatureTypeWithNoFeatureIsNotStacked()
         {
-            Assert.Null(host.Change("StackFeature", "ftStakeout"));
+            Assert.Null(host.Change("StackFeature", "ftStakeoutGenerator"));
             Assert.Equal("OpenWorkOrderFeature", host.Top);
         }
     }

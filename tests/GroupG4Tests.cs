@@ -51,10 +51,10 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             Assert.Contains("feature: CheckLineFeature2", output);
             Assert.Contains("topbar: 90.0000° 3.000 | ValueLabelWithValueFormat(Lbl_Back_Abrv, 0.000) | ValueLabelWithValueFormat(Lbl_Inward_Abrv, 3.000)", output);
 
-            // Enter confirms the check (dN 0, dE -3, dHDist 3; no design surface gives the line's point an elevation) and stores the shot and the line's point.
-            Assert.Contains("Lbl_DeltaNorthing: 0.000 m | Lbl_DeltaEasting: -3.000 m | Lbl_DeltaElev: ? | Lbl_DeltaHDist: 3.000 m", output);
+            // Enter confirms the check (dN 0, dE -3, dHDist 3; the 3D line's own elevation at station 10 is 101: dElev -1) and stores the shot and the line's point.
+            Assert.Contains("Lbl_DeltaNorthing: 0.000 m | Lbl_DeltaEasting: -3.000 m | Lbl_DeltaElev: -1.000 m | Lbl_DeltaHDist: 3.000 m", output);
             Assert.Matches(@"stored: \S+ N 2010\.000 E 997\.000 Z 100\.000", output);
-            Assert.Matches(@"stored: \S+ N 2010\.000 E 1000\.000 Z \?", output);
+            Assert.Matches(@"stored: \S+ N 2010\.000 E 1000\.000 Z 101\.000", output);
         }
     }
 }

@@ -64,7 +64,10 @@ namespace Brimeto.SCS900.Data.DataManagement
     {
         public IGCUtilityRunPolyline ActiveRunPolyline { get; set; }
 
-        public IGCUtilityObject ActiveObject { get; set; }
+        private IGCUtilityObject activeObject;
+
+        /// <summary>The object being checked; a utility line is the line being inspected too (none for a node).</summary>
+        public IGCUtilityObject ActiveObject { get { return activeObject; } set { activeObject = value; ActivePolyline = value as IGCInspectionPolyline; } }
 
         public IGCInspectionPolyline ActivePolyline { get; set; }
 

@@ -545,9 +545,14 @@ namespace Brimeto.SCS900.Framework.Data
         public IGCUtilityObject OriginalObject { get { return line; } }
         public Guid SyncId { get; private set; }
 
+        /// <summary>The design point on the line moves with the check point.</summary>
         public void UpdateDesignPtLocation(NLLocation newLocation)
         {
             location = newLocation;
+            if (DesignPoint != null)
+            {
+                DesignPoint.Location = newLocation;
+            }
         }
     }
 

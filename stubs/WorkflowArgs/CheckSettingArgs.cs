@@ -17,7 +17,7 @@ namespace Brimeto.SCS900.Framework.WorkflowArgs
         public static readonly DoubleParam StationInterval = new DoubleParam("CheckSettingArgs.StationInterval", null, 0.0);
         public static readonly DoubleParam SurfaceOffset = new DoubleParam("CheckSettingArgs.SurfaceOffset", null, 0.0);
         public static readonly IntParam SurfaceOffsetType = new IntParam("CheckSettingArgs.SurfaceOffsetType", null, 0);
-        public static readonly DoubleParam UserEnteredLineElev = new DoubleParam("CheckSettingArgs.UserEnteredLineElev", null, 0.0);
+        public static readonly DoubleParam UserEnteredLineElev = new DoubleParam("CheckSettingArgs.UserEnteredLineElev", null, NLConstants.MissingValue);
 
         /// <summary>A check line elevation method as a list item: its value and display text.</summary>
         public class CheckLineElevationMethod
@@ -38,11 +38,12 @@ namespace Brimeto.SCS900.Framework.WorkflowArgs
             }
         }
 
+        /// <summary>The code's numbers: 0 the line's own elevation, 1 the design surface, 3 keyed in.</summary>
         public enum CheckLineElevations
         {
-            FROM_DESIGN_SURFACE,
-            FROM_LINE,
-            USER_ENTERED
+            FROM_DESIGN_SURFACE = 1,
+            FROM_LINE = 0,
+            USER_ENTERED = 3
         }
     }
 }

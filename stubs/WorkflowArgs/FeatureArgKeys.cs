@@ -116,10 +116,10 @@ namespace Brimeto.SCS900.Framework.WorkflowArgs
         RoadStationOrientationType_RightToLeft,
     }
 
-    /// <summary>Where a checked line's elevation comes from (CheckSettingArgs.CheckLineElevation).</summary>
+    /// <summary>Where a checked line's elevation comes from (CheckSettingArgs.CheckLineElevation, the code's numbers).</summary>
     public enum CheckLineElevationDefType
     {
-        FromDesignSurface,
-        FromLine,
+        FromDesignSurface = 1,
+        FromLine = 0,
     }
 }

@@ -92,16 +92,13 @@ namespace Brimeto.SCS900.Framework.Position
         Rotational,
         RotationalWithRid,
         STANDARD,
-        STANDING,
         STANDING_DR,
         STANDING_TARGET,
-        STATIC,
         STATICMEASUREMODE,
         STATIC_GLONASS,
         STATIC_TILT,
         Scanning,
         StakeoutPoint,
-        Static,
         TRACK,
         TUNNELING,
         UNKNOWN,
@@ -113,7 +110,6 @@ namespace Brimeto.SCS900.Framework.Position
         VehicleDynamicTilt,
         VehicleWithDynamicTilt,
         WALKDR,
-        WALKING,
         WALKING_RTK,
         grdfl_Move,
         grdfl_Setups,
@@ -124,6 +120,11 @@ namespace Brimeto.SCS900.Framework.Position
         // One mode under two names: the features' Standing and Walking are the modes AntennaHeightTask keys its heights by.
         Standing = MEASUREMODE_STANDING,
         Walking = MEASUREMODE_WALKING,
+        // The menu's WALKING and STATIC and the other readers' spellings are one mode each (issue 34 item 4).
+        WALKING = MEASUREMODE_WALKING,
+        STANDING = MEASUREMODE_STANDING,
+        STATIC = MEASUREMODE_STATIC,
+        Static = MEASUREMODE_STATIC,
     }
 
     /// <summary>EDM modes of an instrument.</summary>

@@ -171,7 +171,7 @@ namespace Brimeto.SCS900.Framework.Model
 
         protected static string Format(double value)
         {
-            return value.ToString("0.000", CultureInfo.InvariantCulture);
+            return NLConstants.IsMissingValue(value) ? NLConstants.NL_MISSING_SMARTSTRING.ToString() : value.ToString("0.000", CultureInfo.InvariantCulture);
         }
 
         protected static double PlanDistance(NLLocation a, NLLocation b)
@@ -217,7 +217,8 @@ namespace Brimeto.SCS900.Framework.Model
             double horizontal = PlanDistance(Loc(0), Loc(1));
             double vertical = Loc(1).z - Loc(0).z;
             yield return Result("Horizontal distance", horizontal);
-            yield return Result("Slope distance", Math.Sqrt(horizontal * horizontal + vertical * vertical));
+            // A point with no elevation gives no slope distance (the missing value).
+            yield return Result("Slope distance", NLConstants.IsMissingValue(Loc(0).z) || NLConstants.IsMissingValue(Loc(1).z) ? NLConstants.MissingValue : Math.Sqrt(horizontal * horizontal + vertical * vertical));
         }
     }
 

@@ -16,7 +16,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
 
     using Xunit;
 
-    /// <summary>Issue 34 items 4 and 7: walking (continuous) measurement, and review's distance to a point with no elevation.</summary>
+    /// <summary>Walking (continuous) measurement, and review's distance to a point with no elevation.</summary>
     public class WalkingAndReviewTests
     {
         [Fact]

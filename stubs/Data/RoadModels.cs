@@ -221,10 +221,23 @@ namespace Brimeto.SCS900.Framework.Model
             return staked == null ? null : staked.GetStakedPtAttribute(attribute);
         }
 
-        /// <summary>The feature point's location: no offsets are worked out in the stand-in.</summary>
+        /// <summary>
+        /// The feature point's location, or, with a fixed horizontal offset by the adjacent segment (SelectRoadFeatureOffsetWorkflow),
+        /// the point that offset away from the feature point along the segment's line and grade, towards its far end; no other
+        /// offsets are worked out in the stand-in.
+        /// </summary>
         public NLLocation GetStakeoutLoc(NLLocation measured)
         {
-            return FeaturePoint == null ? NLLocation.GetInvalidLoc() : FeaturePoint.Location;
+            var adjacent = OffsetObj as AdjacentSegmentBasedRoadFeatureOffsetObject;
+            if (FeaturePoint == null || adjacent == null || adjacent.AdjacentSegment == null || adjacent.HorizontalOffset.HorizontalOffsetType != StakeHorizontalOffset.Fixed)
+            {
+                return FeaturePoint == null ? NLLocation.GetInvalidLoc() : FeaturePoint.Location;
+            }
+
+            NLLocation from = FeaturePoint.Location, end1 = adjacent.AdjacentSegment.Point1.Location, end2 = adjacent.AdjacentSegment.Point2.Location;
+            NLLocation far = from.Inverse(end1) > from.Inverse(end2) ? end1 : end2;
+            double azimuth, length = from.Inverse(far, out azimuth), offset = adjacent.FixedHorizontalOffset;
+            return from.Traverse3D(azimuth, offset, (far.z - from.z) * offset / length);
         }
 
         public bool IsPointStakeable(NLLocation measured)

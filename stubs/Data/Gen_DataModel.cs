@@ -111,6 +111,12 @@ namespace Brimeto.SCS900.DataModel
     {
         /// <summary>The azimuth along which the slope runs out from the hinge.</summary>
         double HingeAzimuth { get; }
+
+        /// <summary>The hinge the slope runs out from.</summary>
+        global::Brimeto.Notelib.NLLocation HingeLocation { get; }
+
+        /// <summary>The slope staked from the hinge (cut or fill, with the side it runs to).</summary>
+        global::Brimeto.SCS900.Framework.Data.IXSectionSlope Slope { get; }
     }
 
     public partial class StakeoutCatchPointModel
@@ -128,6 +134,18 @@ namespace Brimeto.SCS900.DataModel
         public override double HingeAzimuth
         {
             get { return feature != null ? feature.HingeAzimuth : base.HingeAzimuth; }
+        }
+
+        /// <summary>The hinge of the feature that made the model, as it stands.</summary>
+        public override global::Brimeto.Notelib.NLLocation HingeLocation
+        {
+            get { return feature != null ? feature.HingeLocation : base.HingeLocation; }
+        }
+
+        /// <summary>The slope the feature that made the model stakes, as it stands.</summary>
+        public override global::Brimeto.SCS900.Framework.Data.IXSectionSlope WorkingSlope
+        {
+            get { return feature != null ? feature.Slope : base.WorkingSlope; }
         }
 
         /// <summary>

@@ -29,7 +29,7 @@ namespace Brimeto.SCS900.DataModel
         public IGCPoint DesignPoint { get; set; }
         public NLSmartString StakePtCode { get; set; }
         public NLSmartString StakePtName { get; set; }
-        public virtual double TopOfStake { get; set; }
+        public virtual double TopOfStake { get; set; } = NLConstants.MissingValue;
         public FxlCodeAttribute FxlAttribute { get; set; }
         public virtual double HingeAzimuth { get; set; }
         public virtual NLLocation HingeLocation { get; set; }
@@ -40,7 +40,8 @@ namespace Brimeto.SCS900.DataModel
         /// The stake report: the design location, the measured one and the deltas (measured minus design,
         /// and the horizontal distance between them); a location that is not valid has no lines. The
         /// staked point's cut/fill (measured less design elevation: a cut is positive), the cut/fill tolerances set
-        /// (MeasurementSettingWorkflowArgs) and the design point (its name and the design location) are recorded with it.
+        /// (MeasurementSettingWorkflowArgs), the design point (its name and the design location) and the top of stake
+        /// (where one was given) are recorded with it.
         /// </summary>
         public virtual Report GenerateReport(NLLocation measured)
         {
@@ -52,6 +53,7 @@ namespace Brimeto.SCS900.DataModel
                 dLowTolerance = Brimeto.SCS900.Framework.WorkflowArgs.MeasurementSettingWorkflowArgs.LowTolerance.DoubleValue };
             attributes[PointAttributes.DesignPoint] = new JOB_DESIGN_POINT { wzDesignPointName = DesignName,
                 dDesignE = design != null ? design.x : NLConstants.MissingValue, dDesignN = design != null ? design.y : NLConstants.MissingValue, dDesignElv = design != null ? design.z : NLConstants.MissingValue };
+            attributes[PointAttributes.TopOfStakeElv] = NLConstants.IsMissingValue(TopOfStake) ? null : (object)new JOB_TOPOFSTAKE_ELV { dTopOfStkElv = TopOfStake };
             report.AddGroupItem(LocationGroup(SCS900Strings.Lbl_DesignPoint, DesignPoint != null ? DesignPoint.Name : null, design));
             report.AddGroupItem(LocationGroup(SCS900Strings.Item_MeasuredPoint, NLSmartString.SafeToString(StakePtName), measured));
             var deltas = new ReportGroupItem(0, SCS900Strings.Lbl_DeltaHDist, null);

@@ -16,7 +16,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
 
     using Xunit;
 
-    /// <summary>Issue 34 items 5 and 6: the road feature offset by the adjacent segment, the multi-stake record's hinge and top of stake.</summary>
+    /// <summary>The road feature offset by the adjacent segment, the multi-stake record's hinge and top of stake.</summary>
     public class RoadOffsetAndMultiStakeTests
     {
         /// <summary>

@@ -117,6 +117,8 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             // A 100 m line running north from (1000, 2000), stations from 0.
             var line = new SCS900Polyline();
             line.AddSegment(new NLLineSegment(new NLLocation(1000.0, 2000.0, 10.0), new NLLocation(1000.0, 2100.0, 10.0), false, 0, 0));
+            // A stake's station pick (the line check start sets this false: CheckLineFeature.cs:158).
+            Drive.Params(typeof(StakeoutLineSettingWorkflowArgs)).SetBoolValue(StakeoutLineSettingWorkflowArgs.StakeoutFeature, true);
             return Drive.Open("SelectStationWorkflow", args =>
             {
                 args.SetData(WorkflowDataString.kPolyAlignment, new SCS900PolyAlignment(line));

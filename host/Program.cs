@@ -367,9 +367,9 @@ namespace Brimeto.SCS900.Host
 
         /// <summary>
         /// Key=NAME (a key on the main window), Tap=N,E (on the map: the active workflow's task or else the
-        /// feature takes it), Shot=HA,VA,SD (degrees, metres: the instrument
-        /// hands it), Position=N,E,Z[,SATS,HPREC,VPREC] (the receiver reports it again), Menu=ENTRY (the feature's
-        /// menu entry with that text), Wait=SECONDS (the user
+        /// feature takes it), Hold=N,E (a tap and hold on the feature's map), Shot=HA,VA,SD (degrees, metres: the instrument
+        /// hands it), Position=N,E,Z[,SATS,HPREC,VPREC] (the receiver reports it again), Menu=ENTRY (the entry with that text of
+        /// the menu shown: the feature's, or a tap and hold's), Wait=SECONDS (the user
         /// waits, as for a static measurement's time); false for any other label.
         /// </summary>
         private static bool Hand(string label, string value)
@@ -379,17 +379,21 @@ namespace Brimeto.SCS900.Host
             {
                 WorkflowManager.Instance.Invoke(() => mainForm.UserKeyDown((Keys)Enum.Parse(typeof(Keys), value)));
             }
-            else if (label == "Tap")
+            else if (label == "Tap" || label == "Hold")
             {
                 double[] tap = Numbers(value);
                 var location = new NLLocation(tap[1], tap[0]);
-                if (active?.CurrentTask is MapBasedWorkflowTask task)
+                if (label == "Tap" && active?.CurrentTask is MapBasedWorkflowTask task)
                 {
                     task.TapMap(location);
                 }
                 else
                 {
-                    WorkflowManager.Instance.Invoke(() => mainForm.Frames.OfType<GCMapFrame>().LastOrDefault()?.MoveTo(location));
+                    GCMapFrame frame = mainForm.Frames.OfType<GCMapFrame>().LastOrDefault();
+                    if (frame != null)
+                    {
+                        WorkflowManager.Instance.Invoke(() => (label == "Tap" ? (Action<NLLocation>)frame.MoveTo : frame.TapAndHold)(location));
+                    }
                 }
             }
             else if (label == "Shot")

@@ -352,11 +352,22 @@ namespace Brimeto.SCS900.Data.DataManagement
 
     public partial class TapHoldHelper
     {
+        /// <summary>Takes the line out of the job, and its points (but those to keep) when asked.</summary>
         public static void DeleteLine(global::Brimeto.SCS900.Framework.Data.IGCPolyline arg0, bool arg1, System.Collections.Generic.List<global::Brimeto.SCS900.Framework.Data.IGCPoint> arg2, global::Brimeto.SCS900.Framework.Map.IGCMapManager arg3)
         {
+            SCS900ShapeObjectDB.Instance.DeleteJobPolyline(arg0);
+            for (int i = 0; arg1 && i < arg0.PointCount; i++)
+            {
+                if (arg2 == null || !arg2.Contains(arg0.GetPoint(i)))
+                {
+                    SCS900ShapeObjectDB.Instance.DeletePoint(arg0.GetPoint(i));
+                }
+            }
         }
+        /// <summary>Takes the point out of the job.</summary>
         public static void DeletePoint(global::Brimeto.SCS900.Framework.Data.IGCPoint arg0, global::Brimeto.SCS900.Framework.Map.IGCMapManager arg1)
         {
+            SCS900ShapeObjectDB.Instance.DeletePoint(arg0);
         }
         public static void EditFeatureAttributes(global::Brimeto.SCS900.Framework.Data.IGCShapeObject arg0, System.Func<global::Brimeto.SCS900.Framework.Workflow.IWorkflow, bool> arg1)
         {
@@ -409,12 +420,31 @@ namespace Brimeto.SCS900.Data.DataManagement
             global::Brimeto.SCS900.Framework.Data.GlobalData.SetReferenceLine(arg1, SCS900ShapeObjectDB.Instance.GetAlignment(arg1));
             return true;
         }
+        /// <summary>The general report of the point, as GeneralReportTask.cs:846-849 runs the general report.</summary>
         public static void ShowPointInformation(global::Brimeto.SCS900.Framework.Data.IGCPoint arg0, System.Func<global::Brimeto.SCS900.Framework.Workflow.IWorkflow, bool> arg1)
         {
+            var workflow = global::Brimeto.SCS900.Framework.Workflow.WorkflowManager.Instance.CreateWorkflow(global::Brimeto.SCS900.Framework.Workflow.WORKFLOW_TYPE.GENERALREPORT);
+            workflow.Args.SetData(global::Brimeto.SCS900.Framework.WorkflowArgs.ArgLabels.REPORT_GENERAL_ARG_TYPE, global::Brimeto.SCS900.Framework.WorkflowArgs.GeneralReportArgs.eGeneralReportType.ePoint);
+            workflow.Args.SetData(global::Brimeto.SCS900.Framework.WorkflowArgs.ArgLabels.GENERAL_POINT_ARG_POINT, arg0);
+            arg1(workflow);
         }
+        /// <summary>Opens the stake report on the staked point (the kind of stake its record's sub type says); true when it showed (a point with no design record has none).</summary>
         public static bool ShowStakeoutReport(global::Brimeto.SCS900.Framework.Data.IGCPoint arg0, System.Func<global::Brimeto.SCS900.Framework.Workflow.IWorkflow, bool> arg1)
         {
-            return default;
+            if (arg0[global::Brimeto.SCS900.Framework.Data.PointAttributes.DesignPoint] == null)
+            {
+                return false;
+            }
+
+            var workflow = global::Brimeto.SCS900.Framework.Workflow.WorkflowManager.Instance.CreateWorkflow("TapHoldStakeoutReport");
+            var sub = ((global::Brimeto.SCS900.Framework.Data.JOB_POINT_RECORD_TYPE)arg0[global::Brimeto.SCS900.Framework.Data.PointAttributes.RecordType]).ePointRecSubType;
+            ((global::Brimeto.SCS900.Framework.WorkflowArgs.TapHoldStakeMarkingWorkflowArgs)workflow.Args).StakedPointName = global::Brimeto.Notelib.NLSmartString.FromFixedText(arg0.Name);
+            workflow.Args.SetData(global::Brimeto.SCS900.Framework.WorkflowArgs.FeatureSetArgs.TapHoldStakeReportType,
+                sub == global::Brimeto.SCS900.Framework.Data.jobPointSubType.SUBTYPE_STAKEOUT_SURFACE_POINT ? global::Brimeto.SCS900.Framework.WorkflowArgs.TapHoldStakeMarkingWorkflowArgs.eTapHoldStakeReportType.TapHoldStakeReportToSurface
+                : sub == global::Brimeto.SCS900.Framework.Data.jobPointSubType.sptSTAKEOUT ? global::Brimeto.SCS900.Framework.WorkflowArgs.TapHoldStakeMarkingWorkflowArgs.eTapHoldStakeReportType.TapHoldStakeReportToPlane
+                : global::Brimeto.SCS900.Framework.WorkflowArgs.TapHoldStakeMarkingWorkflowArgs.eTapHoldStakeReportType.TapHoldStakeReportToPoint);
+            arg1(workflow);
+            return ((global::Brimeto.SCS900.Framework.Workflow.PanelBasedWorkflow)workflow).HasShownPanel;
         }
         public static bool WorkflowProcessTapAndHold(int arg0, object arg1, global::Brimeto.Notelib.NLLocation arg2, global::Brimeto.SCS900.UI.IGCUIFactory arg3, object arg4, object arg5, object arg6)
         {
@@ -430,8 +460,56 @@ namespace Brimeto.SCS900.Data.DataManagement
         public static void onTapAndHold(global::Brimeto.Notelib.NLLocation arg0, global::Brimeto.Notelib.NLLocation arg1, object arg2, global::Brimeto.SCS900.UI.IGCUIFactory arg3, object arg4, object arg5, object arg6, object arg7)
         {
         }
+        /// <summary>
+        /// The host's popup: the nearest job point within the map's pick distance, else the nearest job line within it (each list
+        /// through the feature's filter), else the tapped location; the operations that apply to it and the feature enables, as the
+        /// main form's menu (each entry its constant's name without "const"); the chosen one goes back to the feature with the object and the tap.
+        /// </summary>
         public static void onTapAndHold(global::Brimeto.Notelib.NLLocation arg0, global::Brimeto.Notelib.NLLocation arg1, global::Brimeto.SCS900.Framework.Map.IGCMapFrame arg2, global::Brimeto.SCS900.UI.IGCUIFactory arg3, System.Func<int, object, global::Brimeto.Notelib.NLLocation, bool> arg4, System.Func<int, object, bool> arg5, System.Func<System.Collections.Generic.List<global::Brimeto.SCS900.Framework.Data.IGCShapeObject>, bool> arg6, System.Func<System.Collections.Generic.List<global::Brimeto.SCS900.Framework.Data.IGCShapeObject>, bool> arg7, bool arg8 = false)
         {
+            double pick = arg2.DeviceDistanceToView((int)global::Brimeto.SCS900.Framework.Map.LineThickness.LineThicknessTouch);
+            var points = new System.Collections.Generic.List<global::Brimeto.SCS900.Framework.Data.IGCShapeObject>(SCS900ShapeObjectDB.Instance.SelectPoints(arg0.x, arg0.y, pick, 0));
+            System.Func<global::Brimeto.SCS900.Framework.Data.IGCPolyline, double> away = l => System.Linq.Enumerable.Min(System.Linq.Enumerable.Range(0, l.SegmentCount),
+                i => global::Brimeto.SCS900.Framework.Workflow.MapBasedWorkflowTaskWithTopControls.DistanceToSegment(arg0, l.GetSegment(i)));
+            var lines = new System.Collections.Generic.List<global::Brimeto.SCS900.Framework.Data.IGCShapeObject>(System.Linq.Enumerable.OrderBy(System.Linq.Enumerable.Where(
+                SCS900ShapeObjectDB.Instance.GetAllRegularPolylines(), l => l.SegmentCount > 0 && away(l) <= pick), away));
+            arg6(points);
+            arg7(lines);
+            object found = System.Linq.Enumerable.FirstOrDefault(points) ?? System.Linq.Enumerable.FirstOrDefault(lines) ?? (object)arg0;
+            var items = new System.Collections.Generic.List<object>();
+            foreach (System.Reflection.FieldInfo field in typeof(TapHoldHelper).GetFields())
+            {
+                int id = field.IsLiteral ? (int)field.GetValue(null) : 0;
+                if (id > 0 && Applies(id, found) && arg5(id, found))
+                {
+                    items.Add(arg3.CreateMenuItem(global::Brimeto.Notelib.NLSmartString.FromFixedText(field.Name.Substring("const".Length)), null, 0, (s, e) => arg4(id, found, arg0)));
+                }
+            }
+
+            arg3.GetMainForm().DisplayMenu(items.ToArray(), global::Brimeto.Notelib.NLSmartString.FromFixedText((found as global::Brimeto.SCS900.Framework.Data.IGCPoint)?.Name ?? found.ToString()));
+        }
+        /// <summary>Whether the operation applies to the object: free tap information to a location; the others to a point or a line as they read it.</summary>
+        private static bool Applies(int id, object found)
+        {
+            var point = found as global::Brimeto.SCS900.Framework.Data.IGCPoint;
+            var line = found as global::Brimeto.SCS900.Framework.Data.IGCPolyline;
+            global::Brimeto.SCS900.Framework.Data.IGCPolyline on;
+            switch (id)
+            {
+                case constFreeTapInformation: return found is global::Brimeto.Notelib.NLLocation;
+                case constCheckPoint: return point is global::Brimeto.SCS900.Framework.Data.IGCUtilityObject;
+                case constCheckLine: return line is global::Brimeto.SCS900.Framework.Data.IGCUtilityObject;
+                case constReinspection: case constRecheckLine: return point != null && (id == constReinspection) == (point is global::Brimeto.SCS900.Framework.Data.IGCUtilityNodePoint)
+                    && SCS900ShapeObjectDB.Instance.InspectionDataManager.GetLastCheckedPointForDesign(point) != null;
+                case constMakePointCurve: case constMakeLinePoint: return point != null && SCS900ShapeObjectDB.Instance.IsPointOnLine(point, out on)
+                    && Equals(point[global::Brimeto.SCS900.Framework.Data.PointAttributes.Curve], true) == (id == constMakeLinePoint);
+                case constDeletePoint: case constEditData: case constPointInformation: case constStakePoint: case constStakeoutReport: return point != null;
+                case constContinueMeasuring: case constDeleteLine: case constLineInformation: case constStakeLine: return line != null;
+                case constSelectAsReferenceLine: case constUnselectRefLine: return line != null && (line == global::Brimeto.SCS900.Framework.Data.GlobalData.ReferencePolyLine) == (id == constUnselectRefLine);
+                case constStakeoutRoadway: return line != null && line.Type == PolylineType.Alignment;
+                case constEditAttributes: case constSelectFeatureCode: return point != null || line != null;
+                default: return false;
+            }
         }
         public const int constCheckLine = 1;
         public const int constCheckPoint = 2;

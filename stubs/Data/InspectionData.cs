@@ -64,7 +64,14 @@ namespace Brimeto.SCS900.Data.DataManagement
     {
         public IGCUtilityRunPolyline ActiveRunPolyline { get; set; }
 
-        public IGCUtilityObject ActiveObject { get; set; }
+        /// <summary>The object being checked; a line set here becomes the active inspection line too.</summary>
+        public IGCUtilityObject ActiveObject
+        {
+            get { return activeObject; }
+            set { activeObject = value; ActivePolyline = value as IGCInspectionPolyline ?? ActivePolyline; }
+        }
+
+        private IGCUtilityObject activeObject;
 
         public IGCInspectionPolyline ActivePolyline { get; set; }
 

@@ -121,8 +121,18 @@ namespace Brimeto.SCS900.Framework.Data
             reversed.ForEach(AddSegment);
         }
 
+        /// <summary>The run holds its line and the utility nodes at its vertices (in plan).</summary>
         public bool ContainsObject(IGCShapeObject shapeObject)
         {
+            var node = shapeObject as IGCUtilityNodePoint;
+            for (int i = 0; node != null && i < PointCount; i++)
+            {
+                if (GetPoint(i).Location.Inverse(node.Location) < 0.001)
+                {
+                    return true;
+                }
+            }
+
             return ReferenceEquals(shapeObject, this);
         }
 

@@ -106,6 +106,9 @@ namespace Brimeto.SCS900.Framework.Workflow
         /// <summary>The button of the left bar that is active now.</summary>
         public UIBitmapButton ActiveLeftBarButton { get; private set; }
 
+        /// <summary>True once the workflow has shown a panel (a workflow whose start refuses never does).</summary>
+        public bool HasShownPanel { get; private set; }
+
         #region Building the workflow
 
         protected void AddInitialTask(WorkflowPanelTask task)
@@ -612,6 +615,7 @@ namespace Brimeto.SCS900.Framework.Workflow
         private void ShowTask(WorkflowPanelTask task)
         {
             currentTask = task;
+            HasShownPanel = true;
             foreach (KeyValuePair<UIBitmapButton, Type> pair in buttonTasks)
             {
                 if (pair.Value != null && pair.Value.IsInstanceOfType(task))

@@ -104,6 +104,7 @@ namespace Brimeto.SCS900.Framework.Workflow
         private static readonly Dictionary<WORKFLOW_TYPE, string> workflowClasses = new Dictionary<WORKFLOW_TYPE, string>
         {
             { WORKFLOW_TYPE.GENERALREPORT, "GeneralReportWorkflow" },
+            { WORKFLOW_TYPE.wftGeneralReport, "GeneralReportWorkflow" },
             { WORKFLOW_TYPE.FIELD_COMPUTE_POINTS_ADD_POINT, "PointManagerAddWorkflow" },
             { WORKFLOW_TYPE.WORKFLOW_FEATURESET_POINT_MANAGER, "PointManagerWorkflow" },
             { WORKFLOW_TYPE.WORKFLOW_TYPE_POINT_MANAGER, "PointManagerWorkflow" },

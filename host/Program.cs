@@ -3,7 +3,7 @@
 // workflow that its command line names (or, for a FEATURE_TYPE name, changes to that feature),
 // prints its panel or screen, enters the Label=value arguments as a user would (Key=Enter presses
 // a key on the main window; Point, Line, Stake, Measure, Station, Site, Position, Road, Utility and Design put what the job finds in the job
-// and on the devices before it opens; Tap, Button and Shot hand it a map tap, a left-bar or panel button and a shot),
+// and on the devices before it opens; Tap, Hold, Button and Shot hand it a map tap, a tap and hold, a left-bar or panel button and a shot),
 // presses accept (an Accept entry presses it where it stands, for a wizard's next step) and prints again.
 namespace Brimeto.SCS900.Host
 {

@@ -130,7 +130,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             Assert.NotNull(SCS900ShapeObjectDB.Instance.GetLineByName("TH_W"));
         }
 
-        [Fact(Skip = "Enter waits for the line check's check point (LinePtCheckPoint, issue 34 items 2 and 3)")]
+        [Fact]
         public void TheLineCheckFromATapAndHoldStoresTheCheckOnEnter()
         {
             UtilityJob();

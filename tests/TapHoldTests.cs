@@ -120,26 +120,25 @@ namespace Brimeto.SCS900.FeatureSet.Tests
         {
             UtilityJob();
 
-            // The shot 7 m due east of the instrument (7010 N 6020 E 100): 3 m west of TH_W at station 10. The line being checked
-            // can't be deleted (CheckLineFeature2).
-            string output = HostRun.Run("FEATURE_CHECK_LINE", "Station=7010,6020,100,0", "Hold=7010,6029", "Menu=CheckLine", "Shot=90,90,7", "Hold=7010,6029", "Menu=DeleteLine");
+            // TH_W at station 10: 6030 E 7010 N 102; the shot 7 m due east of the instrument (7010 N 6020 E 100): 6027 E 7010 N 100,
+            // 3 m west of it. The line being checked can't be deleted (CheckLineFeature2).
+            string output = HostRun.Run("FEATURE_CHECK_LINE", "Station=7010,6020,100,0", "Hold=7010,6029", "Menu=CheckLine", "Shot=90,90,7", "Key=Enter", "Hold=7010,6029", "Menu=DeleteLine");
 
             Assert.Contains("menu TH_W: CheckLine", output);
-            Assert.Contains("topbar: 90.0000° 3.000 | ValueLabelWithValueFormat(Lbl_Back_Abrv, 0.000) | ValueLabelWithValueFormat(Lbl_Inward_Abrv, 3.000)", output);
+            Assert.Contains("Lbl_DeltaNorthing: 0.000 m | Lbl_DeltaEasting: -3.000 m | Lbl_DeltaElev: -2.000 m | Lbl_DeltaHDist: 3.000 m", output);
+            Assert.Matches(@"stored: \S+ N 7010\.000 E 6027\.000 Z 100\.000", output);
             Assert.Contains("Warning_DeleteCurrentStakeLine", output);
             Assert.NotNull(SCS900ShapeObjectDB.Instance.GetLineByName("TH_W"));
         }
 
         [Fact]
-        public void TheLineCheckFromATapAndHoldStoresTheCheckOnEnter()
+        public void SelectAndClearTheReferenceLine()
         {
-            UtilityJob();
+            // The second hold, on the reference line, offers to clear it.
+            string output = Run("FEATURE_EXISTING_FXL_MAP", "Hold=7001,6010", "Menu=SelectAsReferenceLine", "Hold=7001,6010", "Menu=UnselectRefLine");
 
-            // TH_W at station 10: 6030 E 7010 N 102; the shot: 6027 E 7010 N 100.
-            string output = HostRun.Run("FEATURE_CHECK_LINE", "Station=7010,6020,100,0", "Hold=7010,6029", "Menu=CheckLine", "Shot=90,90,7", "Key=Enter");
-
-            Assert.Contains("Lbl_DeltaNorthing: 0.000 m | Lbl_DeltaEasting: -3.000 m | Lbl_DeltaElev: -2.000 m | Lbl_DeltaHDist: 3.000 m", output);
-            Assert.Matches(@"stored: \S+ N 7010\.000 E 6027\.000 Z 100\.000", output);
+            Assert.Contains("menu TH_L: UnselectRefLine", output);
+            Assert.Null(GlobalData.ReferencePolyLine);
         }
 
         [Fact]

@@ -412,7 +412,7 @@ namespace Brimeto.SCS900.Data.DataManagement
         }
         public static bool SelectReferenceLine(global::Brimeto.SCS900.Framework.Map.IGCMapManager arg0, global::Brimeto.SCS900.Framework.Data.IGCPolyline arg1, System.Func<global::Brimeto.SCS900.Framework.Workflow.IWorkflow, bool> arg2, bool arg3, global::Brimeto.SCS900.UI.IGCUIFactory arg4)
         {
-            return default;
+            return SelectReferenceLine(arg0, arg1, false, arg2, arg3, arg4);
         }
         /// <summary>The line handed in becomes the job's reference line (null clears it); the stand-in shows no settings.</summary>
         public static bool SelectReferenceLine(global::Brimeto.SCS900.Framework.Map.IGCMapManager arg0, global::Brimeto.SCS900.Framework.Data.IGCPolyline arg1, bool arg2, System.Func<global::Brimeto.SCS900.Framework.Workflow.IWorkflow, bool> arg3, bool arg4, global::Brimeto.SCS900.UI.IGCUIFactory arg5)

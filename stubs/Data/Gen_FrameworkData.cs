@@ -164,8 +164,13 @@ namespace Brimeto.SCS900.Framework.Data
 
     public partial class GlobalData
     {
+        /// <summary>Clears the reference line, unless told that it stays in use (false).</summary>
         public static void ClearReferenceLine(bool arg0)
         {
+            if (arg0)
+            {
+                SetReferenceLine((global::Brimeto.SCS900.Framework.Data.IGCPolyline)null, null);
+            }
         }
         public static global::Brimeto.SCS900.Framework.Map.IGCMap GetLastMap(object arg0)
         {
@@ -185,7 +190,8 @@ namespace Brimeto.SCS900.Framework.Data
             ReferencePolyLine = arg0;
             ReferenceAlignment = arg1;
         }
-        public static bool HasReferenceAlignment { get; set; }
+        /// <summary>Whether a reference line is set (SetReferenceLine).</summary>
+        public static bool HasReferenceAlignment { get { return ReferenceAlignment != null; } }
         public static bool HasReferenceRoad { get; set; }
         public static bool IsInLevelWindow { get; set; }
         public static global::Brimeto.SCS900.Framework.Data.IGCShapeObject LastCheckObject { get; set; }

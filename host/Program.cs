@@ -369,7 +369,7 @@ namespace Brimeto.SCS900.Host
         /// Key=NAME (a key on the main window), Tap=N,E (on the map: the active workflow's task or else the
         /// feature takes it), Hold=N,E (a tap and hold on the feature's map), Shot=HA,VA,SD (degrees, metres: the instrument
         /// hands it), Position=N,E,Z[,SATS,HPREC,VPREC] (the receiver reports it again), Menu=ENTRY (the entry with that text of
-        /// the menu shown: the feature's, or a tap and hold's), Wait=SECONDS (the user
+        /// the menu shown: the feature's, or a tap and hold's), Status=KIND (a click on that status bar item), Wait=SECONDS (the user
         /// waits, as for a static measurement's time); false for any other label.
         /// </summary>
         private static bool Hand(string label, string value)
@@ -419,6 +419,11 @@ namespace Brimeto.SCS900.Host
 
                     mainForm.MenuItems?.OfType<GCMenuItem>().FirstOrDefault(m => m.Text.ToString() == value)?.UserChoose();
                 });
+            }
+            else if (label == "Status")
+            {
+                // A click on the status bar's item of that kind (the measure mode's opens its menu).
+                WorkflowManager.Instance.Invoke(() => mainForm.StatusBarItems.OfType<GCStatusBarItem>().FirstOrDefault(i => i.Kind == value)?.UserClick());
             }
             else if (label == "Wait")
             {

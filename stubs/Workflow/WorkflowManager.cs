@@ -156,6 +156,7 @@ namespace Brimeto.SCS900.Framework.Workflow
             { WORKFLOW_TYPE.TS_TARGET_SETUP_ELEVATION, "CollectWithTSWorkflow" },
             { WORKFLOW_TYPE.WORKFLOW_TYPE_MEASURETSDATA, "TsMeasureControlPointWorkflow" },
             { WORKFLOW_TYPE.WORKFLOW_TYPE_MEASUREPROGRESS, "MeasureProgressWorkflow" },
+            { WORKFLOW_TYPE.WF_ExecuteTransient, "MeasureModeSettingsWorkflow" },
             { WORKFLOW_TYPE.wfRoadSettingRoadFeatureOffset, "SelectRoadFeatureOffsetWorkflow" },
             { WORKFLOW_TYPE.CREATE_ROAD_INSPECTION, "SelectCheckObjFromMapWorkflow" },
             { WORKFLOW_TYPE.FOOTPRINT, "FootprintWorkflow" },

@@ -204,7 +204,7 @@ namespace Brimeto.SCS900.Host
                     continue;
                 }
 
-                IHeadlessControl control = FindControl(label);
+                IHeadlessControl control = FindControl(label, value);
                 if (control == null)
                 {
                     output.WriteLine("no control labelled '{0}'", label);
@@ -505,9 +505,17 @@ namespace Brimeto.SCS900.Host
             return item is IHeadlessControl control ? control.ToString() : text != null ? text.ToString() : item?.GetType().Name;
         }
 
-        private static IHeadlessControl FindControl(string label)
+        /// <summary>
+        /// The control with that label; else, in a row led by a drop-down of no label that shows that text (the road feature
+        /// offset's kind of offset beside its box), the drop-down when the value is one of its items, else the row's box.
+        /// </summary>
+        private static IHeadlessControl FindControl(string label, string value)
         {
-            return PanelControls().FirstOrDefault(c => c.Label == label);
+            GCComboBoxControl lead = null;
+            GCCompoundControl row = PanelControls().OfType<GCCompoundControl>().FirstOrDefault(r =>
+                (lead = r.Controls.FirstOrDefault() as GCComboBoxControl) != null && lead.Label == string.Empty && lead.Display == label);
+            return PanelControls().FirstOrDefault(c => c.Label == label)
+                ?? (row == null ? null : lead.Items.Any(i => i.ToString() == value) ? lead : (IHeadlessControl)row);
         }
 
         /// <summary>The controls of the active workflow's panel, those inside compound controls too.</summary>

@@ -68,16 +68,27 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             }
         }
 
-        /// <summary>The road cross-section feature's Menu_Road_Feature_Offset opens the feature offset on the road the selection left.</summary>
+        /// <summary>
+        /// The road cross-section feature's Menu_Road_Feature_Offset opens the feature offset on the road the selection left. Road R34
+        /// runs north from 2000 E 1000 N 100 Z; at station 50 its feature, the left edge, is 4 m left 0.08 lower (1996 E 1050 N 99.92 Z)
+        /// and the next segment rises at 2 % to the centre: an offset of 2 m by that segment puts the target 2 m along it (1998 E 99.96 Z),
+        /// and the instrument's shot at the edge shows it 2 m east (inward).
+        /// </summary>
         [Fact]
-        public void TheCrossSectionFeaturesMenuOpensTheFeatureOffset()
+        public void TheFeatureOffsetByTheNextSegmentPutsTheTargetAlongIt()
         {
             HostRun.FreshDevicesAndJob();
+            // The best match of the road features (which leave it on station), as a fresh start finds it.
+            WorkflowManager.Instance.CreateWorkflowArgsQuickModifier(typeof(StakeoutRoadSettingWorkflowArgs)).SetIntValue(StakeoutRoadSettingWorkflowArgs.RoadDiscoverObjOption, 0);
             try
             {
-                string shown = HostRun.Run("FEATURE_STAKE_OUT_ROAD_XSECTION", "Road=R8,500,300,20,500,400,21,50,-5,-0.1,0,0", "Menu=Menu_Road_Feature_Offset");
+                string shown = HostRun.Run("FEATURE_STAKE_OUT_ROAD_XSECTION", "Road=R34,1000,2000,100,1100,2000,100,50,-4,-0.08,0,0", "Station=1050,1989,99.92,0",
+                    "Menu=Menu_Road_Feature_Offset", "Lbl_DefineGrade=Lbl_SelectAdjacentSegment", "Lbl_FixedHorzOffset=2", "Accept", "Shot=90,90,7");
 
                 Assert.Contains("[Lbl_DefineFeatureOffset]", shown);
+                Assert.Contains("topbar: 90.0000° 2.000 | ValueLabelWithValueFormat(Lbl_Back_Abrv, 0.000) | ValueLabelWithValueFormat(Lbl_Inward_Abrv, 2.000)", shown);
+                var feature = (IStakeoutModel)WorkflowManager.Instance.GetWorkflowArgs("StakeoutRoadSelectionWorkflow").GetData(Property.ArgsData.RoadAlignment);
+                Assert.True(new NLLocation(1998, 1050, 99.96).IsEqual(feature.GetStakeoutLoc(null)));
             }
             finally
             {

@@ -6,13 +6,9 @@ namespace Brimeto.SCS900.FeatureSet.Tests
 
     using Brimeto.Notelib;
     using Brimeto.SCS900.Data.DataManagement;
-    using Brimeto.SCS900.Driver.Instrument;
     using Brimeto.SCS900.Framework.Data;
-    using Brimeto.SCS900.Framework.Model;
-    using Brimeto.SCS900.Framework.Position;
     using Brimeto.SCS900.Framework.Workflow;
     using Brimeto.SCS900.Framework.WorkflowArgs;
-    using Brimeto.SCS900.UI;
 
     using Xunit;
 

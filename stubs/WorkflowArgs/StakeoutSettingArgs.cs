@@ -23,7 +23,7 @@ namespace Brimeto.SCS900.Framework.WorkflowArgs
         public static readonly DoubleParam StationInterval = new DoubleParam("StakeoutSettingArgs.StationInterval", null, 0.0);
         public static readonly DoubleParam SurfaceOffset = new DoubleParam("StakeoutSettingArgs.SurfaceOffset", null, 0.0);
         public static readonly IntParam SurfaceOffsetType = new IntParam("StakeoutSettingArgs.SurfaceOffsetType", null, 0);
-        public static readonly DoubleParam UserEnteredLineElev = new DoubleParam("StakeoutSettingArgs.UserEnteredLineElev", null, 0.0);
+        public static readonly DoubleParam UserEnteredLineElev = new DoubleParam("StakeoutSettingArgs.UserEnteredLineElev", null, NLConstants.MissingValue);
 
         /// <summary>A line elevation method as a list item: its value and display text.</summary>
         public class StakeLineElevationMethod

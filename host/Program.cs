@@ -511,11 +511,11 @@ namespace Brimeto.SCS900.Host
         /// </summary>
         private static IHeadlessControl FindControl(string label, string value)
         {
-            GCComboBoxControl lead = null;
-            GCCompoundControl row = PanelControls().OfType<GCCompoundControl>().FirstOrDefault(r =>
-                (lead = r.Controls.FirstOrDefault() as GCComboBoxControl) != null && lead.Label == string.Empty && lead.Display == label);
-            return PanelControls().FirstOrDefault(c => c.Label == label)
-                ?? (row == null ? null : lead.Items.Any(i => i.ToString() == value) ? lead : (IHeadlessControl)row);
+            IHeadlessControl labelled = PanelControls().FirstOrDefault(c => c.Label == label);
+            GCCompoundControl row = labelled != null ? null : PanelControls().OfType<GCCompoundControl>().FirstOrDefault(r =>
+                r.Controls.FirstOrDefault() is GCComboBoxControl d && d.Label == string.Empty && d.Display == label);
+            var lead = (GCComboBoxControl)row?.Controls[0];
+            return labelled ?? (row == null ? null : lead.Items.Any(i => i.ToString() == value) ? lead : (IHeadlessControl)row);
         }
 
         /// <summary>The controls of the active workflow's panel, those inside compound controls too.</summary>

@@ -49,6 +49,7 @@ namespace Brimeto.SCS900.Data.DataManagement
 {
     using System;
     using System.Collections.Generic;
+    using System.Linq;
     using Brimeto.Notelib;
     using Brimeto.SCS900.Framework.Data;
 
@@ -148,6 +149,29 @@ namespace Brimeto.SCS900.Data.DataManagement
         internal void ClearSegments()
         {
             segments.Clear();
+        }
+
+        /// <summary>Takes the point out of the line, its neighbours joined by a straight segment (a closed line stays closed); the other segments stay.</summary>
+        internal void RemovePoint(IGCPoint point)
+        {
+            List<IGCPoint> vertices = Enumerable.Range(0, PointCount).Select(GetPoint).ToList();
+            bool closed = vertices.Count > 2 && vertices[0] == vertices[vertices.Count - 1];
+            if (vertices.RemoveAll(v => v == point) == 0)
+            {
+                return;
+            }
+
+            if (closed && vertices.Count > 1 && vertices[0] != vertices[vertices.Count - 1])
+            {
+                vertices.Add(vertices[0]);
+            }
+
+            var kept = new List<IGCSegment>(segments);
+            segments.Clear();
+            for (int i = 1; i < vertices.Count; i++)
+            {
+                segments.Add(kept.Find(s => s.Point1 == vertices[i - 1] && s.Point2 == vertices[i]) ?? new JobSegment(vertices[i - 1], vertices[i]));
+            }
         }
 
         public override IGCSegment GetSegment(int index)

@@ -4,6 +4,7 @@ namespace Brimeto.SCS900.Data.DataManagement
     using System;
     using System.Collections.Generic;
     using System.Globalization;
+    using System.Linq;
     using Brimeto.Notelib;
     using Brimeto.SCS900.Framework.Data;
 
@@ -66,12 +67,21 @@ namespace Brimeto.SCS900.Data.DataManagement
             }
         }
 
+        /// <summary>Takes the point out of the job and out of the lines that hold it; a line left with no segment goes too.</summary>
         public void DeletePoint(IGCPoint point)
         {
             points.Remove(point);
             if (point != null)
             {
                 attributes.Remove(point);
+                foreach (JobPolyline line in polylines.OfType<JobPolyline>().ToList())
+                {
+                    line.RemovePoint(point);
+                    if (line.SegmentCount == 0)
+                    {
+                        DeleteJobPolyline(line);
+                    }
+                }
             }
         }
 

@@ -367,7 +367,7 @@ namespace Brimeto.SCS900.Host
 
         /// <summary>
         /// Key=NAME (a key on the main window), Tap=N,E (on the map: the active workflow's task or else the
-        /// feature takes it), Hold=N,E (a tap and hold on the feature's map), Shot=HA,VA,SD (degrees, metres: the instrument
+        /// feature takes it), Hold=N,E (a tap and hold on the map: the active workflow's task's, or else the feature's), Shot=HA,VA,SD (degrees, metres: the instrument
         /// hands it), Position=N,E,Z[,SATS,HPREC,VPREC] (the receiver reports it again), Menu=ENTRY (the entry with that text of
         /// the menu shown: the feature's, or a tap and hold's), Status=KIND (a click on that status bar item), Wait=SECONDS (the user
         /// waits, as for a static measurement's time); false for any other label.
@@ -389,7 +389,9 @@ namespace Brimeto.SCS900.Host
                 }
                 else
                 {
-                    GCMapFrame frame = mainForm.Frames.OfType<GCMapFrame>().LastOrDefault();
+                    // A hold goes to the active workflow's map task's map, else to the feature's.
+                    GCMapFrame frame = (label == "Hold" ? (active?.CurrentTask as MapBasedWorkflowTask)?.CurrentMapControl?.MapFrame as GCMapFrame : null)
+                        ?? mainForm.Frames.OfType<GCMapFrame>().LastOrDefault();
                     if (frame != null)
                     {
                         WorkflowManager.Instance.Invoke(() => (label == "Tap" ? (Action<NLLocation>)frame.MoveTo : frame.TapAndHold)(location));

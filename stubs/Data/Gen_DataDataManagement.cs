@@ -446,16 +446,66 @@ namespace Brimeto.SCS900.Data.DataManagement
             arg1(workflow);
             return ((global::Brimeto.SCS900.Framework.Workflow.PanelBasedWorkflow)workflow).HasShownPanel;
         }
+        /// <summary>As below, with no finish action (the map manager, cancel and execute handed as objects).</summary>
         public static bool WorkflowProcessTapAndHold(int arg0, object arg1, global::Brimeto.Notelib.NLLocation arg2, global::Brimeto.SCS900.UI.IGCUIFactory arg3, object arg4, object arg5, object arg6)
         {
-            return default;
+            return WorkflowProcessTapAndHold(arg0, arg1, arg2, arg3, arg4, arg5 as System.Action, arg6 as System.Func<global::Brimeto.SCS900.Framework.Workflow.IWorkflow, bool>, null);
         }
+        /// <summary>
+        /// A workflow's choice from the popup, done as the features do it: deletes the point or the line (asking first, and whether the
+        /// line's points go too), shows the point's or the line's information; then runs the finish action. False when not done.
+        /// </summary>
         public static bool WorkflowProcessTapAndHold(int arg0, object arg1, global::Brimeto.Notelib.NLLocation arg2, global::Brimeto.SCS900.UI.IGCUIFactory arg3, object arg4, System.Action arg5, System.Func<global::Brimeto.SCS900.Framework.Workflow.IWorkflow, bool> arg6, System.Action Enviroment)
         {
-            return default;
+            var point = arg1 as global::Brimeto.SCS900.Framework.Data.IGCPoint;
+            var line = arg1 as global::Brimeto.SCS900.Framework.Data.IGCPolyline;
+            var map = arg4 as global::Brimeto.SCS900.Framework.Map.IGCMapManager;
+            System.Func<global::Brimeto.Notelib.NLSmartString, bool> ok = text => arg3.ShowMessageBox(text, global::Brimeto.SCS900.UI.MessageBoxType.OKCancel) == global::Brimeto.SCS900.UI.MessageBoxResultType.OK;
+            global::Brimeto.SCS900.Framework.Data.IGCPolyline on;
+            if (arg0 == constDeletePoint && point != null)
+            {
+                var name = global::Brimeto.Notelib.NLSmartString.FromFixedText(point.Name);
+                if (!ok(global::Brimeto.SCS900.Resources.SCS900Strings.Warning_DeletePointFormat(name))
+                    || SCS900ShapeObjectDB.Instance.IsPointOnLine(point, out on) && !ok(global::Brimeto.SCS900.Resources.SCS900Strings.Warning_DeletePointOnLineFormat(name)))
+                {
+                    return false;
+                }
+
+                DeletePoint(point, map);
+            }
+            else if (arg0 == constDeleteLine && line != null)
+            {
+                if (!ok(global::Brimeto.SCS900.Resources.SCS900Strings.Warning_DeleteLineFormat(global::Brimeto.Notelib.NLSmartString.FromFixedText(line.ToString()))))
+                {
+                    return false;
+                }
+
+                DeleteLine(line, ok(global::Brimeto.SCS900.Resources.SCS900Strings.Warning_DeleteAllPointsOnLine), null, map);
+            }
+            else if (arg0 == constPointInformation && point != null)
+            {
+                ShowPointInformation(point, arg6);
+            }
+            else if (arg0 == constLineInformation && line != null)
+            {
+                var workflow = global::Brimeto.SCS900.Framework.Workflow.WorkflowManager.Instance.CreateWorkflow(global::Brimeto.SCS900.Framework.Workflow.WORKFLOW_TYPE.wftGeneralReport);
+                workflow.Args.SetData(global::Brimeto.SCS900.Framework.WorkflowArgs.GeneralReportWorkflowArgs.ReportTypeString, global::Brimeto.SCS900.Framework.WorkflowArgs.GeneralReportArgs.eGeneralReportType.Line);
+                workflow.Args.SetData(global::Brimeto.SCS900.Framework.WorkflowArgs.GeneralReportWorkflowArgs.InfomationObjectString,
+                    new global::Brimeto.SCS900.Framework.WorkflowArgs.GeneralReportArgs.GeneralLineInfomation { m_line = line, m_locTap = arg2 });
+                arg6(workflow);
+            }
+            else
+            {
+                return false;
+            }
+
+            Enviroment?.Invoke();
+            return true;
         }
+        /// <summary>A workflow's tap and hold: the popup below, every point and line near the tap kept.</summary>
         public static void onTapAndHold(global::Brimeto.Notelib.NLLocation arg0, object arg1, object arg2, global::Brimeto.SCS900.UI.IGCUIFactory arg3, System.Func<int, object, global::Brimeto.Notelib.NLLocation, bool> arg4, System.Func<int, object, bool> arg5)
         {
+            onTapAndHold(arg0, arg1 as global::Brimeto.Notelib.NLLocation, (global::Brimeto.SCS900.Framework.Map.IGCMapFrame)arg2, arg3, arg4, arg5, all => true, all => true);
         }
         public static void onTapAndHold(global::Brimeto.Notelib.NLLocation arg0, global::Brimeto.Notelib.NLLocation arg1, object arg2, global::Brimeto.SCS900.UI.IGCUIFactory arg3, object arg4, object arg5, object arg6, object arg7)
         {

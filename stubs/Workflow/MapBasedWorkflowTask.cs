@@ -435,9 +435,10 @@ namespace Brimeto.SCS900.Framework.Workflow
             get { return CurrentMapControl.DeviceDistanceToView((int)LineThickness.LineThicknessTouch); }
         }
 
+        /// <summary>Whether the task's map takes a tap and hold (its OnTapAndHold); a task that wants none says so.</summary>
         public virtual bool ShouldEnableTapAndHold
         {
-            get { return false; }
+            get { return true; }
         }
 
         public virtual bool ShouldCancelWorkflow()
@@ -542,6 +543,11 @@ namespace Brimeto.SCS900.Framework.Workflow
             }
 
             InitializeMap();
+            if (ShouldEnableTapAndHold && CurrentMapControl.MapFrame != null)
+            {
+                CurrentMapControl.MapFrame.tapAndHoldActionHandler = OnTapAndHold;
+            }
+
             return true;
         }
 

@@ -3,7 +3,7 @@
 // workflow that its command line names (or, for a FEATURE_TYPE name, changes to that feature),
 // prints its panel or screen, enters the Label=value arguments as a user would (Key=Enter presses
 // a key on the main window; Point, Line, Stake, Measure, Station, Site, Position, Road, Utility and Design put what the job finds in the job
-// and on the devices before it opens; Tap, Hold, Button and Shot hand it a map tap, a tap and hold, a left-bar or panel button and a shot),
+// and on the devices before it opens; Tap, Hold, Button, Shot and Photo hand it a map tap, a tap and hold, a left-bar or panel button, a shot and a picture),
 // presses accept (an Accept entry presses it where it stands, for a wizard's next step) and prints again.
 namespace Brimeto.SCS900.Host
 {
@@ -370,7 +370,7 @@ namespace Brimeto.SCS900.Host
         /// feature takes it), Hold=N,E (a tap and hold on the feature's map), Shot=HA,VA,SD (degrees, metres: the instrument
         /// hands it), Position=N,E,Z[,SATS,HPREC,VPREC] (the receiver reports it again), Menu=ENTRY (the entry with that text of
         /// the menu shown: the feature's, or a tap and hold's), Status=KIND (a click on that status bar item), Wait=SECONDS (the user
-        /// waits, as for a static measurement's time); false for any other label.
+        /// waits, as for a static measurement's time), Photo=FILE (the camera shown takes that picture); false for any other label.
         /// </summary>
         private static bool Hand(string label, string value)
         {
@@ -424,6 +424,12 @@ namespace Brimeto.SCS900.Host
             {
                 // A click on the status bar's item of that kind (the measure mode's opens its menu).
                 WorkflowManager.Instance.Invoke(() => mainForm.StatusBarItems.OfType<GCStatusBarItem>().FirstOrDefault(i => i.Kind == value)?.UserClick());
+            }
+            else if (label == "Photo")
+            {
+                // The camera of the panel shown takes that picture file, as it reports one taken.
+                GCCameraControl camera = PanelControls().OfType<GCCameraControl>().FirstOrDefault();
+                WorkflowManager.Instance.Invoke(() => camera?.UserPictureTaken(value));
             }
             else if (label == "Wait")
             {

@@ -462,7 +462,7 @@ namespace Brimeto.SCS900.Data.DataManagement
         }
         /// <summary>
         /// The host's popup: the nearest job point within the map's pick distance, else the nearest job line within it (each list
-        /// through the feature's filter), else the tapped location; the operations that apply to it and the feature enables, as the
+        /// through the feature's filter), else the current position within it, else the tapped location; the operations that apply to it and the feature enables, as the
         /// main form's menu (each entry its constant's name without "const"); the chosen one goes back to the feature with the object and the tap.
         /// </summary>
         public static void onTapAndHold(global::Brimeto.Notelib.NLLocation arg0, global::Brimeto.Notelib.NLLocation arg1, global::Brimeto.SCS900.Framework.Map.IGCMapFrame arg2, global::Brimeto.SCS900.UI.IGCUIFactory arg3, System.Func<int, object, global::Brimeto.Notelib.NLLocation, bool> arg4, System.Func<int, object, bool> arg5, System.Func<System.Collections.Generic.List<global::Brimeto.SCS900.Framework.Data.IGCShapeObject>, bool> arg6, System.Func<System.Collections.Generic.List<global::Brimeto.SCS900.Framework.Data.IGCShapeObject>, bool> arg7, bool arg8 = false)
@@ -475,7 +475,10 @@ namespace Brimeto.SCS900.Data.DataManagement
                 SCS900ShapeObjectDB.Instance.GetAllRegularPolylines(), l => l.SegmentCount > 0 && away(l) <= pick), away));
             arg6(points);
             arg7(lines);
-            object found = System.Linq.Enumerable.FirstOrDefault(points) ?? System.Linq.Enumerable.FirstOrDefault(lines) ?? (object)arg0;
+            // The current position: the one the feature hands (its 3D view's), else the one the frame's map shows.
+            global::Brimeto.Notelib.NLLocation current = arg1 ?? arg2.Map.GetCurrentLocation();
+            object found = System.Linq.Enumerable.FirstOrDefault(points) ?? System.Linq.Enumerable.FirstOrDefault(lines)
+                ?? (current != null && current.IsValid() && current.Inverse(arg0) <= pick ? new global::Brimeto.SCS900.Framework.Data.CurrentPositionTempPoint(current) : (object)arg0);
             var items = new System.Collections.Generic.List<object>();
             foreach (System.Reflection.FieldInfo field in typeof(TapHoldHelper).GetFields())
             {
@@ -488,7 +491,10 @@ namespace Brimeto.SCS900.Data.DataManagement
 
             arg3.GetMainForm().DisplayMenu(items.ToArray(), global::Brimeto.Notelib.NLSmartString.FromFixedText((found as global::Brimeto.SCS900.Framework.Data.IGCPoint)?.Name ?? found.ToString()));
         }
-        /// <summary>Whether the operation applies to the object: free tap information to a location; the others to a point or a line as they read it.</summary>
+        /// <summary>
+        /// Whether the operation applies to the object: free tap information to a location, mark up issue to the current position;
+        /// the others to a point or a line as they read it.
+        /// </summary>
         private static bool Applies(int id, object found)
         {
             var point = found as global::Brimeto.SCS900.Framework.Data.IGCPoint;
@@ -497,6 +503,7 @@ namespace Brimeto.SCS900.Data.DataManagement
             switch (id)
             {
                 case constFreeTapInformation: return found is global::Brimeto.Notelib.NLLocation;
+                case constMarkUpIssue: return found is global::Brimeto.SCS900.Framework.Data.CurrentPositionTempPoint;
                 case constCheckPoint: return point is global::Brimeto.SCS900.Framework.Data.IGCUtilityObject;
                 case constCheckLine: return line is global::Brimeto.SCS900.Framework.Data.IGCUtilityObject;
                 case constReinspection: case constRecheckLine: return point != null && (id == constReinspection) == (point is global::Brimeto.SCS900.Framework.Data.IGCUtilityNodePoint)

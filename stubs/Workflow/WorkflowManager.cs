@@ -157,6 +157,7 @@ namespace Brimeto.SCS900.Framework.Workflow
             { WORKFLOW_TYPE.WORKFLOW_TYPE_MEASURETSDATA, "TsMeasureControlPointWorkflow" },
             { WORKFLOW_TYPE.WORKFLOW_TYPE_MEASUREPROGRESS, "MeasureProgressWorkflow" },
             { WORKFLOW_TYPE.WF_ExecuteTransient, "MeasureModeSettingsWorkflow" },
+            { WORKFLOW_TYPE.SIDE_SHOT, "SideShotWorkflow" },
             { WORKFLOW_TYPE.wfRoadSettingRoadFeatureOffset, "SelectRoadFeatureOffsetWorkflow" },
             { WORKFLOW_TYPE.CREATE_ROAD_INSPECTION, "SelectCheckObjFromMapWorkflow" },
             { WORKFLOW_TYPE.FOOTPRINT, "FootprintWorkflow" },

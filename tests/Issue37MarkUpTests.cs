@@ -1,0 +1,70 @@
+namespace Brimeto.SCS900.FeatureSet.Tests
+{
+    using System;
+    using System.Collections.Generic;
+    using System.IO;
+    using System.Linq;
+
+    using Brimeto.SCS900.Data.DataManagement;
+    using Brimeto.SCS900.Framework.Data;
+    using Brimeto.SCS900.Framework.Settings;
+
+    using Xunit;
+
+    /// <summary>
+    /// Issue 37: an issue marked up at the current position (a photo and the point there) from a measure feature's tap and hold.
+    /// </summary>
+    public class Issue37MarkUpTests : IDisposable
+    {
+        private readonly List<IGCPoint> before;
+
+        public Issue37MarkUpTests()
+        {
+            HostRun.FreshDevicesAndJob();
+            before = SCS900ShapeObjectDB.Instance.GetAllPoints(null);
+        }
+
+        public void Dispose()
+        {
+            SCS900ShapeObjectDB.Instance.GetAllPoints(null).Except(before).ToList().ForEach(SCS900ShapeObjectDB.Instance.DeletePoint);
+            SCS900ShapeObjectDB.Instance.DesignSurface = new DesignSurface();
+            GlobalData.bMoveBackToLastMeasureFeature = false;
+            HostRun.FreshDevicesAndJob();
+        }
+
+        [Fact]
+        public void MarkUpAnIssueAtTheCurrentPosition()
+        {
+            // The receiver at 2003 N 1004 E 101.5 on a calibrated site; the hold 0.22 m from it (within the 6 m pick) takes the current
+            // position; the picture taken is kept as the work order's first photo and the issue point stored where the position is.
+            string media = GivenByCaller.TempFolder("i37_media_");
+            string snap = Path.GetTempFileName();
+            WOSettings.Instance.MediaPath = media;
+            try
+            {
+                string output = HostRun.Run("FEATURE_EXISTING_FXL_MAP", "Site=45,9,2000,1000", "Position=2003,1004,101.5", "Hold=2003.2,1004.1", "Menu=MarkUpIssue", "Photo=" + snap);
+
+                string name = System.Text.RegularExpressions.Regex.Match(output, @"stored: (\S+) N 2003\.000 E 1004\.000 Z 101\.500").Groups[1].Value;
+                IGCPoint issue = SCS900ShapeObjectDB.Instance.GetPointByName(name);
+                Assert.Equal(jobPointSubType.PHOTO_OVERVIEW, ((JOB_POINT_RECORD_TYPE)issue[PointAttributes.RecordType]).ePointRecSubType);
+                Assert.Equal(jobInspectionResultType.OK, ((JOB_INSPECTION_RESULT_GROUP)issue[PointAttributes.InspectionResultGroup]).eInspectionResult);
+                Assert.True(File.Exists(Path.Combine(media, "Photo_1.jpg")));
+            }
+            finally
+            {
+                WOSettings.Instance.MediaPath = string.Empty;
+                Directory.Delete(media, true);
+                File.Delete(snap);
+            }
+        }
+
+        [Fact]
+        public void AnIssueOnASiteNotCalibratedIsRefused()
+        {
+            string output = HostRun.Run("FEATURE_EXISTING_FXL_MAP", "Position=2003,1004,101.5", "Hold=2003.2,1004.1", "Menu=MarkUpIssue");
+
+            Assert.Contains("Err_IssueReportsNeedCalibSite", output);
+            Assert.DoesNotContain("stored:", output);
+        }
+    }
+}

@@ -12,7 +12,8 @@ namespace Brimeto.SCS900.FeatureSet.Tests
     using Xunit;
 
     /// <summary>
-    /// Issue 37: an issue marked up at the current position (a photo and the point there) from a measure feature's tap and hold.
+    /// Issue 37: an issue marked up at the current position (a photo and the point there) from a measure feature's tap and hold,
+    /// and a non-roadway surface staked from it.
     /// </summary>
     public class Issue37MarkUpTests : IDisposable
     {
@@ -65,6 +66,19 @@ namespace Brimeto.SCS900.FeatureSet.Tests
 
             Assert.Contains("Err_IssueReportsNeedCalibSite", output);
             Assert.DoesNotContain("stored:", output);
+        }
+
+        [Fact]
+        public void StakeANonRoadwaySurface()
+        {
+            // The plane through 2000 N 1000 E 100 rises 0.02 a metre east and falls 0.01 a metre north. The shot 5 m due north of the
+            // instrument (1990 N 990 E 101) is 1995 N 990 E 101; the plane there is 100 - 0.2 + 0.05 = 99.85: a cut of 1.15. Enter stakes it,
+            // and the stake report of the staked point shows it.
+            string output = HostRun.Run("FEATURE_EXISTING_FXL_MAP", "Design=2000,1000,100,0.02,-0.01", "Station=1990,990,101,0", "Hold=2010,1010", "Menu=StakeNonRoadSurface",
+                "Shot=0,90,5", "Key=Enter", "Accept", "Hold=1995,990", "Menu=StakeoutReport");
+
+            Assert.Contains("Lbl_Elevation: 99.850 m; Item_MeasuredPoint", output);
+            Assert.Contains("Lbl_DeltaNorthing: 0.000 m | Lbl_DeltaEasting: 0.000 m | Lbl_DeltaElev: 1.150 m", output);
         }
     }
 }

@@ -492,8 +492,8 @@ namespace Brimeto.SCS900.Data.DataManagement
             arg3.GetMainForm().DisplayMenu(items.ToArray(), global::Brimeto.Notelib.NLSmartString.FromFixedText((found as global::Brimeto.SCS900.Framework.Data.IGCPoint)?.Name ?? found.ToString()));
         }
         /// <summary>
-        /// Whether the operation applies to the object: free tap information to a location, mark up issue to the current position;
-        /// the others to a point or a line as they read it.
+        /// Whether the operation applies to the object: free tap information to a location, mark up issue to the current position,
+        /// stake non-roadway surface while a design surface is loaded; the others to a point or a line as they read it.
         /// </summary>
         private static bool Applies(int id, object found)
         {
@@ -504,6 +504,7 @@ namespace Brimeto.SCS900.Data.DataManagement
             {
                 case constFreeTapInformation: return found is global::Brimeto.Notelib.NLLocation;
                 case constMarkUpIssue: return found is global::Brimeto.SCS900.Framework.Data.CurrentPositionTempPoint;
+                case constStakeNonRoadSurface: return SCS900ShapeObjectDB.Instance.DesignSurface.IsLoaded();
                 case constCheckPoint: return point is global::Brimeto.SCS900.Framework.Data.IGCUtilityObject;
                 case constCheckLine: return line is global::Brimeto.SCS900.Framework.Data.IGCUtilityObject;
                 case constReinspection: case constRecheckLine: return point != null && (id == constReinspection) == (point is global::Brimeto.SCS900.Framework.Data.IGCUtilityNodePoint)

@@ -48,7 +48,6 @@ namespace Brimeto.SCS900.FeatureSet
         STAKEOUT_LINE_CATCH,
         STAKEOUT_LINE_SLOPE,
         STAKEOUT_PT_EDIT,
-        ftStakeNonRoadwaySurfaces,
         ftStakeoutGenerator,
         StakeoutPoint,
         MainMenu,
@@ -57,10 +56,10 @@ namespace Brimeto.SCS900.FeatureSet
         StakeoutRoad,
         StakeoutSurface,
         StakeoutLine,
+        SelectStakeObject,
         // 52 and 53: the numbers that the tap and hold hands the check start as the point and the line check.
         FEATURE_CHECK_POINT,
         FEATURE_CHECK_POINT_MAP,
-        SelectStakeObject,
         FEATURE_TYPE_JUNCTION_BOX_FLOOR_CHECK_POINT,
         FEATURE_TYPE_ECCENTRIC_BASE_PLATE_CHECK_POINT,
         FEATURE_TYPE_BASE_PLATE_CHECK_POINT,
@@ -225,5 +224,6 @@ namespace Brimeto.SCS900.FeatureSet
         MEASURE = FEATURE_CODE_FXL_MAP,
         STAKEOUT_LINE_SELECT_START_PT_AND_CHECK = FEATURE_CHECK_POINT_MAP,
         EDIT_CHECK = FEATURE_CHECK_LINE,
+        ftStakeNonRoadwaySurfaces = FEATURE_STAKE_OUT_SURFACE,
     }
 }

@@ -25,6 +25,7 @@ namespace Brimeto.SCS900.Host
     using Brimeto.SCS900.Framework.Data;
     using Brimeto.SCS900.Framework.Map;
     using Brimeto.SCS900.Framework.Position;
+    using Brimeto.SCS900.Framework.Settings;
     using Brimeto.SCS900.Framework.Sounds;
     using Brimeto.SCS900.Framework.Workflow;
     using Brimeto.SCS900.Framework.WorkflowArgs;
@@ -56,6 +57,8 @@ namespace Brimeto.SCS900.Host
             var application = new StandInApplication { MainForm = new GCMainForm(), SoundManager = new SoundManager() };
             application.UIFactory = new GCUIFactory(application, application.MainForm);
             WorkflowManager.Instance.UIFactory = application.UIFactory;
+            // The open work order's media folder, where its photos are kept: a folder of the user's temporary files.
+            WOSettings.Instance.MediaPath = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "WorkOrderMedia")).FullName;
             mainForm = (GCMainForm)application.MainForm;
 
             // The host's display languages (here the installed ones), the one the program runs in active; the regional settings list them.

@@ -37,10 +37,10 @@ namespace Brimeto.SCS900.FeatureSet.Tests
         public void MarkUpAnIssueAtTheCurrentPosition()
         {
             // The receiver at 2003 N 1004 E 101.5 on a calibrated site; the hold 0.22 m from it (within the 6 m pick) takes the current
-            // position; the picture taken is kept as the work order's first photo and the issue point stored where the position is.
-            string media = GivenByCaller.TempFolder("i37_media_");
+            // position; the picture taken is kept in the start's work order media folder and the issue point stored where the position is.
             string snap = Path.GetTempFileName();
-            WOSettings.Instance.MediaPath = media;
+            string picture = Guid.NewGuid().ToString();
+            File.WriteAllText(snap, picture);
             try
             {
                 string output = HostRun.Run("FEATURE_EXISTING_FXL_MAP", "Site=45,9,2000,1000", "Position=2003,1004,101.5", "Hold=2003.2,1004.1", "Menu=MarkUpIssue", "Photo=" + snap);
@@ -49,12 +49,11 @@ namespace Brimeto.SCS900.FeatureSet.Tests
                 IGCPoint issue = SCS900ShapeObjectDB.Instance.GetPointByName(name);
                 Assert.Equal(jobPointSubType.PHOTO_OVERVIEW, ((JOB_POINT_RECORD_TYPE)issue[PointAttributes.RecordType]).ePointRecSubType);
                 Assert.Equal(jobInspectionResultType.OK, ((JOB_INSPECTION_RESULT_GROUP)issue[PointAttributes.InspectionResultGroup]).eInspectionResult);
-                Assert.True(File.Exists(Path.Combine(media, "Photo_1.jpg")));
+                string kept = Directory.GetFiles(WOSettings.Instance.MediaPath, "Photo_*.jpg").Single(f => File.ReadAllText(f) == picture);
+                File.Delete(kept);
             }
             finally
             {
-                WOSettings.Instance.MediaPath = string.Empty;
-                Directory.Delete(media, true);
                 File.Delete(snap);
             }
         }

@@ -36,16 +36,16 @@ namespace Brimeto.SCS900.FeatureSet.Tests
         [Fact]
         public void MarkUpAnIssueAtTheCurrentPosition()
         {
-            // The receiver at 2003 N 1004 E 101.5 on a calibrated site; the hold 0.22 m from it (within the 6 m pick) takes the current
+            // The receiver at 8303 N 8404 E 101.5 on a calibrated site; the hold 0.22 m from it (within the 6 m pick) takes the current
             // position; the picture taken is kept in the start's work order media folder and the issue point stored where the position is.
             string snap = Path.GetTempFileName();
             string picture = Guid.NewGuid().ToString();
             File.WriteAllText(snap, picture);
             try
             {
-                string output = HostRun.Run("FEATURE_EXISTING_FXL_MAP", "Site=45,9,2000,1000", "Position=2003,1004,101.5", "Hold=2003.2,1004.1", "Menu=MarkUpIssue", "Photo=" + snap);
+                string output = HostRun.Run("FEATURE_EXISTING_FXL_MAP", "Site=45,9,8300,8400", "Position=8303,8404,101.5", "Hold=8303.2,8404.1", "Menu=MarkUpIssue", "Photo=" + snap);
 
-                string name = System.Text.RegularExpressions.Regex.Match(output, @"stored: (\S+) N 2003\.000 E 1004\.000 Z 101\.500").Groups[1].Value;
+                string name = System.Text.RegularExpressions.Regex.Match(output, @"stored: (\S+) N 8303\.000 E 8404\.000 Z 101\.500").Groups[1].Value;
                 IGCPoint issue = SCS900ShapeObjectDB.Instance.GetPointByName(name);
                 Assert.Equal(jobPointSubType.PHOTO_OVERVIEW, ((JOB_POINT_RECORD_TYPE)issue[PointAttributes.RecordType]).ePointRecSubType);
                 Assert.Equal(jobInspectionResultType.OK, ((JOB_INSPECTION_RESULT_GROUP)issue[PointAttributes.InspectionResultGroup]).eInspectionResult);
@@ -61,7 +61,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
         [Fact]
         public void AnIssueOnASiteNotCalibratedIsRefused()
         {
-            string output = HostRun.Run("FEATURE_EXISTING_FXL_MAP", "Position=2003,1004,101.5", "Hold=2003.2,1004.1", "Menu=MarkUpIssue");
+            string output = HostRun.Run("FEATURE_EXISTING_FXL_MAP", "Position=8303,8404,101.5", "Hold=8303.2,8404.1", "Menu=MarkUpIssue");
 
             Assert.Contains("Err_IssueReportsNeedCalibSite", output);
             Assert.DoesNotContain("stored:", output);

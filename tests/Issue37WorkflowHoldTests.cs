@@ -22,11 +22,11 @@ namespace Brimeto.SCS900.FeatureSet.Tests
         /// </summary>
         private static readonly string[] Volume =
         {
-            "Point=I37_A,2000,1000,10", "Point=I37_B,2000,1020,10", "Point=I37_C,2020,1020,10", "Point=I37_D,2020,1000,10", "Point=I37_P,2010,1010,16",
+            "Point=I37_A,8000,8000,10", "Point=I37_B,8000,8020,10", "Point=I37_C,8020,8020,10", "Point=I37_D,8020,8000,10", "Point=I37_P,8010,8010,16",
             "Line=I37_L1,I37_A,I37_B,I37_C,I37_D,I37_A",
-            "Point=I37_E,2030,1000,20", "Point=I37_F,2030,1012,20", "Point=I37_G,2042,1012,20", "Point=I37_H,2042,1000,20", "Point=I37_Q,2036,1006,23",
+            "Point=I37_E,8030,8000,20", "Point=I37_F,8030,8012,20", "Point=I37_G,8042,8012,20", "Point=I37_H,8042,8000,20", "Point=I37_Q,8036,8006,23",
             "Line=I37_L2,I37_E,I37_F,I37_G,I37_H,I37_E",
-            "Tap=2000,1010", "Tap=2030,1006",
+            "Tap=8000,8010", "Tap=8030,8006",
         };
 
         /// <summary>I37_K (3000 N 4000 E 100), I37_M (3000, 4030, 103), I37_N (3040, 4030, 107), I37_O (3040, 4000, 104).</summary>
@@ -52,7 +52,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
         {
             // Both: 4 triangles of 100 m² 6 m up at one corner (4 × 100 × 6 / 3 = 800) and 4 of 36 m² 3 m up (4 × 36 × 3 / 3 = 144):
             // 944 over 400 + 144 m². I37_L1 held and deleted: I37_L2 alone, 144 over 144 m².
-            string output = HostRun.Run(new[] { "ReviewEditDataWorkflow" }.Concat(Volume).Concat(new[] { "Hold=2000,1010", "Menu=DeleteLine" }).ToArray());
+            string output = HostRun.Run(new[] { "ReviewEditDataWorkflow" }.Concat(Volume).Concat(new[] { "Hold=8000,8010", "Menu=DeleteLine" }).ToArray());
 
             Assert.Contains("menu I37_L1: DeleteLine", output);
             Assert.Contains("Area: 144.000 | Area: 144.000; Cut: 144.000 | Cut: 144.000; Fill: 0.000 | Fill: 0.000; Volume: 144.000", output);
@@ -64,7 +64,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
         {
             GCUIFactory.Answer = MessageBoxResultType.Cancel;
 
-            string output = HostRun.Run(new[] { "ReviewEditDataWorkflow" }.Concat(Volume).Concat(new[] { "Hold=2000,1010", "Menu=DeleteLine" }).ToArray());
+            string output = HostRun.Run(new[] { "ReviewEditDataWorkflow" }.Concat(Volume).Concat(new[] { "Hold=8000,8010", "Menu=DeleteLine" }).ToArray());
 
             Assert.Contains("Warning_DeleteLineFormat(I37_L1) -> Cancel", output);
             Assert.Contains("Volume: 944.000", output);

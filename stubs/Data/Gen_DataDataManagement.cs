@@ -143,9 +143,10 @@ namespace Brimeto.SCS900.Data.DataManagement
         {
             return default;
         }
+        /// <summary>The job's utility line with that object id, or null.</summary>
         public global::Brimeto.SCS900.Framework.Data.IGCPolyline GetLineObjectFromObjectId(object arg0)
         {
-            return default;
+            return System.Linq.Enumerable.FirstOrDefault(System.Linq.Enumerable.OfType<global::Brimeto.SCS900.Framework.Data.UtilityLinePolyline>(InspectionDataManager.UtilityLines()), l => Equals(l.ObjectGuid, arg0));
         }
         public int GetLoadTimePoint()
         {

@@ -414,7 +414,10 @@ namespace Brimeto.SCS900.DataModel
         public IGCPoint PreviousInspectionPoint { get; set; }
         public object CustomRawGpsData { get; set; }
 
-        /// <summary>Stores the measured point (and, if asked, the design point) in the job; null when there is no measurement.</summary>
+        /// <summary>
+        /// Stores the measured point (and, if asked, the design point) in the job, as inspection points kept in the job's
+        /// inspection data when the results are stored; null when there is no measurement.
+        /// </summary>
         public IGCPoint SavePoint(IGCUIFactory uiFactory, Brimeto.SCS900.Framework.Map.IGCMapManager mapManager)
         {
             if (MeasuredLocation == null || !MeasuredLocation.IsValid())
@@ -422,15 +425,30 @@ namespace Brimeto.SCS900.DataModel
                 return null;
             }
             var db = Brimeto.SCS900.Data.DataManagement.SCS900ShapeObjectDB.Instance;
+            Func<NLLocation, string, IGCPoint> create = (location, name) =>
+            {
+                if (!ShouldStoreInspectionResults)
+                {
+                    return db.CreateJobPoint(location, name);
+                }
+                var inspectionPoint = new Brimeto.SCS900.Data.DataManagement.InspectionPoint(name, location);
+                db.SavePoint(inspectionPoint);
+                return inspectionPoint;
+            };
+            IGCPoint designPoint = null;
             if (ShouldCreateCheckDesignPoint && CheckDesignPointLocation != null && CheckDesignPointLocation.IsValid())
             {
-                db.CreateJobPoint(CheckDesignPointLocation, Convert.ToString(CheckDesignPointName));
+                designPoint = create(CheckDesignPointLocation, Convert.ToString(CheckDesignPointName));
             }
-            IGCPoint point = db.CreateJobPoint(MeasuredLocation, CheckedPointName);
+            IGCPoint point = create(MeasuredLocation, CheckedPointName);
             var jobPoint = point as Brimeto.SCS900.Data.DataManagement.JobPoint;
             if (jobPoint != null)
             {
                 jobPoint.Code = CheckedPointDescription;
+            }
+            if (ShouldStoreInspectionResults)
+            {
+                db.InspectionDataManager.Keep(this, designPoint, point);
             }
             return point;
         }

@@ -13,6 +13,8 @@ namespace Brimeto.SCS900.Framework.Data
     /// </summary>
     public class UtilityLinePolyline : JobPolyline, IGCUtilityLinePolyline, IGCInspectionPolyline, IGCUtilityRunPolyline
     {
+        public Guid ObjectGuid { get; } = Guid.NewGuid();
+
         public Dictionary<Guid, NLSmartString> AllInspectionCollections { get; } = new Dictionary<Guid, NLSmartString>();
 
         public IEnumerable<IGCInspectionDesignCriterion> InspectionCollection { get; } = new List<IGCInspectionDesignCriterion>();

@@ -2,8 +2,9 @@
 // UI factory, main form and map manager, creates the feature controller and calls Init, runs the
 // workflow that its command line names (or, for a FEATURE_TYPE name, changes to that feature),
 // prints its panel or screen, enters the Label=value arguments as a user would (Key=Enter presses
-// a key on the main window; Point, Line, Stake, Measure, Station, Site, Position, Road, Utility and Design put what the job finds in the job
-// and on the devices before it opens; Tap, Hold, Button and Shot hand it a map tap, a tap and hold, a left-bar or panel button and a shot),
+// a key on the main window; Point, Line, Stake, Measure, Station, Site, Position, Road, Utility, Node and Design put what the job finds in the job
+// and on the devices before it opens; Tap, Hold, Button and Shot hand it a map tap, a tap and hold, a left-bar or panel button and a shot;
+// Answer gives the next message boxes' answers),
 // presses accept (an Accept entry presses it where it stands, for a wizard's next step) and prints again.
 namespace Brimeto.SCS900.Host
 {
@@ -129,6 +130,7 @@ namespace Brimeto.SCS900.Host
             }
             finally
             {
+                GCUIFactory.NextAnswers.Clear();
                 if (controller != null && workflow == null)
                 {
                     Close(controller, output);
@@ -246,8 +248,8 @@ namespace Brimeto.SCS900.Host
             Print(output);
         }
 
-        /// <summary>The entries that the job finds when it opens: job points and lines, what to stake or measure, the station, the site's projection, the position, the road, the utility line to check, the design.</summary>
-        private static readonly string[] BeforeOpen = { "Point", "Line", "Stake", "Measure", "Station", "Site", "Position", "Road", "Utility", "Design" };
+        /// <summary>The entries that the job finds when it opens: job points and lines, what to stake or measure, the station, the site's projection, the position, the road, the utility line to check, the utility nodes, the design.</summary>
+        private static readonly string[] BeforeOpen = { "Point", "Line", "Stake", "Measure", "Station", "Site", "Position", "Road", "Utility", "Node", "Design" };
 
         private static string Label(string entry, out string value)
         {
@@ -266,7 +268,8 @@ namespace Brimeto.SCS900.Host
         /// Point=NAME,N,E[,Z] (no Z: the missing elevation) and Line=NAME,P1,P2,... (in the job), Stake=NAME (the job point or line that the
         /// feature stakes, as a tap and hold's stake hands it), Station=N,E,Z,HI (the host supports an
         /// instrument, which is connected and set up there), Site=LAT,LON,N,E (the job's projection: that latitude and
-        /// longitude in degrees at that grid position; the site calibrated on it), Position=N,E,Z[,SATS,HPREC,VPREC] (the receiver is connected and reports it).
+        /// longitude in degrees at that grid position; the site calibrated on it), Position=N,E,Z[,SATS,HPREC,VPREC] (the receiver is connected and reports it),
+        /// Utility=NAME,N1,E1,Z1,N2,E2,Z2 (a utility line of the job and its inspection data, picked to check), Node=NAME,N,E,Z (a utility node, a valve, of the job).
         /// </summary>
         private static bool Prepare(string label, string value, StandInApplication application, TextWriter output)
         {
@@ -290,6 +293,7 @@ namespace Brimeto.SCS900.Host
                 // As the job keeps a measured line: its data group (MeasureFXLMapFeature.CreateNewLine), its points' record type and curve flag.
                 IShapeAttributeMap attributes = db.CreateAttributeMap(line);
                 attributes[PolylineAttributes.DataGroup] = jobDataGroup.Line;
+                attributes[PolylineAttributes.Description] = names[0];
                 db.SetAttributeValues(line, attributes);
                 foreach (IGCPoint point in names.Skip(1).Select(db.GetPointByName))
                 {
@@ -336,14 +340,25 @@ namespace Brimeto.SCS900.Host
             }
             else if (label == "Utility")
             {
-                // Utility=NAME,N1,E1,Z1,N2,E2,Z2: a utility line of the job's inspection data, picked to check (as picking it leaves it).
+                // Utility=NAME,N1,E1,Z1,N2,E2,Z2: a utility line of the job and a run of its inspection data (its inspection collection named after it),
+                // picked to check (as picking it leaves it).
                 double[] ends = Numbers(value, 1);
-                var line = new UtilityLinePolyline { Name = names[0] };
+                var line = new UtilityLinePolyline { Name = names[0], InspectionCollectionGuid = Guid.NewGuid() };
+                line.AllInspectionCollections[line.InspectionCollectionGuid] = NLSmartString.FromFixedText(names[0]);
                 line.AddSegment(new JobSegment(new LocationPoint(new NLLocation(ends[1], ends[0], ends[2]), "A"), new LocationPoint(new NLLocation(ends[4], ends[3], ends[5]), "B")));
+                db.AddJobPolyline(line);
+                db.InspectionDataManager.RunPolylines.Add(line);
                 db.InspectionDataManager.ActivePolyline = line;
                 db.InspectionDataManager.ActiveRunPolyline = line;
                 db.InspectionDataManager.ActiveObject = line;
                 GlobalData.NewCheckObject = line;
+            }
+            else if (label == "Node")
+            {
+                // Node=NAME,N,E,Z: a utility node (a valve) of the job's utility design, on the design map, where the check features find it.
+                double[] node = Numbers(value, 1);
+                db.SavePoint(new UtilityNodePoint(names[0], new NLLocation(node[1], node[0], node[2]), SupportedUtilityNodeType.Valve));
+                WorkflowManager.Instance.CreateWorkflowArgsQuickModifier(typeof(MapOptionArgs)).SetBoolValue(MapOptionArgs.ShowDesignMap, true);
             }
             else if (label == "Design")
             {
@@ -370,7 +385,7 @@ namespace Brimeto.SCS900.Host
         /// feature takes it), Hold=N,E (a tap and hold on the feature's map), Shot=HA,VA,SD (degrees, metres: the instrument
         /// hands it), Position=N,E,Z[,SATS,HPREC,VPREC] (the receiver reports it again), Menu=ENTRY (the entry with that text of
         /// the menu shown: the feature's, or a tap and hold's), Status=KIND (a click on that status bar item), Wait=SECONDS (the user
-        /// waits, as for a static measurement's time); false for any other label.
+        /// waits, as for a static measurement's time), Answer=A[,B,...] (the next message boxes answer these, in turn); false for any other label.
         /// </summary>
         private static bool Hand(string label, string value)
         {
@@ -424,6 +439,14 @@ namespace Brimeto.SCS900.Host
             {
                 // A click on the status bar's item of that kind (the measure mode's opens its menu).
                 WorkflowManager.Instance.Invoke(() => mainForm.StatusBarItems.OfType<GCStatusBarItem>().FirstOrDefault(i => i.Kind == value)?.UserClick());
+            }
+            else if (label == "Answer")
+            {
+                // The next message boxes answer these, one a box in turn (then their affirmative answer again).
+                foreach (string answer in value.Split(','))
+                {
+                    GCUIFactory.NextAnswers.Enqueue((MessageBoxResultType)Enum.Parse(typeof(MessageBoxResultType), answer));
+                }
             }
             else if (label == "Wait")
             {

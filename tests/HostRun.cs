@@ -42,7 +42,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
 
         /// <summary>
         /// Puts the stand-in devices and job back as a fresh start finds them (no instrument or
-        /// receiver connected, no instrument capability, shot or target height, no station, no site calibration, no lines, no road file), for tests that rely on it.
+        /// receiver connected, no instrument capability, shot or target height, no station, no site calibration, no lines or utility runs, no road file), for tests that rely on it.
         /// </summary>
         public static void FreshDevicesAndJob()
         {
@@ -62,6 +62,8 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             {
                 SCS900ShapeObjectDB.Instance.DeleteJobPolyline(line);
             }
+
+            SCS900ShapeObjectDB.Instance.InspectionDataManager.RunPolylines.Clear();
 
             SCS900ShapeObjectDB.Instance.RoadDocument = null;
         }

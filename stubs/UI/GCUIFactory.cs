@@ -227,6 +227,9 @@ namespace Brimeto.SCS900.UI
         /// </summary>
         public static MessageBoxResultType? Answer { get; set; }
 
+        /// <summary>The answers the next message boxes give, one a box in turn, before <see cref="Answer"/>.</summary>
+        public static Queue<MessageBoxResultType> NextAnswers { get; } = new Queue<MessageBoxResultType>();
+
         public IApplication Application { get; set; }
 
         public IGCMainForm MainForm { get; set; }
@@ -607,7 +610,7 @@ namespace Brimeto.SCS900.UI
 
         public MessageBoxResultType ShowMessageBox(NLSmartString title, NLSmartString message, MessageBoxType type)
         {
-            MessageBoxResultType answer = Answer ?? Affirmative(type);
+            MessageBoxResultType answer = NextAnswers.Count > 0 ? NextAnswers.Dequeue() : Answer ?? Affirmative(type);
             Messages.Add(new ShownMessage { Kind = "MessageBox", Title = title, Text = message, Type = type, Answer = answer });
             return answer;
         }

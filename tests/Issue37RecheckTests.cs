@@ -29,11 +29,11 @@ namespace Brimeto.SCS900.FeatureSet.Tests
         [Fact]
         public void RecheckAValve()
         {
-            // The instrument at 7000 N 6020 E 101 shoots the valve V1 (7000 N 6030 E 101, where W1 starts) 10.03 m due east: 3 cm east of it.
+            // The instrument at 8000 N 4020 E 101 shoots the valve V1 (8000 N 4030 E 101, where W1 starts) 10.03 m due east: 3 cm east of it.
             // Accept saves the check, and the pick of the next object is accepted; the re-check shoots 10.01 m: 1 cm east.
-            string output = HostRun.Run("FEATURE_CHECK_POINT_MAP", "Utility=W1,7000,6030,101,7100,6030,111", "Node=V1,7000,6030,101", "Station=7000,6020,101,0",
-                "Hold=7000.5,6030", "Menu=CheckPoint", "Shot=90,90,10.03", "Key=Enter", "Accept", "Accept",
-                "Hold=7000.5,6030", "Menu=Reinspection", "Shot=90,90,10.01", "Key=Enter", "Accept");
+            string output = HostRun.Run("FEATURE_CHECK_POINT_MAP", "Utility=W1,8000,4030,101,8100,4030,111", "Node=V1,8000,4030,101", "Station=8000,4020,101,0",
+                "Hold=8000.5,4030", "Menu=CheckPoint", "Shot=90,90,10.03", "Key=Enter", "Accept", "Accept",
+                "Hold=8000.5,4030", "Menu=Reinspection", "Shot=90,90,10.01", "Key=Enter", "Accept");
 
             Assert.Contains("Lbl_DeltaNorthing: 0.000 m | Lbl_DeltaEasting: 0.030 m | Lbl_DeltaElev: 0.000 m | Lbl_DeltaHDist: 0.030 m", output);
             Assert.Contains("Lbl_DeltaNorthing: 0.000 m | Lbl_DeltaEasting: 0.010 m | Lbl_DeltaElev: 0.000 m | Lbl_DeltaHDist: 0.010 m", output);
@@ -44,29 +44,29 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             IGCPoint source;
             Assert.True(inspection.GetLastCheckedPointForDesign(valve, valve.ObjectGuid, out report, out collection, out checkedPoint, out source));
             Assert.True(GlobalData.bIsReinspection);
-            Assert.Equal(6030.010, source.Location.x, 6);
+            Assert.Equal(4030.010, source.Location.x, 6);
         }
 
         [Fact]
         public void RecheckALinesPoint()
         {
-            // W1 runs 100 m north from 2000 N 1000 E, 100 up to 110; the instrument at 2010 N 990 E 100 shoots 7 m due east: 997 E, 3 m west of
-            // W1 at station 10 (1000 E, 101), where the check keeps its design point. The re-check from there shoots 9 m: 999 E, 1 m west.
-            string output = HostRun.Run("FEATURE_CHECK_POINT_MAP", "Utility=W1,2000,1000,100,2100,1000,110", "Station=2010,990,100,0", "Shot=90,90,7", "Key=Enter", "Accept",
-                "Hold=2010,1000", "Menu=RecheckLine", "Shot=90,90,9", "Key=Enter", "Accept");
+            // W1 runs 100 m north from 8200 N 4000 E, 100 up to 110; the instrument at 8210 N 3990 E 100 shoots 7 m due east: 3997 E, 3 m west of
+            // W1 at station 10 (4000 E, 101), where the check keeps its design point. The re-check from there shoots 9 m: 3999 E, 1 m west.
+            string output = HostRun.Run("FEATURE_CHECK_POINT_MAP", "Utility=W1,8200,4000,100,8300,4000,110", "Station=8210,3990,100,0", "Shot=90,90,7", "Key=Enter", "Accept",
+                "Hold=8210,4000", "Menu=RecheckLine", "Shot=90,90,9", "Key=Enter", "Accept");
 
-            Assert.Contains("Lbl_DesignPoint | Lbl_Northing: 2010.000 m | Lbl_Easting: 1000.000 m | Lbl_Elevation: 101.000 m; Item_MeasuredPoint | Lbl_Northing: 2010.000 m | Lbl_Easting: 999.000 m", output);
+            Assert.Contains("Lbl_DesignPoint | Lbl_Northing: 8210.000 m | Lbl_Easting: 4000.000 m | Lbl_Elevation: 101.000 m; Item_MeasuredPoint | Lbl_Northing: 8210.000 m | Lbl_Easting: 3999.000 m", output);
             Assert.Contains("Lbl_DeltaNorthing: 0.000 m | Lbl_DeltaEasting: -1.000 m | Lbl_DeltaElev: -1.000 m | Lbl_DeltaHDist: 1.000 m", output);
 
             // Under the same report the re-check is the held point's last check (a new report would be kept on its own design point, stored after it).
-            IGCPoint held = SCS900ShapeObjectDB.Instance.GetAllPoints(null).First(p => p is IGCInspectionPoint && p.Location.x == 1000.0 && p.Location.y == 2010.0);
-            Assert.Equal(999.0, inspection.GetLastCheckedPointForDesign(held).Point.Location.x, 6);
+            IGCPoint held = SCS900ShapeObjectDB.Instance.GetAllPoints(null).First(p => p is IGCInspectionPoint && p.Location.x == 4000.0 && p.Location.y == 8210.0);
+            Assert.Equal(3999.0, inspection.GetLastCheckedPointForDesign(held).Point.Location.x, 6);
         }
 
         [Fact]
         public void AValveNeverCheckedOffersNoRecheck()
         {
-            string output = HostRun.Run("FEATURE_CHECK_POINT_MAP", "Utility=W1,7000,6030,101,7100,6030,111", "Node=V2,7100,6030,111", "Hold=7100,6030");
+            string output = HostRun.Run("FEATURE_CHECK_POINT_MAP", "Utility=W1,8000,4030,101,8100,4030,111", "Node=V2,8100,4030,111", "Hold=8100,4030");
 
             Assert.Contains("menu V2: CheckPoint", output);
             Assert.DoesNotContain("menu V2: Reinspection", output);
@@ -77,8 +77,8 @@ namespace Brimeto.SCS900.FeatureSet.Tests
         public void DeleteALineButKeepItsPoints()
         {
             // The delete warning names the line; the next box, delete its points too, is answered Cancel.
-            string output = HostRun.Run("FEATURE_EXISTING_FXL_MAP", "Point=D_A,7000,6000,100", "Point=D_B,7000,6020,101", "Line=D_L,D_A,D_B",
-                "Hold=7001,6010", "Answer=OK,Cancel", "Menu=DeleteLine");
+            string output = HostRun.Run("FEATURE_EXISTING_FXL_MAP", "Point=D_A,8400,4000,100", "Point=D_B,8400,4020,101", "Line=D_L,D_A,D_B",
+                "Hold=8401,4010", "Answer=OK,Cancel", "Menu=DeleteLine");
 
             Assert.Contains("Warning_DeleteLineFormat(D_L) -> OK", output);
             Assert.Contains("Warning_DeleteAllPointsOnLine -> Cancel", output);

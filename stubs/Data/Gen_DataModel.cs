@@ -148,6 +148,13 @@ namespace Brimeto.SCS900.DataModel
             get { return feature != null ? feature.Slope : base.WorkingSlope; }
         }
 
+        /// <summary>The working slope's rise over run (fill negative), as the plain catch point record stores the feature's slope.</summary>
+        public override double SlopeUsed(global::Brimeto.Notelib.NLLocation arg0)
+        {
+            var slope = WorkingSlope as global::Brimeto.SCS900.Framework.Data.SingleNodeXSectionSlope;
+            return slope != null ? slope.Slope : base.SlopeUsed(arg0);
+        }
+
         /// <summary>
         /// In tolerance when the shot <paramref name="arg1"/> lies closer to the target <paramref name="arg0"/> than the stake's horizontal
         /// tolerance (StakeoutSettingArgs.HorizontalTolerance, as GenerateMeasuredSurfaceCommand.cs:230 judges a stake); the deltas of the

@@ -97,7 +97,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
         }
 
         /// <summary>The road selection forgets the road and its models, and the job its roads.</summary>
-        private static void ForgetTheRoad()
+        internal static void ForgetTheRoad()
         {
             var selection = (StakeoutRoadSettingWorkflowArgs)WorkflowManager.Instance.GetWorkflowArgs("StakeoutRoadSelectionWorkflow");
             foreach (string key in new[] { Property.ArgsData.RoadSelectedAlignment, Property.ArgsData.RoadAlignment, Property.ArgsData.RoadSurface, Property.ArgsData.RoadCatchPointStakeoutOption })

@@ -222,12 +222,23 @@ namespace Brimeto.SCS900.Framework.Model
         }
 
         /// <summary>
-        /// The feature point's location, or, with a fixed horizontal offset by the adjacent segment (SelectRoadFeatureOffsetWorkflow),
-        /// the point that offset away from the feature point along the segment's line and grade, towards its far end; no other
-        /// offsets are worked out in the stand-in.
+        /// The feature point's location, or, with a fixed horizontal offset (SelectRoadFeatureOffsetWorkflow): by the adjacent segment,
+        /// the point that offset away from the feature point along the segment's line and grade, towards its far end; by a grade, the
+        /// point that offset across the road at the station, away from the centreline on the feature's side, its elevation changed by
+        /// the grade (rise over run) times the offset. No other offsets are worked out in the stand-in.
         /// </summary>
         public NLLocation GetStakeoutLoc(NLLocation measured)
         {
+            var graded = OffsetObj as SlopeBasedRoadStakeOffsetObject;
+            var plane = WorkingXSection == null ? null : WorkingXSection.XSectionPlane as XSectionPlane;
+            NLLocation across;
+            if (FeaturePoint != null && graded != null && plane != null && graded.HorizontalOffset.HorizontalOffsetType == StakeHorizontalOffset.Fixed
+                && plane.MapPointOntoXSection(FeaturePoint.Location, out across))
+            {
+                double outward = NLMath.Mod2PI(plane.Azimuth + (across.x < 0 ? -System.Math.PI : System.Math.PI) / 2);
+                return FeaturePoint.Location.Traverse3D(outward, graded.FixedHorizontalOffset, graded.Slope * graded.FixedHorizontalOffset);
+            }
+
             var adjacent = OffsetObj as AdjacentSegmentBasedRoadFeatureOffsetObject;
             if (FeaturePoint == null || adjacent == null || adjacent.AdjacentSegment == null || adjacent.HorizontalOffset.HorizontalOffsetType != StakeHorizontalOffset.Fixed)
             {

@@ -281,10 +281,10 @@ namespace Brimeto.SCS900.UI
             return Controls.Contains(control);
         }
 
-        /// <summary>The user types into the row's text field (the first visible one).</summary>
+        /// <summary>The user types into the row's text or slope field (the first visible one).</summary>
         public override void UserEnter(string value)
         {
-            GCEditableTextControl field = Controls.OfType<GCEditableTextControl>().FirstOrDefault(c => c.Visible);
+            HeadlessControl field = Controls.OfType<HeadlessControl>().FirstOrDefault(c => c.Visible && (c is GCEditableTextControl || c is GCEnterSlopeControl));
             if (field == null)
             {
                 base.UserEnter(value);
@@ -1402,6 +1402,8 @@ namespace Brimeto.SCS900.UI
 
         private string valueText = string.Empty;
 
+        private bool unreadable;
+
         public GCEnterSlopeControl(bool first, bool second = false, bool showSlopeValue = true, bool showElevation = true, bool showVerticalDistance = true, bool showSurfaceElevation = true)
         {
             Options = new[] { first, second, showSlopeValue, showElevation, showVerticalDistance, showSurfaceElevation };
@@ -1453,6 +1455,11 @@ namespace Brimeto.SCS900.UI
         {
             get
             {
+                if (unreadable)
+                {
+                    return method + " " + valueText;
+                }
+
                 switch (method)
                 {
                     case SlopeMethod.VerticalDistance:
@@ -1469,7 +1476,7 @@ namespace Brimeto.SCS900.UI
             }
         }
 
-        /// <summary>A method name switches the method; otherwise the text is the value in the current method.</summary>
+        /// <summary>A method name switches the method; otherwise the text is the value in the current method (kept as typed).</summary>
         public override void UserEnter(string value)
         {
             if (Enum.TryParse(value, out SlopeMethod newMethod) && !char.IsDigit(value[0]) && value[0] != '-')
@@ -1478,11 +1485,9 @@ namespace Brimeto.SCS900.UI
                 return;
             }
 
+            // Text that is no value is kept and shown as typed: the task's RecalculateSlope judges it on accept.
             valueText = value;
-            if (!RecalculateSlope())
-            {
-                throw new FormatException("'" + value + "' is no value for " + method + ".");
-            }
+            unreadable = !RecalculateSlope();
         }
 
         public void LinkSlopeMethod(IGCEnterSlopeControl other)

@@ -498,7 +498,10 @@ namespace Brimeto.SCS900.Data.DataManagement
             return new StationPoint(location, station);
         }
 
-        /// <summary>Plan location (elevation interpolated) and azimuth at the station; beyond the ends the end segments go on straight.</summary>
+        /// <summary>
+        /// Plan location (elevation interpolated, missing unless both ends of the segment have one) and azimuth at the station; beyond
+        /// the ends the end segments go on straight.
+        /// </summary>
         private bool Locate(double station, out NLLocation location, out double azimuth)
         {
             location = NLLocation.GetInvalidLoc();
@@ -519,7 +522,11 @@ namespace Brimeto.SCS900.Data.DataManagement
                 {
                     azimuth = a.Azimuth(b);
                     location = a.Traverse2D(azimuth, remaining);
-                    if (a.IsVerticalValid() && b.IsVerticalValid() && length > 0)
+                    if (!a.IsVerticalValid() || !b.IsVerticalValid())
+                    {
+                        location.z = NLConstants.MissingValue;
+                    }
+                    else if (length > 0)
                     {
                         location.z = a.z + (b.z - a.z) * remaining / length;
                     }

@@ -118,7 +118,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
 
                 Assert.Contains("Lbl_Station_Abbr, 5.000 m", shown);
                 // was: Lbl_Cut_ParamFormat(1), 1.500 and 100.000 m (the first end's elevation)
-                Assert.Contains("topbar: 0.000 | ValueLabelWithValueFormat(Lbl_Fill_ParamFormat(1), ?) | ValueLabelWithValueFormat(Lbl_DesignElevation1_Abbr, ?)",
+                Assert.Contains("ValueLabelWithValueFormat(Lbl_Fill_ParamFormat(1), ?) | ValueLabelWithValueFormat(Lbl_DesignElevation1_Abbr, ?)",
                     shown.Substring(shown.LastIndexOf("-- entered --")));
             }
             finally

@@ -16,31 +16,28 @@ namespace Brimeto.SCS900.FeatureSet.Tests
     public class Issue38Tests
     {
         /// <summary>
-        /// The catch point of hinge H (1000 E 2000 N) staked from a station at 990 E 2000 N 46 Z with a shot due east, then marked:
-        /// the dual stake (lateral offset 2) of hinge 50 with the catch point 4 m out and 4 m below, on the fill slope (-1); the batter
-        /// rails (inner offset 0.5, width 1) of hinge 44 with the catch point 2 m out and 2 m above, on the cut slope (+1). The stored
-        /// catch point record's hinge carries that slope, as the plain catch point record stores it.
+        /// The catch point of hinge H (1000 E 2000 N 44 Z) staked from a station at 990 E 2000 N 46 Z with a shot due east, 2 m out and
+        /// 2 m above, then marked with batter rails (inner offset 0.5, width 1): the stored catch point record's hinge carries the cut
+        /// slope, +1 (1:1 up), as the plain catch point record stores it (the dual stake's fill slope: MultiStakeRecordTests).
         /// </summary>
-        [Theory]
-        [InlineData(50, -1, "Shot=90,90,14 Menu=Btn_Settings Menu=Menu_CatchPointMarking Lbl_SelectCatchpointMethodPrompt=Item_DualStake Lbl_InnerOuterLateralOffset=2 "
-            + "Accept Key=Enter Accept Shot=90,90,16 Key=Enter Accept")]
-        [InlineData(44, 1, "Shot=90,90,12 Menu=Btn_Settings Menu=Menu_CatchPointMarking Lbl_SelectCatchpointMethodPrompt=Item_BatterRail Lbl_CutInnerStakeOffset=0.5 "
-            + "Lbl_CutBatterRailWidth=1 Accept Key=Enter Shot=90,90,12.5 Key=Enter Accept Shot=90,90,13.5 Key=Enter Accept")]
-        public void TheMultiStakeRecordCarriesTheSlopeOfTheCatchPoint(double hinge, double slope, string marking)
+        [Fact]
+        public void TheBatterRailRecordCarriesTheSlopeOfTheCatchPoint()
         {
             HostRun.FreshDevicesAndJob();
             StakeStandIn.NewJobSettings();
             List<IGCPoint> before = SCS900ShapeObjectDB.Instance.GetAllPoints(new NLExtents());
             try
             {
-                HostRun.Run(new[] { "FEATURE_STAKE_OUT_LINE_CATCH_POINT", "Point=H,2000,1000," + hinge, "Stake=H", "Station=2000,990,46,0" }.Concat(marking.Split(' ')).ToArray());
+                HostRun.Run("FEATURE_STAKE_OUT_LINE_CATCH_POINT", "Point=H,2000,1000,44", "Stake=H", "Station=2000,990,46,0", "Shot=90,90,12", "Menu=Btn_Settings",
+                    "Menu=Menu_CatchPointMarking", "Lbl_SelectCatchpointMethodPrompt=Item_BatterRail", "Lbl_CutInnerStakeOffset=0.5", "Lbl_CutBatterRailWidth=1", "Accept",
+                    "Key=Enter", "Shot=90,90,12.5", "Key=Enter", "Accept", "Shot=90,90,13.5", "Key=Enter", "Accept");
 
                 IGCPoint record = SCS900ShapeObjectDB.Instance.GetAllPoints(new NLExtents()).Except(before).Single(p => p[PointAttributes.HingePoint] != null);
-                Assert.Equal(slope, ((JOB_STAKEOUT_HINGEPT)record[PointAttributes.HingePoint]).dSlope, 6); // was: 0
+                Assert.Equal(1, ((JOB_STAKEOUT_HINGEPT)record[PointAttributes.HingePoint]).dSlope, 6); // was: 0
             }
             finally
             {
-                foreach (Param setting in new Param[] { StakeoutCatchPointSettingWorkflowArgs.StakeCPDualLateralOffset, StakeoutCatchPointSettingWorkflowArgs.StakeCPBatterRailCutInnerOffset,
+                foreach (Param setting in new Param[] { StakeoutCatchPointSettingWorkflowArgs.StakeCPBatterRailCutInnerOffset,
                     StakeoutCatchPointSettingWorkflowArgs.StakeCPBatterRailCutRailWidth })
                 {
                     WorkflowManager.Instance.CreateWorkflowArgsQuickModifier(typeof(BaseWorkflowArgs)).ResetParamValue(setting);

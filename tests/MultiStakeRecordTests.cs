@@ -12,13 +12,14 @@ namespace Brimeto.SCS900.FeatureSet.Tests
 
     using Xunit;
 
-    /// <summary>The multi-stake record's hinge and top of stake.</summary>
+    /// <summary>The multi-stake record's hinge, slope and top of stake.</summary>
     public class MultiStakeRecordTests
     {
         /// <summary>
         /// The dual stake from the point catch point of H34 (987 E 1990 N 100 Z), as the start runs it: the catch point mark (997 E
         /// 1990 N 95 Z) staked with the top of stake at 96.2, the second mark with 96.4. The stored catch point record carries the
-        /// hinge (H34, azimuth 90 degrees, the slope running right) and the catch point's top of stake, 96.2.
+        /// hinge (H34, azimuth 90 degrees, the fill slope running right, -1 as the plain catch point record stores it) and the catch
+        /// point's top of stake, 96.2.
         /// </summary>
         [Fact]
         public void TheDualStakesRecordCarriesTheHingeAndTheTopOfStake()
@@ -37,6 +38,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
                 Assert.True(new NLLocation(987, 1990, 100).IsEqual(new NLLocation(hinge.dHingePtE, hinge.dHingePtN, hinge.dHingePtElv)));
                 Assert.Equal(Math.PI / 2, hinge.dAzimuth, 6);
                 Assert.False(hinge.bLeft);
+                Assert.Equal(-1, hinge.dSlope, 6); // the fill slope, 1:1 down; was: 0
                 Assert.Equal(96.2, ((JOB_TOPOFSTAKE_ELV)staked[PointAttributes.TopOfStakeElv]).dTopOfStkElv, 6); // was: no top of stake
             }
             finally

@@ -6,7 +6,6 @@ namespace Brimeto.SCS900.FeatureSet.Tests
 
     using Brimeto.SCS900.Data.DataManagement;
     using Brimeto.SCS900.Framework.Data;
-    using Brimeto.SCS900.UI;
 
     using Xunit;
 
@@ -42,7 +41,6 @@ namespace Brimeto.SCS900.FeatureSet.Tests
 
         public void Dispose()
         {
-            GCUIFactory.Answer = null;
             SCS900ShapeObjectDB.Instance.GetAllPoints(null).Except(before).ToList().ForEach(SCS900ShapeObjectDB.Instance.DeletePoint);
             HostRun.FreshDevicesAndJob();
         }
@@ -62,9 +60,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
         [Fact]
         public void ACancelledDeleteKeepsTheBoundaryInTheVolume()
         {
-            GCUIFactory.Answer = MessageBoxResultType.Cancel;
-
-            string output = HostRun.Run(new[] { "ReviewEditDataWorkflow" }.Concat(Volume).Concat(new[] { "Hold=8000,8010", "Menu=DeleteLine" }).ToArray());
+            string output = HostRun.Run(new[] { "ReviewEditDataWorkflow" }.Concat(Volume).Concat(new[] { "Hold=8000,8010", "Answer=Cancel", "Menu=DeleteLine" }).ToArray());
 
             Assert.Contains("Warning_DeleteLineFormat(I37_L1) -> Cancel", output);
             Assert.Contains("Volume: 944.000", output);

@@ -11,5 +11,11 @@ namespace Brimeto.SCS900.Framework.Data
         }
 
         public NLLocation Location { get; set; }
+
+        /// <summary>Its location, as the tap and hold's popup titles it.</summary>
+        public override string ToString()
+        {
+            return Location.ToString();
+        }
     }
 }

@@ -148,9 +148,11 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             try
             {
                 B4.Open("PointManagerEditWorkflow", args);
-                B4.Enter(B4.Panel().Find("Lbl_AntennaTargetHeight"), "elevation");
+                // A control point's edit keeps the height or elevation box out of its layout (hidden): the box itself.
+                GCEnterHeightOrElevationControl box = B4.Panel().AllControls().OfType<GCEnterHeightOrElevationControl>().Single();
+                B4.Enter(box, "elevation");
 
-                Assert.Equal("ePointElevation ?", B4.Panel().Find("Lbl_AntennaTargetHeight").Display);
+                Assert.Equal("ePointElevation ?", box.Display);
             }
             finally
             {

@@ -203,10 +203,20 @@ namespace Brimeto.SCS900.Data.DataManagement
         void SaveRoadFile();
     }
 
-    /// <summary>The job's file as the start or a test names it.</summary>
-    public partial class GCJobDocument : IGCJobDocument
+    /// <summary>The job's file as the start or a test names it; the document its points belong to (kept in the job, editable).</summary>
+    public partial class GCJobDocument : IGCJobDocument, Brimeto.SCS900.Framework.Data.IGCShapeObjectDocument
     {
         public string FileName { get; set; } = string.Empty;
+
+        public GCDocumentType DocumentType
+        {
+            get { return GCDocumentType.Office; }
+        }
+
+        public bool IsReadOnly()
+        {
+            return false;
+        }
     }
 
     public partial class SCS900ShapeObjectDB

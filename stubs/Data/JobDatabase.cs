@@ -408,9 +408,10 @@ namespace Brimeto.SCS900.Data.DataManagement
             }
         }
 
+        /// <summary>The job's document.</summary>
         public IGCShapeObjectDocument OwnerDocument
         {
-            get { return null; }
+            get { return SCS900ShapeObjectDB.Instance.JobDocument; }
         }
 
         public Brimeto.SCS900.Framework.Data.SQLite.IGCShapeLayer GetLayer()

@@ -38,7 +38,14 @@ namespace Brimeto.SCS900.UI
             return Enumerable.Empty<IGCUIControl>();
         }
 
-        public bool Visible { get; set; } = true;
+        /// <summary>Shown: set so, and not taken out of the layout.</summary>
+        public bool Visible
+        {
+            get { return visible && VisibleInLayout; }
+            set { visible = value; }
+        }
+
+        private bool visible = true;
 
         public bool VisibleInLayout { get; set; } = true;
 

@@ -370,14 +370,73 @@ namespace Brimeto.SCS900.Data.DataManagement
         {
             SCS900ShapeObjectDB.Instance.DeletePoint(arg0);
         }
+        /// <summary>
+        /// The project's attribute edit of the object's FXL code (a point's code, a line's header record's) when the code has supported
+        /// attributes; accepted, they go into the point's record, or those of the line's points (as MeasureFXLMapFeature.11.cs:113-133 keeps a line's).
+        /// </summary>
         public static void EditFeatureAttributes(global::Brimeto.SCS900.Framework.Data.IGCShapeObject arg0, System.Func<global::Brimeto.SCS900.Framework.Workflow.IWorkflow, bool> arg1)
         {
+            var handler = (global::Brimeto.SCS900.Data.JobData.FxlJobFileHandler)SCS900ShapeObjectDB.Instance.GetJobFxlHandler();
+            var point = arg0 as global::Brimeto.SCS900.Framework.Data.IGCPoint;
+            var line = arg0 as global::Brimeto.SCS900.Data.JobData.GCJobPolyline;
+            string code = point != null ? point.Code : handler.ReadCodeNameFromPolyHeaderRecord(line);
+            global::Brimeto.SCS900.Framework.Data.FxlCode fxlCode;
+            if (string.IsNullOrEmpty(code) || !SCS900ShapeObjectDB.Instance.GetFxlFile().FindCode(code, out fxlCode))
+            {
+                return;
+            }
+
+            var attributes = new global::Brimeto.SCS900.Framework.Data.FxlCodeAttribute(fxlCode);
+            if (attributes.GetSupportedAttributeCount() <= 0)
+            {
+                return;
+            }
+
+            global::Brimeto.SCS900.Framework.Workflow.WorkflowManager.Instance.CreateWorkflowArgsQuickModifier(typeof(global::Brimeto.SCS900.Framework.WorkflowArgs.FxlAttributeEditWorkflowArgs))
+                .SetValue(global::Brimeto.SCS900.Framework.WorkflowArgs.FxlAttributeEditWorkflowArgs.FxlAttributeEditTitle, global::Brimeto.SCS900.Resources.SCS900Strings.Workflow_Attributes);
+            var workflow = global::Brimeto.SCS900.Framework.Workflow.WorkflowManager.Instance.CreateWorkflow(global::Brimeto.SCS900.Framework.Workflow.WORKFLOW_TYPE.FXL_ATTRIBUTE_EDIT);
+            workflow.Args.SetData(global::Brimeto.SCS900.Framework.WorkflowArgs.FxlAttributeEditWorkflowArgs.FxlAttributeData, attributes);
+            if (!arg1(workflow))
+            {
+                return;
+            }
+
+            for (int i = 0; i < (point != null ? 1 : line.PointCount); i++)
+            {
+                handler.EditFxlCodeToPointRecord((point ?? line.GetPoint(i)) as global::Brimeto.SCS900.Data.JobData.GCJobPoint, attributes);
+            }
         }
+        /// <summary>
+        /// The project's point edit on the point: a point manager of the job's points, the point current (under the key the point
+        /// manager hands it, PointManagerWorkflow.cs:41, and the edit task's), opened as from the tap and hold (no next or previous).
+        /// </summary>
         public static void EditObjectData(global::Brimeto.SCS900.Framework.Data.IGCPoint arg0, global::Brimeto.SCS900.Framework.Map.IGCMapManager arg1, System.Func<global::Brimeto.SCS900.Framework.Workflow.IWorkflow, bool> arg2)
         {
+            var manager = new SCS900PointManager();
+            manager.SetCurrentPoint(new PointItem(arg0));
+            var args = global::Brimeto.SCS900.Framework.Workflow.WorkflowManager.Instance.GetWorkflowArgs("PointManagerEditWorkflow");
+            args.SetData(string.Empty, manager);
+            args.SetData("POINT_MANAGER_ARG", manager);
+            var quick = global::Brimeto.SCS900.Framework.Workflow.WorkflowManager.Instance.CreateWorkflowArgsQuickModifier(typeof(global::Brimeto.SCS900.Framework.WorkflowArgs.PointManagerWorkflowArgs));
+            quick.SetBoolValue(global::Brimeto.SCS900.Framework.WorkflowArgs.PointManagerWorkflowArgs.AccessFromTapHold, true);
+            try
+            {
+                arg2(global::Brimeto.SCS900.Framework.Workflow.WorkflowManager.Instance.CreateWorkflow("PointManagerEditWorkflow"));
+            }
+            finally
+            {
+                quick.ResetParamValue(global::Brimeto.SCS900.Framework.WorkflowArgs.PointManagerWorkflowArgs.AccessFromTapHold);
+                args.SetData(string.Empty, null);
+                args.SetData("POINT_MANAGER_ARG", null);
+            }
         }
+        /// <summary>A point's data as above; the project has no edit of a line's data.</summary>
         public static void EditObjectData(global::Brimeto.SCS900.Framework.Data.IGCShapeObject arg0, global::Brimeto.SCS900.Framework.Map.IGCMapManager arg1, System.Func<global::Brimeto.SCS900.Framework.Workflow.IWorkflow, bool> arg2)
         {
+            if (arg0 is global::Brimeto.SCS900.Framework.Data.IGCPoint point)
+            {
+                EditObjectData(point, arg1, arg2);
+            }
         }
         /// <summary>Adds the job's utility lines that pass within the distance of (x, y) in plan.</summary>
         public static void FindCheckLines(double arg0, double arg1, double arg2, object arg3, System.Collections.Generic.List<global::Brimeto.SCS900.Framework.Data.IGCShapeObject> arg4, global::Brimeto.SCS900.Framework.Data.IGCUtilityRunPolyline arg5)

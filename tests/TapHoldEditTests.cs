@@ -1,0 +1,103 @@
+namespace Brimeto.SCS900.FeatureSet.Tests
+{
+    using System;
+    using System.Linq;
+
+    using Brimeto.Notelib;
+    using Brimeto.SCS900.Data.DataManagement;
+    using Brimeto.SCS900.Framework.Data;
+    using Brimeto.SCS900.Framework.WorkflowArgs;
+
+    using Xunit;
+
+    /// <summary>The map's tap and hold in a feature, from the start: edit a point's data, edit its FXL attributes.</summary>
+    public class TapHoldEditTests : IDisposable
+    {
+        public TapHoldEditTests()
+        {
+            HostRun.FreshDevicesAndJob();
+        }
+
+        /// <summary>Takes the tests' points out of the job again.</summary>
+        public void Dispose()
+        {
+            foreach (IGCPoint point in new[] { "TE_P", "TE_Q", "TE_T", "TE_N" }.Select(SCS900ShapeObjectDB.Instance.GetPointByName).Where(p => p != null))
+            {
+                SCS900ShapeObjectDB.Instance.DeletePoint(point);
+            }
+
+            HostRun.FreshDevicesAndJob();
+        }
+
+        [Fact]
+        public void EditThePointsData()
+        {
+            // The point edit opens on the held point (a job point: a design point), as from the tap and hold; saved, the job point has the new name, code and elevation.
+            string output = HostRun.Run("FEATURE_EXISTING_FXL_MAP", "Point=TE_P,5000,5000,10", "Hold=5000,5000", "Menu=EditData",
+                "Lbl_PointName=TE_Q", "Lbl_PointCode=KERB", "Lbl_Elevation=12.5", "Button=Btn_Save");
+
+            Assert.Contains("[Lbl_EditPoint]", output);
+            Assert.Contains("Lbl_PointType: Lbl_PointType | Lbl_DesignPoint", output);
+            Assert.False(PointManagerWorkflowArgs.AccessFromTapHold.BoolValue);
+
+            string info = HostRun.Run("FEATURE_EXISTING_FXL_MAP", "Hold=5000,5000", "Menu=PointInformation");
+
+            Assert.Contains("Lbl_PointInformation | Lbl_PointName: TE_Q | Lbl_PointCode: KERB | ", info);
+            Assert.Matches(@"Lbl_(Easting: 5000\.000 m \| Lbl_Northing: 5000\.000|Northing: 5000\.000 m \| Lbl_Easting: 5000\.000) m \| Lbl_Elevation: 12\.500 m", info);
+        }
+
+        /// <summary>The job's FXL file holds the point codes TE_TREE (species, height) and TE_BARE (no attributes), as the host loads it.</summary>
+        private static FxlCode[] Codes()
+        {
+            var tree = new FxlCode("TE_TREE", FXLFILE_FEATURE.FXLFT_POINT);
+            tree.AppendAttribute(new FXLStringAttribute { m_sName = "Species" });
+            tree.AppendAttribute(new FXLDoubleAttribute { m_sName = "Height" });
+            var codes = new[] { tree, new FxlCode("TE_BARE", FXLFILE_FEATURE.FXLFT_POINT) };
+            SCS900ShapeObjectDB.Instance.GetFxlFile().m_CodeLists.AddRange(codes);
+            return codes;
+        }
+
+        [Fact]
+        public void EditThePointsAttributes()
+        {
+            // The job point TE_T has the code TE_TREE.
+            FxlCode[] codes = Codes();
+            SCS900ShapeObjectDB.Instance.CreateJobPoint(new NLLocation(5050, 5050, 20), "TE_T").Code = "TE_TREE";
+            try
+            {
+                HostRun.Run("FEATURE_EXISTING_FXL_MAP", "Hold=5050,5050", "Menu=EditAttributes", "Species=Oak", "Height=12.5");
+
+                // The point's information shows the attributes kept with it.
+                string info = HostRun.Run("FEATURE_EXISTING_FXL_MAP", "Hold=5050,5050", "Menu=PointInformation");
+
+                Assert.Contains("Lbl_PointName: TE_T | Lbl_PointCode: TE_TREE | ", info);
+                Assert.Contains("Lbl_Elevation: 20.000 m; Lbl_FxlInfo | Species: Oak | Height: 12.5", info);
+            }
+            finally
+            {
+                SCS900ShapeObjectDB.Instance.GetFxlFile().m_CodeLists.RemoveAll(codes.Contains);
+            }
+        }
+
+        [Theory]
+        [InlineData(null)]
+        [InlineData("TE_NONE")]
+        [InlineData("TE_BARE")]
+        public void NoCodeOfTheJobWithAttributesOpensNoAttributes(string code)
+        {
+            // No code, a code the job's FXL file does not hold, a code without attributes: nothing to edit.
+            FxlCode[] codes = Codes();
+            SCS900ShapeObjectDB.Instance.CreateJobPoint(new NLLocation(5080, 5080, 20), "TE_N").Code = code;
+            try
+            {
+                string output = HostRun.Run("FEATURE_EXISTING_FXL_MAP", "Hold=5080,5080", "Menu=EditAttributes");
+
+                Assert.DoesNotContain("[Workflow_Attributes]", output);
+            }
+            finally
+            {
+                SCS900ShapeObjectDB.Instance.GetFxlFile().m_CodeLists.RemoveAll(codes.Contains);
+            }
+        }
+    }
+}

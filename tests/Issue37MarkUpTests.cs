@@ -8,6 +8,8 @@ namespace Brimeto.SCS900.FeatureSet.Tests
     using Brimeto.SCS900.Data.DataManagement;
     using Brimeto.SCS900.Framework.Data;
     using Brimeto.SCS900.Framework.Settings;
+    using Brimeto.SCS900.Framework.Workflow;
+    using Brimeto.SCS900.Framework.WorkflowArgs;
 
     using Xunit;
 
@@ -30,6 +32,8 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             SCS900ShapeObjectDB.Instance.GetAllPoints(null).Except(before).ToList().ForEach(SCS900ShapeObjectDB.Instance.DeletePoint);
             SCS900ShapeObjectDB.Instance.DesignSurface = new DesignSurface();
             GlobalData.bMoveBackToLastMeasureFeature = false;
+            // The issue report leaves a side shot as the last point type (BaseMeasureFeature.20.cs:146), which the measure features show.
+            WorkflowManager.Instance.CreateWorkflowArgsQuickModifier(typeof(SaveObjectWorkflowArgs)).ResetParamValue(SaveObjectWorkflowArgs.LastPointType);
             HostRun.FreshDevicesAndJob();
         }
 

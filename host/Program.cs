@@ -183,7 +183,7 @@ namespace Brimeto.SCS900.Host
             output.WriteLine("feature: {0}", shown != null ? shown.GetType().Name : WorkflowManager.Instance.ActiveWorkflow != null ? "opening (its workflow shows)" : "not activated");
         }
 
-        /// <summary>Enters the Label=value arguments (an Accept entry presses accept where it stands), presses accept and prints what shows.</summary>
+        /// <summary>Enters the Label=value arguments (an Accept or Cancel entry presses accept or cancel where it stands), presses accept and prints what shows.</summary>
         private static int Interact(string[] args, TextWriter output, IWorkflow workflow)
         {
             Print(output);
@@ -195,6 +195,13 @@ namespace Brimeto.SCS900.Host
                 if (entry == "Accept")
                 {
                     Accept(output, true);
+                    continue;
+                }
+
+                if (entry == "Cancel")
+                {
+                    // The cancel (or close) of the workflow that shows, where it stands.
+                    WorkflowManager.Instance.ActiveWorkflow?.Cancel();
                     continue;
                 }
 

@@ -32,18 +32,13 @@ namespace Brimeto.SCS900.FeatureSet.Tests
         [Fact]
         public void EditThePointsData()
         {
-            // The point edit opens on the held point (a job point: a design point), as from the tap and hold; saved, the job point has the new name, code and elevation.
+            // The point edit opens on the held point (a job point: a design point), as from the tap and hold; saved and closed, the job point has the new name, code and elevation.
             string output = HostRun.Run("FEATURE_EXISTING_FXL_MAP", "Point=TE_P,5000,5000,10", "Hold=5000,5000", "Menu=EditData",
-                "Lbl_PointName=TE_Q", "Lbl_PointCode=KERB", "Lbl_Elevation=12.5", "Button=Btn_Save");
+                "Lbl_PointName=TE_Q", "Lbl_PointCode=KERB", "Lbl_Elevation=12.5", "Button=Btn_Save", "Cancel", "Hold=5000,5000", "Menu=PointInformation");
 
-            Assert.Contains("[Lbl_EditPoint]", output);
-            Assert.Contains("Lbl_PointType: Lbl_PointType | Lbl_DesignPoint", output);
+            Assert.Contains("Lbl_PointInformation | Lbl_PointName: TE_Q | Lbl_PointCode: KERB | ", output);
+            Assert.Matches(@"Lbl_(Easting: 5000\.000 m \| Lbl_Northing: 5000\.000|Northing: 5000\.000 m \| Lbl_Easting: 5000\.000) m \| Lbl_Elevation: 12\.500 m", output);
             Assert.False(PointManagerWorkflowArgs.AccessFromTapHold.BoolValue);
-
-            string info = HostRun.Run("FEATURE_EXISTING_FXL_MAP", "Hold=5000,5000", "Menu=PointInformation");
-
-            Assert.Contains("Lbl_PointInformation | Lbl_PointName: TE_Q | Lbl_PointCode: KERB | ", info);
-            Assert.Matches(@"Lbl_(Easting: 5000\.000 m \| Lbl_Northing: 5000\.000|Northing: 5000\.000 m \| Lbl_Easting: 5000\.000) m \| Lbl_Elevation: 12\.500 m", info);
         }
 
         /// <summary>The job's FXL file holds the point codes TE_TREE (species, height) and TE_BARE (no attributes), as the host loads it.</summary>

@@ -2,7 +2,7 @@
 // UI factory, main form and map manager, creates the feature controller and calls Init, runs the
 // workflow that its command line names (or, for a FEATURE_TYPE name, changes to that feature),
 // prints its panel or screen, enters the Label=value arguments as a user would (Key=Enter presses
-// a key on the main window; Point, Line, Stake, Measure, Station, Site, Position, Road, Utility, Node and Design put what the job finds in the job
+// a key on the main window; Point, Line, Stake, Measure, Station, Site, Position, Road, Utility, Node, Code and Design put what the job finds in the job
 // and on the devices before it opens; Tap, Hold, Button, Shot and Photo hand it a map tap, a tap and hold, a left-bar or panel button, a shot and a picture;
 // Answer gives the next message boxes' answers),
 // presses accept (an Accept entry presses it where it stands, for a wizard's next step) and prints again.
@@ -258,8 +258,8 @@ namespace Brimeto.SCS900.Host
             Print(output);
         }
 
-        /// <summary>The entries that the job finds when it opens: job points and lines, what to stake or measure, the station, the site's projection, the position, the road, the utility line to check, the utility nodes, the design.</summary>
-        private static readonly string[] BeforeOpen = { "Point", "Line", "Stake", "Measure", "Station", "Site", "Position", "Road", "Utility", "Node", "Design" };
+        /// <summary>The entries that the job finds when it opens: job points and lines, what to stake or measure, the station, the site's projection, the position, the road, the utility line to check, the utility nodes, the job's codes, the design.</summary>
+        private static readonly string[] BeforeOpen = { "Point", "Line", "Stake", "Measure", "Station", "Site", "Position", "Road", "Utility", "Node", "Code", "Design" };
 
         private static string Label(string entry, out string value)
         {
@@ -369,6 +369,17 @@ namespace Brimeto.SCS900.Host
                 double[] node = Numbers(value, 1);
                 db.SavePoint(new UtilityNodePoint(names[0], new NLLocation(node[1], node[0], node[2]), SupportedUtilityNodeType.Valve));
                 WorkflowManager.Instance.CreateWorkflowArgsQuickModifier(typeof(MapOptionArgs)).SetBoolValue(MapOptionArgs.ShowDesignMap, true);
+            }
+            else if (label == "Code")
+            {
+                // Code=NAME,ATTRIBUTE,...: a point code of the job's FXL file with those text attributes, as the host loads the job's codes.
+                var code = new FxlCode(names[0], FXLFILE_FEATURE.FXLFT_POINT);
+                foreach (string attribute in names.Skip(1))
+                {
+                    code.AppendAttribute(new FXLStringAttribute { m_sName = attribute });
+                }
+
+                db.GetFxlFile().m_CodeLists.Add(code);
             }
             else if (label == "Design")
             {

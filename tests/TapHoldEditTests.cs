@@ -3,7 +3,6 @@ namespace Brimeto.SCS900.FeatureSet.Tests
     using System;
     using System.Linq;
 
-    using Brimeto.Notelib;
     using Brimeto.SCS900.Data.DataManagement;
     using Brimeto.SCS900.Framework.Data;
     using Brimeto.SCS900.Framework.WorkflowArgs;
@@ -41,57 +40,49 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             Assert.False(PointManagerWorkflowArgs.AccessFromTapHold.BoolValue);
         }
 
-        /// <summary>The job's FXL file holds the point codes TE_TREE (species, height) and TE_BARE (no attributes), as the host loads it.</summary>
-        private static FxlCode[] Codes()
+        /// <summary>Takes the start's codes (Code=) out of the job's FXL file again.</summary>
+        private static void ForgetTheCodes()
         {
-            var tree = new FxlCode("TE_TREE", FXLFILE_FEATURE.FXLFT_POINT);
-            tree.AppendAttribute(new FXLStringAttribute { m_sName = "Species" });
-            tree.AppendAttribute(new FXLDoubleAttribute { m_sName = "Height" });
-            var codes = new[] { tree, new FxlCode("TE_BARE", FXLFILE_FEATURE.FXLFT_POINT) };
-            SCS900ShapeObjectDB.Instance.GetFxlFile().m_CodeLists.AddRange(codes);
-            return codes;
+            SCS900ShapeObjectDB.Instance.GetFxlFile().m_CodeLists.RemoveAll(c => c.GetCodeName().StartsWith("TE_", StringComparison.Ordinal));
         }
 
         [Fact]
         public void EditThePointsAttributes()
         {
-            // The job point TE_T has the code TE_TREE.
-            FxlCode[] codes = Codes();
-            SCS900ShapeObjectDB.Instance.CreateJobPoint(new NLLocation(5050, 5050, 20), "TE_T").Code = "TE_TREE";
+            // The job's code TE_TREE has the attributes Species and Height; the point TE_T is given it by its edit, then its attributes are edited.
             try
             {
-                HostRun.Run("FEATURE_EXISTING_FXL_MAP", "Hold=5050,5050", "Menu=EditAttributes", "Species=Oak", "Height=12.5");
+                string output = HostRun.Run("FEATURE_EXISTING_FXL_MAP", "Code=TE_TREE,Species,Height", "Point=TE_T,5050,5050,20", "Hold=5050,5050", "Menu=EditData",
+                    "Lbl_PointCode=TE_TREE", "Button=Btn_Save", "Cancel", "Hold=5050,5050", "Menu=EditAttributes", "Species=Oak", "Height=12.5", "Accept",
+                    "Hold=5050,5050", "Menu=PointInformation");
 
                 // The point's information shows the attributes kept with it.
-                string info = HostRun.Run("FEATURE_EXISTING_FXL_MAP", "Hold=5050,5050", "Menu=PointInformation");
-
-                Assert.Contains("Lbl_PointName: TE_T | Lbl_PointCode: TE_TREE | ", info);
-                Assert.Contains("Lbl_Elevation: 20.000 m; Lbl_FxlInfo | Species: Oak | Height: 12.5", info);
+                Assert.Contains("Lbl_PointName: TE_T | Lbl_PointCode: TE_TREE | ", output);
+                Assert.Contains("Lbl_Elevation: 20.000 m; Lbl_FxlInfo | Species: Oak | Height: 12.5", output);
             }
             finally
             {
-                SCS900ShapeObjectDB.Instance.GetFxlFile().m_CodeLists.RemoveAll(codes.Contains);
+                ForgetTheCodes();
             }
         }
 
         [Theory]
-        [InlineData(null)]
+        [InlineData("")]
         [InlineData("TE_NONE")]
         [InlineData("TE_BARE")]
         public void NoCodeOfTheJobWithAttributesOpensNoAttributes(string code)
         {
             // No code, a code the job's FXL file does not hold, a code without attributes: nothing to edit.
-            FxlCode[] codes = Codes();
-            SCS900ShapeObjectDB.Instance.CreateJobPoint(new NLLocation(5080, 5080, 20), "TE_N").Code = code;
             try
             {
-                string output = HostRun.Run("FEATURE_EXISTING_FXL_MAP", "Hold=5080,5080", "Menu=EditAttributes");
+                string output = HostRun.Run("FEATURE_EXISTING_FXL_MAP", "Code=TE_BARE", "Point=TE_N,5080,5080,20", "Hold=5080,5080", "Menu=EditData",
+                    "Lbl_PointCode=" + code, "Button=Btn_Save", "Cancel", "Hold=5080,5080", "Menu=EditAttributes");
 
                 Assert.DoesNotContain("[Workflow_Attributes]", output);
             }
             finally
             {
-                SCS900ShapeObjectDB.Instance.GetFxlFile().m_CodeLists.RemoveAll(codes.Contains);
+                ForgetTheCodes();
             }
         }
     }

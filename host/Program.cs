@@ -5,7 +5,7 @@
 // a key on the main window; Point, Line, Stake, Measure, Station, Site, Position, Road, Utility, Node, Code and Design put what the job finds in the job
 // and on the devices before it opens; Tap, Hold, Button, Shot and Photo hand it a map tap, a tap and hold, a left-bar or panel button, a shot and a picture;
 // Answer gives the next message boxes' answers),
-// presses accept (an Accept entry presses it where it stands, for a wizard's next step) and prints again.
+// presses accept (an Accept entry presses it where it stands, for a wizard's next step; a Cancel entry cancels there) and prints again.
 namespace Brimeto.SCS900.Host
 {
     using System;

@@ -565,8 +565,12 @@ namespace Brimeto.SCS900.Host
         private static IHeadlessControl FindControl(string label, string value)
         {
             IHeadlessControl labelled = PanelControls().FirstOrDefault(c => c.Label == label);
-            // A row's label to the left of its box (the point edit's Lbl_PointName): the row, which types into its box.
-            labelled = PanelControls().OfType<GCCompoundControl>().FirstOrDefault(r => labelled is GCStaticTextControl text && r.Controls.Contains(text)) ?? labelled;
+            if (labelled is GCStaticTextControl text)
+            {
+                // A row's label to the left of its box (the point edit's Lbl_PointName): the row, which types into its box.
+                labelled = PanelControls().OfType<GCCompoundControl>().FirstOrDefault(r => r.Controls.Contains(text)) ?? labelled;
+            }
+
             GCCompoundControl row = labelled != null ? null : PanelControls().OfType<GCCompoundControl>().FirstOrDefault(r =>
                 r.Controls.FirstOrDefault() is GCComboBoxControl d && d.Label == string.Empty && d.Display == label);
             var lead = (GCComboBoxControl)row?.Controls[0];

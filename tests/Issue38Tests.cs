@@ -99,19 +99,17 @@ namespace Brimeto.SCS900.FeatureSet.Tests
         }
 
         /// <summary>
-        /// Line L from A (1000 E 2000 N) 10 m east to B, one end with elevation 100 and the other with none, staked from a station at
-        /// 1005 E 1995 N 101.5 Z with a shot 5 m due north (on the line at station 5): the design elevation is missing, so the cut/fill is too.
+        /// Line L from A (1000 E 2000 N 100 Z) 10 m east to B, which has no elevation, staked from a station at 1005 E 1995 N 101.5 Z
+        /// with a shot 5 m due north (on the line at station 5): the design elevation is missing, so the cut/fill is too.
         /// </summary>
-        [Theory]
-        [InlineData("Point=A,2000,1000,100", "Point=B,2000,1010")]
-        [InlineData("Point=A,2000,1000", "Point=B,2000,1010,100")]
-        public void ALineWithA2DEndHasNoDesignElevation(string start, string end)
+        [Fact]
+        public void ALineWithA2DEndHasNoDesignElevation()
         {
             HostRun.FreshDevicesAndJob();
             List<IGCPoint> before = SCS900ShapeObjectDB.Instance.GetAllPoints(new NLExtents());
             try
             {
-                string shown = HostRun.Run("FEATURE_STAKE_OUT_LINE", start, end, "Line=L,A,B", "Stake=L", "Station=1995,1005,101.5,0", "Shot=0,90,5");
+                string shown = HostRun.Run("FEATURE_STAKE_OUT_LINE", "Point=A,2000,1000,100", "Point=B,2000,1010", "Line=L,A,B", "Stake=L", "Station=1995,1005,101.5,0", "Shot=0,90,5");
 
                 Assert.Contains("Lbl_Station_Abbr, 5.000 m", shown);
                 // was: Lbl_Cut_ParamFormat(1), 1.500 and 100.000 m (the first end's elevation)

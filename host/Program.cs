@@ -357,6 +357,9 @@ namespace Brimeto.SCS900.Host
                 line.AllInspectionCollections[line.InspectionCollectionGuid] = NLSmartString.FromFixedText(names[0]);
                 line.AddSegment(new JobSegment(new LocationPoint(new NLLocation(ends[1], ends[0], ends[2]), "A"), new LocationPoint(new NLLocation(ends[4], ends[3], ends[5]), "B")));
                 db.AddJobPolyline(line);
+                IShapeAttributeMap attributes = db.CreateAttributeMap(line);
+                attributes[PolylineAttributes.Description] = names[0];
+                db.SetAttributeValues(line, attributes);
                 db.InspectionDataManager.RunPolylines.Add(line);
                 db.InspectionDataManager.ActivePolyline = line;
                 db.InspectionDataManager.ActiveRunPolyline = line;

@@ -91,7 +91,7 @@ namespace Brimeto.SCS900.Framework.Data
             return station;
         }
 
-        /// <summary>The line's elevation at the location's foot on the nearest segment.</summary>
+        /// <summary>The line's elevation at the location's foot on the nearest segment (missing unless both its ends have one).</summary>
         public double Elevation(NLLocation location)
         {
             double station;
@@ -176,7 +176,7 @@ namespace Brimeto.SCS900.Framework.Data
                 {
                     best = distance;
                     station = start + t * length;
-                    elevation = a.z + t * (b.z - a.z);
+                    elevation = a.IsVerticalValid() && b.IsVerticalValid() ? a.z + t * (b.z - a.z) : NLConstants.NL_MISSING_DOUBLE;
                 }
 
                 start += length;

@@ -278,9 +278,9 @@ namespace Brimeto.SCS900.FeatureSet
 						return false;
 				}
 
-				// The last index is taken from PolyAlignment's segment count, while the segment is
+				// The last index is taken from fakeXSection's segment count, and the segment is
 				// read from fakeXSection.
-				if (SCS900ShapeObjectDB.Instance.GetDesignSurface().GetGradeFromSurface(fakeXSection.PolyLine.GetSegment(PolyAlignment.PolyLine.SegmentCount - 1).Point2.Location, (SurfaceOffsetType)StakeoutSettingArgs.SurfaceOffsetType.IntValue, 0.0, ref offsetElevation))
+				if (SCS900ShapeObjectDB.Instance.GetDesignSurface().GetGradeFromSurface(fakeXSection.PolyLine.GetSegment(fakeXSection.PolyLine.SegmentCount - 1).Point2.Location, (SurfaceOffsetType)StakeoutSettingArgs.SurfaceOffsetType.IntValue, 0.0, ref offsetElevation))
 					return true;
 				return false;
 			}

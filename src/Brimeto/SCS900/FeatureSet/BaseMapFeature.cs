@@ -171,8 +171,8 @@ namespace Brimeto.SCS900.FeatureSet
 
         #region Main Menu
         /// <summary>
-        /// Replaces all menu buttons with a single cancel button. The button is created and
-        /// subscribed only once and is then reused on later calls.
+        /// Replaces all menu buttons with a single cancel button. The button is created only
+        /// once and is then reused on later calls; its Click handler is attached on every call.
         /// </summary>
         protected virtual void AddCancelButton()
         {
@@ -182,8 +182,9 @@ namespace Brimeto.SCS900.FeatureSet
             if (m_cancelKey == null)
             {
                 m_cancelKey = m_UIFactory.CreateCancelButton();
-                m_cancelKey.Click += new EventHandler(cancelClicked);
             }
+            m_cancelKey.Click -= new EventHandler(cancelClicked);
+            m_cancelKey.Click += new EventHandler(cancelClicked);
 
             m_mainForm.AddMenuButtons(new IGCUIControl[] { m_cancelKey });
 

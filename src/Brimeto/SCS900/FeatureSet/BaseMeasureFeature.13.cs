@@ -215,10 +215,12 @@ namespace Brimeto.SCS900.FeatureSet
             {
                 // Add the pole height to the converted elevation.
                 double PoleHeight = GetCurrentPoleHeight();
-                // ConvertMouseXSCoordsToPlan returns null when there is no reference road, so the
-                // next line would throw; an invalid location from it is still used as if it were a
-                // real position.
+                // ConvertMouseXSCoordsToPlan returns null when there is no reference road, and then
+                // the position is not updated; an invalid location from it is still used as if it
+                // were a real position.
                 newPos = ConvertMouseXSCoordsToPlan(MousePosArgs.MouseLocation);
+                if (newPos == null)
+                    return;
                 // Pole height is added after conversion, so the simulated antenna sits above the
                 // cross-section point; for example, a converted elevation of 100.0 with a 2.0 pole
                 // gives z = 102.0.

@@ -118,7 +118,7 @@ namespace Brimeto.SCS900.FeatureSet
 			{
 				((IGCMap)MapManager.GetPlanMap()).SetCurrentLocation(m_LastActiveLocation, -9.99e+27);
 			}
-			MapManager.GetPlanMap().SetCurrentTSLocation(m_LastActiveTsLocation);
+			MapManager.GetPlanMap().SetCurrentTSLocation(tsDrawOps.CurrentTsLocation);
 			// Runs after the positions are restored, so a position the subscription pushes at once
 			// replaces the restored one.
 			SubscribeDeviceEvents();

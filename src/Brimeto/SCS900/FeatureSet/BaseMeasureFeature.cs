@@ -372,6 +372,12 @@ namespace Brimeto.SCS900.FeatureSet
                     RemoveTiltBubble();
                     TiltBubbleOperation.Dispose();
                     TiltBubbleOperation = null;
+                    if (TiltPassthrough != null)
+                    {
+                        TiltPassthrough.OnMouseUpCallBack -= CallBackMouseUp;
+                        TiltPassthrough.Dispose();
+                        TiltPassthrough = null;
+                    }
                 }
             }
 

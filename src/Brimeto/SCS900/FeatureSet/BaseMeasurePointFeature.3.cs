@@ -69,9 +69,9 @@ namespace Brimeto.SCS900.FeatureSet
                     sta_unchanged = lineStation.IsAtApproximatelySameStation(m_currentRefStation);
                 // The bare label means the box has never shown a value since it was last cleared,
                 // so both readouts are repainted even though the cached station and offset may
-                // compare equal. This dereferences m_refLineStaCtrl even though the enclosing test
-                // allows it to be null when only the offset control exists.
-                if (lineStation != null && m_refLineStaCtrl.Text.Equals(RefLineStationLabel))
+                // compare equal. The test is skipped when only the offset control exists and
+                // m_refLineStaCtrl is null.
+                if (lineStation != null && m_refLineStaCtrl != null && m_refLineStaCtrl.Text.Equals(RefLineStationLabel))
                 {
                     sta_unchanged = false; offset_unchanged = false;
                 }

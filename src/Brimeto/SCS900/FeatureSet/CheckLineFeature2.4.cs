@@ -150,6 +150,7 @@ namespace Brimeto.SCS900.FeatureSet
 				Alignment2.GetOffsetLoc(DesignStationPoint, 0d, out designLocation, out offset);
 				MapPolyline line = new MapPolyline();
 				line.AddPoint(startLocation);
+				line.AddPoint(designLocation);
 				line.Color = Color.LightGreen;
 				line.SelectFlag = true;
 				_currentMapFrame.Map.GetTemporaryDB().AddTempObject(line);
@@ -166,6 +167,7 @@ namespace Brimeto.SCS900.FeatureSet
 			NLLocation pastEndLocation;
 			Alignment2.GetOffsetLoc(DesignStationPoint, 0d, out pastEndLocation, out offset);
 			MapPolyline pastEndLine = new MapPolyline();
+			pastEndLine.AddPoint(endLocation);
 			pastEndLine.AddPoint(pastEndLocation);
 			pastEndLine.Color = Color.LightGreen;
 			pastEndLine.SelectFlag = true;

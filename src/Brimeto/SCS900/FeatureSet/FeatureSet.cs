@@ -140,11 +140,12 @@ namespace Brimeto.SCS900.FeatureSet
                 }
                 else
                 {
-                    // This message is overwritten by the AddNewPoint call below, so on this path
-                    // errorMsg ends up as whatever that call reports.
+                    // This message is kept; the result of the AddNewPoint call below is not
+                    // reported on this path.
                     errorMsg = SCS900Strings.Err_EnteredRoadStationOutOfBound;
                     //reset location for next iteration
-                    _roadSelectionModel.AddNewPoint(new LocationPoint(_roadSelectionModel.Alignment.StartStationPoint.Point), out errorMsg);
+                    if (_roadSelectionModel.Alignment != null)
+                        _roadSelectionModel.AddNewPoint(new LocationPoint(_roadSelectionModel.Alignment.StartStationPoint.Point), out tmpErrorMsg);
                 }
 
                 // Any error from AddNewPoint stops validation before the station display is

@@ -205,6 +205,7 @@ namespace Brimeto.SCS900.FeatureSet
       MapPolyline measuredLine = new MapPolyline();
       NLLocation rPoint2 = newLoc;
       NLLocation referenceLine1 = null;
+      NLLocation lastPointPreview = null;
 
       if (m_referencePoint != null)
       {
@@ -268,9 +269,9 @@ namespace Brimeto.SCS900.FeatureSet
             _currentMapFrame.Map.GetTransformer().WorldToDevice(referenceLine1, out Point p1);
             _currentMapFrame.Map.GetTransformer().WorldToDevice(m_measuredPoints[m_measuredPoints.Count - 1].Location, out Point p2);
 
-            // This overwrites the stored location of the last measured point with the offset
-            // start, so the preview changes measured data and not only the drawing.
-            m_measuredPoints[m_measuredPoints.Count - 1].Location = referenceLine1;
+            // The preview draws the last measured point at the offset start, without changing the
+            // stored location.
+            lastPointPreview = referenceLine1;
           }
         }
 
@@ -318,7 +319,7 @@ namespace Brimeto.SCS900.FeatureSet
       {
         foreach (IGCPoint measuredPoint in m_measuredPoints)
         {
-          measuredLine.AddPoint(measuredPoint.Location);
+          measuredLine.AddPoint(lastPointPreview != null && measuredPoint == m_measuredPoints[m_measuredPoints.Count - 1] ? lastPointPreview : measuredPoint.Location);
         }
       }
 

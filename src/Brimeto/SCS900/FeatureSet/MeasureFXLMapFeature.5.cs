@@ -144,9 +144,9 @@ namespace Brimeto.SCS900.FeatureSet
                 {
                     m_leftToolBar.RemoveControl(m_toggleCurvePointButton);
                 }
-                if (m_toggleOffsetLineButton != null && m_toggleOffsetLineButton.ParentControl == m_leftToolBar)
+                if (m_toggleSelectExistingLineButton != null && m_toggleSelectExistingLineButton.ParentControl == m_leftToolBar)
                 {
-                    m_leftToolBar.RemoveControl(m_toggleOffsetLineButton);
+                    m_leftToolBar.RemoveControl(m_toggleSelectExistingLineButton);
                 }
 
                 m_leftToolBar.RefreshDisplay();

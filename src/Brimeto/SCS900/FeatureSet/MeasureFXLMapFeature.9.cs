@@ -116,7 +116,7 @@ namespace Brimeto.SCS900.FeatureSet
                         datatype = jobDataGroup.LANDXML_FEATURELINE_NEITHER;
                         break;
                     case jobPointSubType.LINE_TYPE_INNER_BOUNDARY:
-                        datatype = jobDataGroup.LANDXML_SURVEY;
+                        datatype = jobDataGroup.LANDXML_BREAKLINE;
                         break;
                     case jobPointSubType.LINE_TYPE_VOLUME_BOUNDARY:
                         datatype = jobDataGroup.LANDXML_BREAKLINE;

@@ -124,7 +124,7 @@ namespace Brimeto.SCS900.FeatureSet
             if (!InstrumentsInterface.TheInstruments.IsInRemoteMode())
             {
                 InstrumentsInterface.TheInstruments.SetRadioSettings(m_radioChannel, m_stationAddress);
-                InstrumentAPIWrapper.SetRadioConnectSettings(true, m_radioChannel, m_radioChannel);    
+                InstrumentAPIWrapper.SetRadioConnectSettings(true, m_radioChannel, m_stationAddress);    
             }
             return true;
         }

@@ -93,11 +93,13 @@ namespace Brimeto.SCS900.FeatureSet
         }
         #endregion
         /// <summary>
-        /// Expects the combo box to hold a SearchWindowRangeNumber selection.
+        /// Falls back to the saved range when the combo box holds no SearchWindowRangeNumber selection.
         /// </summary>
         public int GetHRange()
         {
 			SearchWindowRangeNumber range = m_HorzRange.SelectedItem as SearchWindowRangeNumber;
+            if (range == null)
+                return WorkflowArgs.SearchTargetArgs.SearchHorzRange.IntValue;
 
             return range.m_iRange;
         }
@@ -105,6 +107,8 @@ namespace Brimeto.SCS900.FeatureSet
         public int GetVRange()
         { 
 			SearchWindowRangeNumber range = m_VertRange.SelectedItem as SearchWindowRangeNumber;
+            if (range == null)
+                return WorkflowArgs.SearchTargetArgs.SearchVertRange.IntValue;
 
             return range.m_iRange;
         }
@@ -115,7 +119,7 @@ namespace Brimeto.SCS900.FeatureSet
         /// 31000.
         /// </summary>
         public int GetSearchTimeout(int iHorzRange, int iVertRange) {
-            for (int i = 0; i < 42 * 3; i += 3)
+            for (int i = 0; i < search_time_out_table.Length; i += 3)
             {
                 int itable_horz = search_time_out_table[i];
                 if (itable_horz == iHorzRange)
@@ -343,8 +347,9 @@ namespace Brimeto.SCS900.FeatureSet
 				m_opsearch = null;
 			}
 
-            // The turn back is skipped on cancel so the user does not wait for another motion.
-            if (!IsCancelled)
+            // The turn back is skipped on cancel so the user does not wait for another motion,
+            // and on a find so the instrument stays on the target.
+            if (!IsCancelled && !found)
             {
                 TheInstruments.TurnTo(m_dHorzAngRad, m_dVertAngRad);
             }

@@ -157,29 +157,33 @@ namespace Brimeto.SCS900.FeatureSet
                             {
                                 CurveDirection direction = currentRow.GetDirectionCellValue();
 
-                                // Walks every row before the edited arc and gives the edited arc's
-                                // direction to each arc reached through a combining spiral. An arc
-                                // pair with no combining spiral between them is skipped, but the
-                                // scan goes on past it. The loop stops at i - 1 >= 0, so row 0 is
+                                // Walks back from the edited arc and gives the edited arc's
+                                // direction to each arc reached through a combining spiral. The
+                                // walk ends at the first pair that is not a combining spiral
+                                // followed by an arc. The loop stops at i - 1 >= 0, so row 0 is
                                 // never read as element1.
-                                for (int i = iCurrentRow - 1; i - 1 >= 0; i--)
+                                for (int i = iCurrentRow - 1; i - 1 >= 0; i -= 2)
                                 {
                                     HalElementRow element1 = GetRowAt(i) as HalElementRow;
                                     HalElementRow element2 = GetRowAt(i - 1) as HalElementRow;
                                     if (element1.ElementType == HalElementType.CombiningSpiral
                                         && element2.ElementType == HalElementType.Arc)
                                         element2.SetDirectionCellValue(direction);
+                                    else
+                                        break;
                                 }
 
                                 // Same walk toward the end of the table. It stops one row early so
                                 // that j + 1 is still a valid row index.
-                                for (int j = iCurrentRow + 1; j + 1 < DataTable.Rows.Count; j++)
+                                for (int j = iCurrentRow + 1; j + 1 < DataTable.Rows.Count; j += 2)
                                 {
                                     HalElementRow element1 = GetRowAt(j) as HalElementRow;
                                     HalElementRow element2 = GetRowAt(j + 1) as HalElementRow;
                                     if (element1.ElementType == HalElementType.CombiningSpiral
                                         && element2.ElementType == HalElementType.Arc)
                                         element2.SetDirectionCellValue(direction);
+                                    else
+                                        break;
                                 }
                             }
                         });

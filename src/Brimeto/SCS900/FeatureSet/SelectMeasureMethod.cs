@@ -130,8 +130,8 @@ namespace Brimeto.SCS900.FeatureSet
 							continue;
 						jobPointSubType subType = (polyline.GetPoint(0)[PointAttributes.RecordType] as JOB_POINT_RECORD_TYPE).ePointRecSubType;
 						bool lineInSurface = subType == jobPointSubType.Breakline || subType == jobPointSubType.SurfacePoint || subType == jobPointSubType.Boundary;
-						if(lineInSurface == fxlCode.IsCodeInSurface())
-							resetCode = false;
+						if(lineInSurface != fxlCode.IsCodeInSurface())
+							resetCode = true;
 						break;
 					}
 				}

@@ -110,7 +110,7 @@ class DoubleAttributeControl : AttributeControl
         if ( foDouble.m_nPrecision < 0 )
         {
             // Number of decimals will be just after the decimal.
-            int nDecimalPos = _sText.IndexOf( '.' );
+            int nDecimalPos = _sText.IndexOfAny( new char[] { '.', ',' } );
             // Text with no decimal point stores precision 0, so a whole number keeps showing
             // without decimals.
             if ( nDecimalPos < 0 )
@@ -119,7 +119,7 @@ class DoubleAttributeControl : AttributeControl
             }
             else
             {
-                // Count of characters after the first '.', e.g. "12.345" has the point at index 2,
+                // Count of characters after the first '.' or ',', e.g. "12.345" has the point at index 2,
                 // so 6 - 2 - 1 = 3 decimals.
                 foDouble.m_nPrecision = ( _sText.Length - nDecimalPos ) - 1;
             }

@@ -251,6 +251,12 @@ internal class LinePointTask : WorkflowPanelTask
                 }
             }
 
+            // Fall back to the first offered type when the stored type is not in the list.
+            if (this.linePointTypeBox.SelectedIndex < 0)
+            {
+                this.linePointTypeBox.SelectedIndex = 0;
+            }
+
             // Locked settings show the type but do not let the user change it.
             this.linePointTypeBox.Enabled = !SaveObjectWorkflowArgs.DisableForLine.BoolValue;
             panel.AddControl(this.linePointTypeBox);

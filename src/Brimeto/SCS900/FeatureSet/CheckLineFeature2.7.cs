@@ -161,7 +161,7 @@ namespace Brimeto.SCS900.FeatureSet
 				}
 
 				// Verify the alignment has valid surface elevation at the last point.
-				if (!SCS900ShapeObjectDB.Instance.GetDesignSurface().GetGradeFromSurface(alignment.PolyLine.GetSegment(Alignment2.PolyLine.SegmentCount - 1).Point2.Location,
+				if (!SCS900ShapeObjectDB.Instance.GetDesignSurface().GetGradeFromSurface(alignment.PolyLine.GetSegment(alignment.PolyLine.SegmentCount - 1).Point2.Location,
 					(SurfaceOffsetType)CheckSettingArgs.SurfaceOffsetType.IntValue, 0.0, ref surfaceZ))
 				{
 					return false;

@@ -158,6 +158,40 @@ namespace Brimeto.SCS900.FeatureSet.Tests
         }
 
         [Fact]
+        public void AFoundTargetKeepsTheInstrumentOnIt()
+        {
+            Instrument.ConnectServo();
+            Instrument.TS.SetLockedOnTarget(true);
+
+            string output = HostRun.Run("SearchTargetWorkflow", "Lbl_TsHorzSearchWindow=1", "Lbl_TsVertSearchWindow=4");
+
+            // The instrument is not turned back to where the search began, away from the target.
+            Assert.Contains("finished: Accepted", output);
+            Assert.DoesNotContain(Instrument.TS.SentCommands, command => command.StartsWith("TurnTo"));
+        }
+
+        [Fact]
+        public void ASavedWindowThatIsNotListedIsSearchedAsSaved()
+        {
+            Instrument.ConnectServo();
+            var modifier = WorkflowManager.Instance.CreateWorkflowArgsQuickModifier(typeof(SearchTargetArgs));
+            modifier.SetIntValue(SearchTargetArgs.SearchHorzRange, 10);
+            try
+            {
+                string output = HostRun.Run("SearchTargetWorkflow", "Lbl_TsVertSearchWindow=4");
+
+                // 10 degrees is not in the horizontal list, so that box shows no choice and accept keeps
+                // it; 10 by 12 has no row in the table, so the search gets five minutes.
+                Assert.Equal(10, SearchTargetArgs.SearchHorzRange.IntValue);
+                Assert.Contains("Search 0.174533 0.209440 300000", Instrument.TS.SentCommands);
+            }
+            finally
+            {
+                modifier.SetIntValue(SearchTargetArgs.SearchHorzRange, 8);
+            }
+        }
+
+        [Fact]
         public void WithoutAnInstrumentTheSearchCannotStart()
         {
             Instrument.Reset();

@@ -260,8 +260,8 @@ namespace Brimeto.SCS900.Framework.Workflow
                 }
                 else if (entry.TaskType != null)
                 {
-                    // A button without a handler opens the workflow's task of its type.
-                    WorkflowPanelTask task = attached.FirstOrDefault(t => entry.TaskType.IsInstanceOfType(t));
+                    // A button without a handler opens the workflow's task of its type, one of exactly that type first.
+                    WorkflowPanelTask task = attached.FirstOrDefault(t => t.GetType() == entry.TaskType) ?? attached.FirstOrDefault(t => entry.TaskType.IsInstanceOfType(t));
                     if (task != null && task != currentTask)
                     {
                         HideTask();

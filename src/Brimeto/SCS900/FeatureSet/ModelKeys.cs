@@ -11,9 +11,12 @@ namespace Brimeto.SCS900.FeatureSet
         public const string MapDataStore = "MapDataStore";
     }
 
-    /// <summary>Key of the deflection model that the deflection from line step keeps between its pages.</summary>
+    /// <summary>
+    /// Key of the deflection model that the deflection from line step keeps between its pages; the
+    /// deflection page reads the same model under <see cref="ModelKeys.RoadSelectionModel"/>.
+    /// </summary>
     public static class StrKey
     {
-        public const string CachedStakeinPoint = "CachedStakeinPoint";
+        public const string CachedStakeinPoint = ModelKeys.RoadSelectionModel;
     }
 }

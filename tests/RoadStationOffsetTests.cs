@@ -91,6 +91,34 @@ namespace Brimeto.SCS900.FeatureSet.Tests
         }
 
         [Fact]
+        public void DeflectionFromTheRoadRefusesAStationOffTheRoadAndGoesOnFromOneOnIt()
+        {
+            PutRoadIntoTheJob();
+            var workflow = (PanelBasedWorkflow)Drive.Open("KeyInRoadWorkflow");
+            try
+            {
+                workflow.PressLeftBarButton(UIBitmapButton.RoadDeflection);
+                ((MapBasedWorkflowTask)workflow.CurrentTask).TapMap(new NLLocation(3000, 5050));
+                Drive.Enter("Lbl_Station", "300");
+                Drive.Accept();
+
+                // The road ends at 257.080: refused, and the deflection step stays open.
+                Assert.Contains("Err_EnteredRoadStationOutOfBound", Drive.Messages());
+                Assert.Equal("RoadDeflectionTask", workflow.CurrentTask.GetType().Name);
+
+                // A station on the road leads on to the deflection angle and offset.
+                Drive.Enter("Lbl_Station", "50");
+                Drive.Accept();
+                Assert.Equal("AlignmentDeflectionPage", workflow.CurrentTask.GetType().Name);
+            }
+            finally
+            {
+                Drive.CloseAll();
+                HostRun.FreshDevicesAndJob();
+            }
+        }
+
+        [Fact]
         public void WithoutARoadThereIsNoNextStepAndAStationOffTheRoadIsRefused()
         {
             OpenOnTheRoad(tapTheRoad: false);

@@ -49,13 +49,13 @@ internal partial class AlignmentStakeoutFeature : StakeoutPointFeature, IStakeHe
 
 	private bool flashEnabled;
 
-	protected double PendingElevation = -9.99e+27;
+	protected double PendingElevation = NLConstants.MissingValue;
 
-	protected double aheadDistance = -9.99e+27;
+	protected double aheadDistance = NLConstants.MissingValue;
 
-	protected double inOutDistance = -9.99e+27;
+	protected double inOutDistance = NLConstants.MissingValue;
 
-	private double cachedStation = -9.99e+27;
+	private double cachedStation = NLConstants.MissingValue;
 
 	public AlignmentStakeoutFeature()
 	{
@@ -160,7 +160,7 @@ internal partial class AlignmentStakeoutFeature : StakeoutPointFeature, IStakeHe
 			this.m_designStaCtrl.Text = SCS900Strings.ValueLabelWithValueFormat(SCS900Strings.Lbl_DesignStation_Abbr, base.FormatStation(this.designStation.Station, this.PolyAlignment, false));
 			return;
 		}
-		this.m_designStaCtrl.Text = SCS900Strings.ValueLabelWithValueFormat(SCS900Strings.Lbl_DesignStation_Abbr, base.FormatStation(-9.99e+27, this.PolyAlignment, false));
+		this.m_designStaCtrl.Text = SCS900Strings.ValueLabelWithValueFormat(SCS900Strings.Lbl_DesignStation_Abbr, base.FormatStation(NLConstants.MissingValue, this.PolyAlignment, false));
 	}
 
 	public double Azimuth

@@ -32,7 +32,7 @@ internal class AtmosphericCorrectionsTask : WorkflowPanelTask
     /// <summary>
     /// Value that leaves a numeric control without a value.
     /// </summary>
-    private const double UnsetValue = -9.99e+27;
+    private const double UnsetValue = NLConstants.MissingValue;
 
     /// <summary>
     /// Flag to indicate whether the PPM was entered by the user rather than computed.

@@ -34,7 +34,7 @@ using Brimeto.SCS900.FeatureSet;
 
 class BenchMyRoverMeasureTask : PointSelectionTask
 {
-    const double MissingValueDouble = -9.99e+27;
+    const double MissingValueDouble = NLConstants.MissingValue;
 
     public BenchMyRoverMeasureTask(IWorkflowArgs args)
         : base(args)

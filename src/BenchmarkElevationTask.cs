@@ -11,7 +11,7 @@ using Brimeto.SCS900.FeatureSet;
 
 class BenchmarkElevationTask : TakeMeasurementTask
 {
-    private const double InvalidCoordinate = -9.99e+27;
+    private const double InvalidCoordinate = NLConstants.MissingValue;
 
     private Brimeto.SCS900.UI.IGCEditableTextControl m_elevation;
     private Brimeto.SCS900.UI.IGCStaticTextControl m_title_text;

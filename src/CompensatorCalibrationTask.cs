@@ -15,7 +15,7 @@ internal class CompensatorCalibrationTask : WorkflowPanelTask
     /// <summary>
     /// Value of a tilt reading that has not been obtained
     /// </summary>
-    private const double NullTiltValue = -9.99e+27;
+    private const double NullTiltValue = NLConstants.MissingValue;
     /// <summary>
     /// the incoming text to instruct user to tilt the instrument
     /// </summary>

@@ -123,15 +123,15 @@ internal class ControlPointGpsCalibrationTask : WorkflowPanelTask
 		{
 			errorMsg = SCS900Strings.Err_NotAValidValue;
 		}
-		if (WorkflowArgs.CalibrationArgs.ControlPtEasting.DoubleValue == -9.99e+27)
+		if (WorkflowArgs.CalibrationArgs.ControlPtEasting.DoubleValue == NLConstants.MissingValue)
 		{
 			errorMsg = SCS900Strings.Err_NotAValidValue;
 		}
-		if (WorkflowArgs.CalibrationArgs.ControlPtNorthing.DoubleValue == -9.99e+27)
+		if (WorkflowArgs.CalibrationArgs.ControlPtNorthing.DoubleValue == NLConstants.MissingValue)
 		{
 			errorMsg = SCS900Strings.Err_NotAValidValue;
 		}
-		if (WorkflowArgs.CalibrationArgs.ControlPtElevation.DoubleValue == -9.99e+27)
+		if (WorkflowArgs.CalibrationArgs.ControlPtElevation.DoubleValue == NLConstants.MissingValue)
 		{
 			errorMsg = SCS900Strings.Err_NotAValidValue;
 		}

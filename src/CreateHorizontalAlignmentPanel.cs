@@ -23,7 +23,7 @@ using Brimeto.SCS900.Framework.WorkflowArgs.RoadWizard;
 
 internal class CreateHorizontalAlignmentPanel : DynamicGridPanelTask
 {
-    private const double UndefinedCoordinate = -9.99e+27;
+    private const double UndefinedCoordinate = NLConstants.MissingValue;
 
     HalElementTable halTable;
     public override NLSmartString TaskName

@@ -23,7 +23,7 @@ using Brimeto.SCS900.DataModel;
 internal class DefinePlaneTask : WorkflowPanelTask
 {
     private const uint PointObjectIdFilter = 0xFFFFD7FF;
-    private const double HFlagDouble = -9.99e+27;
+    private const double HFlagDouble = NLConstants.MissingValue;
 
     #region Local/private UI variables
     private IGCEditableTextControl     _ptOriginPoint;

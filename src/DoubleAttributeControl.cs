@@ -80,7 +80,7 @@ class DoubleAttributeControl : AttributeControl
         {
             // A parse failure is mapped to the value IsMissingValue is checked against below, so
             // unparseable text takes the same invalid-number path.
-            _dValue = -9.99e+27;
+            _dValue = NLConstants.MissingValue;
         }
 
         if ( NLConstants.IsMissingValue(_dValue) )

@@ -208,8 +208,8 @@ internal class GenerateMeasuredSurfaceCommand : AsynchronousCommand
 
     public static bool IsWithinStakeoutTolerance(NLLocation startPt, NLLocation endPt, out double inverseDist, out double vertOffset)
     {
-        inverseDist = -9.99e+27;
-        vertOffset = -9.99e+27;
+        inverseDist = NLConstants.MissingValue;
+        vertOffset = NLConstants.MissingValue;
 
         if (startPt.IsValid()
             && endPt.IsValid())
@@ -219,7 +219,7 @@ internal class GenerateMeasuredSurfaceCommand : AsynchronousCommand
             if (startPt.Is3d() && (endPt.Is3d()))
                 startPt.VerticalDistance(endPt, out vertOffset);
             else
-                vertOffset = -9.99e+27;
+                vertOffset = NLConstants.MissingValue;
         }
         else
         {

@@ -71,7 +71,7 @@ class LevelPanelTask : WorkflowPanelTask
                 TiltWarningActive = true;
                 // Pushes a far-out-of-range value into the level display so stale readings are not
                 // left showing while tilt data is missing.
-                LevelControl.SetTiltData(-9.99e+27, -9.99e+27);
+                LevelControl.SetTiltData(NLConstants.MissingValue, NLConstants.MissingValue);
                 if (TiltMessageBox == null)
                 {
                     TiltMessageBox = UiFactory.ShowFloatingMessageBox(SCS900Strings.Err_NoTiltData);

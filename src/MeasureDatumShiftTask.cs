@@ -127,7 +127,7 @@ class MeasureDatumShiftTask : PointSelectionTask
                                                                                          rawData.GPSData.m_dLng,
                                                                                          rawData.GPSData.m_dHt, out lat, out lon, out height);
 
-            if (lat == -9.99E27 || lon == -9.99E27 || height == -9.99E27)
+            if (lat == NLConstants.MissingValue || lon == NLConstants.MissingValue || height == NLConstants.MissingValue)
                 return false;
           
             v_StdE = rawData.GPSData.m_fSigmaE;

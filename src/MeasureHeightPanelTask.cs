@@ -55,7 +55,7 @@ internal class MeasureHeightPanelTask : WorkflowPanelTask
 
     protected override bool OnAction()
     {
-        double mph = -9.99e+27;
+        double mph = NLConstants.MissingValue;
         if (GPSInterface.TheReceivers.IsReceiverConnected())
         {
             double elevGps;

@@ -93,7 +93,7 @@ class OffsetLinePanelTask : WorkflowPanelTask
 
         SetDoubleParamValue(OffsetLineWorkflowArgs.VOffsetDist, heightOffsetControl.VDist);
         SetDoubleParamValue(OffsetLineWorkflowArgs.VOffsetSlope, heightOffsetControl.Slope);
-        if (heightOffsetControl.VDist != -9.99e+27)
+        if (heightOffsetControl.VDist != NLConstants.MissingValue)
             SetDoubleParamValue(OffsetLineWorkflowArgs.VOffset, heightOffsetControl.VDist);
         else
             SetDoubleParamValue(OffsetLineWorkflowArgs.VOffset, Math.Abs(OffsetLineWorkflowArgs.HOffset.DoubleValue) * heightOffsetControl.Slope);

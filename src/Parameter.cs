@@ -55,7 +55,7 @@ internal class IntegerAttributeControl : AttributeControl
         }
         catch (Exception)
         {
-            iValue = -9.99e+27;
+            iValue = NLConstants.MissingValue;
         }
         if (NLConstants.IsMissingValue(iValue))
         {

@@ -186,7 +186,7 @@ internal class SelectPointStep : PointSelectionTask
 
                 SCS900ShapeObjectDB.Instance.GetProjectionEngine().GeodeticToPlaneCoordinate(gpsPos.GPSData.m_dLat, gpsPos.GPSData.m_dLng, gpsPos.GPSData.m_dHt, out pNorthing, out pEasting, out pHeight);
 
-                if (pNorthing == -9.99e27 || pEasting == -9.99e27 || pHeight == -9.99e27)
+                if (pNorthing == NLConstants.MissingValue || pEasting == NLConstants.MissingValue || pHeight == NLConstants.MissingValue)
                     return false;
 
                 rtkSolutionType solutionType = gpsPos.GPSData.SolutionType;

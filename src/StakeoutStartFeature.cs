@@ -197,7 +197,7 @@ internal class StakeoutStartFeature : BaseFeature, IStakeoutPointOrLineStartFeat
 		{
 			return false;
 		}
-		this.stakePointElevation = -9.99E+27;
+		this.stakePointElevation = NLConstants.MissingValue;
 		if (!this.EnterPointElevation(pObj))
 		{
 			return false;
@@ -318,9 +318,9 @@ internal class StakeoutStartFeature : BaseFeature, IStakeoutPointOrLineStartFeat
 
 	private IGCShapeObject prevStakingObject;
 
-	private double stakePointElevation = -9.99E+27;
+	private double stakePointElevation = NLConstants.MissingValue;
 
-	private double savedHOffset = -9.99E+27;
+	private double savedHOffset = NLConstants.MissingValue;
 
-	private double savedVOffset = -9.99E+27;
+	private double savedVOffset = NLConstants.MissingValue;
 }

@@ -122,7 +122,7 @@ internal class StakeoutSurfaceFeature : StakeoutPointFeature
             return;
 
         IDesignSurface surface = SCS900ShapeObjectDB.Instance.GetDesignSurface();
-        double elevation = -9.99e+27;
+        double elevation = NLConstants.MissingValue;
         if (surface != null)
             surface.GetGradeFromSurface(newLoc, (SurfaceOffsetType)StakeoutSettingArgs.SurfaceOffsetType.IntValue, StakeoutSettingArgs.SurfaceOffset.DoubleValue, ref elevation);
 

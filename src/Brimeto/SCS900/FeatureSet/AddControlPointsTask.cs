@@ -15,7 +15,7 @@ namespace Brimeto.SCS900.FeatureSet {
 
     public class AddControlPointsTask : WorkflowPanelTask {
 
-        private const double MissingValue = -9.99e+27;
+        private const double MissingValue = NLConstants.MissingValue;
 
         #region UI Controls
         private IGCComboBoxControl m_PointTypeCombo;

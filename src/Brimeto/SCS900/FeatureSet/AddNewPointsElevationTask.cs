@@ -209,7 +209,7 @@ namespace Brimeto.SCS900.FeatureSet
 
 				if (CurrentElevationOption.IntValue == (int)Define2DObjectElevationArgs.Define2DObjectElevations.UseOriginalElevation)
 				{
-					Double grade = -9.99e27;
+					Double grade = NLConstants.MissingValue;
 
 					if (!SCS900ShapeObjectDB.Instance.GetDesignSurface().GetGradeFromSurface(new NLLocation(northing, easting), ref grade))
 					{
@@ -280,7 +280,7 @@ namespace Brimeto.SCS900.FeatureSet
 				if(extractFromPoint != null)
 					extractFromPointElev = extractFromPoint.Location.z;
 				else
-					extractFromPointElev = -9.99e27;
+					extractFromPointElev = NLConstants.MissingValue;
 
 				pointsToStore = CalculateZ(pointsToStore, scaleMoveArray, 
 					extractPointsElevations, 
@@ -466,26 +466,26 @@ namespace Brimeto.SCS900.FeatureSet
 			{
 				// Get the elevation, either the original elevation, 
 				// from another point, or based on a scale&move
-				Double elevationToUse = -9.99e27;
+				Double elevationToUse = NLConstants.MissingValue;
 				switch ((WorkflowArgs.Define2DObjectElevationArgs.Define2DObjectElevations)elevOption)
 				{
 					case WorkflowArgs.Define2DObjectElevationArgs.Define2DObjectElevations.UseOriginalElevation:
 						if (!SCS900ShapeObjectDB.Instance.GetDesignSurface().GetGradeFromSurface(points[i].Location, ref elevationToUse))
 						{
-							elevationToUse = -9.99e27;
+							elevationToUse = NLConstants.MissingValue;
 						}
 						break;
 					case WorkflowArgs.Define2DObjectElevationArgs.Define2DObjectElevations.ScaleMoveGrid:
 						if (i < scaleMoveArray.Count)
 							elevationToUse = scaleMoveArray[i];
 						else
-							elevationToUse = -9.99e27;
+							elevationToUse = NLConstants.MissingValue;
 						break;
 					case WorkflowArgs.Define2DObjectElevationArgs.Define2DObjectElevations.ExtractPointElevationsFromSurface:
 						if (i < extractPointsElevations.Count)
 							elevationToUse = extractPointsElevations[i];
 						else
-							elevationToUse = -9.99e27;
+							elevationToUse = NLConstants.MissingValue;
 						break;
 					case WorkflowArgs.Define2DObjectElevationArgs.Define2DObjectElevations.EnterFixedElevation:
 						elevationToUse = enteredElevation;
@@ -494,7 +494,7 @@ namespace Brimeto.SCS900.FeatureSet
 						elevationToUse = extractFromElevation;
 						break;
 					default:
-						elevationToUse = -9.99e27;
+						elevationToUse = NLConstants.MissingValue;
 						break;
 				}
 

@@ -15,7 +15,7 @@ namespace Brimeto.SCS900.FeatureSet
 {
     internal abstract class AlignmentLineSelectionTask : PointCreationBaseTask
     {
-        private const double NoStation = -9.99e+27;
+        private const double NoStation = NLConstants.MissingValue;
 
         private IGCBitmapButtonControl reverseLineButton;
         private IGCAlignment displayedAlignment;

@@ -186,7 +186,7 @@ namespace Brimeto.SCS900.FeatureSet {
             // The section location and pending elevation are cleared before the new station is
             // set, so values from the previous station are not carried over to the new target.
             SectionLocation = null;
-            PendingElevation = -9.99E+27;
+            PendingElevation = NLConstants.MissingValue;
             designStation = new StationPoint(ApplyLineElevation(stationPoint2.Point), stationPoint2.Station);
             m_designStaCtrl.Text = SCS900Strings.ValueLabelWithValueFormat(SCS900Strings.Lbl_DesignStation_Abbr, FormatStation(designStation.Station, PolyAlignment, false));
             ((INLPointLocation)m_stakeoutPoint).Location = designStation.Point;
@@ -219,22 +219,22 @@ namespace Brimeto.SCS900.FeatureSet {
             int intValue = StakeoutSettingArgs.StakeLineElevation.IntValue;
             NLLocation result;
             if (intValue == 4) {
-                result = new NLLocation(loc.x, loc.y, -9.99E+27);
+                result = new NLLocation(loc.x, loc.y, NLConstants.MissingValue);
             } else if (intValue == 1) {
-                double elevation = -9.99E+27;
+                double elevation = NLConstants.MissingValue;
                 PolyAlignment.GetGetStationOffsetToOriginal(loc, out StationPoint stationPoint, out double offset, true);
                 SCS900ShapeObjectDB.Instance.GetDesignSurface().GetGradeFromSurface(stationPoint.Point, (SurfaceOffsetType)StakeoutSettingArgs.SurfaceOffsetType.IntValue, StakeoutSettingArgs.SurfaceOffset.DoubleValue, ref elevation);
                 result = new NLLocation(loc.x, loc.y, elevation + StakeoutSettingArgs.LineVOffset.DoubleValue);
             } else if (intValue == 2) {
-                double elevation = -9.99E+27;
+                double elevation = NLConstants.MissingValue;
                 PolyAlignment.GetStationOffsetOfPoint(loc, out StationPoint stationPoint, out double offset, true);
                 SCS900ShapeObjectDB.Instance.GetDesignSurface().GetGradeFromSurface(stationPoint.Point, (SurfaceOffsetType)StakeoutSettingArgs.SurfaceOffsetType.IntValue, StakeoutSettingArgs.SurfaceOffset.DoubleValue, ref elevation);
                 result = new NLLocation(loc.x, loc.y, elevation + StakeoutSettingArgs.LineVOffset.DoubleValue);
             } else if (intValue == 3) {
                 // -9.99E+27 marks an unset elevation, so it is returned as is and not shifted by
                 // the vertical offset.
-                if (StakeoutSettingArgs.UserEnteredLineElev.DoubleValue == -9.99E+27) {
-                    result = new NLLocation(loc.x, loc.y, -9.99E+27);
+                if (StakeoutSettingArgs.UserEnteredLineElev.DoubleValue == NLConstants.MissingValue) {
+                    result = new NLLocation(loc.x, loc.y, NLConstants.MissingValue);
                 } else {
                     result = new NLLocation(loc.x, loc.y, StakeoutSettingArgs.UserEnteredLineElev.DoubleValue + StakeoutSettingArgs.LineVOffset.DoubleValue);
                 }

@@ -253,7 +253,7 @@ namespace Brimeto.SCS900.FeatureSet
                 SCS900Strings.Lbl_DesignStation_Abbr, FormatStation(designStation.Station, PolyAlignment, false));
 
             SectionLocation = null;
-            PendingElevation = -9.99e+27;
+            PendingElevation = NLConstants.MissingValue;
             UpdateTempObjects(null);
 
             return true;

@@ -18,7 +18,7 @@ namespace Brimeto.SCS900.FeatureSet
 		{
 			// Every value starts as the missing marker so that any reading that cannot be computed
 			// displays as missing rather than as zero.
-			double elevationAtDesign = -9.99e+27, designOffsetElevation= -9.99e+27, secondDesignElevation = -9.99e+27, deltaBetweenDesignElevations= -9.99e+27, cutFill1= -9.99e+27, cutFill2= -9.99e+27, thickness= -9.99e+27;
+			double elevationAtDesign = NLConstants.MissingValue, designOffsetElevation= NLConstants.MissingValue, secondDesignElevation = NLConstants.MissingValue, deltaBetweenDesignElevations= NLConstants.MissingValue, cutFill1= NLConstants.MissingValue, cutFill2= NLConstants.MissingValue, thickness= NLConstants.MissingValue;
 
 			if (HasJobOpen())
 			{
@@ -120,7 +120,7 @@ namespace Brimeto.SCS900.FeatureSet
 
 			// The design change is reported only when both the offset elevation and the design
 			// elevation were found; -9.99e+27 marks a missing value throughout this method.
-			if (designOffsetElevation != -9.99e+27 && elevationAtDesign != -9.99e+27)
+			if (designOffsetElevation != NLConstants.MissingValue && elevationAtDesign != NLConstants.MissingValue)
 				OnDesignElevationChange(designOffsetElevation - elevationAtDesign);
 
 			// Display the Controls on the screen
@@ -175,7 +175,7 @@ namespace Brimeto.SCS900.FeatureSet
 				}
 			}
 			// Either location being invalid gives the missing marker, not zero.
-			return -9.99e+27;
+			return NLConstants.MissingValue;
 		}
 
 		/// <summary>
@@ -188,14 +188,14 @@ namespace Brimeto.SCS900.FeatureSet
 		protected double ComputeSignedOffset(NLLocation stationLoc, NLLocation gpsLoc, NLLocation gpsLocOnXSection)
 		{
 			if (stationLoc == null || gpsLoc == null || gpsLocOnXSection == null)
-				return -9.99e+27;
+				return NLConstants.MissingValue;
 
 			if (!(stationLoc.IsValid()) ||
 				!(gpsLoc.IsValid()) ||
 				!(gpsLocOnXSection.IsValid()))
 			{
 				// The cross section or either point are not defined.
-				return -9.99e+27;
+				return NLConstants.MissingValue;
 			}
 
 			double distOffset = stationLoc.Inverse(gpsLocOnXSection);
@@ -231,8 +231,8 @@ namespace Brimeto.SCS900.FeatureSet
 			base.InitDataModel(dataModel, shotLocation);
 
 			StakeoutPointOrLineDataModel stakeoutLineData = dataModel as StakeoutPointOrLineDataModel;
-			double measuredStation = -9.99e+27;
-			double offset = -9.99e+27;
+			double measuredStation = NLConstants.MissingValue;
+			double offset = NLConstants.MissingValue;
 			StationPoint propPointOnAlignment = null;
 			bool projectLocToAlignment =
 				PolyAlignment.GetStationOffsetOfPoint(shotLocation, out propPointOnAlignment, out offset, true);
@@ -269,7 +269,7 @@ namespace Brimeto.SCS900.FeatureSet
 					fakeXSection = fakeXSection.OffsetPolyline;
 
 				// every vertex of the line must lie on the design surface
-				double offsetElevation = -9.99e+27;
+				double offsetElevation = NLConstants.MissingValue;
 				// Each segment's start point is tested here; the end of the last segment is tested
 				// afterwards so the final vertex is covered too.
 				for (int i = 0; i < fakeXSection.PolyLine.SegmentCount; i++)

@@ -245,7 +245,7 @@ namespace Brimeto.SCS900.FeatureSet
                     designStation = CurrentStationPoint;
                     m_designStaCtrl.Text = SCS900Strings.ValueLabelWithValueFormat(SCS900Strings.Lbl_DesignStation_Abbr,
                         FormatStation(designStation.Station, PolyAlignment, false));
-                    PendingElevation = -9.99e+27;
+                    PendingElevation = NLConstants.MissingValue;
 
                     SectionLocation = null;
 

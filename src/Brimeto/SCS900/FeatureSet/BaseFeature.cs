@@ -184,7 +184,7 @@ namespace Brimeto.SCS900.FeatureSet
         /// Cached reference XSection offset.  This exists only to speed performance for features that use XSections and do not
         /// disrupt the behavior of stakeout.
         /// </summary>
-        protected double m_currentRefOffset = -9.99e+27;
+        protected double m_currentRefOffset = NLConstants.MissingValue;
 
         /// <summary>
         /// reference to the feature controller
@@ -787,9 +787,9 @@ namespace Brimeto.SCS900.FeatureSet
                     // clear the measured deltas
                     WorkflowArgsQuickModifier benchMyRover_QuickModifier =
                         WorkflowManager.Instance.CreateWorkflowArgsQuickModifier(typeof(BenchMyRoverArgs));
-                    benchMyRover_QuickModifier.SetDoubleValue(BenchMyRoverArgs.DeltaNorthing, -9.99e+27);
-                    benchMyRover_QuickModifier.SetDoubleValue(BenchMyRoverArgs.DeltaEasting, -9.99e+27);
-                    benchMyRover_QuickModifier.SetDoubleValue(BenchMyRoverArgs.DeltaElevation, -9.99e+27);
+                    benchMyRover_QuickModifier.SetDoubleValue(BenchMyRoverArgs.DeltaNorthing, NLConstants.MissingValue);
+                    benchMyRover_QuickModifier.SetDoubleValue(BenchMyRoverArgs.DeltaEasting, NLConstants.MissingValue);
+                    benchMyRover_QuickModifier.SetDoubleValue(BenchMyRoverArgs.DeltaElevation, NLConstants.MissingValue);
                     return false;
                 }
                 return BenchMyRover();

@@ -259,7 +259,7 @@ namespace Brimeto.SCS900.FeatureSet
                     }
                 } while (retry);
 
-                const double InvalidTilt = -9.99e+27;
+                const double InvalidTilt = NLConstants.MissingValue;
                 bool compensatorEnabled = false;
                 bool tiltValid = false;
                 while (!compensatorEnabled || !tiltValid)

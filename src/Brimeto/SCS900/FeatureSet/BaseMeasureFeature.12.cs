@@ -162,7 +162,7 @@ namespace Brimeto.SCS900.FeatureSet
         /// </summary>
         private void SaveBaseLocationAsControlPoint()
         {
-            const double undefinedValue = -9.99e+27;
+            const double undefinedValue = NLConstants.MissingValue;
 
             double fxBase = ConnectGPSArgs.ReceivedBaseLatitude.DoubleValue;
             double fyBase = ConnectGPSArgs.ReceivedBaseLongitude.DoubleValue;

@@ -60,7 +60,7 @@ namespace Brimeto.SCS900.FeatureSet
                 {
                     double dCurrentElevation = i.z;
 
-                    if (m_dLastGoodElevation == -9.99e27)
+                    if (m_dLastGoodElevation == NLConstants.MissingValue)
                     {
                         m_dLastGoodElevation = dCurrentElevation;
                         m_bBadElevation = false;

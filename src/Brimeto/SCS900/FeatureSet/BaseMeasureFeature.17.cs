@@ -297,14 +297,14 @@ namespace Brimeto.SCS900.FeatureSet
         {
             double dbldata = Brimeto.SCS900.Framework.WorkflowArgs.MeasurementSettingBaseArgs.GridSize.DoubleValue;
 
-            while (dbldata == -9.99e+27)
+            while (dbldata == NLConstants.MissingValue)
             {
                 m_UIFactory.ShowInfoMessage(SCS900Strings.Msg_EnterGridSize);
 
                 onMeasureSettings(null, null);
 
                 dbldata = Brimeto.SCS900.Framework.WorkflowArgs.MeasurementSettingBaseArgs.GridSize.DoubleValue;
-                if (dbldata == -9.99e+27)
+                if (dbldata == NLConstants.MissingValue)
                 {
                     return false;
                 }

@@ -292,7 +292,7 @@ namespace Brimeto.SCS900.FeatureSet
         {
             InstrumentsInterface.TheInstruments.DisconnectFromInstrument(e_AutoConnect, true);
             drawOperations.CurrentLocation = NLLocation.GetInvalidLoc();
-            ((IGCMap) MapManager.GetPlanMap()).SetCurrentLocation(NLLocation.GetInvalidLoc(), -9.99e+27);
+            ((IGCMap) MapManager.GetPlanMap()).SetCurrentLocation(NLLocation.GetInvalidLoc(), NLConstants.MissingValue);
             UpdateCurrentLocation();
             UIFactory.BlinkActivePlusFreezingModeOn = false;
             UIFactory.BlinkActivePlusFreezingModeNow = false;

@@ -112,11 +112,11 @@ namespace Brimeto.SCS900.FeatureSet
 			if (GlobalData.GetLastMap(GetSelectedObject()) == MapManager.GetXSectionMap())
 			{
 				newLoc2 = ConvertXSCoordsToPlan(m_LastActiveLocation);
-				((IGCMap)MapManager.GetPlanMap()).SetCurrentLocation(newLoc2, -9.99e+27);
+				((IGCMap)MapManager.GetPlanMap()).SetCurrentLocation(newLoc2, NLConstants.MissingValue);
 			}
 			else
 			{
-				((IGCMap)MapManager.GetPlanMap()).SetCurrentLocation(m_LastActiveLocation, -9.99e+27);
+				((IGCMap)MapManager.GetPlanMap()).SetCurrentLocation(m_LastActiveLocation, NLConstants.MissingValue);
 			}
 			MapManager.GetPlanMap().SetCurrentTSLocation(tsDrawOps.CurrentTsLocation);
 			// Runs after the positions are restored, so a position the subscription pushes at once
@@ -185,7 +185,7 @@ namespace Brimeto.SCS900.FeatureSet
 			drawOperations.CurrentLocation = NLLocation.GetInvalidLoc();
 			m_LastActiveTsLocation = tsDrawOps.CurrentTsLocation;
 			tsDrawOps.CurrentTsLocation = NLLocation.GetInvalidLoc();
-			((IGCMap)MapManager.GetPlanMap()).SetCurrentLocation(NLLocation.GetInvalidLoc(), -9.99e+27);
+			((IGCMap)MapManager.GetPlanMap()).SetCurrentLocation(NLLocation.GetInvalidLoc(), NLConstants.MissingValue);
 			MapManager.GetPlanMap().SetCurrentTSLocation(NLLocation.GetInvalidLoc());
 			if (cancelButton != null)
 			{

@@ -52,7 +52,7 @@ namespace Brimeto.SCS900.FeatureSet
         gpsRtkStatus = null;
         BatteryStatusHelper.SetGPSBatteryStatus(-1);
         drawOperations.CurrentLocation = NLLocation.GetInvalidLoc();
-        ((IGCMap)MapManager.GetPlanMap()).SetCurrentLocation(NLLocation.GetInvalidLoc(), -9.99e27);
+        ((IGCMap)MapManager.GetPlanMap()).SetCurrentLocation(NLLocation.GetInvalidLoc(), NLConstants.MissingValue);
         ((IGCMap)MapManager.GetPlanMap()).UpdateScreen(default(Rectangle), false);
         UIFactory.BlinkGpsOutOfToleranceOn = false;
         UIFactory.BlinkGpsOutOfToleranceNow = false;

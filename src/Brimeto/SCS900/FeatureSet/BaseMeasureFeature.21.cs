@@ -265,9 +265,9 @@ namespace Brimeto.SCS900.FeatureSet
 				if (GPSInterface.TheReceivers.UsingBaseAnywhere)
 				{
 					WorkflowArgsQuickModifier benchArgs = WorkflowManager.Instance.CreateWorkflowArgsQuickModifier(typeof(BenchMyRoverArgs));
-					benchArgs.SetDoubleValue(BenchMyRoverArgs.DeltaNorthing, -9.99E+27);
-					benchArgs.SetDoubleValue(BenchMyRoverArgs.DeltaEasting, -9.99E+27);
-					benchArgs.SetDoubleValue(BenchMyRoverArgs.DeltaElevation, -9.99E+27);
+					benchArgs.SetDoubleValue(BenchMyRoverArgs.DeltaNorthing, NLConstants.MissingValue);
+					benchArgs.SetDoubleValue(BenchMyRoverArgs.DeltaEasting, NLConstants.MissingValue);
+					benchArgs.SetDoubleValue(BenchMyRoverArgs.DeltaElevation, NLConstants.MissingValue);
 					owner.m_UIFactory.ShowErrorMessage(SCS900Strings.Info_NewBase_BenchMyRoverFormat(NLSmartString.FromFixedText(baseName), SCS900Strings.Log_BenchMyRover));
 				}
 				else
@@ -291,13 +291,13 @@ namespace Brimeto.SCS900.FeatureSet
 					BaseMeasureFeature feature = owner;
 					JOB_UTILITY_LOCATOR_DATA locatorData = default(JOB_UTILITY_LOCATOR_DATA);
 					locatorData.sRawRadioData = detectionArgs.RadioData;
-					locatorData.dDepth = detectionArgs.Depth != null ? double.Parse(detectionArgs.Depth) : -9.99E+27;
-					locatorData.dFaultFindSignal = detectionArgs.FaultFindSignal != null ? double.Parse(detectionArgs.FaultFindSignal) : -9.99E+27;
-					locatorData.dLocateCurrent = detectionArgs.LocateCurrent != null ? double.Parse(detectionArgs.LocateCurrent) : -9.99E+27;
-					locatorData.dPhase = detectionArgs.Phase != null ? double.Parse(detectionArgs.Phase) : -9.99E+27;
-					locatorData.dSignalStrength = detectionArgs.SignalStrength != null ? double.Parse(detectionArgs.SignalStrength) : -9.99E+27;
-					locatorData.dGain = detectionArgs.Gain != null ? double.Parse(detectionArgs.Gain) : -9.99E+27;
-					locatorData.dFrequencyInHz = detectionArgs.FrequencyInHz != null ? double.Parse(detectionArgs.FrequencyInHz) : -9.99E+27;
+					locatorData.dDepth = detectionArgs.Depth != null ? double.Parse(detectionArgs.Depth) : NLConstants.MissingValue;
+					locatorData.dFaultFindSignal = detectionArgs.FaultFindSignal != null ? double.Parse(detectionArgs.FaultFindSignal) : NLConstants.MissingValue;
+					locatorData.dLocateCurrent = detectionArgs.LocateCurrent != null ? double.Parse(detectionArgs.LocateCurrent) : NLConstants.MissingValue;
+					locatorData.dPhase = detectionArgs.Phase != null ? double.Parse(detectionArgs.Phase) : NLConstants.MissingValue;
+					locatorData.dSignalStrength = detectionArgs.SignalStrength != null ? double.Parse(detectionArgs.SignalStrength) : NLConstants.MissingValue;
+					locatorData.dGain = detectionArgs.Gain != null ? double.Parse(detectionArgs.Gain) : NLConstants.MissingValue;
+					locatorData.dFrequencyInHz = detectionArgs.FrequencyInHz != null ? double.Parse(detectionArgs.FrequencyInHz) : NLConstants.MissingValue;
 					locatorData.iCurrentDirection = detectionArgs.CurrentDirection != null ? int.Parse(detectionArgs.CurrentDirection) : -1;
 					locatorData.iMode = detectionArgs.Mode != null ? int.Parse(detectionArgs.Mode) : -1;
 					locatorData.iFileIndex = detectionArgs.FileIndex != null ? int.Parse(detectionArgs.FileIndex) : -1;
@@ -308,7 +308,7 @@ namespace Brimeto.SCS900.FeatureSet
 				{
 					return;
 				}
-				if (owner.m_utilityLocatorData.dDepth == -9.99E+27)
+				if (owner.m_utilityLocatorData.dDepth == NLConstants.MissingValue)
 				{
 					owner.m_UIFactory.ShowErrorMessage(SCS900Strings.Error_UtilityLocatorParse);
 				}

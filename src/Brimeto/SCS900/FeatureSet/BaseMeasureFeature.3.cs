@@ -167,7 +167,7 @@ namespace Brimeto.SCS900.FeatureSet
             }
 
             // -9.99e27 stands for no speed and is passed on when no GPS position data is attached.
-            double speed = -9.99e27;
+            double speed = NLConstants.MissingValue;
             if (gps != null)
             {
                 //handle speed
@@ -255,13 +255,13 @@ namespace Brimeto.SCS900.FeatureSet
                         double dDistanceAmount = MovingMeasurementSettingArgs.Density.DoubleValue;
                         // A density holding the -9.99e27 marker means no value is set, so nothing
                         // is recorded until one is.
-                        if (dDistanceAmount == -9.99e27)
+                        if (dDistanceAmount == NLConstants.MissingValue)
                         {
                             return false;
                         }
 
                         double dElevDiff = MovingMeasurementSettingArgs.ElevationChange.DoubleValue;
-                        if (dElevDiff == -9.99e27)
+                        if (dElevDiff == NLConstants.MissingValue)
                         {
                             return false;
                         }

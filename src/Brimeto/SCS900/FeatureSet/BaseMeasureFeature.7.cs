@@ -253,7 +253,7 @@ namespace Brimeto.SCS900.FeatureSet
             existingBacksite = new NLLocation(TsSetupArgs.LastReferenceE.DoubleValue, TsSetupArgs.LastReferenceN.DoubleValue, TsSetupArgs.LastReferenceZ.DoubleValue);
 
             InstrumentsInterface.TheInstruments.SetStationAndBacksight(existingStation, existingBacksite,TsSetupArgs.LastStationPt.StringValue, TsSetupArgs.LastRefPt.StringValue);
-            InstrumentsInterface.TheInstruments.SetHAToBacksight(InstrumentsInterface.TheInstruments.CurrentStation, -9.99e+27, false);
+            InstrumentsInterface.TheInstruments.SetHAToBacksight(InstrumentsInterface.TheInstruments.CurrentStation, NLConstants.MissingValue, false);
             InstrumentsInterface.TheInstruments.HI = TsSetupArgs.LastHI.DoubleValue;
             InstrumentsInterface.TheInstruments.HR = TsSetupArgs.LastHR.DoubleValue;
             InstrumentsInterface.TheInstruments.GenerateTsScaleFactorFromProjection(existingStation);
@@ -267,7 +267,7 @@ namespace Brimeto.SCS900.FeatureSet
           if (restoreExistingSetup)
           {
             InstrumentsInterface.TheInstruments.SetStationAndBacksight(existingStation, existingBacksite, existingIp, existingBp);
-            InstrumentsInterface.TheInstruments.SetHAToBacksight(InstrumentsInterface.TheInstruments.CurrentStation, -9.99e+27, false);
+            InstrumentsInterface.TheInstruments.SetHAToBacksight(InstrumentsInterface.TheInstruments.CurrentStation, NLConstants.MissingValue, false);
             InstrumentsInterface.TheInstruments.HI = existingHI;
             InstrumentsInterface.TheInstruments.HR = TsSetupArgs.LastHR.DoubleValue;
             InstrumentsInterface.TheInstruments.ResetCurrentTsScaleFactorFromProjectionValue();

@@ -37,7 +37,7 @@ namespace Brimeto.SCS900.FeatureSet
 		/// <summary>
 		/// Sentinel value meaning no good elevation has been recorded yet.
 		/// </summary>
-		protected double				m_dLastGoodElevation = -9.99e+27;
+		protected double				m_dLastGoodElevation = NLConstants.MissingValue;
 
 		protected bool					m_bBadElevation = false;
 		/// <summary>

@@ -283,7 +283,7 @@ namespace Brimeto.SCS900.FeatureSet
         {
           PointNameText = SCS900Strings.ValueLabelWithValueFormat(
               SCS900Strings.Lbl_RefLineStation_Abbr,
-              FormatStation(-9.99e+27, null, false));
+              FormatStation(NLConstants.MissingValue, null, false));
         }
 
         return PointNameText;
@@ -298,7 +298,7 @@ namespace Brimeto.SCS900.FeatureSet
         {
           PointCodeText = SCS900Strings.ValueLabelWithValueFormat(
               SCS900Strings.Lbl_RefLineOffset_Abbr,
-              FormatHorizontalDistance(-9.99e+27, false, true));
+              FormatHorizontalDistance(NLConstants.MissingValue, false, true));
         }
 
         return PointCodeText;

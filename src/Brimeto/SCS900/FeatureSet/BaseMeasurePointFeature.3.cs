@@ -30,7 +30,7 @@ namespace Brimeto.SCS900.FeatureSet
             Brimeto.SCS900.Framework.Position.GpsDeviceData _gpsDeviceData;
             // -9.99e27 is the missing-value sentinel. If no GPS data comes with the position, all
             // five readouts are formatted from it.
-            double latitude = -9.99e27, longitude = -9.99e27, height = -9.99e27, hrms = -9.99e27, vrms = -9.99e27;
+            double latitude = NLConstants.MissingValue, longitude = NLConstants.MissingValue, height = NLConstants.MissingValue, hrms = NLConstants.MissingValue, vrms = NLConstants.MissingValue;
             if (data != null && data.GetDeviceData((DeviceDataType.GPS_DATA)) != null)
             {
                 _gpsDeviceData = (GpsDeviceData)data.GetDeviceData(DeviceDataType.GPS_DATA);
@@ -44,7 +44,7 @@ namespace Brimeto.SCS900.FeatureSet
             //Cut/Fill to reference alignment
             if (m_refLineStaCtrl != null || m_refLineOffsetCtrl != null)
             {
-				double lineOffset = -9.99e27;
+				double lineOffset = NLConstants.MissingValue;
                 StationPoint lineStation = null;
                 if (GlobalData.HasReferenceAlignment)
                     GlobalData.ReferenceAlignment.GetStationOffsetOfPoint(newLoc, out lineStation, out lineOffset, GlobalData.ReferenceLineType == PolylineType.Design);
@@ -56,7 +56,7 @@ namespace Brimeto.SCS900.FeatureSet
                     if (Brimeto.Notelib.NLConstants.IsMissingValue(lineStation.Station))
                     {
                         lineStation = null;
-                        lineOffset = -9.99e27;
+                        lineOffset = NLConstants.MissingValue;
                     }
                 }
                 // A station change is detected in three ways: exact numeric equality, approximate
@@ -208,8 +208,8 @@ namespace Brimeto.SCS900.FeatureSet
         /// </summary>
         protected virtual double GetElevationAtDesign(Brimeto.Notelib.NLLocation newLoc)
         {
-            double curElev = -9.99e27;
-            if (newLoc.z != -9.99e27)
+            double curElev = NLConstants.MissingValue;
+            if (newLoc.z != NLConstants.MissingValue)
             {
                 if (SCS900ShapeObjectDB.Instance.GetDesignSurface().IsRoad())
                     SCS900ShapeObjectDB.Instance.GetDesignSurface().GetGradeFromSurface(newLoc, ref curElev);
@@ -225,7 +225,7 @@ namespace Brimeto.SCS900.FeatureSet
         /// </summary>
         protected virtual double GetDesignOffsetElevation(Brimeto.Notelib.NLLocation newLoc)
         {
-            double curElev = -9.99e27;
+            double curElev = NLConstants.MissingValue;
 
             SCS900ShapeObjectDB.Instance.GetDesignSurface().GetGradeFromSurface(newLoc, ref curElev);
             return (curElev);
@@ -239,13 +239,13 @@ namespace Brimeto.SCS900.FeatureSet
         {
             double cutFillToSurface, cutFillToSecondSurface, designElevation1, designElevation2, thickness, designDelta;
 
-            double curElev = -9.99e27;
-            thickness = -9.99e27;
-            cutFillToSurface = -9.99e27;
-            cutFillToSecondSurface = -9.99e27;
-            designElevation2 = -9.99e27;
-            designElevation1 = -9.99e27;
-            designDelta = -9.99e27;
+            double curElev = NLConstants.MissingValue;
+            thickness = NLConstants.MissingValue;
+            cutFillToSurface = NLConstants.MissingValue;
+            cutFillToSecondSurface = NLConstants.MissingValue;
+            designElevation2 = NLConstants.MissingValue;
+            designElevation1 = NLConstants.MissingValue;
+            designDelta = NLConstants.MissingValue;
 
             //all cut-fill fields are supposed to be filled from top to bottom
 			if (HasJobOpen())
@@ -294,7 +294,7 @@ namespace Brimeto.SCS900.FeatureSet
                     (Brimeto.SCS900.Framework.Data.SurfaceOffsetType)MeasurementSettingWorkflowArgs.SurfaceOffsetType.IntValue, ref thickness);
             else
             {
-                if (curElev != -9.99e27)
+                if (curElev != NLConstants.MissingValue)
                     thickness = newLoc.z - curElev;
             }
 

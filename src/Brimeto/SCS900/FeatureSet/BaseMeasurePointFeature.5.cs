@@ -1,3 +1,4 @@
+using Brimeto.Notelib;
 using System;
 using Brimeto.SCS900;
 using Brimeto.SCS900.Base;
@@ -127,7 +128,7 @@ namespace Brimeto.SCS900.FeatureSet
 
         protected bool PromptForTopOfStakeMeasurement(double groundHeight, out double dTopOfStake)
         {
-            dTopOfStake = -9.99e+27;
+            dTopOfStake = NLConstants.MissingValue;
 
             if (StakeoutSettingArgs.StakePlacement.IntValue != (int)StakeoutSettingArgs.StakePlacementEnum.AboveTop)
                 return true;
@@ -166,45 +167,45 @@ namespace Brimeto.SCS900.FeatureSet
                 m_topBar2.AddDataItemTextChangeListener(m_topBar1);
             }
 
-            SurfaceStationCtrl.Text = SCS900Strings.ValueLabelWithValueFormat(SCS900Strings.Lbl_X, FormatHorizontalDistance(-9.99e+27, false, false));
-            SurfaceElevationCtrl.Text = SCS900Strings.ValueLabelWithValueFormat(SCS900Strings.Lbl_Y, FormatHorizontalDistance(-9.99e+27, false, false));
-            SurfaceDeltaCtrl.Text = SCS900Strings.ValueLabelWithValueFormat(SCS900Strings.Lbl_Z, FormatHorizontalDistance(-9.99e+27, false, false));
+            SurfaceStationCtrl.Text = SCS900Strings.ValueLabelWithValueFormat(SCS900Strings.Lbl_X, FormatHorizontalDistance(NLConstants.MissingValue, false, false));
+            SurfaceElevationCtrl.Text = SCS900Strings.ValueLabelWithValueFormat(SCS900Strings.Lbl_Y, FormatHorizontalDistance(NLConstants.MissingValue, false, false));
+            SurfaceDeltaCtrl.Text = SCS900Strings.ValueLabelWithValueFormat(SCS900Strings.Lbl_Z, FormatHorizontalDistance(NLConstants.MissingValue, false, false));
 
-            LineStationCtrl.Text = SCS900Strings.ValueLabelWithValueFormat(SCS900Strings.Lbl_HA, FormatHA(-9.99e+27, false));
-            LineElevationCtrl.Text = SCS900Strings.ValueLabelWithValueFormat(SCS900Strings.Lbl_VA, FormatVA(-9.99e+27, false));
-            LineDeltaCtrl.Text = SCS900Strings.ValueLabelWithValueFormat(SCS900Strings.Lbl_SD, FormatHorizontalDistance(-9.99e+27, false, false));
+            LineStationCtrl.Text = SCS900Strings.ValueLabelWithValueFormat(SCS900Strings.Lbl_HA, FormatHA(NLConstants.MissingValue, false));
+            LineElevationCtrl.Text = SCS900Strings.ValueLabelWithValueFormat(SCS900Strings.Lbl_VA, FormatVA(NLConstants.MissingValue, false));
+            LineDeltaCtrl.Text = SCS900Strings.ValueLabelWithValueFormat(SCS900Strings.Lbl_SD, FormatHorizontalDistance(NLConstants.MissingValue, false, false));
 
-            m_cutFill1Ctrl.CutFillValueWithParam(-9.99e+27, (int)FeatureControlEnum.CutFill1);
-            m_cutFill2Ctrl.CutFillValueWithParam(-9.99e+27, (int)FeatureControlEnum.CutFill2);
-            m_thicknessCtrl.Text = SCS900Strings.ValueLabelWithValueFormat(SCS900Strings.Lbl_Thickness, FormatHorizontalDistance(-9.99e+27, false, false));
-            m_designDeltaCtrl.CutFillValueWithParam(-9.99e+27, (int)FeatureControlEnum.DesignDelta);
+            m_cutFill1Ctrl.CutFillValueWithParam(NLConstants.MissingValue, (int)FeatureControlEnum.CutFill1);
+            m_cutFill2Ctrl.CutFillValueWithParam(NLConstants.MissingValue, (int)FeatureControlEnum.CutFill2);
+            m_thicknessCtrl.Text = SCS900Strings.ValueLabelWithValueFormat(SCS900Strings.Lbl_Thickness, FormatHorizontalDistance(NLConstants.MissingValue, false, false));
+            m_designDeltaCtrl.CutFillValueWithParam(NLConstants.MissingValue, (int)FeatureControlEnum.DesignDelta);
 
-            latitudeItem.Text = SCS900Strings.ValueLabelWithValueFormat(SCS900Strings.Lbl_Latitude_Abbr, FormatLatitude(-9.99e+27, false));
-            longitudeItem.Text = SCS900Strings.ValueLabelWithValueFormat(SCS900Strings.Lbl_Longitude_Abbr, FormatLongitude(-9.99e+27, false));
-            heightItem.Text = SCS900Strings.ValueLabelWithValueFormat(SCS900Strings.Lbl_Height_Abbr, FormatHorizontalDistance(-9.99e+27, false, false));
+            latitudeItem.Text = SCS900Strings.ValueLabelWithValueFormat(SCS900Strings.Lbl_Latitude_Abbr, FormatLatitude(NLConstants.MissingValue, false));
+            longitudeItem.Text = SCS900Strings.ValueLabelWithValueFormat(SCS900Strings.Lbl_Longitude_Abbr, FormatLongitude(NLConstants.MissingValue, false));
+            heightItem.Text = SCS900Strings.ValueLabelWithValueFormat(SCS900Strings.Lbl_Height_Abbr, FormatHorizontalDistance(NLConstants.MissingValue, false, false));
 
-            ElevationCtrl.Text = SCS900Strings.ValueLabelWithValueFormat(SCS900Strings.Lbl_Hrms_Abbr, FormatHorizontalDistance(-9.99e+27, false, false));
-            HeightCtrl.Text = SCS900Strings.ValueLabelWithValueFormat(SCS900Strings.Lbl_Vrms_Abbr, FormatHorizontalDistance(-9.99e+27, false, false));
+            ElevationCtrl.Text = SCS900Strings.ValueLabelWithValueFormat(SCS900Strings.Lbl_Hrms_Abbr, FormatHorizontalDistance(NLConstants.MissingValue, false, false));
+            HeightCtrl.Text = SCS900Strings.ValueLabelWithValueFormat(SCS900Strings.Lbl_Vrms_Abbr, FormatHorizontalDistance(NLConstants.MissingValue, false, false));
 
-            m_designElevation1Ctrl.Text = SCS900Strings.ValueLabelWithValueFormat(SCS900Strings.Lbl_DesignElevation1_Abbr, FormatHorizontalDistance(-9.99e+27, false, false));
-            m_designElevation2Ctrl.Text = SCS900Strings.ValueLabelWithValueFormat(SCS900Strings.Lbl_DesignElevation2_Abbr, FormatHorizontalDistance(-9.99e+27, false, false));
+            m_designElevation1Ctrl.Text = SCS900Strings.ValueLabelWithValueFormat(SCS900Strings.Lbl_DesignElevation1_Abbr, FormatHorizontalDistance(NLConstants.MissingValue, false, false));
+            m_designElevation2Ctrl.Text = SCS900Strings.ValueLabelWithValueFormat(SCS900Strings.Lbl_DesignElevation2_Abbr, FormatHorizontalDistance(NLConstants.MissingValue, false, false));
 
-            m_refLineStaCtrl.Text = SCS900Strings.ValueLabelWithValueFormat(SCS900Strings.Lbl_RefLineStation_Abbr, FormatStation(-9.99e+27, null, false));
-            m_refLineOffsetCtrl.Text = SCS900Strings.ValueLabelWithValueFormat(SCS900Strings.Lbl_RefLineOffset_Abbr, FormatHorizontalDistance(-9.99e+27, false, true));
+            m_refLineStaCtrl.Text = SCS900Strings.ValueLabelWithValueFormat(SCS900Strings.Lbl_RefLineStation_Abbr, FormatStation(NLConstants.MissingValue, null, false));
+            m_refLineOffsetCtrl.Text = SCS900Strings.ValueLabelWithValueFormat(SCS900Strings.Lbl_RefLineOffset_Abbr, FormatHorizontalDistance(NLConstants.MissingValue, false, true));
 
-            m_measuredStaCtrl.Text = SCS900Strings.ValueLabelWithValueFormat(SCS900Strings.Lbl_Station_Abbr, FormatStation(-9.99e+27, null, false));
-            m_measuredOffsetCtrl.Text = SCS900Strings.ValueLabelWithValueFormat(SCS900Strings.Lbl_Offset_Abbr, FormatHorizontalDistance(-9.99e+27, false, true));
+            m_measuredStaCtrl.Text = SCS900Strings.ValueLabelWithValueFormat(SCS900Strings.Lbl_Station_Abbr, FormatStation(NLConstants.MissingValue, null, false));
+            m_measuredOffsetCtrl.Text = SCS900Strings.ValueLabelWithValueFormat(SCS900Strings.Lbl_Offset_Abbr, FormatHorizontalDistance(NLConstants.MissingValue, false, true));
 
-            m_designStaCtrl.Text = SCS900Strings.ValueLabelWithValueFormat(SCS900Strings.Lbl_DesignStation_Abbr, FormatStation(-9.99e+27, null, false));
+            m_designStaCtrl.Text = SCS900Strings.ValueLabelWithValueFormat(SCS900Strings.Lbl_DesignStation_Abbr, FormatStation(NLConstants.MissingValue, null, false));
 
-            m_dxCtrl.Text = SCS900Strings.ValueLabelWithValueFormat(SCS900Strings.Lbl_DeltaEasting_Abbr, FormatHorizontalDistance(-9.99e+27, false, false));
-            m_dyCtrl.Text = SCS900Strings.ValueLabelWithValueFormat(SCS900Strings.Lbl_DeltaNorthing_Abbr, FormatHorizontalDistance(-9.99e+27, false, false));
-            m_dzCtrl.Text = SCS900Strings.ValueLabelWithValueFormat(SCS900Strings.Lbl_DeltaElev_Abbr, FormatVerticalDistance(-9.99e+27, false, false));
+            m_dxCtrl.Text = SCS900Strings.ValueLabelWithValueFormat(SCS900Strings.Lbl_DeltaEasting_Abbr, FormatHorizontalDistance(NLConstants.MissingValue, false, false));
+            m_dyCtrl.Text = SCS900Strings.ValueLabelWithValueFormat(SCS900Strings.Lbl_DeltaNorthing_Abbr, FormatHorizontalDistance(NLConstants.MissingValue, false, false));
+            m_dzCtrl.Text = SCS900Strings.ValueLabelWithValueFormat(SCS900Strings.Lbl_DeltaElev_Abbr, FormatVerticalDistance(NLConstants.MissingValue, false, false));
 
             m_goText.Text = SCS900Strings.Lbl_Go_NoTarget;
-            m_aheadText.Text = SCS900Strings.ValueLabelWithValueFormat(SCS900Strings.Lbl_Ahead_Abrv, FormatHorizontalDistance(-9.99e+27, false, false));
-            m_inwardText.Text = SCS900Strings.ValueLabelWithValueFormat(SCS900Strings.Lbl_Outward_Abrv, FormatHorizontalDistance(-9.99e+27, false, false));
-            m_designDeltaCtrl.CutFillValueWithParam(-9.99e+27, (int)FeatureControlEnum.DesignDelta);
+            m_aheadText.Text = SCS900Strings.ValueLabelWithValueFormat(SCS900Strings.Lbl_Ahead_Abrv, FormatHorizontalDistance(NLConstants.MissingValue, false, false));
+            m_inwardText.Text = SCS900Strings.ValueLabelWithValueFormat(SCS900Strings.Lbl_Outward_Abrv, FormatHorizontalDistance(NLConstants.MissingValue, false, false));
+            m_designDeltaCtrl.CutFillValueWithParam(NLConstants.MissingValue, (int)FeatureControlEnum.DesignDelta);
 
             UpdateTargetAndAntennaHeightDisplay();
 

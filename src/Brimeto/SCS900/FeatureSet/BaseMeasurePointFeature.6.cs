@@ -290,7 +290,7 @@ namespace Brimeto.SCS900.FeatureSet
 					break;
 			}
 
-			var az = -9.99e+27;
+			var az = NLConstants.MissingValue;
 			m_referencePoint.Location.Inverse(currentLoc, out az);
 			az += facingRadAz;
 			return currentLoc.Traverse3D(az, OffsetPointWorkflowArgs.HOffset.DoubleValue,

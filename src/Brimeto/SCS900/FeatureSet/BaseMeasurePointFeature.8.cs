@@ -30,7 +30,7 @@ namespace Brimeto.SCS900.FeatureSet
         {
         if (NLConstants.IsMissingValue(dAheadOrBack))
         {
-            m_aheadText.Text = SCS900Strings.ValueLabelWithValueFormat(SCS900Strings.Lbl_Ahead_Abrv, FormatHorizontalDistance(-9.99e+27, false, false));
+            m_aheadText.Text = SCS900Strings.ValueLabelWithValueFormat(SCS900Strings.Lbl_Ahead_Abrv, FormatHorizontalDistance(NLConstants.MissingValue, false, false));
         }
         else if (dAheadOrBack > 0)
         {
@@ -42,7 +42,7 @@ namespace Brimeto.SCS900.FeatureSet
         }
         if(NLConstants.IsMissingValue(dInOrOut))
         {
-            m_inwardText.Text = SCS900Strings.ValueLabelWithValueFormat(SCS900Strings.Lbl_Outward_Abrv, FormatHorizontalDistance(-9.99e+27, false, false));
+            m_inwardText.Text = SCS900Strings.ValueLabelWithValueFormat(SCS900Strings.Lbl_Outward_Abrv, FormatHorizontalDistance(NLConstants.MissingValue, false, false));
         }
         else if (dInOrOut < 0)
         {
@@ -57,7 +57,7 @@ namespace Brimeto.SCS900.FeatureSet
         protected virtual void UpdateDeltaNEZInfo(NLLocation targetLoc, NLLocation measuredLoc)
         {
             double dx, dy, dz;
-            dx = dy = dz = -9.99e+27;
+            dx = dy = dz = NLConstants.MissingValue;
 
             if (!NLLocation.IsNullOrInvalid(measuredLoc)
                 && !NLLocation.IsNullOrInvalid(targetLoc))

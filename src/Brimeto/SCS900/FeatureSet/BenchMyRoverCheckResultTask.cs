@@ -53,15 +53,15 @@ namespace Brimeto.SCS900.FeatureSet
                 {
                     num = Math.Abs(ng.x - nh.x);
                     num2 = Math.Abs(ng.y - nh.y);
-                    num3 = -9.99E+27;
+                    num3 = NLConstants.MissingValue;
                 }
             }
             else
             {
                 num3 = Math.Abs(ng.z - nh.z);
-                num2 = (num = -9.99E+27);
+                num2 = (num = NLConstants.MissingValue);
             }
-            double num4 = -9.99E+27;
+            double num4 = NLConstants.MissingValue;
             double num5;
             if (!nh.Is1d())
             {
@@ -74,20 +74,20 @@ namespace Brimeto.SCS900.FeatureSet
                 else
                 {
                     num5 = ng.Inverse(nh);
-                    num4 = -9.99E+27;
+                    num4 = NLConstants.MissingValue;
                 }
             }
             else
             {
                 ng.VerticalDistance(nh, out num4);
                 num4 = NLMath.Abs(num4);
-                num5 = -9.99E+27;
+                num5 = NLConstants.MissingValue;
             }
-            if (num5 != -9.99E+27)
+            if (num5 != NLConstants.MissingValue)
             {
                 ni = (num5 > WorkflowArgs.GPSSettingsArgs.CalibrationToleranceH.DoubleValue);
             }
-            if (num4 != -9.99E+27 && WorkflowArgs.GPSSettingsArgs.CalibrationToleranceV.DoubleValue != -9.99E+27)
+            if (num4 != NLConstants.MissingValue && WorkflowArgs.GPSSettingsArgs.CalibrationToleranceV.DoubleValue != NLConstants.MissingValue)
             {
                 ni |= (num4 > WorkflowArgs.GPSSettingsArgs.CalibrationToleranceV.DoubleValue);
             }

@@ -29,7 +29,7 @@ namespace Brimeto.SCS900.FeatureSet
     // to compute delta values
     public class BenchMyRoverResultsTask : WorkflowPanelTask
     {
-        const double MissingValueDouble = -9.99e+27;
+        const double MissingValueDouble = NLConstants.MissingValue;
 
         IGCCompoundControl m_compoundControl            = null;
         IGCReportControl m_reportControl                = null;

@@ -148,7 +148,7 @@ namespace Brimeto.SCS900.FeatureSet
 
         protected void minMeasure_Click(object sender, System.EventArgs e)
         {
-            InstrumentsInterface.TheInstruments.SetDRSettings(2, 5000, -9.99e+27);
+            InstrumentsInterface.TheInstruments.SetDRSettings(2, 5000, NLConstants.MissingValue);
             InstrumentsInterface.EdmModes previousEdmMode = InstrumentsInterface.TheInstruments.ShotEdmMode;
             InstrumentsInterface.TheInstruments.SetShotEdmMode(InstrumentsInterface.EdmModes.ShotNavigation);
 
@@ -172,7 +172,7 @@ namespace Brimeto.SCS900.FeatureSet
         }
         protected void maxMeasure_Click(object sender, System.EventArgs e)
         {
-            InstrumentsInterface.TheInstruments.SetDRSettings(2, 5000, -9.99e+27);
+            InstrumentsInterface.TheInstruments.SetDRSettings(2, 5000, NLConstants.MissingValue);
             InstrumentsInterface.EdmModes previousEdmMode = InstrumentsInterface.TheInstruments.ShotEdmMode;
             InstrumentsInterface.TheInstruments.SetShotEdmMode(InstrumentsInterface.EdmModes.ShotNavigation);
 

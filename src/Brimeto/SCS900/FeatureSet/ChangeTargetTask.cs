@@ -276,7 +276,7 @@ namespace Brimeto.SCS900.FeatureSet
 			string val = m_TargetConstantEdit.ValueText.ToString();
 			string targetName = m_TargetNameEdit.ValueText.ToString();
 			double prismConstant = Framework.Converter.Formatters.Instance.GetDoubleFormatter(Framework.Converter.DoubleFormatTypes.RotationSmallAngles).FromString(val);
-			if (string.IsNullOrEmpty(targetName) || string.IsNullOrEmpty(val) || prismConstant == -9.99e+27)
+			if (string.IsNullOrEmpty(targetName) || string.IsNullOrEmpty(val) || prismConstant == NLConstants.MissingValue)
 			{
 				ShowErrorMessage(SCS900Strings.Err_ValueCannotBeEmpty);
 				return false;

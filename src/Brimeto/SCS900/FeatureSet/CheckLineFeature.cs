@@ -1,3 +1,4 @@
+using Brimeto.Notelib;
 using Brimeto.SCS900.Framework.Workflow;
 using Brimeto.SCS900.Framework.Data;
 using Brimeto.SCS900.Framework.WorkflowArgs;
@@ -11,9 +12,9 @@ namespace Brimeto.SCS900.FeatureSet
     {
         private CheckSettingArgs.CheckLineElevations mCheckLineElevation;
         private IGCShapeObject mSelectedObject;
-        private double mCurrentHOffset = -9.99e+27; //user picked horizontal offset
-        private double mCurrentVOffset = -9.99e+27; //user picked vertical offset
-        private double mCurrentEl = -9.99e+27;
+        private double mCurrentHOffset = NLConstants.MissingValue; //user picked horizontal offset
+        private double mCurrentVOffset = NLConstants.MissingValue; //user picked vertical offset
+        private double mCurrentEl = NLConstants.MissingValue;
 
         #region IStakeoutCheckLineStart Members
         public override FEATURE_TYPE FeatureID

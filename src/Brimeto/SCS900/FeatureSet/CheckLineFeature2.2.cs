@@ -212,7 +212,7 @@ namespace Brimeto.SCS900.FeatureSet
 		protected override double ComputeAheadOrBack(NLLocation stationLoc, double dCrossSectionAngle, bool bIsLeftSideXSection, NLLocation gpsLoc, NLLocation gpsLocOnXSection)
 		{
 			if (!gpsLoc.IsValid() || !gpsLocOnXSection.IsValid())
-				return -9.99e27;
+				return NLConstants.MissingValue;
 
 			double dAhead = gpsLoc.Inverse(gpsLocOnXSection);
 			NLMath.SideType st;

@@ -119,7 +119,7 @@ namespace Brimeto.SCS900.FeatureSet
             // The current location and azimuth are reset on every update. -9.99e+27 is the same
             // value this file treats as an invalid station.
             CurrentLocation = null;
-            AzimuthAngle = -9.99e+27;
+            AzimuthAngle = NLConstants.MissingValue;
 
             // Get station of the current location on the run polyline
             double ptStation = SCS900ShapeObjectDB.Instance.InspectionDataManager.ActiveRunPolyline.Station(m_currentLocationStation.Point);
@@ -127,7 +127,7 @@ namespace Brimeto.SCS900.FeatureSet
             // The station is measured on the run polyline but checked against the range of the
             // active polyline. When it falls outside that range, or is invalid, it snaps to
             // whichever alignment end is closer to the position.
-            if (ptStation == -9.99e+27 ||
+            if (ptStation == NLConstants.MissingValue ||
                 ptStation > SCS900ShapeObjectDB.Instance.InspectionDataManager.ActivePolyline.EndStation ||
                 ptStation < SCS900ShapeObjectDB.Instance.InspectionDataManager.ActivePolyline.StationOrigin)
             {

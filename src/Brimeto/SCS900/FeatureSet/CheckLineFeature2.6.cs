@@ -41,7 +41,7 @@ namespace Brimeto.SCS900.FeatureSet
             SetTargetLocation(m_checkPoint.Location);
             m_designStaCtrl.Text = SCS900Strings.ValueLabelWithValueFormat(SCS900Strings.Lbl_DesignStation_Abbr, FormatStation(DesignStationPoint.Station, Alignment2, false));
             CurrentLocation = null;
-            AzimuthAngle = -9.99e27;
+            AzimuthAngle = NLConstants.MissingValue;
             UpdateTempObjects(null);
             return true;
         }
@@ -118,7 +118,7 @@ namespace Brimeto.SCS900.FeatureSet
                 GetFeatureStatusItem1();
 
                 CurrentLocation = null;
-                AzimuthAngle = -9.99e27;
+                AzimuthAngle = NLConstants.MissingValue;
                 if ((CheckSettingArgs.CheckLineIsFixedInterval.BoolValue && oldAlignment != Alignment2) || DesignStationPoint == null)
                 {
                     if (GlobalData.bIsReinspection == true)
@@ -188,7 +188,7 @@ namespace Brimeto.SCS900.FeatureSet
 
                     m_checkPoint = null;
                     CurrentLocation = null;
-                    AzimuthAngle = -9.99e27;
+                    AzimuthAngle = NLConstants.MissingValue;
 
                     if (CheckSettingArgs.CheckLineIsFixedInterval.BoolValue == true)
                     {
@@ -242,27 +242,27 @@ namespace Brimeto.SCS900.FeatureSet
         {
             if (false == newLoc.IsValid() || null == m_checkPoint)
             {
-                return -9.99e27;
+                return NLConstants.MissingValue;
             }
 
             IGCCheckPoint pt = m_checkPoint;
             if (null == pt)
             {
-                return -9.99e27;
+                return NLConstants.MissingValue;
             }
 
             IGCUtilityLinePolyline pl = pt.OriginalObject as IGCUtilityLinePolyline;
 
             if (null == pl)
             {
-                return -9.99e27;
+                return NLConstants.MissingValue;
             }
 
             IGCUtilityLinePolyline line = pt.OriginalObject as IGCUtilityLinePolyline;
 
             if (null == line)
             {
-                return -9.99e27;
+                return NLConstants.MissingValue;
             }
 
             if (false == Double.IsNaN(line.Elevation(newLoc)))
@@ -273,7 +273,7 @@ namespace Brimeto.SCS900.FeatureSet
             //if it is alignment measurement and the elevation of the original point is not valid, we compute the elevation of the point by the alignment.
             if (null == m_runAlignment)
             {
-                return -9.99e27;
+                return NLConstants.MissingValue;
             }
 
             double offset;
@@ -289,7 +289,7 @@ namespace Brimeto.SCS900.FeatureSet
                     return line.Elevation(SCS900ShapeObjectDB.Instance.InspectionDataManager.ActivePolyline.LastSegment.Point2.Location);
                 }
             }
-            return -9.99e27;
+            return NLConstants.MissingValue;
         }
 
         /// <summary>
@@ -303,7 +303,7 @@ namespace Brimeto.SCS900.FeatureSet
                 return GetElevationAtDesign(newLoc);
             }
 
-            return -9.99e27;
+            return NLConstants.MissingValue;
         }
     }
 }

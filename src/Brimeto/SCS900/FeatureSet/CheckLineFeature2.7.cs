@@ -26,8 +26,8 @@ namespace Brimeto.SCS900.FeatureSet
 		/// <param name="newLoc"></param>
 		protected override void SetCutFillItems(NLLocation newLoc)
 		{
-			double designElevation = -9.99e+27;
-			double cutFill = -9.99e+27;
+			double designElevation = NLConstants.MissingValue;
+			double cutFill = NLConstants.MissingValue;
 
 			if (HasJobOpen())
 			{
@@ -48,16 +48,16 @@ namespace Brimeto.SCS900.FeatureSet
 
 			m_designElevation2Ctrl.Text = SCS900Strings.ValueLabelWithValueFormat(
 							   SCS900Strings.Lbl_DesignElevation2_Abbr,
-							   FormatHorizontalDistance(-9.99e+27, false, false));
+							   FormatHorizontalDistance(NLConstants.MissingValue, false, false));
 
-			m_designDeltaCtrl.CutFillValueWithParam(-9.99e+27, 3);
+			m_designDeltaCtrl.CutFillValueWithParam(NLConstants.MissingValue, 3);
 			m_cutFill1Ctrl.CutFillValueWithParam(cutFill, 1);
 
-			m_cutFill2Ctrl.CutFillValueWithParam(-9.99e+27, 2);
+			m_cutFill2Ctrl.CutFillValueWithParam(NLConstants.MissingValue, 2);
 
 			m_thicknessCtrl.Text = SCS900Strings.ValueLabelWithValueFormat(
 							   SCS900Strings.Lbl_Thickness,
-							   FormatHorizontalDistance(-9.99e+27, false, false));
+							   FormatHorizontalDistance(NLConstants.MissingValue, false, false));
 		}
 
 		/// <summary>
@@ -67,9 +67,9 @@ namespace Brimeto.SCS900.FeatureSet
 		/// <param name="measuredLoc"></param>
 		protected override void UpdateDeltaNEZInfo(NLLocation targetLoc, NLLocation measuredLoc)
 		{
-			double de = -9.99e+27;
-			double dn = -9.99e+27;
-			double dz = -9.99e+27;
+			double de = NLConstants.MissingValue;
+			double dn = NLConstants.MissingValue;
+			double dz = NLConstants.MissingValue;
 			if (!NLLocation.IsNullOrInvalid(targetLoc) && !NLLocation.IsNullOrInvalid(measuredLoc))
 			{
 				if (targetLoc.IsValid() && measuredLoc.IsValid())
@@ -115,10 +115,10 @@ namespace Brimeto.SCS900.FeatureSet
 			CheckPointOrLineDataModel checkLineDataModel = dataModel as CheckPointOrLineDataModel;
 
 			// Calculate station-offset of the shot location on alignment
-			double measuredStation = -9.99e+27, measuredOffset = -9.99e+27;
+			double measuredStation = NLConstants.MissingValue, measuredOffset = NLConstants.MissingValue;
 			StationPoint measuredStationPoint = null;
 			bool bOnAlignment = Alignment2.GetStationOffsetOfPoint(shotLocation, out measuredStationPoint, out measuredOffset, true);
-			measuredStation = bOnAlignment ? measuredStationPoint.Station : -9.99e+27;
+			measuredStation = bOnAlignment ? measuredStationPoint.Station : NLConstants.MissingValue;
 
 			// With a fixed check interval use the design station, else the measured station.
 			checkLineDataModel.DesignStation = (CheckSettingArgs.CheckLineIsFixedInterval.BoolValue ? DesignStationPoint.Station : measuredStation);
@@ -150,7 +150,7 @@ namespace Brimeto.SCS900.FeatureSet
 					}
 				}
 
-				double surfaceZ = -9.99e+27;
+				double surfaceZ = NLConstants.MissingValue;
 				for (int i = 0; i < alignment.PolyLine.SegmentCount; ++i)
 				{
 					if (!SCS900ShapeObjectDB.Instance.GetDesignSurface().GetGradeFromSurface(alignment.PolyLine.GetSegment(i).Point1.Location,

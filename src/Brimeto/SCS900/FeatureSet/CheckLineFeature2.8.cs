@@ -71,7 +71,7 @@ namespace Brimeto.SCS900.FeatureSet
 
             // -9.99E27 is the "no value" result: it is returned when there is no measured point,
             // no utility line pipe, or zero horizontal gap between the two stations.
-            retValue = -9.99E27;
+            retValue = NLConstants.MissingValue;
 
             nlDownUp = default(NLLocation);
             nlUpDown = shotLocation;   //manual shot
@@ -102,7 +102,7 @@ namespace Brimeto.SCS900.FeatureSet
             // Station returns -9.99E27 when the point cannot be placed on the pipe, so the station
             // is taken from the original alignment instead; if that also gives no station point,
             // the sentinel stays and feeds into the gap.
-            if (dblCheckpointStation == -9.99E27)
+            if (dblCheckpointStation == NLConstants.MissingValue)
             {
                 Alignment2.GetGetStationOffsetToOriginal(nlDownUp, 
                     out stationPoint, out dblOffset,
@@ -118,7 +118,7 @@ namespace Brimeto.SCS900.FeatureSet
 
             // When the manual shot has no station on the pipe, the station of the current location
             // is used in its place.
-            if (dblShotAtStation == -9.99E27)
+            if (dblShotAtStation == NLConstants.MissingValue)
             {
                 dblShotAtStation = m_currentLocationStation.Station;
             }

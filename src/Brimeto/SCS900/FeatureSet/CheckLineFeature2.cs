@@ -37,7 +37,7 @@ namespace Brimeto.SCS900.FeatureSet
 
 		protected NLLocation CurrentLocation;
 
-		protected double AzimuthAngle = -9.99e+27;
+		protected double AzimuthAngle = NLConstants.MissingValue;
 
 		protected StakeHelper StakeHelper;
 
@@ -49,7 +49,7 @@ namespace Brimeto.SCS900.FeatureSet
 
 		private bool isPendingUpdate;
 
-		private double CurrentOffset = -9.99e+27;
+		private double CurrentOffset = NLConstants.MissingValue;
 
 		public List<IGCPoint> CollectedPoints = new List<IGCPoint>();
 

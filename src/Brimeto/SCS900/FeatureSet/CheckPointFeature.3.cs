@@ -23,7 +23,7 @@ namespace Brimeto.SCS900.FeatureSet
 {
     public partial class CheckPointFeature : BaseMeasurePointFeature, ICheckPointFeature
     {
-        private const double UtilityValueNotSet = -9.99e+27;
+        private const double UtilityValueNotSet = NLConstants.MissingValue;
 
         #region Public Methods
 

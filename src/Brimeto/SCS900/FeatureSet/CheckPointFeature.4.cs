@@ -184,7 +184,7 @@ namespace Brimeto.SCS900.FeatureSet
         /// <param name="shotLocation">The location when the check is done.</param>
         protected virtual double CalculateSlope (NLLocation shotLocation)
         {
-            return -9.99e+27;
+            return NLConstants.MissingValue;
         }
 
   

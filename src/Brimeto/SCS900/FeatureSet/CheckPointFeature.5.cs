@@ -148,7 +148,7 @@ namespace Brimeto.SCS900.FeatureSet
             {
                 // -9.99e+27 marks the azimuth as not yet computed, so the first read triggers the
                 // calculation.
-                if (azimuthRadians == -9.99e+27)
+                if (azimuthRadians == NLConstants.MissingValue)
                     CalcAngle();
                 return azimuthRadians;
             }
@@ -218,7 +218,7 @@ namespace Brimeto.SCS900.FeatureSet
                     double angleSnappedAlignment;
                     // Stays -9.99e+27 if the surface gives no grade. The vertical offset is still
                     // added to it.
-                    double elevationFromSurface = -9.99e+27;
+                    double elevationFromSurface = NLConstants.MissingValue;
 
                     m_runAlignment.GetGetStationOffsetToOriginal(loc,
                         out stationPointSnappedOnAlignment, out angleSnappedAlignment, true);
@@ -231,7 +231,7 @@ namespace Brimeto.SCS900.FeatureSet
                         WorkflowArgs.CheckSettingArgs.LineVOffset.DoubleValue);
 
                 case (int)SCS900CheckPointFeature.CheckLineElevation.OTHER_RUN:
-                    double elevationFromOtherRun = -9.99e+27;
+                    double elevationFromOtherRun = NLConstants.MissingValue;
 
                     StationPoint stationPointSnappedOnAlignmentOtherRun;
                     double angleSnappedAlignmentOtherRun;
@@ -248,15 +248,15 @@ namespace Brimeto.SCS900.FeatureSet
 
                 case (int)SCS900CheckPointFeature.CheckLineElevation.USER_ENTERED:
                     if (WorkflowArgs.CheckSettingArgs.UserEnteredLineElev.DoubleValue
-                            == -9.99e+27)
-                        return new NLLocation(loc.x, loc.y, -9.99e+27);
+                            == NLConstants.MissingValue)
+                        return new NLLocation(loc.x, loc.y, NLConstants.MissingValue);
                     else
                         return new NLLocation(loc.x, loc.y,
                             WorkflowArgs.CheckSettingArgs.UserEnteredLineElev.DoubleValue
                                 + WorkflowArgs.CheckSettingArgs.LineVOffset.DoubleValue);
 
                 case (int)SCS900CheckPointFeature.CheckLineElevation.NO_ELEVATION:
-                    return new NLLocation(loc.x, loc.y, -9.99e+27);
+                    return new NLLocation(loc.x, loc.y, NLConstants.MissingValue);
 
                 default:
                     return loc;
@@ -272,7 +272,7 @@ namespace Brimeto.SCS900.FeatureSet
             bool bIsLeftSideXSection, NLLocation gpsLoc, NLLocation gpsLocOnXSection)
         {
             if (!gpsLoc.IsValid() || !gpsLocOnXSection.IsValid())
-                return -9.99e+27;
+                return NLConstants.MissingValue;
 
             double dInitialDistanceToXSection = gpsLoc.Inverse(gpsLocOnXSection);
 
@@ -308,11 +308,11 @@ namespace Brimeto.SCS900.FeatureSet
         protected double ComputeInOrOut(NLLocation stationLoc, NLLocation targetLoc, NLLocation gpsLocOnXSection)
         {
             if (stationLoc == null || targetLoc == null || gpsLocOnXSection == null)
-                return -9.99e+27;
+                return NLConstants.MissingValue;
 
             if (!stationLoc.IsValid() || !targetLoc.IsValid()
                 || !gpsLocOnXSection.IsValid())
-                return -9.99e+27;
+                return NLConstants.MissingValue;
 
             double dInitialDistanceToXSection = stationLoc.Inverse(gpsLocOnXSection);
 

@@ -46,21 +46,21 @@ namespace Brimeto.SCS900.FeatureSet
 			double difference_in_elevation;
             if (m_vSelectedPoint.Is1d())
             {       
-                difference_in_x = -9.99E27;
-                difference_in_y = -9.99E27;
-                difference_in_elevation = m_vMeasuredPoint.IsVerticalValid() ? Math.Abs(m_vSelectedPoint.z - m_vMeasuredPoint.z) : -9.99E27;
+                difference_in_x = NLConstants.MissingValue;
+                difference_in_y = NLConstants.MissingValue;
+                difference_in_elevation = m_vMeasuredPoint.IsVerticalValid() ? Math.Abs(m_vSelectedPoint.z - m_vMeasuredPoint.z) : NLConstants.MissingValue;
             }
             else if (m_vSelectedPoint.Is3d())
             {
                 difference_in_x = Math.Abs(m_vSelectedPoint.x - m_vMeasuredPoint.x);
                 difference_in_y = Math.Abs(m_vSelectedPoint.y - m_vMeasuredPoint.y);
-                difference_in_elevation = m_vMeasuredPoint.IsVerticalValid() ? Math.Abs(m_vSelectedPoint.z - m_vMeasuredPoint.z) : -9.99E27;
+                difference_in_elevation = m_vMeasuredPoint.IsVerticalValid() ? Math.Abs(m_vSelectedPoint.z - m_vMeasuredPoint.z) : NLConstants.MissingValue;
             }
             else
             {
                 difference_in_x = Math.Abs(m_vSelectedPoint.x - m_vMeasuredPoint.x);
                 difference_in_y = Math.Abs(m_vSelectedPoint.y - m_vMeasuredPoint.y);
-                difference_in_elevation = -9.99E27;
+                difference_in_elevation = NLConstants.MissingValue;
             }
 
             //Create Data Report

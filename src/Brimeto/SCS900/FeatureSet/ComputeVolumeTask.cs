@@ -364,7 +364,7 @@ namespace Brimeto.SCS900.FeatureSet
 
             if (point != null)
             {
-                if (point.Location.z == -9.99e+27)
+                if (point.Location.z == NLConstants.MissingValue)
                 {
                     return false;
                 }

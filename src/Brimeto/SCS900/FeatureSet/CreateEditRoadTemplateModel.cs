@@ -22,7 +22,7 @@ namespace Brimeto.SCS900.FeatureSet.A3DXS.BCE.Impl
         /// <summary>Raised with the plan location of the node selected.</summary>
         public event OnNewSelectedNodeLocHandler OnNewSelectedNode;
 
-        const double MISSING = -9.99e+27;
+        const double MISSING = NLConstants.MissingValue;
 
         class TemplateNode
         {

@@ -324,7 +324,7 @@ namespace Brimeto.SCS900.FeatureSet
 
             xsMap.SetXSection(_xsection);
 
-            CurrentMapControl.Map.SetCurrentLocation(NLLocation.GetInvalidLoc(), -9.99E27);
+            CurrentMapControl.Map.SetCurrentLocation(NLLocation.GetInvalidLoc(), NLConstants.MissingValue);
 
             NLExtents ext = _xsection.GetBaseXSectionExtent();
             ext.AdjustBorder(0.125);
@@ -577,7 +577,7 @@ namespace Brimeto.SCS900.FeatureSet
             {
                 _cutSlopeControl.Visible = true;
 
-                if (_cutSlopeControl.Slope != -9.99E27)
+                if (_cutSlopeControl.Slope != NLConstants.MissingValue)
                     _originalCutSlope = this.CreateNewCutSlope(SlopeType.Cut, GetOriginalHingeDirection(), 0);
             }
             else
@@ -610,7 +610,7 @@ namespace Brimeto.SCS900.FeatureSet
             {
                 _fillSlopeControl.Visible = true;
 
-                if (_fillSlopeControl.Slope != -9.99E27)
+                if (_fillSlopeControl.Slope != NLConstants.MissingValue)
                     _originalFillSlope = this.CreateNewCutSlope(SlopeType.Fill, GetOriginalHingeDirection(), 0);
             }
             else

@@ -18,7 +18,7 @@ namespace Brimeto.SCS900.FeatureSet
     {
         #region Data members
 
-        private const Double UndefinedValue = -9.99e+27;
+        private const Double UndefinedValue = NLConstants.MissingValue;
 
         private IGCDropDownMenuControl cutTieMenu = null;
         private IGCDropDownMenuControl fillTieMenu = null;

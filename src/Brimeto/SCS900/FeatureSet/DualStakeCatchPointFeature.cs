@@ -37,7 +37,7 @@ namespace Brimeto.SCS900.FeatureSet
             if (catchPtLoc == null || ePlane == null)
                 return false;
 
-            m_dCatchPtStationAzimuth = -9.99e+27;
+            m_dCatchPtStationAzimuth = NLConstants.MissingValue;
             if (WorkingAlignment != null)
             {
                 StationPoint sp;
@@ -55,7 +55,7 @@ namespace Brimeto.SCS900.FeatureSet
             if (!StakePoint(null, catchPtLoc))
                 return false;
 
-            if (StakeModel.RefCatchPointModel.TopOfStake != -9.99e+27)
+            if (StakeModel.RefCatchPointModel.TopOfStake != NLConstants.MissingValue)
             {
                 m_dCatchPointTopOfStake = StakeModel.RefCatchPointModel.TopOfStake;
             }

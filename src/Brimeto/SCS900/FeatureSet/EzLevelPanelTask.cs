@@ -236,7 +236,7 @@ namespace Brimeto.SCS900.FeatureSet
 
 			double dCurrHeight = 0.0d;
 
-			if (GPSInterface.TheReceivers.IsFakeGPS && gpsData.GPSData.m_dHt == -9.99e+27)
+			if (GPSInterface.TheReceivers.IsFakeGPS && gpsData.GPSData.m_dHt == NLConstants.MissingValue)
 			{
 				dCurrHeight = Brimeto.SCS900.Framework.WorkflowArgs.EZLevelSettingsArgs.BenchmarkElevation.DoubleValue + Math.Abs(args.LastData.Location.z) - Brimeto.SCS900.Framework.WorkflowArgs.EZLevelSettingsArgs.TargetHeight.DoubleValue;
 			}

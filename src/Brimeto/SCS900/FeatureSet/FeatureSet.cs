@@ -15,7 +15,7 @@ namespace Brimeto.SCS900.FeatureSet
 {
     class RoadDeflectionTask : DeflectionFromLineStep
     {
-        private const double InvalidValue = -9.99e+27;
+        private const double InvalidValue = NLConstants.MissingValue;
 
         private RoadSelectionModel _roadSelectionModel = null;
 
@@ -170,7 +170,7 @@ namespace Brimeto.SCS900.FeatureSet
     /// </summary>
     abstract class LineOffsetBaseTask : PointCreationBaseTask
     {
-        private const double InvalidValue = -9.99e+27;
+        private const double InvalidValue = NLConstants.MissingValue;
         /// <summary>
         /// ElevationOption value that, together with an alignment holding 2D points, replaces the
         /// vertical input with a fixed 2D label.

@@ -683,8 +683,8 @@ namespace Brimeto.SCS900.FeatureSet
                 Brimeto.SCS900.Data.DataManagement.SCS900ShapeObjectDB.Instance.GetProjectionEngine().LocalizationGetControlPointName(i, pointName);
 
                 Brimeto.SCS900.Data.DataManagement.SCS900ShapeObjectDB.Instance.GetProjectionEngine().LocalizationGetControlPointResiduals(i, out residNorth, out residEast, out residVert, out usedDim);
-                double residHoriz = -9.99e+27;
-                if (residNorth != -9.99e+27 && residEast != -9.99e+27)
+                double residHoriz = NLConstants.MissingValue;
+                if (residNorth != NLConstants.MissingValue && residEast != NLConstants.MissingValue)
                 {
                     residHoriz = System.Math.Sqrt(residNorth * residNorth + residEast * residEast);
                 }
@@ -769,8 +769,8 @@ namespace Brimeto.SCS900.FeatureSet
             Brimeto.SCS900.Data.DataManagement.SCS900ShapeObjectDB.Instance.GetProjectionEngine().LocalizationGetResultsHorizontal(out east, out north, out elev, out slopeNorth, out slopeEast, out scaleFactor, out horizResidNorth, out horizResidEast);
             Brimeto.SCS900.Data.DataManagement.SCS900ShapeObjectDB.Instance.GetProjectionEngine().LocalizationGetResultsVertical(out east, out north, out elev, out slopeNorth, out slopeEast, out vertResult);
 
-            double horizResult = -9.99e+27;
-            if (horizResidNorth != -9.99e+27 && horizResidEast != -9.99e+27)
+            double horizResult = NLConstants.MissingValue;
+            if (horizResidNorth != NLConstants.MissingValue && horizResidEast != NLConstants.MissingValue)
             {
                 horizResult = System.Math.Sqrt(horizResidNorth * horizResidNorth + horizResidEast * horizResidEast);
             }
@@ -1004,7 +1004,7 @@ namespace Brimeto.SCS900.FeatureSet
                     return this.measurementTargets[i].MinimumRange;
                 }
             }
-            return -9.99e+27;
+            return NLConstants.MissingValue;
         }
 
         protected void LoadCalibrationFromSettings()
@@ -1229,12 +1229,12 @@ namespace Brimeto.SCS900.FeatureSet
             string strGeoidName;
             isHweakResid = false;
             isVweakResid = false;
-            if (residH == -9.99e+27)
+            if (residH == NLConstants.MissingValue)
             {
                 return true;
             }
 
-            if (residV == -9.99e+27)
+            if (residV == NLConstants.MissingValue)
             {
                 strGeoidName = Brimeto.SCS900.Framework.WorkflowArgs.GPSSettingsArgs.GeoidName.StringValue;
                 if (!string.IsNullOrEmpty(strGeoidName))
@@ -1286,12 +1286,12 @@ namespace Brimeto.SCS900.FeatureSet
 
         protected bool IsWithinTolerance(double horzResid, double vertResid)
         {
-            if (horzResid == -9.99e+27)
+            if (horzResid == NLConstants.MissingValue)
             {
                 return false;
             }
 
-            if (vertResid == -9.99e+27)
+            if (vertResid == NLConstants.MissingValue)
             {
                 return false;
             }
@@ -1311,7 +1311,7 @@ namespace Brimeto.SCS900.FeatureSet
 
         protected void ComputeControlPointResiduals(uint puwPointnum, out double pdValue, out double pdValue2)
         {
-            pdValue = pdValue2 = -9.99e+27;
+            pdValue = pdValue2 = NLConstants.MissingValue;
             Brimeto.SCS900.Framework.Data.TdsProjectionError projectionError;
 
             Brimeto.SCS900.Data.DataManagement.SCS900ShapeObjectDB.Instance.GetProjectionEngine().LocalizationSetControlPointDimension(puwPointnum, ProjectionLocalizationDimension.NotUsed);
@@ -1328,7 +1328,7 @@ namespace Brimeto.SCS900.FeatureSet
             double residEast;
             Brimeto.SCS900.Data.DataManagement.SCS900ShapeObjectDB.Instance.GetProjectionEngine().LocalizationGetResultsHorizontal(out eastX, out northY, out dValue3, out slopeNorth, out slopeEast, out scaleFct1, out residNorth, out residEast);
             Brimeto.SCS900.Data.DataManagement.SCS900ShapeObjectDB.Instance.GetProjectionEngine().LocalizationGetResultsVertical(out eastX, out northY, out dValue3, out slopeNorth, out slopeEast, out pdValue2);
-            if (residNorth != -9.99e+27 && residEast != -9.99e+27)
+            if (residNorth != NLConstants.MissingValue && residEast != NLConstants.MissingValue)
             {
                 pdValue = System.Math.Sqrt(residNorth * residNorth + residEast * residEast);
             }
@@ -1356,7 +1356,7 @@ namespace Brimeto.SCS900.FeatureSet
         protected int FindWorstHorizontalIndex()
         {
             uint worstIndex = 0;
-            double bestResid = -9.99e+27;
+            double bestResid = NLConstants.MissingValue;
             uint numPts;
             Brimeto.SCS900.Data.DataManagement.SCS900ShapeObjectDB.Instance.GetProjectionEngine().LocalizationGetNumberOfControlPointsInList(out numPts);
 
@@ -1366,7 +1366,7 @@ namespace Brimeto.SCS900.FeatureSet
                 double vertResid;
                 ComputeControlPointResiduals(indx, out horzResid, out vertResid);
 
-                if (horzResid < bestResid || bestResid == -9.99e+27)
+                if (horzResid < bestResid || bestResid == NLConstants.MissingValue)
                 {
                     worstIndex = indx;
                     bestResid = horzResid;
@@ -1379,7 +1379,7 @@ namespace Brimeto.SCS900.FeatureSet
         protected int FindWorstVerticalIndex()
         {
             uint worstIndex = 0;
-            double bestResid = -9.99e+27;
+            double bestResid = NLConstants.MissingValue;
             uint numPts;
             Brimeto.SCS900.Data.DataManagement.SCS900ShapeObjectDB.Instance.GetProjectionEngine().LocalizationGetNumberOfControlPointsInList(out numPts);
 
@@ -1389,7 +1389,7 @@ namespace Brimeto.SCS900.FeatureSet
                 double vertResid;
                 ComputeControlPointResiduals(indx, out horzResid, out vertResid);
 
-                if (vertResid < bestResid || bestResid == -9.99e+27)
+                if (vertResid < bestResid || bestResid == NLConstants.MissingValue)
                 {
                     worstIndex = indx;
                     bestResid = vertResid;
@@ -1525,8 +1525,8 @@ namespace Brimeto.SCS900.FeatureSet
                 Brimeto.SCS900.Data.DataManagement.SCS900ShapeObjectDB.Instance.GetProjectionEngine().LocalizationGetControlPointName(ptIndex, ptdName);
                 Brimeto.SCS900.Data.DataManagement.SCS900ShapeObjectDB.Instance.GetProjectionEngine().LocalizationGetControlPoint(ptIndex, out northing, out easting, out elevCT, out lat, out lon, out gpsHeight, out pointUseCase);
                 Brimeto.SCS900.Data.DataManagement.SCS900ShapeObjectDB.Instance.GetProjectionEngine().LocalizationGetControlPointResiduals(ptIndex, out residNorth, out residEast, out residVert, out pointUseCase);
-                double residHoriz = -9.99e+27;
-                if (residNorth != -9.99e+27 && residEast != -9.99e+27)
+                double residHoriz = NLConstants.MissingValue;
+                if (residNorth != NLConstants.MissingValue && residEast != NLConstants.MissingValue)
                 {
                     residHoriz = System.Math.Sqrt(residNorth * residNorth + residEast * residEast);
                 }
@@ -1578,8 +1578,8 @@ namespace Brimeto.SCS900.FeatureSet
             Brimeto.SCS900.Data.DataManagement.SCS900ShapeObjectDB.Instance.GetProjectionEngine().LocalizationGetResultsHorizontal(out EastXPost, out NorthYPost, out VerticalResults, out slopeNorth, out slopeEast, out scaleFactor, out HorizResidNorth, out HorizResidEast);
             Brimeto.SCS900.Data.DataManagement.SCS900ShapeObjectDB.Instance.GetProjectionEngine().LocalizationGetResultsVertical(out EastXPost, out NorthYPost, out VerticalResults, out slopeNorth, out slopeEast, out VertResultsPost);
 
-            double HorizResultsPost = -9.99e+27;
-            if (HorizResidNorth != -9.99e+27 && HorizResidEast != -9.99e+27)
+            double HorizResultsPost = NLConstants.MissingValue;
+            if (HorizResidNorth != NLConstants.MissingValue && HorizResidEast != NLConstants.MissingValue)
             {
                 HorizResultsPost = System.Math.Sqrt(HorizResidNorth * HorizResidNorth + HorizResidEast * HorizResidEast);
             }

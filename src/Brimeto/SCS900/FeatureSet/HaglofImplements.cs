@@ -336,7 +336,7 @@ namespace Brimeto.SCS900.FeatureSet
 
             double dOffset = WorkflowArgs.StakeoutRoadSettingWorkflowArgs.m_dFormatter.FromString(m_wndOffsetEditText.ValueText);
 
-            double dDefault = -9.99e+27;
+            double dDefault = NLConstants.MissingValue;
 
             if (dOffset != dDefault)
             {

@@ -1,3 +1,4 @@
+using Brimeto.Notelib;
 using Brimeto.SCS900.Framework;
 using Brimeto.SCS900.Framework.Converter;
 using Brimeto.SCS900.Framework.Data;
@@ -162,7 +163,7 @@ namespace Brimeto.SCS900.FeatureSet
             if (IsAzimuthCellTangentValue())
             {
                 // Reset the value.
-                SetDoubleCellValue(KeyInRoadConstants.COL_HAL_AZIMUTH, -9.99e+27);
+                SetDoubleCellValue(KeyInRoadConstants.COL_HAL_AZIMUTH, NLConstants.MissingValue);
             }
 
             RemoveDoubleStringMapping(KeyInRoadConstants.COL_HAL_AZIMUTH, KeyInRoadConstants.TANGENT);

@@ -12,7 +12,7 @@ namespace Brimeto.SCS900.FeatureSet
 {
     public abstract class HalElementTable : BaseElementTable<IHalElement>
     {
-        private const double NULL_POB_LOCATION = -9.99e+27;
+        private const double NULL_POB_LOCATION = NLConstants.MissingValue;
 
         private bool isEmptyPOBAllowed;
 

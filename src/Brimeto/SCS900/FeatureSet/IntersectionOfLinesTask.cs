@@ -13,7 +13,7 @@ namespace Brimeto.SCS900.FeatureSet
 {
     public class IntersectionOfLinesTask: PointCreationBaseTask
     {
-        private const double NullElevation = -9.99e+27;
+        private const double NullElevation = NLConstants.MissingValue;
 
         IGCDropDownMenuControl m_Mode;
         IGCBitmapButtonControl m_Point1;

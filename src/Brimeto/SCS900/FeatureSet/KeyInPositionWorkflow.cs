@@ -30,12 +30,12 @@ internal class KeyInPositionTask : WorkflowPanelTask
         }
     }
 
-    protected double northing = -9.99e+27;//Northing
-    protected double easting = -9.99e+27;//Easting
-    protected double elevation = -9.99e+27;
-    protected double latitude = -9.99e+27;
-    protected double longitude = -9.99e+27;
-    protected double height = -9.99e+27;
+    protected double northing = NLConstants.MissingValue;//Northing
+    protected double easting = NLConstants.MissingValue;//Easting
+    protected double elevation = NLConstants.MissingValue;
+    protected double latitude = NLConstants.MissingValue;
+    protected double longitude = NLConstants.MissingValue;
+    protected double height = NLConstants.MissingValue;
 
     public KeyInPositionTask(IWorkflowArgs args)
         : base(args)

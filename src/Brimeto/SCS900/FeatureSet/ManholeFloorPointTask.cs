@@ -852,7 +852,7 @@ namespace Brimeto.SCS900.FeatureSet
             NLLocation nlPoint = this.m_DataModel.ManholeCenterMeasuredLoc;
             manualZValue = (double)this.Args.GetData(ManholeInspectionSettingsArgs.BaseHeight);
 
-            if (manualZValue == -9.99e+27)
+            if (manualZValue == NLConstants.MissingValue)
             {
                 manualZValue = 0;
             }

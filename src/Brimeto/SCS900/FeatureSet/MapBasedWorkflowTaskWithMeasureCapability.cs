@@ -287,7 +287,7 @@ namespace Brimeto.SCS900.FeatureSet
 					gpsData = (GpsDeviceData) positionArgs.LastData.GetDeviceData (DeviceDataType.GPS);
 				}
 			}
-			double speed = -9.99e+27;
+			double speed = NLConstants.MissingValue;
 			if (gpsData != null) {
 				speed = gpsData.GPSData.m_dSpeed;
 			}
@@ -437,7 +437,7 @@ namespace Brimeto.SCS900.FeatureSet
 			InstrumentsInterface.TheInstruments.NewAutoLockState -= new InstrumentsInterface.NewAutoLockStateDelegate (OnAutoLockStateChanged);
 			GPSInterface.TheReceivers.NewPositionData -= new GPSInterface.NewPositionDataDelegate (OnGpsPositionData);
 			base.CurrentMapControl.RemoveDrawingOperations (m_drawOperation);
-			base.CurrentMap.SetCurrentLocation (NLLocation.GetInvalidLoc (), -9.99e+27);
+			base.CurrentMap.SetCurrentLocation (NLLocation.GetInvalidLoc (), NLConstants.MissingValue);
 			DisposeTiltEbubbleDrawOperation ();
 			return;
 		}

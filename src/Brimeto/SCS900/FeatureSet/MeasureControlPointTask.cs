@@ -226,7 +226,7 @@ namespace Brimeto.SCS900.FeatureSet
                         deviceData.GPSData.m_dHt,
                         out n, out e, out z);
 
-                    if (e == -9.99e+27 || n == -9.99e+27 || z == -9.99e+27)
+                    if (e == NLConstants.MissingValue || n == NLConstants.MissingValue || z == NLConstants.MissingValue)
                     {
                         ShowErrorMessage(SCS900Strings.Err_FailedToCreatePt);
                         return false;

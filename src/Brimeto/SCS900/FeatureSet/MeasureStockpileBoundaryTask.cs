@@ -400,7 +400,7 @@ namespace Brimeto.SCS900.FeatureSet
 			CurrentMapControl.RemoveDrawingOperations((IGCMapGraphicDrawOperations)m_TsDrawOperation);
 			CurrentMapControl.RemoveDrawingOperations((IGCMapGraphicDrawOperations)m_DrawOperation);
 
-			CurrentMap.SetCurrentLocation(NLLocation.GetInvalidLoc(), -9.99E+27);
+			CurrentMap.SetCurrentLocation(NLLocation.GetInvalidLoc(), NLConstants.MissingValue);
 			base.OnDestroyPanel();
 
 		}

@@ -26,7 +26,7 @@ namespace Brimeto.SCS900.FeatureSet
         /// Sentinel marking that no offset has been used yet; compared with == in
         /// OffsetLineLocation, so it must stay an exact constant.
         /// </summary>
-        private const double UnsetOffset = -9.99e+27;
+        private const double UnsetOffset = NLConstants.MissingValue;
 
         public double LastHOffset { get; set; } = UnsetOffset;
         public double LastVOffset { get; set; } = UnsetOffset;

@@ -20,7 +20,7 @@ namespace Brimeto.SCS900.FeatureSet
         /// Placeholder written into every coordinate, radius and spiral field of a newly inserted
         /// Line, Arc or Spiral, before the user keys in real values.
         /// </summary>
-        private const double UNDEFINED_VALUE = -9.99e+27;
+        private const double UNDEFINED_VALUE = NLConstants.MissingValue;
 
         /// <summary>
         /// Constructor

@@ -26,7 +26,7 @@ namespace Brimeto.SCS900.FeatureSet
     internal class PointInDirectionTask2 : PointCreationBaseTask
     {
         // Marks a value that has not been set
-        private const double UndefinedValue = -9.99e+27;
+        private const double UndefinedValue = NLConstants.MissingValue;
 
         // The UI elements
         private IGCStaticTextControl _offsetLabelCtrl;

@@ -68,7 +68,7 @@ namespace Brimeto.SCS900.FeatureSet
 
             double northing = 0;
             double easting = 0;
-            double elevation = -9.99E+27;
+            double elevation = NLConstants.MissingValue;
             try
             {
                 northing = Formatters.Instance.GetDoubleFormatter(DoubleFormatTypes.Northing).FromString(m_NorthingTextBox.ValueText.ToString());
@@ -398,7 +398,7 @@ namespace Brimeto.SCS900.FeatureSet
                 }
             }
 
-            double northing = -9.99E+27;
+            double northing = NLConstants.MissingValue;
             try
             {
                 if (m_PointClassCombo.SelectedIndex != m_1DControlPointIndex)
@@ -406,7 +406,7 @@ namespace Brimeto.SCS900.FeatureSet
             }
             catch
             {
-                northing = -9.99E+27;
+                northing = NLConstants.MissingValue;
             }
             if (m_PointClassCombo.SelectedIndex != m_1DControlPointIndex && NLConstants.IsMissingValue(northing))
             {
@@ -414,7 +414,7 @@ namespace Brimeto.SCS900.FeatureSet
                 return false;
             }
 
-            double easting = -9.99E+27;
+            double easting = NLConstants.MissingValue;
             try
             {
                 if (m_PointClassCombo.SelectedIndex != m_1DControlPointIndex)
@@ -422,14 +422,14 @@ namespace Brimeto.SCS900.FeatureSet
             }
             catch
             {
-                easting = -9.99E+27;
+                easting = NLConstants.MissingValue;
             }
             if (m_PointClassCombo.SelectedIndex != m_1DControlPointIndex && NLConstants.IsMissingValue(easting))
             {
                 errorMsg = SCS900Strings.Err_InvalidNumber;
                 return false;
             }
-            double elevation = -9.99E+27;
+            double elevation = NLConstants.MissingValue;
             try
             {
                 if (m_PointClassCombo.SelectedIndex == m_1DControlPointIndex || m_PointClassCombo.SelectedIndex == m_2DControlPointIndex || m_PointClassCombo.SelectedIndex == m_3DControlPointIndex)
@@ -440,7 +440,7 @@ namespace Brimeto.SCS900.FeatureSet
                             elevation = Formatters.Instance.GetDoubleFormatter(DoubleFormatTypes.Elevation).FromString(m_ElevationTextBox.ValueText.ToString());
                             break;
                         case GetPointElevationType.ignore_elevation:
-                            elevation = -9.99E+27;
+                            elevation = NLConstants.MissingValue;
                             break;
                         case GetPointElevationType.extract_from_point:
                             {
@@ -460,7 +460,7 @@ namespace Brimeto.SCS900.FeatureSet
                                 }
                             }
                         default:
-                            elevation = -9.99E+27;
+                            elevation = NLConstants.MissingValue;
 
                             try
                             {
@@ -482,7 +482,7 @@ namespace Brimeto.SCS900.FeatureSet
                             elevation = Formatters.Instance.GetDoubleFormatter(DoubleFormatTypes.Elevation).FromString(m_ElevationTextBox.ValueText.ToString());
                             break;
                         case GetPointElevationType.ignore_elevation:
-                            elevation = -9.99E+27;
+                            elevation = NLConstants.MissingValue;
                             break;
                         case GetPointElevationType.extract_from_point:
                             {
@@ -502,7 +502,7 @@ namespace Brimeto.SCS900.FeatureSet
                                 }
                             }
                         default:
-                            elevation = -9.99E+27;
+                            elevation = NLConstants.MissingValue;
 
                             try
                             {
@@ -517,7 +517,7 @@ namespace Brimeto.SCS900.FeatureSet
                     }
                 }
                 else
-                    elevation = -9.99E+27;
+                    elevation = NLConstants.MissingValue;
             }
             catch
             {

@@ -20,7 +20,7 @@ namespace Brimeto.SCS900.FeatureSet
         #region Private Fields
 
         private const int MAX_POINT_NAME_LENGTH = 15;
-        private const double MISSING_DOUBLE = -9.99e27;
+        private const double MISSING_DOUBLE = NLConstants.MissingValue;
         private const string POINT_MANAGER_ARG = "POINT_MANAGER_ARG";
         private const string FIND_BUTTON_PLATFORM_NAME = "PLATFORM_INTERNAL_NAME";
         private const string UNKNOWN_TEXT = "Import_Point";

@@ -17,7 +17,7 @@ namespace Brimeto.SCS900.FeatureSet
 {
     class PointSavePanelTask : WorkflowPanelTask
     {
-        private const double dNoData = -9.99e+27;
+        private const double dNoData = NLConstants.MissingValue;
         private const int iNoData = -1;
 
         IGCComboBoxControl cbDisplayEveryTime;

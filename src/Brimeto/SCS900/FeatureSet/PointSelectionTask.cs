@@ -509,7 +509,7 @@ namespace Brimeto.SCS900.FeatureSet
             }
             ShowHelpMessage(text, refreshPanel);
 
-            double hintSpeed = -9.99E+27;
+            double hintSpeed = NLConstants.MissingValue;
             if (null != deviceData)
                 hintSpeed = deviceData.GPSData.m_dSpeed;
 
@@ -639,7 +639,7 @@ namespace Brimeto.SCS900.FeatureSet
             CurrentMapControl.RemoveDrawingOperations(m_DrawOps);
             // Turn off distance/elevation tick mark drawing 
             NLLocation invalidLoc = NLLocation.GetInvalidLoc();
-            double invalidValue = -9.99E+27;
+            double invalidValue = NLConstants.MissingValue;
             CurrentMap.SetCurrentLocation(invalidLoc, invalidValue);
 
             if (TiltReceiverPassthrough != null)

@@ -113,7 +113,7 @@ namespace Brimeto.SCS900.FeatureSet
             bool bOK = m_DataModel.GetCurrentTieSlopes(out fillSlope, out cutSlope);
             
             m_RightSlope.Slope = fillSlope;
-            m_FillCutSlope.Slope = cutSlope != -9.99e+27 ? -cutSlope : -9.99e+27;
+            m_FillCutSlope.Slope = cutSlope != NLConstants.MissingValue ? -cutSlope : NLConstants.MissingValue;
         }
 
         protected override void OnUpdateFirstTopControl(IGCCompoundControl topControl, IGCUIFactory UIFactory)
@@ -185,7 +185,7 @@ namespace Brimeto.SCS900.FeatureSet
                 return false;
             }
 
-            if(m_LeftSlope.VDist != -9.99e+27)
+            if(m_LeftSlope.VDist != NLConstants.MissingValue)
             {
                 m_dVOffset = m_LeftSlope.VDist;
             }
@@ -240,7 +240,7 @@ namespace Brimeto.SCS900.FeatureSet
             {
                 m_RightSlope = UIFactory.CreateEnterSlopeControl(true);
                 m_RightSlope.AutoWidth = 40;
-                m_RightSlope.Slope = -9.99e+27;
+                m_RightSlope.Slope = NLConstants.MissingValue;
                 m_RightSlope.LabeledBy = m_CutSlopeBitmap;
             }
             topControl.AddLeftControl(m_RightSlope);
@@ -256,7 +256,7 @@ namespace Brimeto.SCS900.FeatureSet
             {
                 m_FillCutSlope = UIFactory.CreateEnterSlopeControl(true);
                 m_FillCutSlope.AutoWidth = 40;
-                m_FillCutSlope.Slope = -9.99e+27;
+                m_FillCutSlope.Slope = NLConstants.MissingValue;
                 m_FillCutSlope.LabeledBy = m_FillSlopeBitmap;
             }
             topControl.AddLeftControl(m_FillCutSlope);
@@ -322,20 +322,20 @@ namespace Brimeto.SCS900.FeatureSet
                 return false;
             }
 
-            if (m_RightSlope.Slope != -9.99e+27 && m_RightSlope.Slope < 0.0)
+            if (m_RightSlope.Slope != NLConstants.MissingValue && m_RightSlope.Slope < 0.0)
             {
                 m_RightSlope.Slope = -m_RightSlope.Slope;
                 m_RightSlope.RecalculateSlopeForTies();
             }
 
-            if (m_FillCutSlope.Slope != -9.99e+27 && m_FillCutSlope.Slope < 0.0)
+            if (m_FillCutSlope.Slope != NLConstants.MissingValue && m_FillCutSlope.Slope < 0.0)
             {
                 m_FillCutSlope.Slope = -m_FillCutSlope.Slope;
                 m_FillCutSlope.RecalculateSlopeForTies();
             }
 
             double fillSlope = m_RightSlope.Slope;
-            double cutSlope = m_FillCutSlope.Slope != -9.99e+27 ? -m_FillCutSlope.Slope : -9.99e+27;
+            double cutSlope = m_FillCutSlope.Slope != NLConstants.MissingValue ? -m_FillCutSlope.Slope : NLConstants.MissingValue;
 
             m_DataModel.SetCurrentTieSlopes(fillSlope, cutSlope);
             OnUpdateData();

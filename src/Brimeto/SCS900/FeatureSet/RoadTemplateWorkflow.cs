@@ -308,7 +308,7 @@ namespace Brimeto.SCS900.FeatureSet
             if (halignment == null) return false;
 
             //return false if this is still the orignal position
-            if (dLocation == -9.99e+27)
+            if (dLocation == NLConstants.MissingValue)
             {
                 return false;
             }

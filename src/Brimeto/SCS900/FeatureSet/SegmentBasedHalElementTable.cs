@@ -18,7 +18,7 @@ namespace Brimeto.SCS900.FeatureSet
         /// Sentinel for "no value" in lengths, radii, azimuths and coordinates. It is compared with
         /// == elsewhere, so it has to pass through cells unchanged.
         /// </summary>
-        private const double NULL_VALUE = -9.99e+27;
+        private const double NULL_VALUE = NLConstants.MissingValue;
 
         public SegmentBasedHalElementTable() : base(7) { }
 

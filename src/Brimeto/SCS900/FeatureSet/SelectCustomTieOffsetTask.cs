@@ -288,7 +288,7 @@ namespace Brimeto.SCS900.FeatureSet
                     if(m_roadCatchPtModel != null)
                         base.UpdateXSectionObjects();
                 
-                    base.CurrentMapControl.Map.SetCurrentLocation(NLLocation.GetInvalidLoc(), -9.99e+27);
+                    base.CurrentMapControl.Map.SetCurrentLocation(NLLocation.GetInvalidLoc(), NLConstants.MissingValue);
                     NLExtents xserctExtent = m_roadCatchPtModel.WorkingXSection.GetXSectionExtent();
                     xserctExtent.AdjustBorder(1 / 8f);
                     base.CurrentMapControl.Map.ZoomRect(xserctExtent);

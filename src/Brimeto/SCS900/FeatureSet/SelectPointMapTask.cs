@@ -680,7 +680,7 @@ namespace Brimeto.SCS900.FeatureSet {
             InstrumentsInterface.TheInstruments.NewAutoLockState -= HandleNewAutoLockState;
             InstrumentsInterface.TheInstruments.NewPrismLockedState -= HandleNewPrismLockState;
 
-            CurrentMap.SetCurrentLocation(NLLocation.GetInvalidLoc(), -9.99e+27);
+            CurrentMap.SetCurrentLocation(NLLocation.GetInvalidLoc(), NLConstants.MissingValue);
 
             if (_targetLostMsgBox != null) {
                 _targetLostMsgBox.EndAndDispose();

@@ -905,7 +905,7 @@ namespace Brimeto.SCS900.FeatureSet
                         UpdateXSectionObjects();
 
                     // Frame the cross section.
-                    CurrentMapControl.Map.SetCurrentLocation(NLLocation.GetInvalidLoc(), -9.99e+27);
+                    CurrentMapControl.Map.SetCurrentLocation(NLLocation.GetInvalidLoc(), NLConstants.MissingValue);
                     NLExtents extents = StakeModel.WorkingXSection.GetXSectionExtent();
                     extents.AdjustBorder(0.125);
                     CurrentMapControl.Map.ZoomRect(extents);

@@ -394,7 +394,7 @@ namespace Brimeto.SCS900.FeatureSet
             if (elev == null)
             {
                 SetDoubleParamValue(WorkflowArgs.StakeoutRoadSettingWorkflowArgs.RoadSelectedElevation,
-                    m_stationPoint.Point.Is3d() ? m_stationPoint.Point.z : -9.99e+27);
+                    m_stationPoint.Point.Is3d() ? m_stationPoint.Point.z : NLConstants.MissingValue);
                 return;
             }
 
@@ -407,7 +407,7 @@ namespace Brimeto.SCS900.FeatureSet
                 {
                     if (!xSect.GetOffsetLoc(WorkflowArgs.StakeoutRoadSettingWorkflowArgs.RoadSelectedOffset.DoubleValue).Is3d())
                     {
-                        SetDoubleParamValue(WorkflowArgs.StakeoutRoadSettingWorkflowArgs.RoadSelectedElevation, -9.99e+27);
+                        SetDoubleParamValue(WorkflowArgs.StakeoutRoadSettingWorkflowArgs.RoadSelectedElevation, NLConstants.MissingValue);
                         m_roadSelectedElevation = new RoadElevationObject(WorkflowArgs.StakeoutRoadSettingWorkflowArgs.RoadSelectedElevation.DoubleValue, false);
                     }
                 }
@@ -417,7 +417,7 @@ namespace Brimeto.SCS900.FeatureSet
 
             m_RoadElevSelectType = OutcomeDefinitions.Outcome.USE_CUSTOM_ELEVATION;
             if ((StakeRoadObjType)(this.Args.GetData(WorkflowArgs.StakeoutRoadSettingWorkflowArgs.DiscoverObjectName)) == StakeRoadObjType.SURFACE
-                && m_roadSelectedElevation.Elevation == -9.99e+27)
+                && m_roadSelectedElevation.Elevation == NLConstants.MissingValue)
             {
                 m_roadOffsetOptCtrl = ModeDefinitions.Mode2.IGNORE;
             }
@@ -539,7 +539,7 @@ namespace Brimeto.SCS900.FeatureSet
                 case ModeDefinitions.Mode2.IGNORE:
                     offset = new RoadStakeOffsetObject(new HorizontalOffset(StakeHorizontalOffset.HORIZONTAL, userOffset));
                     if (!isCatchPoint)
-                        elevObj = new RoadElevationObject(-9.99e+27, true);
+                        elevObj = new RoadElevationObject(NLConstants.MissingValue, true);
                     break;
             }
         }//End Method NetCreateElevestructRoadObject
@@ -575,7 +575,7 @@ namespace Brimeto.SCS900.FeatureSet
                     if (m_roadSelectedElevation != null)
                         m_roadSelectedElevation = new RoadElevationObject(m_roadSelectedElevation.Elevation, false);
                     else
-                        m_roadSelectedElevation = new RoadElevationObject(-9.99e+27, true);
+                        m_roadSelectedElevation = new RoadElevationObject(NLConstants.MissingValue, true);
                     m_roadSelectedVOffsetBasedOffset = new VOffsetBasedRoadStakeOffsetObject(new HorizontalOffset(StakeHorizontalOffset.HORIZONTAL, offset));
                     m_roadSelectedVOffsetBasedOffset.VOffset = WorkflowArgs.StakeoutRoadSettingWorkflowArgs.RoadSelectedVOffset.DoubleValue;
                     break;
@@ -583,14 +583,14 @@ namespace Brimeto.SCS900.FeatureSet
                     if (m_roadSelectedElevation != null)
                         m_roadSelectedElevation = new RoadElevationObject(m_roadSelectedElevation.Elevation, false);
                     else
-                        m_roadSelectedElevation = new RoadElevationObject(-9.99e+27, true);
+                        m_roadSelectedElevation = new RoadElevationObject(NLConstants.MissingValue, true);
                     m_roadSelectedSlopeBasedOffset = new SlopeBasedRoadStakeOffsetObject(new HorizontalOffset(StakeHorizontalOffset.HORIZONTAL, offset));
                     m_roadSelectedSlopeBasedOffset.Slope = m_slopeCtrl.Slope;
                     break;
                 case ModeDefinitions.Mode2.IGNORE:
                     if ((StakeRoadObjType)(this.Args.GetData(WorkflowArgs.StakeoutRoadSettingWorkflowArgs.DiscoverObjectName)) == StakeRoadObjType.SURFACE)
                     {
-                        m_roadSelectedElevation = new RoadElevationObject(-9.99e+27, true);
+                        m_roadSelectedElevation = new RoadElevationObject(NLConstants.MissingValue, true);
                         m_roadSelectedOffset = new RoadStakeOffsetObject(new HorizontalOffset(StakeHorizontalOffset.HORIZONTAL, offset));
                     }
                     break;
@@ -599,7 +599,7 @@ namespace Brimeto.SCS900.FeatureSet
 
         private void GetRoadElevation(StationPoint stationPoint, double offset, out double elevation)
         {
-            elevation = -9.99e+27;
+            elevation = NLConstants.MissingValue;
             if (!this.m_alignment.IsXSectionDefined || roadElevSelectType != OutcomeDefinitions.Outcome.USE_CALCULATED_ELEVATION)
                 return;
 
@@ -694,7 +694,7 @@ namespace Brimeto.SCS900.FeatureSet
                 case ModeDefinitions.Mode2.IGNORE:
                     if ((StakeRoadObjType)(this.Args.GetData(WorkflowArgs.StakeoutRoadSettingWorkflowArgs.DiscoverObjectName)) == StakeRoadObjType.SURFACE)
                     {
-                        SetDoubleParamValue(WorkflowArgs.StakeoutRoadSettingWorkflowArgs.RoadSelectedElevation, -9.99e+27);
+                        SetDoubleParamValue(WorkflowArgs.StakeoutRoadSettingWorkflowArgs.RoadSelectedElevation, NLConstants.MissingValue);
                         SetBoolParamValue(WorkflowArgs.StakeoutRoadSettingWorkflowArgs.RoadSelectedElevationEntered, true);
                     }
                     break;
@@ -715,7 +715,7 @@ namespace Brimeto.SCS900.FeatureSet
             }
             else
             {
-                if (WorkflowArgs.StakeoutRoadSettingWorkflowArgs.RoadSelectedElevation.DoubleValue == -9.99e+27)
+                if (WorkflowArgs.StakeoutRoadSettingWorkflowArgs.RoadSelectedElevation.DoubleValue == NLConstants.MissingValue)
                     this.SetIntParamValue(WorkflowArgs.StakeoutRoadSettingWorkflowArgs.RoadDiscoverObjOption, 3);
 
                 this.SetData(WorkflowArgs.StakeoutRoadSettingWorkflowArgs.RoadDiscoverXSection, this.CreateXSection(this.m_alignment, this.m_stationPoint));
@@ -838,7 +838,7 @@ namespace Brimeto.SCS900.FeatureSet
             {
                 if (!WorkflowArgs.StakeoutRoadSettingWorkflowArgs.RoadIsFixedInterval.BoolValue && alignment.IsXSectionDefined)
                 {
-                    m_roadSelectedElevation = new RoadElevationObject(-9.99e+27, false);
+                    m_roadSelectedElevation = new RoadElevationObject(NLConstants.MissingValue, false);
                     m_roadSelectedOffset = new RoadStakeOffsetObject(new HorizontalOffset(StakeHorizontalOffset.NONE, 0));
                     RoadStakeSurfaceObjModel newModel = new RoadStakeSurfaceObjModel(m_roadSelectedElevation, m_roadSelectedOffset, xSect);
                     if (userChoice == StakeRoadDiscoverOp.OVERRIDE)

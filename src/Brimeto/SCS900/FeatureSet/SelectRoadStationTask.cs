@@ -24,7 +24,7 @@ namespace Brimeto.SCS900.FeatureSet
         /// <summary>
         /// Value used for a station that is not defined.
         /// </summary>
-        private const double UndefinedStation = -9.99e+27;
+        private const double UndefinedStation = NLConstants.MissingValue;
 
         /// <summary>
         /// Stakeout station control

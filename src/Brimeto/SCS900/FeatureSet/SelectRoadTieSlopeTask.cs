@@ -177,7 +177,7 @@ namespace Brimeto.SCS900.FeatureSet
             return;
         xSectMap.SetXSection(m_crossSection);
 
-        CurrentMapControl.Map.SetCurrentLocation(NLLocation.GetInvalidLoc(), -9.99e+27);
+        CurrentMapControl.Map.SetCurrentLocation(NLLocation.GetInvalidLoc(), NLConstants.MissingValue);
         NLExtents extents = m_crossSection.GetBaseXSectionExtent();
         extents.AdjustBorder(0.125);
         CurrentMapControl.Map.ZoomRect(extents);

@@ -16,7 +16,7 @@ namespace Brimeto.SCS900.FeatureSet
 	/// </summary>
 	public class SelectRoadXSectionPointItemFromListTask : SelectPointItemFromListTask
 	{
-		private const double INVALID_SLOPE = -9.99e+27;
+		private const double INVALID_SLOPE = NLConstants.MissingValue;
 		private const double MIN_OFFSET_DIFFERENCE = 1e-06;
 
 		#region properties

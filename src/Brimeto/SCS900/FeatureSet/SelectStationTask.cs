@@ -280,7 +280,7 @@ namespace Brimeto.SCS900.FeatureSet
             if (alignment == null)
                 return false;
 
-            if (station == -9.99e+27)
+            if (station == NLConstants.MissingValue)
                 return false;
             return true;
         }

@@ -17,7 +17,7 @@ namespace Brimeto.SCS900.FeatureSet
         /// Sentinel marking an offset or elevation that could not be computed; callers compare
         /// against it by exact equality.
         /// </summary>
-        private const double UninitValue = -9.99e+27;
+        private const double UninitValue = NLConstants.MissingValue;
 
         private IStakeHelperFeatureClient _stakeHelperFeatureClient;
 

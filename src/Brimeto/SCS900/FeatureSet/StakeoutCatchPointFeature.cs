@@ -29,7 +29,7 @@ namespace Brimeto.SCS900.FeatureSet
     internal class StakeoutCatchPointFeature : SideSlopeStakeoutFeature, IStakeoutSlope, IStakeoutCatchPointFeature, IStakeoutPointLine
     {
         #region fields
-        private const double UNDEFINED_VALUE = -9.99e27;
+        private const double UNDEFINED_VALUE = NLConstants.MissingValue;
         protected StakeoutCatchPointModel PointDataModel;
         #endregion
 

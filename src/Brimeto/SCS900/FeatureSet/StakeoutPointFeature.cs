@@ -31,7 +31,7 @@ namespace Brimeto.SCS900.FeatureSet
 
         public override FEATURE_TYPE FeatureID => FEATURE_TYPE.StakeoutPoint;
 
-        protected double m_topOfStakeElevation = -9.99e+27;
+        protected double m_topOfStakeElevation = NLConstants.MissingValue;
 
         protected bool m_noDetailMode;
         protected NLLocation m_StakeTargetLocation;
@@ -42,7 +42,7 @@ namespace Brimeto.SCS900.FeatureSet
         private IGCDetailModeDrawOperation m_detailModeDrawOperation;
         protected IGCDetailModeDrawOperation DetailModeDrawOperation => m_detailModeDrawOperation;
 
-        protected double m_dMoveAngle = -9.99e+27;
+        protected double m_dMoveAngle = NLConstants.MissingValue;
 
         private bool m_savedMoveBackToLastMeasureFeature;
 
@@ -431,8 +431,8 @@ namespace Brimeto.SCS900.FeatureSet
 
         protected virtual void SetMapGuideArrow(NLLocation loc)
         {
-            var hAngle = -9.99e+27;
-            var dMoveAngle = -9.99e+27;
+            var hAngle = NLConstants.MissingValue;
+            var dMoveAngle = NLConstants.MissingValue;
             var validTargetLoc = NLLocation.IsNullOrInvalid(loc);
             if (!validTargetLoc)
             {
@@ -833,7 +833,7 @@ namespace Brimeto.SCS900.FeatureSet
                     return m_stakeoutPoint.Location.z;
                 }
             }
-            return -9.99e+27;
+            return NLConstants.MissingValue;
         }
 
         protected override double GetDesignOffsetElevation(NLLocation newLoc)
@@ -987,7 +987,7 @@ namespace Brimeto.SCS900.FeatureSet
             return base.DoMeasure(bManualClick, bAdvanceToNext);
         }
 
-        protected virtual double StakeoutSlope => -9.99e+27;
+        protected virtual double StakeoutSlope => NLConstants.MissingValue;
 
         protected IStakeoutModel BuildStakeoutModel(NLLocation shotLocation)
         {
@@ -1039,7 +1039,7 @@ namespace Brimeto.SCS900.FeatureSet
 
         protected virtual IGCPoint StakePoint(IDeviceData rawPos, NLLocation shotLocation, IStakeoutModel dataModel)
         {
-            m_topOfStakeElevation = -9.99e+27;
+            m_topOfStakeElevation = NLConstants.MissingValue;
             if (!dataModel.IsPointStakeable(shotLocation))
             {
                 return null;
@@ -1195,7 +1195,7 @@ namespace Brimeto.SCS900.FeatureSet
 
                     AddPointToDBWorkflow.SaveDesignInfo(attMap, FeatureID);
 
-                    if (m_topOfStakeElevation != -9.99e+27)
+                    if (m_topOfStakeElevation != NLConstants.MissingValue)
                     {
                         var topOfStakeElv = new JOB_TOPOFSTAKE_ELV();
                         topOfStakeElv.dTopOfStkElv = m_topOfStakeElevation;

@@ -320,7 +320,7 @@ namespace Brimeto.SCS900.FeatureSet
             m_catchModel = null;
             m_surfaceModel = null;
             m_lastSelectedXsection = null;
-            m_lastSelectedStation = -9.99e+27;
+            m_lastSelectedStation = NLConstants.MissingValue;
 
             IStakeoutRoadModel tempModel = null;
 

@@ -144,7 +144,7 @@ namespace Brimeto.SCS900.FeatureSet
 
 		protected override bool AutoChangeWorkingStation(double dNewStation)
 		{
-			if (dNewStation == -9.99E+27)
+			if (dNewStation == NLConstants.MissingValue)
 			{
 				return false;
 			}
@@ -255,10 +255,10 @@ namespace Brimeto.SCS900.FeatureSet
 
 		protected override void SetCutFillItems(NLLocation newLoc)
 		{
-			double designElevation = -9.99E+27;
-			double cutFill = -9.99E+27;
-			double designDelta = -9.99E+27;
-			double num = -9.99E+27;
+			double designElevation = NLConstants.MissingValue;
+			double cutFill = NLConstants.MissingValue;
+			double designDelta = NLConstants.MissingValue;
+			double num = NLConstants.MissingValue;
 			SCS900ShapeObjectDB.Instance.GetSecondDesignSurface().GetGradeFromSurface(newLoc, (SurfaceOffsetType)MeasurementSettingWorkflowArgs.SecondSurfaceOffsetType.IntValue, MeasurementSettingWorkflowArgs.SecondSurfaceOffset.DoubleValue, ref designElevation);
 			cutFill = NLMath.ComputeCutFill(designElevation, newLoc.z);
 			if (SCS900ShapeObjectDB.Instance.GetSecondDesignSurface().IsLoaded())
@@ -280,7 +280,7 @@ namespace Brimeto.SCS900.FeatureSet
 				if (StakeoutRoadSettingWorkflowArgs.RoadDiscoverObjOption.IntValue == 3)
 				{
 					this.m_designElevation1Ctrl.Text = SCS900Strings.ValueLabelWithValueFormat(SCS900Strings.Lbl_DesignElevation1_Abbr, NLConstants.NL_MISSING_SMARTSTRING);
-					this.m_cutFill1Ctrl.CutFillValueWithParam(-9.99E+27, 1);
+					this.m_cutFill1Ctrl.CutFillValueWithParam(NLConstants.MissingValue, 1);
 					return;
 				}
 				NLLocation stakeoutLoc = ((IStakeoutRoadSurfaceModel)this.RoadModel).GetStakeoutLoc(newLoc, this.IsInRandomIntervalMode ? StakeIntervalMode.RandomMode : StakeIntervalMode.StandardMode);
@@ -314,7 +314,7 @@ namespace Brimeto.SCS900.FeatureSet
 					}
 					else
 					{
-						this.UpdateAheadAndInOut(-9.99E+27, -9.99E+27);
+						this.UpdateAheadAndInOut(NLConstants.MissingValue, NLConstants.MissingValue);
 					}
 					this.UpdateGoInfo(nearestPoint, newLoc);
 					this.UpdateDeltaNEZInfo(nearestPoint, newLoc);

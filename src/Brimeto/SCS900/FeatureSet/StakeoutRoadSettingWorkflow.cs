@@ -203,7 +203,7 @@ internal class SubgradeOffsetTask : WorkflowPanelTask
     // The UI shows the magnitude and the Above/Below choice separately; Below (index 1) is stored
     // as a negative value. The -9.99e+27 result from the formatter is left unsigned so it is not
     // turned into a large positive number.
-    if (roadSubGrade != -9.99e+27 && UIOffsetDirection.SelectedIndex != 0)
+    if (roadSubGrade != NLConstants.MissingValue && UIOffsetDirection.SelectedIndex != 0)
     {
       roadSubGrade *= -1.0;
     }

@@ -12,7 +12,7 @@ namespace Brimeto.SCS900.FeatureSet
     {
         #region Member Variables
 
-        private const double InvalidInterval = -9.99e+27;
+        private const double InvalidInterval = NLConstants.MissingValue;
 
         // singleton implementation.
         private static StockpileScanDataManager _instance = null;

@@ -900,13 +900,13 @@ namespace Brimeto.SCS900.FeatureSet
 
                 if (shotMapLoc.Is1d()) 
                 {
-                    dHA = -9.99e+27;
+                    dHA = NLConstants.MissingValue;
                 }
                 else if (!shotMapLoc.Is3d())
                 {
-                    dVA = -9.99e+27;
+                    dVA = NLConstants.MissingValue;
                 }
-                if (dHA == -9.99e+27 && dVA == -9.99e+27)
+                if (dHA == NLConstants.MissingValue && dVA == NLConstants.MissingValue)
                 {
                     return false;
                 }

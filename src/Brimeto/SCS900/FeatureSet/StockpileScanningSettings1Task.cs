@@ -118,7 +118,7 @@ namespace Brimeto.SCS900.FeatureSet
         /// <param name="dMax">maximum</param>
         public void ResetRangeLimit(double dMin, double dMax)
         {
-            bool bStatus = InstrumentsInterface.TheInstruments.SetDRSettings(dMin, dMax, -9.99e+27);
+            bool bStatus = InstrumentsInterface.TheInstruments.SetDRSettings(dMin, dMax, NLConstants.MissingValue);
             if (bStatus)
             {
               SetDoubleParamValue(WorkflowArgs.TsScanArgs.ScanMaxDistance, dMax);

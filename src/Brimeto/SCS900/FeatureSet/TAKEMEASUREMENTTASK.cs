@@ -788,7 +788,7 @@ namespace Brimeto.SCS900.FeatureSet
         public void ResetRangeLimit(double dMin, double dMax)
         {
             if (InstrumentsInterface.TheInstruments.SetDRSettings(
-                dMin, dMax, -9.99e+27))
+                dMin, dMax, NLConstants.MissingValue))
             {
 
                 SetDoubleParamValue(WorkflowArgs.TsSetupArgs.LastDrMaxDist, dMax);

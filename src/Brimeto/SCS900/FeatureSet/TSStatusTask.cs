@@ -19,7 +19,7 @@ namespace Brimeto.SCS900.FeatureSet
     public class TSStatusTask : WorkflowPanelTask
     {
         protected double m_dHAOffset;
-        protected double m_dHA = -9.99e+27;
+        protected double m_dHA = NLConstants.MissingValue;
         protected bool m_bIsInitializing;
         protected bool m_bLastIsLaserOn;
         protected bool m_bLastIsAutoLockOn;
@@ -30,23 +30,23 @@ namespace Brimeto.SCS900.FeatureSet
         protected NLSmartString m_HDText =
                     SCS900Strings.ValueLabelWithValueFormat(SCS900Strings.Lbl_HD,
                     Formatters.Instance.GetDoubleFormatter(DoubleFormatTypes.TSMeasDistDeltaToUser)
-                    .ToString(-9.99e+27, false, false));
+                    .ToString(NLConstants.MissingValue, false, false));
         protected NLSmartString m_VDText =
                     SCS900Strings.ValueLabelWithValueFormat(SCS900Strings.Lbl_VD,
                     Formatters.Instance.GetDoubleFormatter(DoubleFormatTypes.TSMeasVertDistDeltaToUser)
-                    .ToString(-9.99e+27, false, false));
+                    .ToString(NLConstants.MissingValue, false, false));
         protected NLSmartString m_HAText =
                     SCS900Strings.ValueLabelWithValueFormat(SCS900Strings.Lbl_HA,
                     Formatters.Instance.GetDoubleFormatter(DoubleFormatTypes.TSMeasAngleDeltaToUser)
-                    .ToString(-9.99e+27, false, false));
+                    .ToString(NLConstants.MissingValue, false, false));
         protected NLSmartString m_VAText =
                     SCS900Strings.ValueLabelWithValueFormat(SCS900Strings.Lbl_VA,
                     Formatters.Instance.GetDoubleFormatter(DoubleFormatTypes.TSMeasAngleToUser)
-                    .ToString(-9.99e+27, false, false));
+                    .ToString(NLConstants.MissingValue, false, false));
         protected NLSmartString m_SDText =
                     SCS900Strings.ValueLabelWithValueFormat(SCS900Strings.Lbl_SD,
                     Formatters.Instance.GetDoubleFormatter(DoubleFormatTypes.TSMeasDistDeltaToUser)
-                    .ToString(-9.99e+27, false, false));
+                    .ToString(NLConstants.MissingValue, false, false));
 
         protected BaseInstrumentMeasurement m_InstrumentMeasurement = new BaseInstrumentMeasurement();
 
@@ -284,27 +284,27 @@ namespace Brimeto.SCS900.FeatureSet
             else
             {
                 // Current HA
-                m_dHA = -9.99e+27;
+                m_dHA = NLConstants.MissingValue;
 
                 SetSD(SCS900Strings.ValueLabelWithValueFormat(SCS900Strings.Lbl_SD,
                     Formatters.Instance.GetDoubleFormatter(DoubleFormatTypes.TSMeasDistDeltaToUser)
-                                                            .ToString(-9.99e+27, false, false)));
+                                                            .ToString(NLConstants.MissingValue, false, false)));
 
                 SetVD(SCS900Strings.ValueLabelWithValueFormat(SCS900Strings.Lbl_VD,
                     Formatters.Instance.GetDoubleFormatter(DoubleFormatTypes.TSMeasVertDistDeltaToUser)
-                                                            .ToString(-9.99e+27, false, false)));
+                                                            .ToString(NLConstants.MissingValue, false, false)));
 
                 SetHD(SCS900Strings.ValueLabelWithValueFormat(SCS900Strings.Lbl_HD,
                     Formatters.Instance.GetDoubleFormatter(DoubleFormatTypes.TSMeasDistDeltaToUser)
-                                                            .ToString(-9.99e+27, false, false)));
+                                                            .ToString(NLConstants.MissingValue, false, false)));
 
                 SetVA(SCS900Strings.ValueLabelWithValueFormat(SCS900Strings.Lbl_VA,
                     Formatters.Instance.GetDoubleFormatter(DoubleFormatTypes.TSMeasAngleToUser)
-                                                            .ToString(-9.99e+27, false, false)));
+                                                            .ToString(NLConstants.MissingValue, false, false)));
 
                 SetHA(SCS900Strings.ValueLabelWithValueFormat(SCS900Strings.Lbl_HA,
                                Formatters.Instance.GetDoubleFormatter(DoubleFormatTypes.TSMeasAngleDeltaToUser)
-                               .ToString(-9.99e+27, false, false)));
+                               .ToString(NLConstants.MissingValue, false, false)));
             }
         }
 
@@ -544,7 +544,7 @@ namespace Brimeto.SCS900.FeatureSet
             // there could be some old sd data in the measurement, need to be clear when the mode changes
             if (newMode == InstrumentsInterface.EdmModes.Standard)
             {
-                m_InstrumentMeasurement.SetSD(-9.99e+27);
+                m_InstrumentMeasurement.SetSD(NLConstants.MissingValue);
             }
 
             // store result in args.. checks this first
@@ -645,7 +645,7 @@ namespace Brimeto.SCS900.FeatureSet
         {
             //ask user enter the HA angle
 
-            if (m_dHA == -9.99e+27)
+            if (m_dHA == NLConstants.MissingValue)
             {
                 return;
             }
@@ -682,7 +682,7 @@ namespace Brimeto.SCS900.FeatureSet
             // Update UI..
             double fltAngle = Formatters.Instance.GetDoubleFormatter(DoubleFormatTypes.TSMeasAngleDeltaToUser).FromString(angstr.ToString());
 
-            if (fltAngle == -9.99e+27)
+            if (fltAngle == NLConstants.MissingValue)
             {
                 return;
             }

@@ -24,8 +24,8 @@ namespace Brimeto.SCS900.FeatureSet
         /// Placeholder angles until the first reading arrives. OnInitMap posts an OnNewHaVa call,
         /// so they are normally replaced as soon as the map is shown.
         /// </summary>
-        protected double m_dHA = -9.99e+27;
-        protected double m_dVA = -9.99e+27;
+        protected double m_dHA = NLConstants.MissingValue;
+        protected double m_dVA = NLConstants.MissingValue;
 
         private TsIconDrawOperations m_TsDrawOperation;
 

@@ -18,7 +18,7 @@ namespace Brimeto.SCS900.FeatureSet
     /// </summary>
     public class TsCheckControlResultTask : WorkflowPanelTask
     {
-        private const double INV_ANGLE_VALUE = -9.99e+27;
+        private const double INV_ANGLE_VALUE = NLConstants.MissingValue;
         private NLLocation m_nlPointLoc = new NLLocation();
         private NLLocation m_nlShotLoc = new NLLocation();
         private double m_dOldHA = INV_ANGLE_VALUE;

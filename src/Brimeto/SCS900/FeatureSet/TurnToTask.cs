@@ -20,7 +20,7 @@ namespace Brimeto.SCS900.FeatureSet
 {
     public class TurnToTask : WorkflowPanelTask
     {
-        private const double kMissing = -9.99e+27;
+        private const double kMissing = NLConstants.MissingValue;
         private const double kdRotate5 = 0.08726646259971647; // 5 degrees in radians
 
         public override NLSmartString TaskName

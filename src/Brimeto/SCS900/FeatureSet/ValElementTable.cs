@@ -179,19 +179,19 @@ namespace Brimeto.SCS900.FeatureSet
                     element = new ValEmptyElement();
                     break;
                 case ValElementType.Arc:
-                    element = new ValPIArc(-9.99e+27, -9.99e+27, -9.99e+27);
+                    element = new ValPIArc(NLConstants.MissingValue, NLConstants.MissingValue, NLConstants.MissingValue);
                     break;
                 case ValElementType.GradeBreakPoint:
-                    element = new ValPIGradeBreak(-9.99e+27, -9.99e+27);
+                    element = new ValPIGradeBreak(NLConstants.MissingValue, NLConstants.MissingValue);
                     break;
                 case ValElementType.SymParabolaWithLength:
-                    element = new ValPISymParabolaWithLength(-9.99e+27, -9.99e+27, -9.99e+27);
+                    element = new ValPISymParabolaWithLength(NLConstants.MissingValue, NLConstants.MissingValue, NLConstants.MissingValue);
                     break;
                 case ValElementType.SymParabolaWithRadius:
-                    element = new ValPISymParabolaWithRadius(-9.99e+27, -9.99e+27, -9.99e+27);
+                    element = new ValPISymParabolaWithRadius(NLConstants.MissingValue, NLConstants.MissingValue, NLConstants.MissingValue);
                     break;
                 case ValElementType.AsymParabola:
-                    element = new ValPIAsymParabola(-9.99e+27, -9.99e+27, -9.99e+27, -9.99e+27);
+                    element = new ValPIAsymParabola(NLConstants.MissingValue, NLConstants.MissingValue, NLConstants.MissingValue, NLConstants.MissingValue);
                     break;
             };
 
@@ -641,7 +641,7 @@ namespace Brimeto.SCS900.FeatureSet
             strErrMsg = null;
             dataGridCell = new DataGridCell(-1, -1);
 
-            double dLargestStation = -9.99e+27;
+            double dLargestStation = NLConstants.MissingValue;
             for (int iRow = 0; iRow < DataTable.Rows.Count - 1; iRow++)
             {
                 ValElementRow row = GetRowAt(iRow) as ValElementRow;

@@ -73,7 +73,7 @@ namespace Brimeto.SCS900.FeatureSet.CommonControls
             {
                 if (m_SelectedPoint == null)
                 {
-                    return -9.99e+27;
+                    return NLConstants.MissingValue;
                 }
 
                 return m_SelectedPoint.Location.z;

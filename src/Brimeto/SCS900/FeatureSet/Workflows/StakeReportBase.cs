@@ -95,7 +95,7 @@ namespace Brimeto.SCS900.FeatureSet.Workflows
                 hingePoint.dSlope = Math.Abs(hingePoint.dSlope);
                 NLLocation hingeLocation = new NLLocation(hingePoint.dHingePtE, hingePoint.dHingePtN, hingePoint.dHingePtElv);
 
-                double dtopofStakeElv = -9.99e27;
+                double dtopofStakeElv = NLConstants.MissingValue;
                 object topofstake = m_stakedMeasurePoint[PointAttributes.TopOfStakeElv];
                 if (topofstake != null)
                 {
@@ -162,7 +162,7 @@ namespace Brimeto.SCS900.FeatureSet.Workflows
                     JOB_STAKEOUT_HINGEPT hingePoint = (JOB_STAKEOUT_HINGEPT)obj;
                     hingePoint.dSlope = Math.Abs(hingePoint.dSlope);
                     NLLocation hingeLocation = new NLLocation(hingePoint.dHingePtE, hingePoint.dHingePtN, hingePoint.dHingePtElv);
-                    double dtmpOffsetToNail = -9.99e27;
+                    double dtmpOffsetToNail = NLConstants.MissingValue;
 
                     if (StakeoutCatchPointSettingWorkflowArgs.StakeCPMethod.IntValue == (int)StakeoutCatchPointSettingWorkflowArgs.StakeoutCatchPointMethod.MethodSingleStakeBaseV)//if this case, we should change the value first
                     {
@@ -171,7 +171,7 @@ namespace Brimeto.SCS900.FeatureSet.Workflows
                         pWorkflowArgsQuickModify.SetDoubleValue(StakeoutCatchPointSettingWorkflowArgs.StakeCPSingleVOffsetToNail, 0);
                     }
 
-                    double dTopofStakeElv = -9.99e27;
+                    double dTopofStakeElv = NLConstants.MissingValue;
                     object topofstake = m_stakedMeasurePoint[PointAttributes.TopOfStakeElv];
                     if (topofstake != null)
                     {
@@ -195,7 +195,7 @@ namespace Brimeto.SCS900.FeatureSet.Workflows
 
                     m_Report = model.GenerateReport(m_stakedMeasurePoint);
 
-                    if (dtmpOffsetToNail != -9.99e27)
+                    if (dtmpOffsetToNail != NLConstants.MissingValue)
                     {
                         WorkflowArgsQuickModifier pWorkflowArgsQuickModify = WorkflowManager.Instance.CreateWorkflowArgsQuickModifier(typeof(StakeoutCatchPointSettingWorkflowArgs));
                         pWorkflowArgsQuickModify.SetDoubleValue(StakeoutCatchPointSettingWorkflowArgs.StakeCPSingleVOffsetToNail, dtmpOffsetToNail);
@@ -232,7 +232,7 @@ namespace Brimeto.SCS900.FeatureSet.Workflows
             {
                 JOB_DESIGN_POINT designPoint = (JOB_DESIGN_POINT)m_stakedMeasurePoint[PointAttributes.DesignPoint];
                 m_stakeoutDesignPoint = SCS900ShapeObjectDB.Instance.GetPointByName(designPoint.wzDesignPointName);
-                double dtopofStakeElv = -9.99e27;
+                double dtopofStakeElv = NLConstants.MissingValue;
                 object topofstake = m_stakedMeasurePoint[PointAttributes.TopOfStakeElv];
                 if (topofstake != null)
                 {
@@ -278,7 +278,7 @@ namespace Brimeto.SCS900.FeatureSet.Workflows
         {
             RoadStakeCatchPointObjModel DesignCatchPointToRoadModel1 = new RoadStakeCatchPointObjModel(null);
 
-            double savedOffsettonail = -9.99e27;
+            double savedOffsettonail = NLConstants.MissingValue;
 
             int tmpMethod = StakeoutCatchPointSettingWorkflowArgs.StakeCPMethod.IntValue;
             if (tmpMethod == (int)StakeoutCatchPointSettingWorkflowArgs.StakeoutCatchPointMethod.MethodSingleStakeBaseV)//if this case, we should change the value first
@@ -290,7 +290,7 @@ namespace Brimeto.SCS900.FeatureSet.Workflows
             Report DesignCatchPointReportToRoad = DesignCatchPointToRoadModel1.GenerateReport(measurepoint);
 
             //modify the value
-            if (savedOffsettonail != -9.99e27)
+            if (savedOffsettonail != NLConstants.MissingValue)
             {
                 WorkflowArgsQuickModifier pWorkflowArgsQuickModify = WorkflowManager.Instance.CreateWorkflowArgsQuickModifier(typeof(StakeoutCatchPointSettingWorkflowArgs));
                 pWorkflowArgsQuickModify.SetDoubleValue(StakeoutCatchPointSettingWorkflowArgs.StakeCPSingleVOffsetToNail, savedOffsettonail);

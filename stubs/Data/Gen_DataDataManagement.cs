@@ -372,7 +372,7 @@ namespace Brimeto.SCS900.Data.DataManagement
         }
         /// <summary>
         /// The project's attribute edit of the object's FXL code (a point's code, a line's header record's) when the code has supported
-        /// attributes; accepted, they go into the point's record, or those of the line's points (as MeasureFXLMapFeature.11.cs:113-133 keeps a line's).
+        /// attributes; accepted, they go into the point's record, or those of the line's points (as MeasureFXLMapFeature.TapHoldMenu.cs:113-133 keeps a line's).
         /// </summary>
         public static void EditFeatureAttributes(global::Brimeto.SCS900.Framework.Data.IGCShapeObject arg0, System.Func<global::Brimeto.SCS900.Framework.Workflow.IWorkflow, bool> arg1)
         {

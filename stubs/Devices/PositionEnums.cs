@@ -120,7 +120,7 @@ namespace Brimeto.SCS900.Framework.Position
         // One mode under two names: the features' Standing and Walking are the modes AntennaHeightTask keys its heights by.
         Standing = MEASUREMODE_STANDING,
         Walking = MEASUREMODE_WALKING,
-        // The menu's WALKING and STATIC (BaseMeasureFeature.15.cs:184-235) and the other readers' spellings are one mode each.
+        // The menu's WALKING and STATIC (BaseMeasureFeature.MeasureMenuActions.cs:184-235) and the other readers' spellings are one mode each.
         WALKING = MEASUREMODE_WALKING,
         STANDING = MEASUREMODE_STANDING,
         STATIC = MEASUREMODE_STATIC,

@@ -8,7 +8,7 @@ using Brimeto.SCS900.UI;
 namespace Brimeto.SCS900.Framework.Workflow
 {
     /// <summary>
-    /// The step the features open when the measure mode changes (BaseMeasureFeature.15.cs:176-260), the mode under
+    /// The step the features open when the measure mode changes (BaseMeasureFeature.MeasureMenuActions.cs:176-260), the mode under
     /// ARG_KEY.MEASUREMODE: for a moving mode (walking, vehicle) its panel asks the distance and the elevation change at
     /// which a point is stored, and accept keeps them (MovingMeasurementSettingArgs.Density and ElevationChange, which the
     /// features read); any other mode has nothing to ask, and the step ends at once.

@@ -10,7 +10,7 @@ namespace Brimeto.SCS900.Framework.Workflow
     /// <summary>
     /// Stores the point its args hand (SaveObjectWorkflowArgs.LastPoint) as a measured job point under the next free name
     /// from LastPointName, with the sub type, raw data and inspection result group handed (the issue report's photo point,
-    /// BaseMeasureFeature.20.cs:123-177); with no location it is cancelled.
+    /// BaseMeasureFeature.StockpileScan.cs:123-177); with no location it is cancelled.
     /// </summary>
     public class SideShotWorkflow : WorkflowBase
     {

@@ -162,7 +162,7 @@ namespace Brimeto.SCS900.FeatureSet
             m_HorzRange.LabelText = SCS900Strings.Lbl_TsHorzSearchWindow;
             m_HorzRange.WidthType = UIControlWidthType.PERCENT_OF_SCREEN_WIDTH;
 
-            //Bug 3237 size ranges don't necessarily include the default.
+            // The size ranges don't necessarily include the default.
             SearchWindowRangeNumber savedhorz = null;
             for (int i = 0; i < HRanges.Count(); i++)
             {

@@ -58,8 +58,7 @@ internal class DeflectionFromLineStep : AlignmentLineSelectionTask
     {
         base.OnInitMap(map);
 
-        DeflectionFromLineModel data = GetData(StrKey.CachedStakeinPoint) as DeflectionFromLineModel;
-        DeflectionFromLineModel model = data;
+        DeflectionFromLineModel model = GetData(StrKey.CachedStakeinPoint) as DeflectionFromLineModel;
         if (model == null)
             return;
 
@@ -74,13 +73,12 @@ internal class DeflectionFromLineStep : AlignmentLineSelectionTask
         if (!CreateLineFromAlignment())
             return false;
 
-        DeflectionFromLineModel data = GetData(StrKey.CachedStakeinPoint) as DeflectionFromLineModel;
-        DeflectionFromLineModel model1 = data;
-        if (model1 == null)
+        DeflectionFromLineModel model = GetData(StrKey.CachedStakeinPoint) as DeflectionFromLineModel;
+        if (model == null)
         {
-            model1 = new DeflectionFromLineModel(this.SelectionModel);
-            model1.HOffset = 10d;
-            SetData(StrKey.CachedStakeinPoint, model1);
+            model = new DeflectionFromLineModel(this.SelectionModel);
+            model.HOffset = 10d;
+            SetData(StrKey.CachedStakeinPoint, model);
         }
 
         return true;

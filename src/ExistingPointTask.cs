@@ -28,8 +28,7 @@ class ExistingPointTask : MenuPointTask
 
     protected override FxlEntryCollection CreateControlGroup(IGCUIFactory UIFactory)
     {
-        FxlCodeAttribute issueFXL = Args.GetData(IssueFxlKey) as FxlCodeAttribute;
-        FxlCodeAttribute brimetoFXL = issueFXL;
+        FxlCodeAttribute brimetoFXL = Args.GetData(IssueFxlKey) as FxlCodeAttribute;
 
         return new FxlEntryCollection(UIFactory,
             brimetoFXL,

@@ -27,8 +27,7 @@ class IssuePointTask : MenuPointTask
 
     protected override FxlEntryCollection CreateControlGroup(IGCUIFactory UIFactory)
     {
-        Brimeto.SCS900.Framework.Data.FxlCode calculatedFXL = Brimeto.SCS900.Framework.Data.FxlFile.IssueFXLCode;
-        Brimeto.SCS900.Framework.Data.FxlCode brimetoFXL = calculatedFXL;
+        Brimeto.SCS900.Framework.Data.FxlCode brimetoFXL = Brimeto.SCS900.Framework.Data.FxlFile.IssueFXLCode;
 
         if (brimetoFXL == null)
         {

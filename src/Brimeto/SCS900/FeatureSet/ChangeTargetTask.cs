@@ -718,8 +718,7 @@ namespace Brimeto.SCS900.FeatureSet
 		}
 		protected void TrackMethodChanged()
 		{
-			ChangeTargetName prismType = m_TargetTypeCombo.SelectedItem as ChangeTargetName;
-			ChangeTargetName target = prismType;
+			ChangeTargetName target = m_TargetTypeCombo.SelectedItem as ChangeTargetName;
 
 			if(target == null)
 			{

@@ -131,8 +131,7 @@ namespace Brimeto.SCS900.FeatureSet
                     return false;
                 }
                 object igcSRSID = GetData(CrossDataKeys.IGCSRSID);
-                IGCPoint selectedPoint = m_listBoxControl.SelectedItemTag as IGCPoint;
-                IGCPoint point = selectedPoint;
+                IGCPoint point = m_listBoxControl.SelectedItemTag as IGCPoint;
                 if ((point is OfficeTempControlPoint) == true)
                 {
                     point = ((OfficeTempControlPoint)point).Point;

@@ -84,7 +84,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             // After a node is checked the user picks the next run and object (CREATE_ROAD_INSPECTION): the valve again.
             IWorkflow pick = WorkflowManager.Instance.ActiveWorkflow;
             Assert.Equal("SelectCheckObjFromMapWorkflow", pick.GetType().Name);
-            B4.Enter(B4.Panel().AllControls().OfType<GCEditableTextControl>().Single(c => c.Display == "Value_Pick"), "V1");
+            StepByStepRun.Enter(StepByStepRun.Panel().AllControls().OfType<GCEditableTextControl>().Single(c => c.Display == "Value_Pick"), "V1");
             pick.Accept();
 
             // The next check is tied to the last report, which another operator made.

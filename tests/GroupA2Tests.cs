@@ -73,16 +73,16 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             IconHelpArgs.iconType = UIBitmapButton.Button_None;
             try
             {
-                IWorkflow workflow = GroupARun.Start("IconHelpWorkflow");
-                GCBitmapButtonControl button = GroupARun.Control<GCCompoundControl>().Controls.OfType<GCBitmapButtonControl>().First();
-                GroupARun.Enter(button, string.Empty);
+                IWorkflow workflow = WorkflowRun.Start("IconHelpWorkflow");
+                GCBitmapButtonControl button = WorkflowRun.Control<GCCompoundControl>().Controls.OfType<GCBitmapButtonControl>().First();
+                WorkflowRun.Enter(button, string.Empty);
 
                 Assert.Equal(UIBitmapButton.Add, IconHelpArgs.iconType);
                 Assert.Equal(WorkflowResult.Cancelled, workflow.Result);
             }
             finally
             {
-                GroupARun.CloseAll();
+                WorkflowRun.CloseAll();
             }
         }
     }
@@ -375,8 +375,8 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             WOSettings.Instance.MediaPath = media;
             try
             {
-                IWorkflow workflow = GroupARun.Start("TakePhotoUsingCameraWorkflow");
-                var camera = GroupARun.Control<GCCameraControl>();
+                IWorkflow workflow = WorkflowRun.Start("TakePhotoUsingCameraWorkflow");
+                var camera = WorkflowRun.Control<GCCameraControl>();
                 WorkflowManager.Instance.Invoke(() => camera.UserPictureTaken(snap));
                 Assert.Equal("[preview " + snap + "]", camera.Display);
 
@@ -390,7 +390,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             }
             finally
             {
-                GroupARun.CloseAll();
+                WorkflowRun.CloseAll();
                 WOSettings.Instance.MediaPath = string.Empty;
                 Directory.Delete(media, true);
                 File.Delete(snap);
@@ -403,8 +403,8 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             string snap = Path.GetTempFileName();
             try
             {
-                IWorkflow workflow = GroupARun.Start("TakePhotoUsingCameraWorkflow");
-                var camera = GroupARun.Control<GCCameraControl>();
+                IWorkflow workflow = WorkflowRun.Start("TakePhotoUsingCameraWorkflow");
+                var camera = WorkflowRun.Control<GCCameraControl>();
                 WorkflowManager.Instance.Invoke(() => camera.UserPictureTaken(snap));
 
                 workflow.Cancel();
@@ -415,7 +415,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             }
             finally
             {
-                GroupARun.CloseAll();
+                WorkflowRun.CloseAll();
                 File.Delete(snap);
             }
         }
@@ -425,15 +425,15 @@ namespace Brimeto.SCS900.FeatureSet.Tests
         {
             try
             {
-                GroupARun.Start("TakePhotoUsingCameraWorkflow");
-                var camera = GroupARun.Control<GCCameraControl>();
+                WorkflowRun.Start("TakePhotoUsingCameraWorkflow");
+                var camera = WorkflowRun.Control<GCCameraControl>();
                 WorkflowManager.Instance.Invoke(() => camera.UserPictureFailed(CameraSnapFailedEventArgs.ErrorCodes.NoSpace));
 
-                Assert.Contains("Err_FailedToTakeSnapshot_NoSpace", GroupARun.Messages());
+                Assert.Contains("Err_FailedToTakeSnapshot_NoSpace", WorkflowRun.Messages());
             }
             finally
             {
-                GroupARun.CloseAll();
+                WorkflowRun.CloseAll();
             }
         }
     }

@@ -21,7 +21,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
     using Xunit;
 
     /// <summary>Runs a workflow as the start does, for the steps the start's Label=value cannot name.</summary>
-    internal static class GroupARun
+    internal static class WorkflowRun
     {
         public static IWorkflow Start(string className, Action<IWorkflowArgs> setArgs = null)
         {
@@ -133,10 +133,10 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             WorkflowManager.Instance.CreateWorkflowArgsQuickModifier(typeof(OpenWOWorkflowArgs)).SetBoolValue(OpenWOWorkflowArgs.ShowEula, false);
             try
             {
-                IWorkflow workflow = GroupARun.Start("EulaWorkflow");
-                Assert.Contains("End User License Agreement", GroupARun.Control<GCEditableTextControl>().Display);
+                IWorkflow workflow = WorkflowRun.Start("EulaWorkflow");
+                Assert.Contains("End User License Agreement", WorkflowRun.Control<GCEditableTextControl>().Display);
 
-                GroupARun.Enter(GroupARun.Control<GCCheckBoxGroupControl>(), "Option_ShowEverytime");
+                WorkflowRun.Enter(WorkflowRun.Control<GCCheckBoxGroupControl>(), "Option_ShowEverytime");
                 workflow.Accept();
 
                 Assert.Equal(WorkflowResult.Accepted, workflow.Result);
@@ -144,7 +144,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             }
             finally
             {
-                GroupARun.CloseAll();
+                WorkflowRun.CloseAll();
             }
         }
     }
@@ -159,11 +159,11 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             try
             {
                 // The version controller hands the workflow the outdated item as "BadVersionItem".
-                IWorkflow workflow = GroupARun.Start("VersionWarningWorkflow", args => args.SetData("BadVersionItem", item));
-                Assert.Contains("Radio", GroupARun.Control<GCStaticTextControl>().Display);
-                Assert.Contains("2.0", GroupARun.Control<GCStaticTextControl>().Display);
+                IWorkflow workflow = WorkflowRun.Start("VersionWarningWorkflow", args => args.SetData("BadVersionItem", item));
+                Assert.Contains("Radio", WorkflowRun.Control<GCStaticTextControl>().Display);
+                Assert.Contains("2.0", WorkflowRun.Control<GCStaticTextControl>().Display);
 
-                GroupARun.Enter(GroupARun.Control<GCCheckBoxGroupControl>(), "true");
+                WorkflowRun.Enter(WorkflowRun.Control<GCCheckBoxGroupControl>(), "true");
                 workflow.Accept();
 
                 Assert.Equal(WorkflowResult.Accepted, workflow.Result);
@@ -171,7 +171,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             }
             finally
             {
-                GroupARun.CloseAll();
+                WorkflowRun.CloseAll();
             }
         }
     }
@@ -338,8 +338,8 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             modifier.SetBoolValue(PointManagerSettingsArgs.ShowDesignPoints, false);
             try
             {
-                IWorkflow workflow = GroupARun.Start("PointManagerSettingsWorkflow");
-                GroupARun.Enter(GroupARun.Control<GCCheckBoxGroupControl>(), "Item_DesignPoints");
+                IWorkflow workflow = WorkflowRun.Start("PointManagerSettingsWorkflow");
+                WorkflowRun.Enter(WorkflowRun.Control<GCCheckBoxGroupControl>(), "Item_DesignPoints");
                 workflow.Accept();
 
                 Assert.Equal(WorkflowResult.Accepted, workflow.Result);
@@ -347,7 +347,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             }
             finally
             {
-                GroupARun.CloseAll();
+                WorkflowRun.CloseAll();
             }
         }
 
@@ -358,8 +358,8 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             modifier.SetBoolValue(EnableSettingsArgs.DisplayTapHoldSystemCheckMessage, false);
             try
             {
-                IWorkflow workflow = GroupARun.Start("EnableSettingsWorkflow");
-                GroupARun.Enter(GroupARun.Control<GCCheckBoxGroupControl>(), "Lbl_PromptForSystemTapHoldCheck");
+                IWorkflow workflow = WorkflowRun.Start("EnableSettingsWorkflow");
+                WorkflowRun.Enter(WorkflowRun.Control<GCCheckBoxGroupControl>(), "Lbl_PromptForSystemTapHoldCheck");
                 workflow.Accept();
 
                 Assert.Equal(WorkflowResult.Accepted, workflow.Result);
@@ -367,7 +367,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             }
             finally
             {
-                GroupARun.CloseAll();
+                WorkflowRun.CloseAll();
             }
         }
     }
@@ -396,10 +396,10 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             PathUtility.DataDirectory = data;
             try
             {
-                IWorkflow workflow = GroupARun.Start("SelectFolderWorkflow");
-                Assert.Contains("[Backup/, job.txt]", GroupARun.Control<GCFolderControl>().Display);
+                IWorkflow workflow = WorkflowRun.Start("SelectFolderWorkflow");
+                Assert.Contains("[Backup/, job.txt]", WorkflowRun.Control<GCFolderControl>().Display);
 
-                GroupARun.Enter(GroupARun.Control<GCFolderControl>(), Path.Combine(data, "Backup"));
+                WorkflowRun.Enter(WorkflowRun.Control<GCFolderControl>(), Path.Combine(data, "Backup"));
                 workflow.Accept();
 
                 Assert.Equal(WorkflowResult.Accepted, workflow.Result);
@@ -407,7 +407,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             }
             finally
             {
-                GroupARun.CloseAll();
+                WorkflowRun.CloseAll();
                 PathUtility.DataDirectory = string.Empty;
                 Directory.Delete(data, true);
             }

@@ -15,7 +15,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
     using Xunit;
 
     /// <summary>What the group's tests share: points put into the stand-in job, params set before a run.</summary>
-    internal static class GroupB2
+    internal static class PlanePointsAndParams
     {
         public static WorkflowArgsQuickModifier Params
         {
@@ -39,10 +39,10 @@ namespace Brimeto.SCS900.FeatureSet.Tests
         /// </summary>
         private static IWorkflow ThreePointPlane(string first, string second, string third, bool accept)
         {
-            GroupB2.Params.SetValue(StakeoutPlaneSettingsArgs.PlaneFirstPoint, NLSmartString.FromFixedText(first));
-            GroupB2.Params.SetValue(StakeoutPlaneSettingsArgs.PlaneSecondPoint, NLSmartString.FromFixedText(second));
-            GroupB2.Params.SetValue(StakeoutPlaneSettingsArgs.PlaneThirdPoint, NLSmartString.FromFixedText(third));
-            GroupB2.Params.SetIntValue(StakeoutPlaneSettingsArgs.PlaneType, 0);
+            PlanePointsAndParams.Params.SetValue(StakeoutPlaneSettingsArgs.PlaneFirstPoint, NLSmartString.FromFixedText(first));
+            PlanePointsAndParams.Params.SetValue(StakeoutPlaneSettingsArgs.PlaneSecondPoint, NLSmartString.FromFixedText(second));
+            PlanePointsAndParams.Params.SetValue(StakeoutPlaneSettingsArgs.PlaneThirdPoint, NLSmartString.FromFixedText(third));
+            PlanePointsAndParams.Params.SetIntValue(StakeoutPlaneSettingsArgs.PlaneType, 0);
             IWorkflow workflow = Gps.Start("DefinePlaneWorkflow");
             Site.Enter("Lbl_PlaneType", "Txt_ThreePointPlane");
             Assert.Equal("ThreePointPlaneWorkflow", WorkflowManager.Instance.ActiveWorkflow.GetType().Name);
@@ -63,10 +63,10 @@ namespace Brimeto.SCS900.FeatureSet.Tests
         {
             string project = Path.Combine(Path.GetTempPath(), "gB2_project_" + Guid.NewGuid().ToString("N"));
             AllSiteSettings.ProjectPath = project;
-            GroupB2.Params.SetValue(OpenWOWorkflowArgs.SelectedSite, "Site1");
-            GroupB2.PutPoint("PL1", 2000.0, 1000.0, 50.0);
-            GroupB2.PutPoint("PL2", 2010.0, 1000.0, 51.0);
-            GroupB2.PutPoint("PL3", 2000.0, 1020.0, 46.0);
+            PlanePointsAndParams.Params.SetValue(OpenWOWorkflowArgs.SelectedSite, "Site1");
+            PlanePointsAndParams.PutPoint("PL1", 2000.0, 1000.0, 50.0);
+            PlanePointsAndParams.PutPoint("PL2", 2010.0, 1000.0, 51.0);
+            PlanePointsAndParams.PutPoint("PL3", 2000.0, 1020.0, 46.0);
             var map = (GCMap)WorkflowManager.Instance.MapManager.GetPlanMap();
             NLExtents full = map.FullExtent;
             NLExtents current = map.CurrentExtent;
@@ -118,9 +118,9 @@ namespace Brimeto.SCS900.FeatureSet.Tests
         [InlineData("PR1", "PR2", "PR2D", "Err_InvalidPointType")]
         public void ThreePointPlaneRefusesPointsThatMakeNoPlane(string first, string second, string third, string message)
         {
-            GroupB2.PutPoint("PR1", 0.0, 0.0, 10.0);
-            GroupB2.PutPoint("PR2", 10.0, 0.0, 10.0);
-            GroupB2.PutPoint("PR3", 0.0, 10.0, 10.0);
+            PlanePointsAndParams.PutPoint("PR1", 0.0, 0.0, 10.0);
+            PlanePointsAndParams.PutPoint("PR2", 10.0, 0.0, 10.0);
+            PlanePointsAndParams.PutPoint("PR3", 0.0, 10.0, 10.0);
             SCS900ShapeObjectDB.Instance.DeletePoint(SCS900ShapeObjectDB.Instance.GetPointByName("PR2D"));
             SCS900ShapeObjectDB.Instance.CreateJobPoint(new NLLocation(5.0, 5.0), "PR2D");
             try
@@ -144,8 +144,8 @@ namespace Brimeto.SCS900.FeatureSet.Tests
         public void SavingTheSlopingPlaneNeedsADesignName()
         {
             // A three-point plane left without its points would open the point picking first.
-            GroupB2.Params.SetIntValue(StakeoutPlaneSettingsArgs.PlaneType, 0);
-            GroupB2.PutPoint("PO1", 0.0, 0.0, 10.0);
+            PlanePointsAndParams.Params.SetIntValue(StakeoutPlaneSettingsArgs.PlaneType, 0);
+            PlanePointsAndParams.PutPoint("PO1", 0.0, 0.0, 10.0);
 
             string output = HostRun.Run("DefinePlaneWorkflow", "Lbl_PlaneType=Txt_SlopingPlane", "Lbl_OriginPt=PO1",
                 "Lbl_SavePlaneAsDesign=true");

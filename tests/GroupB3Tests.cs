@@ -14,7 +14,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
     using Xunit;
 
     /// <summary>What the group's tests share: points put into the stand-in job, params set before a run.</summary>
-    internal static class GroupB3
+    internal static class JobPointsAndArgs
     {
         public static WorkflowArgsQuickModifier Params
         {
@@ -64,19 +64,19 @@ namespace Brimeto.SCS900.FeatureSet.Tests
         public void TheSurfaceInsideTheBoundaryIsStoredAndThe3DObjectsAreHandedOn()
         {
             HostRun.FreshDevicesAndJob();
-            GroupB3.Params.SetDoubleValue(StakeoutSettingArgs.HorizontalTolerance, 0.05);
-            GroupB3.PutPoint("GMC1", 3001.0, 4001.0, 12.0, true);
-            IGCPoint design = GroupB3.PutPoint("GMD1", 3010.0, 4010.0, 20.0);
-            IGCPoint staked = GroupB3.PutPoint("GMS1", 3010.03, 4010.0, 20.25);
+            JobPointsAndArgs.Params.SetDoubleValue(StakeoutSettingArgs.HorizontalTolerance, 0.05);
+            JobPointsAndArgs.PutPoint("GMC1", 3001.0, 4001.0, 12.0, true);
+            IGCPoint design = JobPointsAndArgs.PutPoint("GMD1", 3010.0, 4010.0, 20.0);
+            IGCPoint staked = JobPointsAndArgs.PutPoint("GMS1", 3010.03, 4010.0, 20.25);
             var record = new ShapeAttributeMap();
             record[PointAttributes.DesignPoint] = new JOB_DESIGN_POINT { wzDesignPointName = "GMD1", dDesignE = 3010.0, dDesignN = 4010.0, dDesignElv = 20.0 };
             SCS900ShapeObjectDB.Instance.SetAttributeValues(staked, record);
 
             // A 40 m by 30 m pad far from the other points: its boundary line through its corners, and its centre.
-            GroupB3.PutPad("GMB", 60000);
+            JobPointsAndArgs.PutPad("GMB", 60000);
             try
             {
-                IWorkflowArgs args = GroupB3.ArgsOf("GenerateMeasuredSurfaceTTMWorkflow");
+                IWorkflowArgs args = JobPointsAndArgs.ArgsOf("GenerateMeasuredSurfaceTTMWorkflow");
                 args.SetData(ArgKeys.MEASURED_SURFACE_PATH, null);
 
                 string output = HostRun.Run("GenerateMeasuredSurfaceTTMWorkflow");
@@ -105,13 +105,13 @@ namespace Brimeto.SCS900.FeatureSet.Tests
         [Fact]
         public void AcceptSetsTheSaveObjectTypeFromTheArgs()
         {
-            GroupB3.Params.SetIntValue(SaveObjectWorkflowArgs.LastObjectType, 1);
-            GroupB3.Params.SetIntValue(SaveObjectWorkflowArgs.LastPointType, 0);
-            GroupB3.Params.SetBoolValue(SaveObjectWorkflowArgs.ShowOnlyCurrentType, false);
+            JobPointsAndArgs.Params.SetIntValue(SaveObjectWorkflowArgs.LastObjectType, 1);
+            JobPointsAndArgs.Params.SetIntValue(SaveObjectWorkflowArgs.LastPointType, 0);
+            JobPointsAndArgs.Params.SetBoolValue(SaveObjectWorkflowArgs.ShowOnlyCurrentType, false);
 
             // Its three keys are hidden strings, which the decoder gives back unchanged (all empty):
             // one value answers "is point", "is surface" and "show only this type".
-            GroupB3.ArgsOf("SetSaveObjectArgsWorkflow").SetData(string.Empty, true);
+            JobPointsAndArgs.ArgsOf("SetSaveObjectArgsWorkflow").SetData(string.Empty, true);
 
             string output = HostRun.Run("SetSaveObjectArgsWorkflow");
 
@@ -131,7 +131,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             code.AppendAttribute(new FXLStringAttribute { m_sName = "Species", m_nMaxLength = 8, m_eKeyinProperties = FXLAttribute.KeyinProperties.Required });
             code.AppendAttribute(new FXLDoubleAttribute { m_sName = "Height", m_dMinValue = 0.0, m_dMaxValue = 50.0, m_eKeyinProperties = FXLAttribute.KeyinProperties.Required });
             var record = new FxlCodeAttribute(code);
-            GroupB3.ArgsOf("FxlAttributeEditWorkflow").SetData(FxlAttributeEditWorkflowArgs.FxlAttributeData, record);
+            JobPointsAndArgs.ArgsOf("FxlAttributeEditWorkflow").SetData(FxlAttributeEditWorkflowArgs.FxlAttributeData, record);
             return record;
         }
 
@@ -174,7 +174,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             codes.m_CodeLists.Clear();
             codes.m_CodeLists.Add(new FxlCode("TREE", FXLFILE_FEATURE.FXLFT_POINT));
             codes.m_CodeLists.Add(new FxlCode("KERB", FXLFILE_FEATURE.FXLFT_LINESTRING));
-            IWorkflowArgs args = GroupB3.ArgsOf("FxlCodeListEditWorkflow");
+            IWorkflowArgs args = JobPointsAndArgs.ArgsOf("FxlCodeListEditWorkflow");
             args.SetData(WorkflowArgsData.DATA_SELECT_FXL_CODE, true);
             args.SetData(WorkflowArgsData.DATA_FXL_POINT_CODE_ONLY, pointCodesOnly);
             args.SetData(WorkflowArgsData.DATA_LAST_EDITED_FXL_CODE, null);
@@ -211,9 +211,9 @@ namespace Brimeto.SCS900.FeatureSet.Tests
         [Fact]
         public void ThePointPickedInTheListIsHandedBack()
         {
-            GroupB3.PutPoint("LP1", 500.0, 600.0, 7.0);
-            IGCPoint second = GroupB3.PutPoint("LP2", 510.0, 620.0, 8.0);
-            IWorkflowArgs args = GroupB3.ArgsOf("SelectPointListItemWorkflow");
+            JobPointsAndArgs.PutPoint("LP1", 500.0, 600.0, 7.0);
+            IGCPoint second = JobPointsAndArgs.PutPoint("LP2", 510.0, 620.0, 8.0);
+            IWorkflowArgs args = JobPointsAndArgs.ArgsOf("SelectPointListItemWorkflow");
             args.SetData(CrossDataKeys.IGCSRSID, 1u);
             args.SetData(CrossDataKeys.HasPointExcludeModelOutFlag, false);
             args.SetData(CrossDataKeys.SelectedPoint, null);

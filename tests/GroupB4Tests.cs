@@ -14,7 +14,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
     using Xunit;
 
     /// <summary>Runs a job step by step where the start's one accept is not enough (map taps, data its caller hands it).</summary>
-    internal static class B4
+    internal static class StepByStepRun
     {
         public static IWorkflow Open(string workflow)
         {
@@ -88,8 +88,8 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             string output = HostRun.Run("OffsetLineWorflow", "Lbl_HorizontalOffset=2.5", "HorizontalOffsetDirection=Left");
 
             Assert.Contains("finished: Accepted", output);
-            Assert.Equal(0, B4.Param<IntParam>("OffsetLineWorkflowArgs", "OffsetDirection").IntValue);
-            Assert.Equal(-2.5, B4.Param<DoubleParam>("OffsetLineWorkflowArgs", "HOffset").DoubleValue, 6);
+            Assert.Equal(0, StepByStepRun.Param<IntParam>("OffsetLineWorkflowArgs", "OffsetDirection").IntValue);
+            Assert.Equal(-2.5, StepByStepRun.Param<DoubleParam>("OffsetLineWorkflowArgs", "HOffset").DoubleValue, 6);
         }
     }
 
@@ -98,14 +98,14 @@ namespace Brimeto.SCS900.FeatureSet.Tests
         [Fact]
         public void TheReferencePointAndOffsetAreStored()
         {
-            B4.Point("B4OP", 6000, 6000, 0);
+            StepByStepRun.Point("B4OP", 6000, 6000, 0);
 
             string output = HostRun.Run("OffsetPointWorflow", "Lbl_ReferencePoint=B4OP", "HorizontalOffsetDirection=Left", "Lbl_HorizontalOffset=1.5");
 
             Assert.Contains("finished: Accepted", output);
-            Assert.Equal("B4OP", B4.Param<StringParam>("OffsetPointWorkflowArgs", "ReferencePoint").StringValue);
-            Assert.Equal(2, B4.Param<IntParam>("OffsetPointWorkflowArgs", "OffsetDirection").IntValue);
-            Assert.Equal(1.5, B4.Param<DoubleParam>("OffsetPointWorkflowArgs", "HOffset").DoubleValue, 6);
+            Assert.Equal("B4OP", StepByStepRun.Param<StringParam>("OffsetPointWorkflowArgs", "ReferencePoint").StringValue);
+            Assert.Equal(2, StepByStepRun.Param<IntParam>("OffsetPointWorkflowArgs", "OffsetDirection").IntValue);
+            Assert.Equal(1.5, StepByStepRun.Param<DoubleParam>("OffsetPointWorkflowArgs", "HOffset").DoubleValue, 6);
         }
 
         [Fact]
@@ -127,12 +127,12 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             IWorkflowArgs args = WorkflowManager.Instance.GetWorkflowArgs("PointManagerAddWorkflow");
             args.SetData(AddEditPointsWorkflowArgs.ALL_POINTS, known.ToList());
             args.SetData(AddEditPointsWorkflowArgs.ALLOW_1D, false);
-            return B4.Open("PointManagerAddWorkflow");
+            return StepByStepRun.Open("PointManagerAddWorkflow");
         }
 
         private static void Enter(string label, string value)
         {
-            B4.Enter(B4.Panel().Find(label), value);
+            StepByStepRun.Enter(StepByStepRun.Panel().Find(label), value);
         }
 
         [Fact]
@@ -158,7 +158,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             }
             finally
             {
-                B4.CloseAll();
+                StepByStepRun.CloseAll();
             }
         }
 
@@ -166,7 +166,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
         public void ANameInTheJobOrAddedBeforeMovesOnToTheNextFree()
         {
             // B4P7 is stored in the job; B4Q1 was added in this session but is not stored yet.
-            IWorkflow workflow = Open(B4.Point("B4P7", 10, 10, 0), new ControlShapePoint(null, new NLLocation(20, 20, 0), "B4Q1", string.Empty));
+            IWorkflow workflow = Open(StepByStepRun.Point("B4P7", 10, 10, 0), new ControlShapePoint(null, new NLLocation(20, 20, 0), "B4Q1", string.Empty));
             try
             {
                 Enter("Lbl_PointName", "B4P7");
@@ -174,17 +174,17 @@ namespace Brimeto.SCS900.FeatureSet.Tests
                 Enter("Lbl_Northing", "2");
                 Enter("Lbl_Elevation", "3");
                 workflow.Accept();
-                Assert.Equal("B4P8", B4.Panel().Find("Lbl_PointName").Display);
+                Assert.Equal("B4P8", StepByStepRun.Panel().Find("Lbl_PointName").Display);
 
                 Enter("Lbl_PointName", "B4Q1");
                 workflow.Accept();
-                Assert.Contains("Err_Next_PointFormat", B4.Messages());
-                Assert.Equal("B4Q2", B4.Panel().Find("Lbl_PointName").Display);
+                Assert.Contains("Err_Next_PointFormat", StepByStepRun.Messages());
+                Assert.Equal("B4Q2", StepByStepRun.Panel().Find("Lbl_PointName").Display);
                 Assert.False(workflow.IsFinished);
             }
             finally
             {
-                B4.CloseAll();
+                StepByStepRun.CloseAll();
             }
         }
     }
@@ -198,20 +198,20 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             var args = new BaseWorkflowArgs();
             args.SetData(string.Empty, manager);
             args.SetData("POINT_MANAGER_ARG", manager);
-            return B4.Open("PointManagerEditWorkflow", args);
+            return StepByStepRun.Open("PointManagerEditWorkflow", args);
         }
 
         /// <summary>The value box that follows the field's label.</summary>
         internal static void Edit(string label, string value)
         {
-            var controls = B4.Panel().AllControls().OfType<IHeadlessControl>().ToList();
+            var controls = StepByStepRun.Panel().AllControls().OfType<IHeadlessControl>().ToList();
             int at = controls.FindIndex(c => c.Label == label && !(c is IGCCompoundControl));
-            B4.Enter(controls.Skip(at + 1).OfType<GCEditableTextControl>().First(), value);
+            StepByStepRun.Enter(controls.Skip(at + 1).OfType<GCEditableTextControl>().First(), value);
         }
 
         internal static void Save()
         {
-            B4.Enter(B4.Panel().AllControls().OfType<IHeadlessControl>().First(c => c.Display == "[Btn_Save]"), "Btn_Save");
+            StepByStepRun.Enter(StepByStepRun.Panel().AllControls().OfType<IHeadlessControl>().First(c => c.Display == "[Btn_Save]"), "Btn_Save");
         }
 
         /// <summary>A control point whose name sorts first in the job.</summary>
@@ -234,7 +234,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
                 Edit("Lbl_Northing", "620");
                 Save();
 
-                Assert.Equal(string.Empty, B4.Messages());
+                Assert.Equal(string.Empty, StepByStepRun.Messages());
                 Assert.Equal("000B4EDITED", point.Name);
                 Assert.Equal("KERB", point.Code);
                 Assert.Equal(510.0, point.Location.x, 6);
@@ -242,14 +242,14 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             }
             finally
             {
-                B4.CloseAll();
+                StepByStepRun.CloseAll();
             }
         }
 
         [Fact]
         public void ANameOfAnotherJobPointIsRefused()
         {
-            B4.Point("B4TAKEN", 30, 30, 0);
+            StepByStepRun.Point("B4TAKEN", 30, 30, 0);
             IGCPoint point = FirstPoint();
             Open();
             try
@@ -257,12 +257,12 @@ namespace Brimeto.SCS900.FeatureSet.Tests
                 Edit("Lbl_PointName", "B4TAKEN");
                 Save();
 
-                Assert.Contains("Err_Next_PointFormat(B4TAKEN, B4TAKEN1)", B4.Messages());
+                Assert.Contains("Err_Next_PointFormat(B4TAKEN, B4TAKEN1)", StepByStepRun.Messages());
                 Assert.Equal("000B4EDIT", point.Name);
             }
             finally
             {
-                B4.CloseAll();
+                StepByStepRun.CloseAll();
             }
         }
     }
@@ -272,13 +272,13 @@ namespace Brimeto.SCS900.FeatureSet.Tests
         [Fact]
         public void TheKeyedInPositionIsHandedBackAsEastingNorthingElevation()
         {
-            IWorkflow workflow = B4.Open("KeyInPositionWorkflow");
+            IWorkflow workflow = StepByStepRun.Open("KeyInPositionWorkflow");
             try
             {
-                GCExpandablePanel panel = B4.Panel();
-                B4.Enter(panel.Find("Lbl_Northing"), "5000");
-                B4.Enter(panel.Find("Lbl_Easting"), "2000");
-                B4.Enter(panel.Find("Lbl_Elevation"), "100");
+                GCExpandablePanel panel = StepByStepRun.Panel();
+                StepByStepRun.Enter(panel.Find("Lbl_Northing"), "5000");
+                StepByStepRun.Enter(panel.Find("Lbl_Easting"), "2000");
+                StepByStepRun.Enter(panel.Find("Lbl_Elevation"), "100");
                 workflow.Accept();
 
                 Assert.Equal(WorkflowResult.Accepted, workflow.Result);
@@ -289,7 +289,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             }
             finally
             {
-                B4.CloseAll();
+                StepByStepRun.CloseAll();
             }
         }
     }
@@ -301,21 +301,21 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             // The caller says which points may be tapped.
             Assembly.Load("Brimeto.SCS900.FeatureSet");
             WorkflowManager.Instance.GetWorkflowArgs("CreateBoundaryOnMapWorkflow").SetData("SelectedPointTypes", uint.MaxValue);
-            return B4.Open("CreateBoundaryOnMapWorkflow");
+            return StepByStepRun.Open("CreateBoundaryOnMapWorkflow");
         }
 
         [Fact]
         public void ThreeTappedPointsMakeAClosedNamedBoundaryInTheJob()
         {
-            IGCPoint a = B4.Point("B4BA", 7000, 7000, 1);
-            IGCPoint b = B4.Point("B4BB", 7100, 7000, 2);
-            IGCPoint c = B4.Point("B4BC", 7100, 7100, 3);
+            IGCPoint a = StepByStepRun.Point("B4BA", 7000, 7000, 1);
+            IGCPoint b = StepByStepRun.Point("B4BB", 7100, 7000, 2);
+            IGCPoint c = StepByStepRun.Point("B4BC", 7100, 7100, 3);
             IWorkflow workflow = Open();
             try
             {
-                B4.Tap(new NLLocation(7001, 7001), new NLLocation(7099, 7002), new NLLocation(7098, 7097));
-                IHeadlessControl name = B4.Panel().AllControls().OfType<GCEditableTextControl>().Single();
-                B4.Enter(name, "B4Boundary");
+                StepByStepRun.Tap(new NLLocation(7001, 7001), new NLLocation(7099, 7002), new NLLocation(7098, 7097));
+                IHeadlessControl name = StepByStepRun.Panel().AllControls().OfType<GCEditableTextControl>().Single();
+                StepByStepRun.Enter(name, "B4Boundary");
                 workflow.Accept();
 
                 Assert.Equal(WorkflowResult.Accepted, workflow.Result);
@@ -331,32 +331,32 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             }
             finally
             {
-                B4.CloseAll();
+                StepByStepRun.CloseAll();
             }
         }
 
         [Fact]
         public void AnUnnamedBoundaryOrOneOfTwoPointsIsRefused()
         {
-            B4.Point("B4RA", 8000, 8000, 0);
-            B4.Point("B4RB", 8100, 8000, 0);
+            StepByStepRun.Point("B4RA", 8000, 8000, 0);
+            StepByStepRun.Point("B4RB", 8100, 8000, 0);
             IWorkflow workflow = Open();
             try
             {
                 workflow.Accept();
-                Assert.Contains("Err_ValueCannotBeEmpty", B4.Messages());
+                Assert.Contains("Err_ValueCannotBeEmpty", StepByStepRun.Messages());
 
-                B4.Tap(new NLLocation(8000, 8000), new NLLocation(8100, 8000));
-                B4.Enter(B4.Panel().AllControls().OfType<GCEditableTextControl>().Single(), "B4Short");
+                StepByStepRun.Tap(new NLLocation(8000, 8000), new NLLocation(8100, 8000));
+                StepByStepRun.Enter(StepByStepRun.Panel().AllControls().OfType<GCEditableTextControl>().Single(), "B4Short");
                 workflow.Accept();
 
-                Assert.Contains("Err_Need3Pts", B4.Messages());
+                Assert.Contains("Err_Need3Pts", StepByStepRun.Messages());
                 Assert.False(workflow.IsFinished);
                 Assert.Null(SCS900ShapeObjectDB.Instance.GetLineByName("B4Short"));
             }
             finally
             {
-                B4.CloseAll();
+                StepByStepRun.CloseAll();
             }
         }
     }
@@ -366,12 +366,12 @@ namespace Brimeto.SCS900.FeatureSet.Tests
         [Fact]
         public void TwoTappedPointsMakeATemporaryLineThatIsNotStored()
         {
-            IGCPoint a = B4.Point("B4TA", 9000, 9000, 0);
-            IGCPoint b = B4.Point("B4TB", 9003, 9004, 0);
-            IWorkflow workflow = B4.Open("DefineTempLineWorkflow");
+            IGCPoint a = StepByStepRun.Point("B4TA", 9000, 9000, 0);
+            IGCPoint b = StepByStepRun.Point("B4TB", 9003, 9004, 0);
+            IWorkflow workflow = StepByStepRun.Open("DefineTempLineWorkflow");
             try
             {
-                B4.Tap(new NLLocation(9000, 9000), new NLLocation(9003, 9004));
+                StepByStepRun.Tap(new NLLocation(9000, 9000), new NLLocation(9003, 9004));
                 workflow.Accept();
 
                 Assert.Equal(WorkflowResult.Accepted, workflow.Result);
@@ -383,7 +383,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             }
             finally
             {
-                B4.CloseAll();
+                StepByStepRun.CloseAll();
             }
         }
     }

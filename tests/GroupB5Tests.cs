@@ -9,7 +9,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
     using Xunit;
 
     /// <summary>What the group's tests share: a job code list of known codes.</summary>
-    internal static class GroupB5
+    internal static class JobCodeList
     {
         /// <summary>The job's code list, emptied, holding the given codes (in their categories), saved to a file not yet written.</summary>
         public static FxlFile CodeList(params FxlCode[] codes)
@@ -45,7 +45,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
         [Fact]
         public void TheNewCodeIsAddedToTheListAndItsCategoryAndSaved()
         {
-            FxlFile file = GroupB5.CodeList(GroupB5.Code("TREE", "Tree"));
+            FxlFile file = JobCodeList.CodeList(JobCodeList.Code("TREE", "Tree"));
 
             string output = HostRun.Run("FXLFILE_EDIT", "Label_Name_FXL=Kerb stone", "Label_Code_FXL=KERB",
                 "Label_FXL_Feature_Type=Item_Line", "Label_FXL_Include_In_Surface=Value_Yes");
@@ -76,7 +76,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
         [InlineData("Label_Name_FXL=Tree", "Label_Code_FXL=KERB", "Err_Duplicate_FXL_Name")]
         public void AMissingOrTakenNameOrCodeIsRefused(string name, string code, string message)
         {
-            FxlFile file = GroupB5.CodeList(GroupB5.Code("TREE", "Tree"));
+            FxlFile file = JobCodeList.CodeList(JobCodeList.Code("TREE", "Tree"));
 
             string output = HostRun.Run("FXLFILE_EDIT", name, code);
 
@@ -91,19 +91,19 @@ namespace Brimeto.SCS900.FeatureSet.Tests
     {
         private static void LastFilter(FXLFILE_FILTER filter, string group)
         {
-            GroupB3.Params.SetIntValue(FxlFavoriteEditWorkflowArgs.LastFavoriteType, (int)filter);
-            GroupB3.Params.SetValue(FxlFavoriteEditWorkflowArgs.LastFavoriteGroup, Brimeto.Notelib.NLSmartString.FromFixedText(group));
+            JobPointsAndArgs.Params.SetIntValue(FxlFavoriteEditWorkflowArgs.LastFavoriteType, (int)filter);
+            JobPointsAndArgs.Params.SetValue(FxlFavoriteEditWorkflowArgs.LastFavoriteGroup, Brimeto.Notelib.NLSmartString.FromFixedText(group));
         }
 
         private static void Favorite(Brimeto.SCS900.Framework.Workflow.StringParam param, string code)
         {
-            GroupB3.Params.SetValue(param, Brimeto.Notelib.NLSmartString.FromFixedText(code));
+            JobPointsAndArgs.Params.SetValue(param, Brimeto.Notelib.NLSmartString.FromFixedText(code));
         }
 
         [Fact]
         public void TheSlotsOfAllCodesAreEditedAndShownOnTheFavoriteButtons()
         {
-            GroupB5.CodeList(GroupB5.Code("TREE", "Tree"), GroupB5.Code("KERB", "Kerb", FXLFILE_FEATURE.FXLFT_LINESTRING));
+            JobCodeList.CodeList(JobCodeList.Code("TREE", "Tree"), JobCodeList.Code("KERB", "Kerb", FXLFILE_FEATURE.FXLFT_LINESTRING));
             LastFilter(FXLFILE_FILTER.All, string.Empty);
             for (int i = 0; i < 6; i++)
             {
@@ -122,7 +122,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
         [Fact]
         public void ACategoryListOffersOnlyItsCodes()
         {
-            GroupB5.CodeList(GroupB5.Code("KERB", "Kerb"), GroupB5.Code("POLE", "Pole", category: "Utilities"));
+            JobCodeList.CodeList(JobCodeList.Code("KERB", "Kerb"), JobCodeList.Code("POLE", "Pole", category: "Utilities"));
             LastFilter(FXLFILE_FILTER.Category, "Utilities");
 
             string output = HostRun.Run("FxlFavoriteEditWorkflow", "Label_Code_FXL 3=POLE");
@@ -135,7 +135,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
         [Fact]
         public void ACodeInTwoSlotsIsRefused()
         {
-            GroupB5.CodeList(GroupB5.Code("TREE", "Tree"));
+            JobCodeList.CodeList(JobCodeList.Code("TREE", "Tree"));
             LastFilter(FXLFILE_FILTER.All, string.Empty);
 
             string output = HostRun.Run("FxlFavoriteEditWorkflow", "Label_Code_FXL 1=TREE", "Label_Code_FXL 4=TREE");
@@ -151,8 +151,8 @@ namespace Brimeto.SCS900.FeatureSet.Tests
         public void TheNoteIsKeptForTheIssuePointNamedAfterTheLastOne()
         {
             FxlFile.IssueFXLCode = null;
-            GroupB3.PutPoint("DefPtName_IssueReport", 100.0, 200.0, 3.0);
-            var args = (SaveObjectWorkflowArgs)GroupB3.ArgsOf("IssueFXLMarkUpWorkflow");
+            JobPointsAndArgs.PutPoint("DefPtName_IssueReport", 100.0, 200.0, 3.0);
+            var args = (SaveObjectWorkflowArgs)JobPointsAndArgs.ArgsOf("IssueFXLMarkUpWorkflow");
 
             string output = HostRun.Run("IssueFXLMarkUpWorkflow", "Lbl_Note=Cracked kerb");
 
@@ -169,7 +169,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             var issue = new FxlCode("ISSUE", FXLFILE_FEATURE.BRIMETO_FEATURE);
             issue.AppendAttribute(new FXLStringAttribute { m_sName = "Defect" });
             FxlFile.IssueFXLCode = issue;
-            var args = (SaveObjectWorkflowArgs)GroupB3.ArgsOf("IssueFXLMarkUpWorkflow");
+            var args = (SaveObjectWorkflowArgs)JobPointsAndArgs.ArgsOf("IssueFXLMarkUpWorkflow");
             try
             {
                 string output = HostRun.Run("IssueFXLMarkUpWorkflow", "Defect=Pothole");
@@ -195,7 +195,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             var code = new FxlCode("DAILY", FXLFILE_FEATURE.BRIMETO_FEATURE);
             code.AppendAttribute(new FXLStringAttribute { m_sName = "Weather" });
             var record = new FxlCodeAttribute(code);
-            Brimeto.SCS900.Framework.Workflow.IWorkflowArgs args = GroupB3.ArgsOf("SupervisorReportMarkUpWorkflow");
+            Brimeto.SCS900.Framework.Workflow.IWorkflowArgs args = JobPointsAndArgs.ArgsOf("SupervisorReportMarkUpWorkflow");
 
             // The task's key is a hidden string, which the decoder gives back unchanged (empty).
             args.SetData(string.Empty, record);

@@ -12,7 +12,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
 
     using Xunit;
 
-    internal static class B6
+    internal static class TestJobPoints
     {
         public static IGCPoint Point(string name, double x, double y, double z)
         {
@@ -53,7 +53,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
 
             IGCPoint first = SCS900ShapeObjectDB.Instance.GetPointByName("B6SAVE1");
             IGCPoint second = SCS900ShapeObjectDB.Instance.GetPointByName("B6SAVE2");
-            B6.Remove(first, second);
+            TestJobPoints.Remove(first, second);
             Assert.Contains("finished: Accepted", output);
             Assert.Equal(100.0, first.Location.x, 6);
             Assert.Equal(205.0, second.Location.y, 6);
@@ -63,11 +63,11 @@ namespace Brimeto.SCS900.FeatureSet.Tests
         [Fact]
         public void ANameTakenInTheJobIsRefusedWithTheNextFreeName()
         {
-            IGCPoint taken = B6.Point("B6TAKEN", 0, 0, 0);
+            IGCPoint taken = TestJobPoints.Point("B6TAKEN", 0, 0, 0);
             HandOver(new NLLocation(1, 1, 1));
 
             string output = HostRun.Run("PointCreationSavePointsWorkflow", "Lbl_PointType=Item_MeasuredPoint", "Lbl_PointName=B6TAKEN");
-            B6.Remove(taken);
+            TestJobPoints.Remove(taken);
 
             Assert.Contains("Err_Next_PointFormat(B6TAKEN, B6TAKEN1)", output);
             Assert.Contains("still open", output);

@@ -17,7 +17,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
     using Xunit;
 
     /// <summary>What the group's tests share: job points far from the other tests' ones, a job opened by class name, map taps.</summary>
-    internal static class GroupB7
+    internal static class MapPickRun
     {
         public static IGCPoint Point(string name, double x, double y, double z)
         {
@@ -81,9 +81,9 @@ namespace Brimeto.SCS900.FeatureSet.Tests
         [Fact]
         public void APlaneAlreadyDefinedByThreeJobPointsIsAcceptedAsItIs()
         {
-            GroupB7.Point("B7PL7", 7700, 8200, 100);
-            GroupB7.Point("B7PL8", 7800, 8200, 101);
-            GroupB7.Point("B7PL9", 7700, 8300, 102);
+            MapPickRun.Point("B7PL7", 7700, 8200, 100);
+            MapPickRun.Point("B7PL8", 7800, 8200, 101);
+            MapPickRun.Point("B7PL9", 7700, 8300, 102);
             Plane("B7PL7", "B7PL8", "B7PL9");
 
             string output = HostRun.Run("ThreePointPlaneWorkflow");
@@ -95,14 +95,14 @@ namespace Brimeto.SCS900.FeatureSet.Tests
         [Fact]
         public void ThreePointsPickedOnTheMapAreStoredAsThePlane()
         {
-            IGCPoint a = GroupB7.Point("B7PL1", 7700, 7700, 100);
-            IGCPoint b = GroupB7.Point("B7PL2", 7800, 7700, 101);
-            IGCPoint c = GroupB7.Point("B7PL3", 7700, 7800, 102);
+            IGCPoint a = MapPickRun.Point("B7PL1", 7700, 7700, 100);
+            IGCPoint b = MapPickRun.Point("B7PL2", 7800, 7700, 101);
+            IGCPoint c = MapPickRun.Point("B7PL3", 7700, 7800, 102);
             Plane(string.Empty, string.Empty, string.Empty);
-            IWorkflow workflow = GroupB7.Open("ThreePointPlaneWorkflow");
+            IWorkflow workflow = MapPickRun.Open("ThreePointPlaneWorkflow");
             try
             {
-                GroupB7.Tap(a, b, c);
+                MapPickRun.Tap(a, b, c);
                 workflow.Accept();
 
                 Assert.Equal(WorkflowResult.Accepted, workflow.Result);
@@ -119,23 +119,23 @@ namespace Brimeto.SCS900.FeatureSet.Tests
         [Fact]
         public void APointTappedAgainIsDroppedAndA2DPointIsRefused()
         {
-            IGCPoint a = GroupB7.Point("B7PL4", 7700, 8000, 100);
-            IGCPoint b = GroupB7.Point("B7PL5", 7800, 8000, 101);
-            IGCPoint c = GroupB7.Point("B7PL6", 7700, 8100, 102);
-            IGCPoint flat = GroupB7.Point("B7PL2D", 7800, 8100, NLConstants.MissingValue);
+            IGCPoint a = MapPickRun.Point("B7PL4", 7700, 8000, 100);
+            IGCPoint b = MapPickRun.Point("B7PL5", 7800, 8000, 101);
+            IGCPoint c = MapPickRun.Point("B7PL6", 7700, 8100, 102);
+            IGCPoint flat = MapPickRun.Point("B7PL2D", 7800, 8100, NLConstants.MissingValue);
             Plane(string.Empty, string.Empty, string.Empty);
-            IWorkflow workflow = GroupB7.Open("ThreePointPlaneWorkflow");
+            IWorkflow workflow = MapPickRun.Open("ThreePointPlaneWorkflow");
             try
             {
-                GroupB7.Tap(a, b, b, flat);
-                Assert.Contains("Err_InvalidPointType", GroupB7.Messages());
+                MapPickRun.Tap(a, b, b, flat);
+                Assert.Contains("Err_InvalidPointType", MapPickRun.Messages());
 
                 // Without three points, accept measures a point: no instrument is connected.
                 workflow.Accept();
-                Assert.Contains("Err_FailedToMeasure", GroupB7.Messages());
+                Assert.Contains("Err_FailedToMeasure", MapPickRun.Messages());
                 Assert.False(workflow.IsFinished);
 
-                GroupB7.Tap(b, c);
+                MapPickRun.Tap(b, c);
                 workflow.Accept();
                 Assert.Equal("B7PL4", StakeoutPlaneSettingsArgs.PlaneFirstPoint.StringValue);
                 Assert.Equal("B7PL5", StakeoutPlaneSettingsArgs.PlaneSecondPoint.StringValue);
@@ -153,8 +153,8 @@ namespace Brimeto.SCS900.FeatureSet.Tests
         [Fact]
         public void ThePointItsCallerHandsItIsShownAndAcceptHandsItBack()
         {
-            IGCPoint point = GroupB7.Point("B7SP1", 7700, 8400, 50);
-            var args = (SelectObjectsWorkflowArgs)GroupB7.Args("SelectPointFromMapWorkflow");
+            IGCPoint point = MapPickRun.Point("B7SP1", 7700, 8400, 50);
+            var args = (SelectObjectsWorkflowArgs)MapPickRun.Args("SelectPointFromMapWorkflow");
             args.SetData(CommonConstants.constSelectObjectWorkflowArgsDefaultObject, point);
 
             string output = HostRun.Run("SelectPointFromMapWorkflow");
@@ -167,13 +167,13 @@ namespace Brimeto.SCS900.FeatureSet.Tests
         [Fact]
         public void APointTappedOnTheMapIsHandedBack()
         {
-            IGCPoint point = GroupB7.Point("B7SP3", 7900, 8400, 51);
-            var args = (SelectObjectsWorkflowArgs)GroupB7.Args("SelectPointFromMapWorkflow");
+            IGCPoint point = MapPickRun.Point("B7SP3", 7900, 8400, 51);
+            var args = (SelectObjectsWorkflowArgs)MapPickRun.Args("SelectPointFromMapWorkflow");
             args.SetData(CommonConstants.constSelectObjectWorkflowArgsDefaultObject, null);
-            IWorkflow workflow = GroupB7.Open("SelectPointFromMapWorkflow");
+            IWorkflow workflow = MapPickRun.Open("SelectPointFromMapWorkflow");
             try
             {
-                GroupB7.Tap(point);
+                MapPickRun.Tap(point);
                 workflow.Accept();
 
                 Assert.Equal(WorkflowResult.Accepted, workflow.Result);
@@ -188,19 +188,19 @@ namespace Brimeto.SCS900.FeatureSet.Tests
         [Fact]
         public void A2DPointIsRefusedWhere3DIsNeededAndNothingPickedIsRefusedWithoutMeasuring()
         {
-            IGCPoint flat = GroupB7.Point("B7SP2D", 7800, 8400, NLConstants.MissingValue);
-            var args = (SelectObjectsWorkflowArgs)GroupB7.Args("SelectPointFromMapWorkflow");
+            IGCPoint flat = MapPickRun.Point("B7SP2D", 7800, 8400, NLConstants.MissingValue);
+            var args = (SelectObjectsWorkflowArgs)MapPickRun.Args("SelectPointFromMapWorkflow");
             args.AllowPointMeasuring = false;
             args.NeedToCheckFor3DPoints = true;
             args.SetData(CommonConstants.constSelectObjectWorkflowArgsDefaultObject, null);
-            IWorkflow workflow = GroupB7.Open("SelectPointFromMapWorkflow");
+            IWorkflow workflow = MapPickRun.Open("SelectPointFromMapWorkflow");
             try
             {
-                GroupB7.Tap(flat);
-                Assert.Contains("Err_InvalidPointType", GroupB7.Messages());
+                MapPickRun.Tap(flat);
+                Assert.Contains("Err_InvalidPointType", MapPickRun.Messages());
 
                 workflow.Accept();
-                Assert.Contains("Err_SelectAnItem", GroupB7.Messages());
+                Assert.Contains("Err_SelectAnItem", MapPickRun.Messages());
                 Assert.False(workflow.IsFinished);
             }
             finally
@@ -217,18 +217,18 @@ namespace Brimeto.SCS900.FeatureSet.Tests
         [Fact]
         public void ThePickedPointIsDrawnAsTheDirectionFromTheOrigin()
         {
-            IGCPoint origin = GroupB7.Point("B7DO", 7700, 8700, 20);
-            IGCPoint toward = GroupB7.Point("B7DT", 7730, 8740, 21);
+            IGCPoint origin = MapPickRun.Point("B7DO", 7700, 8700, 20);
+            IGCPoint toward = MapPickRun.Point("B7DT", 7730, 8740, 21);
             WorkflowManager.Instance.CreateWorkflowArgsQuickModifier(typeof(StakeoutPlaneSettingsArgs)).SetValue(StakeoutPlaneSettingsArgs.OriginalPoint, NLSmartString.FromFixedText("B7DO"));
-            var args = (SelectObjectsWorkflowArgs)GroupB7.Args("SelectPointWithDirectionWorkflow");
+            var args = (SelectObjectsWorkflowArgs)MapPickRun.Args("SelectPointWithDirectionWorkflow");
             args.SetData(CommonConstants.constSelectObjectWorkflowArgsDefaultObject, null);
-            IWorkflow workflow = GroupB7.Open("SelectPointWithDirectionWorkflow");
+            IWorkflow workflow = MapPickRun.Open("SelectPointWithDirectionWorkflow");
             try
             {
-                GroupB7.Tap(toward);
+                MapPickRun.Tap(toward);
 
                 // One arrow from the origin to the picked point: 30 m east, 40 m north, 50 m long.
-                MapPolyline arrow = Assert.Single(GroupB7.DrawnLines());
+                MapPolyline arrow = Assert.Single(MapPickRun.DrawnLines());
                 Assert.True(arrow.DrawArrowsFlag);
                 IMapSegment segment = Assert.Single(arrow.GetSegments());
                 var line = (MapLine)segment;
@@ -293,7 +293,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
         public void ANameTheJobHoldsIsRefusedWithTheNextFreeOne()
         {
             CurrentCode("B7TREE", FXLFILE_FEATURE.FXLFT_POINT);
-            GroupB7.Point("B7FX5", 7700, 9000, 1);
+            MapPickRun.Point("B7FX5", 7700, 9000, 1);
 
             string output = HostRun.Run("MeasurePointWithFXLCodeWorkflow", "Lbl_PointName=B7FX5");
 
@@ -305,7 +305,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
         public void TheLineIsNamedAfterItsCodeAndTheOptionsAreKept()
         {
             CurrentCode("B7KERB", FXLFILE_FEATURE.FXLFT_LINESTRING);
-            GroupB7.Args("MeasureLineWithFXLCodeWorkflow").SetData(WorkflowArgsKeywords.GENERIC_FXL, true);
+            MapPickRun.Args("MeasureLineWithFXLCodeWorkflow").SetData(WorkflowArgsKeywords.GENERIC_FXL, true);
 
             string output = HostRun.Run("MeasureLineWithFXLCodeWorkflow", "Lbl_ShowAttributeEveryTime=Value_Yes");
 

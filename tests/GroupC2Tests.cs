@@ -120,16 +120,16 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             Instrument.ConnectServo();
             string folder = GivenByCaller.TempFolder("gC2_site_");
             SiteSettings.Instance.FilePath = folder;
-            IWorkflow workflow = GroupARun.Start("MachineControlWorkflow");
+            IWorkflow workflow = WorkflowRun.Start("MachineControlWorkflow");
             try
             {
                 Instrument.MeasureSearchWindowCorners();
                 workflow.Accept();
 
                 // Network 7 is picked and Add opens the channel edit (it offers channel 31); it, the list and the instructions are accepted.
-                GroupARun.Enter(GroupARun.Control<GCComboBoxControl>(0), "7");
-                GroupARun.Enter(GroupARun.Control<GCButtonGroupControl>(0), "Btn_Add");
-                GroupARun.Enter(GroupARun.Control<GCEditableTextControl>(0), "Dozer1");
+                WorkflowRun.Enter(WorkflowRun.Control<GCComboBoxControl>(0), "7");
+                WorkflowRun.Enter(WorkflowRun.Control<GCButtonGroupControl>(0), "Btn_Add");
+                WorkflowRun.Enter(WorkflowRun.Control<GCEditableTextControl>(0), "Dozer1");
                 workflow.Accept();
                 workflow.Accept();
                 workflow.Accept();
@@ -146,7 +146,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             }
             finally
             {
-                GroupARun.CloseAll();
+                WorkflowRun.CloseAll();
                 SiteSettings.Instance.FilePath = string.Empty;
                 Directory.Delete(folder, true);
             }

@@ -59,9 +59,9 @@ namespace Brimeto.SCS900.FeatureSet.Tests
         public static void MeasureSearchWindowCorners()
         {
             Shot(NLMath.DEG2RAD(10.0), NLMath.DEG2RAD(80.0), 20.0);
-            GroupARun.Enter(GroupARun.Control<GCButtonGroupControl>(0), "Btn_Set");
+            WorkflowRun.Enter(WorkflowRun.Control<GCButtonGroupControl>(0), "Btn_Set");
             Shot(NLMath.DEG2RAD(40.0), NLMath.DEG2RAD(95.0), 20.0);
-            GroupARun.Enter(GroupARun.Control<GCButtonGroupControl>(5), "Btn_Set");
+            WorkflowRun.Enter(WorkflowRun.Control<GCButtonGroupControl>(5), "Btn_Set");
         }
     }
 

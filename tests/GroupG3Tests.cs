@@ -27,7 +27,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
         {
             HostRun.FreshDevicesAndJob();
             GlobalData.NewStakeObject = StakeStandIn.Line();
-            GroupB3.ArgsOf("StakeoutCatchPointSettingWorkflow").SetData(StakeoutCatchPointSettingWorkflowArgs.STAKEOUT_CP_LASTLOC, null);
+            JobPointsAndArgs.ArgsOf("StakeoutCatchPointSettingWorkflow").SetData(StakeoutCatchPointSettingWorkflowArgs.STAKEOUT_CP_LASTLOC, null);
             var host = new HostController();
             try
             {

@@ -170,11 +170,11 @@ namespace Brimeto.SCS900.FeatureSet.Tests
         public void MeasuredSurfaceLeavesOutAPointWithNoElevation()
         {
             HostRun.FreshDevicesAndJob();
-            GroupB3.PutPad("I29B", 70000);
-            GroupB3.PutPoint("I29B6", 70030, 70010, NLConstants.MissingValue);
+            JobPointsAndArgs.PutPad("I29B", 70000);
+            JobPointsAndArgs.PutPoint("I29B6", 70030, 70010, NLConstants.MissingValue);
             try
             {
-                IWorkflowArgs args = GroupB3.ArgsOf("GenerateMeasuredSurfaceTTMWorkflow");
+                IWorkflowArgs args = JobPointsAndArgs.ArgsOf("GenerateMeasuredSurfaceTTMWorkflow");
                 args.SetData(ArgKeys.MEASURED_SURFACE_PATH, null);
 
                 string output = HostRun.Run("GenerateMeasuredSurfaceTTMWorkflow");

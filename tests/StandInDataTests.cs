@@ -104,7 +104,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
                     host.MainForm.MenuButtons.OfType<GCBitmapButtonControl>().First(b => b.Text.ToString() == "HomeButton").PerformButtonClick();
                     host.MainForm.MenuItems.OfType<GCMenuItem>().First(m => m.Text.ToString() == "Menu_Check").UserChoose();
                 });
-                B4.Tap(new NLLocation(2040, 1001));
+                StepByStepRun.Tap(new NLLocation(2040, 1001));
                 Drive.Accept();
 
                 // No Err_UtilityNetworkNeededForFeature: the check object is the picked line.

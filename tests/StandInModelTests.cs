@@ -28,13 +28,13 @@ namespace Brimeto.SCS900.FeatureSet.Tests
                 PointManagerEditTests.Edit("Lbl_PointCode", "HYDRANT");
                 PointManagerEditTests.Save();
 
-                Assert.Equal(string.Empty, B4.Messages());
+                Assert.Equal(string.Empty, StepByStepRun.Messages());
                 Assert.Equal("000B4EDIT", point.Name);
                 Assert.Equal("HYDRANT", point.Code);
             }
             finally
             {
-                B4.CloseAll();
+                StepByStepRun.CloseAll();
             }
         }
 
@@ -58,10 +58,10 @@ namespace Brimeto.SCS900.FeatureSet.Tests
         public void CheckSelectionTakesTheUtilityNodeTappedOnTheMap()
         {
             IGCPoint valve = UtilityJob();
-            IWorkflow workflow = B4.Open("SelectCheckObjFromMapWorkflow");
+            IWorkflow workflow = StepByStepRun.Open("SelectCheckObjFromMapWorkflow");
             try
             {
-                B4.Tap(new NLLocation(16002, 16001));
+                StepByStepRun.Tap(new NLLocation(16002, 16001));
                 workflow.Accept();
 
                 Assert.Equal(WorkflowResult.Accepted, workflow.Result);
@@ -70,7 +70,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             finally
             {
                 SCS900ShapeObjectDB.Instance.InspectionDataManager.ActiveObject = null;
-                B4.CloseAll();
+                StepByStepRun.CloseAll();
             }
         }
 
@@ -80,10 +80,10 @@ namespace Brimeto.SCS900.FeatureSet.Tests
         public void CheckSelectionTakesTheUtilityObjectNamed(string name)
         {
             UtilityJob();
-            IWorkflow workflow = B4.Open("SelectCheckObjFromMapWorkflow");
+            IWorkflow workflow = StepByStepRun.Open("SelectCheckObjFromMapWorkflow");
             try
             {
-                B4.Enter(B4.Panel().AllControls().OfType<GCEditableTextControl>().Single(c => c.Display == "Value_Pick"), name);
+                StepByStepRun.Enter(StepByStepRun.Panel().AllControls().OfType<GCEditableTextControl>().Single(c => c.Display == "Value_Pick"), name);
                 workflow.Accept();
 
                 Assert.Equal(WorkflowResult.Accepted, workflow.Result);
@@ -92,7 +92,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             finally
             {
                 SCS900ShapeObjectDB.Instance.InspectionDataManager.ActiveObject = null;
-                B4.CloseAll();
+                StepByStepRun.CloseAll();
             }
         }
     }
@@ -107,7 +107,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             IWorkflowArgs args = WorkflowManager.Instance.GetWorkflowArgs("Show3DViewWorkflow");
             args.SetData("MeasuredSurfaceFileName", "measured.ttm");
             args.SetData(View3D_MapObject.InitMapObjects, objects);
-            B4.Open("Show3DViewWorkflow");
+            StepByStepRun.Open("Show3DViewWorkflow");
             try
             {
                 var view = (GCPanel3DMapControl)((MapBasedWorkflowTask)WorkflowManager.Instance.ActiveWorkflow.CurrentTask).CurrentMapControl;
@@ -118,7 +118,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             {
                 args.SetData("MeasuredSurfaceFileName", null);
                 args.SetData(View3D_MapObject.InitMapObjects, null);
-                B4.CloseAll();
+                StepByStepRun.CloseAll();
             }
         }
     }
@@ -148,8 +148,8 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             var line = new JobPolyline { Name = "I16B" + x, Type = PolylineType.Line };
             IGCPoint[] corners =
             {
-                B4.Point("I16C1" + x, x, y, 10), B4.Point("I16C2" + x, x + 40, y, 10),
-                B4.Point("I16C3" + x, x + 40, y + 30, 10), B4.Point("I16C4" + x, x, y + 30, 10),
+                StepByStepRun.Point("I16C1" + x, x, y, 10), StepByStepRun.Point("I16C2" + x, x + 40, y, 10),
+                StepByStepRun.Point("I16C3" + x, x + 40, y + 30, 10), StepByStepRun.Point("I16C4" + x, x, y + 30, 10),
             };
             for (int i = 1; i < corners.Length; i++)
             {
@@ -157,7 +157,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             }
 
             db.AddJobPolyline(line);
-            B4.Point("I16P1" + x, x + 20, y + 15, 18);
+            StepByStepRun.Point("I16P1" + x, x + 20, y + 15, 18);
         }
 
         private static string Report()
@@ -171,17 +171,17 @@ namespace Brimeto.SCS900.FeatureSet.Tests
         private static string Volume(double x, System.Action settings)
         {
             Pad(x, 17000);
-            IWorkflow workflow = B4.Open("ReviewEditDataWorkflow");
+            IWorkflow workflow = StepByStepRun.Open("ReviewEditDataWorkflow");
             try
             {
-                B4.Tap(new NLLocation(x + 20, 17000));
+                StepByStepRun.Tap(new NLLocation(x + 20, 17000));
                 settings();
                 workflow.Accept();
                 return Report();
             }
             finally
             {
-                B4.CloseAll();
+                StepByStepRun.CloseAll();
             }
         }
 
@@ -201,10 +201,10 @@ namespace Brimeto.SCS900.FeatureSet.Tests
         {
             string report = Volume(17100, () =>
             {
-                B4.Enter(B4.Panel().AllControls().OfType<GCDropDownMenuControl>().First(), "Item_VolumeType_MeasuredToElevation");
-                B4.Enter(B4.Panel().Find("Lbl_EnterElevation"), "12");
-                B4.Enter(B4.Panel().AllControls().OfType<GCDropDownMenuControl>().Last(), "Item_Shrinkage");
-                B4.Enter(B4.Panel().AllControls().OfType<GCEditableTextControl>().Last(), "0.1");
+                StepByStepRun.Enter(StepByStepRun.Panel().AllControls().OfType<GCDropDownMenuControl>().First(), "Item_VolumeType_MeasuredToElevation");
+                StepByStepRun.Enter(StepByStepRun.Panel().Find("Lbl_EnterElevation"), "12");
+                StepByStepRun.Enter(StepByStepRun.Panel().AllControls().OfType<GCDropDownMenuControl>().Last(), "Item_Shrinkage");
+                StepByStepRun.Enter(StepByStepRun.Panel().AllControls().OfType<GCEditableTextControl>().Last(), "0.1");
             });
 
             // Above 12 the pyramid's top 6 m of 8: a pyramid on 1200 * 0.75^2 = 675 m2, 675 * 6 / 3 = 1350 cut;
@@ -217,21 +217,21 @@ namespace Brimeto.SCS900.FeatureSet.Tests
         [Fact]
         public void ContoursAreNoCloserThanTheSurfacesRangeAllows()
         {
-            IGCPoint[] surface = { B4.Point("I16K1", 18000, 18000, -50000), B4.Point("I16K2", 18010, 18000, 0), B4.Point("I16K3", 18000, 18010, 50000) };
-            var workflow = (PanelBasedWorkflow)B4.Open("ReviewEditDataWorkflow");
+            IGCPoint[] surface = { StepByStepRun.Point("I16K1", 18000, 18000, -50000), StepByStepRun.Point("I16K2", 18010, 18000, 0), StepByStepRun.Point("I16K3", 18000, 18010, 50000) };
+            var workflow = (PanelBasedWorkflow)StepByStepRun.Open("ReviewEditDataWorkflow");
             try
             {
                 workflow.PressLeftBarButton(UIBitmapButton.GenerateSurfaceContourMap);
-                IHeadlessControl interval = B4.Panel().AllControls().OfType<GCEditableTextControl>().Last();
+                IHeadlessControl interval = StepByStepRun.Panel().AllControls().OfType<GCEditableTextControl>().Last();
                 Assert.Equal("1000.000 m", interval.Display);
 
                 // A tap on the map shows the task's accept button.
-                B4.Tap(new NLLocation(18005, 18005));
-                B4.Enter(interval, "500");
+                StepByStepRun.Tap(new NLLocation(18005, 18005));
+                StepByStepRun.Enter(interval, "500");
                 workflow.Accept();
-                Assert.Contains("Err_ValueOutsideMinRangeFormat(1000.000 m)", B4.Messages());
+                Assert.Contains("Err_ValueOutsideMinRangeFormat(1000.000 m)", StepByStepRun.Messages());
 
-                B4.Enter(interval, "2500");
+                StepByStepRun.Enter(interval, "2500");
                 workflow.Accept();
 
                 Assert.Equal(2500.0, ((GCMap)WorkflowManager.Instance.MapManager.GetPlanMap()).UserDefinedContours.DistInterval, 6);
@@ -240,7 +240,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             }
             finally
             {
-                B4.CloseAll();
+                StepByStepRun.CloseAll();
                 foreach (IGCPoint point in surface)
                 {
                     SCS900ShapeObjectDB.Instance.DeletePoint(point);

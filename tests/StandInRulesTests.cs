@@ -19,7 +19,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
     {
         private static void Enter(string label, string value)
         {
-            GroupARun.Enter(((GCExpandablePanel)WorkflowManager.Instance.ActiveWorkflow.CurrentPanel).Find(label), value);
+            WorkflowRun.Enter(((GCExpandablePanel)WorkflowManager.Instance.ActiveWorkflow.CurrentPanel).Find(label), value);
         }
 
         private static double Dms(int degrees, int minutes, int seconds)
@@ -30,7 +30,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
         [Fact]
         public void AWordForANumberIsShownAndThePanelTakesANumberAfter()
         {
-            IWorkflow workflow = GroupARun.Start("RefLineSettingsWorkflow");
+            IWorkflow workflow = WorkflowRun.Start("RefLineSettingsWorkflow");
             try
             {
                 // The task turns the param's refusal into FormatInvalidValueException, the formatter's is its own.
@@ -40,8 +40,8 @@ namespace Brimeto.SCS900.FeatureSet.Tests
                 Enter("Lbl_HorizontalOffset", "abc");
                 workflow.Accept();
 
-                Assert.Contains("Error] Err_NotAValidValue", GroupARun.Messages());
-                Assert.Contains("Error] Err_InvalidNumber", GroupARun.Messages());
+                Assert.Contains("Error] Err_NotAValidValue", WorkflowRun.Messages());
+                Assert.Contains("Error] Err_InvalidNumber", WorkflowRun.Messages());
                 Assert.False(workflow.IsFinished);
 
                 Enter("Lbl_HorizontalOffset", "2.5");
@@ -51,7 +51,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             }
             finally
             {
-                GroupARun.CloseAll();
+                WorkflowRun.CloseAll();
             }
         }
 
@@ -69,7 +69,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
         public void TheSearchWindowBetweenTwoMeasuredCornersIsSetOnTheInstrument()
         {
             Instrument.ConnectServo();
-            IWorkflow workflow = GroupARun.Start("DefineSearchWindowWorkflow");
+            IWorkflow workflow = WorkflowRun.Start("DefineSearchWindowWorkflow");
             try
             {
                 Instrument.MeasureSearchWindowCorners();
@@ -80,7 +80,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             }
             finally
             {
-                GroupARun.CloseAll();
+                WorkflowRun.CloseAll();
             }
         }
 
@@ -91,13 +91,13 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             Instrument.TS.SetCompensatorState(true);
             Instrument.TS.HandLevelingData(0.0001, -0.0002);
             Instrument.TS.SetLockedOnTarget(true);
-            IWorkflow workflow = GroupARun.Start("TsCalibrationWorkflow");
+            IWorkflow workflow = WorkflowRun.Start("TsCalibrationWorkflow");
             try
             {
                 // The levelled instrument balances and finds its tilt offset (it turns itself).
                 Instrument.Shot(Dms(30, 0, 10), Dms(85, 0, 20), 50.0);
                 workflow.Accept();
-                Assert.Contains("Msg_CalibrationComplete", GroupARun.Messages());
+                Assert.Contains("Msg_CalibrationComplete", WorkflowRun.Messages());
 
                 // Three readings in face one, three in face two: (HA1 - (HA2 - 180°)) / 2 = 5", (VA1 + VA2 - 360°) / 2 = 10".
                 Enter("Lbl_NumberOfMeasurements", "3");
@@ -123,7 +123,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             }
             finally
             {
-                GroupARun.CloseAll();
+                WorkflowRun.CloseAll();
             }
         }
 
@@ -147,16 +147,16 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             args.SetData("POINT_MANAGER_ARG", manager);
             try
             {
-                B4.Open("PointManagerEditWorkflow", args);
+                StepByStepRun.Open("PointManagerEditWorkflow", args);
                 // A control point's edit keeps the height or elevation box out of its layout (hidden): the box itself.
-                GCEnterHeightOrElevationControl box = B4.Panel().AllControls().OfType<GCEnterHeightOrElevationControl>().Single();
-                B4.Enter(box, "elevation");
+                GCEnterHeightOrElevationControl box = StepByStepRun.Panel().AllControls().OfType<GCEnterHeightOrElevationControl>().Single();
+                StepByStepRun.Enter(box, "elevation");
 
                 Assert.Equal("ePointElevation ?", box.Display);
             }
             finally
             {
-                B4.CloseAll();
+                StepByStepRun.CloseAll();
                 SCS900ShapeObjectDB.Instance.DeletePoint(point);
             }
         }

@@ -18,7 +18,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             file.m_CodeLists.Clear();
             file.m_CategoryGroupList.Clear();
             file.m_GroupLists.Clear();
-            file.FileName = Path.Combine(Path.GetTempPath(), "GroupB5Tests.fxl");
+            file.FileName = Path.Combine(Path.GetTempPath(), "JobCodeListTests.fxl");
             File.Delete(file.FileName);
             foreach (FxlCode code in codes)
             {
@@ -206,7 +206,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
         [Fact]
         public void TheEnteredValuesAreWrittenToTheReport()
         {
-            string directory = Path.Combine(Path.GetTempPath(), "GroupB5Reports");
+            string directory = Path.Combine(Path.GetTempPath(), "SupervisorReports");
             Directory.CreateDirectory(directory);
             File.Delete(Path.Combine(directory, "DAILY.rtf"));
             DailyReport(directory);
@@ -221,7 +221,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
         [Fact]
         public void AReportThatCannotBeWrittenIsReported()
         {
-            DailyReport(Path.Combine(Path.GetTempPath(), "GroupB5NoSuchFolder"));
+            DailyReport(Path.Combine(Path.GetTempPath(), "SupervisorReportNoSuchFolder"));
 
             string output = HostRun.Run("COMPACT_OBJECT", "Weather=Sunny");
 

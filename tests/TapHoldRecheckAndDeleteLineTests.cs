@@ -12,7 +12,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
     /// The re-check of a checked valve and of a checked line's point from a tap and hold (issue 37), and deleting a line but
     /// keeping its points, all from the start (Utility=, Node=, Answer=).
     /// </summary>
-    public class Issue37RecheckTests : IDisposable
+    public class TapHoldRecheckAndDeleteLineTests : IDisposable
     {
         /// <summary>The tap and hold tests' fresh job, and their clean-up of the points, inspection and settings the check flows leave.</summary>
         private readonly TapHoldTests job = new TapHoldTests();

@@ -17,11 +17,11 @@ namespace Brimeto.SCS900.FeatureSet.Tests
     /// Issue 37: an issue marked up at the current position (a photo and the point there) from a measure feature's tap and hold,
     /// and a non-roadway surface staked from it.
     /// </summary>
-    public class Issue37MarkUpTests : IDisposable
+    public class MarkUpIssueAndNonRoadwaySurfaceTests : IDisposable
     {
         private readonly List<IGCPoint> before;
 
-        public Issue37MarkUpTests()
+        public MarkUpIssueAndNonRoadwaySurfaceTests()
         {
             HostRun.FreshDevicesAndJob();
             before = SCS900ShapeObjectDB.Instance.GetAllPoints(null);

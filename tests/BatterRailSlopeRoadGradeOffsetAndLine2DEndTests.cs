@@ -13,7 +13,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
     using Xunit;
 
     /// <summary>Issue 38: the multi-stake record's slope, the road feature offset by a grade, a line with a 2D end.</summary>
-    public class Issue38Tests
+    public class BatterRailSlopeRoadGradeOffsetAndLine2DEndTests
     {
         /// <summary>
         /// The catch point of hinge H (1000 E 2000 N 44 Z) staked from a station at 990 E 2000 N 46 Z with a shot due east, 2 m out and

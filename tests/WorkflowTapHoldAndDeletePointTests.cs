@@ -13,7 +13,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
     /// A workflow's map tap and hold from the start (the volume task's boundary deleted, the volume recomputed), and the host's
     /// delete point taking the point out of the lines that hold it, its neighbours joined.
     /// </summary>
-    public class Issue37WorkflowHoldTests : IDisposable
+    public class WorkflowTapHoldAndDeletePointTests : IDisposable
     {
         /// <summary>
         /// Two volume boundaries, stockpiles over their corners' mean elevation: I37_L1, 20 m square at 10 round I37_P (6 m up in its
@@ -33,7 +33,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
 
         private readonly List<IGCPoint> before;
 
-        public Issue37WorkflowHoldTests()
+        public WorkflowTapHoldAndDeletePointTests()
         {
             HostRun.FreshDevicesAndJob();
             before = SCS900ShapeObjectDB.Instance.GetAllPoints(null);

@@ -12,7 +12,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
 
     using Xunit;
 
-    /// <summary>Issue 38: the multi-stake record's slope, the road feature offset by a grade, a line with a 2D end.</summary>
+    /// <summary>The multi-stake record's slope, the road feature offset by a grade, a line with a 2D end.</summary>
     public class BatterRailSlopeRoadGradeOffsetAndLine2DEndTests
     {
         /// <summary>

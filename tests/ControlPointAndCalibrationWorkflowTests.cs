@@ -15,7 +15,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
 
     using Xunit;
 
-    /// <summary>Group D, second part: what the tests of the calibration and control jobs share.</summary>
+    /// <summary>What the tests of the calibration and control jobs share.</summary>
     internal static class Site
     {
         /// <summary>Presses the button with this text on the active panel, as a user would.</summary>

@@ -8,7 +8,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
 
     using Xunit;
 
-    /// <summary>What the group's tests share: a job code list of known codes.</summary>
+    /// <summary>What the code list tests share: a job code list of known codes.</summary>
     internal static class JobCodeList
     {
         /// <summary>The job's code list, emptied, holding the given codes (in their categories), saved to a file not yet written.</summary>

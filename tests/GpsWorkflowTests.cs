@@ -16,7 +16,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
     using Xunit;
 
     /// <summary>
-    /// Group D: GPS and site calibration. The receiver is a plain stand-in: not connected until a
+    /// The receiver of the GPS and site calibration tests. It is a plain stand-in: not connected until a
     /// test connects it, and it answers with the positions the test hands it.
     /// </summary>
     internal static class Gps

@@ -16,7 +16,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
 
     using Xunit;
 
-    /// <summary>What the group's tests share: job points far from the other tests' ones, a job opened by class name, map taps.</summary>
+    /// <summary>What the map pick tests share: job points far from the other tests' ones, a job opened by class name, map taps.</summary>
     internal static class MapPickRun
     {
         public static IGCPoint Point(string name, double x, double y, double z)

@@ -14,7 +14,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
     using Xunit;
 
     /// <summary>
-    /// Issue 37: an issue marked up at the current position (a photo and the point there) from a measure feature's tap and hold,
+    /// An issue marked up at the current position (a photo and the point there) from a measure feature's tap and hold,
     /// and a non-roadway surface staked from it.
     /// </summary>
     public class MarkUpIssueAndNonRoadwaySurfaceTests : IDisposable

@@ -17,7 +17,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
     using Xunit;
 
     /// <summary>
-    /// Issue 29: the multi-stake features stake their marks and hand back to the catch point feature below them; the
+    /// The multi-stake features stake their marks and hand back to the catch point feature below them; the
     /// check start on a plain job point; a measured surface with a point that has no elevation; the road cross-section's cut/fill.
     /// </summary>
     public class MultiStakeCheckStartSurfaceAndRoadCutFillTests

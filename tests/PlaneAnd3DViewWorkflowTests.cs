@@ -14,7 +14,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
 
     using Xunit;
 
-    /// <summary>What the group's tests share: points put into the stand-in job, params set before a run.</summary>
+    /// <summary>What the plane tests share: points put into the stand-in job, params set before a run.</summary>
     internal static class PlanePointsAndParams
     {
         public static WorkflowArgsQuickModifier Params

@@ -13,7 +13,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
 
     using Xunit;
 
-    /// <summary>What the group's tests share: points put into the stand-in job, params set before a run.</summary>
+    /// <summary>What the workflow tests share: points put into the stand-in job, params set before a run.</summary>
     internal static class JobPointsAndArgs
     {
         public static WorkflowArgsQuickModifier Params

@@ -9,7 +9,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
     using Xunit;
 
     /// <summary>
-    /// The re-check of a checked valve and of a checked line's point from a tap and hold (issue 37), and deleting a line but
+    /// The re-check of a checked valve and of a checked line's point from a tap and hold, and deleting a line but
     /// keeping its points, all from the start (Utility=, Node=, Answer=).
     /// </summary>
     public class TapHoldRecheckAndDeleteLineTests : IDisposable

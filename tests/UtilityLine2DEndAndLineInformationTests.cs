@@ -4,7 +4,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
 
     using Xunit;
 
-    /// <summary>The utility line check with a line end that has no elevation, and the line information of a line from Utility= (issue 41).</summary>
+    /// <summary>The utility line check with a line end that has no elevation, and the line information of a line from Utility=.</summary>
     public class UtilityLine2DEndAndLineInformationTests : IDisposable
     {
         /// <summary>The tap and hold tests' fresh job, and their clean-up of the points, inspection and settings the check flows leave.</summary>

@@ -17,10 +17,10 @@ namespace Brimeto.SCS900.FeatureSet.Tests
     using Xunit;
 
     /// <summary>
-    /// Issue 29: the multi-stake features stake their marks and hand back to the catch point feature below them; the
+    /// The multi-stake features stake their marks and hand back to the catch point feature below them; the
     /// check start on a plain job point; a measured surface with a point that has no elevation; the road cross-section's cut/fill.
     /// </summary>
-    public class Issue29Tests
+    public class MultiStakeCheckStartSurfaceAndRoadCutFillTests
     {
         private static WorkflowArgsQuickModifier Settings
         {
@@ -170,11 +170,11 @@ namespace Brimeto.SCS900.FeatureSet.Tests
         public void MeasuredSurfaceLeavesOutAPointWithNoElevation()
         {
             HostRun.FreshDevicesAndJob();
-            GroupB3.PutPad("I29B", 70000);
-            GroupB3.PutPoint("I29B6", 70030, 70010, NLConstants.MissingValue);
+            JobPointsAndArgs.PutPad("I29B", 70000);
+            JobPointsAndArgs.PutPoint("I29B6", 70030, 70010, NLConstants.MissingValue);
             try
             {
-                IWorkflowArgs args = GroupB3.ArgsOf("GenerateMeasuredSurfaceTTMWorkflow");
+                IWorkflowArgs args = JobPointsAndArgs.ArgsOf("GenerateMeasuredSurfaceTTMWorkflow");
                 args.SetData(ArgKeys.MEASURED_SURFACE_PATH, null);
 
                 string output = HostRun.Run("GenerateMeasuredSurfaceTTMWorkflow");

@@ -14,14 +14,14 @@ namespace Brimeto.SCS900.FeatureSet.Tests
     using Xunit;
 
     /// <summary>
-    /// Issue 37: an issue marked up at the current position (a photo and the point there) from a measure feature's tap and hold,
+    /// An issue marked up at the current position (a photo and the point there) from a measure feature's tap and hold,
     /// and a non-roadway surface staked from it.
     /// </summary>
-    public class Issue37MarkUpTests : IDisposable
+    public class MarkUpIssueAndNonRoadwaySurfaceTests : IDisposable
     {
         private readonly List<IGCPoint> before;
 
-        public Issue37MarkUpTests()
+        public MarkUpIssueAndNonRoadwaySurfaceTests()
         {
             HostRun.FreshDevicesAndJob();
             before = SCS900ShapeObjectDB.Instance.GetAllPoints(null);
@@ -32,7 +32,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             SCS900ShapeObjectDB.Instance.GetAllPoints(null).Except(before).ToList().ForEach(SCS900ShapeObjectDB.Instance.DeletePoint);
             SCS900ShapeObjectDB.Instance.DesignSurface = new DesignSurface();
             GlobalData.bMoveBackToLastMeasureFeature = false;
-            // The issue report leaves a side shot as the last point type (BaseMeasureFeature.20.cs:146), which the measure features show.
+            // The issue report leaves a side shot as the last point type (BaseMeasureFeature.StockpileScan.cs:146), which the measure features show.
             WorkflowManager.Instance.CreateWorkflowArgsQuickModifier(typeof(SaveObjectWorkflowArgs)).ResetParamValue(SaveObjectWorkflowArgs.LastPointType);
             HostRun.FreshDevicesAndJob();
         }

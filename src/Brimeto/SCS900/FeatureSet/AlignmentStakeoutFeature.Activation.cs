@@ -204,9 +204,9 @@ namespace Brimeto.SCS900.FeatureSet
                 else
                 {
                     StationPoint stationPoint;
-                    double num;
+                    double offset;
                     double result = NLConstants.NL_MISSING_DOUBLE;
-                    PolyAlignment.GetGetStationOffsetToOriginal(newLoc, out stationPoint, out num, true);
+                    PolyAlignment.GetGetStationOffsetToOriginal(newLoc, out stationPoint, out offset, true);
                     if (SCS900ShapeObjectDB.Instance.GetDesignSurface().IsRoad())
                     {
                         SCS900ShapeObjectDB.Instance.GetDesignSurface().GetGradeFromSurface(stationPoint.Point, ref result);

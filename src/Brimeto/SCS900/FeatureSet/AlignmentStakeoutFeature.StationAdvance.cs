@@ -50,15 +50,15 @@ namespace Brimeto.SCS900.FeatureSet {
             }
             NLLocation locOn;
             NLLocation offsetLoc;
-            double num;
+            double unusedOffset;
             MapPolyline mapPolyline;
             // Only a station outside the alignment's range gets a guide line. It runs from the
             // nearer end point to the design station at zero offset. Stations inside the range
             // draw nothing.
             if (designStation.Station < PolyAlignment.StartStationPoint.Station)
             {
-                PolyAlignment.GetOffsetLoc(PolyAlignment.StartStationPoint, 0.0, out offsetLoc, out num);
-                PolyAlignment.GetOffsetLoc(designStation, 0.0, out locOn, out num);
+                PolyAlignment.GetOffsetLoc(PolyAlignment.StartStationPoint, 0.0, out offsetLoc, out unusedOffset);
+                PolyAlignment.GetOffsetLoc(designStation, 0.0, out locOn, out unusedOffset);
                 mapPolyline = new MapPolyline();
                 mapPolyline.AddPoint(offsetLoc);
                 mapPolyline.AddPoint(locOn);
@@ -68,8 +68,8 @@ namespace Brimeto.SCS900.FeatureSet {
             }
             else if (designStation.Station > PolyAlignment.EndStationPoint.Station)
             {
-                PolyAlignment.GetOffsetLoc(PolyAlignment.EndStationPoint, 0.0, out offsetLoc, out num);
-                PolyAlignment.GetOffsetLoc(designStation, 0.0, out locOn, out num);
+                PolyAlignment.GetOffsetLoc(PolyAlignment.EndStationPoint, 0.0, out offsetLoc, out unusedOffset);
+                PolyAlignment.GetOffsetLoc(designStation, 0.0, out locOn, out unusedOffset);
                 mapPolyline = new MapPolyline();
                 mapPolyline.AddPoint(offsetLoc);
                 mapPolyline.AddPoint(locOn);
@@ -112,12 +112,12 @@ namespace Brimeto.SCS900.FeatureSet {
             PolyAlignment.GetStationOffsetOfPoint(((INLPointLocation)point).Location, out StationPoint stationPoint, out curStation.dOffset, true);
             curStation.dStation = stationPoint.Station;
             PolyAlignment.GetStationOffsetOfPoint(SectionLocation, out stationPoint, out double offset, true);
-            PolyAlignment.GetStationAzimuth(stationPoint.Station, out double num);
+            PolyAlignment.GetStationAzimuth(stationPoint.Station, out double alignmentAzimuth);
             toStation.dOffset = ((INLPointLocation)m_stakeoutPoint).Location.Inverse(SectionLocation, out double azimuth);
             toStation.dStation = stationPoint.Station;
             // The sign of the distance depends on direction. It is negated when the azimuth of the
             // inverse matches the alignment azimuth at that station.
-            if (NLMath.IsZeroAngle(num - azimuth)) {
+            if (NLMath.IsZeroAngle(alignmentAzimuth - azimuth)) {
                 toStation.dOffset = -toStation.dOffset;
             }
         }
@@ -157,15 +157,15 @@ namespace Brimeto.SCS900.FeatureSet {
             // The limit is the end station when moving forward and the start station when moving
             // backward. Example: forward from 100.0 on an alignment ending at 100.0 with a next
             // station of 110.0 counts as going beyond the end.
-            double num2 = bIsAdvancingForward ? PolyAlignment.EndStationPoint.Station : PolyAlignment.StartStationPoint.Station;
+            double limitStation = bIsAdvancingForward ? PolyAlignment.EndStationPoint.Station : PolyAlignment.StartStationPoint.Station;
             // The prompt shows only when the step crosses an end of an open alignment: moving
             // forward from at or before the end station to a station past it, or backward from at
             // or after the start to a station before it. On a horizontally closed alignment the
             // query is never shown.
-            bool flag = ((bIsAdvancingForward && (designStation.Station < num2 || NLMath.IsZeroStationDistance(designStation.Station - num2)) && stationPoint2.Station > num2)
-                || (!bIsAdvancingForward && (designStation.Station > num2 || NLMath.IsZeroStationDistance(designStation.Station - num2)) && stationPoint2.Station < num2))
+            bool crossesEnd = ((bIsAdvancingForward && (designStation.Station < limitStation || NLMath.IsZeroStationDistance(designStation.Station - limitStation)) && stationPoint2.Station > limitStation)
+                || (!bIsAdvancingForward && (designStation.Station > limitStation || NLMath.IsZeroStationDistance(designStation.Station - limitStation)) && stationPoint2.Station < limitStation))
                 && !PolyAlignment.IsHClosed;
-            if (flag && m_UIFactory.ShowMessageBox(SCS900Strings.Msg_StakeBeyondEndPtQuery, MessageBoxType.YESNO) == MessageBoxResultType.NO) {
+            if (crossesEnd && m_UIFactory.ShowMessageBox(SCS900Strings.Msg_StakeBeyondEndPtQuery, MessageBoxType.YESNO) == MessageBoxResultType.NO) {
                 return;
             }
             // On a closed alignment, when the current station already sits on the boundary and the
@@ -173,8 +173,8 @@ namespace Brimeto.SCS900.FeatureSet {
             // search restarts from the opposite end. Moving forward from the end this wraps to the
             // station after the start point.
             if (PolyAlignment.IsHClosed) {
-                if (NLMath.IsZeroDistance(designStation.Station - num2)) {
-                    if (NLMath.IsZeroDistance(stationPoint2.Station - num2)) {
+                if (NLMath.IsZeroDistance(designStation.Station - limitStation)) {
+                    if (NLMath.IsZeroDistance(stationPoint2.Station - limitStation)) {
                         StationPoint startPoint = bIsAdvancingForward ? PolyAlignment.StartStationPoint : PolyAlignment.EndStationPoint;
                         // GetNextStation is used in both directions here, so a backward wrap from
                         // the start continues from the end point via GetNextStation, not

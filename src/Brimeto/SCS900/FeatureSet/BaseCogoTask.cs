@@ -803,21 +803,21 @@ namespace Brimeto.SCS900.FeatureSet {
         }
 
         #region --------- Tap & hold ----------
-        protected virtual void OnTapAndHoldFinished(int id, Object obj) {
+        protected virtual void OnTapAndHoldFinished(int id, Object tappedObject) {
         }
 
-        protected bool TapHoldProcess(int id, Object obj, NLLocation locTap) {
+        protected bool TapHoldProcess(int id, Object tappedObject, NLLocation locTap) {
             return TapHoldHelper.WorkflowProcessTapAndHold(id,
-                                                           obj,
+                                                           tappedObject,
                                                            locTap,
                                                            CurrentUIFactory,
                                                            m_mapManager,
                                                            SendCancelEvent,
                                                            ExecuteWorkflow,
-                                                           () => OnTapAndHoldFinished(id, obj));
+                                                           () => OnTapAndHoldFinished(id, tappedObject));
         }
 
-        protected virtual bool EnableTapHoldOperation(int id, Object obj) {
+        protected virtual bool EnableTapHoldOperation(int id, Object tappedObject) {
             return true;
         }
 
@@ -1036,8 +1036,8 @@ namespace Brimeto.SCS900.FeatureSet {
             if (mapObjects == null) {
                 return;
             }
-            foreach (IMapObject obj in mapObjects) {
-                mapTempDB.AddTempObject(obj);
+            foreach (IMapObject mapObject in mapObjects) {
+                mapTempDB.AddTempObject(mapObject);
             }
         }
         #endregion
@@ -1050,8 +1050,8 @@ namespace Brimeto.SCS900.FeatureSet {
             if (mapObjects == null) {
                 return;
             }
-            foreach (IMapObject obj in mapObjects) {
-                mapTempDB.AddTempObject(obj);
+            foreach (IMapObject mapObject in mapObjects) {
+                mapTempDB.AddTempObject(mapObject);
             }
         }
         #endregion

@@ -79,12 +79,12 @@ namespace Brimeto.SCS900.FeatureSet
         }
 
         /// <summary>
-        /// Restricts the operation from Tap&Hold based on id and obj.
+        /// Restricts the operation from Tap&Hold based on id and tappedObject.
         /// </summary>
         /// <param name="id">id/ action code</param>
-        /// <param name="obj">the shape object</param>
+        /// <param name="tappedObject">the shape object</param>
         /// <returns></returns>
-        protected virtual bool EnableTapHoldOperation(int id, object obj)
+        protected virtual bool EnableTapHoldOperation(int id, object tappedObject)
         {
             if (id == TapHoldHelper.constCheckPoint || id == TapHoldHelper.constCheckLine)
             {

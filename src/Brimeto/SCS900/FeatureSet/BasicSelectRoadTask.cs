@@ -56,24 +56,24 @@ namespace Brimeto.SCS900.FeatureSet
         /// <summary>
         /// To process the tap and hold event.
         /// </summary>
-        protected virtual bool TapHoldProcess(int id, object obj, NLLocation locTap)
+        protected virtual bool TapHoldProcess(int id, object tappedObject, NLLocation locTap)
         {
             if (id == TapHoldHelper.constSelectAsReferenceLine)
             {
                 TapHoldHelper.SelectReferenceLine(m_mapManager,
-                    obj as IGCPolyline, true, ExecuteWorkflow, true, GetUIFactory());
+                    tappedObject as IGCPolyline, true, ExecuteWorkflow, true, GetUIFactory());
                 return true;
             }
 
             return TapHoldHelper.WorkflowProcessTapAndHold(
-                id, obj, locTap, CurrentUIFactory, m_mapManager,
+                id, tappedObject, locTap, CurrentUIFactory, m_mapManager,
                 SendCancelEvent, ExecuteWorkflow);
         }
 
         /// <summary>
         /// To enable or disable tap and hold menu items. Very useful to disable unexpected items.
         /// </summary>
-        protected virtual bool EnableTapHoldOperation(int id, object obj)
+        protected virtual bool EnableTapHoldOperation(int id, object tappedObject)
         {
             switch (id)
             {

@@ -136,14 +136,14 @@ namespace Brimeto.SCS900.FeatureSet
                 this.m_UIFactory.ShowErrorMessage(SCS900Strings.Err_UnableToInitializeTS);
                 return false;
             }
-            bool flag = false;
+            bool setupCompleted = false;
             this.ignoreTargetLost = true;
             if (this.PrepareMeasurement())
             {
-                flag = this.CompleteSetup();
+                setupCompleted = this.CompleteSetup();
             }
             this.ignoreTargetLost = false;
-            return flag;
+            return setupCompleted;
         }
 
         private void OnTsConnectTimerTick(object sender, EventArgs e)

@@ -74,9 +74,9 @@ namespace Brimeto.SCS900.FeatureSet
         /// <summary>
         /// Switches the view from the UI thread
         /// </summary>
-        /// <param name="obj">Usable object</param>
+        /// <param name="sender">Usable object</param>
         /// <param name="e">Event args</param>
-        protected void AsyncSwitchView(object obj, EventArgs e)
+        protected void AsyncSwitchView(object sender, EventArgs e)
         {
             SwitchView();
         }

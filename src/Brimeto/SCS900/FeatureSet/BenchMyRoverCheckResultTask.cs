@@ -38,72 +38,72 @@ namespace Brimeto.SCS900.FeatureSet
             NLLocation nlLocation2 = (NLLocation)Args.GetData("MeasPos");
             ng = nlLocation2;
             nh = nlLocation;
-            double num;
-            double num2;
-            double num3;
+            double deltaEasting;
+            double deltaNorthing;
+            double deltaElevation;
             if (!nh.Is1d())
             {
                 if (nh.Is3d())
                 {
-                    num = Math.Abs(ng.x - nh.x);
-                    num2 = Math.Abs(ng.y - nh.y);
-                    num3 = Math.Abs(ng.z - nh.z);
+                    deltaEasting = Math.Abs(ng.x - nh.x);
+                    deltaNorthing = Math.Abs(ng.y - nh.y);
+                    deltaElevation = Math.Abs(ng.z - nh.z);
                 }
                 else
                 {
-                    num = Math.Abs(ng.x - nh.x);
-                    num2 = Math.Abs(ng.y - nh.y);
-                    num3 = NLConstants.MissingValue;
+                    deltaEasting = Math.Abs(ng.x - nh.x);
+                    deltaNorthing = Math.Abs(ng.y - nh.y);
+                    deltaElevation = NLConstants.MissingValue;
                 }
             }
             else
             {
-                num3 = Math.Abs(ng.z - nh.z);
-                num2 = (num = NLConstants.MissingValue);
+                deltaElevation = Math.Abs(ng.z - nh.z);
+                deltaNorthing = (deltaEasting = NLConstants.MissingValue);
             }
-            double num4 = NLConstants.MissingValue;
-            double num5;
+            double verticalDistance = NLConstants.MissingValue;
+            double horizontalDistance;
             if (!nh.Is1d())
             {
                 if (nh.Is3d())
                 {
-                    num5 = ng.Inverse(nh);
-                    ng.VerticalDistance(nh, out num4);
-                    num4 = NLMath.Abs(num4);
+                    horizontalDistance = ng.Inverse(nh);
+                    ng.VerticalDistance(nh, out verticalDistance);
+                    verticalDistance = NLMath.Abs(verticalDistance);
                 }
                 else
                 {
-                    num5 = ng.Inverse(nh);
-                    num4 = NLConstants.MissingValue;
+                    horizontalDistance = ng.Inverse(nh);
+                    verticalDistance = NLConstants.MissingValue;
                 }
             }
             else
             {
-                ng.VerticalDistance(nh, out num4);
-                num4 = NLMath.Abs(num4);
-                num5 = NLConstants.MissingValue;
+                ng.VerticalDistance(nh, out verticalDistance);
+                verticalDistance = NLMath.Abs(verticalDistance);
+                horizontalDistance = NLConstants.MissingValue;
             }
-            if (num5 != NLConstants.MissingValue)
+            if (horizontalDistance != NLConstants.MissingValue)
             {
-                ni = (num5 > WorkflowArgs.GPSSettingsArgs.CalibrationToleranceH.DoubleValue);
+                ni = (horizontalDistance > WorkflowArgs.GPSSettingsArgs.CalibrationToleranceH.DoubleValue);
             }
-            if (num4 != NLConstants.MissingValue && WorkflowArgs.GPSSettingsArgs.CalibrationToleranceV.DoubleValue != NLConstants.MissingValue)
+            if (verticalDistance != NLConstants.MissingValue && WorkflowArgs.GPSSettingsArgs.CalibrationToleranceV.DoubleValue != NLConstants.MissingValue)
             {
-                ni |= (num4 > WorkflowArgs.GPSSettingsArgs.CalibrationToleranceV.DoubleValue);
+                ni |= (verticalDistance > WorkflowArgs.GPSSettingsArgs.CalibrationToleranceV.DoubleValue);
             }
             NLSmartString nlsmartString = ni ? SCS900Strings.Info_PosPrecIsOutOfTol : SCS900Strings.Info_PosPrecIsInTol;
             ReportGroupItem reportGroupItem = new ReportGroupItem(0U, null, null);
             if (WorkflowArgs.OpenWOWorkflowArgs.CoordinateOrder.IntValue == 1)
             {
-                reportGroupItem.AddItem(SCS900Strings.Lbl_DeltaNorthing, Formatters.Instance.GetDoubleFormatter(DoubleFormatTypes.DeltaNorthing).ToString(num2, false, true));
-                reportGroupItem.AddItem(SCS900Strings.Lbl_DeltaEasting, Formatters.Instance.GetDoubleFormatter(DoubleFormatTypes.DeltaEasting).ToString(num, false, true));
+                reportGroupItem.AddItem(SCS900Strings.Lbl_DeltaNorthing, Formatters.Instance.GetDoubleFormatter(DoubleFormatTypes.DeltaNorthing).ToString(deltaNorthing, false, true));
+                reportGroupItem.AddItem(SCS900Strings.Lbl_DeltaEasting, Formatters.Instance.GetDoubleFormatter(DoubleFormatTypes.DeltaEasting).ToString(deltaEasting, false, true));
             }
             else
             {
-                reportGroupItem.AddItem(SCS900Strings.Lbl_DeltaEasting, Formatters.Instance.GetDoubleFormatter(DoubleFormatTypes.DeltaEasting).ToString(num, false, true));
-                reportGroupItem.AddItem(SCS900Strings.Lbl_DeltaNorthing, Formatters.Instance.GetDoubleFormatter(DoubleFormatTypes.DeltaNorthing).ToString(num2, false, true));
+                reportGroupItem.AddItem(SCS900Strings.Lbl_DeltaEasting, Formatters.Instance.GetDoubleFormatter(DoubleFormatTypes.DeltaEasting).ToString(deltaEasting, false, true));
+                reportGroupItem.AddItem(SCS900Strings.Lbl_DeltaNorthing, Formatters.Instance.GetDoubleFormatter(DoubleFormatTypes.DeltaNorthing).ToString(deltaNorthing, false, true));
             }
-            reportGroupItem.AddItem(SCS900Strings.Lbl_DeltaElev, Formatters.Instance.GetDoubleFormatter(DoubleFormatTypes.DeltaElevation).ToString(num3, false, true));
+            reportGroupItem.AddItem(SCS900Strings.Lbl_DeltaElev, Formatters.Instance.GetDoubleFormatter(DoubleFormatTypes.DeltaElevation).ToString(deltaElevation, false, true));
             Args.SetData("DispResult", reportGroupItem);
             nb = UIFactory.CreateCompoundControl();
             nc = UIFactory.CreateBitmapControl();
@@ -119,15 +119,15 @@ namespace Brimeto.SCS900.FeatureSet
             ReportGroupItem reportGroupItem2 = new ReportGroupItem(0U, SCS900Strings.Lbl_DeviationFromControl, null);
             if (WorkflowArgs.OpenWOWorkflowArgs.CoordinateOrder.IntValue == 1)
             {
-                reportGroupItem2.AddItem(SCS900Strings.Lbl_DeltaNorthing, Formatters.Instance.GetDoubleFormatter(DoubleFormatTypes.DeltaNorthing).ToString(num2, false, true));
-                reportGroupItem2.AddItem(SCS900Strings.Lbl_DeltaEasting, Formatters.Instance.GetDoubleFormatter(DoubleFormatTypes.DeltaEasting).ToString(num, false, true));
+                reportGroupItem2.AddItem(SCS900Strings.Lbl_DeltaNorthing, Formatters.Instance.GetDoubleFormatter(DoubleFormatTypes.DeltaNorthing).ToString(deltaNorthing, false, true));
+                reportGroupItem2.AddItem(SCS900Strings.Lbl_DeltaEasting, Formatters.Instance.GetDoubleFormatter(DoubleFormatTypes.DeltaEasting).ToString(deltaEasting, false, true));
             }
             else
             {
-                reportGroupItem2.AddItem(SCS900Strings.Lbl_DeltaEasting, Formatters.Instance.GetDoubleFormatter(DoubleFormatTypes.DeltaEasting).ToString(num, false, true));
-                reportGroupItem2.AddItem(SCS900Strings.Lbl_DeltaNorthing, Formatters.Instance.GetDoubleFormatter(DoubleFormatTypes.DeltaNorthing).ToString(num2, false, true));
+                reportGroupItem2.AddItem(SCS900Strings.Lbl_DeltaEasting, Formatters.Instance.GetDoubleFormatter(DoubleFormatTypes.DeltaEasting).ToString(deltaEasting, false, true));
+                reportGroupItem2.AddItem(SCS900Strings.Lbl_DeltaNorthing, Formatters.Instance.GetDoubleFormatter(DoubleFormatTypes.DeltaNorthing).ToString(deltaNorthing, false, true));
             }
-            reportGroupItem2.AddItem(SCS900Strings.Lbl_DeltaElev, Formatters.Instance.GetDoubleFormatter(DoubleFormatTypes.DeltaElevation).ToString(num3, false, true));
+            reportGroupItem2.AddItem(SCS900Strings.Lbl_DeltaElev, Formatters.Instance.GetDoubleFormatter(DoubleFormatTypes.DeltaElevation).ToString(deltaElevation, false, true));
             ne = UIFactory.CreateReportControl();
             ne.AddReportItem(reportGroupItem2);
             ReportGroupItem reportGroupItem3 = new ReportGroupItem(0U, SCS900Strings.Lbl_SelectOptionToContinue, null);
@@ -148,9 +148,9 @@ namespace Brimeto.SCS900.FeatureSet
         protected override bool OnValidateData(out NLSmartString errorMsg)
         {
             errorMsg = null;
-            bool flag = nf.SelectedItem == SCS900Strings.Item_MeasureNewBenchPoint;
+            bool measureNewBenchPointSelected = nf.SelectedItem == SCS900Strings.Item_MeasureNewBenchPoint;
             BenchMyRoverSystemCheckOptions value;
-            if (flag)
+            if (measureNewBenchPointSelected)
             {
                 value = BenchMyRoverSystemCheckOptions.optReBench;
             }

@@ -38,72 +38,72 @@ namespace Brimeto.SCS900.FeatureSet
             NLLocation nlLocation2 = (NLLocation)Args.GetData("MeasPos");
             my = nlLocation2;
             mz = nlLocation;
-            double num;
-            double num2;
-            double num3;
+            double deltaEasting;
+            double deltaNorthing;
+            double deltaElevation;
             if (!mz.Is1d())
             {
                 if (mz.Is3d())
                 {
-                    num = Math.Abs(my.x - mz.x);
-                    num2 = Math.Abs(my.y - mz.y);
-                    num3 = Math.Abs(my.z - mz.z);
+                    deltaEasting = Math.Abs(my.x - mz.x);
+                    deltaNorthing = Math.Abs(my.y - mz.y);
+                    deltaElevation = Math.Abs(my.z - mz.z);
                 }
                 else
                 {
-                    num = Math.Abs(my.x - mz.x);
-                    num2 = Math.Abs(my.y - mz.y);
-                    num3 = NLConstants.MissingValue;
+                    deltaEasting = Math.Abs(my.x - mz.x);
+                    deltaNorthing = Math.Abs(my.y - mz.y);
+                    deltaElevation = NLConstants.MissingValue;
                 }
             }
             else
             {
-                num3 = Math.Abs(my.z - mz.z);
-                num2 = (num = NLConstants.MissingValue);
+                deltaElevation = Math.Abs(my.z - mz.z);
+                deltaNorthing = (deltaEasting = NLConstants.MissingValue);
             }
-            double num4 = NLConstants.MissingValue;
-            double num5;
+            double verticalDistance = NLConstants.MissingValue;
+            double horizontalDistance;
             if (!mz.Is1d())
             {
                 if (mz.Is3d())
                 {
-                    num5 = my.Inverse(mz);
-                    my.VerticalDistance(mz, out num4);
-                    num4 = NLMath.Abs(num4);
+                    horizontalDistance = my.Inverse(mz);
+                    my.VerticalDistance(mz, out verticalDistance);
+                    verticalDistance = NLMath.Abs(verticalDistance);
                 }
                 else
                 {
-                    num5 = my.Inverse(mz);
-                    num4 = NLConstants.MissingValue;
+                    horizontalDistance = my.Inverse(mz);
+                    verticalDistance = NLConstants.MissingValue;
                 }
             }
             else
             {
-                my.VerticalDistance(mz, out num4);
-                num4 = NLMath.Abs(num4);
-                num5 = NLConstants.MissingValue;
+                my.VerticalDistance(mz, out verticalDistance);
+                verticalDistance = NLMath.Abs(verticalDistance);
+                horizontalDistance = NLConstants.MissingValue;
             }
-            if (num5 != NLConstants.MissingValue)
+            if (horizontalDistance != NLConstants.MissingValue)
             {
-                na = (num5 > WorkflowArgs.GPSSettingsArgs.CalibrationToleranceH.DoubleValue);
+                na = (horizontalDistance > WorkflowArgs.GPSSettingsArgs.CalibrationToleranceH.DoubleValue);
             }
-            if (num4 != NLConstants.MissingValue && WorkflowArgs.GPSSettingsArgs.CalibrationToleranceV.DoubleValue != NLConstants.MissingValue)
+            if (verticalDistance != NLConstants.MissingValue && WorkflowArgs.GPSSettingsArgs.CalibrationToleranceV.DoubleValue != NLConstants.MissingValue)
             {
-                na |= (num4 > WorkflowArgs.GPSSettingsArgs.CalibrationToleranceV.DoubleValue);
+                na |= (verticalDistance > WorkflowArgs.GPSSettingsArgs.CalibrationToleranceV.DoubleValue);
             }
             NLSmartString nlsmartString = na ? SCS900Strings.Info_PosPrecIsOutOfTol : SCS900Strings.Info_PosPrecIsInTol;
             ReportGroupItem reportGroupItem = new ReportGroupItem(0U, null, null);
             if (WorkflowArgs.OpenWOWorkflowArgs.CoordinateOrder.IntValue == 1)
             {
-                reportGroupItem.AddItem(SCS900Strings.Lbl_DeltaNorthing, Formatters.Instance.GetDoubleFormatter(DoubleFormatTypes.DeltaNorthing).ToString(num2, false, true));
-                reportGroupItem.AddItem(SCS900Strings.Lbl_DeltaEasting, Formatters.Instance.GetDoubleFormatter(DoubleFormatTypes.DeltaEasting).ToString(num, false, true));
+                reportGroupItem.AddItem(SCS900Strings.Lbl_DeltaNorthing, Formatters.Instance.GetDoubleFormatter(DoubleFormatTypes.DeltaNorthing).ToString(deltaNorthing, false, true));
+                reportGroupItem.AddItem(SCS900Strings.Lbl_DeltaEasting, Formatters.Instance.GetDoubleFormatter(DoubleFormatTypes.DeltaEasting).ToString(deltaEasting, false, true));
             }
             else
             {
-                reportGroupItem.AddItem(SCS900Strings.Lbl_DeltaEasting, Formatters.Instance.GetDoubleFormatter(DoubleFormatTypes.DeltaEasting).ToString(num, false, true));
-                reportGroupItem.AddItem(SCS900Strings.Lbl_DeltaNorthing, Formatters.Instance.GetDoubleFormatter(DoubleFormatTypes.DeltaNorthing).ToString(num2, false, true));
+                reportGroupItem.AddItem(SCS900Strings.Lbl_DeltaEasting, Formatters.Instance.GetDoubleFormatter(DoubleFormatTypes.DeltaEasting).ToString(deltaEasting, false, true));
+                reportGroupItem.AddItem(SCS900Strings.Lbl_DeltaNorthing, Formatters.Instance.GetDoubleFormatter(DoubleFormatTypes.DeltaNorthing).ToString(deltaNorthing, false, true));
             }
-            reportGroupItem.AddItem(SCS900Strings.Lbl_DeltaElev, Formatters.Instance.GetDoubleFormatter(DoubleFormatTypes.DeltaElevation).ToString(num3, false, true));
+            reportGroupItem.AddItem(SCS900Strings.Lbl_DeltaElev, Formatters.Instance.GetDoubleFormatter(DoubleFormatTypes.DeltaElevation).ToString(deltaElevation, false, true));
             Args.SetData("DispResult", reportGroupItem);
             mt = UIFactory.CreateCompoundControl();
             mu = UIFactory.CreateBitmapControl();
@@ -119,15 +119,15 @@ namespace Brimeto.SCS900.FeatureSet
             ReportGroupItem reportGroupItem2 = new ReportGroupItem(0U, SCS900Strings.Lbl_DeviationFromControl, null);
             if (WorkflowArgs.OpenWOWorkflowArgs.CoordinateOrder.IntValue == 1)
             {
-                reportGroupItem2.AddItem(SCS900Strings.Lbl_DeltaNorthing, Formatters.Instance.GetDoubleFormatter(DoubleFormatTypes.DeltaNorthing).ToString(num2, false, true));
-                reportGroupItem2.AddItem(SCS900Strings.Lbl_DeltaEasting, Formatters.Instance.GetDoubleFormatter(DoubleFormatTypes.DeltaEasting).ToString(num, false, true));
+                reportGroupItem2.AddItem(SCS900Strings.Lbl_DeltaNorthing, Formatters.Instance.GetDoubleFormatter(DoubleFormatTypes.DeltaNorthing).ToString(deltaNorthing, false, true));
+                reportGroupItem2.AddItem(SCS900Strings.Lbl_DeltaEasting, Formatters.Instance.GetDoubleFormatter(DoubleFormatTypes.DeltaEasting).ToString(deltaEasting, false, true));
             }
             else
             {
-                reportGroupItem2.AddItem(SCS900Strings.Lbl_DeltaEasting, Formatters.Instance.GetDoubleFormatter(DoubleFormatTypes.DeltaEasting).ToString(num, false, true));
-                reportGroupItem2.AddItem(SCS900Strings.Lbl_DeltaNorthing, Formatters.Instance.GetDoubleFormatter(DoubleFormatTypes.DeltaNorthing).ToString(num2, false, true));
+                reportGroupItem2.AddItem(SCS900Strings.Lbl_DeltaEasting, Formatters.Instance.GetDoubleFormatter(DoubleFormatTypes.DeltaEasting).ToString(deltaEasting, false, true));
+                reportGroupItem2.AddItem(SCS900Strings.Lbl_DeltaNorthing, Formatters.Instance.GetDoubleFormatter(DoubleFormatTypes.DeltaNorthing).ToString(deltaNorthing, false, true));
             }
-            reportGroupItem2.AddItem(SCS900Strings.Lbl_DeltaElev, Formatters.Instance.GetDoubleFormatter(DoubleFormatTypes.DeltaElevation).ToString(num3, false, true));
+            reportGroupItem2.AddItem(SCS900Strings.Lbl_DeltaElev, Formatters.Instance.GetDoubleFormatter(DoubleFormatTypes.DeltaElevation).ToString(deltaElevation, false, true));
             mw = UIFactory.CreateReportControl();
             mw.AddReportItem(reportGroupItem2);
             panel.AddControl(mw);

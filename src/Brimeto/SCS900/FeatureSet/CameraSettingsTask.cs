@@ -32,10 +32,10 @@ namespace Brimeto.SCS900.FeatureSet
 
             panel.ShouldHideTitle = true;
 
-            bool flag = string.Compare(UIFactory.Application.PlatformInternalName, XorStringDecoder.Decode("！＄＂—∂＂〠▃＂ｆ､ｱ＜ｩ＝Ｋｱ＜ｩ〱◴－∧ｦ〠◣＞Ｊ⃁◻", 63429), true) == 0;
+            bool isPlatformWithoutFlashOrBrightness = string.Compare(UIFactory.Application.PlatformInternalName, XorStringDecoder.Decode("！＄＂—∂＂〠▃＂ｆ､ｱ＜ｩ＝Ｋｱ＜ｩ〱◴－∧ｦ〠◣＞Ｊ⃁◻", 63429), true) == 0;
             if (this.CameraArgs.ShowFlashSettings)
             {
-                if (!flag)
+                if (!isPlatformWithoutFlashOrBrightness)
                 {
                     this.cameraFlashComboBox = this.CreateComboBoxControl(SCS900Strings.Lbl_CameraFlash);
                     this.cameraFlashComboBox.AddItem((INLFormattableSmartString)SCS900Strings.Value_Enabled);
@@ -74,23 +74,23 @@ namespace Brimeto.SCS900.FeatureSet
             if (this.CameraArgs.ShowWhiteBalanceSettings)
             {
                 this.cameraWhiteBalanceComboBox = this.CreateComboBoxControl(SCS900Strings.Lbl_CameraWhiteBalance);
-                int num1 = CameraSettingsArgs.USE_AUTO;
+                int selectedWhiteBalance = CameraSettingsArgs.USE_AUTO;
                 if (CameraSettingsArgs.WhiteBalance.IsValid)
-                    num1 = CameraSettingsArgs.WhiteBalance.IntValue;
+                    selectedWhiteBalance = CameraSettingsArgs.WhiteBalance.IntValue;
                 int position1 = this.cameraWhiteBalanceComboBox.AddItem((INLFormattableSmartString)new CameraHelper.WhiteBalanceFormatter(new CameraVideoProperty(0, true, false)));
-                if (num1 == CameraSettingsArgs.USE_AUTO)
+                if (selectedWhiteBalance == CameraSettingsArgs.USE_AUTO)
                     this.cameraWhiteBalanceComboBox.SelectedIndex = position1;
                 foreach (int whiteBalanceValue in CameraHelper.KnownWhiteBalanceValues)
                 {
                     CameraVideoProperty cameraVideoProperty = new CameraVideoProperty(whiteBalanceValue, false, false);
                     int position2 = this.cameraWhiteBalanceComboBox.AddItem((INLFormattableSmartString)new CameraHelper.WhiteBalanceFormatter(cameraVideoProperty));
-                    if (num1 != CameraSettingsArgs.USE_AUTO && whiteBalanceValue == num1)
+                    if (selectedWhiteBalance != CameraSettingsArgs.USE_AUTO && whiteBalanceValue == selectedWhiteBalance)
                         this.cameraWhiteBalanceComboBox.SelectedIndex = position2;
                 }
                 this.cameraWhiteBalanceComboBox.OnSelectedItemChanged += new EventHandler(this.cameraWhiteBalanceComboBox_OnSelectedItemChanged);
                 panel.AddControl((IGCUIControl)this.cameraWhiteBalanceComboBox);
             }
-            if (this.CameraArgs.ShowBrightnessSettings && !flag)
+            if (this.CameraArgs.ShowBrightnessSettings && !isPlatformWithoutFlashOrBrightness)
             {
                 this.cameraBrightnessComboBox = this.CreateSettingsCombo(panel, SCS900Strings.Lbl_CameraColorBrightness, CameraSettingsArgs.Brightness, this.CameraArgs.BrightnessRange);
                 this.cameraBrightnessComboBox.OnSelectedItemChanged += new EventHandler(this.cameraBrightnessComboBox_OnSelectedItemChanged);
@@ -111,33 +111,33 @@ namespace Brimeto.SCS900.FeatureSet
 
         private int CompareResolutionResults(CameraResolution x, CameraResolution y)
         {
-            int num1 = x.Width * x.Height;
-            int num2 = y.Width * y.Height;
-            return num1 >= num2 ? (num1 <= num2 ? 0 : 1) : -1;
+            int xPixelCount = x.Width * x.Height;
+            int yPixelCount = y.Width * y.Height;
+            return xPixelCount >= yPixelCount ? (xPixelCount <= yPixelCount ? 0 : 1) : -1;
         }
 
         private IGCComboBoxControl CreateSettingsCombo(IGCExpandablePanel panel, NLSmartString label, IntParam param, CameraVideoPropertyRange paramRange)
         {
             IGCComboBoxControl comboBox = this.CreateComboBoxControl(label);
 
-            int num1 = param.IntValue;
+            int currentValue = param.IntValue;
 
-            if (num1 == CameraSettingsArgs.USE_DEFAULT)
-                num1 = paramRange.DefaultValue;
+            if (currentValue == CameraSettingsArgs.USE_DEFAULT)
+                currentValue = paramRange.DefaultValue;
 
             if (paramRange.SupportsAutoMode)
             {
                 comboBox.FavoriteEnabled = true;
                 comboBox.AddItem((INLFormattableSmartString)SCS900Strings.Item_CameraPropertyAuto, true, false);
 
-                if (num1 == CameraSettingsArgs.USE_AUTO)
+                if (currentValue == CameraSettingsArgs.USE_AUTO)
                     comboBox.SelectedIndex = 0;
             }
-            foreach (int num3 in paramRange.Values)
+            foreach (int rangeValue in paramRange.Values)
             {
-                int position = num3 != paramRange.DefaultValue ? comboBox.AddItem((INLFormattableSmartString)NLSmartString.From(num3)) : comboBox.AddItem((INLFormattableSmartString)NLSmartString.FromFixedText(XorStringDecoder.Decode("⎥⒏⎊⎏∷ ⎐⎍⎞⎕⎊∰⎆⎝⎗⎜∱⎏⎛⎉∰", 58718), (NLSmartString)NLSmartString.From(num3)));
+                int position = rangeValue != paramRange.DefaultValue ? comboBox.AddItem((INLFormattableSmartString)NLSmartString.From(rangeValue)) : comboBox.AddItem((INLFormattableSmartString)NLSmartString.FromFixedText(XorStringDecoder.Decode("⎥⒏⎊⎏∷ ⎐⎍⎞⎕⎊∰⎆⎝⎗⎜∱⎏⎛⎉∰", 58718), (NLSmartString)NLSmartString.From(rangeValue)));
 
-                if (num3 == num1)
+                if (rangeValue == currentValue)
                     comboBox.SelectedIndex = position;
             }
             if (comboBox.SelectedIndex < 0 && comboBox.Items.Count<INLFormattableSmartString>() > 0)
@@ -155,13 +155,13 @@ namespace Brimeto.SCS900.FeatureSet
 
         private int GetIntValueForComboBoxSelection(IGCComboBoxControl comboBox)
         {
-            int num;
+            int selectedValue;
 
             if (!comboBox.FavoriteEnabled || comboBox.SelectedIndex != 0)
-                num = int.Parse(comboBox.SelectedItem.ToString().Replace(XorStringDecoder.Decode("１轹﹪でお﹨ろ﹥る﹥うて－よ仳を厲から", 62065), ""));
+                selectedValue = int.Parse(comboBox.SelectedItem.ToString().Replace(XorStringDecoder.Decode("１轹﹪でお﹨ろ﹥る﹥うて－よ仳を厲から", 62065), ""));
             else
-                num = CameraSettingsArgs.USE_AUTO;
-            return num;
+                selectedValue = CameraSettingsArgs.USE_AUTO;
+            return selectedValue;
         }
 
         private void cameraSaturationComboBox_OnSelectedItemChanged(object sender, EventArgs e)
@@ -181,8 +181,8 @@ namespace Brimeto.SCS900.FeatureSet
 
         private void cameraWhiteBalanceComboBox_OnSelectedItemChanged(object sender, EventArgs e)
         {
-            int num = ((CameraHelper.WhiteBalanceFormatter)this.cameraWhiteBalanceComboBox.SelectedItem).Value.UseAuto ? CameraSettingsArgs.USE_AUTO : ((CameraHelper.WhiteBalanceFormatter)this.cameraWhiteBalanceComboBox.SelectedItem).Value.Value;
-            this.SetIntParamValue(CameraSettingsArgs.WhiteBalance, num);
+            int whiteBalanceValue = ((CameraHelper.WhiteBalanceFormatter)this.cameraWhiteBalanceComboBox.SelectedItem).Value.UseAuto ? CameraSettingsArgs.USE_AUTO : ((CameraHelper.WhiteBalanceFormatter)this.cameraWhiteBalanceComboBox.SelectedItem).Value.Value;
+            this.SetIntParamValue(CameraSettingsArgs.WhiteBalance, whiteBalanceValue);
         }
 
         private void cameraResolutionComboBox_OnSelectedItemChanged(object sender, EventArgs e)

@@ -119,7 +119,7 @@ namespace Brimeto.SCS900.FeatureSet
     }
 
     #endregion
-    private void OnDoWorkFlowDialog(object obj, EventArgs eventArgs)
+    private void OnDoWorkFlowDialog(object sender, EventArgs eventArgs)
     {
       this.SwitchMode(FEATURE_TYPE.FEATURE_STAKEOUT_LIST);
     }

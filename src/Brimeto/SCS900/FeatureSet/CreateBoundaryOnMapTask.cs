@@ -355,7 +355,7 @@ namespace Brimeto.SCS900.FeatureSet
             UpdatePlanObjects();
         }
 
-        void OnLeft_Click(object obj, EventArgs info)
+        void OnLeft_Click(object sender, EventArgs info)
         {
             // Remove the last point
             if (m_Points.Count > 0)
@@ -488,16 +488,16 @@ namespace Brimeto.SCS900.FeatureSet
         /// Process tap and hold.One tap and hold menu popup list was tapped
         /// </summary>
         /// <param name="id">Selected menu item id</param>
-        /// <param name="obj">Additional information</param>
+        /// <param name="tappedObject">Additional information</param>
         /// <param name="locTap">Tap and hold location for this task</param>
         /// <returns>Return true if needs to send cancel event Vice versa.</returns>
-        protected bool TapHoldProcess(int id, object obj, NLLocation locTap)
+        protected bool TapHoldProcess(int id, object tappedObject, NLLocation locTap)
         {
-            return TapHoldHelper.WorkflowProcessTapAndHold(id, obj, locTap, base.CurrentUIFactory, m_mapManager,
+            return TapHoldHelper.WorkflowProcessTapAndHold(id, tappedObject, locTap, base.CurrentUIFactory, m_mapManager,
                                 () => SendCancelEvent(), (wf) => ExecuteWorkflow(wf), null);
         }
 
-        protected virtual bool EnableTapHoldOperation(int id, object obj)
+        protected virtual bool EnableTapHoldOperation(int id, object tappedObject)
         {
             if (id == TapHoldHelper.constStakeLine)
                 return false;

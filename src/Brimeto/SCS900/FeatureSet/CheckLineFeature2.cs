@@ -76,8 +76,8 @@ namespace Brimeto.SCS900.FeatureSet
 
 		public bool IsWithinTolerance()
 		{
-			bool flag = IsActive;
-			if (flag)
+			bool isActive = IsActive;
+			if (isActive)
 			{
 				return true;
 			}
@@ -309,20 +309,20 @@ namespace Brimeto.SCS900.FeatureSet
 				{
 					return base.ProcessTapHold(iCode, shObj, locTap);
 				}
-				int num = 0;
+				int pointIndex = 0;
 				while (true)
 				{
-					bool flag = num < LinePolyline.PointCount;
-					if (!flag)
+					bool hasMorePoints = pointIndex < LinePolyline.PointCount;
+					if (!hasMorePoints)
 					{
 						break;
 					}
-					if (LinePolyline.GetPoint(num) == shObj)
+					if (LinePolyline.GetPoint(pointIndex) == shObj)
 					{
 						UIFactory.ShowErrorMessage(SCS900Strings.Warning_DeletePntOnCurrentStakeLine);
 						return true;
 					}
-					num++;
+					pointIndex++;
 				}
 			}
 			return base.ProcessTapHold(iCode, shObj, locTap);

@@ -229,13 +229,13 @@ namespace Brimeto.SCS900.FeatureSet
                 // search the active run polyline and count all objects and the inspected ones.
                 int number_objects=0;
                 int number_inspected=0;
-                IGCShapeObject obj = rp.GetFirstObject();
-                while (obj != null)
+                IGCShapeObject shapeObject = rp.GetFirstObject();
+                while (shapeObject != null)
                 {
                     number_objects++;
-                    if (SCS900ShapeObjectDB.Instance.InspectionDataManager.IsObjectInspected(obj))
+                    if (SCS900ShapeObjectDB.Instance.InspectionDataManager.IsObjectInspected(shapeObject))
                         number_inspected++;
-                    rp.GetNextObject(obj, out obj);
+                    rp.GetNextObject(shapeObject, out shapeObject);
                 }
 
                 if (number_objects == 0)

@@ -148,13 +148,13 @@ namespace Brimeto.SCS900.FeatureSet
 
 			TapHoldHelper.onTapAndHold(locTap, locGrid, CurrentMapFrame(), m_UIFactory,
 				(int iCode, Object shObj, NLLocation locTap2) => ProcessTapHold(iCode, shObj, locTap2),
-				(int id, object obj) => this.EnableTapHoldOperation(id, obj),
+				(int id, object tappedObject) => this.EnableTapHoldOperation(id, tappedObject),
 				(tapPoints) => this.FilterPointsFromTapAndHold(tapPoints),
 				(tapPoints) => this.FilterLinesFromTapAndHold(tapPoints),
 				true);
 		}
 
-		protected override bool EnableTapHoldOperation(int id, object obj)
+		protected override bool EnableTapHoldOperation(int id, object tappedObject)
 		{
 			// do not allow stakeout or continue measuring
 			if (id == TapHoldHelper.constStakeLine ||

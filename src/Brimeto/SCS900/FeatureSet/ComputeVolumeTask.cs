@@ -358,9 +358,9 @@ namespace Brimeto.SCS900.FeatureSet
             }
         }
 
-        protected bool CheckValidPoint(object obj)
+        protected bool CheckValidPoint(object selectedObject)
         {
-            IGCPoint point = obj as IGCPoint;
+            IGCPoint point = selectedObject as IGCPoint;
 
             if (point != null)
             {
@@ -427,12 +427,12 @@ namespace Brimeto.SCS900.FeatureSet
             OnUpdateData();
         }
 
-        protected override void OnTapAndHoldFinished(int id, object obj)
+        protected override void OnTapAndHoldFinished(int id, object tappedObject)
         {
             if (id == TapHoldHelper.constDeleteLine)
             {
                 bool isSelectLineDeleted = false;
-                isSelectLineDeleted = this.m_ComputeVolumeModel.RemoveBoundaryLine(obj as IGCPolyline);
+                isSelectLineDeleted = this.m_ComputeVolumeModel.RemoveBoundaryLine(tappedObject as IGCPolyline);
                 if (isSelectLineDeleted)
                 {
                     OnUpdateData();

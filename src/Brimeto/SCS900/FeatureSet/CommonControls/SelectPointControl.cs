@@ -246,9 +246,9 @@ namespace Brimeto.SCS900.FeatureSet.CommonControls
         /// <summary>
         /// Check if the selected pointNameControl is valid
         /// </summary>
-        protected bool CheckValidPoint(object obj)
+        protected bool CheckValidPoint(object selectedObject)
         {
-            return PointValidationFunc(obj as IGCPoint);
+            return PointValidationFunc(selectedObject as IGCPoint);
         }
 
         private void m_PointListButtonClickHandler(object sender, EventArgs e)

@@ -580,9 +580,9 @@ namespace Brimeto.SCS900.FeatureSet
         /// <summary>
         /// Processes the first top control read event
         /// </summary>
-        /// <param name="obj">The sender</param>
+        /// <param name="sender">The sender</param>
         /// <param name="e">The event object</param>
-        private void OnCutTieTypeChanged(Object obj, EventArgs e)
+        private void OnCutTieTypeChanged(Object sender, EventArgs e)
         {
             if (this.cutTieMenu.SelectedIndex == 0)
             {
@@ -608,9 +608,9 @@ namespace Brimeto.SCS900.FeatureSet
         /// <summary>
         /// Processes the second top control read event
         /// </summary>
-        /// <param name="obj">The sender</param>
+        /// <param name="sender">The sender</param>
         /// <param name="e">The event object</param>
-        private void OnFillTieTypeChanged(Object obj, EventArgs e)
+        private void OnFillTieTypeChanged(Object sender, EventArgs e)
         {
             if (this.fillTieMenu.SelectedIndex == 0)
             {
@@ -637,9 +637,9 @@ namespace Brimeto.SCS900.FeatureSet
         /// <summary>
         /// Processes the direction selection change event
         /// </summary>
-        /// <param name="obj">The sender</param>
+        /// <param name="sender">The sender</param>
         /// <param name="e">The event object</param>
-        private void OnDirectionChanged(Object obj, EventArgs e)
+        private void OnDirectionChanged(Object sender, EventArgs e)
         {
             if (this.cutSlope != null)
             {
@@ -689,11 +689,11 @@ namespace Brimeto.SCS900.FeatureSet
         /// <summary>
         /// Creates a cut or fill single node slope with the passed stake number
         /// </summary>
-        /// <param name="flag">The slope type</param>
+        /// <param name="slopeType">The slope type</param>
         /// <param name="dir">The slope direction</param>
         /// <param name="stakeNumber">The stake number</param>
         /// <returns></returns>
-        private SingleNodeXSectionSlope CreateSlope(SlopeType flag, SlopeDirectionType dir, Int32 stakeNumber)
+        private SingleNodeXSectionSlope CreateSlope(SlopeType slopeType, SlopeDirectionType dir, Int32 stakeNumber)
         {
             NLLocation stationPoint;
             if (!this.xSection.XSectionPlane.MapPointOntoXSection(this.xSection.StationLoc, out stationPoint))
@@ -713,7 +713,7 @@ namespace Brimeto.SCS900.FeatureSet
 
             NLSmartString slopeName;
             NLSmartString typeText;
-            if (flag == SlopeType.Fill)
+            if (slopeType == SlopeType.Fill)
             {
                 typeText = SCS900Strings.Lbl_Fill;
             }
@@ -726,13 +726,13 @@ namespace Brimeto.SCS900.FeatureSet
             slopeName = SCS900Strings.Lbl_RoadwayTieFormat(NLSmartString.From(stakeNumber), slopeName);
 
             SingleNodeXSectionSlope slope;
-            if (flag == SlopeType.Cut)
+            if (slopeType == SlopeType.Cut)
             {
-                slope = new SingleNodeXSectionSlope(slopeName, new HingePoint(stationPoint), this.cutSlopeControl != null ? this.cutSlopeControl.Slope : 1.0, flag, dir);
+                slope = new SingleNodeXSectionSlope(slopeName, new HingePoint(stationPoint), this.cutSlopeControl != null ? this.cutSlopeControl.Slope : 1.0, slopeType, dir);
             }
             else
             {
-                slope = new SingleNodeXSectionSlope(slopeName, new HingePoint(stationPoint), this.fillSlopeControl != null ? this.fillSlopeControl.Slope * -1 : -1.0, flag, dir);
+                slope = new SingleNodeXSectionSlope(slopeName, new HingePoint(stationPoint), this.fillSlopeControl != null ? this.fillSlopeControl.Slope * -1 : -1.0, slopeType, dir);
             }
             return (slope);
         }

@@ -150,10 +150,10 @@ namespace Brimeto.SCS900.FeatureSet
         {
             base.OnWorkflowAccept();
             NLLocation stationLoc = NLLocation.GetInvalidLoc();
-            object obj2 = base.Args.GetData("JobDB");
-            if (obj2 != null)
+            object jobDbData = base.Args.GetData("JobDB");
+            if (jobDbData != null)
             {
-                IGCPoint project = (IGCPoint)obj2;
+                IGCPoint project = (IGCPoint)jobDbData;
                 stationLoc = project.Location;
                 base.SetParamValue(Brimeto.SCS900.Framework.WorkflowArgs.TsSetupArgs.LastStationPt, NLSmartString.FromFixedText(project.Name));
                 if (stationLoc.IsValid())

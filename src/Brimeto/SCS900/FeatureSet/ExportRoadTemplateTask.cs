@@ -80,11 +80,11 @@ namespace Brimeto.SCS900.FeatureSet
                     List<string> templates = new List<string>();
                     keyInRoadTemplateEditor.GetTemplateList(templates);
 
-                    foreach (string str in templates)
+                    foreach (string templateName in templates)
                     {
-                        if (str.Equals(m_templateNameTextControl.ValueText.ToString()))
+                        if (templateName.Equals(m_templateNameTextControl.ValueText.ToString()))
                         {
-                            NLSmartString msg = SCS900Strings.Msg_TemplateExistsFormat(NLSmartString.FromFixedText(str));
+                            NLSmartString msg = SCS900Strings.Msg_TemplateExistsFormat(NLSmartString.FromFixedText(templateName));
                             if (ShowYesNoMessage(msg) == MessageBoxResultType.NO)
                             {
                                 return false;

@@ -1210,11 +1210,11 @@ namespace Brimeto.SCS900.FeatureSet
 
             dataset.WriteXml(calibStringWriter, System.Data.XmlWriteMode.IgnoreSchema);
 
-            string str = calibStringWriter.ToString();
+            string calibrationPointsXml = calibStringWriter.ToString();
 
-            base.SetParamValue((Param)Brimeto.SCS900.Framework.WorkflowArgs.CalibrationArgs.CalibrationPoints, (NLSmartString)Brimeto.Notelib.NLSmartString.FromFixedText(str));
+            base.SetParamValue((Param)Brimeto.SCS900.Framework.WorkflowArgs.CalibrationArgs.CalibrationPoints, (NLSmartString)Brimeto.Notelib.NLSmartString.FromFixedText(calibrationPointsXml));
 
-            ((Brimeto.Notelib.NLSettings)Brimeto.SCS900.Framework.Settings.SiteSettings.Instance).WriteSetting(XorStringDecoder.Decode("", 62821), XorStringDecoder.Decode("", 62540), str);
+            ((Brimeto.Notelib.NLSettings)Brimeto.SCS900.Framework.Settings.SiteSettings.Instance).WriteSetting(XorStringDecoder.Decode("", 62821), XorStringDecoder.Decode("", 62540), calibrationPointsXml);
         }
 
         public void ClearStoredCalibrationPoints()
@@ -1416,8 +1416,8 @@ namespace Brimeto.SCS900.FeatureSet
 
         protected override bool OnAction()
         {
-            bool flag = Brimeto.SCS900.Framework.WorkflowArgs.CalibrationArgs.CalibrationFinalized.BoolValue;
-            if (flag)
+            bool calibrationFinalized = Brimeto.SCS900.Framework.WorkflowArgs.CalibrationArgs.CalibrationFinalized.BoolValue;
+            if (calibrationFinalized)
             {
                 return true;
             }

@@ -278,10 +278,10 @@ namespace Brimeto.SCS900.FeatureSet
 						if (this.IsCancelled)
 							break;
 
-						string str = fileInfoReader.ReadLine();
-						if (!string.IsNullOrEmpty(str))
+						string instructionLine = fileInfoReader.ReadLine();
+						if (!string.IsNullOrEmpty(instructionLine))
 						{
-							owner.AddLine(str);
+							owner.AddLine(instructionLine);
 						}
 					}
 				}

@@ -354,7 +354,7 @@ namespace Brimeto.SCS900.FeatureSet
                             Convert.ToInt32(
                             astrStr[2],
                             CultureInfo.InvariantCulture);
-                        int num = Convert.ToInt32(
+                        int machineNetwork = Convert.ToInt32(
                                 astrStr[1],
                                 CultureInfo.InvariantCulture);
                         if (iNetwork == -1)
@@ -362,7 +362,7 @@ namespace Brimeto.SCS900.FeatureSet
                         if (iNetwork != iTmpNetworkID)
                             ShowInfoMessage(
                                 SCS900Strings.Info_DifferentNetworkIdFound);
-                        machines.Add(new RadioNetworkNode(mch, num));
+                        machines.Add(new RadioNetworkNode(mch, machineNetwork));
                     }
                 }
                 networkId = iNetwork;

@@ -891,11 +891,11 @@ namespace Brimeto.SCS900.FeatureSet
         }
         #endregion
         #region tap and hold
-        protected bool TapHoldProcess(int id, object obj, NLLocation locTap)
+        protected bool TapHoldProcess(int id, object tappedObject, NLLocation locTap)
         {
-            return Brimeto.SCS900.Data.DataManagement.TapHoldHelper.WorkflowProcessTapAndHold(id, obj, locTap, GetUIFactory(), base.m_mapManager, () => { base.SendCancelEvent(); }, ExecuteWorkflow, null);
+            return Brimeto.SCS900.Data.DataManagement.TapHoldHelper.WorkflowProcessTapAndHold(id, tappedObject, locTap, GetUIFactory(), base.m_mapManager, () => { base.SendCancelEvent(); }, ExecuteWorkflow, null);
         }
-        protected virtual bool EnableTapHoldOperation(int id, object obj)
+        protected virtual bool EnableTapHoldOperation(int id, object tappedObject)
         {
            if (id == Brimeto.SCS900.Data.DataManagement.TapHoldHelper.constStakeLine)
             {

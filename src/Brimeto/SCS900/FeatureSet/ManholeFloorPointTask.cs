@@ -1007,21 +1007,21 @@ namespace Brimeto.SCS900.FeatureSet
         /// This handler handles the tap and hold operations
         /// </summary>
         /// <param name="id">The feature type id</param>
-        /// <param name="obj">The feature data model</param>
+        /// <param name="tappedObject">The feature data model</param>
         /// <param name="locTap">The tap location</param>
         /// <returns>true if the feature is handled</returns>
-        protected bool TapHoldProcess(int id, object obj, NLLocation locTap)
+        protected bool TapHoldProcess(int id, object tappedObject, NLLocation locTap)
         {
-            return TapHoldHelper.WorkflowProcessTapAndHold(id, obj, locTap, this.GetUIFactory(), this.m_mapManager, new Action(base.SendCancelEvent), new Func<IWorkflow, bool>(base.ExecuteWorkflow), null);
+            return TapHoldHelper.WorkflowProcessTapAndHold(id, tappedObject, locTap, this.GetUIFactory(), this.m_mapManager, new Action(base.SendCancelEvent), new Func<IWorkflow, bool>(base.ExecuteWorkflow), null);
         }
 
         /// <summary>
         /// The handler to determine how to handle the tap and hold operation when encountering different kinds of features
         /// </summary>
         /// <param name="id">The feature type id</param>
-        /// <param name="obj">The feature data model</param>
+        /// <param name="tappedObject">The feature data model</param>
         /// <returns>True if it is not search line or not not measure line</returns>
-        protected virtual bool EnableTapHoldOperation(int id, object obj)
+        protected virtual bool EnableTapHoldOperation(int id, object tappedObject)
         {
             if (id == TapHoldHelper.constStakeLine)
             {

@@ -1003,13 +1003,13 @@ namespace Brimeto.SCS900.FeatureSet
             return true;
         }
 
-        protected bool TapHoldProcess(int id, object obj, NLLocation locTap)
+        protected bool TapHoldProcess(int id, object tappedObject, NLLocation locTap)
         {
-            return TapHoldHelper.WorkflowProcessTapAndHold(id, obj, locTap, GetUIFactory(), m_mapManager,
+            return TapHoldHelper.WorkflowProcessTapAndHold(id, tappedObject, locTap, GetUIFactory(), m_mapManager,
                 new Action(SendCancelEvent), (IWorkflow w) => ExecuteWorkflow(w), null);
         }
 
-        protected virtual bool EnableTapHoldOperation(int id, object obj)
+        protected virtual bool EnableTapHoldOperation(int id, object tappedObject)
         {
             if (id == TapHoldHelper.constStakeLine)
             {

@@ -45,8 +45,8 @@ namespace Brimeto.SCS900.FeatureSet
       if (pPreviousMode.FeatureID != FEATURE_TYPE.SurfaceLineFeature)
       {
         jobDataGroup dataGroup = (jobDataGroup) ((IGCShapeObject) this.m_line)[PolylineAttributes.DataGroup];
-        int num = ((IGCReadonlyPolyline) this.m_line).Closed ? 1 : 0;
-        int index1 = num != 0 ? ((IGCReadonlyPolyline) this.m_line).PointCount - 2 : ((IGCReadonlyPolyline) this.m_line).PointCount - 1;
+        int closedIndicator = ((IGCReadonlyPolyline) this.m_line).Closed ? 1 : 0;
+        int index1 = closedIndicator != 0 ? ((IGCReadonlyPolyline) this.m_line).PointCount - 2 : ((IGCReadonlyPolyline) this.m_line).PointCount - 1;
         for (int key = 0; key <= index1; ++key)
         {
           IGCPoint pointByCoord = ((IGCReadonlyPolyline) this.m_line).GetPoint(key);
@@ -64,11 +64,11 @@ namespace Brimeto.SCS900.FeatureSet
             batchedUpdateDrawing.StartUpdateDrawing((object) this.CurrentMapFrame());
             string text = (string) ((IGCShapeObject) this.m_line)[PolylineAttributes.Description];
             FxlJobFileHandler fxlJobFileHandler = SCS900ShapeObjectDB.Instance.GetJobFxlHandler() as FxlJobFileHandler;
-            string str = "";
+            string fxlCodeName = "";
             if (fxlJobFileHandler != null)
             {
               GCJobPolyline p = this.m_line as GCJobPolyline;
-              str = fxlJobFileHandler.ReadCodeNameFromPolyHeaderRecord(p);
+              fxlCodeName = fxlJobFileHandler.ReadCodeNameFromPolyHeaderRecord(p);
             }
             SCS900ShapeObjectDB.Instance.DeleteJobPolyline(this.m_line);
             this.CreateNewLine(out this.m_line, dataGroup, this.m_measuredPoints[0].Name);
@@ -79,10 +79,10 @@ namespace Brimeto.SCS900.FeatureSet
             IShapeAttributeMap shapeAttributeMap = SCS900ShapeObjectDB.Instance.CreateAttributeMap((IGCShapeObject) this.m_line);
             shapeAttributeMap[PolylineAttributes.Description] = (object) text;
             SCS900ShapeObjectDB.Instance.SetAttributeValues((IGCShapeObject) this.m_line, shapeAttributeMap);
-            if (!(fxlJobFileHandler == (FxlJobFileHandler) null) && !string.IsNullOrEmpty(str))
+            if (!(fxlJobFileHandler == (FxlJobFileHandler) null) && !string.IsNullOrEmpty(fxlCodeName))
             {
               GCJobPolyline polyline = this.m_line as GCJobPolyline;
-              fxlJobFileHandler.AddFxlCodeToPolyHeaderRecord(polyline, str);
+              fxlJobFileHandler.AddFxlCodeToPolyHeaderRecord(polyline, fxlCodeName);
             }
             batchedUpdateDrawing.FinishUpdateDrawing();
           }
@@ -210,9 +210,9 @@ namespace Brimeto.SCS900.FeatureSet
       }
       if ((object) ((IGCShapeObject) line)[PolylineAttributes.DataGroup] == null)
         return false;
-      jobDataGroup num1 = (jobDataGroup) ((IGCShapeObject) line)[PolylineAttributes.DataGroup];
+      jobDataGroup lineDataGroup = (jobDataGroup) ((IGCShapeObject) line)[PolylineAttributes.DataGroup];
       WorkflowArgsQuickModifier workflowArgsQuickModifier2 = WorkflowManager.Instance.CreateWorkflowArgsQuickModifier(typeof (SaveObjectWorkflowArgs));
-      workflowArgsQuickModifier2.SetBoolValue(SaveObjectWorkflowArgs.IsSurfaceLine, num1 != jobDataGroup.Line);
+      workflowArgsQuickModifier2.SetBoolValue(SaveObjectWorkflowArgs.IsSurfaceLine, lineDataGroup != jobDataGroup.Line);
       return true;
     }
   }

@@ -56,8 +56,8 @@ namespace Brimeto.SCS900.FeatureSet
 				NLSmartString featureCode = NLSmartString.Empty;
 				if (o != null)
 				{
-					string str = (string)o;
-					featureCode = NLSmartString.FromFixedText(str);
+					string featureCodeText = (string)o;
+					featureCode = NLSmartString.FromFixedText(featureCodeText);
 				}
 
 				if (featureCode.IsEmpty())

@@ -465,8 +465,8 @@ namespace Brimeto.SCS900.FeatureSet
         /// <returns></returns>
         public override bool Activate(IFeature pPreviousMode)
         {
-            bool flag = base.Activate(pPreviousMode);
-            return flag;
+            bool activated = base.Activate(pPreviousMode);
+            return activated;
         }
 
         /// <summary>

@@ -101,8 +101,8 @@ namespace Brimeto.SCS900.FeatureSet
       {
         if (m_bIsDualMeasurement)
         {
-          bool flag = HandleDualMeasurement(bAdvanceToNext);
-          return flag;
+          bool dualMeasurementHandled = HandleDualMeasurement(bAdvanceToNext);
+          return dualMeasurementHandled;
         }
         IDeviceData rawData = null;
         NLLocation loc = this.EnsureConnectionThenGetMeasurement(bManualClick, out rawData, false);
@@ -324,8 +324,8 @@ namespace Brimeto.SCS900.FeatureSet
           Formatters.Instance.GetDoubleFormatter(DoubleFormatTypes.LENGTH);
           saveObjectWorkflow.Args.SetData(Keywords.PARAM_DEFAULT_NAMESUFFIX, (object) this.GetPointNameSuffix());
         }
-        bool flag1 = this.ExecuteWorkflow(saveObjectWorkflow);
-        if (!flag1)
+        bool executed = this.ExecuteWorkflow(saveObjectWorkflow);
+        if (!executed)
           return false;
         if (FxlFavoriteEditWorkflowArgs.GetSelectedCode().Value.IsEmpty())
         {

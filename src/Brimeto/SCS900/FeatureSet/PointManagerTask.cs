@@ -194,7 +194,7 @@ namespace Brimeto.SCS900.FeatureSet
             _restoreSelection = false;
         }
 
-        protected void DataGridControl_CurrentRowChanged(int obj)
+        protected void DataGridControl_CurrentRowChanged(int currentRow)
         {
             _pointManager.SetCurrentPoint(SelectedRowInList);
             if (_pointBeforeSort != null)
@@ -266,17 +266,17 @@ namespace Brimeto.SCS900.FeatureSet
                 return;
             }
             IGCPoint iGCPoint2 = workflow.Args.GetData(AddEditPointsWorkflowArgs.SELECTED_POINT) as IGCPoint;
-            object obj = iGCPoint2[PointAttributes.Description];
+            object description = iGCPoint2[PointAttributes.Description];
             if (AddEditPointsWorkflowArgs.IsControlPoint.BoolValue)
             {
-                if (obj != null)
+                if (description != null)
                 {
-                    _pointManager.AddPoint(PointTypeFilter.CONTROL, iGCPoint2.Name, obj.ToString(), iGCPoint2.Location);
+                    _pointManager.AddPoint(PointTypeFilter.CONTROL, iGCPoint2.Name, description.ToString(), iGCPoint2.Location);
                 }
             }
-            else if (obj != null)
+            else if (description != null)
             {
-                _pointManager.AddPoint(PointTypeFilter.DESIGN, iGCPoint2.Name, obj.ToString(), iGCPoint2.Location);
+                _pointManager.AddPoint(PointTypeFilter.DESIGN, iGCPoint2.Name, description.ToString(), iGCPoint2.Location);
             }
             if (_pointManager.GetCurrentPoint() != null)
             {

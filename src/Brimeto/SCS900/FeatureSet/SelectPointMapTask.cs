@@ -275,19 +275,19 @@ namespace Brimeto.SCS900.FeatureSet {
             InstrumentsInterface.TheInstruments.NewAutoLockState += HandleNewAutoLockState;
         }
 
-        protected bool TapHoldProcess (int id, object obj, NLLocation locTap) {
+        protected bool TapHoldProcess (int id, object tappedObject, NLLocation locTap) {
             Action t_action=new Action(delegate{
                 if (m_SelectedPoint != null)
                     m_SelectedPoint = SCS900ShapeObjectDB.Instance.GetPointByName(m_SelectedPoint.Name);
                 UpdatePlanObjects();
             });
-            return TapHoldHelper.WorkflowProcessTapAndHold(id, obj, locTap, CurrentUIFactory, m_mapManager,
+            return TapHoldHelper.WorkflowProcessTapAndHold(id, tappedObject, locTap, CurrentUIFactory, m_mapManager,
                 new Action(SendCancelEvent),
                 new Func<IWorkflow, bool>(ExecuteWorkflow),
                 t_action);
         }
 
-        protected virtual bool EnableTapHoldOperation (int id, object obj) {
+        protected virtual bool EnableTapHoldOperation (int id, object tappedObject) {
             if (id == TapHoldHelper.constStakePoint)
                 return false;
             else if (id == TapHoldHelper.constStakeLine)
@@ -523,9 +523,9 @@ namespace Brimeto.SCS900.FeatureSet {
             selectPointsWorkflow.Args.SetData(SelectPointsArgs.PointTypeFilter, ((uint)SCS900PointType.PT_INSTRUMENT) | ((uint)SCS900PointType.PT_CONTROL) | ((uint)SCS900PointType.PT_RESECTION_RESULT));
             selectPointsWorkflow.Args.SetData(SelectPointsArgs.SelectedPoint, m_SelectedPoint);
             if (ExecuteWorkflow(selectPointsWorkflow)) {
-                object obj = selectPointsWorkflow.Args.GetData(SelectPointsArgs.SelectedPoint);
-                if (obj != null && obj is IGCPoint) {
-                    m_SelectedPoint = (IGCPoint)obj;
+                object selectedData = selectPointsWorkflow.Args.GetData(SelectPointsArgs.SelectedPoint);
+                if (selectedData != null && selectedData is IGCPoint) {
+                    m_SelectedPoint = (IGCPoint)selectedData;
                     
                     string officePtName = (m_SelectedPoint is OfficeTempControlPoint) ? (string)((IGCShapeObject)(m_SelectedPoint as OfficeTempControlPoint).Point)[PointAttributes.Name]
                                                                       : (string)((IGCShapeObject)m_SelectedPoint)[PointAttributes.Name];

@@ -366,26 +366,26 @@ namespace Brimeto.SCS900.FeatureSet
             {
                 case RoadStakeOffsetType.AdjacentSegment:
                     {
-                        AdjacentSegmentBasedRoadFeatureOffsetObject obj = offsetObj as AdjacentSegmentBasedRoadFeatureOffsetObject;
+                        AdjacentSegmentBasedRoadFeatureOffsetObject adjacentSegmentOffset = offsetObj as AdjacentSegmentBasedRoadFeatureOffsetObject;
 
-                        if (obj != null)
+                        if (adjacentSegmentOffset != null)
                         {
-                            if (obj.AdjacentSegment == null)
+                            if (adjacentSegmentOffset.AdjacentSegment == null)
                             {
                                 IGCSegment nextSeg = null;
 
                                 //Next Briding Segment
-                                if (obj.AdjPreviousSegment)
+                                if (adjacentSegmentOffset.AdjPreviousSegment)
                                     nextSeg = StakeModel.GetNextSegment(StakeModel.FeaturePoint);
                                 else
                                     nextSeg = StakeModel.GetPreviousSegment(StakeModel.FeaturePoint);
 
-                                m_AdjacentSegmentBasedRoadFeatureOffsetObj.SetAdjacentSegment(nextSeg, !obj.AdjPreviousSegment);
+                                m_AdjacentSegmentBasedRoadFeatureOffsetObj.SetAdjacentSegment(nextSeg, !adjacentSegmentOffset.AdjPreviousSegment);
                                 StakeModel.ApplyOffset(m_AdjacentSegmentBasedRoadFeatureOffsetObj);
                             }
                             else
                             {
-                                m_AdjacentSegmentBasedRoadFeatureOffsetObj.SetAdjacentSegment(obj.AdjacentSegment, obj.AdjPreviousSegment);
+                                m_AdjacentSegmentBasedRoadFeatureOffsetObj.SetAdjacentSegment(adjacentSegmentOffset.AdjacentSegment, adjacentSegmentOffset.AdjPreviousSegment);
                             }
                         }
                         else

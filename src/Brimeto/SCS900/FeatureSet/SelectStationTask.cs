@@ -367,11 +367,11 @@ namespace Brimeto.SCS900.FeatureSet
 
         #region TapHold
 
-        protected override bool TapHoldProcess(int id, object obj, NLLocation locTap)
+        protected override bool TapHoldProcess(int id, object tappedObject, NLLocation locTap)
         {
             if (id == SCS900.Data.DataManagement.TapHoldHelper.constDeleteLine)
             {
-                if (stakeLine == obj)
+                if (stakeLine == tappedObject)
                 {
                     base.CurrentUIFactory.ShowErrorMessage(SCS900Strings.Warning_DeleteCurrentStakeLine);
                     return true;
@@ -385,7 +385,7 @@ namespace Brimeto.SCS900.FeatureSet
                     int i = 0;
                     while (i < stakeLine.PointCount)
                     {
-                        if (stakeLine.GetPoint(i) == obj)
+                        if (stakeLine.GetPoint(i) == tappedObject)
                         {
                             base.CurrentUIFactory.ShowErrorMessage(SCS900Strings.Warning_DeletePntOnCurrentStakeLine);
                             return true;
@@ -395,7 +395,7 @@ namespace Brimeto.SCS900.FeatureSet
                 }
             }
 
-            return base.TapHoldProcess(id, obj, locTap);
+            return base.TapHoldProcess(id, tappedObject, locTap);
         }
 
         protected override void OnTapAndHold(NLLocation tapLoc)

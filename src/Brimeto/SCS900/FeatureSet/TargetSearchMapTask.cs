@@ -204,16 +204,16 @@ namespace Brimeto.SCS900.FeatureSet
                 mapTempDB.AddTempObject(m_tempMapLine);
         }
 
-        protected bool TapHoldProcess(int id, Object obj, NLLocation locTap)
+        protected bool TapHoldProcess(int id, Object tappedObject, NLLocation locTap)
         {
-            return TapHoldHelper.WorkflowProcessTapAndHold(id, obj, locTap, CurrentUIFactory, m_mapManager, SendCancelEvent, ExecuteWorkflow, Enviroment: null);
+            return TapHoldHelper.WorkflowProcessTapAndHold(id, tappedObject, locTap, CurrentUIFactory, m_mapManager, SendCancelEvent, ExecuteWorkflow, Enviroment: null);
         }
 
         /// <summary>
         /// This hides the stake, check, continue-measuring and roadway tap-and-hold actions on this
         /// screen. Every other action stays enabled.
         /// </summary>
-        protected virtual bool EnableTapHoldOperation(int id, Object obj)
+        protected virtual bool EnableTapHoldOperation(int id, Object tappedObject)
         {
             if (id == TapHoldHelper.constStakeLine)
                 return false;

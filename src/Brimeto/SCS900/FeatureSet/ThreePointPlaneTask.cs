@@ -486,14 +486,14 @@ namespace Brimeto.SCS900.FeatureSet
         /// To deal with tap and hold on the map
         /// </summary>
         /// <param name="id">the tap and hold on map id</param>
-        /// <param name="obj">tap and hold on map object</param>
+        /// <param name="tappedObject">tap and hold on map object</param>
         /// <param name="locTap">tap and hold on map location</param>
         /// <returns>true if the tap and hold can be handled; false otherwise </returns>
-        protected bool TapHoldProcess(int id, object obj, NLLocation locTap)
+        protected bool TapHoldProcess(int id, object tappedObject, NLLocation locTap)
         {
             return TapHoldHelper.WorkflowProcessTapAndHold(
                     id,
-                    obj,
+                    tappedObject,
                     locTap,
                     this.GetUIFactory(),
                     m_mapManager,
@@ -505,9 +505,9 @@ namespace Brimeto.SCS900.FeatureSet
         /// Enable tap and hold operation on the map based on the id and obbject passed in.
         /// </summary>
         /// <param name="id">the id for tap and hold</param>
-        /// <param name="obj">the object from tap and hold method.</param>
+        /// <param name="tappedObject">the object from tap and hold method.</param>
         /// <returns></returns>
-        protected virtual bool EnableTapHoldOperation(int id, Object obj)
+        protected virtual bool EnableTapHoldOperation(int id, Object tappedObject)
         {
             if (id == TapHoldHelper.constStakeLine
                 || id == TapHoldHelper.constStakePoint

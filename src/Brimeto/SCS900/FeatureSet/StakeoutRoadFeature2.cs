@@ -258,22 +258,22 @@ namespace Brimeto.SCS900.FeatureSet
 			double designElevation = NLConstants.MissingValue;
 			double cutFill = NLConstants.MissingValue;
 			double designDelta = NLConstants.MissingValue;
-			double num = NLConstants.MissingValue;
+			double thickness = NLConstants.MissingValue;
 			SCS900ShapeObjectDB.Instance.GetSecondDesignSurface().GetGradeFromSurface(newLoc, (SurfaceOffsetType)MeasurementSettingWorkflowArgs.SecondSurfaceOffsetType.IntValue, MeasurementSettingWorkflowArgs.SecondSurfaceOffset.DoubleValue, ref designElevation);
 			cutFill = NLMath.ComputeCutFill(designElevation, newLoc.z);
 			if (SCS900ShapeObjectDB.Instance.GetSecondDesignSurface().IsLoaded())
 			{
-				SCS900ShapeObjectDB.Instance.GetSecondDesignSurface().GetThicknessToSurface(newLoc, (SurfaceOffsetType)MeasurementSettingWorkflowArgs.SecondSurfaceOffsetType.IntValue, ref num);
+				SCS900ShapeObjectDB.Instance.GetSecondDesignSurface().GetThicknessToSurface(newLoc, (SurfaceOffsetType)MeasurementSettingWorkflowArgs.SecondSurfaceOffsetType.IntValue, ref thickness);
 			}
 			else if (SCS900ShapeObjectDB.Instance.GetDesignSurface().IsLoaded())
 			{
 				if (SCS900ShapeObjectDB.Instance.GetDesignSurface().IsTTM())
 				{
-					SCS900ShapeObjectDB.Instance.GetDesignSurface().GetThicknessToSurface(newLoc, (SurfaceOffsetType)MeasurementSettingWorkflowArgs.SurfaceOffsetType.IntValue, ref num);
+					SCS900ShapeObjectDB.Instance.GetDesignSurface().GetThicknessToSurface(newLoc, (SurfaceOffsetType)MeasurementSettingWorkflowArgs.SurfaceOffsetType.IntValue, ref thickness);
 				}
 			}
 			this.m_designElevation2Ctrl.Text = SCS900Strings.ValueLabelWithValueFormat(SCS900Strings.Lbl_DesignElevation2_Abbr, base.FormatHorizontalDistance(designElevation, false, false));
-			this.m_thicknessCtrl.Text = SCS900Strings.ValueLabelWithValueFormat(SCS900Strings.Lbl_Thickness, base.FormatHorizontalDistance(num, false, false));
+			this.m_thicknessCtrl.Text = SCS900Strings.ValueLabelWithValueFormat(SCS900Strings.Lbl_Thickness, base.FormatHorizontalDistance(thickness, false, false));
 			this.m_cutFill2Ctrl.CutFillValueWithParam(cutFill, 2);
 			if (this.RoadModel != null)
 			{
@@ -288,9 +288,9 @@ namespace Brimeto.SCS900.FeatureSet
 				{
 					stakeoutLoc = NLLocation.GetInvalidLoc();
 				}
-				double num2 = NLMath.ComputeCutFill(stakeoutLoc.z, newLoc.z);
+				double stakeoutCutFill = NLMath.ComputeCutFill(stakeoutLoc.z, newLoc.z);
 				this.m_designElevation1Ctrl.Text = SCS900Strings.ValueLabelWithValueFormat(SCS900Strings.Lbl_DesignElevation1_Abbr, base.FormatHorizontalDistance(stakeoutLoc.z, false, false));
-				this.m_cutFill1Ctrl.CutFillValueWithParam(num2, 1);
+				this.m_cutFill1Ctrl.CutFillValueWithParam(stakeoutCutFill, 1);
 				if (!NLConstants.IsMissingValue(stakeoutLoc.z) && !NLConstants.IsMissingValue(designElevation))
 				{
 					designDelta = stakeoutLoc.z - designElevation;

@@ -681,8 +681,8 @@ namespace Brimeto.SCS900.FeatureSet.Workflows
                     Object tempObj = line.GetPoint(0)[Brimeto.SCS900.Framework.Data.PointAttributes.RecordType];
                     if (tempObj != null)
                     {
-                        JOB_POINT_RECORD_TYPE obj = (JOB_POINT_RECORD_TYPE)tempObj;
-                        reportGpsData.AddItem(SCS900Strings.Lbl_LineType_Job, GetRecordSubTypeName(obj.ePointRecSubType));
+                        JOB_POINT_RECORD_TYPE recordType = (JOB_POINT_RECORD_TYPE)tempObj;
+                        reportGpsData.AddItem(SCS900Strings.Lbl_LineType_Job, GetRecordSubTypeName(recordType.ePointRecSubType));
                     }
                 }
 
@@ -855,10 +855,10 @@ namespace Brimeto.SCS900.FeatureSet.Workflows
         private void AddResultInformation(IGCPoint point, Report report)
         {
             string operatorName = "";
-            Object obj = point[PointAttributes.OperatorInfo];
-            if (obj != null)
+            Object operatorInfoAttribute = point[PointAttributes.OperatorInfo];
+            if (operatorInfoAttribute != null)
             {
-                JOB_OPERATOR_INFO operatorInfo = (JOB_OPERATOR_INFO)obj;
+                JOB_OPERATOR_INFO operatorInfo = (JOB_OPERATOR_INFO)operatorInfoAttribute;
                 operatorName = operatorInfo.wzName;
             }
             string resultPoName = point is OfficeTempControlPoint ? ((OfficeTempControlPoint)point).Point.Name : point.Name;
@@ -876,18 +876,18 @@ namespace Brimeto.SCS900.FeatureSet.Workflows
                 item.AddItem(SCS900Strings.Lbl_Northing, Formatters.Instance.GetDoubleFormatter(DoubleFormatTypes.NORTHING_UNITS).ToString(point.Location.y, false, true));
             }
             item.AddItem(SCS900Strings.Lbl_Elevation, Formatters.Instance.GetDoubleFormatter(DoubleFormatTypes.ELEVATION_UNITS).ToString(point.Location.z, false, true));
-            Object obj2 = point[PointAttributes.CreatedTime];
-            if (obj2 != null)
+            Object createdTimeAttribute = point[PointAttributes.CreatedTime];
+            if (createdTimeAttribute != null)
             {
-                item.AddItem(SCS900Strings.Lbl_Date, Formatters.Instance.GetDateFormatter(DateFormatTypes.INTERNATIONAL_DATE).ToString((DateTime)obj2));
-                item.AddItem(SCS900Strings.Lbl_Time, Formatters.Instance.GetTimeFormatter(TimeFormatTypes.INTERNATIONAL_TIME).ToString((DateTime)obj2));
+                item.AddItem(SCS900Strings.Lbl_Date, Formatters.Instance.GetDateFormatter(DateFormatTypes.INTERNATIONAL_DATE).ToString((DateTime)createdTimeAttribute));
+                item.AddItem(SCS900Strings.Lbl_Time, Formatters.Instance.GetTimeFormatter(TimeFormatTypes.INTERNATIONAL_TIME).ToString((DateTime)createdTimeAttribute));
             }
             NLSmartString SSDate = NLConstants.NL_MISSING_SMARTSTRING;
             NLSmartString SSTime = NLConstants.NL_MISSING_SMARTSTRING;
-            Object obj3 = point[PointAttributes.InspectionResultIssue];
-            if (obj3 != null)
+            Object resultIssueAttribute = point[PointAttributes.InspectionResultIssue];
+            if (resultIssueAttribute != null)
             {
-                JOB_INSPECTION_RESULT_ISSUE resultIssue = (JOB_INSPECTION_RESULT_ISSUE)obj3;
+                JOB_INSPECTION_RESULT_ISSUE resultIssue = (JOB_INSPECTION_RESULT_ISSUE)resultIssueAttribute;
                 if (resultIssue.bSentToServer)
                 {
                     DateTime time = resultIssue.issueDateTime.DateTime();

@@ -86,12 +86,12 @@ namespace Brimeto.SCS900.FeatureSet.Workflows
                 m_stakeoutDesignPoint = stakeoutDesignPoint;
                 
 
-                object obj = m_stakedMeasurePoint[PointAttributes.HingePoint];
-                if (obj == null)
+                object hingePointAttribute = m_stakedMeasurePoint[PointAttributes.HingePoint];
+                if (hingePointAttribute == null)
                 {
                     return false;
                 }
-                JOB_STAKEOUT_HINGEPT hingePoint = (JOB_STAKEOUT_HINGEPT)obj;
+                JOB_STAKEOUT_HINGEPT hingePoint = (JOB_STAKEOUT_HINGEPT)hingePointAttribute;
                 hingePoint.dSlope = Math.Abs(hingePoint.dSlope);
                 NLLocation hingeLocation = new NLLocation(hingePoint.dHingePtE, hingePoint.dHingePtN, hingePoint.dHingePtElv);
 
@@ -154,12 +154,12 @@ namespace Brimeto.SCS900.FeatureSet.Workflows
                     stakeoutDesignPoint.Location = new NLLocation(designPoint.dDesignE, designPoint.dDesignN, designPoint.dDesignElv);
                     m_stakeoutDesignPoint = stakeoutDesignPoint;
 
-                    object obj = m_stakedMeasurePoint[PointAttributes.HingePoint];
-                    if (obj == null)
+                    object hingePointAttribute = m_stakedMeasurePoint[PointAttributes.HingePoint];
+                    if (hingePointAttribute == null)
                     {
                         return false;
                     }
-                    JOB_STAKEOUT_HINGEPT hingePoint = (JOB_STAKEOUT_HINGEPT)obj;
+                    JOB_STAKEOUT_HINGEPT hingePoint = (JOB_STAKEOUT_HINGEPT)hingePointAttribute;
                     hingePoint.dSlope = Math.Abs(hingePoint.dSlope);
                     NLLocation hingeLocation = new NLLocation(hingePoint.dHingePtE, hingePoint.dHingePtN, hingePoint.dHingePtElv);
                     double dtmpOffsetToNail = NLConstants.MissingValue;

@@ -252,9 +252,9 @@ internal class ControlPointGpsCalibrationTask : WorkflowPanelTask
 			string calibrationFileName = WorkflowArgs.OpenWOWorkflowArgs.SelectedSite.Value.ToString() + XorStringDecoder.Decode("", 62211);
 			string fileName = WorkflowArgs.OpenWOWorkflowArgs.SelectedSite.Value.ToString() + "\\coord.dat";
 			string calibrationFilePath = Path.Combine(SiteSettings.Instance.FilePath, calibrationFileName);
-			string text2 = Path.Combine(SiteSettings.Instance.FilePath, fileName);
+			string calibrationPointsFilePath = Path.Combine(SiteSettings.Instance.FilePath, fileName);
 			SCS900ShapeObjectDB.Instance.GetProjectionEngine().WriteCalibrationToDC(calibrationFilePath);
-			SCS900ShapeObjectDB.Instance.GetProjectionEngine().WriteCalibrationPointsToDC(text2);
+			SCS900ShapeObjectDB.Instance.GetProjectionEngine().WriteCalibrationPointsToDC(calibrationPointsFilePath);
 			SCS900ShapeObjectDB.Instance.GetProjectionEngine().LogDcFileInfo();
 			igctaskSection = GCDocumentManager.Instance.TaskLogger.StartSection(SCS900Strings.Task_SiteCalibration, LoggerFlags.HasSettings | LoggerFlags.HasData);
 			igctaskSection.AddText(SCS900Strings.Lbl_PointName, WorkflowArgs.CalibrationArgs.ControlPtName.Value);
@@ -275,8 +275,8 @@ internal class ControlPointGpsCalibrationTask : WorkflowPanelTask
 			igctaskSection.AddText(SCS900Strings.Log_SlopeEast, NLConstants.NL_MISSING_SMARTSTRING);
 			igctaskSection.AddText(SCS900Strings.Log_StoredFileName, NLConstants.NL_MISSING_SMARTSTRING);
 			string precisionTypeName = GPSInterface.TheReceivers.GetPrecisionTypeName(jobPrecisionType);
-			string text4 = ((GPSInterface.TheReceivers.INSenabled() != GPSInterface.INSstate.INS_UNKNOWN) ? XorStringDecoder.Decode("", 57893) : "") + precisionTypeName;
-			igctaskSection.AddText(SCS900Strings.Log_GpsTypeUsed, NLSmartString.FromFixedText(text4));
+			string gpsTypeUsedText = ((GPSInterface.TheReceivers.INSenabled() != GPSInterface.INSstate.INS_UNKNOWN) ? XorStringDecoder.Decode("", 57893) : "") + precisionTypeName;
+			igctaskSection.AddText(SCS900Strings.Log_GpsTypeUsed, NLSmartString.FromFixedText(gpsTypeUsedText));
 			igctaskSection.Save();
 			NLLocation p = new NLLocation(WorkflowArgs.CalibrationArgs.ControlPtEasting.DoubleValue, WorkflowArgs.CalibrationArgs.ControlPtNorthing.DoubleValue, WorkflowArgs.CalibrationArgs.ControlPtElevation.DoubleValue);
 			SCS900ShapeObjectDB.Instance.AppendControlPoint(p, WorkflowArgs.CalibrationArgs.ControlPtName.StringValue, XorStringDecoder.Decode("", 60679));

@@ -130,8 +130,8 @@ internal class OffsetPointsFromLineStep : LineOffsetBaseTask
 			_pointCreationTextControl.StaticTextLabel = SCS900Strings.Lbl_OffsetPointsCreatedAtNodesOnly;
 			((IGCUIControl)_pointIntervalControl).Visible = false;
 		}
-		TopControlType[] array = new TopControlType[1];
-		RefreshTopControls(array);
+		TopControlType[] controlTypes = new TopControlType[1];
+		RefreshTopControls(controlTypes);
 		OnUpdateData();
 	}
 

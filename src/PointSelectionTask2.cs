@@ -478,10 +478,10 @@ internal class PointSelectionTask2 : MapBasedWorkflowTaskWithMeasureCapability
 
     /// <inheritdoc />
     protected
-    bool ProcessTapAndHold(int comamndID, object obj, NLLocation location)
+    bool ProcessTapAndHold(int comamndID, object tappedObject, NLLocation location)
     {
         return TapHoldHelper.WorkflowProcessTapAndHold(
-                        comamndID, obj, location
+                        comamndID, tappedObject, location
                         , GetUIFactory(), m_mapManager
                         , () => SendCancelEvent()
                         , base.ExecuteWorkflow, null
@@ -493,7 +493,7 @@ internal class PointSelectionTask2 : MapBasedWorkflowTaskWithMeasureCapability
     /// returns false if the tap and hold operation should not be enabled
     /// 
     /// </returns>
-    protected virtual bool EnableTapHoldOperation(int id, object obj)
+    protected virtual bool EnableTapHoldOperation(int id, object tappedObject)
     {
         int constStakeLine = TapHoldHelper.constStakeLine;
         if (id == constStakeLine)

@@ -115,10 +115,10 @@ internal class SaveInstrumentPointTask : WorkflowPanelTask
         }
 
         // use the location passed in with the workflow arguments, if any
-        object obj = this.Args.GetData(WorkflowArgParameters.LocationForGCPointCreation);
+        object passedLocation = this.Args.GetData(WorkflowArgParameters.LocationForGCPointCreation);
         NLLocation stationPosition;
-        if (obj != null)
-            stationPosition = (NLLocation)obj;
+        if (passedLocation != null)
+            stationPosition = (NLLocation)passedLocation;
         else
         {
             // otherwise use the resection location

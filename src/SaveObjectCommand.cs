@@ -19,12 +19,12 @@ internal class SaveObjectCommand : SynchronousCommand
 
 	protected override bool OnExecute()
 	{
-		object obj = base.Args.GetData(XorStringDecoder.Decode("", 60528));
-		if (obj != null)
+		object argumentValue = base.Args.GetData(XorStringDecoder.Decode("", 60528));
+		if (argumentValue != null)
 		{
-			bool isPoint = (bool)obj;
-			obj = base.Args.GetData(XorStringDecoder.Decode("", 57903));
-			bool isSurface = (bool)obj;
+			bool isPoint = (bool)argumentValue;
+			argumentValue = base.Args.GetData(XorStringDecoder.Decode("", 57903));
+			bool isSurface = (bool)argumentValue;
 
 			if (isPoint)
 			{
@@ -52,10 +52,10 @@ internal class SaveObjectCommand : SynchronousCommand
 			}
 		}
 
-		obj = base.Args.GetData(XorStringDecoder.Decode("", 59883));
-		if (obj != null)
+		argumentValue = base.Args.GetData(XorStringDecoder.Decode("", 59883));
+		if (argumentValue != null)
 		{
-			base.SetBoolParamValue(WorkflowArgs.SaveObjectWorkflowArgs.ShowOnlyCurrentType, (bool)obj);
+			base.SetBoolParamValue(WorkflowArgs.SaveObjectWorkflowArgs.ShowOnlyCurrentType, (bool)argumentValue);
 		}
 		return true;
 	}

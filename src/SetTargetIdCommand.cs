@@ -242,13 +242,13 @@ internal class SetTargetIdCommand : SynchronousCommand
                 return false;
             }
 
-            Object obj;
+            Object portArgument;
             bool ret;
             uint? port;
 
-            obj = Task.Args.GetData(DataKeys.SetTargetIdPort);
+            portArgument = Task.Args.GetData(DataKeys.SetTargetIdPort);
 
-            port = (uint)(int)obj;
+            port = (uint)(int)portArgument;
 
             ret = DoSerialIO(ConstructSCDCommand(ConnectionStep.Scan, port.Value), testPort, 0, false);
 

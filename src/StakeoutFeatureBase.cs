@@ -546,15 +546,15 @@ internal abstract class StakeoutFeatureBase : BaseMapFeature
 
         if (mapSelectionGroup.Count > 0)
         {
-            foreach (IGCShapeObject obj in mapSelectionGroup)
+            foreach (IGCShapeObject shapeObject in mapSelectionGroup)
             {
-                if (obj is IGCPoint)
+                if (shapeObject is IGCPoint)
                 {
-                    lstPointInProximity.Add(OfficeTempControlPoint.ConverterPointToOfficeTempPointIfNeeded((IGCPoint)obj));
+                    lstPointInProximity.Add(OfficeTempControlPoint.ConverterPointToOfficeTempPointIfNeeded((IGCPoint)shapeObject));
                 }
                 else
                 {
-                    lstPointInProximity.Add(obj);
+                    lstPointInProximity.Add(shapeObject);
                 }
             }
         }
@@ -678,20 +678,20 @@ internal abstract class StakeoutFeatureBase : BaseMapFeature
 
                 dlg.ImageList = il;
 
-                foreach (IGCShapeObject obj in lstPointInProximity)
+                foreach (IGCShapeObject shapeObject in lstPointInProximity)
                 {
                     int imgType = 0;
-                    if (obj is IGCPoint)
+                    if (shapeObject is IGCPoint)
                     {
                         imgType = 0;
-                        dlg.AddChoiceWithImageAndLabel(obj, imgType, SCS900Strings.Lbl_PointWithElevationFormat((NLSmartString)NLSmartString.FromFixedText(((IGCPoint)obj).Name), Formatters.Instance.GetDoubleFormatter(DoubleFormatTypes.Height).ToString(((IGCPoint)obj).Location.z)));
+                        dlg.AddChoiceWithImageAndLabel(shapeObject, imgType, SCS900Strings.Lbl_PointWithElevationFormat((NLSmartString)NLSmartString.FromFixedText(((IGCPoint)shapeObject).Name), Formatters.Instance.GetDoubleFormatter(DoubleFormatTypes.Height).ToString(((IGCPoint)shapeObject).Location.z)));
                     }
                     else
                     {
-                        if (obj is IGCPolyline)
+                        if (shapeObject is IGCPolyline)
                         {
-                            imgType = ((IGCPolyline)obj).Type == PolylineType.Chord ? 1 : 2;
-                            dlg.AddChoiceWithImage(obj, imgType);
+                            imgType = ((IGCPolyline)shapeObject).Type == PolylineType.Chord ? 1 : 2;
+                            dlg.AddChoiceWithImage(shapeObject, imgType);
                         }
                     }
                 }

@@ -137,14 +137,14 @@ internal class StakeoutStartFeature : BaseFeature, IStakeoutPointOrLineStartFeat
 		{
 			scs900PolyAlignment.SetParameters(0.0, 0.0, 0.0, true);
 		}
-		bool flag = StakeoutSettingArgs.LineIsFixedInterval.BoolValue && this.stakingObject != this.prevStakingObject;
-		if (!flag)
+		bool promptForStation = StakeoutSettingArgs.LineIsFixedInterval.BoolValue && this.stakingObject != this.prevStakingObject;
+		if (!promptForStation)
 		{
 			IWorkflow workflow = WorkflowManager.Instance.CreateWorkflow(WORKFLOW_TYPE._MultipleParametersWorkflow);
-			flag = (workflow.Args.GetData(XorStringDecoder.Decode("", 60078)) == null);
+			promptForStation = (workflow.Args.GetData(XorStringDecoder.Decode("", 60078)) == null);
 		}
 		double doubleValue;
-		if (flag)
+		if (promptForStation)
 		{
 			doubleValue = StakeoutSettingArgs.LineStartStation.DoubleValue;
 			if (this.stakingObject != this.prevStakingObject)
@@ -171,7 +171,7 @@ internal class StakeoutStartFeature : BaseFeature, IStakeoutPointOrLineStartFeat
 		}
 		while (!this.CheckLineParameters(scs900PolyAlignment))
 		{
-			if (!flag || !this.EnterLineStation(scs900PolyAlignment, StakeoutLineSettingWorkflowArgs.SelectedStation.DoubleValue, igcpolyline))
+			if (!promptForStation || !this.EnterLineStation(scs900PolyAlignment, StakeoutLineSettingWorkflowArgs.SelectedStation.DoubleValue, igcpolyline))
 			{
 				if (parameters)
 				{

@@ -125,11 +125,11 @@ internal class UtilityInspectionTask : MapBasedWorkflowTaskWithTopControls
         {
             MapPoint planSelectedObject;
             
-            var obj = SelectedObject as IGCUtilityNodePoint;
-            if (obj != null)
+            var selectedNode = SelectedObject as IGCUtilityNodePoint;
+            if (selectedNode != null)
             {
                 planSelectedObject = new MapPoint();
-                planSelectedObject.Location = obj.Location;
+                planSelectedObject.Location = selectedNode.Location;
                 planSelectedObject.SelectedWidth = 3;
                 planSelectedObject.PointWidth = 3;
                 planSelectedObject.Color = System.Drawing.Color.DarkCyan;
@@ -340,7 +340,7 @@ internal class UtilityInspectionTask : MapBasedWorkflowTaskWithTopControls
 
     protected override void OnInitMap(IGCMap map)
     {
-        object flag = null;
+        object designAlignmentOnlyCheckPoints = null;
 
         base.OnInitMap(map);
         
@@ -355,9 +355,9 @@ internal class UtilityInspectionTask : MapBasedWorkflowTaskWithTopControls
         ChooseRunPolyline();
         RefreshAlignmentDisplay();
 
-        flag = GetData(IAConst.DesignAlignmentOnlyCheckPoints);
+        designAlignmentOnlyCheckPoints = GetData(IAConst.DesignAlignmentOnlyCheckPoints);
 
-        if (flag != null && ((bool)flag) == true)
+        if (designAlignmentOnlyCheckPoints != null && ((bool)designAlignmentOnlyCheckPoints) == true)
         {
             ShowCancelButton(false);
         }
@@ -465,19 +465,19 @@ internal class UtilityInspectionTask : MapBasedWorkflowTaskWithTopControls
 
         IGCUtilityNodePoint upt = SCS900ShapeObjectDB.Instance.InspectionDataManager.GetUtilityNodeByName(ValueTextControl.ValueText.ToString());
 
-        IGCUtilityObject obj = upt;
-        if (obj == null)
+        IGCUtilityObject namedObject = upt;
+        if (namedObject == null)
         {
-            obj = SCS900ShapeObjectDB.Instance.InspectionDataManager.GetUtilityLinePolylineByName(ValueTextControl.ValueText.ToString());
+            namedObject = SCS900ShapeObjectDB.Instance.InspectionDataManager.GetUtilityLinePolylineByName(ValueTextControl.ValueText.ToString());
         }
 
-        if (obj == null)
+        if (namedObject == null)
         {
             ShowErrorMessage(SCS900Strings.Err_ObjectNameDoesntExistFormat(ValueTextControl.ValueText));
             return false;
         }
 
-        SelectedObject = obj;
+        SelectedObject = namedObject;
 		return true;
     }
 
@@ -520,11 +520,11 @@ internal class UtilityInspectionTask : MapBasedWorkflowTaskWithTopControls
 
         if (status)
         {
-            var obj = createUPT.Args.GetData(IAConst.CreateObjBySelectUpt) as IGCUtilityObject;
+            var createdObject = createUPT.Args.GetData(IAConst.CreateObjBySelectUpt) as IGCUtilityObject;
 
-            if (obj != null)
+            if (createdObject != null)
             {
-                SelectedObject = obj;
+                SelectedObject = createdObject;
             }
         }
 

@@ -372,12 +372,7 @@ namespace Brimeto.SCS900.FeatureSet
                     RemoveTiltBubble();
                     TiltBubbleOperation.Dispose();
                     TiltBubbleOperation = null;
-                    if (TiltPassthrough != null)
-                    {
-                        TiltPassthrough.OnMouseUpCallBack -= CallBackMouseUp;
-                        TiltPassthrough.Dispose();
-                        TiltPassthrough = null;
-                    }
+                    ReleaseTiltCallback();
                 }
             }
 

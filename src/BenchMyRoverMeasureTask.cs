@@ -109,7 +109,12 @@ class BenchMyRoverMeasureTask : PointSelectionTask
         {
             IDeviceData currentDD           = null;
             GPSInterface.TheReceivers.GetLastRawPosition(out currentDD);
-            GpsDeviceData gpsDD             = (GpsDeviceData)currentDD;
+            GpsDeviceData gpsDD             = currentDD as GpsDeviceData;
+            if (gpsDD == null)
+            {
+                ShowErrorMessage(SCS900Strings.Err_FailedToTakeMeasurement);
+                return false;
+            }
             if (IsWithinGpsAccuracy(currentDD) == false)
             {
                 NLSmartString msg               =

@@ -80,6 +80,11 @@ namespace Brimeto.SCS900.Data.DataManagement
         {
             return dxfDocuments.Exists(d => System.Linq.Enumerable.Contains(d.GetArcNames(), arg0, System.StringComparer.OrdinalIgnoreCase));
         }
+        /// <summary>True when a circle of the job's DXF documents has the name.</summary>
+        public bool DoesDxfCircleNameExist(string arg0)
+        {
+            return dxfDocuments.Exists(d => System.Linq.Enumerable.Contains(d.GetCircleNames(), arg0, System.StringComparer.OrdinalIgnoreCase));
+        }
         /// <summary>The job's road lines.</summary>
         public System.Collections.Generic.List<global::Brimeto.SCS900.Framework.Data.IGCPolyline> GetAllRoadPolylines()
         {

@@ -211,7 +211,7 @@ namespace Brimeto.SCS900.FeatureSet
 				{
 					Double grade = NLConstants.MissingValue;
 
-					if (!SCS900ShapeObjectDB.Instance.GetDesignSurface().GetGradeFromSurface(new NLLocation(northing, easting), ref grade))
+					if (!SCS900ShapeObjectDB.Instance.GetDesignSurface().GetGradeFromSurface(new NLLocation(easting, northing), ref grade))
 					{
 						errorMsg = SCS900Strings.Err_CoordinatesOutsideOfDesign;
 						return false;

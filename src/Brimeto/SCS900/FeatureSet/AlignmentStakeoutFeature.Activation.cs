@@ -89,6 +89,7 @@ namespace Brimeto.SCS900.FeatureSet
                     stationAlongAlignment = StakeoutLineSettingWorkflowArgs.SelectedStation.DoubleValue;
                     offsetLocToOriginal = PolyAlignment.GetOffsetLocToOriginal(stationAlongAlignment, 0.0);
                     designStation = new StationPoint(ApplyLineElevation(offsetLocToOriginal), stationAlongAlignment);
+                    ((INLPointLocation)m_stakeoutPoint).Location = designStation.Point;
                     m_unadjustedStakeoutPoint = m_stakeoutPoint;
                     SetTargetLocation(((INLPointLocation)m_stakeoutPoint).Location);
                     m_designStaCtrl.Text = SCS900Strings.ValueLabelWithValueFormat(SCS900Strings.Lbl_DesignStation_Abbr, FormatStation(designStation.Station, PolyAlignment, false));

@@ -148,7 +148,7 @@ namespace Brimeto.SCS900.FeatureSet
       {
         WorkflowArgsQuickModifier ShowEarthworkMapArgs = WorkflowManager.Instance.CreateWorkflowArgsQuickModifier(typeof(ComputeCoverageMapArgs));
         ShowEarthworkMapArgs.SetBoolValue(MapOptionArgs.CVMap_NeedUpdateElevation, true);
-        IWorkflow ContourGenWorkflow = WorkflowManager.Instance.CreateWorkflow(WORKFLOW_TYPE.CONVERT_SEABED);
+        IWorkflow ContourGenWorkflow = WorkflowManager.Instance.CreateWorkflow(WORKFLOW_TYPE.COMPUTE_COVERAGE_MAP);
         ContourGenWorkflow.Args.SetData(XorStringDecoder.Decode("", 62492), pGCMap);
         ExecuteWorkflow(ContourGenWorkflow);
       }

@@ -339,6 +339,10 @@ namespace Brimeto.SCS900.FeatureSet
                GlobalData.SetReferenceLine(GlobalData.ReferencePolyLine, refAlignment);
             }
             workFlow.Args.SetData(StakeoutPreRequisitesArgs.AlignmentToStakeout, originalRefAlignment);
+            if (!ExecuteWorkflow(workFlow))
+            {
+               return true;
+            }
             GlobalData.LastStakeoutObject = shObj as IGCPolyline;
             var args = WorkflowManager.Instance.CreateWorkflowArgsQuickModifier(typeof(SelectObjectsWorkflowArgs));
             args.SetIntValue(SelectObjectsWorkflowArgs.LastObjectMethod, 23);

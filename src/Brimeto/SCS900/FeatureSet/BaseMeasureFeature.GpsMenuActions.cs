@@ -277,6 +277,11 @@ namespace Brimeto.SCS900.FeatureSet
                             }
                         }
                     }
+                    else
+                    {
+                        m_UIFactory.ShowErrorMessage(SCS900Strings.Err_NeedInstrumentConnection);
+                        return;
+                    }
 
                     if (compensatorEnabled)
                     {

@@ -363,7 +363,7 @@ namespace Brimeto.SCS900.FeatureSet
             //    do the name creation for us.
             pWorkFlow.Args.SetData(PointWorkflowArgs.Point_Sub_Type, subType);
             pWorkFlow.Args.SetData(PointWorkflowArgs.Point_Name_Type, pointNameType);
-            if ((refPoint != null && !string.IsNullOrEmpty(refPoint.Name)) || bHasOffsetData)
+            if (refPoint != null && (!string.IsNullOrEmpty(refPoint.Name) || bHasOffsetData))
             {
                 JOB_OFFSET_INFO jobOffsetInfo = new JOB_OFFSET_INFO();
                 if (IsMeasuringLine())

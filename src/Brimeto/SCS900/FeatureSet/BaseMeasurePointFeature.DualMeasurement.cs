@@ -173,7 +173,7 @@ namespace Brimeto.SCS900.FeatureSet
       }
 
       // Let the map update its temporary objects.
-      UpdateTempObjects(new NLLocation());
+      UpdateTempObjects(PredicateLocationFromHAVA(ha, va, m_ShotData1));
     }
 
     protected void UpdateDualMeasurementBarText()

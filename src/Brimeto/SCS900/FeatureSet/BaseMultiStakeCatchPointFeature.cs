@@ -1394,7 +1394,7 @@ namespace Brimeto.SCS900.FeatureSet
 			sightLoc = catchIntectionLoc.Traverse2D(catchIntectionAzimuth, 100);
 
 			side = NLMath.SideOfLineEx(newLoc, catchIntectionLoc, sightLoc);
-			if (side == NLMath.SideType.Left)
+			if (side == NLMath.SideType.Colinear)
 			{
 				return 0.0;  // avoid negative 0.0 value
 			}

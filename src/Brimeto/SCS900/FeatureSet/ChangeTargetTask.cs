@@ -901,7 +901,7 @@ namespace Brimeto.SCS900.FeatureSet
 			NLSmartString retMsg = null;
 			errorMsg = retMsg;
 
-			if (MeasureupSettings.Machine.IntValue == 2 || MeasureupSettings.Curb_n_Gutter_Counter_ID.IntValue == 1)
+			if (MeasureupSettings.Machine.IntValue == 2 || MeasureupSettings.Curb_n_Gutter_Counter_ID.IntValue == 1 || MeasureupSettings.Machine.IntValue == 4)
 			{
 				Framework.Converter.IDoubleFormatter formatter = Framework.Converter.Formatters.Instance.GetDoubleFormatter(Framework.Converter.DoubleFormatTypes.SignedNoThousandSep_5Decimals);
 				m_default_Target_Height = formatter.FromString(this.m_Target_height.ValueText.ToString());

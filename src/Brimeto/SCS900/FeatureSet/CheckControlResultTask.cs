@@ -134,7 +134,7 @@ namespace Brimeto.SCS900.FeatureSet
             panel.AddControl(UIFactory.CreateStaticNewLineControl());
             mx = UIFactory.CreateCheckBoxGroupControl();
             mx.AddCheckBox(SCS900Strings.Item_CheckAnotherPoint);
-            mx.SetChecked(0, WorkflowArgs.GPSSettingsArgs.UseFixedScale.BoolValue);
+            mx.SetChecked(0, WorkflowArgs.ControlPointArgs.CheckAnotherPt.BoolValue);
             panel.AddControl(mx);
             return true;
         }

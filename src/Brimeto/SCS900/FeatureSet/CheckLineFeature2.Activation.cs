@@ -134,6 +134,7 @@ namespace Brimeto.SCS900.FeatureSet
                         NLLocation tf = Alignment2.GetOffsetLocToOriginal(sta, 0);
                         DesignStationPoint = new StationPoint(AdjustToUserElevPref(tf), sta);
                     }
+                    m_checkPoint.UpdateDesignPtLocation(DesignStationPoint.Point);
                     SetTargetLocation(m_checkPoint.Location);
 
                     m_designStaCtrl.Text = SCS900Strings.ValueLabelWithValueFormat(SCS900Strings.Lbl_DesignStation_Abbr, FormatStation(DesignStationPoint.Station, Alignment2, false));

@@ -54,7 +54,7 @@ namespace Brimeto.SCS900.FeatureSet
 					|| m_sCheckReportType.Key == Guid.Empty)
 	                m_sCheckReportType = LinePolyline.AllInspectionCollections.FirstOrDefault(nameCol => nameCol.Key == LinePolyline.InspectionCollectionGuid);
 
-	            NLLocation designLoc = UpdateDesignLocation(GlobalData.designPtOnLine.Location, designPt.Location);
+	            NLLocation designLoc = designPt != null ? UpdateDesignLocation(GlobalData.designPtOnLine.Location, designPt.Location) : null;
 
 	            IGCPoint newPoint = new LocationPoint(designLoc != null ? designLoc : GlobalData.designPtOnLine.Location);
 	            m_checkPoint = new LinePtCheckPoint(LinePolyline, newPoint, designPt, reportTypeID, idAlignmentUsedForElevPref);

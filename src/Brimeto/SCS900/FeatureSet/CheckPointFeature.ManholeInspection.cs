@@ -60,7 +60,7 @@ namespace Brimeto.SCS900.FeatureSet
                             orientation = manHoleNode.Orientation == UtilityValueNotSet ? 0 : manHoleNode.Orientation;
                             xyTolerance = (manHoleNode.XYTolerance == null) ? 0 : manHoleNode.XYTolerance.Value;
                         }
-                        if (manHoleNode.CenterEntrance == false)
+                        if (manHoleNode != null && manHoleNode.CenterEntrance == false)
                         {
                             double diff = manHoleNode.CenterDiatance == UtilityValueNotSet ? 0 : manHoleNode.CenterDiatance;
                             double angle = manHoleNode.CenterAngle == UtilityValueNotSet ? 0 : orientation - manHoleNode.CenterAngle;

@@ -281,7 +281,7 @@ namespace Brimeto.SCS900.FeatureSet
             NLLocation pointOnCrossSectionAngle = stationLoc.Traverse2D(dCrossSectionAngle, 100);
 
             NLMath.SideType side = NLMath.SideOfLine(gpsLoc, stationLoc, pointOnCrossSectionAngle);
-            if (side == NLMath.SideType.SIDE_LEFT)
+            if (side == NLMath.SideType.Colinear)
                 return 0;
             else if (side == NLMath.SideType.SIDE_RIGHT)
             {

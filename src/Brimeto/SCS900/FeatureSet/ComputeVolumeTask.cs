@@ -171,7 +171,7 @@ namespace Brimeto.SCS900.FeatureSet
                     m_volumeTypeMenu = UIFactory.CreateDropDownMenuControl();
                     m_volumeTypeMenu.AddItem(SCS900Strings.Item_VolumeType_Stockpile);
                     m_volumeTypeMenu.AddItem(SCS900Strings.Item_VolumeType_MeasuredToElevation);
-                    if (SCS900ShapeObjectDB.Instance.GetDesignSurface().IsTTM())
+                    if (SCS900ShapeObjectDB.Instance.GetDesignSurface() != null && SCS900ShapeObjectDB.Instance.GetDesignSurface().IsTTM())
                     {
                         m_volumeTypeMenu.AddItem(SCS900Strings.Item_VolumeType_MeasuredToDesign);
                     }

@@ -364,9 +364,9 @@ namespace Brimeto.SCS900.FeatureSet
       errorMsg = null;
 
       string circleName = centerPointControl.ValueText.ToString();
-      if (SCS900ShapeObjectDB.Instance.DoesDxfArcNameExist(circleName))
+      if (SCS900ShapeObjectDB.Instance.DoesDxfCircleNameExist(circleName))
       {
-        circleName = SCS900ShapeObjectDB.Instance.GetNextAvailableDxfArcName(circleName);
+        circleName = SCS900ShapeObjectDB.Instance.GetNextAvailableDxfCircleName(circleName);
         centerPointControl.ValueText = (NLSmartString)NLSmartString.FromFixedText(circleName);
         ShowErrorMessage((NLSmartString)SCS900Strings.Err_CircleNameExistNextNameFormat(centerPointControl.ValueText));
 

@@ -371,7 +371,7 @@ namespace Brimeto.SCS900.FeatureSet
             workflow.Args.SetData(WFArgConstant.STAKEOUT_ROAD_OBJECT, PointModel);
 
             if (ExecuteWorkflow(workflow))
-                this.PointModel = Args.GetData(WFArgConstant.STAKEOUT_ROAD_OBJECT) as RoadStakeCatchPointCustomTieObjModel;
+                this.PointModel = workflow.Args.GetData(WFArgConstant.STAKEOUT_ROAD_OBJECT) as RoadStakeCatchPointCustomTieObjModel;
 
             IGCXSectionMap xsMap = CurrentMapControl.Map as IGCXSectionMap;
 

@@ -254,6 +254,21 @@ namespace Brimeto.SCS900.FeatureSet
 
             if (activate == false)
             {
+                // A stacked mode that failed and is still on top leaves the stack, and the one below is activated again
+                if (Features.Count > 0 && Features.Peek() == newFeature)
+                {
+                    if (newFeature.IsModeActive)
+                    {
+                        newFeature.Deactivate(false);
+                    }
+
+                    Features.Pop();
+                    if (backupFeature != null)
+                    {
+                        backupFeature.Activate(newFeature);
+                    }
+                }
+
                 return null;
             }
 

@@ -1466,7 +1466,7 @@ namespace Brimeto.SCS900.FeatureSet
                 }
             }
 
-            Brimeto.SCS900.Data.DataManagement.SCS900ShapeObjectDB.Instance.GetProjectionEngine().LocalizationApplyAdjustmentToCoordinateSystem("CamAlasXY", "CC2K", 0);
+            Brimeto.SCS900.Data.DataManagement.SCS900ShapeObjectDB.Instance.GetProjectionEngine().LocalizationApplyAdjustmentToCoordinateSystem(Brimeto.SCS900.Framework.WorkflowArgs.OpenWOWorkflowArgs.SelectedSite.StringValue, "CC2K", 0);
 
             string dcFileName = ((Param)Brimeto.SCS900.Framework.WorkflowArgs.OpenWOWorkflowArgs.SelectedSite).Value.ToString() + ".dc";
             string pointsFileName = ((Param)Brimeto.SCS900.Framework.WorkflowArgs.OpenWOWorkflowArgs.SelectedSite).Value.ToString() + ".xml";

@@ -132,6 +132,33 @@ namespace Brimeto.SCS900.FeatureSet.Tests
         }
 
         /// <summary>
+        /// The line catch point on the line due north from 1000 E 2000 N 100 Z (slope on the left) with the dual stake: the shot
+        /// 987 E 2000 N 100 Z, at station 0, is taken (Enter) and the dual stake stakes its mark there. The next shot, 980 E 2002 N,
+        /// left of the line and 2 m north of station 0's cross-section, shows the mark 7.280 m away at 105.95 degrees, 2 m ahead and 7 m in.
+        /// </summary>
+        [Fact]
+        public void LineDualStakeShowsHowFarAheadAShotLeftOfTheLineIs()
+        {
+            HostRun.FreshDevicesAndJob();
+            InstrumentsInterface.TheInstruments.ResetHAVA(); // no shot of an earlier job reaches the line feature as it opens
+            StakeStandIn.NewJobSettings();
+            try
+            {
+                string output = HostRun.Run("FEATURE_STAKE_OUT_CATCH_POINT", "Point=DS_A,2000,1000,100", "Point=DS_B,2100,1000,110", "Line=DS_L,DS_A,DS_B", "Stake=DS_L",
+                    "Station=2000,980,100,0", "Shot=90,90,7", "Menu=Btn_Settings", "Menu=Menu_CatchPointMarking", "Lbl_SelectCatchpointMethodPrompt=Item_DualStake", "Accept",
+                    "Key=Enter", "Item_StakePlacement_TopOfStake=96", "Accept", "Shot=0,90,2");
+
+                Assert.Contains("topbar: 105.9454° 7.280 | ValueLabelWithValueFormat(Lbl_Ahead_Abrv, 2.000) | ValueLabelWithValueFormat(Lbl_Inward_Abrv, 7.000)", output);
+            }
+            finally
+            {
+                StakeStandIn.NewJobSettings();
+                Site.RemovePoints("DS_A", "DS_B");
+                HostRun.FreshDevicesAndJob();
+            }
+        }
+
+        /// <summary>
         /// The check start on a plain job point C29 (1000 E 2000 N 100 Z, no inspection record), checked by the check point method:
         /// the check point feature opens on it and shows its design elevation, 100 m.
         /// </summary>

@@ -102,6 +102,28 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             Assert.Contains("ValueLabelWithValueFormat(Lbl_Inward_Abrv, 2.000) | ValueLabelWithValueFormat(Lbl_Station_Abbr, 10.000 m) | ValueLabelWithValueFormat(Lbl_Offset_Abbr, 2.000 m)", output);
         }
 
+        /// <summary>
+        /// At a fixed interval the stake of TH_L starts at its start station: from the shot 3 m due north of the instrument
+        /// (6998 N 6010 E 100, at station 10), TH_A (7000 N 6000 E 100) lies 10.198 m away at 281.31 degrees, level with it.
+        /// </summary>
+        [Fact]
+        public void StakeALineAtAFixedIntervalShowsTheWayToItsStartStation()
+        {
+            WorkflowArgsQuickModifier stakeSettings = WorkflowManager.Instance.CreateWorkflowArgsQuickModifier(typeof(StakeoutSettingArgs));
+            stakeSettings.SetBoolValue(StakeoutSettingArgs.LineIsFixedInterval, true);
+            try
+            {
+                string output = Run("FEATURE_CODE_FXL_NO_MAP", "Station=6995,6010,100,0", "Hold=7000.5,6010", "Menu=StakeLine", "Shot=0,90,3");
+
+                Assert.Contains("topbar: 281.3099° 10.198 | ", output);
+                Assert.Contains("ValueLabelWithValueFormat(Lbl_Cut_ParamFormat(1), 0.000) | ValueLabelWithValueFormat(Lbl_DesignElevation1_Abbr, 100.000 m)", output);
+            }
+            finally
+            {
+                stakeSettings.ResetParamValue(StakeoutSettingArgs.LineIsFixedInterval);
+            }
+        }
+
         [Fact]
         public void CheckAValveInACheckFeature()
         {

@@ -378,6 +378,29 @@ namespace Brimeto.SCS900.FeatureSet.Tests
         {
             Assert.Contains("Info_PosPrecIsOutOfTol", Check(0.06, 0.015));
         }
+
+        /// <summary>
+        /// The user last chose to check another point (and the calibration's scale is not fixed to 1):
+        /// the result shows the check another point box ticked.
+        /// </summary>
+        [Fact]
+        public void CheckAnotherPointBoxShowsTheLastChoice()
+        {
+            var modifier = WorkflowManager.Instance.CreateWorkflowArgsQuickModifier(typeof(ControlPointArgs));
+            bool checkAnother = ControlPointArgs.CheckAnotherPt.BoolValue;
+            bool fixedScale = GPSSettingsArgs.UseFixedScale.BoolValue;
+            modifier.SetBoolValue(ControlPointArgs.CheckAnotherPt, true);
+            modifier.SetBoolValue(GPSSettingsArgs.UseFixedScale, false);
+            try
+            {
+                Assert.Contains("Item_CheckAnotherPoint: [x] Item_CheckAnotherPoint", Check(0.06, 0.03));
+            }
+            finally
+            {
+                modifier.SetBoolValue(ControlPointArgs.CheckAnotherPt, checkAnother);
+                modifier.SetBoolValue(GPSSettingsArgs.UseFixedScale, fixedScale);
+            }
+        }
     }
 
     public class BenchMyRoverCheckResultTests

@@ -214,6 +214,35 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             Assert.Contains("Volume: 720.000", report);
         }
 
+        /// <summary>
+        /// In a job with no design surface the user taps the pad's boundary, which the task closes: the volume type
+        /// menu offers a stockpile and a volume to an elevation, and the stockpile's 3200 m3 is reported.
+        /// </summary>
+        [Fact]
+        public void WithNoDesignTheVolumeMenuOffersStockpileAndElevation()
+        {
+            SCS900ShapeObjectDB db = SCS900ShapeObjectDB.Instance;
+            IDesignSurface design = db.DesignSurface;
+            db.DesignSurface = null;
+            List<string> menu = null;
+            try
+            {
+                string report = Volume(17200, () => menu = StepByStepRun.Panel().AllControls().OfType<GCDropDownMenuControl>().First().ItemTexts());
+
+                Assert.Equal(new[] { "Item_VolumeType_Stockpile", "Item_VolumeType_MeasuredToElevation" }, menu);
+                Assert.Contains("Volume: 3200.000", report);
+            }
+            finally
+            {
+                db.DesignSurface = design;
+                db.DeleteJobPolyline(db.GetLineByName("I16B17200"));
+                foreach (string name in new[] { "I16C117200", "I16C217200", "I16C317200", "I16C417200", "I16P117200" })
+                {
+                    db.DeletePoint(db.GetPointByName(name));
+                }
+            }
+        }
+
         [Fact]
         public void ContoursAreNoCloserThanTheSurfacesRangeAllows()
         {

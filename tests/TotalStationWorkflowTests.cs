@@ -6,6 +6,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
     using Brimeto.SCS900.Driver.GPS;
     using Brimeto.SCS900.Driver.Instrument;
     using Brimeto.SCS900.Framework.Position;
+    using Brimeto.SCS900.Framework.Utilities;
     using Brimeto.SCS900.Framework.Workflow;
     using Brimeto.SCS900.Framework.WorkflowArgs;
     using Brimeto.SCS900.UI;
@@ -271,6 +272,36 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             Assert.Contains("finished: Accepted", output);
             Assert.Equal("Rod", ChangeTargetArgs.CustomTargetName.StringValue);
             Assert.Contains("<Name>Rod</Name>", ChangeTargetArgs.ChangeTargetXML.StringValue);
+        }
+
+        /// <summary>
+        /// With the excavator measure-up (machine 4) the user picks a target, keys in a target height of 1.25 m
+        /// and a vertical offset height of 0.4 m and accepts: the excavator's target and offset heights are 1.25 and 0.4.
+        /// </summary>
+        [Fact]
+        public void ExcavatorTargetAndOffsetHeightsAreStored()
+        {
+            Instrument.ConnectServo();
+            WorkflowArgsQuickModifier settings = WorkflowManager.Instance.CreateWorkflowArgsQuickModifier(typeof(MeasureupSettings));
+            WorkflowArgsQuickModifier target = WorkflowManager.Instance.CreateWorkflowArgsQuickModifier(typeof(ChangeTargetArgs));
+            int targetId = ChangeTargetArgs.TargetID.IntValue;
+            settings.SetIntValue(MeasureupSettings.Machine, 4);
+            try
+            {
+                string output = HostRun.Run("TS_CHANGE_TARGET_EXCAVATOR_MEASUREUP", "Lbl_TargetType=ptLeica360PrismRed",
+                    "Lbl_Vertical_Target_Height=1.25", "Lbl_Vertical_Height_Offset=0.4");
+
+                Assert.Contains("finished: Accepted", output);
+                Assert.Equal(1.25, ChangeTargetArgs.Height_of_Target_Excavator.DoubleValue, 5);
+                Assert.Equal(0.4, ChangeTargetArgs.Height_of_Vertical_Offset_Excavator.DoubleValue, 5);
+            }
+            finally
+            {
+                settings.SetIntValue(MeasureupSettings.Machine, 0);
+                target.SetDoubleValue(ChangeTargetArgs.Height_of_Target_Excavator, 0.0);
+                target.SetDoubleValue(ChangeTargetArgs.Height_of_Vertical_Offset_Excavator, 0.0);
+                target.SetIntValue(ChangeTargetArgs.TargetID, targetId);
+            }
         }
 
         [Fact]

@@ -40,5 +40,31 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             Assert.Contains("Lbl_DeltaNorthing: 0.460 m | Lbl_DeltaEasting: -0.613 m | Lbl_DeltaElev: 0.380 m | Lbl_DeltaHDist: 0.766 m", output);
             Assert.Matches(@"stored: \S+ N 1234\.049 E 3420\.537 Z 254\.756", output);
         }
+
+        /// <summary>
+        /// The check start opens the check of W1 (north from 2000 N 1000 E 100 Z to 2100 N 1000 E 110 Z) at its start station,
+        /// before any shot: the top bar shows the design elevation there, 100.000.
+        /// </summary>
+        [Fact]
+        public void TheCheckStartShowsTheDesignElevationAtTheLinesStartStation()
+        {
+            HostRun.FreshDevicesAndJob();
+            InspectionDataManager inspection = SCS900ShapeObjectDB.Instance.InspectionDataManager;
+            string output;
+            try
+            {
+                output = HostRun.Run("FEATURE_CHECK_LINE", "Utility=W1,2000,1000,100,2100,1000,110");
+            }
+            finally
+            {
+                GlobalData.NewCheckObject = null;
+                inspection.ActivePolyline = null;
+                inspection.ActiveRunPolyline = null;
+                inspection.ActiveObject = null;
+                HostRun.FreshDevicesAndJob();
+            }
+
+            Assert.Contains("ValueLabelWithValueFormat(Lbl_DesignElevation1_Abbr, 100.000)", output);
+        }
     }
 }

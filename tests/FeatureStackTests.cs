@@ -1,6 +1,9 @@
 namespace Brimeto.SCS900.FeatureSet.Tests
 {
+    using System.Linq;
+
     using Brimeto.SCS900.Driver.Instrument;
+    using Brimeto.SCS900.UI;
 
     using Xunit;
 
@@ -43,6 +46,29 @@ namespace Brimeto.SCS900.FeatureSet.Tests
         {
             Assert.Null(host.Change("StackFeature", "ftStakeoutGenerator"));
             Assert.Equal("OpenWorkOrderFeature", host.Top);
+        }
+
+        /// <summary>
+        /// Over the measure control point feature, a stake out point is stacked with no point to stake: it can't start,
+        /// so it leaves the stack and the measure control point feature is back on top, its top bar (X, Y, elevation) shown again.
+        /// </summary>
+        [Fact]
+        public void AStakeOutPointWithNoPointLeavesTheStackAndTheFeatureBelowShowsAgain()
+        {
+            InstrumentsInterface.TheInstruments.Connect();
+            try
+            {
+                host.Change("StackFeature", "FEATURE_MEASURE_CP");
+
+                Assert.Null(host.Change("StackFeature", "FEATURE_STAKE_OUT_POINT"));
+                Assert.Equal("MeasureControlPointFeature", host.Top);
+                Assert.Contains("ValueLabelWithValueFormat(Lbl_X, ?) | ValueLabelWithValueFormat(Lbl_Y, ?) | ValueLabelWithValueFormat(Lbl_Elevation_Abbr, ?)",
+                    host.MainForm.Topbars.OfType<GCScrollingTopbarControl>().Select(t => string.Join(" | ", t.Items.Select(i => i.Text))));
+            }
+            finally
+            {
+                InstrumentsInterface.TheInstruments.Disconnect();
+            }
         }
     }
 }

@@ -67,7 +67,7 @@ class CalibrationReportPanelTask : WorkflowPanelTask
         {
             Bmp_OutOfTolerance = UIFactory.CreateBitmapControl();
             //set bitmap to compound control
-            Bmp_OutOfTolerance.SetBitmap(isOutOfTolerance ? SCS900Bitmaps.In_Tolerance : SCS900Bitmaps.Out_Of_Tolerance, true);
+            Bmp_OutOfTolerance.SetBitmap(isOutOfTolerance ? SCS900Bitmaps.Out_Of_Tolerance : SCS900Bitmaps.In_Tolerance, true);
             Compound_Left.AddLeftControl(Bmp_OutOfTolerance);
         }
 

@@ -182,11 +182,11 @@ namespace Brimeto.SCS900.DataModel
             Point = new LocationPoint(new NLLocation(o.x - HOffset * Math.Sin(DeflectionAngle), o.y + HOffset * Math.Cos(DeflectionAngle), o.z));
         }
 
-        /// <summary>Starts again from the origin (the distance and direction stay).</summary>
+        /// <summary>Drops the new point (the distance and direction stay).</summary>
         public override void Reset()
         {
             base.Reset();
-            CreatePointInDirection();
+            Point = null;
         }
 
         protected override IEnumerable<KeyValuePair<string, double>> Results()

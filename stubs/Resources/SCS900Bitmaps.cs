@@ -25,7 +25,7 @@ namespace Brimeto.SCS900.Resources
         public static NLSmartBitmap Curve_Point_Red_Vga => Blank();
         public static NLSmartBitmap Curve_Point_Vga => Blank();
         public static NLSmartBitmap DesignPointType => Blank();
-        public static NLSmartBitmap In_Tolerance => Blank();
+        public static NLSmartBitmap In_Tolerance => Blank(nameof(In_Tolerance));
         public static NLSmartBitmap JunctionBoxCover => Blank();
         public static NLSmartBitmap JunctionBoxFloor => Blank();
         public static NLSmartBitmap JunctionBoxOuterEdge => Blank();
@@ -40,7 +40,7 @@ namespace Brimeto.SCS900.Resources
         public static NLSmartBitmap ManholeEccentricFloor => Blank();
         public static NLSmartBitmap ManholeEccentricOuterEdge => Blank();
         public static NLSmartBitmap MeasurePointType => Blank();
-        public static NLSmartBitmap Out_Of_Tolerance => Blank();
+        public static NLSmartBitmap Out_Of_Tolerance => Blank(nameof(Out_Of_Tolerance));
         public static NLSmartBitmap PointObject => Blank();
         public static NLSmartBitmap Quick_release_mount => Blank();
         public static NLSmartBitmap RoadObject => Blank();

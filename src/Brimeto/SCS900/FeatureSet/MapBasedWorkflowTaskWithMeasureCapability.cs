@@ -395,7 +395,7 @@ namespace Brimeto.SCS900.FeatureSet
 		{
 			if (GPSInterface.TheReceivers.IsFakeGPS || InstrumentsInterface.TheInstruments.IsManualConnection ()) {
 				var pointWorkflow = 
-					WorkflowManager.Instance.CreateWorkflow (WORKFLOW_TYPE.ConnectInstrument);
+					WorkflowManager.Instance.CreateWorkflow (WORKFLOW_TYPE.WF_SetManualInPos);
 				if (base.ExecuteWorkflow (pointWorkflow) == true) {
 					var pointData = pointWorkflow.Args.GetData (Param.ThePoint);
 					if (pointData != null) {

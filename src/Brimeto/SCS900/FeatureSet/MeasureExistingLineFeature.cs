@@ -123,7 +123,7 @@ namespace Brimeto.SCS900.FeatureSet
     {
       get
       {
-        return FEATURE_TYPE.SnakeFeature;
+        return FEATURE_TYPE.MeasureLineFeature;
       }
     }
 

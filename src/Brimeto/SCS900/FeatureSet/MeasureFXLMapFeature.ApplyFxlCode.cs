@@ -117,7 +117,7 @@ namespace Brimeto.SCS900.FeatureSet
 																	SCS900Strings.Warning_ApplyCodeToAllPointsFormat(featureCode), 
 																	MessageBoxType.YesNoCancelMessageBox
 																);
-				if (applyCodeAnswer != MessageBoxResultType.Cancel)
+				if (applyCodeAnswer == MessageBoxResultType.Yes)
 				{
 					applyThisCodeToAnyExistingFxlLine = true;
 					codedPolyline = Shape as IGCPolyline;

@@ -93,7 +93,7 @@ namespace Brimeto.SCS900.FeatureSet
 
                         //we only want to continue if the default code attribute has any attributes.
                         FxlCodeAttribute code = SCS900ShapeObjectDB.Instance.GetFxlFile().DefaultCodeAttribute;
-                        if (code.GetSupportedAttributeCount() <= 0)
+                        if (code == null || code.GetSupportedAttributeCount() <= 0)
                         {
                             return true;
                         }

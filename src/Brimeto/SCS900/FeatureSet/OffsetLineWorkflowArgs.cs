@@ -48,8 +48,8 @@ namespace Brimeto.SCS900.FeatureSet
             AddParam(VOffsetSlope);
             AddParam(VOffsetFormatType);
             AddParam(RecordPoint);
-            this.AddDataType(IS_TS, typeof(List<IGCPoint>));
-            this.SetData(IS_TS, null);
+            this.AddDataType(IS_TS, typeof(bool));
+            this.SetData(IS_TS, false);
         }
     }
 }

@@ -327,7 +327,7 @@ namespace Brimeto.SCS900.FeatureSet
         protected override void OnUpdateData()
         {
             // Nothing to calculate without a point
-            if (_model.Point == null)
+            if (_model.PointSelectionModel.Point == null)
             {
                 return;
             }

@@ -83,7 +83,7 @@ namespace Brimeto.SCS900.FeatureSet
                 }
             }
 
-            OnUpdateOpenedTaskPanel();
+            UpdateReportInformation();
             return false;
         }//protected override bool OnBack()
 

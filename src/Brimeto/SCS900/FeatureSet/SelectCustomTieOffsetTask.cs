@@ -128,7 +128,7 @@ namespace Brimeto.SCS900.FeatureSet
                 
                 if (!NLConstants.IsMissingValue(slope))
                 {
-                    if (!NLMath.IsZeroDistance(NLMath.Mod2PI(slope) - Math.PI / 2))
+                    if (!NLMath.IsZeroDistance(NLMath.Mod2PI(slope) - Math.PI / 2) && !NLMath.IsZeroDistance(NLMath.Mod2PI(slope) - 3 * Math.PI / 2))
                         return true;
                 }
             }

@@ -320,7 +320,7 @@ namespace Brimeto.SCS900.FeatureSet
             if (NLConstants.IsMissingValue(slope))
                 return false;
 
-            return !NLMath.IsZeroDistance(NLMath.Mod2PI(slope) - Math.PI / 2);
+            return !NLMath.IsZeroDistance(NLMath.Mod2PI(slope) - Math.PI / 2) && !NLMath.IsZeroDistance(NLMath.Mod2PI(slope) - 3 * Math.PI / 2);
         }
 
 

@@ -114,9 +114,9 @@ namespace Brimeto.SCS900.FeatureSet
         protected override void OnUpdateThirdTopControl(IGCCompoundControl topControl, IGCUIFactory UIFactory)
         {
             base.OnUpdateThirdTopControl(topControl, UIFactory);
-            if (!UIFactory.IsPortrait)
+            if (UIFactory.IsPortrait)
             {
-                //We do these stacked in the third control if the screen is wide.
+                //We do these stacked in the third control if the screen is narrow.
                 UpdateCutFillControls(topControl, UIFactory);
             }
         }

@@ -193,7 +193,7 @@ namespace Brimeto.SCS900.FeatureSet
                 FrBase.StakeoutRoadSettingWorkflowArgs.RoadSelectionTaskPath.Defined)
         {
             var customWithoutSlope = option == FrBase.StakeoutRoadSettingWorkflowArgs.StakeRoadDiscoverOp.Custom &&
-                                     stakoutCatchPoints.WorkingSlope == null;
+                                     (stakoutCatchPoints == null || stakoutCatchPoints.WorkingSlope == null);
             if ((customWithoutSlope || FrBase.StakeoutRoadSettingWorkflowArgs.RoadOuterSegmentAsTie.BoolValue) &&
                 m_crossSection.GetSlopes(XSegmentType.Sloe).Count<IXSectionSlope>() > 0)
             {

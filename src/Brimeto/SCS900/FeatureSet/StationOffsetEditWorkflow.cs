@@ -101,8 +101,7 @@ namespace Brimeto.SCS900.FeatureSet
 
         protected override void OnUpdateData()
         {
-            IGCPoint rovorPosition = OffsetPoint.Point;
-            if (rovorPosition != null)
+            if (OffsetPoint.AlignmentSelectionModel.Alignment == null)
                 return;
 
             if (_stationControl != null)

@@ -145,9 +145,7 @@ namespace Brimeto.SCS900.FeatureSet
 
 				UpdateWaitMessageBox(SCS900Strings.Msg_TakingMeasurementF2);
 
-				// The second measurement reuses MeasureCollimationC1 after the flip; the
-				// instrument is now in face 2, so this call supplies the face-2 reading.
-				if (!InstrumentsInterface.TheInstruments.MeasureCollimationC1())
+				if (!InstrumentsInterface.TheInstruments.MeasureCollimationC2())
 				{
 					_errorMsg = SCS900Strings.Err_UnableToMeasureCollimation;
 					return false;

@@ -79,7 +79,7 @@ namespace Brimeto.SCS900.FeatureSet
                 if (m_nlShotLoc.Is1d())
                 {
                     m_dDistError = INV_ANGLE_VALUE;
-                    NLLocation nlShotLocation = new NLLocation(0, 0, m_nlShotLoc.z);
+                    NLLocation nlShotLocation = new NLLocation(m_nlPointLoc.x, m_nlPointLoc.y, m_nlShotLoc.z);
                     InstrumentsInterface.TheInstruments.ComputeRms(m_nlPointLoc, nlShotLocation, out m_dPrecision_H, out m_dPrecision_V);
                 }
                 else

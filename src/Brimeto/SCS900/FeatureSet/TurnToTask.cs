@@ -235,7 +235,7 @@ namespace Brimeto.SCS900.FeatureSet
             m_DeltaVDistControl.ValueText = Formatters.Instance.GetDoubleFormatter(DoubleFormatTypes.UserVerticalDistanceType).ToString(m_dVertDist, true, true);
             m_dHA = NLMath.Mod2PI(m_dHA + m_dHAOffset);
             m_HAControl.ValueText = Formatters.Instance.GetDoubleFormatter(DoubleFormatTypes.UserAngleType).ToString(m_dHA, true, false);
-            m_VAControl.ValueText = Formatters.Instance.GetDoubleFormatter(DoubleFormatTypes.UserAngleType).ToString(m_dVA, true, false);
+            m_VAControl.ValueText = Formatters.Instance.GetDoubleFormatter(DoubleFormatTypes.UserZenithType).ToString(m_dVA, true, false);
             if (InstrumentsInterface.TheInstruments.StationSetupValid == false)
             {
                 m_PointNameControl.Enabled = false;

@@ -413,7 +413,7 @@ namespace Brimeto.SCS900.FeatureSet
         /// Connects to the selected device
         /// </summary>
         /// <returns>Returns whether connection was successful</returns>
-        private bool ConnectToDevice()
+        private bool ConnectToDevice(NLManualResetEvent resetEvent)
         {
             ulong deviceAddress;
             List<BtDevice> btDeviceList;
@@ -433,7 +433,6 @@ namespace Brimeto.SCS900.FeatureSet
                 count++;
             }
 
-            NLManualResetEvent resetEvent = new NLManualResetEvent(false);
             return GPSInterface.TheReceivers.ConnectToUtilityLocator(deviceAddress, resetEvent);
         }
 
@@ -536,7 +535,7 @@ namespace Brimeto.SCS900.FeatureSet
                 if (m_UtilityLocatorSetupTask.m_brandListCtrl.SelectedIndex == 0)
                 {
                     // Connect using bluetooth
-                    if (m_UtilityLocatorSetupTask.ConnectToDevice() == false)
+                    if (m_UtilityLocatorSetupTask.ConnectToDevice(m_eventCancelConnectDevice) == false)
                     {
                         // Failed connecting to utility locator
                         m_strReturnInfo = SCS900Strings.Err_FailedToConnectToUtilityLocator;

@@ -95,9 +95,9 @@ namespace Brimeto.SCS900.FeatureSet
                 VersionedComponentItem vItem = item as VersionedComponentItem;
                 if (null != vItem)
                 {
-                    if (vItem.VersionState != VersionCompare.Same)
+                    if (vItem.VersionState == VersionCompare.Same)
                     {
-                        return;
+                        continue;
                     }
 
                     IWorkflow workflow = WorkflowManager.Instance.CreateWorkflow(WORKFLOW_TYPE.VersionWarning);

@@ -671,7 +671,8 @@ namespace Brimeto.SCS900.FeatureSet.Workflows
                 {
                     //get from code
                     Brimeto.SCS900.Data.JobData.FxlJobFileHandler fileHandler = SCS900ShapeObjectDB.Instance.GetJobFxlHandler() as Brimeto.SCS900.Data.JobData.FxlJobFileHandler;
-                    lineCode = fileHandler.ReadCodeNameFromPolyHeaderRecord((GCJobPolyline)line);
+                    if (fileHandler != null)
+                        lineCode = fileHandler.ReadCodeNameFromPolyHeaderRecord((GCJobPolyline)line);
                     if(!string.IsNullOrEmpty(lineCode))
                     {
                         reportGpsData.AddItem(SCS900Strings.Lbl_LineCode, NLSmartString.FromFixedText(lineCode));

@@ -297,6 +297,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
                 string panel = Gps.Panel();
 
                 Assert.Contains("Residuals 0.012 m", panel);
+                Assert.Contains("[picture In_Tolerance()]", panel);
                 Assert.Contains("CP1", panel);
                 Assert.DoesNotContain("Msg_ThreeMeasurementsNeed", panel);
             }

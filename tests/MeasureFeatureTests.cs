@@ -74,6 +74,21 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             Assert.Same(stored, line.GetPoint(2));
         }
 
+        [Fact]
+        public void EditAttributesOnThePickedLineWithNoDefaultCodeOpensNothing()
+        {
+            HostRun.FreshDevicesAndJob();
+
+            // The line L1, picked to go on with, held halfway along; the job's FXL file has no default code: nothing to edit.
+            string output = HostRun.Run("FEATURE_CODE_FXL_MAP", "Point=A1,2100,1000,100", "Point=A2,2000,1000,100", "Line=L1,A1,A2", "Measure=L1",
+                "Hold=2050,1000", "Menu=EditAttributes");
+            SCS900ShapeObjectDB.Instance.DeleteJobPolyline(SCS900ShapeObjectDB.Instance.GetLineByName("L1"));
+            SCS900ShapeObjectDB.Instance.DeletePoint(SCS900ShapeObjectDB.Instance.GetPointByName("A1"));
+            SCS900ShapeObjectDB.Instance.DeletePoint(SCS900ShapeObjectDB.Instance.GetPointByName("A2"));
+
+            Assert.Contains("menu L1: EditAttributes", output);
+        }
+
         [Theory]
         [InlineData("FEATURE_EXISTING_FXL_MAP")]
         [InlineData("FEATURE_EXISTING_FXL_NO_MAP")]

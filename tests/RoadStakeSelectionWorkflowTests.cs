@@ -38,6 +38,8 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             string output = HostRun.Run("TestMapWorkflow");
 
             Assert.Contains("Lbl_Station_Abbr: 0 | ToolsSettings: [button] | Lbl_Offset_Abbr: 0.000 m", output);
+            // On a wide screen the elevation shows in the second row only, the third stays empty.
+            Assert.Contains("  : Lbl_Elevation | 10.000 m\n  : \n", output.Replace("\r\n", "\n"));
             Assert.Contains("finished: Accepted", output);
             Assert.IsType<RoadStakeHalValSurfaceObjModel>(args.GetData(StakeoutRoadSettingWorkflowArgs.RoadDiscoverStakeoutRoadModel));
         }

@@ -133,12 +133,10 @@ namespace Brimeto.SCS900.FeatureSet.Tests
                 Drive.Enter("Lbl_Station", "300");
                 Drive.Accept();
 
-                // The road ends at 257.080: refused, no results. The code sets the model back to the
-                // start station, but the edit step's refresh returns early once its point exists, so
-                // the box keeps 300.
+                // The road ends at 257.080: refused, no results, and the box is set back to the start station.
                 Assert.Contains("Err_EnteredRoadStationOutOfBound", Drive.Messages());
                 Assert.Equal("KeyInRoadWorkflow", WorkflowManager.Instance.ActiveWorkflow.GetType().Name);
-                Assert.Contains("Lbl_Station: 300.000 m", Shown());
+                Assert.Contains("Lbl_Station: 0.000 m", Shown());
             }
             finally
             {

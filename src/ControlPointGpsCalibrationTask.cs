@@ -283,7 +283,8 @@ internal class ControlPointGpsCalibrationTask : WorkflowPanelTask
 			this.SetBoolParamValue(WorkflowArgs.CalibrationArgs.CalibrationLocked, true);
 			return true;
 		}
-		return true;
+		base.ShowErrorMessage(SCS900Strings.Err_FailedToTakeMeasurement);
+		return false;
 	}
 
 	private IGCComboBoxControl ctlComboBoxGeoidFilename;

@@ -63,7 +63,7 @@ internal class CreateHorizontalAlignmentPanel : DynamicGridPanelTask
         base.OnCreatePanel(panel, UIFactory);
 
         RoadErrorInfo<HalElementData> statusInformation = null;
-        if (builder.SetHal(halTable.Elements, ref statusInformation))
+        if (builder != null && builder.SetHal(halTable.Elements, ref statusInformation))
             UpdateEndStation(builder);
 
         return true;

@@ -310,7 +310,7 @@ using Brimeto.SCS900.UI.Drawing;
                 }
 
                 // always store the road name.            
-                SetParamValue(KeyInRoadArgs.RoadName, m_tbxLayerName.ValueText);
+                SetParamValue(KeyInRoadArgs.RoadName, RoadModeRadios.SelectedIndex == m_idxCreateNew ? m_tbxLayerName.ValueText : (NLSmartString)m_pickCreated.SelectedItem);
             
             return true;
         }

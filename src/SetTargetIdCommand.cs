@@ -92,7 +92,7 @@ internal class SetTargetIdCommand : SynchronousCommand
 
         for (int i = 0; i < 3; i++)
         {
-            resp = resp + response[i];
+            resp = resp + response[response.Length - 3 + i];
         }
 
         return resp == "*04";

@@ -52,6 +52,7 @@ class StakeoutSelectionTask : StakeoutFeatureBase
         wfArgs.SetIntValue(SelectObjectsWorkflowArgs.LastObjectMethod, (int)featureType);
 
         StackMode(featureType);
+        GlobalData.NewStakeObject = null;
     }
 
     protected override IGCShapeObject CurrentObject

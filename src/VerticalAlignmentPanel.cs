@@ -200,10 +200,10 @@ class VerticalAlignmentPanel : DynamicGridPanelTask
 
 		// get new design path from args
 		SCS900Project project = SCS900Project.GetProject(AllSiteSettings.ProjectPath);
-		project.GetDesignPath(OpenWOWorkflowArgs.SelectedSite.StringValue, OpenWOWorkflowArgs.SelectedDesign.StringValue);
+		string designPath = project.GetDesignPath(OpenWOWorkflowArgs.SelectedSite.StringValue, OpenWOWorkflowArgs.SelectedDesign.StringValue);
 
 		string roadName = ((Param)KeyInRoadArgs.RoadName).Value.ToString();
-		string roadFilePath = roadName + RoadFileSuffix;
+		string roadFilePath = System.IO.Path.Combine(designPath, roadName + RoadFileSuffix);
 
 		if (roadDoc != null)
 		{

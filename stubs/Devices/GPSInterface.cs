@@ -462,14 +462,17 @@ namespace Brimeto.SCS900.Driver.GPS
 
         // ---- Connection and warnings ----
 
+        /// <summary>Disconnects; the static measurement of the session goes with it.</summary>
         public void DisconnectGps()
         {
             m_connected = false;
+            m_lastStaticData = null;
         }
 
         public void DisconnectGps(bool stoppedFeature)
         {
             m_connected = false;
+            m_lastStaticData = null;
         }
 
         public void PowerDownDevice()

@@ -8,7 +8,7 @@ namespace Brimeto.SCS900.Framework.WorkflowArgs
 {
     public static class AtmosphericCorrectionsArgs
     {
-        public const string FirstRun = "AtmosphericCorrectionsArgs.FirstRun";
+        public const string FirstRun = "applyConfigFunc";
 
         public static readonly BoolParam ApplyCnRCorrection = new BoolParam("AtmosphericCorrectionsArgs.ApplyCnRCorrection", null, false);
         public static readonly BoolParam ApplyMSLCorrection = new BoolParam("AtmosphericCorrectionsArgs.ApplyMSLCorrection", null, false);

@@ -104,6 +104,10 @@ namespace Brimeto.SCS900.FeatureSet
                     ExecuteWorkflow(atmoCorrectionWorkflow);
                     atmoCorrectionWorkflow.Args.SetData(AtmosphericCorrectionsArgs.FirstRun, null);
                 }
+                else
+                {
+                    ResetMeasureModeState();
+                }
             }
             else
             {

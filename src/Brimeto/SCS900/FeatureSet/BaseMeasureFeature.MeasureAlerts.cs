@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using Brimeto.Notelib;
 using Brimeto.SCS900.Driver.GPS;
 using Brimeto.SCS900.Driver.Instrument;
@@ -291,13 +292,13 @@ namespace Brimeto.SCS900.FeatureSet
 					BaseMeasureFeature feature = owner;
 					JOB_UTILITY_LOCATOR_DATA locatorData = default(JOB_UTILITY_LOCATOR_DATA);
 					locatorData.sRawRadioData = detectionArgs.RadioData;
-					locatorData.dDepth = detectionArgs.Depth != null ? double.Parse(detectionArgs.Depth) : NLConstants.MissingValue;
-					locatorData.dFaultFindSignal = detectionArgs.FaultFindSignal != null ? double.Parse(detectionArgs.FaultFindSignal) : NLConstants.MissingValue;
-					locatorData.dLocateCurrent = detectionArgs.LocateCurrent != null ? double.Parse(detectionArgs.LocateCurrent) : NLConstants.MissingValue;
-					locatorData.dPhase = detectionArgs.Phase != null ? double.Parse(detectionArgs.Phase) : NLConstants.MissingValue;
-					locatorData.dSignalStrength = detectionArgs.SignalStrength != null ? double.Parse(detectionArgs.SignalStrength) : NLConstants.MissingValue;
-					locatorData.dGain = detectionArgs.Gain != null ? double.Parse(detectionArgs.Gain) : NLConstants.MissingValue;
-					locatorData.dFrequencyInHz = detectionArgs.FrequencyInHz != null ? double.Parse(detectionArgs.FrequencyInHz) : NLConstants.MissingValue;
+					locatorData.dDepth = detectionArgs.Depth != null ? double.Parse(detectionArgs.Depth, CultureInfo.InvariantCulture) : NLConstants.MissingValue;
+					locatorData.dFaultFindSignal = detectionArgs.FaultFindSignal != null ? double.Parse(detectionArgs.FaultFindSignal, CultureInfo.InvariantCulture) : NLConstants.MissingValue;
+					locatorData.dLocateCurrent = detectionArgs.LocateCurrent != null ? double.Parse(detectionArgs.LocateCurrent, CultureInfo.InvariantCulture) : NLConstants.MissingValue;
+					locatorData.dPhase = detectionArgs.Phase != null ? double.Parse(detectionArgs.Phase, CultureInfo.InvariantCulture) : NLConstants.MissingValue;
+					locatorData.dSignalStrength = detectionArgs.SignalStrength != null ? double.Parse(detectionArgs.SignalStrength, CultureInfo.InvariantCulture) : NLConstants.MissingValue;
+					locatorData.dGain = detectionArgs.Gain != null ? double.Parse(detectionArgs.Gain, CultureInfo.InvariantCulture) : NLConstants.MissingValue;
+					locatorData.dFrequencyInHz = detectionArgs.FrequencyInHz != null ? double.Parse(detectionArgs.FrequencyInHz, CultureInfo.InvariantCulture) : NLConstants.MissingValue;
 					locatorData.iCurrentDirection = detectionArgs.CurrentDirection != null ? int.Parse(detectionArgs.CurrentDirection) : -1;
 					locatorData.iMode = detectionArgs.Mode != null ? int.Parse(detectionArgs.Mode) : -1;
 					locatorData.iFileIndex = detectionArgs.FileIndex != null ? int.Parse(detectionArgs.FileIndex) : -1;

@@ -1344,7 +1344,7 @@ namespace Brimeto.SCS900.FeatureSet
 			if (!IsInXSView && null != catchPointModel)
 			{
 				NLLocation targetLoc = StakeModel.StakingLocation;
-				if (targetLoc.IsValid() &&
+				if (null != targetLoc && targetLoc.IsValid() &&
 					newLoc.Inverse(targetLoc) < DETAILMODE_DISTANCE)
 				{
 					if (DetailModeDrawOperation.Enable == false)

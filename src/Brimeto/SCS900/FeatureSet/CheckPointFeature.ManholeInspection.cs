@@ -117,8 +117,8 @@ namespace Brimeto.SCS900.FeatureSet
                             manholeInspectionSettingsArgs.SetData(ManholeInspectionSettingsArgs.ManholeTypeKey, ManholeInspectionSettingsArgs.ManholeType.Offset);
                         else if (utilityNodePoint.NodeType == SupportedUtilityNodeType.CenteredManHole)
                         {
-                            double diff = manHole.CenterDiatance == UtilityValueNotSet ? 0 : manHole.CenterDiatance;
-                            double angle = manHole.Orientation == UtilityValueNotSet ? 0 : manHole.Orientation;
+                            double diff = manHole == null || manHole.CenterDiatance == UtilityValueNotSet ? 0 : manHole.CenterDiatance;
+                            double angle = manHole == null || manHole.Orientation == UtilityValueNotSet ? 0 : manHole.Orientation;
                             manholeInspectionSettingsArgs.SetData(ManholeInspectionSettingsArgs.ManholeTypeKey, ManholeInspectionSettingsArgs.ManholeType.Centered);
                             manholeInspectionSettingsArgs.SetData(ManholeInspectionSettingsArgs.DiffKey, diff);
                             manholeInspectionSettingsArgs.SetData(ManholeInspectionSettingsArgs.AngleKey, angle);

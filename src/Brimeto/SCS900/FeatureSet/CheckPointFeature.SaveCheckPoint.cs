@@ -52,8 +52,8 @@ namespace Brimeto.SCS900.FeatureSet
             js.ReportPassed = (bool)workflowArgs.GetData(Brimeto.SCS900.Framework.Workflow.Param.CheckResult);
             js.MeasuredPointSubType = checkModel.GetSubType();
 
-            js.CheckedPointDescription = (checkModel.CheckPtCode).ToString();
-            js.CheckedPointName = checkModel.CheckPtName.ToString();  
+            js.CheckedPointDescription = Brimeto.Notelib.NLSmartString.SafeToString(checkModel.CheckPtCode);
+            js.CheckedPointName = Brimeto.Notelib.NLSmartString.SafeToString(checkModel.CheckPtName);  
 
             js.PhotoFiles = (string[])workflowArgs.GetData(Brimeto.SCS900.Framework.Workflow.Param.PhotoFile);
 

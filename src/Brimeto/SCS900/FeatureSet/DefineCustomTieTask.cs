@@ -186,7 +186,7 @@ namespace Brimeto.SCS900.FeatureSet
             double offset = StakeoutRoadSettingWorkflowArgs.RoadMeasuredOffset.DoubleValue;
             RoadStakeOffsetObject offsetObject = null;
 
-            if (this.PointModel.DefinedOffset != null)
+            if (this.PointModel.DefinedOffset is SlopeBasedRoadStakeOffsetObject)
             {
                 offsetObject = new SlopeBasedRoadStakeOffsetObject(new HorizontalOffset(StakeHorizontalOffset.Horizontal, offset));
                 ((SlopeBasedRoadStakeOffsetObject)offsetObject).Slope = ((SlopeBasedRoadStakeOffsetObject)this.PointModel.DefinedOffset).Slope;

@@ -162,6 +162,8 @@ namespace Brimeto.SCS900.FeatureSet
                 if (EZLevelSettingsArgs.Remasure.BoolValue)
                 {
                     height = EZLevelSettingsArgs.TargetHeight.DoubleValue;
+                    if (ChangeTargetArgs.ChangeTargetType.IntValue == (int)PrismTypes.RoundSlopeHeight)
+                        height = NLHelper.ConvertVerticalToSlopeHeight(height);
                 }
                 else if (currentMeasureMode == MEASUREMODE.STANDARD)
                 {

@@ -563,6 +563,15 @@ namespace Brimeto.SCS900.FeatureSet
             if (AdjustCalibration(true) == false)
             {
                 Brimeto.SCS900.Data.DataManagement.SCS900ShapeObjectDB.Instance.GetProjectionEngine().LocalizationRemovePointFromControlPointList(pointName);
+                if (isExistingPt == false)
+                {
+                    displayOptions.RemoveAt(displayOptions.Count - 1);
+                    measurementTargets.RemoveAt(measurementTargets.Count - 1);
+                    if (l2H)
+                        horizontalCount -= 1;
+                    if (l3V)
+                        verticalCount -= 1;
+                }
             }
         }
 

@@ -168,7 +168,7 @@ namespace Brimeto.SCS900.FeatureSet
 
 					if (applyThisCodeToAnyExistingFxlLine)
 					{
-						for (int i=0; i < codedPolyline.PointCount; ++i)
+						for (int i=0; codedPolyline != null && i < codedPolyline.PointCount; ++i)
 						{
 							IGCPoint point = codedPolyline.GetPoint(i);
 

@@ -729,7 +729,8 @@ namespace Brimeto.SCS900.FeatureSet
                         CreateCatchPointModel_ForMapRawData();
                         break;
                 }
-                SetIntParamValue(WorkflowArgs.StakeoutRoadSettingWorkflowArgs.RoadDiscoverObjOption, 1);
+                if (WorkflowArgs.StakeoutRoadSettingWorkflowArgs.RoadSelectedElevation.DoubleValue != NLConstants.MissingValue)
+                    SetIntParamValue(WorkflowArgs.StakeoutRoadSettingWorkflowArgs.RoadDiscoverObjOption, 1);
             }
             return true;
         }

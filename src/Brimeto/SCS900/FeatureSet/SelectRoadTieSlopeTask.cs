@@ -324,17 +324,19 @@ namespace Brimeto.SCS900.FeatureSet
       }
       
       ((IGCComboBoxControl)_slopeCombo_Control).RemoveAll();
-      foreach (IXSectionSlope segment in RoadStakeCatchPointModel.GetSlopes())
-        ((IGCComboBoxControl)_slopeCombo_Control).AddItem(segment.Name);
+      if (RoadStakeCatchPointModel != null)
+        foreach (IXSectionSlope segment in RoadStakeCatchPointModel.GetSlopes())
+          ((IGCComboBoxControl)_slopeCombo_Control).AddItem(segment.Name);
       int selIndex = 0;
       int index = 0;
-      foreach (IXSectionSlope segment in RoadStakeCatchPointModel.GetSlopes())
-      {
-        if (RoadStakeCatchPointModel.WorkingSlope != null &&
-          RoadStakeCatchPointModel.WorkingSlope == segment)
-          selIndex = index;
-        index++;
-      }
+      if (RoadStakeCatchPointModel != null)
+        foreach (IXSectionSlope segment in RoadStakeCatchPointModel.GetSlopes())
+        {
+          if (RoadStakeCatchPointModel.WorkingSlope != null &&
+            RoadStakeCatchPointModel.WorkingSlope == segment)
+            selIndex = index;
+          index++;
+        }
       ((IGCComboBoxControl)_slopeCombo_Control).SelectedIndex = selIndex;
       topControl.AddRightControl(_slopeCombo_Control);
     }

@@ -19,7 +19,7 @@ namespace Brimeto.SCS900.FeatureSet
     {
         #region Constructor, InitCode, and InitMap
         /// <summary>
-        /// Constructor: Display a 3D map centered on the current user location. No cleanup.
+        /// Constructor: Display a 3D map centered on the current user location.
         /// </summary>
         /// <param name="args"></param>
         public ShowUserLocation3DViewTask(IWorkflowArgs args)
@@ -41,6 +41,17 @@ namespace Brimeto.SCS900.FeatureSet
             // Instruments.
             InstrumentsInterface.TheInstruments.NewPositionData -= UpdateTotalStation;
             InstrumentsInterface.TheInstruments.NewPositionData += UpdateTotalStation;
+        }
+
+        /// <summary>
+        /// Detach from the data streams attached in OnInit.
+        /// </summary>
+        protected override void OnDestroy()
+        {
+            GPSInterface.TheReceivers.NewPositionData -= UpdateReceiver;
+            InstrumentsInterface.TheInstruments.NewPositionData -= UpdateTotalStation;
+
+            base.OnDestroy();
         }
 
         /// <summary>

@@ -98,7 +98,7 @@ namespace Brimeto.SCS900.FeatureSet
         protected override bool OnValidateData(out NLSmartString errorMsg)
         {
             errorMsg = null;
-            if ( DisplaySlopeValueSettingsArgs.StakeReportDisplaySlopeType.IntValue == (int)SlopeDisplayMethodType.BySlopeAndRatio_DisplaySlopePercentage &&
+            if ( ((EntryItem<int>)m_SlopeDisplayMethodCombo.SelectedItem).Key == (int)SlopeDisplayMethodType.BySlopeAndRatio_DisplaySlopePercentage &&
                 !m_SlopeControl.RecalculateSlope())
             {
                 errorMsg = SCS900Strings.Err_NotAValidValue;

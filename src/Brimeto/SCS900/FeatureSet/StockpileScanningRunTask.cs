@@ -995,7 +995,11 @@ namespace Brimeto.SCS900.FeatureSet
                     break;
                 }
 
-                AddScanPointShotPositions(shotPosArray, scanPointShots, m_scanPointGridPositions);
+                if (!AddScanPointShotPositions(shotPosArray, scanPointShots, m_scanPointGridPositions) && m_scanPointGridPositions.Count == 0)
+                {
+                    bResult = false;
+                    break;
+                }
 
                 m_DRScanPointsStopEvent.Reset();
                 if (!InstrumentsInterface.TheInstruments.TakeDRScanPoints(dDefaultPredictedDistance, scanPointShots, this.OnNewDRScanPointResult, m_DRScanPointsStopEvent))

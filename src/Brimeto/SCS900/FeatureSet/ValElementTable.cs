@@ -153,6 +153,8 @@ namespace Brimeto.SCS900.FeatureSet
             for (int iRow = 1; iRow < DataTable.Rows.Count; ++iRow)
             {
                 ValElementRow curRow = GetRowAt(iRow) as ValElementRow;
+                if (curRow.ElementType == ValElementType.Empty)
+                    continue;
 
                 curRow.SetStationCellValue(curRow.GetStationCellValue() + dOffset);
             }

@@ -541,5 +541,19 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             Assert.Contains("Msg_NotEnoughSVs", output);
             Assert.False(engine.IsCalibrated());
         }
+
+        [Fact]
+        public void WithoutAStaticPositionItIsRefusedAndNothingIsCalibrated()
+        {
+            IProjectionEngine engine = SCS900ShapeObjectDB.Instance.GetProjectionEngine();
+            engine.Initialize();
+            Gps.Reset();
+
+            string output = HostRun.Run("NoControlPointCalibrationWorkflow", "Lbl_PointName=CAL1", "Lbl_Easting=1000", "Lbl_Northing=2000", "Lbl_Elevation=100");
+
+            Assert.Contains("Err_FailedToTakeMeasurement", output);
+            Assert.Contains("still open", output);
+            Assert.False(engine.IsCalibrated());
+        }
     }
 }

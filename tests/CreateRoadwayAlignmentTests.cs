@@ -113,6 +113,27 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             Assert.Equal(228.5398, arc.EndStation + 50.0, 3);
             Assert.Equal(1100.0, line.GetSegment(2).Point2.Location.y, 3);
         }
+
+        [Fact]
+        public void AChosenExistingRoadIsTheRoadNameStored()
+        {
+            RoadKeyIn.Settings();
+            RoadKeyIn.Open("R1");
+            RoadKeyIn.Horizontal();
+            Drive.Enter("Grid", "0,Column_Elevation=100;1,Col_Type=Lbl_GradeBreak;1,Col_StationVPI=228.54;1,Column_Elevation=100");
+            Drive.Accept();
+
+            // A name typed for a new road, then the existing road chosen instead.
+            Drive.Open("CreateRoadwayAlignmentWorkflow");
+            Drive.Enter("Lbl_RoadName_Abbr", "R9");
+            Drive.Enter(Drive.Controls().OfType<Brimeto.SCS900.UI.GCRadioButtonGroupControl>().Single(), "Item_SelectExistingRoadway");
+            Drive.Enter("Lbl_RoadName_Abbr", "R1");
+            Drive.Accept();
+
+            Assert.Equal("Task_CreateHorizontalAlignment", Drive.Task());
+            Assert.Equal("R1", KeyInRoadArgs.RoadName.StringValue);
+            Drive.CloseAll();
+        }
     }
 
     public class RoadwayAlignmentRefusalTests

@@ -45,6 +45,29 @@ namespace Brimeto.SCS900.FeatureSet.Tests
         }
 
         [Fact]
+        public void OnARoadWithoutElevationAcceptKeepsTheMissingElevationDiscoverOption()
+        {
+            IWorkflowArgs args = RoadCaller.Give("TestMapWorkflow");
+            var flat = new SCS900Polyline();
+            flat.AddSegment(new NLLineSegment(new NLLocation(1000.0, 2000.0), new NLLocation(1000.0, 2100.0), false, 0, 0));
+            args.SetData(StakeoutRoadSettingWorkflowArgs.SakeoutRoadAlignmentData, new SCS900PolyAlignment(flat));
+            try
+            {
+                string output = HostRun.Run("TestMapWorkflow");
+
+                Assert.Contains("finished: Accepted", output);
+                Assert.Equal(3, StakeoutRoadSettingWorkflowArgs.RoadDiscoverObjOption.IntValue);
+            }
+            finally
+            {
+                var settings = Drive.Params(typeof(StakeoutRoadSettingWorkflowArgs));
+                settings.ResetParamValue(StakeoutRoadSettingWorkflowArgs.RoadDiscoverObjOption);
+                settings.ResetParamValue(StakeoutRoadSettingWorkflowArgs.RoadSelectedElevOption);
+                settings.ResetParamValue(StakeoutRoadSettingWorkflowArgs.RoadSelectedElevationEntered);
+            }
+        }
+
+        [Fact]
         public void EnteredStationAndOffsetAreKept()
         {
             RoadCaller.Give("TestMapWorkflow");

@@ -129,6 +129,29 @@ namespace Brimeto.SCS900.FeatureSet.Tests
         }
 
         [Fact]
+        public void OnARoadWithoutElevationTheOffsetMeasuredFromHomeIsAPlainOffset()
+        {
+            var settings = Drive.Params(typeof(StakeoutRoadSettingWorkflowArgs));
+            settings.SetBoolValue(StakeoutRoadSettingWorkflowArgs.RoadSelectionFromHome, true);
+            settings.SetDoubleValue(StakeoutRoadSettingWorkflowArgs.RoadMeasuredOffset, 4.0);
+            var flat = new JobPolyline { Name = "E3Flat", Type = PolylineType.Road };
+            flat.AddSegment(new NLLineSegment(new NLLocation(1000.0, 2000.0), new NLLocation(1000.0, 2100.0), false, 0, 0));
+            try
+            {
+                // The default tie's offset is a plain one here, and the measured offset is applied as one.
+                OpenOnACrossSection(null, new SCS900PolyAlignment(flat));
+
+                Assert.Equal("Workflow_DefineSideSlopes", Drive.Task());
+            }
+            finally
+            {
+                settings.SetBoolValue(StakeoutRoadSettingWorkflowArgs.RoadSelectionFromHome, false);
+                settings.SetDoubleValue(StakeoutRoadSettingWorkflowArgs.RoadMeasuredOffset, 0.0);
+                Drive.CloseAll();
+            }
+        }
+
+        [Fact]
         public void WithoutAHingePointItIsRefused()
         {
             IWorkflow workflow = OpenOnACrossSection(new RoadStakeCatchPointCustomTieObjModel((IGCXSection)null));

@@ -255,6 +255,17 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             Assert.Contains("Lbl_DisplayRatioAs: Item_RunToRise", again);
             Assert.Equal(1, DisplaySlopeValueSettingsArgs.StakeReportDisplaySlopeRatioType.IntValue);
         }
+
+        [Fact]
+        public void ABadToleranceIsRefusedWhenSlopeAndRatioIsChosen()
+        {
+            HostRun.Run("DisplaySlopeValueSettingsWorkflow", "Lbl_SlopeDisplayMethod=Item_AlwaysDisplayRatio");
+
+            string output = HostRun.Run("DisplaySlopeValueSettingsWorkflow", "Lbl_SlopeDisplayMethod=Item_SlopeAndRatio", "Lbl_DisplayTolerance=abc");
+
+            Assert.Contains("Err_NotAValidValue", output);
+            Assert.Contains("still open", output);
+        }
     }
 
     public class Show3DViewSettingsTests
@@ -305,6 +316,31 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             finally
             {
                 GPSInterface.TheReceivers.DisconnectGps();
+            }
+        }
+
+        [Fact]
+        public void ARemeasureWithASlopeHeightTargetKeepsTheVerticalHeight()
+        {
+            HostRun.FreshDevicesAndJob();
+            var modifier = WorkflowManager.Instance.CreateWorkflowArgsQuickModifier(typeof(EZLevelSettingsArgs));
+            modifier.SetBoolValue(EZLevelSettingsArgs.Remasure, true);
+            modifier.SetDoubleValue(EZLevelSettingsArgs.TargetHeight, 1.5);
+            var target = WorkflowManager.Instance.CreateWorkflowArgsQuickModifier(typeof(ChangeTargetArgs));
+            target.SetIntValue(ChangeTargetArgs.ChangeTargetType, (int)PrismTypes.RoundSlopeHeight);
+            try
+            {
+                string output = HostRun.Run("EZLevelSettingsWorkflow");
+
+                // 1.5 m vertical is shown as its slope height (radius 0.1: sqrt(1.5² + 0.1²)) and stored back as 1.5 (to the shown millimetre).
+                Assert.Contains("lbl_SlopeHeight: 1.503", output);
+                Assert.Equal(1.5, EZLevelSettingsArgs.TargetHeight.DoubleValue, 3);
+            }
+            finally
+            {
+                modifier.SetBoolValue(EZLevelSettingsArgs.Remasure, false);
+                modifier.SetDoubleValue(EZLevelSettingsArgs.TargetHeight, 0.0);
+                target.SetIntValue(ChangeTargetArgs.ChangeTargetType, 0);
             }
         }
 

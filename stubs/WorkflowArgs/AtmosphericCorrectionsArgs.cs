@@ -8,6 +8,7 @@ namespace Brimeto.SCS900.Framework.WorkflowArgs
 {
     public static class AtmosphericCorrectionsArgs
     {
+        /// <summary>The action run once the corrections are applied, under the key AtmosphericCorrectionsTask reads it by.</summary>
         public const string FirstRun = "applyConfigFunc";
 
         public static readonly BoolParam ApplyCnRCorrection = new BoolParam("AtmosphericCorrectionsArgs.ApplyCnRCorrection", null, false);

@@ -51,6 +51,9 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             var flat = new SCS900Polyline();
             flat.AddSegment(new NLLineSegment(new NLLocation(1000.0, 2000.0), new NLLocation(1000.0, 2100.0), false, 0, 0));
             args.SetData(StakeoutRoadSettingWorkflowArgs.SakeoutRoadAlignmentData, new SCS900PolyAlignment(flat));
+            var settings = Drive.Params(typeof(StakeoutRoadSettingWorkflowArgs));
+            settings.ResetParamValue(StakeoutRoadSettingWorkflowArgs.RoadSelectedElevOption);
+            settings.ResetParamValue(StakeoutRoadSettingWorkflowArgs.RoadSelectedElevationEntered);
             try
             {
                 string output = HostRun.Run("TestMapWorkflow");
@@ -60,7 +63,6 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             }
             finally
             {
-                var settings = Drive.Params(typeof(StakeoutRoadSettingWorkflowArgs));
                 settings.ResetParamValue(StakeoutRoadSettingWorkflowArgs.RoadDiscoverObjOption);
                 settings.ResetParamValue(StakeoutRoadSettingWorkflowArgs.RoadSelectedElevOption);
                 settings.ResetParamValue(StakeoutRoadSettingWorkflowArgs.RoadSelectedElevationEntered);

@@ -133,6 +133,7 @@ namespace Brimeto.SCS900.FeatureSet.Tests
         {
             var settings = Drive.Params(typeof(StakeoutRoadSettingWorkflowArgs));
             settings.SetBoolValue(StakeoutRoadSettingWorkflowArgs.RoadSelectionFromHome, true);
+            settings.SetBoolValue(StakeoutRoadSettingWorkflowArgs.RoadIsFixedInterval, false);
             settings.SetDoubleValue(StakeoutRoadSettingWorkflowArgs.RoadMeasuredOffset, 4.0);
             var flat = new JobPolyline { Name = "E3Flat", Type = PolylineType.Road };
             flat.AddSegment(new NLLineSegment(new NLLocation(1000.0, 2000.0), new NLLocation(1000.0, 2100.0), false, 0, 0));

@@ -247,7 +247,11 @@ internal class ControlPointGpsCalibrationTask : WorkflowPanelTask
 			SCS900ShapeObjectDB.Instance.GetProjectionEngine().LocalizationClearControlPointList();
 			SCS900ShapeObjectDB.Instance.GetProjectionEngine().LocalizationAddPointToControlPointList(WorkflowArgs.CalibrationArgs.ControlPtName.StringValue, WorkflowArgs.CalibrationArgs.ControlPtNorthing.DoubleValue, WorkflowArgs.CalibrationArgs.ControlPtEasting.DoubleValue, WorkflowArgs.CalibrationArgs.ControlPtElevation.DoubleValue, gpsDeviceData.GPSData.m_dLat, gpsDeviceData.GPSData.m_dLng, gpsDeviceData.GPSData.m_dHt, ProjectionLocalizationDimension.TwoDimensionsPlusElevation);
 			TdsProjectionError projectionError;
-			SCS900ShapeObjectDB.Instance.GetProjectionEngine().LocalizationAdjustHorizontalAndVertical(out projectionError);
+			if (!SCS900ShapeObjectDB.Instance.GetProjectionEngine().LocalizationAdjustHorizontalAndVertical(out projectionError))
+			{
+				base.ShowErrorMessage(SCS900Strings.Err_UnableToCalibrate);
+				return false;
+			}
 			SCS900ShapeObjectDB.Instance.GetProjectionEngine().LocalizationApplyAdjustmentToCoordinateSystem(WorkflowArgs.OpenWOWorkflowArgs.SelectedSite.StringValue, "\\coord.prj", 0U);
 			string calibrationFileName = WorkflowArgs.OpenWOWorkflowArgs.SelectedSite.Value.ToString() + XorStringDecoder.Decode("", 62211);
 			string fileName = WorkflowArgs.OpenWOWorkflowArgs.SelectedSite.Value.ToString() + "\\coord.dat";

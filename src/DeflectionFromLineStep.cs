@@ -221,7 +221,7 @@ internal class DeflectionFromLineStep : AlignmentLineSelectionTask
     {
         errorMsg = null;
 
-        if (this.enterStationControl != null)
+        if (this.enterStationControl != null && this.SelectionModel.Alignment != null)
         {
             double curStation = Brimeto.SCS900.Framework.Converter.Formatters.Instance.GetDoubleFormatter(DoubleFormatTypes.ShoreTransitStationMeters).FromString(this.enterStationControl.CurrentStation.ToString());
             Brimeto.Notelib.NLLocation stakeoutLoc = this.SelectionModel.Alignment.GetOffsetLocToOriginal(curStation, 0d);

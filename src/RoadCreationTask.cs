@@ -293,7 +293,8 @@ using Brimeto.SCS900.UI.Drawing;
 
                             if (dialogShowed)
                             {
-                                ShowMessageBox(SCS900Strings.Warning_Road_Setting_Notmatch, MessageBoxType.RetryCancelButtons);
+                                if (ShowMessageBox(SCS900Strings.Warning_Road_Setting_Notmatch, MessageBoxType.RetryCancelButtons) == MessageBoxResultType.Cancel)
+                                    return false;
                             }
                         }
 

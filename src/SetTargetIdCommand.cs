@@ -260,7 +260,11 @@ internal class SetTargetIdCommand : SynchronousCommand
 
         testPort.Close();
 
-        DoSerialIO(ConstructSCDCommand(ConnectionStep.Configure, 100), testPort, 0, true);
+        if (!DoSerialIO(ConstructSCDCommand(ConnectionStep.Configure, 100), testPort, 0, true))
+        {
+            m_ErrorMsg = SCS900Strings.Err_FailedToConnectToXFormat(portString);
+            return false;
+        }
 
         UpdateWaitMessageBox(SCS900Strings.Info_ConfiguredDeviceXFormat(portString));
 

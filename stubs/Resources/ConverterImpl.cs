@@ -168,7 +168,7 @@ namespace Brimeto.SCS900.Framework.Converter
                     value /= 100.0;
                     break;
                 case ValueKind.Station:
-                    ok = TryParseNumber(t.Replace("+", string.Empty), out value);
+                    ok = TryParseNumber(StripUnit(t).Replace("+", string.Empty), out value);
                     if (t.StartsWith("+", StringComparison.Ordinal))
                     {
                         ok = false;

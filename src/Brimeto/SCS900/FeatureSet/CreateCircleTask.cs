@@ -126,7 +126,7 @@ namespace Brimeto.SCS900.FeatureSet
         }
       }
 
-      centerPointControl.Visible = false;
+      centerPointControl.Visible = circleModel.CenterPoint != null;
       topControl.AddRightControl(centerPointControl);
 
       return;

@@ -107,7 +107,8 @@ namespace Brimeto.SCS900.FeatureSet {
                         string shotName = InstrumentsInterface.TheInstruments.GetTsSetupHelper().GetShotNameAt(i);
                         IGCPoint nlPt = SCS900ShapeObjectDB.Instance.GetPointByName(shotName);
 
-                        nlPts.Add(nlPt);
+                        if (nlPt != null)
+                            nlPts.Add(nlPt);
                     }
                 }
             }

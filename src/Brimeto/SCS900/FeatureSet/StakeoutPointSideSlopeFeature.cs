@@ -541,11 +541,12 @@ namespace Brimeto.SCS900.FeatureSet
 
             if (!((INLPointLocation)UnadjustedStakeoutPoint).Location.Is3d())
             {
-                UpdatePointIfNeeded(true);
-                
-                _hingeLocation = new NLLocation(_hingeLocation.x, _hingeLocation.y, ((INLPointLocation)m_stakeoutPoint).Location.z);
+                if (UpdatePointIfNeeded(true))
+                {
+                    _hingeLocation = new NLLocation(_hingeLocation.x, _hingeLocation.y, ((INLPointLocation)m_stakeoutPoint).Location.z);
 
-                m_stakeHelper.ReInitSlopes();
+                    m_stakeHelper.ReInitSlopes();
+                }
             }
 
             args.ResetParamValue(PointManagerWorkflowArgs.ControlPointsOnly);
@@ -572,12 +573,13 @@ namespace Brimeto.SCS900.FeatureSet
 
             if (!((INLPointLocation)UnadjustedStakeoutPoint).Location.Is3d())
             {
-                UpdatePointIfNeeded(true);
+                if (UpdatePointIfNeeded(true))
+                {
+                    _hingeLocation = new NLLocation(_hingeLocation.x,
+                        _hingeLocation.y, ((INLPointLocation)m_stakeoutPoint).Location.z);
 
-                _hingeLocation = new NLLocation(_hingeLocation.x,
-                    _hingeLocation.y, ((INLPointLocation)m_stakeoutPoint).Location.z);
-
-                m_stakeHelper.ReInitSlopes();
+                    m_stakeHelper.ReInitSlopes();
+                }
             }
 
             CurrentMapFrame().Map.Redraw();

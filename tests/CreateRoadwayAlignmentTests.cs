@@ -133,6 +133,25 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             Assert.Equal("Task_CreateHorizontalAlignment", Drive.Task());
             Assert.Equal("R1", KeyInRoadArgs.RoadName.StringValue);
             Drive.CloseAll();
+
+            // Now keyed in by PI: the road's segment entry does not match, and cancel in the warning stays on the choice.
+            Drive.Params(typeof(KeyInRoadArgs)).SetIntValue(KeyInRoadArgs.HalSegmentEntryMethod, 2);
+            Drive.Open("CreateRoadwayAlignmentWorkflow");
+            Drive.Enter(Drive.Controls().OfType<Brimeto.SCS900.UI.GCRadioButtonGroupControl>().Single(), "Item_SelectExistingRoadway");
+            Drive.Enter("Lbl_RoadName_Abbr", "R1");
+            Brimeto.SCS900.UI.GCUIFactory.Answer = Brimeto.SCS900.UI.MessageBoxResultType.Cancel;
+            try
+            {
+                Drive.Accept();
+            }
+            finally
+            {
+                Brimeto.SCS900.UI.GCUIFactory.Answer = null;
+            }
+
+            Assert.Contains("Warning_Road_Setting_Notmatch", Drive.Messages());
+            Assert.Equal("Task_RoadwayCreationOption", Drive.Task());
+            Drive.CloseAll();
         }
     }
 

@@ -273,10 +273,16 @@ namespace Brimeto.SCS900.FeatureSet.Tests
             IGCPoint centre = Point("B8CA", 12000, 12700, 10);
             IGCPoint rim = Point("B8CB", 12030, 12740, 10);
             string panel = null;
+            bool nameShown = false;
 
-            Create(UIBitmapButton.iconPointCreationCircle, new[] { centre, rim }, workflow => panel = Panel(workflow), centre.Location, rim.Location);
+            Create(UIBitmapButton.iconPointCreationCircle, new[] { centre, rim }, workflow =>
+            {
+                panel = Panel(workflow);
+                nameShown = ((IGCUIControl)Control(workflow, c => c.Display.StartsWith("Circle"))).Visible;
+            }, centre.Location, rim.Location);
 
             Assert.Contains("Lbl_Radius | 50.000 m", panel);
+            Assert.True(nameShown);
         }
 
         [Fact]
